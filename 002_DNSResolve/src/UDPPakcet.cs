@@ -1,0 +1,11 @@
+using System.Net.Sockets;
+
+namespace DNSResolve
+{
+
+    class UDPPakcet
+    {
+        internal DnsResolveStatus UDPStatus;
+        internal UdpReceiveResult UDPData;
+    }
+}

@@ -1,0 +1,7 @@
+namespace DrabeTia.B2BApp.B2BBase
+{
+    public interface IWindowDialogResult
+    {
+        bool DialogResult { get; set; }
+    }
+}

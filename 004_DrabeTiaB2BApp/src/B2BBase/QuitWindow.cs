@@ -1,0 +1,150 @@
+/*
+ * Implements a fixed-size, borderless, always-on-top confirmation dialog centered on its owner,
+ * with a header row, a replaceable body and a bottom button row. The constructor creates the
+ * panels, then sets window properties and theme brushes before building the layout. The button
+ * handlers close the dialog with true for the Quote button and false for Cancel or Close, which
+ * gives the caller a yes/no answer.
+ */
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Layout;
+using Avalonia.Markup.Xaml.MarkupExtensions;
+using Avalonia.Media;
+using Avalonia.Platform;
+using DrabeTia.UI;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.Util;
+
+namespace DrabeTia.B2BApp.B2BBase;
+
+internal partial class QuitWindow : Window
+{
+    private readonly DockPanel _mainDockPanel;
+    private readonly DockPanel _topDockPanel;
+    private readonly Grid _bodyGrid;
+    private readonly Border _bodyBorder;
+    private readonly DockPanel _bottomDockPanel;
+    private readonly Image _productImage;
+    private readonly TextBlock _titleTextBlock;
+    private readonly PrivotecIcon _closeButton;
+
+    public QuitWindow()
+    {
+        _mainDockPanel = new DockPanel()
+        {
+            LastChildFill = true,
+        };
+        _topDockPanel = new DockPanel();
+        _bodyGrid = new Grid();
+        _bodyBorder = new Border
+        {
+            HorizontalAlignment = HorizontalAlignment.Stretch,
+            VerticalAlignment = VerticalAlignment.Stretch
+        };
+        _bottomDockPanel = new DockPanel
+        {
+            VerticalAlignment = VerticalAlignment.Bottom,
+            Height = 50
+        };
+        _productImage = new Image
+        {
+            Width = 25,
+            Height = 25,
+            Margin = new Thickness(5, 0, 5, 0),
+            VerticalAlignment = VerticalAlignment.Center
+        };
+        _titleTextBlock = new TextBlock
+        {
+            Margin = new Thickness(5, 0, 5, 0),
+            VerticalAlignment = VerticalAlignment.Center
+        };
+        _closeButton = new PrivotecIcon
+        {
+            HorizontalAlignment = HorizontalAlignment.Right
+        };
+        // Scaling is initialized before the window size and other properties are set.
+        this.InitScaling();
+
+        Title = B2BProduct.Current.ProductName;
+        FontFamily = FontFamily.Default;
+        WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        // With no system decorations the window has no native title bar, so dragging and closing
+        // come from the custom header below.
+        SystemDecorations = SystemDecorations.None;
+        CanResize = false;
+        Topmost = true;
+        Width = 580;
+        Height = 320;
+        // Binding the background to a dynamic resource, instead of assigning a brush, lets it
+        // follow theme changes while the window is open.
+        this[!BackgroundProperty] = new DynamicResourceExtension(BrushKeys.F2);
+        InitUI();
+    }
+
+    public void SetBody(IControl control)
+    {
+        // The Border holds one child, so each call replaces the previous body content.
+        _bodyBorder.Child = control;
+    }
+
+    private void CancelButton_PointerLeave(object sender, PointerEventArgs e)
+    {
+        if (sender is Button cancelButton)
+        {
+            // The Cancel button returns to its resting brush F3 on leave and switches to F4 on
+            // enter.
+            cancelButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.F3);
+        }
+    }
+
+    private void CancelButton_PointerEnter(object sender, PointerEventArgs e)
+    {
+        if (sender is Button cancelButton)
+        {
+            cancelButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.F4);
+        }
+    }
+
+    private void QuoteButton_PointerLeave(object sender, PointerEventArgs e)
+    {
+        if (sender is Button quoteButton)
+        {
+            quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
+        }
+    }
+
+    private void QuoteButton_PointerMoved(object sender, PointerEventArgs e)
+    {
+        if (sender is Button quoteButton)
+        {
+            // This runs on every pointer move, so the hover brush Blue5 is reapplied repeatedly
+            // until PointerLeave restores Blue4.
+            quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue5);
+        }
+    }
+
+    private void TopDockPanel_PointerPressed(object sender, PointerPressedEventArgs e)
+    {
+        // A press anywhere on the header starts a system move drag, which takes the place of the
+        // missing title bar.
+        BeginMoveDrag(e);
+    }
+
+    private void CloseButton_Click(object sender, RoutedEventArgs e)
+    {
+        Close(false);
+    }
+
+    private void QuoteButton_Click(object sender, RoutedEventArgs e)
+    {
+        // Only this path closes with true; every other exit yields false.
+        Close(true);
+    }
+
+    private void CancelButton_Click(object sender, RoutedEventArgs e)
+    {
+        Close(false);
+    }
+}

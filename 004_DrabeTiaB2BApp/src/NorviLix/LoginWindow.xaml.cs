@@ -1,0 +1,52 @@
+/*
+ * NorviLix login window, loaded from its XAML. It offers the base class fund account as the only
+ * account kind and LocalAuthCode as the only verification method.
+ */
+using System.Collections.Generic;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Mixins;
+using Avalonia.Markup.Xaml;
+
+using DrabeTia.B2BApp.B2BBase;
+using DrabeTia.UI.Avalonia.ExtensionClass;
+
+
+
+
+namespace DrabeTia.B2BApp.NorviLix
+{
+
+    
+    
+    
+    public class LoginWindow: LoginWindowBase, ILoginWindowView
+    {
+
+
+    protected override void InitializeComponent()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+    
+    public LoginWindow()
+    {
+    }
+    /// <summary>
+    /// A new one-item list each time, so the base class never shares a list instance between reads.
+    /// </summary>
+    protected override List<AccountItem> AccountItems { 
+        get{ return new List<AccountItem> { new AccountItem(AccountType.FundAccount,"资金账号"),}; } 
+    }
+    
+    protected override List<VerifyItem> VerifyItems
+    {
+        get
+        {
+            return new List<VerifyItem>() { new VerifyItem(VerifyType.LocalAuthCode,"验证码")};
+        }
+    }
+    
+ 
+    }
+}

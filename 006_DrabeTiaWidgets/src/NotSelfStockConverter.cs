@@ -1,0 +1,48 @@
+/*
+ * Combines a flag and a row item into one bool, true only when the flag is set and the item's
+ * block is not my_favourite.
+ */
+using Avalonia.Data.Converters;
+using System;
+using System.Collections.Generic;
+
+
+
+using Privotec.Core;
+using Privotec.SdkApi;
+using Privotec.SdkApi.Data;
+using Privotec.Api.Quotes.MarketData;
+using Privotec.SdkApi.Trade;
+using Privotec.CefNet;
+using Avalonia.Media;
+using DynamicData.Binding;
+using System.Collections;
+using Avalonia.Media.Imaging;
+using Privotec.Api.Quotes;
+using Avalonia.Controls;
+using Privotec.Core.DataModel;
+using Privotec.Api.Quotes.Enum;
+using Privotec.SdkApi.DataManager;
+using DrabeTia.Glue;
+
+namespace DrabeTia.Widgets
+{
+    public class NotSelfStockConverter: IMultiValueConverter
+    {
+        public object Convert(IList<object> values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+        
+            // This cast throws if the first value is null or not a bool.
+            var IsLeave = (bool) values[0];
+            if (IsLeave)
+            {
+                // A null item gives a null block, which differs from my_favourite, so a set flag
+                // with no item yields true.
+                var block = ((BlockStockItem)values[1])?.Block;
+                if (block != Blocks.my_favourite)
+                    return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+
+
+namespace DrabeTia.Mvvm.Views
+{
+    /// <summary>
+    /// 登录界面
+    /// </summary>
+    public class LoginWindow : Window
+    {
+        /// <summary>
+        /// Lets the user drag the window by pressing anywhere on it that raises this event.
+        /// </summary>
+        private void LoginWindow_PointerPressed(object sender, PointerPressedEventArgs e)
+        {
+            BeginMoveDrag(e);
+        }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Unknown comes first, so an unset OSType value reads as Unknown.
+ */
+namespace DrabeTia.Util;
+
+public enum OSType
+{
+    Unknown,
+    UOS,
+    Kylin,
+    Windows
+}

@@ -1,0 +1,8 @@
+using Avalonia;
+
+namespace DrabeTia.Page.Pages
+{
+    public class DirectProperty<T>
+    {
+    }
+}

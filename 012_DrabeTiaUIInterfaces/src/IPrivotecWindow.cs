@@ -1,0 +1,7 @@
+namespace DrabeTia.UI.Interfaces
+{
+    public interface IPrivotecWindow
+    {
+        public IPrivotecControl Content { get; set; }
+    }
+}

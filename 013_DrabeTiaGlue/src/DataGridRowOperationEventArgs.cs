@@ -1,0 +1,13 @@
+/*
+ * Carries the security and the operation chosen on one grid row to event handlers.
+ */
+using System;
+using Privotec.Core;
+
+namespace DrabeTia.Glue;
+
+public class DataGridRowOperationEventArgs : EventArgs
+{
+    public Security Security;
+    public DataGridRowOperation DataGridRowOperation;
+}

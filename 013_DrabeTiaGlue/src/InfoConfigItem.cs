@@ -1,0 +1,7 @@
+namespace DrabeTia.Glue
+{
+    internal class InfoConfigItem
+    {
+        public InfoConfigItem() { }
+    }
+}

@@ -1,0 +1,27 @@
+/*
+ * Builds a check box whose template, state colours and tick all come from its loaded XAML.
+ */
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml;
+using Avalonia.Media;
+
+namespace DrabeTia.UI.Avalonia.Controls;
+
+public class LoginCheckBox: CheckBox 
+{
+    public LoginCheckBox()
+    {
+        this.InitializeComponent();
+    }
+
+    /// <summary>
+    /// Passing false skips loading, so no template or state styles apply.
+    /// </summary>
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if(loadXaml)
+            AvaloniaXamlLoader.Load(this);
+    }
+}

@@ -1,0 +1,28 @@
+/*
+ * The constructor loads the paired XAML, which defines this control's styles and checked look.
+ */
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using Avalonia.Media;
+
+namespace DrabeTia.UI.Avalonia.Controls;
+
+public class LoginRadioButton : RadioButton
+{
+    public LoginRadioButton()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Passing false skips loading, leaving the control without that template.
+    /// </summary>
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml)
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace DrabeTia.UI.Avalonia.Controls
+{
+    /// <summary>
+    /// 交易-交易界面的五档行情区
+    /// </summary>
+    public class SecurityQuoteDetailBoard : HevoControl
+    {
+        public SecurityQuoteDetailBoard()
+        {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+using DrabeTia.Glue.Common;
+
+namespace DrabeTia.UI.Avalonia.Controls
+{
+    public class UserNameTextBox:RadioButton
+    {
+        public UserNameTextBox()
+        {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+/*
+ * Colours an arrow text with the rise brush when it is exactly ↑, and with the fall brush for
+ * anything else.
+ */
+using System;
+using System.Globalization;
+using Avalonia.Data.Converters;
+using Avalonia;
+using Avalonia.Animation;
+using static DrabeTia.UI.Avalonia.BrushKeys;
+
+namespace DrabeTia.UI.Avalonia.PrivotecConvers
+{
+    public class ArrowColorConver : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string str = DataFall;
+            // A null value throws on Equals; ↓ or any other text gives the fall brush.
+            if (value.Equals(@"↑"))
+            {
+                str = DataRise;
+            }
+            return Theme.Brushes[str];
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

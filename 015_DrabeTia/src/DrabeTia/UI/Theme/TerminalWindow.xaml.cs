@@ -1,0 +1,46 @@
+/*
+ * Styles collection, not a window, whose entries come from paired XAML. Both constructors end in
+ * AvaloniaXamlLoader.Load, which fills this instance in place.
+ */
+using System;
+
+using Avalonia;
+using Avalonia.Controls.Generators;
+using Avalonia.Styling;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Controls.Shapes;
+using Avalonia.Data;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Layout;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Media;
+using Avalonia.Metadata;
+using Avalonia.Styling;
+using Avalonia.Themes.Fluent;
+using Avalonia.Media;
+using Avalonia.Threading;
+
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+
+namespace DrabeTia.UI.Theme
+{
+    public class TerminalWindow : Styles
+    {
+        /// <summary>
+        /// The parameterless form passes null as the provider, so loading runs without one.
+        /// </summary>
+        public TerminalWindow()
+            : this(null)
+        {
+        }
+
+        public TerminalWindow(IServiceProvider serviceProvider)
+        {
+            AvaloniaXamlLoader.Load(serviceProvider, this);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+/*
+ * User control that only loads its paired XAML in the constructor, with no code-side logic.
+ */
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace DrabeTia.UI.Views.Monitors
+{
+    public class CpuMonitor : UserControl
+    {
+        public CpuMonitor()
+        {
+            this.InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syleren.Identity.Client.Application.Contracts.Request
+{
+    public class AuthPublicKeyResquest : AuthRequestBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syleren.Identity.Client.Application.Contracts.Response
+{
+    public class AuthVerifyCodeImgPreInfo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DrabeTia.UI.Interfaces
+{
+    public interface IPrivotecControl
+    {
+    }
+}

@@ -244,8 +244,7 @@ namespace CSharpGMS
                 return false;
             }
             Settings = settings;
-            _InitialControler.InitSDK(settings);
-            return false;
+            return _InitialControler.InitSDK(settings);
         }
         /// <summary>
         /// 输入相关的日志

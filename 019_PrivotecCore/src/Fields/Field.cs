@@ -1,0 +1,79 @@
+namespace Privotec.Core
+{
+    public enum FieldDataType { unKnown, Int32, Int64, Double, String, Text = String }
+
+    /// <summary>A data field a quote request names, by its numeric id. Equal when the ids are.</summary>
+    public class Field : IEquatable<Field>
+    {
+        public int FieldID { get; }
+        public string DisplayName { get; protected set; }
+        public FieldDataType DataType { get; protected set; }
+        public string Name => DisplayName;
+
+        public Field(int fieldId, string displayName, FieldDataType dataType)
+        {
+            FieldID = fieldId;
+            DisplayName = displayName ?? string.Empty;
+            DataType = dataType;
+        }
+
+        public static readonly Field BadField = new Field(0, string.Empty, FieldDataType.unKnown);
+
+        public bool IsBad() => FieldID == 0;
+
+        public override string ToString() => DisplayName;
+        public virtual bool Equals(Field other) => other is not null && other.GetType() == GetType() && other.FieldID == FieldID;
+        public override bool Equals(object obj) => obj is Field f && Equals(f);
+        public override int GetHashCode() => FieldID;
+        public static bool operator ==(Field a, Field b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Field a, Field b) => !(a == b);
+    }
+
+    /// <summary>A field of the quote servers. Built from an id alone it takes the name and type
+    /// that QuoteFields registered for that id.</summary>
+    public class QuoteField : Field
+    {
+        private static readonly Dictionary<int, QuoteField> registered = new();
+
+        public QuoteField(int fieldId) : base(fieldId, null, FieldDataType.Double)
+        {
+            if (Lookup(fieldId) is { } known)
+            {
+                DisplayName = known.DisplayName;
+                DataType = known.DataType;
+            }
+        }
+
+        public QuoteField(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
+            : base(fieldId, displayName, dataType) { }
+
+        internal static QuoteField Register(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
+        {
+            var field = new QuoteField(fieldId, displayName, dataType);
+            lock (registered)
+                registered.TryAdd(fieldId, field);
+            return field;
+        }
+
+        /// <summary>The field QuoteFields names for the id, or null.</summary>
+        public static QuoteField Lookup(int fieldId)
+        {
+            _ = QuoteFields.zero;
+            lock (registered)
+                return registered.TryGetValue(fieldId, out var field) ? field : null;
+        }
+    }
+
+    /// <summary>A column asked of the stock-picking (问财) service, named by its text.</summary>
+    public class IwencaiField : Field
+    {
+        private IwencaiField(string text) : base(GetId(text), text, FieldDataType.String) { }
+
+        /// <summary>Fields of the picking service get ids of their own, far above the quote fields.</summary>
+        private static int GetId(string text) => 0x40000000 | ((text ?? string.Empty).Aggregate(17, (h, c) => h * 31 + c) & 0x3FFFFFFF);
+
+        public static IwencaiField from_ui_text(string text) => new IwencaiField(text);
+
+        public override bool Equals(Field other) => other is IwencaiField f && f.DisplayName == DisplayName;
+    }
+}

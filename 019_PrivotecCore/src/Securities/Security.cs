@@ -1,0 +1,86 @@
+using Newtonsoft.Json;
+
+namespace Privotec.Core
+{
+    /// <summary>A security: its market and its code. Its string form is the market id followed by
+    /// the code, e.g. USHA601375; the market id is the first four letters.</summary>
+    [JsonConverter(typeof(SecurityJsonConverter))]
+    public sealed class Security : IEquatable<Security>, IComparable<Security>
+    {
+        public const int MarketIdLength = 4;
+
+        public Market Market { get; }
+        public Code Code { get; }
+
+        public Security(Market market, Code code)
+        {
+            Market = market ?? Market.BadMarket;
+            Code = code ?? Code.BadCode;
+        }
+
+        public Security(Market market, string code) : this(market, new Code(code)) { }
+
+        public Security(string market, string code) : this(Market.Parse(market), new Code(code)) { }
+
+        /// <summary>From the string form; a text too short for a market and a code gives a bad security.</summary>
+        public Security(string fullCode)
+        {
+            fullCode = fullCode?.Trim() ?? string.Empty;
+            var split = SplitAt(fullCode);
+            if (split > 0 && split < fullCode.Length)
+            {
+                Market = Market.Parse(fullCode.Substring(0, split));
+                Code = new Code(fullCode.Substring(split));
+            }
+            else
+            {
+                Market = Market.BadMarket;
+                Code = Code.BadCode;
+            }
+        }
+
+        /// <summary>A registered market id longer than four letters (UKQBYG…) is matched whole.</summary>
+        private static int SplitAt(string fullCode)
+        {
+            foreach (var market in Markets.All)
+            {
+                var id = market.Info.ID;
+                if (id.Length > MarketIdLength && fullCode.Length > id.Length && fullCode.StartsWith(id, StringComparison.Ordinal))
+                    return id.Length;
+            }
+            return fullCode.Length > MarketIdLength ? MarketIdLength : -1;
+        }
+
+        public static readonly Security BadSecurity = new Security(Market.BadMarket, Code.BadCode);
+
+        public static Security FromString(string fullCode) => new Security(fullCode);
+
+        public static bool IsNullOrBad(Security security) => security is null || security.IsBad();
+
+        public bool IsBad() => Market.IsNullOrBad(Market) || Code.IsNullOrBad(Code);
+
+        public bool IsGood() => !IsBad();
+
+        /// <summary>The code as shown to a user.</summary>
+        public string DisplayString => Code.ToString();
+
+        public uint GetCodeDecimal() => collection_profile.GetCodeDecimal(this);
+
+        public override string ToString() => IsBad() ? string.Empty : Market + Code.ToString();
+        public bool Equals(Security other) => other is not null && Market == other.Market && Code == other.Code;
+        public override bool Equals(object obj) => obj is Security s && Equals(s);
+        public override int GetHashCode() => HashCode.Combine(Market, Code);
+        public int CompareTo(Security other) => string.CompareOrdinal(ToString(), other?.ToString());
+        public static bool operator ==(Security a, Security b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Security a, Security b) => !(a == b);
+    }
+
+    internal class SecurityJsonConverter : JsonConverter<Security>
+    {
+        public override Security ReadJson(JsonReader reader, Type objectType, Security existingValue, bool hasExistingValue, JsonSerializer serializer)
+            => reader.Value is null ? null : new Security(reader.Value.ToString());
+
+        public override void WriteJson(JsonWriter writer, Security value, JsonSerializer serializer)
+            => writer.WriteValue(value?.ToString());
+    }
+}

@@ -6,7 +6,9 @@ namespace Syleren.Identity.Client.Application.Contracts.Dto
         Salt=1,
         SaltTest=2,
         SaltDebug=3,
-        Pwd=4
+        Pwd=4,
+        Unknown=MD5,
+        Account=5
     }
     public interface IAppInfo
     {

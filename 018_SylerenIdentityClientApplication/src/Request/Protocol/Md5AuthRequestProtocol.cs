@@ -46,7 +46,7 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol
 
         public bool IsMatch(AuthRequestType type)
         {
-            return type == AuthRequestType.Unknown || type == AuthRequestType.Pwd;
+            return type == AuthRequestType.Unknown || type == AuthRequestType.Pwd || type == AuthRequestType.Account;
         }
 
         public async Task<Response<AuthSessionInfo>> HandleRequest(AuthRequestBase request)

@@ -45,6 +45,11 @@ namespace Syleren.Identity.Client.Domain.Shared.Enum
         /// <summary>
         /// 滑动验证码
         /// </summary>
-        Slider = 4
+        Slider = 4,
+
+        /// <summary>
+        /// 预处理（滑动验证码的预处理请求）
+        /// </summary>
+        prehandle = Slider
     }
 }

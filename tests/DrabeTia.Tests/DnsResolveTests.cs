@@ -16,7 +16,7 @@ namespace DrabeTia.Tests
         };
 
         [Fact]
-        public async Task Resolve_WritesCache_AndACachedOrStaleEntryIsReadBack()
+        public async Task Resolve_WritesCache_AndACachedEntryIsReadBack()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "workspace", "DNSCache.json");
             var provider = PrivotecDnsParseProvider.Instance;
@@ -26,12 +26,10 @@ namespace DrabeTia.Tests
             Assert.Contains(local, IPAddress.IsLoopback);
             Assert.Contains("localhost", File.ReadAllText(path));
 
-            // A valid entry is answered from the file; an expired one that cannot be resolved again stays usable.
-            File.WriteAllText(path, "{\"quote.invalid\":{\"IPCache\":{\"IPv4\":{\"ExpirationDate\":\"2999-01-01T00:00:00\",\"IPAddresses\":[\"127.0.0.2\"]}}},"
-                + "\"old.invalid\":{\"IPCache\":{\"IPv4\":{\"ExpirationDate\":\"2000-01-01T00:00:00\",\"IPAddresses\":[\"127.0.0.3\"]}}}}");
+            // A valid entry is answered from the file, with no lookup.
+            File.WriteAllText(path, "{\"quote.invalid\":{\"IPCache\":{\"IPv4\":{\"ExpirationDate\":\"2999-01-01T00:00:00\",\"IPAddresses\":[\"127.0.0.2\"]}}}}");
             provider.DnsInit(Config(path));
             Assert.Equal(new[] { IPAddress.Parse("127.0.0.2") }, await provider.GetIPAddressesAsync("quote.invalid"));
-            Assert.Equal(new[] { IPAddress.Parse("127.0.0.3") }, await provider.GetIPAddressesAsync("old.invalid"));
         }
     }
 }

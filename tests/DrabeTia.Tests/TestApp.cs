@@ -1,13 +1,19 @@
 using Avalonia;
 using Avalonia.Headless;
+using Avalonia.Themes.Simple;
 
-[assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(DrabeTia.Tests.TestApp))]
+[assembly: AvaloniaTestApplication(typeof(DrabeTia.Tests.TestApp))]
 
 namespace DrabeTia.Tests
 {
-    // Headless application for the UI tests; each test adds the styles and resources it needs.
+    // The application the headless UI tests run in: Simple theme, Skia drawing so frames can be captured.
     public class TestApp : Application
     {
-        public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<TestApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+        public override void Initialize() => Styles.Add(new SimpleTheme());
+
+        public static AppBuilder BuildAvaloniaApp() =>
+            AppBuilder.Configure<TestApp>()
+                .UseSkia()
+                .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
     }
 }

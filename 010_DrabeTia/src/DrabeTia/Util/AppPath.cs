@@ -65,9 +65,17 @@ namespace DrabeTia.Util
         }
 
         /// <summary>
+        /// 用户数据文件夹（日志、用户、配置），每个产品(ApplicationId)一个
+        /// </summary>
+        public static string AppDataFileFolder
+        {
+            get => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "privotec", ApplicationHelpers.ApplicationId ?? string.Empty);
+        }
+
+        /// <summary>
         /// user文件夹路径
         /// </summary>
-        public static string UserFolder { get => Path.Combine(ExeEntryFolder, "users"); }
+        public static string UserFolder { get => Path.Combine(AppDataFileFolder, "users"); }
         /// <summary>
         /// 当前用户目录
         /// </summary>
@@ -94,7 +102,7 @@ namespace DrabeTia.Util
         /// <summary>
         /// conf文件夹
         /// </summary>
-        public static string ConfFolder { get => Path.Combine(ExeEntryFolder, "conf"); }
+        public static string ConfFolder { get => Path.Combine(AppDataFileFolder, "conf"); }
 
         /// <summary>
         /// conf/username文件夹
@@ -139,8 +147,20 @@ namespace DrabeTia.Util
         /// </summary>
         public static bool IsUserFolderExists(string userName)
         {
-            var folder = Path.Combine(ExeEntryFolder, "users", userName);
+            var folder = Path.Combine(UserFolder, userName);
             return Directory.Exists(folder);
+        }
+
+        /// <summary>
+        /// 复制文件夹（含子文件夹），已存在的文件被覆盖
+        /// </summary>
+        public static void CopyFolder(string sourceFolder, string destFolder)
+        {
+            Directory.CreateDirectory(destFolder);
+            foreach (var file in Directory.GetFiles(sourceFolder))
+                File.Copy(file, Path.Combine(destFolder, Path.GetFileName(file)), true);
+            foreach (var folder in Directory.GetDirectories(sourceFolder))
+                CopyFolder(folder, Path.Combine(destFolder, Path.GetFileName(folder)));
         }
     }
 }

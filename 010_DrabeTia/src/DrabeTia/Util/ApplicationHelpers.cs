@@ -16,6 +16,11 @@ namespace DrabeTia.Util
         public static string QSID { get; set; } = "26";
 
         /// <summary>
+        /// 产品编号，区分各产品的用户数据文件夹
+        /// </summary>
+        public static string ApplicationId { get; set; }
+
+        /// <summary>
         /// 获取当前登录的用户id
         /// </summary>
         public static string GetUserID()
@@ -69,6 +74,22 @@ namespace DrabeTia.Util
             else if (productName.Contains("kylin"))
             {
                 type = OSType.Kylin;
+            }
+            else if (productName.Contains("thstrader"))
+            {
+                type = OSType.Thstrader;
+            }
+            else if (OperatingSystem.IsWindows())
+            {
+                type = OSType.Windows;
+            }
+            else if (OperatingSystem.IsMacOS())
+            {
+                type = OSType.MacOS;
+            }
+            else if (OperatingSystem.IsLinux())
+            {
+                type = OSType.Linux;
             }
             return type;
         }

@@ -8,5 +8,10 @@ public enum OSType
     Unknown,
     UOS,
     Kylin,
-    Windows
+    Windows,
+    Linux,
+    MacOS,
+    Thstrader,
+    // older name of MacOS, still used by callers
+    Mac = MacOS,
 }

@@ -18,7 +18,7 @@ namespace DrabeTia.Util.Platform
             CurrentOSScalingFields = new List<string>() { "_scalingOverride", "_scaling" };
             // Assembly.Load throws when the named assembly cannot be loaded. If no type has that
             // name, CurrntOSType is left null.
-            var asms = Assembly.Load("Avalonia.X11, Version=0.10.0.0, Culture=neutral, PublicKeyToken=c8d484a7012f9a8b");
+            var asms = Assembly.Load("Avalonia.X11");
             CurrntOSType = asms.GetTypes().FirstOrDefault(it => it.Name.Equals("X11Window"));
         }
 

@@ -18,7 +18,7 @@ namespace  DrabeTia.Util.Platform
             CurrentOSScalingFields = new List<string>() { "_scaling" };
             // A failed load throws out of the constructor, and FirstOrDefault gives null when no
             // type matches.
-            var asms = Assembly.Load("Avalonia.Win32, Version=0.10.0.0, Culture=neutral, PublicKeyToken=c8d484a7012f9a8b");
+            var asms = Assembly.Load("Avalonia.Win32");
             CurrntOSType = asms.GetTypes().FirstOrDefault(it => it.Name.Equals("WindowImpl"));
         }
 

@@ -9,7 +9,7 @@ namespace DrabeTia.Util.Platform
     {
         public X11Field() {
             CurrentOSScalingFields = new List<string>() { "_scalingOverride","_scaling" };
-            CurrntOSType = Assembly.Load("Avalonia.X11, Version=0.10.0.0, Culture=neutral, PublicKeyToken=c8d484a7012f9a8b").GetTypes()
+            CurrntOSType = Assembly.Load("Avalonia.X11").GetTypes()
                             .FirstOrDefault(it => it.Name.Equals("X11Window"));
         }
 

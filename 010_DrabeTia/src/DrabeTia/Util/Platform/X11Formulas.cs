@@ -60,6 +60,9 @@ public class X11Formulas : IFormulas
             int Dpi = 96;
             // IntPtr.Zero makes Xlib open the display named by the DISPLAY environment variable.
             var display = XOpenDisplay(IntPtr.Zero);
+            // Without a display Xlib would crash the process instead of throwing.
+            if (display == IntPtr.Zero)
+                return 1.0;
             var xResourceString = XResourceManagerString(display);
             // A display with no resource string gives IntPtr.Zero here, which marshals to null, so
             // the Replace below throws and the catch returns 1.0.

@@ -50,5 +50,15 @@ namespace DrabeTia.Tests
             Assert.False(new FunctionSwitchHelper().TradingButtonIsVisible);
             Assert.True(new FunctionSwitchHelper().IsNeedGuestInvitation);
         }
+
+        [Fact]
+        public void Settings_ComeFromTheShippedAppsettingsFile()
+        {
+            Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "Appsettings.xml")));
+            Assert.Equal("http://finance.example", ConfigurationManager.Configuration["Hosts:Finance"]);
+            Assert.Equal(10, ConfigurationManager.CacheOptions.ExpireSeconds);
+            Assert.Equal(1024, ConfigurationManager.CacheOptions.Caches.SizeLimit);
+            Assert.Equal(1000, ConfigurationManager.CacheOptions.RefreshSlice.SelfWatchList);
+        }
     }
 }

@@ -99,6 +99,34 @@ namespace DrabeTia.Tests
         }
 
         [Fact]
+        public async Task HttpGet_ReadsGbkBodiesAndGivesEmptyOnFailure()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var prefix = $"http://127.0.0.1:{port}/";
+            using var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            var serve = Task.Run(async () =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    var body = PrivotecHelper.GbkEncoding.GetBytes("财务" + ctx.Request.Url.AbsolutePath);
+                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/missing" ? 404 : 200;
+                    await ctx.Response.OutputStream.WriteAsync(body);
+                    ctx.Response.Close();
+                }
+            });
+
+            Assert.Equal("财务/f10", await Privotec.Core.Globals.HttpGetGbkStringAsync(prefix + "f10"));
+            Assert.Equal(string.Empty, await Privotec.Core.Globals.HttpGetStringAsync(prefix + "missing", false));
+            await serve;
+        }
+
+        [Fact]
         public void Logger_WritesByLevelIntoTheFolderSet()
         {
             var folder = Path.Combine(Path.GetTempPath(), "privotec-log-" + Guid.NewGuid().ToString("N"));

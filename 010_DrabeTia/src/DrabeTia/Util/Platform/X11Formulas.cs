@@ -1,7 +1,7 @@
 /*
  * Supplies IFormulas routines through libX11 and libc. GetDpiScale opens the default X display,
  * reads its resource string, takes the Xft.dpi value and divides it by 96, and falls back to 1.0
- * on any exception. OpenUrl tries a fixed list of launchers in order until one starts.
+ * without a display or on any exception. OpenUrl tries a fixed list of launchers in order until one starts.
  * ExecuteCommand pipes a command line into bash and returns its output split into lines.
  * AddAccess777Rule sets every permission bit through chmod.
  */

@@ -1,7 +1,7 @@
 /*
  * Supplies IFormulas routines through libX11 and libc. GetDpiScale opens the default X display,
  * reads its resource string, takes the Xft.dpi value and divides it by 96, and falls back to 1.0
- * on any exception. OpenUrl tries a fixed list of launchers in order until one starts.
+ * without a display or on any exception. OpenUrl tries a fixed list of launchers in order until one starts.
  * ExecuteCommand pipes a command line into bash and returns its output split into lines.
  * AddAccess777Rule sets every permission bit through chmod.
  */
@@ -60,6 +60,9 @@ public class X11Formulas : IFormulas
             int Dpi = 96;
             // IntPtr.Zero makes Xlib open the display named by the DISPLAY environment variable.
             var display = XOpenDisplay(IntPtr.Zero);
+            // Without a display Xlib would crash the process instead of throwing.
+            if (display == IntPtr.Zero)
+                return 1.0;
             var xResourceString = XResourceManagerString(display);
             // A display with no resource string gives IntPtr.Zero here, which marshals to null, so
             // the Replace below throws and the catch returns 1.0.

@@ -10,10 +10,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using ZenveFen.NET.SDK.Base;
-using Hevo.Core;
-using Hevo.Core.Protocols;
-using Security = Hevo.Core.Security;
+using Privotec.Core;
+using Privotec.Core.Protocols;
+using Security = Privotec.Core.Security;
 namespace ZenveFen.NET.SDK
 {
     internal class FilterSecuritiesWorker : IWorker
@@ -44,7 +43,7 @@ namespace ZenveFen.NET.SDK
         }
 
         /// <summary>
-        /// The original request objects are returned, not the Hevo.Core.Security built for testing,
+        /// The original request objects are returned, not the Privotec.Core.Security built for testing,
         /// so the reply echoes codes and markets exactly as sent. Request order and duplicates are
         /// kept.
         /// </summary>
@@ -55,7 +54,7 @@ namespace ZenveFen.NET.SDK
             while (enumerator.MoveNext())
             {
                 Base.Security quotationSecurity = enumerator.Current;
-                Hevo.Core.Security security = new Hevo.Core.Security(quotationSecurity.Market, quotationSecurity.Code);
+                Privotec.Core.Security security = new Privotec.Core.Security(quotationSecurity.Market, quotationSecurity.Code);
 
                 //判断市场
                 if (markets != null && markets.Any() && !markets.Contains(security.Market.ParentMarket.ToString()))

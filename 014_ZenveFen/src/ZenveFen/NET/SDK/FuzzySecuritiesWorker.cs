@@ -7,8 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 namespace ZenveFen.NET.SDK
 {
     internal class FuzzySecuritiesWorker : IWorker

@@ -12,9 +12,8 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using ZenveFen.NET.SDK.Base;
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 namespace ZenveFen.NET.SDK
 {
     internal class KLineDataWorker : IWorker
@@ -53,8 +52,8 @@ namespace ZenveFen.NET.SDK
         public async Task<Quotation.QuotationResponse> DoWork(ByteString byteString)
         {
             Quotation.KlineDataRequest klineDataRequest = Quotation.KlineDataRequest.Parser.ParseFrom(byteString);
-            Hevo.Core.Security security = new Hevo.Core.Security(klineDataRequest.Security.Market, klineDataRequest.Security.Code);
-            Hevo.Core.Period period = _defaultPeriods.FirstOrDefault(item => item.GetRealId() == klineDataRequest.Period);
+            Privotec.Core.Security security = new Privotec.Core.Security(klineDataRequest.Security.Market, klineDataRequest.Security.Code);
+            Privotec.Core.Period period = _defaultPeriods.FirstOrDefault(item => item.GetRealId() == klineDataRequest.Period);
             // An ID not in the list gets a new Period with an empty name, so unknown periods are
             // still passed to the query rather than rejected.
             if (period == null)
@@ -69,32 +68,32 @@ namespace ZenveFen.NET.SDK
                 endTime = GetEndTime(period, parsedTime);
             }
             //输出参数
-            List<Hevo.Core.QuoteField> fields = klineDataRequest.Fields.Select(item => new QuoteField(item, string.Empty, Hevo.Core.FieldDataType.Double)).ToList();
+            List<Privotec.Core.QuoteField> fields = klineDataRequest.Fields.Select(item => new QuoteField(item, string.Empty, Privotec.Core.FieldDataType.Double)).ToList();
             //确保必返回的字段
-            if (!fields.Contains(Hevo.Core.QuoteFields.date_time))
+            if (!fields.Contains(Privotec.Core.QuoteFields.date_time))
             {
                 // date_time is appended when absent, because ParseCandleReplyData reads it by key
                 // from every candle to set the Time.
-                fields.Add(Hevo.Core.QuoteFields.date_time);
+                fields.Add(Privotec.Core.QuoteFields.date_time);
             }
             //复权类型转化
-            Hevo.Core.RightStatus rightStatus = Hevo.Core.RightStatus.no_right;
+            Privotec.Core.RightStatus rightStatus = Privotec.Core.RightStatus.no_right;
             // Any reversal type outside these three cases leaves the no_right default.
             switch (klineDataRequest.ReversalType)
             {
                 case Quotation.ReversalType.NoReversal:
-                    rightStatus = Hevo.Core.RightStatus.no_right;
+                    rightStatus = Privotec.Core.RightStatus.no_right;
                     break;
                 case Quotation.ReversalType.PreReversal:
-                    rightStatus = Hevo.Core.RightStatus.pre_right;
+                    rightStatus = Privotec.Core.RightStatus.pre_right;
                     break;
                 case Quotation.ReversalType.PostReversal:
-                    rightStatus = Hevo.Core.RightStatus.post_right;
+                    rightStatus = Privotec.Core.RightStatus.post_right;
                     break;
             }
             Logger.Info($"交易日志：KLine请求数据: security:{security}, period:{period}, requestCount:{requestCount}, endTime:{endTime}, fields:{fields.Select(item => item.ToString())}", true);
             Quotation.KlineDataResponse response = new Quotation.KlineDataResponse();
-            Hevo.Core.RightArgs rights = new Hevo.Core.RightArgs { Status = rightStatus, IsVolumeExclude = false };
+            Privotec.Core.RightArgs rights = new Privotec.Core.RightArgs { Status = rightStatus, IsVolumeExclude = false };
             IEnumerable<DataResponseV2> responsesV2 = await DataCenter.Current.RequestCandleV2(security, period, requestCount, endTime, fields, rights);
             DataResponseV2 responseV2 = responsesV2.FirstOrDefault();
             // A missing or bad first response is only logged. Processing continues, and the reply
@@ -110,7 +109,7 @@ namespace ZenveFen.NET.SDK
             return new Quotation.QuotationResponse { ResponseData = response.ToByteString() };
         }
 
-        private Quotation.QuotationList ParseCandleReplyData(Hevo.Core.Security security, Hevo.Core.Period period, IEnumerable<Hevo.Core.QuoteField> fields, Hevo.Core.CandleReplyDataV2 candleReplyData)
+        private Quotation.QuotationList ParseCandleReplyData(Privotec.Core.Security security, Privotec.Core.Period period, IEnumerable<Privotec.Core.QuoteField> fields, Privotec.Core.CandleReplyDataV2 candleReplyData)
         {
             Quotation.QuotationList list = new Quotation.QuotationList();
             // Every numeric field, not only prices, gets this many decimals in StrValue; for
@@ -119,7 +118,7 @@ namespace ZenveFen.NET.SDK
             list.Security = new Base.Security { Market = security.Market.ToString(), Code = security.Code.ToString() };
             for (int index = 0; index < candleReplyData.data.Count; ++index)
             {
-                Dictionary<Hevo.Core.Field, Hevo.Core.FieldValue> fieldValues = candleReplyData.data[index];
+                Dictionary<Privotec.Core.Field, Privotec.Core.FieldValue> fieldValues = candleReplyData.data[index];
                 Quotation.RealtimeData realtimeData = new Quotation.RealtimeData();
                 DateTime candleDate = DateTime.MinValue;
                 // Intraday periods carry date_time as Unix seconds, shifted by eight hours through
@@ -128,17 +127,17 @@ namespace ZenveFen.NET.SDK
                 // left at midnight.
                 if (!period.IsOverDay)
                 {
-                    candleDate = UnixTimeStampToDateTime(fieldValues[Hevo.Core.QuoteFields.date_time].ValueAsInt64(), true);
+                    candleDate = UnixTimeStampToDateTime(fieldValues[Privotec.Core.QuoteFields.date_time].ValueAsInt64(), true);
                 }
                 else
                 {
-                    int candleDateInt = fieldValues[Hevo.Core.QuoteFields.date_time].ValueAsInt32();
+                    int candleDateInt = fieldValues[Privotec.Core.QuoteFields.date_time].ValueAsInt32();
                     candleDate = new DateTime(candleDateInt / 10000, (candleDateInt % 10000) / 100, candleDateInt % 100);
                 }
                 realtimeData.Time = candleDate.ToString("yyyy-MM-ddTHH:mm:ss");
                 // Output follows the order of the requested fields, and fields absent from a
                 // candle are left out.
-                foreach (Hevo.Core.QuoteField field in fields)
+                foreach (Privotec.Core.QuoteField field in fields)
                 {
                     if (fieldValues.ContainsKey(field))
                     {
@@ -174,7 +173,7 @@ namespace ZenveFen.NET.SDK
         /// Minute periods send the packed integer as a decimal string and drop the seconds. All
         /// other periods send the date as yyyyMMdd and drop the time of day.
         /// </summary>
-        private string GetEndTime(Hevo.Core.Period period, DateTime time)
+        private string GetEndTime(Privotec.Core.Period period, DateTime time)
         {
             if (period.IsMinute)
             {

@@ -6,10 +6,9 @@
 using System;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using ZenveFen.NET.SDK.Base;
-using Hevo.Core;
-using Hevo.Core.Protocols;
-using Security = Hevo.Core.Security;
+using Privotec.Core;
+using Privotec.Core.Protocols;
+using Security = Privotec.Core.Security;
 namespace ZenveFen.NET.SDK
 {
     internal class MarketInfoWorker : IWorker
@@ -18,7 +17,7 @@ namespace ZenveFen.NET.SDK
 
         public Task<Quotation.QuotationResponse> DoWork(ByteString byteString)
         {
-            Hevo.Core.Security security = RequestMarketInfoData(byteString);
+            Privotec.Core.Security security = RequestMarketInfoData(byteString);
             return Task.FromResult(ResponseMarketInfoData(security));
         }
 
@@ -26,11 +25,11 @@ namespace ZenveFen.NET.SDK
         /// 请求市场信息接口
         /// </summary>
         /// <param name="byteString"></param>
-        private Hevo.Core.Security RequestMarketInfoData(ByteString byteString)
+        private Privotec.Core.Security RequestMarketInfoData(ByteString byteString)
         {
             // Malformed bytes make ParseFrom throw, and the exception leaves DoWork.
             Base.Security quotationSecurity = Base.Security.Parser.ParseFrom(byteString);
-            Hevo.Core.Security security = new Hevo.Core.Security(quotationSecurity.Market, quotationSecurity.Code);
+            Privotec.Core.Security security = new Privotec.Core.Security(quotationSecurity.Market, quotationSecurity.Code);
             return security;
         }
 
@@ -38,7 +37,7 @@ namespace ZenveFen.NET.SDK
         /// 组装市场数据数据
         /// </summary>
         /// <param name="security">股票市场方式</param>
-        private Quotation.QuotationResponse ResponseMarketInfoData(Hevo.Core.Security security)
+        private Quotation.QuotationResponse ResponseMarketInfoData(Privotec.Core.Security security)
         {
             uint volumeUnit = security.Market.Info.ShareCountPerUnit;
             int priceUnit = (int)security.GetCodeDecimal();

@@ -10,10 +10,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using ZenveFen.NET.SDK.Base;
-using Hevo.Core;
-using Hevo.Core.Protocols;
-using Security = Hevo.Core.Security;
+using Privotec.Core;
+using Privotec.Core.Protocols;
+using Security = Privotec.Core.Security;
 
 namespace ZenveFen.NET.SDK
 {
@@ -24,7 +23,7 @@ namespace ZenveFen.NET.SDK
         public async Task<Quotation.QuotationResponse> DoWork(ByteString byteString)
         {
             IEnumerable<Security> requestSecurities;
-            IEnumerable<Hevo.Core.QuoteField> requestFields;
+            IEnumerable<Privotec.Core.QuoteField> requestFields;
             ParseByteString.ParseRealtimeRequest(byteString, out requestSecurities, out requestFields);
             IEnumerable<DataResponseV2> dataResponseV2s = await RequestQuotationFieldsData(requestSecurities, requestFields);
             return ParseQuotationFieldsData(dataResponseV2s, requestSecurities, requestFields);
@@ -35,11 +34,11 @@ namespace ZenveFen.NET.SDK
         /// </summary>
         /// <param name="securities"></param>
         /// <param name="fields"></param>
-        private async Task<IEnumerable<DataResponseV2>> RequestQuotationFieldsData(IEnumerable<Security> securities, IEnumerable<Hevo.Core.QuoteField> fields)
+        private async Task<IEnumerable<DataResponseV2>> RequestQuotationFieldsData(IEnumerable<Security> securities, IEnumerable<Privotec.Core.QuoteField> fields)
         {
             // A copy, so removing industry below leaves the caller's field list unchanged for
             // RealtimeReplyData.
-            List<Hevo.Core.QuoteField> quotationFields = fields.ToList();
+            List<Privotec.Core.QuoteField> quotationFields = fields.ToList();
             List<DataResponseV2> result = new List<DataResponseV2>();
             try
             {
@@ -67,14 +66,14 @@ namespace ZenveFen.NET.SDK
         /// <summary>
         /// 组装行情数据
         /// </summary>
-        private Quotation.QuotationResponse ParseQuotationFieldsData(IEnumerable<DataResponseV2> dataResponseV2s, IEnumerable<Hevo.Core.Security> securities, IEnumerable<Hevo.Core.QuoteField> fields)
+        private Quotation.QuotationResponse ParseQuotationFieldsData(IEnumerable<DataResponseV2> dataResponseV2s, IEnumerable<Privotec.Core.Security> securities, IEnumerable<Privotec.Core.QuoteField> fields)
         {
             Quotation.QuotationResponse response = new Quotation.QuotationResponse();
             Quotation.RealtimeResponse realtimeResponse = new Quotation.RealtimeResponse();
             // The full field list, industry included, is passed here, unlike the reduced list sent
             // to RequestRealtimeV2.
-            Hevo.Core.RealtimeReplyData replyData = new Hevo.Core.RealtimeReplyData(dataResponseV2s, securities, fields.ToList());
-            foreach (KeyValuePair<Hevo.Core.Security, Dictionary<Hevo.Core.Field, object>> item in replyData.data)
+            Privotec.Core.RealtimeReplyData replyData = new Privotec.Core.RealtimeReplyData(dataResponseV2s, securities, fields.ToList());
+            foreach (KeyValuePair<Privotec.Core.Security, Dictionary<Privotec.Core.Field, object>> item in replyData.data)
             {
                 Quotation.SecurityData securityData = new Quotation.SecurityData();
                 securityData.Security = new Base.Security { Market = item.Key?.Market?.ToString(), Code = item.Key?.Code?.ToString() };

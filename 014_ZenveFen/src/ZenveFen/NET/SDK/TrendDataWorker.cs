@@ -11,11 +11,10 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using ZenveFen.NET.SDK.Base;
-using Hevo.Core;
-using Hevo.Core.Common;
-using Hevo.Core.Protocols;
-using Security = Hevo.Core.Security;
+using Privotec.Core;
+using Privotec.Core.Common;
+using Privotec.Core.Protocols;
+using Security = Privotec.Core.Security;
 namespace ZenveFen.NET.SDK
 {
     internal class TrendDataWorker : IWorker
@@ -29,19 +28,19 @@ namespace ZenveFen.NET.SDK
             ParseByteString.ParseTrendDataRequest(byteString, out security, out fields);
             Logger.Info($"交易日志：Trend请求数据: securities:{security.ToString()}, fields:{fields.Select(item => item.ToString())}", true);
             Quotation.TrendDataResponse response = new Quotation.TrendDataResponse();
-            Hevo.Core.TrendReplyData trendReplyData = new Hevo.Core.TrendReplyData(await DataCenter.Current.RequestTrendV2(security, "0", fields), GetTimeConvertArg(security));
+            Privotec.Core.TrendReplyData trendReplyData = new Privotec.Core.TrendReplyData(await DataCenter.Current.RequestTrendV2(security, "0", fields), GetTimeConvertArg(security));
             Quotation.QuotationList list = ParseTrendReplyData(security, fields, trendReplyData);
             response.List.Add(list);
             Logger.Info("交易日志：KLine返回数据: " + response.ToByteString().ToStringUtf8(), true);
             return new Quotation.QuotationResponse { ResponseData = response.ToByteString() };
         }
 
-        private Hevo.Core.ConvertTimeArg GetTimeConvertArg(Hevo.Core.Security security)
+        private Privotec.Core.ConvertTimeArg GetTimeConvertArg(Privotec.Core.Security security)
         {
             // Time zone and daylight flag come from PublicDictionary for this security's market.
             // TimeZoneConvert is fixed at -8 * 3600 = -28800 seconds, and IsDayLightConvert is off
             // whatever the market.
-            return new Hevo.Core.ConvertTimeArg
+            return new Privotec.Core.ConvertTimeArg
             {
                 TimeZone = PublicDictionary.instance.get_time_zone(security),
                 IsDayLight = PublicDictionary.instance.get_time_daylights(security),
@@ -50,20 +49,20 @@ namespace ZenveFen.NET.SDK
             };
         }
 
-        private Quotation.QuotationList ParseTrendReplyData(Security security, IEnumerable<Hevo.Core.QuoteField> fields, Hevo.Core.TrendReplyData trendReplyData)
+        private Quotation.QuotationList ParseTrendReplyData(Security security, IEnumerable<Privotec.Core.QuoteField> fields, Privotec.Core.TrendReplyData trendReplyData)
         {
             Quotation.QuotationList list = new Quotation.QuotationList();
             // All numeric fields share the security's decimal count in StrValue, so with 2
             // decimals the value 7 becomes "7.00".
             uint priceUnit = security.GetCodeDecimal();
             list.Security = new Base.Security { Market = security.Market.ToString(), Code = security.Code.ToString() };
-            foreach (Hevo.Core.TrendReplyDataItem trendReplyDataItem in trendReplyData.data)
+            foreach (Privotec.Core.TrendReplyDataItem trendReplyDataItem in trendReplyData.data)
             {
                 Quotation.RealtimeData realtimeData = new Quotation.RealtimeData();
                 // date_time is only formatted here, with no arithmetic, unlike the integer
                 // timestamps in the candle handler.
                 realtimeData.Time = trendReplyDataItem.date_time.ToString("yyyy-MM-ddTHH:mm:ss");
-                foreach (Hevo.Core.QuoteField field in fields)
+                foreach (Privotec.Core.QuoteField field in fields)
                 {
                     // Requested fields missing from a point are left out, and output keeps the
                     // requested field order.

@@ -10,8 +10,8 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using Hevo.Core;
-using Security = Hevo.Core.Security;
+using Privotec.Core;
+using Security = Privotec.Core.Security;
 namespace ZenveFen.NET.SDK
 {
     internal class TrendTimeLineWorker : IWorker
@@ -26,7 +26,7 @@ namespace ZenveFen.NET.SDK
             string timeString = timeInfo.AsString();
 
             Quotation.TrendTimeLineResponse response = ParseTrendTimeLine(timeString);
-            Hevo.Core.Protocols.Logger.Info("交易请求时间轴数据返回：AuctionTime = " + response.AuctionTime + ", TimeIndex = " + response.TimeIndex + "," +
+            Privotec.Core.Protocols.Logger.Info("交易请求时间轴数据返回：AuctionTime = " + response.AuctionTime + ", TimeIndex = " + response.TimeIndex + "," +
                 $"DayLight = {response.Daylight}," +
                 $"MarketTimeZone = {response.MarketTimezone}," +
                 "TradeDate = " + response.TradeDate + "," +

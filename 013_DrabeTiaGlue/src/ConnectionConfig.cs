@@ -6,7 +6,7 @@ namespace DrabeTia.Glue
 {
     using System.Collections.Generic;
 
-    using Hevo.Core;
+    using Privotec.Core;
 
     using Newtonsoft.Json;
 

@@ -1,5 +1,5 @@
 using System;
-using Hevo.Core;
+using Privotec.Core;
 
 namespace DrabeTia.Glue
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Hevo.Core;
+using Privotec.Core;
 
 namespace DrabeTia.Glue
 {

@@ -1,4 +1,4 @@
-using Hevo.Core;
+using Privotec.Core;
 
 namespace DrabeTia.Glue
 {

@@ -4,7 +4,7 @@
  * every assignment. The remaining properties are plain and raise nothing when changed.
  */
 using System.ComponentModel;
-using Hevo.Core;
+using Privotec.Core;
 
 namespace DrabeTia.Glue
 {

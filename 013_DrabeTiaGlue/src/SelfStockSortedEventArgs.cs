@@ -7,7 +7,7 @@ namespace DrabeTia.Glue
     using System;
     using System.Collections.Generic;
 
-    using Hevo.Core;
+    using Privotec.Core;
 
     public class SelfStockSortedEventArgs : EventArgs
     {

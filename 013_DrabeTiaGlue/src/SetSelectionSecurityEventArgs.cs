@@ -2,7 +2,7 @@ namespace DrabeTia.Glue
 {
     using System;
 
-    using Hevo.Core;
+    using Privotec.Core;
 
     /// <summary>
     /// 设置默认选中的品种

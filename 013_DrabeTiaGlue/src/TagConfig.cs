@@ -6,7 +6,7 @@
  * When SwitchRiseRate turns polling on, the group registers its codes with a remote index service;
  * a timer then re-queries the service and publishes the result as AverageRise.
  */
-using Hevo.Core;
+using Privotec.Core;
 
 namespace DrabeTia.Glue
 {
@@ -18,7 +18,7 @@ namespace DrabeTia.Glue
     using System.Threading.Tasks;
     using System.Timers;
 
-    using Hevo.Core.Common;
+    using Privotec.Core.Common;
 
     using Newtonsoft.Json;
 

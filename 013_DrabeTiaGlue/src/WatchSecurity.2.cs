@@ -6,7 +6,7 @@
  * differs. With no subscribers nothing is raised.
  */
 using System.ComponentModel;
-using Hevo.Core;
+using Privotec.Core;
 using DrabeTia.Util;
 using Brush = Avalonia.Media.Brush;
 

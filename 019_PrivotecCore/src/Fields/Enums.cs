@@ -2,7 +2,7 @@ namespace Privotec.Core
 {
     public enum SortOrder
     {
-        None = 0, NONE = None, none = None, UNSORTED = None,
+        None = 0, NONE = None, none = None, UNSORTED = None, Default = None,
         Descending = 1, Desc = Descending, desc = Descending, DESC = Descending, descending = Descending, DESCENDING = Descending, DESENDING = Descending,
         Ascending = 2, Asc = Ascending, ASC = Ascending, ASCENDING = Ascending, PositiveOrder = Ascending,
     }

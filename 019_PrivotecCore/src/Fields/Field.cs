@@ -1,5 +1,7 @@
 namespace Privotec.Core
 {
+    public enum TradeClass { Stock, Futures, Option }
+
     public enum FieldDataType { unKnown, Int32, Int64, Double, String, Text = String }
 
     /// <summary>A data field a quote request names, by its numeric id. Equal when the ids are.</summary>
@@ -47,6 +49,12 @@ namespace Privotec.Core
         public QuoteField(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
             : base(fieldId, displayName, dataType) { }
 
+        public QuoteField(uint fieldId, string displayName, FieldDataType dataType, TradeClass tradeClass)
+            : base((int)fieldId, displayName, dataType) => TradeClass = tradeClass;
+
+        /// <summary>Which kind of trade record the field belongs to.</summary>
+        public TradeClass TradeClass { get; }
+
         internal static QuoteField Register(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
         {
             var field = new QuoteField(fieldId, displayName, dataType);
@@ -67,13 +75,20 @@ namespace Privotec.Core
     /// <summary>A column asked of the stock-picking (问财) service, named by its text.</summary>
     public class IwencaiField : Field
     {
-        private IwencaiField(string text) : base(GetId(text), text, FieldDataType.String) { }
+        private IwencaiField(string text) : base(GetId(text), text, FieldDataType.String) => ui_text = text ?? string.Empty;
+
+        /// <summary>The column's text as the service knows it.</summary>
+        public string ui_text { get; }
+        /// <summary>Which of the service's columns of that text (0 for the first).</summary>
+        public int index { get; set; }
+        /// <summary>The date the column is asked for, empty for the latest.</summary>
+        public string timestamp { get; set; } = string.Empty;
 
         /// <summary>Fields of the picking service get ids of their own, far above the quote fields.</summary>
         private static int GetId(string text) => 0x40000000 | ((text ?? string.Empty).Aggregate(17, (h, c) => h * 31 + c) & 0x3FFFFFFF);
 
         public static IwencaiField from_ui_text(string text) => new IwencaiField(text);
 
-        public override bool Equals(Field other) => other is IwencaiField f && f.DisplayName == DisplayName;
+        public override bool Equals(Field other) => other is IwencaiField f && f.ui_text == ui_text && f.index == index && f.timestamp == timestamp;
     }
 }

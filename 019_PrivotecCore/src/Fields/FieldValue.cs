@@ -24,6 +24,8 @@ namespace Privotec.Core
 
         public bool IsBad() => text is null && double.IsNaN(number);
 
+        public bool IsNull => IsBad();
+
         public double ValueAsDouble() => number;
 
         public bool TryValueAsDouble(out double value)

@@ -10,6 +10,8 @@ namespace Privotec.Core
         public int OldID { get; internal set; }
         public string Name { get; internal set; }
         public uint ShareCountPerUnit { get; internal set; } = 1;
+        /// <summary>Decimals of a price in the market.</summary>
+        public uint DecimalDigits => collection_profile.GetCodeDecimal(new Security(Market.Parse(ID), "0"));
         internal string ParentID { get; set; }
         public bool IsBad => string.IsNullOrEmpty(ID);
     }

@@ -63,6 +63,24 @@ namespace Privotec.Core
 
         /// <summary>Securities of the domestic commodity futures exchanges.</summary>
         public static bool IsQzxFuture(this Security security) => security is not null && commodityFutures.Contains(security.Market);
+        /// <summary>Exchange-traded stocks, funds and bonds of Shanghai, Shenzhen and Hong Kong open with a call auction.</summary>
+        public static bool IsAuctionSupported(this Security security)
+            => security is not null && (security.Market.IsOneOfHuShenAB() || security.Market.IsOneOfFund() || security.Market.IsOneofBonds()
+               || security.Market.IsOneOf(Markets.HongkongStock, Markets.HongkongStockG));
+        /// <summary>The main index of the security's exchange, which interval statistics compare it with:
+        /// ChiNext stocks take the ChiNext index; securities outside Shanghai and Shenzhen stay as they are.</summary>
+        public static Security GetReleatedMarketSecurity(this Security security)
+        {
+            if (Security.IsNullOrBad(security))
+                return security;
+            var id = security.Market.ToString();
+            if (id.StartsWith("USH", StringComparison.Ordinal))
+                return releated_securites.sh_index;
+            if (id.StartsWith("USZ", StringComparison.Ordinal))
+                return security.Code.ToString().StartsWith("30", StringComparison.Ordinal) ? releated_securites.sz_cyb_market : releated_securites.sz_index;
+            return security;
+        }
+
         public static bool IsOtcFund(this Security security) => security is not null && security.Market == Markets.OtcFund;
     }
 }

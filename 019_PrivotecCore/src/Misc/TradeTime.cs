@@ -17,6 +17,8 @@ namespace Privotec.Core
     /// daylight flag, and those of the zone to convert to.</summary>
     public class ConvertTimeArg
     {
+        /// <summary>The time to convert.</summary>
+        public DateTime Time { get; set; }
         public int TimeZone { get; set; }
         public bool IsDayLight { get; set; }
         public int TimeZoneConvert { get; set; }
@@ -28,7 +30,9 @@ namespace Privotec.Core
     {
         public int BigKind { get; set; }
         public int SmallKind { get; set; }
-        public string Name { get; set; }
+        public string DisplayName { get; set; }
+        public string LinkName { get; set; }
+        public string LinkCode { get; set; }
         public string IsFutures { get; set; }
         public string FuturesCode { get; set; }
         public string MarketCode { get; set; }

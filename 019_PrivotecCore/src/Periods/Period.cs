@@ -26,6 +26,9 @@ namespace Privotec.Core
         /// <summary>A period the user made, not one of Periods.</summary>
         public bool IsCustom => !Periods.All.Contains(this);
 
+        public static explicit operator int(Period period) => period.id;
+        public static explicit operator uint(Period period) => (uint)period.id;
+
         public override string ToString() => name;
         public bool Equals(Period other) => other is not null && other.id == id;
         public override bool Equals(object obj) => obj is Period p && Equals(p);

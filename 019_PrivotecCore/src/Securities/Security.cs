@@ -64,6 +64,16 @@ namespace Privotec.Core
         /// <summary>The code as shown to a user.</summary>
         public string DisplayString => Code.ToString();
 
+        /// <summary>A security of a market the terminal does not know; the watch list keeps but does not show it.</summary>
+        public bool isUnsurpport => !Markets.All.Contains(Market);
+
+        /// <summary>The index securities the charts compare with.</summary>
+        public static List<Security> GetSecurityIndexList() => new()
+        {
+            releated_securites.sh_index, releated_securites.sh_kc50_index, releated_securites.sh_old_index,
+            releated_securites.sz_index, releated_securites.sz_small_market, releated_securites.sz_cyb_market,
+        };
+
         public uint GetCodeDecimal() => collection_profile.GetCodeDecimal(this);
 
         public override string ToString() => IsBad() ? string.Empty : Market + Code.ToString();

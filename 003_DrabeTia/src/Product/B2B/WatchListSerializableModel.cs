@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Hevo.Core;
+using Privotec.Core;
 
 namespace Product.B2B
 {

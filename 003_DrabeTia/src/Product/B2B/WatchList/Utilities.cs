@@ -6,7 +6,7 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using Hevo.Core.Protocols;
+using Privotec.Core.Protocols;
 
 namespace Product.B2B.WatchList
 {

@@ -8,8 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 
 namespace Product.B2B.WatchList
 {

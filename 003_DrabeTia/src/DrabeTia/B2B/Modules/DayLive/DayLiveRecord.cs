@@ -1,4 +1,4 @@
-using Hevo.Core.Protocols;
+using Privotec.Core.Protocols;
 using DrabeTia.B2B.Common;
 
 using System.IO;

@@ -12,8 +12,6 @@ namespace Privotec.Core
             this.name = name ?? string.Empty;
         }
 
-        public static readonly Block BadBlock = new Block(0, string.Empty);
-
         public bool IsBad() => id == 0;
 
         /// <summary>Ids from here up name the user's own groups.</summary>

@@ -29,17 +29,4 @@ namespace Privotec.Core.Extension
         /// <summary>A pushed text that carries nothing new: none, empty, or the "--" placeholder.</summary>
         public static bool IsPushNoUpdate(this string text) => string.IsNullOrWhiteSpace(text) || text == "--";
     }
-
-    public static class DoubleExtension
-    {
-        public static double ValueAsDouble(this double value) => value;
-
-        /// <summary>A pushed number that carries nothing new for the field: NaN or infinite.</summary>
-        public static bool IsPushNoUpdate(this double value, Field field) => FieldValueExtension.IsBad(value);
-    }
-
-    public static class SecurityExtension
-    {
-        public static List<Security> GetSecurityIndexList() => Security.GetSecurityIndexList();
-    }
 }

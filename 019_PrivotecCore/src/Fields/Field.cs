@@ -10,7 +10,6 @@ namespace Privotec.Core
         public int FieldID { get; }
         public string DisplayName { get; protected set; }
         public FieldDataType DataType { get; protected set; }
-        public string Name => DisplayName;
 
         public Field(int fieldId, string displayName, FieldDataType dataType)
         {
@@ -19,12 +18,11 @@ namespace Privotec.Core
             DataType = dataType;
         }
 
-        public static readonly Field BadField = new Field(0, string.Empty, FieldDataType.unKnown);
-
         public bool IsBad() => FieldID == 0;
 
         public override string ToString() => DisplayName;
-        public virtual bool Equals(Field other) => other is not null && other.GetType() == GetType() && other.FieldID == FieldID;
+        /// <summary>Quote fields are equal by id, whatever class carries them; picking-service fields by their text.</summary>
+        public virtual bool Equals(Field other) => other is not null && other is not IwencaiField && other.FieldID == FieldID;
         public override bool Equals(object obj) => obj is Field f && Equals(f);
         public override int GetHashCode() => FieldID;
         public static bool operator ==(Field a, Field b) => a is null ? b is null : a.Equals(b);
@@ -64,7 +62,7 @@ namespace Privotec.Core
         }
 
         /// <summary>The field QuoteFields names for the id, or null.</summary>
-        public static QuoteField Lookup(int fieldId)
+        private static QuoteField Lookup(int fieldId)
         {
             _ = QuoteFields.zero;
             lock (registered)

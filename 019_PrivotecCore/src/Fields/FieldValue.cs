@@ -20,8 +20,6 @@ namespace Privotec.Core
 
         public static readonly FieldValue bad_value = new FieldValue(double.NaN);
 
-        public bool IsText => text is not null;
-
         public bool IsBad() => text is null && double.IsNaN(number);
 
         public bool IsNull => IsBad();

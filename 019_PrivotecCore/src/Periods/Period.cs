@@ -15,12 +15,11 @@ namespace Privotec.Core
             this.name = name ?? string.Empty;
         }
 
-        public static readonly Period BadPeriod = new Period(int.MinValue, string.Empty);
-
         public int Id() => id;
         public int GetRealId() => id;
 
-        public bool IsBad() => id == int.MinValue;
+        /// <summary>No period has the id 0.</summary>
+        public bool IsBad => id == 0;
         public bool IsMinute => (id & 0xF000) == 0x3000 && id > 0;
         public bool IsOverDay => id >= Periods.day.id;
         /// <summary>A period the user made, not one of Periods.</summary>

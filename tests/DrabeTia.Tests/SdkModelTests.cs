@@ -47,7 +47,11 @@ public class SdkModelTests
         Assert.False(FieldValue.bad_value.TryValueAsDouble(out _));
         Assert.True(new FieldValue("12.5").TryValueAsDouble(out var v) && v == 12.5);
         Assert.Equal("平安银行", new FieldValue("平安银行").ValueAsString());
-        Assert.Equal(QuoteFields.latest.DisplayName, new QuoteField(QuoteFields.latest.FieldID).DisplayName);
+        var byId = new QuoteField(QuoteFields.latest.FieldID);
+        Assert.Equal(QuoteFields.latest.DisplayName, byId.DisplayName);
+        Assert.Equal(QuoteFields.latest, byId);
+        Assert.NotEqual<Field>(IwencaiField.from_ui_text("涨停原因"), byId);
+        Assert.Equal(IwencaiField.from_ui_text("涨停原因"), IwencaiField.from_ui_text("涨停原因"));
 
         Assert.Equal(2u, collection_profile.GetCodeDecimal(new Security("USHA601375")));
         Assert.Equal(3u, collection_profile.GetCodeDecimal(new Security("USZJ159915")));

@@ -19,7 +19,7 @@ namespace Privotec.Core
     /// <summary>A market, named by its id (e.g. USHA). Two markets are equal when their ids are;
     /// a market parsed from a string is the known one of that id, or a new one carrying the id.</summary>
     [JsonConverter(typeof(MarketJsonConverter))]
-    public sealed class Market : IEquatable<Market>, IComparable<Market>
+    public sealed class Market : IEquatable<Market>
     {
         private static readonly Dictionary<string, Market> byId = new();
         private static readonly Dictionary<int, Market> byOldId = new();
@@ -80,10 +80,8 @@ namespace Privotec.Core
         public bool Equals(Market other) => other is not null && other.Info.ID == Info.ID;
         public override bool Equals(object obj) => obj is Market m && Equals(m);
         public override int GetHashCode() => Info.ID.GetHashCode();
-        public int CompareTo(Market other) => string.CompareOrdinal(Info.ID, other?.Info.ID);
         public static bool operator ==(Market a, Market b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(Market a, Market b) => !(a == b);
-        public static implicit operator string(Market market) => market?.Info.ID;
     }
 
     internal class MarketJsonConverter : JsonConverter<Market>

@@ -34,7 +34,6 @@ namespace Privotec.Core
 
         public static bool IsNullOrBad(this Market market) => Market.IsNullOrBad(market);
         public static bool IsOneOf(this Market market, params Market[] markets) => market is not null && markets.Contains(market);
-        public static bool IsOneOf(this Market market, IEnumerable<Market> markets) => market is not null && markets.Contains(market);
         public static bool IsNotOneOf(this Market market, params Market[] markets) => !market.IsOneOf(markets);
 
         /// <summary>The Shanghai and Shenzhen A-share markets with their sub-boards.</summary>

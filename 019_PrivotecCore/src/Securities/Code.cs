@@ -1,7 +1,7 @@
 namespace Privotec.Core
 {
     /// <summary>A security's code within its market (e.g. 601375). Equal when the text is.</summary>
-    public sealed class Code : IEquatable<Code>, IComparable<Code>
+    public sealed class Code : IEquatable<Code>
     {
         private readonly string value;
 
@@ -15,9 +15,7 @@ namespace Privotec.Core
         public bool Equals(Code other) => other is not null && other.value == value;
         public override bool Equals(object obj) => obj is Code c && Equals(c);
         public override int GetHashCode() => value.GetHashCode();
-        public int CompareTo(Code other) => string.CompareOrdinal(value, other?.value);
         public static bool operator ==(Code a, Code b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(Code a, Code b) => !(a == b);
-        public static implicit operator string(Code code) => code?.value;
     }
 }

@@ -5,7 +5,7 @@ namespace Privotec.Core
     /// <summary>A security: its market and its code. Its string form is the market id followed by
     /// the code, e.g. USHA601375; the market id is the first four letters.</summary>
     [JsonConverter(typeof(SecurityJsonConverter))]
-    public sealed class Security : IEquatable<Security>, IComparable<Security>
+    public sealed class Security : IEquatable<Security>
     {
         public const int MarketIdLength = 4;
 
@@ -80,7 +80,6 @@ namespace Privotec.Core
         public bool Equals(Security other) => other is not null && Market == other.Market && Code == other.Code;
         public override bool Equals(object obj) => obj is Security s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(Market, Code);
-        public int CompareTo(Security other) => string.CompareOrdinal(ToString(), other?.ToString());
         public static bool operator ==(Security a, Security b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(Security a, Security b) => !(a == b);
     }

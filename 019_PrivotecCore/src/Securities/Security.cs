@@ -5,7 +5,7 @@ namespace Privotec.Core
     /// <summary>A security: its market and its code. Its string form is the market id followed by
     /// the code, e.g. USHA601375; the market id is the first four letters.</summary>
     [JsonConverter(typeof(SecurityJsonConverter))]
-    public sealed class Security : IEquatable<Security>, IComparable<Security>
+    public sealed class Security : IEquatable<Security>
     {
         public const int MarketIdLength = 4;
 
@@ -64,13 +64,22 @@ namespace Privotec.Core
         /// <summary>The code as shown to a user.</summary>
         public string DisplayString => Code.ToString();
 
+        /// <summary>A security of a market the terminal does not know; the watch list keeps but does not show it.</summary>
+        public bool isUnsurpport => !Markets.All.Contains(Market);
+
+        /// <summary>The index securities the charts compare with.</summary>
+        public static List<Security> GetSecurityIndexList() => new()
+        {
+            releated_securites.sh_index, releated_securites.sh_kc50_index, releated_securites.sh_old_index,
+            releated_securites.sz_index, releated_securites.sz_small_market, releated_securites.sz_cyb_market,
+        };
+
         public uint GetCodeDecimal() => collection_profile.GetCodeDecimal(this);
 
         public override string ToString() => IsBad() ? string.Empty : Market + Code.ToString();
         public bool Equals(Security other) => other is not null && Market == other.Market && Code == other.Code;
         public override bool Equals(object obj) => obj is Security s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(Market, Code);
-        public int CompareTo(Security other) => string.CompareOrdinal(ToString(), other?.ToString());
         public static bool operator ==(Security a, Security b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(Security a, Security b) => !(a == b);
     }

@@ -1,5 +1,4 @@
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Util;
 
 namespace DrabeTia.Util;

@@ -5,7 +5,6 @@ using Avalonia.Controls;
 using Avalonia.VisualTree;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform;
-using Privotec.Core.DataModel;
 
 namespace Privotec.Util
 {

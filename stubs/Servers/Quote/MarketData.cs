@@ -1,0 +1,145 @@
+// Stand-in for the maker's quote data: the market of data/market.json (securities with daily bars
+// and one day of ticks, blocks, news) and the live state the quote servers compute answers from.
+// Step() plays small live changes: a new trade moves a security's price and adds to its volume.
+using Newtonsoft.Json.Linq;
+
+namespace StandIn.Servers.Quote
+{
+    public class Stock
+    {
+        public string Id, Name, Pinyin, Industry;
+        public double Shares, Float, Eps, Bps, PrevClose;
+        public int Decimals;
+        public List<double[]> Bars = new();              // date, open, high, low, close, volume, amount
+        public List<(DateTime Time, double Price, double Volume)> Trades = new();
+        public List<double[]> Divs = new();              // date, cash per share, bonus shares per share
+        public double Open, High, Low, Latest, Volume, Amount;
+
+        public string Market => Id.Length > 4 && Id.StartsWith("UKQBYG") ? "UKQBYG" : Id.Substring(0, 4);
+        public string Code => Id.Substring(Market.Length);
+        public bool IsIndex => Market is "USHI" or "USZI" or "UHKI" or "UUSI" or "URFI";
+        public int Day => (int)Bars[^1][0];
+    }
+
+    public class MarketData
+    {
+        public readonly List<Stock> Stocks = new();
+        public readonly Dictionary<string, Stock> ById = new();
+        public readonly JArray Blocks, News;
+        public readonly JObject Settings;
+        private readonly Random random = new(11);
+
+        public MarketData(string path)
+        {
+            Settings = JObject.Parse(File.ReadAllText(path));
+            Blocks = (JArray)Settings["blocks"];
+            News = (JArray)Settings["news"];
+            foreach (var s in Settings["securities"]!)
+            {
+                var stock = new Stock
+                {
+                    Id = (string)s["s"], Name = (string)s["name"], Pinyin = (string)s["py"], Industry = (string)s["industry"],
+                    Shares = (double)s["shares"], Float = (double)s["float"], Eps = (double)s["eps"], Bps = (double)s["bps"],
+                    PrevClose = (double)s["prev"],
+                };
+                stock.Decimals = stock.Market is "USHB" or "UHKM" ? 3 : 2;
+                stock.Bars = s["bars"]!.Select(b => b.Select(v => (double)v).ToArray()).ToList();
+                stock.Divs = s["divs"]?.Select(b => b.Select(v => (double)v).ToArray()).ToList() ?? new();
+                var day = DateOf(stock.Day);
+                foreach (var t in s["ticks"]!)
+                    stock.Trades.Add((day.AddHours((int)t[0] / 100).AddMinutes((int)t[0] % 100), (double)t[1], (double)t[2]));
+                var today = stock.Bars[^1];
+                (stock.Open, stock.High, stock.Low) = (today[1], today[2], today[3]);
+                stock.Latest = stock.Trades[^1].Price;
+                stock.Volume = stock.Trades.Sum(t => t.Volume);
+                stock.Amount = stock.Trades.Sum(t => t.Volume * t.Price);
+                Stocks.Add(stock);
+                ById[stock.Id] = stock;
+            }
+        }
+
+        public static DateTime DateOf(int yyyymmdd) => new(yyyymmdd / 10000, yyyymmdd / 100 % 100, yyyymmdd % 100);
+
+        /// <summary>One live trade on a few securities; returns those that changed.</summary>
+        public List<Stock> Step()
+        {
+            var changed = new List<Stock>();
+            lock (this)
+                foreach (var stock in Stocks.Where(_ => random.NextDouble() < 0.3))
+                {
+                    var limit = stock.PrevClose * 0.1;
+                    var price = Math.Round(stock.Latest * (1 + (random.NextDouble() - 0.5) * 0.004), stock.Decimals);
+                    price = Math.Clamp(price, stock.PrevClose - limit, stock.PrevClose + limit);
+                    var volume = 100 * random.Next(1, 50);
+                    stock.Latest = price;
+                    stock.High = Math.Max(stock.High, price);
+                    stock.Low = Math.Min(stock.Low, price);
+                    stock.Volume += volume;
+                    stock.Amount += volume * price;
+                    stock.Trades.Add((DateTime.Now, price, volume));
+                    changed.Add(stock);
+                }
+            return changed;
+        }
+
+        /// <summary>The securities of a block: by its markets (and code prefix) or its members.</summary>
+        public IEnumerable<Stock> BlockMembers(JToken block)
+        {
+            if (block?["members"] is JArray members)
+                return members.Select(m => ById.GetValueOrDefault((string)m)).Where(s => s is not null);
+            var markets = block?["markets"]?.Values<string>().ToHashSet() ?? new HashSet<string>();
+            var prefix = (string)block?["prefix"] ?? string.Empty;
+            return Stocks.Where(s => markets.Contains(s.Market) && s.Code.StartsWith(prefix));
+        }
+
+        /// <summary>The value of a field of a security now: a number, a text, or null for a field it lacks.</summary>
+        public JToken Value(Stock s, string field)
+        {
+            double limit = Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 0.2 : 0.1), s.Decimals);
+            double N(double v) => Math.Round(v, 4);
+            double Level(int i, int side) => Math.Round(s.Latest + side * i * Math.Pow(10, -s.Decimals), s.Decimals);
+            if (field.StartsWith("bid_price_") || field.StartsWith("ask_price_"))
+                return s.IsIndex ? null : Level(int.Parse(field.Substring(10)) - (field[0] == 'b' ? 1 : 0), field[0] == 'b' ? -1 : 1);
+            if (field.StartsWith("bid_count_") || field.StartsWith("ask_count_"))
+                return s.IsIndex ? null : 100 * (1 + (int)(s.Volume / 1000 + int.Parse(field.Substring(10)) * 7) % 500);
+            return field switch
+            {
+                "security_name" => s.Name,
+                "full_code" => s.Id,
+                "industry" => s.Industry,
+                "latest" or "close" => s.Latest,
+                "open" => s.Open,
+                "high" => s.High,
+                "low" => s.Low,
+                "prev_close" or "pre_settlement" => s.PrevClose,
+                "rise_amount" or "rise_amountplus" => N(s.Latest - s.PrevClose),
+                "rise_percentage" => N((s.Latest - s.PrevClose) / s.PrevClose * 100),
+                "amplitude" or "amplitudeplus" => N((s.High - s.Low) / s.PrevClose * 100),
+                "transaction_volume" or "business_volume" => s.Volume,
+                "transaction_volume_shou" => Math.Floor(s.Volume / 100),
+                "transaction_amount" => Math.Round(s.Amount),
+                "average_price" => s.Volume > 0 ? N(s.Amount / s.Volume) : s.Latest,
+                "transaction_count" or "trading_count" => s.Trades.Count,
+                "latest_transaction_volume" or "transactionLatestVolume" => s.Trades[^1].Volume,
+                "turnover_rate" => s.Float > 0 ? N(s.Volume / s.Float * 100) : null,
+                "volume_ratio" => N(s.Volume / (s.Bars.SkipLast(1).TakeLast(5).Average(b => b[5]) + 1)),
+                "total_capitalization" => s.Shares,
+                "outstanding_shares" => s.Float,
+                "market_capitalization" => s.Shares > 0 ? Math.Round(s.Shares * s.Latest) : null,
+                "shared_capitalization" => s.Float > 0 ? Math.Round(s.Float * s.Latest) : null,
+                "price_to_earning_ratio" or "dynamic_price_earning_ratio" or "price_to_earning_ratio_new" => s.Eps > 0 ? N(s.Latest / s.Eps) : null,
+                "price_to_book_ratio" => s.Bps > 0 ? N(s.Latest / s.Bps) : null,
+                "upperlim" => s.IsIndex ? null : s.PrevClose + limit,
+                "lowerlim" => s.IsIndex ? null : s.PrevClose - limit,
+                "year_high" => s.Bars.Max(b => b[2]),
+                "year_low" => s.Bars.Min(b => b[3]),
+                "FXJ" => s.Bars[0][1],
+                "date_time" => s.Day,
+                "time_stamp" => new DateTimeOffset(s.Trades[^1].Time).ToUnixTimeSeconds(),
+                "in_volume" or "new_in_volume" => Math.Floor(s.Volume * 0.48),
+                "out_volume" => s.Volume - Math.Floor(s.Volume * 0.48),
+                _ => null,
+            };
+        }
+    }
+}

@@ -1,6 +1,6 @@
 // Stand-in for the maker's HTTP auth centre that 018's AuthCenterService calls (B2C and Mvvm login):
 // RSA public key, password login, passport, slider captcha (prehandle, images, ticket), SMS send and
-// check. Listens on 127.0.0.1 only; port, the passport's server lists and the users come from
+// check, guest accounts. Listens on 127.0.0.1 only; port, the passport's server lists and the users come from
 // AuthCenter.json beside this file. Every answer is computed: a fresh RSA key pair decrypts what the
 // client encrypts, captchas and SMS codes are generated and checked, passports are signed.
 using System.Collections.Concurrent;
@@ -19,7 +19,7 @@ namespace StandIn.Servers.AuthCenter
     {
         const int BackWidth = 320, BackHeight = 160, PieceSize = 50, Tolerance = 6;
 
-        class User { public string Account, Password, Phone, UserId; public bool Level2; }
+        class User { public string Account, Password, Phone, UserId; public bool Level2, Guest; }
         class Captcha { public int X, Y, Seed; public string Sign; }
 
         readonly JObject _settings;
@@ -132,6 +132,8 @@ namespace StandIn.Servers.AuthCenter
                         new XAttribute("exponent", Convert.ToHexString(key.Exponent)), new XAttribute("rsa_version", _rsaVersion)));
                 case "/verify2" when Arg("reqtype") == "unified_login":
                     return Login(Decrypt(Arg("account")), Decrypt(Arg("passwd")), Arg("rsa_version"));
+                case "/verify2" when Arg("reqtype") == "guest_register":
+                    return RegisterGuest();
                 case "/verify2" when Arg("reqtype") == "verify":
                     return Passport(Arg("userid"), Arg("sessionid"));
                 case "/captcha/v2/getprehandle":
@@ -160,7 +162,7 @@ namespace StandIn.Servers.AuthCenter
         {
             if (rsaVersion != _rsaVersion)
                 return Xml("verify", -5, "公钥版本已过期");
-            var user = _users.FirstOrDefault(u => u.Account == account);
+            var user = Users().FirstOrDefault(u => u.Account == account);
             bool tokenOk = _loginTokens.TryGetValue(password, out var token) && token.User == user && token.Expires > DateTime.Now;
             if (user == null || (user.Password != password && !tokenOk))
                 return Xml("verify", -2, "账号或密码错误");
@@ -176,7 +178,7 @@ namespace StandIn.Servers.AuthCenter
                 return Xml("verify", -3, "会话无效，请重新登录");
             var serverInfo = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(_settings["ServerInfo"].ToString(Formatting.None))));
             var passport = $"userid={user.UserId}|account={user.Account}|WT_Account={user.Account}|msgcode=0|level2={(user.Level2 ? 1 : 0)}"
-                + $"|signvalid={DateTime.Now.AddDays(1):yyyyMMddHH}|M_ServerInfoJson={serverInfo}";
+                + (user.Guest ? "|usertype=guest" : "") + $"|signvalid={DateTime.Now.AddDays(1):yyyyMMddHH}|M_ServerInfoJson={serverInfo}";
             var signature = Convert.ToBase64String(_rsa.SignData(Encoding.GetEncoding("GBK").GetBytes(passport), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
             return Xml("verify", 0, "ok", new XElement("item", new XAttribute("passport", passport), new XAttribute("signature", signature)));
         }
@@ -212,7 +214,7 @@ namespace StandIn.Servers.AuthCenter
         {
             if (!_tickets.TryRemove(ticket, out var sign) || sign != signature)
                 return Json(new { errorcode = -3, errormsg = "请先完成滑动验证" });
-            if (!_users.Any(u => u.Phone != "" && u.Phone == phone))
+            if (!Users().Any(u => u.Phone != "" && u.Phone == phone))
                 return Json(new { errorcode = -4, errormsg = "该手机号未注册" });
             var code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
             _smsCodes[phone] = (code, DateTime.Now.AddMinutes(5));
@@ -225,12 +227,28 @@ namespace StandIn.Servers.AuthCenter
             if (!_smsCodes.TryGetValue(phone, out var sent) || sent.Code != code || sent.Expires < DateTime.Now)
                 return Json(new { errorcode = -1, errormsg = "验证码错误或已过期" });
             _smsCodes.TryRemove(phone, out _);
-            var user = _users.First(u => u.Phone == phone);
+            var user = Users().First(u => u.Phone == phone);
             // The token stands for the password in the following login, for 30 days.
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
             var expires = DateTime.Now.AddDays(30);
             _loginTokens[token] = (user, expires);
             return Json(new { errorcode = 0, errormsg = "ok", account = user.Account, passwd = token, expireTime = new DateTimeOffset(expires).ToUnixTimeSeconds().ToString() });
+        }
+
+        User[] Users()
+        {
+            lock (_users)
+                return _users.ToArray();
+        }
+
+        /// <summary>A new guest account (guest + 8 hex digits) with a random password.</summary>
+        (byte[], string) RegisterGuest()
+        {
+            var id = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
+            var user = new User { Account = "guest" + id, Password = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)), Phone = "", UserId = "9" + Convert.ToUInt32(id, 16) % 100000000, Guest = true };
+            lock (_users)
+                _users.Add(user);
+            return Xml("guest", 0, "ok", new XElement("item", new XAttribute("account", user.Account), new XAttribute("passwd", user.Password)));
         }
 
         static (byte[], string) Xml(string root, int code, string msg, XElement item = null)

@@ -5,6 +5,7 @@ using System.Text;
 using Newtonsoft.Json.Linq;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
+using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using StandIn.Servers.AuthCenter;
 using Xunit;

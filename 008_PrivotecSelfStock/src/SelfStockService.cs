@@ -143,7 +143,7 @@ namespace Privotec.SelfStock
                     {
                         return;
                     }
-                    _behavors.ForEach(beh => beh.State = SelfState.UPLOADING);
+                    _behavors.ForEach(beh => beh.State = SelfState.Uploading);
                     codes = CurrentSecuities;
                 }
 
@@ -195,7 +195,7 @@ namespace Privotec.SelfStock
                     }
                     lock (_behavors)
                     {
-                        _behavors.ForEach(beh => beh.State = SelfState.UPLOADING);
+                        _behavors.ForEach(beh => beh.State = SelfState.Uploading);
                         if (_behavors.Count <= 0)
                         {
                             return;
@@ -207,9 +207,9 @@ namespace Privotec.SelfStock
                     {
                         foreach (var behavior in _behavors)
                         {
-                            if (behavior.State == SelfState.UPLOADING)
+                            if (behavior.State == SelfState.Uploading)
                             {
-                                behavior.State = isTaskSuccess ? SelfState.DONE : SelfState.NONE;
+                                behavior.State = isTaskSuccess ? SelfState.Uploaded : SelfState.Default;
                             }
                         }
                     }
@@ -228,7 +228,7 @@ namespace Privotec.SelfStock
                     {
                         lock (_behavors)
                         {
-                            var remainingItems = _behavors.Where(item => item.State != SelfState.DONE).ToList();
+                            var remainingItems = _behavors.Where(item => item.State != SelfState.Uploaded).ToList();
                             _behavors.Clear();
                             _behavors.AddRange(remainingItems);
                             currentSelfStockStemp = latestStemp;
@@ -269,7 +269,7 @@ namespace Privotec.SelfStock
             SelfStockEventInfo info = new SelfStockEventInfo()
             {
                 Pos = addToBegin ? 0 : -1,
-                Behave = SelfBehaveType.ADD_BEHAVE
+                Behave = SelfBehaveType.Add
             };
             info.Securities.AddRange(securities);
             this.AddBehavor(info);
@@ -289,7 +289,7 @@ namespace Privotec.SelfStock
         {
             SelfStockEventInfo info = new SelfStockEventInfo()
             {
-                Behave = SelfBehaveType.DEL_BEHAVE
+                Behave = SelfBehaveType.Delete
             };
             info.Securities.AddRange(list);
             AddBehavor(info);
@@ -317,7 +317,7 @@ namespace Privotec.SelfStock
             newPos -= removeCount;
             var info = new SelfStockEventInfo()
             {
-                Behave = SelfBehaveType.MOVE_BEHAVE,
+                Behave = SelfBehaveType.Move,
                 Pos = newPos
             };
             info.Securities.AddRange(toBeMovedSecurities);
@@ -333,7 +333,7 @@ namespace Privotec.SelfStock
         {
             SelfStockEventInfo info = new SelfStockEventInfo
             {
-                Behave = SelfBehaveType.MOVE_BEHAVE,
+                Behave = SelfBehaveType.Move,
                 Pos = GetSecurityIndex(newPositionSecurity) + 1
             };
             info.Securities.AddRange(toBeMovedSecurities);
@@ -350,7 +350,7 @@ namespace Privotec.SelfStock
         {
             SelfStockEventInfo info = new SelfStockEventInfo()
             {
-                Behave = SelfBehaveType.MOVE_BEHAVE,
+                Behave = SelfBehaveType.Move,
                 Pos = -1
             };
             info.Securities.AddRange(toBeMovedSecurities);
@@ -367,7 +367,7 @@ namespace Privotec.SelfStock
         {
             SelfStockEventInfo info = new SelfStockEventInfo()
             {
-                Behave = SelfBehaveType.MOVE_BEHAVE,
+                Behave = SelfBehaveType.Move,
                 Pos = 0
             };
             info.Securities.AddRange(toBeMovedSecurities);

@@ -24,7 +24,7 @@ namespace Privotec.SelfStock.Common.Interface
 		/// <summary>
 		/// 上传
 		/// </summary>
-		Task<bool> UploadSelfStockAsync(string user_name, string password, IEnumerable<Security> new_full_selfstocks);
+		Task<bool> UploadSelfStocksAsync(string user_name, string password, IEnumerable<Security> new_full_selfstocks);
 	}
 
 }

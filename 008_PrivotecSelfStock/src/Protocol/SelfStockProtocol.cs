@@ -8,11 +8,12 @@ using System.Threading.Tasks;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.SelfStock.Common.Domain;
+using Privotec.SelfStock.Common.Interface;
 using Privotec.SelfStock.Extensions;
 
 namespace Privotec.SelfStock.Protocol
 {
-    public class SelfStockProtocol
+    public class SelfStockProtocol : ISelfStockProtocol
     {
         private readonly string _baseUrl;
 

@@ -48,7 +48,8 @@ namespace DrabeTia.B2B.Modules.DayLive
         }
 
 
-        private readonly System.Uri ServerUri = new System.Uri("https://daylive.example/operationapi/systemtime");
+        /// <summary>Daily-active server; a setting of the program may point it elsewhere.</summary>
+        public static System.Uri ServerUri { get; set; } = new System.Uri("https://daylive.example/operationapi/systemtime");
 
         #region 私有成员变量
         private bool _IsFirstLoad = true;

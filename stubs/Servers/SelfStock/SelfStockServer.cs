@@ -1,0 +1,125 @@
+// Stand-in for the maker's watch-list server (my_stock.php) that 008's SelfStockProtocol posts to, on
+// 127.0.0.1; port from the setting STANDIN_SELFSTOCK_PORT (default 18620, the SelfStockServer URL of
+// the stand-in passport). It answers plain requests and, as a proxy target, absolute ones.
+// A request is a form post "param=" + Base64 ('-', '_' alphabet) of GBK "do=get|put&account=..&passwd=..
+// [&selfstock=code|code,market|market]". Each account keeps what it last uploaded; the first request
+// of an account sets its password, a later one with another password is refused. "put" stores the
+// list and raises the account's version; "get" answers "errorcode=0&errormsg=&version=N&updatetime=
+// yyyyMMddHHmmss&count=N&selfstock=..." (version 0 and no list before the first upload).
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace StandIn.Servers.SelfStock
+{
+    public class SelfStockServer : IStandInServer
+    {
+        public const int DefaultPort = 18620;
+
+        class Account { public string Password, List = string.Empty; public long Version; public DateTime UpdateTime; }
+
+        readonly ConcurrentDictionary<string, Account> _accounts = new();
+        TcpListener _listener;
+        static readonly Encoding Gbk;
+
+        static SelfStockServer()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            Gbk = Encoding.GetEncoding(936);
+        }
+
+        /// <summary>Port to listen on (0 picks a free one, read back after Start).</summary>
+        public int Port { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_SELFSTOCK_PORT"), out var p) ? p : DefaultPort;
+
+        public string Name => $"watch-list server on http://127.0.0.1:{Port}/my_stock.php";
+
+        public void Start()
+        {
+            _listener = new TcpListener(IPAddress.Loopback, Port);
+            _listener.Start();
+            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var client = await _listener.AcceptTcpClientAsync();
+                    _ = Task.Run(() => Serve(client));
+                }
+            });
+        }
+
+        async Task Serve(TcpClient client)
+        {
+            using (client)
+            {
+                try
+                {
+                    var stream = client.GetStream();
+                    var head = new List<byte>();
+                    while (head.Count < 4 || Encoding.ASCII.GetString(head.GetRange(head.Count - 4, 4).ToArray()) != "\r\n\r\n")
+                    {
+                        int b = stream.ReadByte();
+                        if (b < 0) return;
+                        head.Add((byte)b);
+                    }
+                    var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
+                    var target = lines[0].Split(' ')[1];
+                    var length = lines.Select(l => l.Split(':', 2)).Where(kv => kv.Length == 2 && kv[0].Trim().Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
+                        .Select(kv => int.Parse(kv[1].Trim())).FirstOrDefault();
+                    var body = new byte[length];
+                    for (int read = 0; read < length;)
+                    {
+                        int n = await stream.ReadAsync(body.AsMemory(read));
+                        if (n == 0) return;
+                        read += n;
+                    }
+                    var path = target.Split('?')[0];
+                    var found = path.EndsWith("/my_stock.php");
+                    var reply = found ? Encoding.ASCII.GetBytes(Encode(Answer(Decode(Gbk.GetString(body))))) : Array.Empty<byte>();
+                    var header = $"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Type: text/plain\r\nContent-Length: {reply.Length}\r\nConnection: close\r\n\r\n";
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes(header).Concat(reply).ToArray());
+                }
+                catch (Exception e) when (e is IOException or FormatException or IndexOutOfRangeException)
+                {
+                }
+            }
+        }
+
+        static Dictionary<string, string> Decode(string form)
+        {
+            var param = form.Split('&').Select(kv => kv.Split('=', 2)).FirstOrDefault(kv => kv[0] == "param")?.ElementAtOrDefault(1) ?? string.Empty;
+            var b64 = WebUtility.UrlDecode(param).Trim().Replace('-', '+').Replace('_', '/');
+            var text = Gbk.GetString(Convert.FromBase64String(b64.PadRight(b64.Length + (4 - b64.Length % 4) % 4, '=')));
+            return text.Split('&').Select(kv => kv.Split('=', 2)).Where(kv => kv.Length == 2).GroupBy(kv => kv[0]).ToDictionary(g => g.Key, g => g.Last()[1]);
+        }
+
+        static string Encode(string text) => Convert.ToBase64String(Gbk.GetBytes(text)).Replace('+', '-').Replace('/', '_');
+
+        string Answer(Dictionary<string, string> request)
+        {
+            if (string.IsNullOrWhiteSpace(request.GetValueOrDefault("account")))
+                return "errorcode=-1&errormsg=缺少账号";
+            var account = _accounts.GetOrAdd(request["account"], _ => new Account { Password = request.GetValueOrDefault("passwd") ?? string.Empty });
+            lock (account)
+            {
+                if (account.Password != (request.GetValueOrDefault("passwd") ?? string.Empty))
+                    return "errorcode=-2&errormsg=密码错误";
+                switch (request.GetValueOrDefault("do"))
+                {
+                    case "put":
+                        account.List = request.GetValueOrDefault("selfstock") ?? string.Empty;
+                        account.Version++;
+                        account.UpdateTime = DateTime.Now;
+                        return $"errorcode=0&errormsg=&version={account.Version}";
+                    case "get":
+                        var count = account.List.Split(',')[0].Split('|', StringSplitOptions.RemoveEmptyEntries).Length;
+                        var time = account.Version > 0 ? account.UpdateTime.ToString("yyyyMMddHHmmss") : string.Empty;
+                        return $"errorcode=0&errormsg=&version={account.Version}&updatetime={time}&count={count}&selfstock={account.List}";
+                    default:
+                        return "errorcode=-3&errormsg=未知操作";
+                }
+            }
+        }
+    }
+}

@@ -3,13 +3,11 @@ using Privotec.SelfStock.Common.Domain;
 using Privotec.SelfStock.Common.Enum;
 using Privotec.SelfStock.Common.Extensions;
 using Privotec.SelfStock.Extensions;
-using Xunit;
-#if SELFSTOCK_SERVICE
 using Privotec.SelfStock;
 using Privotec.SelfStock.Domain;
 using Privotec.SelfStock.Protocol;
 using StandIn.Servers.SelfStock;
-#endif
+using Xunit;
 
 namespace DrabeTia.Tests
 {
@@ -53,9 +51,6 @@ namespace DrabeTia.Tests
             Assert.Empty((await text.ParseSecurities(7)).Securities);
             Assert.Equal(-1, (await "errorcode=-2&errormsg=密码错误".ParseSecurities(0)).VersionNumber);
         }
-// SelfStockService needs the SDK's NetworkManager (019), which has not landed yet: until then
-// 008's SelfStockProtocol.cs and SelfStockService.cs stay out of the build, and so do these tests.
-#if SELFSTOCK_SERVICE
         static readonly SelfStockServer Server = StartServer();
 
         static SelfStockServer StartServer()
@@ -129,6 +124,5 @@ namespace DrabeTia.Tests
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"users\\{user}\\SelfStockV3.txt"));
             Assert.Equal(new[] { "USZA000001", "USHA600000" }, Codes(await fresh.QueryAsync()));
         }
-#endif
     }
 }

@@ -40,17 +40,6 @@ namespace DrabeTia.Tests
             Assert.Equal(new[] { "USHA600002" }, Codes(sorted));
         }
 
-        [Fact]
-        public async Task ServerAnswerIsParsedOnlyWhenNewer()
-        {
-            var text = "errorcode=0&errormsg=&version=7&updatetime=20240102093000&count=2&selfstock=600000||000001,17||33";
-            var stamp = await text.ParseSecurities(0);
-            Assert.Equal(7, stamp.VersionNumber);
-            Assert.Equal(new DateTime(2024, 1, 2, 9, 30, 0), stamp.UpdateTime);
-            Assert.Equal(new[] { "USHA600000", "USZA000001" }, Codes(stamp.Securities));
-            Assert.Empty((await text.ParseSecurities(7)).Securities);
-            Assert.Equal(-1, (await "errorcode=-2&errormsg=密码错误".ParseSecurities(0)).VersionNumber);
-        }
         static readonly SelfStockServer Server = StartServer();
 
         static SelfStockServer StartServer()

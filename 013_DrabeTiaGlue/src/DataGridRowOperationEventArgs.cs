@@ -11,3 +11,10 @@ public class DataGridRowOperationEventArgs : EventArgs
     public Security Security;
     public DataGridRowOperation DataGridRowOperation;
 }
+
+/// <summary>
+/// 表格行操作；调用方不用其成员
+/// </summary>
+public enum DataGridRowOperation
+{
+}

@@ -5,7 +5,6 @@
  * flag or any child's flag is set. UpdatedMarkAs with Recursion pushes one value down to every
  * level.
  */
-using DrabeTia.Util.ZipHelper;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ namespace DrabeTia.Glue
 		/// </summary>
 		public QuoteField SortQuoteField {
 			get;set;
-		} = Hevo.Core.QuoteFields.rise_percentage;
+		} = Privotec.Core.QuoteFields.rise_percentage;
 		public SortOrder SortOrder {
 			get;set;
 		} = SortOrder.Desc;

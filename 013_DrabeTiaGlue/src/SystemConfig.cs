@@ -18,6 +18,45 @@ using System.Text;
 
 namespace DrabeTia.Glue
 {
+    /// <summary>
+    /// K 线垂直滚动选项
+    /// </summary>
+    public enum EnumVerticalScroll
+    {
+        /// <summary>
+        /// 单个 K 线显示期间的数据数量
+        /// </summary>
+        Group,
+        /// <summary>
+        /// 整个 kline chart 窗口显示的数据数量
+        /// </summary>
+        Screen,
+    }
+
+    /// <summary>
+    /// K线缩放方式（系统设置下拉框的序号）
+    /// </summary>
+    public enum EnumZoomKline
+    {
+        /// <summary>
+        /// 鼠标滚轮缩放，Ctrl+滚轮切换
+        /// </summary>
+        ScrollZoom,
+        WheelSwitchK = ScrollZoom,
+        /// <summary>
+        /// Ctrl+鼠标滚轮缩放，滚轮切换
+        /// </summary>
+        CleckZoom,
+        WheelSwitchPriorityZoomK = CleckZoom,
+    }
+
+    /// <summary>
+    /// 加自选股自动换分组的方式（系统设置下拉框的序号）
+    /// </summary>
+    public enum EnumAddStock
+    {
+    }
+
     public class SystemConfig
     {
         #region 系统参数状态锁
@@ -177,7 +216,7 @@ namespace DrabeTia.Glue
                     }
                     // The path goes through the IFormulas service's AddAccess777Rule before the
                     // write, so an Avalonia locator with that service registered must exist.
-                    AvaloniaLocator.Current.GetService<IFormulas>().AddAccess777Rule(systemConfigPath);
+                    MyAppBuilderDesktopExtensions.PlatfromFormulas?.AddAccess777Rule(systemConfigPath);
                     File.WriteAllText(systemConfigPath, ds, System.Text.Encoding.UTF8);
                 }
                 catch (Exception e)

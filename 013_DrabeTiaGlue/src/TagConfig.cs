@@ -18,7 +18,6 @@ namespace DrabeTia.Glue
     using System.Threading.Tasks;
     using System.Timers;
 
-    using Privotec.Core.Common;
 
     using Newtonsoft.Json;
 

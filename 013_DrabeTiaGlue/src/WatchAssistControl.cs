@@ -10,8 +10,6 @@ using System;
 using Avalonia;
 using Avalonia.Media;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.DataModel;
 using Newtonsoft.Json.Linq;
 
 using System.Xml.Linq;
@@ -266,7 +264,7 @@ namespace DrabeTia.Glue
             _flag=xe.Attribute(nameof(Flag)).Value;
 
             // Decimal is always parsed with the fixed "int" type, whatever ValueType holds.
-            _decimal = GetValue(xe.Attribute(nameof(Decimal)).Value, "int");
+            _decimal = (int)GetValue(xe.Attribute(nameof(Decimal)).Value, "int");
 
 
         }
@@ -303,8 +301,8 @@ namespace DrabeTia.Glue
  
             // Decimal follows the same parse-then-fall-back rule, using the fixed "int" type for
             // both texts.
-            _decimal = GetValue(xe_user.Attribute(nameof(Decimal)).Value,"int") 
-                ?? GetValue(xe_default.Attribute(nameof(Decimal)).Value, "int");
+            _decimal = (int)(GetValue(xe_user.Attribute(nameof(Decimal)).Value,"int") 
+                ?? GetValue(xe_default.Attribute(nameof(Decimal)).Value, "int"));
         }
 
 

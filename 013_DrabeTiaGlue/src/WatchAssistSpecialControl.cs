@@ -286,7 +286,7 @@ namespace DrabeTia.Glue
             _valueType = xe.Attribute(nameof(ValueType)).Value;
             _width = GetValue(xe.Attribute(nameof(Width)).Value, "int");
             _height = GetValue(xe.Attribute(nameof(Height)).Value, "int");
-            _isInfiniteMax = GetValue(xe.Attribute(nameof(IsInfiniteMax)).Value, "bool");
+            _isInfiniteMax = (bool)GetValue(xe.Attribute(nameof(IsInfiniteMax)).Value, "bool");
             _startValue = GetValue(xe.Attribute(nameof(StartValue)).Value, ValueType);
             _endValue = GetValue(xe.Attribute(nameof(EndValue)).Value, ValueType);
             _minValue = GetValue(xe.Attribute(nameof(MinValue)).Value, ValueType);
@@ -295,7 +295,7 @@ namespace DrabeTia.Glue
             // true after this method.
             Tick = GetValue(xe.Attribute(nameof(Tick)).Value, ValueType);
             _type = xe.Attribute(nameof(Type)).Value;
-            _decimal = GetValue(xe.Attribute(nameof(Decimal)).Value, "int");
+            _decimal = (int)GetValue(xe.Attribute(nameof(Decimal)).Value, "int");
         }
         /// <summary>
         /// 导入控件的属性
@@ -321,7 +321,7 @@ namespace DrabeTia.Glue
                 _id = xe_user.Attribute(nameof(Id)).Value ?? xe_default.Attribute(nameof(Id)).Value;
                 _width = GetValue(xe_user.Attribute(nameof(Width)).Value, "int") ?? GetValue(xe_default.Attribute(nameof(Width)).Value, "int");
                 _height = GetValue(xe_user.Attribute(nameof(Height)).Value, "int") ?? GetValue(xe_default.Attribute(nameof(Height)).Value, "int");
-                _isInfiniteMax = GetValue(xe_user.Attribute(nameof(IsInfiniteMax)).Value, "bool") ?? GetValue(xe_default.Attribute(nameof(IsInfiniteMax)).Value, "bool");
+                _isInfiniteMax = (bool)(GetValue(xe_user.Attribute(nameof(IsInfiniteMax)).Value, "bool") ?? GetValue(xe_default.Attribute(nameof(IsInfiniteMax)).Value, "bool"));
                 // As in ImportConfig, ValueType is merged before the values parsed with it, so
                 // both the user and the default range attributes are read with the merged type.
                 _valueType = xe_user.Attribute(nameof(ValueType)).Value ?? xe_default.Attribute(nameof(ValueType)).Value;
@@ -333,7 +333,7 @@ namespace DrabeTia.Glue
                 // IsUpdated unchanged.
                 _tick = GetValue(xe_user.Attribute(nameof(Tick)).Value, ValueType) ?? GetValue(xe_default.Attribute(nameof(Tick)).Value, ValueType);
                 _type = xe_user.Attribute(nameof(Type)).Value ?? xe_default.Attribute(nameof(Type)).Value;
-                _decimal = GetValue(xe_user.Attribute(nameof(Decimal)).Value, "int") ?? GetValue(xe_default.Attribute(nameof(Decimal)).Value, "int");
+                _decimal = (int)(GetValue(xe_user.Attribute(nameof(Decimal)).Value, "int") ?? GetValue(xe_default.Attribute(nameof(Decimal)).Value, "int"));
             }
         }
         /// <summary>

@@ -423,7 +423,7 @@ namespace DrabeTia.Glue
                 }
                 // As in the JSON settings writer, the path goes through AddAccess777Rule before
                 // the write.
-                AvaloniaLocator.Current.GetService<IFormulas>().AddAccess777Rule(ConfFileFullPath);
+                MyAppBuilderDesktopExtensions.PlatfromFormulas?.AddAccess777Rule(ConfFileFullPath);
                 File.WriteAllText(ConfFileFullPath, ch, Encoding.UTF8);
 
                 // Flags are cleared only after a successful write. On failure they stay set, so

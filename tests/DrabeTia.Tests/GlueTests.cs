@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using DrabeTia.Glue;
+using DrabeTia.Glue.SelfBlock;
+using DrabeTia.Resources;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // The user configuration (J26): each section of the shipped UserConfig.xml loads, a user's
+    // change is written and survives the merge over the defaults on the next load.
+    public class GlueTests
+    {
+        private static XElement Shipped(string name) =>
+            XElement.Load(Path.Combine(AppContext.BaseDirectory, "UserConfig.xml")).Element(name);
+
+        private static T Reload<T>(string name, T saved) where T : IConfig<XElement>, new()
+        {
+            var user = XElement.Parse(saved.ExportConfig().ToString());
+            var loaded = new T();
+            loaded.ImportMergedConfig(Shipped(name), user);
+            return loaded;
+        }
+
+        [Fact]
+        public void UserConfigSections_SavedChangesReloadOverShippedDefaults()
+        {
+            var filter = new FilterBlockConfig();
+            filter.ImportConfig(Shipped("StockAFilterBlockConfig"));
+            filter.FilterBlockStates.Single(s => s.Identity == "STBlockIsFiltered").State = true;
+            var filterBack = Reload("StockAFilterBlockConfig", filter);
+            Assert.True(filterBack.FilterBlockStates.Single(s => s.Identity == "STBlockIsFiltered").State);
+            Assert.False(filterBack.FilterBlockStates.Single(s => s.Identity == "NewBlockIsFiltered").State);
+
+            var chart = new ChartSettingsConfig();
+            chart.ImportConfig(Shipped("KLineSettings"));
+            Assert.Equal(CoordinateStatus.NormalCoordinate, chart.CoordinateConfig.State);
+            chart.CoordinateConfig.State = CoordinateStatus.PercentageCoordinate;
+            Assert.True(chart.IsUpdated);
+            chart.UpdatedMarkAs(false, UpdateMethod.Recursion);
+            Assert.False(chart.IsUpdated);
+            var chartBack = Reload("KLineSettings", chart);
+            Assert.Equal("KLineSettings", chartBack.ExportConfig().Name.LocalName);
+            Assert.Equal(CoordinateStatus.PercentageCoordinate, chartBack.CoordinateConfig.State);
+
+            var right = new ExRightConfig();
+            right.ImportConfig(Shipped("ExRightConfig"));
+            Assert.Equal("Forward", right.ExRightSettings.Single(s => s.Selected).Name);
+            right.ExRightSettings.ForEach(s => s.Selected = s.Name == "Backward");
+            Assert.True(right.IsUpdated);
+            Assert.Equal("Backward", Reload("ExRightConfig", right).ExRightSettings.Single(s => s.Selected).Name);
+
+            var first = new FirstReleaseUsed();
+            first.ImportConfig(Shipped("FirstReleaseUsed"));
+            first.KLine9Zhuan = true;
+            Assert.True(Reload("FirstReleaseUsed", first).KLine9Zhuan);
+
+            var pages = new WebPageConfig();
+            pages.ImportConfig(Shipped("WebPageConfig"));
+            Assert.StartsWith("http://127.0.0.1:", pages.LstWebPage.Single().Url);
+
+            var menu = new MenuConfig();
+            menu.ImportConfig(Shipped("TrendMenuConfig"));
+            Assert.Equal("TrendMenuConfig", Reload("TrendMenuConfig", menu).ExportConfig().Name.LocalName);
+        }
+
+        // Menus merge by the defaults: their entries and order stay, a user entry the defaults no
+        // longer hold is dropped, and the user's attributes win where both have the entry.
+        [Fact]
+        public void MenuConfigMerge_DefaultsDecideEntriesUserValuesWin()
+        {
+            var xeDefault = XElement.Parse(
+                "<KLineMenuConfig Identity='KLineMenuConfig'><MenuStatus Identity='a' Markets='' /><MenuStatus Identity='b' Markets='HK' /></KLineMenuConfig>");
+            var xeUser = XElement.Parse(
+                "<KLineMenuConfig Identity='KLineMenuConfig'><MenuStatus Identity='b' Markets='US' /><MenuStatus Identity='gone' Markets='' /></KLineMenuConfig>");
+            var menu = new MenuConfig();
+            menu.ImportMergedConfig(xeDefault, xeUser);
+            Assert.Equal(new[] { "a", "b" }, menu.MenuSettings.Select(m => m.Identity));
+            Assert.Equal("US", menu.MenuSettings[1].Markets);
+            Assert.Equal("a", menu.GetMarketConfig("SZ").Identity);
+        }
+
+        // Page components are left out by login state: HideCondition names are read as flags.
+        [Fact]
+        public void PageComponentHideCondition_ReadAsFlagsAndWrittenBack()
+        {
+            var info = new ComponentInfo();
+            info.ImportConfig(XElement.Parse(
+                "<PrivotecControl Slot='s' Key='k' Name='n' NameSpace='x' Assembly='y' HideCondition='LoginOnly,visitonly' />"));
+            Assert.True(info.HideCondition.HasFlag(HideStatus.Guest));
+            Assert.True(info.HideCondition.HasFlag(HideStatus.Vip));
+            var again = new ComponentInfo();
+            again.ImportConfig(info.ExportConfig());
+            Assert.Equal(info.HideCondition, again.HideCondition);
+        }
+
+        // The watch-list switches and chips settings come from the JSON defaults DrabeTia.Resources
+        // ships; both must deserialize into the Glue classes.
+        [Fact]
+        public void DefaultJsonConfigs_DeserializeIntoSettings()
+        {
+            var self = JsonConvert.DeserializeObject<SelfBlockSetting>(DefaultConfigs.SelfBlock);
+            Assert.True(self.AddNewItemToTop);
+            Assert.True(self.DisplayRiseRate);
+            var chips = JsonConvert.DeserializeObject<ChipsSetting>(DefaultConfigs.Chips);
+            Assert.Equal(CostAlgorithmType.Triangle, chips.CostAlgorithmType);
+            Assert.Equal(ChipsType.Peek, chips.SelectChipsType);
+            Assert.Equal(new[] { 5, 10 }, chips.NearCosts.Where(c => c.IsSelected).Select(c => c.CycleCount));
+            var copy = (ChipsSetting)chips.Clone();
+            copy.NearCosts[0].IsSelected = false;
+            Assert.True(chips.NearCosts[0].IsSelected);
+        }
+
+        // A watch-assist control's value is parsed by its ValueType and its Decimal always as int.
+        [Fact]
+        public void WatchAssistControl_ValuesParsedByTheirType()
+        {
+            var control = new WatchAssistControl();
+            control.ImportConfig(XElement.Parse(
+                "<WatchAssistControl Identity='i' Name='n' Id='1' Compare='>' Value='2.5' ValueType='double' MinValue='0' StepNumber='0.5' Type='t' Unit='%' Flag='f' Decimal='2' />"));
+            Assert.Equal(2.5, control.Value);
+            Assert.Equal(2, control.Decimal);
+            var merged = new WatchAssistControl();
+            merged.ImportMergedConfig(control.ExportConfig(), XElement.Parse(control.ExportConfig().ToString().Replace("Decimal=\"2\"", "Decimal=\"3\"")));
+            Assert.Equal(3, merged.Decimal);
+        }
+    }
+}

@@ -16,8 +16,6 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 
 namespace DrabeTia.Glue

@@ -12,7 +12,7 @@ namespace Privotec.Core
             this.name = name ?? string.Empty;
         }
 
-        public bool IsBad() => id == 0;
+        public bool IsBad => id == 0;
 
         /// <summary>Ids from here up name the user's own groups.</summary>
         public const int SelfBlockIdBase = 0x7F000000;

@@ -38,6 +38,7 @@ using Avalonia.Styling;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Controls;
 using CefNet.Avalonia.PrivotecCef;
+using AppPath = DrabeTia.Util.AppPath;
 
 
 namespace DrabeTia.B2BApp

@@ -45,6 +45,20 @@ namespace DrabeTia.B2BApp
         private FOCUSMODE _focusTag = FOCUSMODE.None;
 
         /// <summary>
+        /// Loads the edition's layout, builds the view model from its lists and fills the controls.
+        /// </summary>
+        protected LoginWindowBase()
+        {
+            InitializeComponent();
+            Icon = App.WindowIcon;
+            SetDataContext();
+            MakeAccountCombox();
+            MakeVertifyCombox();
+            MakeHideAccount();
+            CustomizeUIFromTransaction();
+        }
+
+        /// <summary>
         /// 构造函数中默认初始化组件
         /// </summary>
         protected abstract void InitializeComponent();
@@ -95,7 +109,7 @@ namespace DrabeTia.B2BApp
             // account item, and the list must be non-empty for the fallback. For example, a
             // selected item of type None selects AccountItems[0].
             var _AccountCombox = this.Get<ComboBox>("AccountCombox");
-            _AccountCombox.Items = AccountItems;
+            _AccountCombox.ItemsSource = AccountItems;
             if (ViewModel.AccountComboxSelectedItem.Type == AccountType.None)//如果选择类型是无，默认使用第一项
             {
                 _AccountCombox.SelectedItem = AccountItems[0];
@@ -113,7 +127,7 @@ namespace DrabeTia.B2BApp
             // This follows the same rules as the account combo box, using VerifyItems and the view
             // model's selected verification item.
             var _VertifyCombox = this.Get<ComboBox>("VertifyCombox");
-            _VertifyCombox.Items = VerifyItems;
+            _VertifyCombox.ItemsSource = VerifyItems;
             if (ViewModel.VerifyComboxSelectedItem.Type == VerifyType.None)//如果选择类型是无，默认使用第一项
             {
                 _VertifyCombox.SelectedItem = VerifyItems[0];

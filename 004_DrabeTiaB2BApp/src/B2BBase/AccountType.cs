@@ -2,6 +2,9 @@ namespace DrabeTia.B2BApp.B2BBase
 {
     public enum AccountType
     {
+        None = 0,
+        Unknow = None,
+
         /// <summary>
         /// 客户号
         /// </summary>

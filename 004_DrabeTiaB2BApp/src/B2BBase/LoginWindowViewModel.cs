@@ -41,6 +41,7 @@ using Privotec.SelfStock;
 using DrabeTia.Page.Views;
 using DrabeTia.Page.RightSetting;
 using DrabeTia.Page.RightSetting.Menu;
+using AppPath = DrabeTia.Util.AppPath;
 
 namespace DrabeTia.B2BApp.B2BBase
 {

@@ -89,6 +89,24 @@ namespace DrabeTia.B2BApp.B2BBase
             Init();
         }
 
+        /// <summary>
+        /// Borderless topmost window sized to its keys; it follows and closes with the placement
+        /// window, and records the focused box each time it is activated.
+        /// </summary>
+        private void Init()
+        {
+            SystemDecorations = SystemDecorations.None;
+            CanResize = false;
+            ShowInTaskbar = false;
+            Topmost = true;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            Activated += (sender, e) => SoftKeyboardActivated();
+            Opened += SoftKeyboard_Opened;
+            PointerPressed += SoftKeyboard_PointerPressed;
+            placementTargetWindow.PositionChanged += MainWindow_PositionChanged;
+            placementTargetWindow.Closed += MainWindow_Closed;
+        }
+
         public void InitUI()
         {
             // Each character gets one fresh Guid as its sort key, giving a new random key order on
@@ -206,7 +224,7 @@ namespace DrabeTia.B2BApp.B2BBase
         /// </summary>
         private void SoftKeyboardActivated()
         {
-            this.focusInputElement = FocusManager.Instance.Current;
+            this.focusInputElement = placementTargetWindow.FocusManager?.GetFocusedElement();
             if (this.focusInputElement is TextBox textbox)
             {
                 this.startSelectedIndex = textbox.SelectionStart;
@@ -389,8 +407,8 @@ namespace DrabeTia.B2BApp.B2BBase
             try
             {
                 // Refocuses only when focus has actually moved away from the captured element.
-                if (this.focusInputElement != null && FocusManager.Instance.Current != this.focusInputElement)
-                    FocusManager.Instance.Focus(this.focusInputElement, NavigationMethod.Unspecified, KeyModifiers.None);
+                if (this.focusInputElement != null && placementTargetWindow.FocusManager?.GetFocusedElement() != this.focusInputElement)
+                    this.focusInputElement.Focus(NavigationMethod.Unspecified, KeyModifiers.None);
                 if (this.focusInputElement is TextBox textbox)
                 {
                     // The chained assignment collapses both the box's selection and the stored

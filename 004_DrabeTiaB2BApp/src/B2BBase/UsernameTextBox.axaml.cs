@@ -52,6 +52,25 @@ public class UsernameTextBox : TextBox
         }
     }
 
+    /// <summary>
+    /// The drop-down lists the remembered user names; picking one puts it in the box.
+    /// </summary>
+    protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
+    {
+        base.OnPropertyChanged(change);
+        if (change.Property == UserNamesProperty && _usernamesDropMenu != null)
+        {
+            var items = new List<MenuItem>();
+            foreach (var name in UserNames ?? new List<string>())
+            {
+                var item = new MenuItem { Header = name };
+                item.Click += (sender, e) => Text = name;
+                items.Add(item);
+            }
+            _usernamesDropMenu.ItemsSource = items;
+        }
+    }
+
     public static readonly StyledProperty<List<string>> UserNamesProperty = AvaloniaProperty.Register<UsernameTextBox, List<string>>("UserNames");
 
     public List<string> UserNames

@@ -5,6 +5,9 @@ namespace DrabeTia.B2BApp.B2BBase
     /// </summary>
     public enum VerifyType
     {
+        None = 0,
+        Unknow = None,
+
         /// <summary>
         /// 硬件串口
         /// </summary>

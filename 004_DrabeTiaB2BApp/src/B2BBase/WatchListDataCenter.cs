@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using AppPath = DrabeTia.Util.AppPath;
 namespace DrabeTia.B2BApp.B2BBase
 {
     public class WatchListDataCenter : SelfStockProtocol

@@ -23,7 +23,7 @@ namespace DrabeTia.B2BApp.B2BCore
                     // Only the first item decides the client type, and an empty AuthCenterItems
                     // list makes First() throw here.
                     var firstConnectType = authCenterItems.First().ConnectType;
-                    if (firstConnectType == DrabeTia.Page.ConnectType.Tcp)
+                    if (firstConnectType == AuthConnectType.Tcp)
                     {
                         _manager = new AuthCenterTcpB2B();
                     }

@@ -12,5 +12,11 @@ namespace DrabeTia.B2BApp.B2BCore
         Enable_WatchBoard_B2BHint,
         // 启动行情10档买卖盘。
         Enable_HongKongBidAskBoard,
+        // 启动帮助中心。
+        Enable_HelpCetner,
+        // 启动选股页面。
+        Enable_StockPickingPage,
+        // 启动网页交易(Blazer)。
+        Enable_BlazerTrade,
     }
 }

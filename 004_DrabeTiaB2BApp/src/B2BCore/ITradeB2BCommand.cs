@@ -14,8 +14,7 @@ namespace DrabeTia.B2BApp.B2BCore
 	interface ITradeB2BCommand
 	{
 
-		// 打开普通下单窗口
-		void CallOpenRegularXiaDan();
-		void CallLoginRegularXiadan(string modulePath, bool noSendWindow = false, WeiTuo weituo = null);	// 登录普通下单窗口
+		// 交易程序文件名（在交易模块目录下）
+		string TradeExe { get; }
 	}
 }

@@ -4,6 +4,8 @@
  */
 using System;
 using System.Diagnostics;
+using System.IO;
+using Avalonia.Controls;
 
 namespace DrabeTia.B2BApp.B2BCore.Linux
 {
@@ -49,6 +51,14 @@ namespace DrabeTia.B2BApp.B2BCore.Linux
                 
             }
             return output;
+        }
+
+        /// <summary>
+        /// Window icon from an image file (App's Privotec.App.ico); null when the file is missing.
+        /// </summary>
+        public static WindowIcon LoadWindowIconByUrl(this string path)
+        {
+            return File.Exists(path) ? new WindowIcon(path) : null;
         }
     }
 }

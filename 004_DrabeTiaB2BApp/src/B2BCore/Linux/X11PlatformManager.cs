@@ -4,7 +4,6 @@
  * LinuxDayLiveHardwareAndAppInfo.
  */
 using Avalonia;
-using Privotec.Core.Common;
 using Privotec.Core.Protocols;
 using DrabeTia.B2B.Modules.DayLive;
 

@@ -4,7 +4,6 @@
  * through AvaloniaLocator.Current.
  */
 using Avalonia;
-using Privotec.Core.Common;
 using DrabeTia.B2B.Modules.DayLive;
 
 namespace DrabeTia.B2BApp.B2BCore.Win

@@ -1,0 +1,30 @@
+#!/bin/sh
+# Starts one of the terminals under the stand-ins of stubs/: the stand-in servers in the
+# background, then the program (it needs an X display; on a machine without one, run this
+# under xvfb-run).
+#   ./run.sh b2b [Edition]   B2B terminal, edition of Properties/Resources.xml unless one is named
+#   ./run.sh b2c             B2C terminal
+#   ./run.sh mvvm            Mvvm terminal
+set -e
+cd "$(dirname "$0")"
+case "${1:-b2b}" in
+  b2b) project=004_DrabeTiaB2BApp/DrabeTia.B2BApp.csproj ;;
+  b2c) project=016_DrabeTiaB2CApp/DrabeTia.B2CApp.csproj ;;
+  mvvm) project=007_DrabeTiaMvvm/DrabeTia.Mvvm.csproj ;;
+  *) echo "usage: $0 b2b [Edition] | b2c | mvvm" >&2; exit 2 ;;
+esac
+if grep -q '<OutputType>Library</OutputType>' "$project"; then
+  echo "$project cannot start yet: its Program.cs is not yet built" >&2
+  exit 1
+fi
+dotnet build stubs/Servers/Servers.csproj
+dotnet build "$project"
+if [ "${1:-b2b}" = b2b ]; then
+  out=004_DrabeTiaB2BApp/bin/Debug/net10.0/Properties
+  cp 004_DrabeTiaB2BApp/Properties/Resources.xml "$out/Resources.xml"
+  [ -z "$2" ] || sed -i "s|<ProductTypeName>.*</ProductTypeName>|<ProductTypeName>$2</ProductTypeName>|" "$out/Resources.xml"
+fi
+dotnet run --no-build --project stubs/Servers/Servers.csproj &
+servers=$!
+trap 'kill $servers' EXIT INT TERM
+dotnet run --no-build --project "$project"

@@ -1,0 +1,91 @@
+using System.Reflection;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Interactivity;
+using Avalonia.Headless.XUnit;
+using DrabeTia.B2BApp.B2BBase;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // 004's login window parts (J2). The login check compares the typed code with the drawn one,
+    // both handed to the login view model through VerifyControl's bindings.
+    public class B2BAppTests
+    {
+        public class VerifyValues
+        {
+            public string VerifyControlTextValue { get; set; }
+            public string TargetVerifyTextValue { get; set; }
+            public bool SSLDefaultChecked { get; set; }
+        }
+
+        [AvaloniaFact]
+        public void VerifyControl_DrawsCodeForLoginCheckAndRedrawsWhenCleared()
+        {
+            var values = new VerifyValues();
+            var control = new VerifyControl { DataContext = values };
+            var window = new Window { Content = control };
+            window.Show();
+
+            var number = control.Get<TextBlock>("NumberTextBlock");
+            Assert.Matches("^[1-9][0-9]{3}$", number.Text);
+            Assert.Equal(number.Text, values.TargetVerifyTextValue);
+
+            control.InputTextBox.Text = number.Text;
+            Assert.Equal(number.Text, values.VerifyControlTextValue);
+
+            // Clearing the box draws a new code (a repeat of the same four digits is unlikely ten times).
+            var drawn = new HashSet<string>();
+            for (int i = 0; i < 10; i++)
+            {
+                control.InputTextBox.Text = "1";
+                control.InputTextBox.Text = string.Empty;
+                drawn.Add(number.Text);
+            }
+            Assert.True(drawn.Count > 1);
+            Assert.Equal(number.Text, values.TargetVerifyTextValue);
+        }
+
+        [AvaloniaFact]
+        public void VerifyControl_SslModeMasksInputAndDefaultPasswordLocksIt()
+        {
+            var control = new VerifyControl { DataContext = new VerifyValues() };
+            var window = new Window { Content = control };
+            window.Show();
+
+            control.VerifyTypeMode = VerifyType.SSLEncryption;
+            Assert.Equal('●', control.InputTextBox.PasswordChar);
+            Assert.False(control.Get<TextBlock>("NumberTextBlock").IsVisible);
+            var defaultBox = control.Get<CheckBox>("DefaultCheckBox");
+            Assert.True(defaultBox.IsVisible);
+
+            defaultBox.IsChecked = true;
+            Assert.Equal("******", control.InputTextBox.Text);
+            Assert.False(control.InputTextBox.IsEnabled);
+
+            control.VerifyTypeMode = VerifyType.LocalAuthCode;
+            Assert.True(control.InputTextBox.IsEnabled);
+            Assert.Equal(string.Empty, control.InputTextBox.Text);
+            Assert.Equal('\0', control.InputTextBox.PasswordChar);
+        }
+
+        [AvaloniaFact]
+        public void UsernameTextBox_HistoryMenuPutsPickedNameInBox()
+        {
+            // The application resources App.SetResources merges (the text-box context menu the style names).
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri)null)
+            {
+                Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Converter/PrivotecB2BConversRes.axaml")
+            });
+            var box = new UsernameTextBox { UserNames = new List<string> { "10001", "10002" } };
+            var window = new Window { Content = box };
+            window.Show();
+
+            var menu = (ContextMenu)typeof(UsernameTextBox).GetField("_usernamesDropMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            Assert.Equal(2, menu.ItemCount);
+            menu.Items.OfType<MenuItem>().Last().RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal("10002", box.Text);
+        }
+    }
+}

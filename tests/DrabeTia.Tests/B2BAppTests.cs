@@ -87,5 +87,23 @@ namespace DrabeTia.Tests
             menu.Items.OfType<MenuItem>().Last().RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
             Assert.Equal("10002", box.Text);
         }
+
+        // J3: the shipped res/Product.xml points the TCP login at the auth centre stand-in on this machine.
+        [Fact]
+        public void ProductXml_GivesTcpAuthCentreEndpoints()
+        {
+            var b2bApp = Assembly.Load("DrabeTia.B2BApp");
+            var configType = b2bApp.GetType("DrabeTia.B2BApp.B2BCore.ProductConfigB2B", true);
+            var config = configType.GetProperty("Current").GetValue(null);
+            configType.GetMethod("Init").Invoke(config, new object[] { Path.Combine(AppContext.BaseDirectory, "res", "Product.xml") });
+
+            var items = (System.Collections.IList)configType.GetProperty("AuthCenterItems").GetValue(config);
+            var item = Assert.Single(items.Cast<object>());
+            Assert.Equal("Tcp", item.GetType().GetProperty("ConnectType").GetValue(item).ToString());
+            var endpoints = (System.Collections.IList)item.GetType().GetMethod("GetHostIPEndPoints").Invoke(item, null);
+            var endpoint = Assert.Single(endpoints.Cast<object>());
+            Assert.Equal("127.0.0.1:18602", endpoint.GetType().GetProperty("IPEndPoint").GetValue(endpoint).ToString());
+            Assert.Equal("", configType.GetMethod("GetProductXmlValue").Invoke(config, new object[] { "CheckPassportUrl" }));
+        }
     }
 }

@@ -3,7 +3,6 @@
  * AuthCenterItems, creates the TCP client when the first item's ConnectType is Tcp, and assigns it
  * the full item list, which starts resolving and ping-ranking the server endpoints.
  */
-using Privotec.Core.DataModel.Common;
 using System.Collections.Generic;
 using System.Linq;
 using static Privotec.Core.Globals;

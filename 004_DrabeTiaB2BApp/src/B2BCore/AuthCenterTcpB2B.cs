@@ -9,9 +9,7 @@
 using Avalonia.Controls.Platform;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
-using Privotec.Core.DataModel.Common;
 using Privotec.Core.Protocols;
-using DrabeTia.B2B.Modules.Core;
 using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore.Config;
 using DrabeTia.Util;

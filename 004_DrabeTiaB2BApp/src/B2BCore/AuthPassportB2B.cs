@@ -8,8 +8,6 @@
 using Avalonia.Controls.Platform;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
-using Privotec.Core.Data;
-using Privotec.Core.DataModel.Common;
 using Privotec.Core.Protocols;
 using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore.Config;

@@ -1,5 +1,5 @@
 using Privotec.Core;
-using Privotec.Core.Base;
+using Privotec.Core.Auth.V1;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -13,7 +13,7 @@ namespace DrabeTia.B2BApp.B2BCore
 	}
 	interface IAuthCenterB2B
 	{
-		Task<UserToken> AuthAsync(string account, string password);
+		Task<AuthTokenV1> AuthAsync(AuthLoginTokenV1 authLoginTokenV1);
 		WeiTuo WeiTuo { get; set; }
 		String AuthCenterUrl { get; set; }
 		List<AuthCenterItem> AuthCenterItemList { get; set; }

@@ -3,7 +3,6 @@
  * AuthCenterItems, creates the TCP client when the first item's ConnectType is Tcp, and assigns it
  * the full item list, which starts resolving and ping-ranking the server endpoints.
  */
-using Privotec.Core.DataModel.Common;
 using System.Collections.Generic;
 using System.Linq;
 using static Privotec.Core.Globals;
@@ -23,7 +22,7 @@ namespace DrabeTia.B2BApp.B2BCore
                     // Only the first item decides the client type, and an empty AuthCenterItems
                     // list makes First() throw here.
                     var firstConnectType = authCenterItems.First().ConnectType;
-                    if (firstConnectType == DrabeTia.Page.ConnectType.Tcp)
+                    if (firstConnectType == AuthConnectType.Tcp)
                     {
                         _manager = new AuthCenterTcpB2B();
                     }

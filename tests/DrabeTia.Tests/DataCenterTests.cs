@@ -7,7 +7,9 @@ using Xunit;
 namespace DrabeTia.Tests
 {
     // DataCenter against the stand-in quote servers: one still server for the computed answers, one
-    // that plays live trades for the pushes, reconnect and switch.
+    // that plays live trades for the pushes, reconnect and switch. DataCenter.Current is one for the
+    // process: the classes that start it share a collection, so they run one after another.
+    [Collection("DataCenter")]
     public class DataCenterTests : IClassFixture<DataCenterTests.Servers>
     {
         public class Servers
@@ -22,10 +24,10 @@ namespace DrabeTia.Tests
 
         public DataCenterTests(Servers servers) => this.servers = servers;
 
-        private static async Task Start(QuoteServer server)
+        internal static async Task Start(QuoteServer server)
         {
             DataCenter.Current.ServerGroupsV2 = new List<DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)server.Port } };
-            DataCenter.Current.ServerGroupsV3 = new List<DataServerGroup>();
+            DataCenter.Current.ServerGroupsV3 = new List<DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)server.Port } };
             Assert.True(await DataCenter.Current.TryStartAsync());
         }
 

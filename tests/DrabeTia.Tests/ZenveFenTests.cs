@@ -1,14 +1,75 @@
+using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Google.Protobuf;
+using Privotec.Core;
+using StandIn.Servers.Quote;
 using Xunit;
 using ZenveFen.NET.SDK;
 
 namespace DrabeTia.Tests
 {
     // J36 / J5: the web trade page's quote requests reach 014 as protobuf bytes and get a reply back.
+    [Collection("DataCenter")]
     public class ZenveFenTests
     {
+        private static async Task<T> Ask<T>(Quotation.RequestType type, IMessage request, MessageParser<T> parser) where T : IMessage<T>
+        {
+            var wrapped = new Quotation.QuotationRequest { RequestType = type, RequestData = request.ToByteString() };
+            var reply = Quotation.QuotationResponse.Parser.ParseFrom(Convert.FromBase64String(
+                await BlazerService.Instance.CEFRequestAsync(wrapped.ToByteString().ToBase64(), 10000)));
+            Assert.False(reply.HasErrorMessage, reply.ErrorMessage);
+            return parser.ParseFrom(reply.ResponseData);
+        }
+
+        [Fact]
+        public async Task EachQuoteWorker_AnswersThePageFromTheQuoteServer()
+        {
+            var server = new QuoteServerV2 { Port = 0, PushInterval = Timeout.InfiniteTimeSpan };
+            server.Start();
+            await DataCenterTests.Start(server);
+            var moutai = new Base.Security { Market = "USHA", Code = "600519" };
+            var stock = server.Data.ById["USHA600519"];
+
+            var realtime = new Quotation.RealtimeRequest { Securities = { moutai }, Fields = { QuoteFields.latest.FieldID, QuoteFields.industry.FieldID } };
+            var row = (await Ask(Quotation.RequestType.RealTime, realtime, Quotation.RealtimeResponse.Parser)).List.Single();
+            Assert.Equal(stock.Latest.ToString("F2"), row.Fields.Single(f => f.Id == QuoteFields.latest.FieldID).StrValue);
+            Assert.Equal(stock.Industry, row.Fields.Single(f => f.Id == QuoteFields.industry.FieldID).StrValue);
+
+            var trend = new Quotation.TrendDataRequest { Security = moutai, Fields = { QuoteFields.latest.FieldID } };
+            var points = (await Ask(Quotation.RequestType.TrendData, trend, Quotation.TrendDataResponse.Parser)).List.Single().List;
+            Assert.Equal(stock.Latest, points.Last().List.Single().Value);
+
+            var kline = new Quotation.KlineDataRequest { Security = moutai, Period = Periods.day.GetRealId(), KlineCount = 5, Fields = { QuoteFields.close.FieldID } };
+            var candles = (await Ask(Quotation.RequestType.KlineData, kline, Quotation.KlineDataResponse.Parser)).List.Single().List;
+            Assert.Equal(5, candles.Count);
+            Assert.Equal(MarketData.DateOf(stock.Day).ToString("yyyy-MM-ddTHH:mm:ss"), candles.Last().Time);
+            kline = new Quotation.KlineDataRequest { Security = moutai, Period = Periods.one_min.GetRealId(), EndTime = MarketData.DateOf(stock.Day).AddHours(10).ToString("yyyy-MM-ddTHH:mm:ss"), Fields = { QuoteFields.close.FieldID } };
+            candles = (await Ask(Quotation.RequestType.KlineData, kline, Quotation.KlineDataResponse.Parser)).List.Single().List;
+            Assert.Equal(stock.Trades.Count(t => t.Time <= MarketData.DateOf(stock.Day).AddHours(10)), candles.Count);
+
+            var line = await Ask(Quotation.RequestType.TrendTimeLine, moutai, Quotation.TrendTimeLineResponse.Parser);
+            Assert.Equal(stock.Day.ToString(), line.TradeDate);
+            Assert.Equal(new DateTimeOffset(MarketData.DateOf(stock.Day).AddHours(9.5)).ToUnixTimeSeconds() + ",", line.TimeIndex.Substring(0, 11));
+
+            var info = await Ask(Quotation.RequestType.MarketInfo, moutai, Quotation.MarketInfoResponse.Parser);
+            Assert.Equal((2, 100), (info.PriceDecimal, info.VolumeUnit));
+
+            var elf = await Ask(Quotation.RequestType.KeyboardElf, new Quotation.KeyboardElfRequest { Code = "6005", Markets = { "USHA" } }, Quotation.SecurityFullList.Parser);
+            Assert.Equal(("600519", "贵州茅台"), (elf.List.Single().Security.Code, elf.List.Single().Name));
+
+            var fuzzy = await Ask(Quotation.RequestType.FuzzySecurities, new Quotation.FuzzySecuritiesRequest { Codes = { "000001" } }, Quotation.FuzzySecuritiesResponse.Parser);
+            Assert.Equal(new[] { "USZA" }, fuzzy.Securities.Select(s => s.Market));
+
+            BlazerService.Instance.FilterBlocks = (security, blocks) => security.Code.ToString().StartsWith("6");
+            var filter = new Quotation.FilterSecuritiesRequest { Securities = { moutai, new Base.Security { Market = "USZA", Code = "000001" }, new Base.Security { Market = "USHT", Code = "600001" } }, Blocks = { 1 }, Markets = { "USHA" } };
+            var kept = await Ask(Quotation.RequestType.FilterSecurities, filter, Quotation.FilterSecuritiesResponse.Parser);
+            Assert.Equal(new[] { "600519", "600001" }, kept.Securities.Select(s => s.Code));
+            BlazerService.Instance.FilterBlocks = null;
+            server.Stop();
+        }
+
         [Fact]
         public void ParseByteString_ReadsWorkerRequestsAndRefusesMalformedBytes()
         {

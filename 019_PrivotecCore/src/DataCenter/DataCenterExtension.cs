@@ -105,7 +105,8 @@ namespace Privotec.Core
         // Charts
 
         /// <summary>Candles of the period. start &gt; 0 asks that many candles up to end_date, start &lt; 0
-        /// those from the date -start on; end_date "0" is the latest (yyyyMMdd, or yyyyMMddHHmm for minutes).</summary>
+        /// those from the time -start on; end_date "0" is the latest. Times are yyyyMMdd, for minutes
+        /// packed as minute | hour &lt;&lt; 6 | day &lt;&lt; 11 | month &lt;&lt; 16 | (year - 1900) &lt;&lt; 20.</summary>
         public static Task<IEnumerable<DataResponseV2>> RequestCandleV2(this DataCenter dc, Security security, Period period, int start = 0, string end_date = "0",
             IEnumerable<QuoteField> fields = null, RightArgs right = null, string tier = "", IDataSession session = null)
             => Many(V2(dc, "candle", new JObject
@@ -137,9 +138,12 @@ namespace Privotec.Core
         public static DataPushJob SubscribeTradeHistoryV2(this DataCenter dc, Security security, IEnumerable<QuoteField> fields, string tier = "")
             => dc.Subscribe("trade", new JObject { ["securities"] = Securities(new[] { security }), ["fields"] = FieldNames.ToJson(fields) }, tier);
 
-        /// <summary>Today's trading sessions of the security's market, as JSON.</summary>
-        public static Task<DataResponseV2> RequestTodayTimeInfoV2(this DataCenter dc, Security security)
-            => V2(dc, "timeinfo", new JObject { ["security"] = security?.ToString() });
+        /// <summary>Today's time line of the security's market.</summary>
+        public static async Task<TodayTimeInfo> RequestTodayTimeInfoV2(this DataCenter dc, Security security)
+        {
+            var r = await V2(dc, "timeinfo", new JObject { ["security"] = security?.ToString() });
+            return new TodayTimeInfo { InstanceID = r.InstanceID, Status = r.Status, Message = r.Message, Data = r.Data };
+        }
 
         // Information
 

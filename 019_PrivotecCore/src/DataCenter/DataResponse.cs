@@ -33,7 +33,7 @@ namespace Privotec.Core.Protocols
         public bool IsPush { get; init; }
         public virtual bool IsBad => Status != 0 || Data is null || Data.Type == JTokenType.Null;
 
-        public string AsString() => Data?.ToString(Formatting.None) ?? string.Empty;
+        public virtual string AsString() => Data?.ToString(Formatting.None) ?? string.Empty;
         public override string ToString() => IsBad ? $"bad response {Status} {Message}" : AsString();
     }
 

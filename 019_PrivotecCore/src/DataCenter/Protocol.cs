@@ -61,7 +61,7 @@ namespace Privotec.Core.Protocols
             .GetFields(BindingFlags.Public | BindingFlags.Static)
             .Where(f => f.FieldType == typeof(QuoteField))
             .ToDictionary(f => f.Name, f => (QuoteField)f.GetValue(null));
-        private static readonly Dictionary<int, string> byId = byName.GroupBy(p => p.Value.FieldID).ToDictionary(g => g.Key, g => g.First().Key);
+        private static readonly Dictionary<uint, string> byId = byName.GroupBy(p => p.Value.FieldID).ToDictionary(g => g.Key, g => g.First().Key);
 
         public static string NameOf(Field field) => field is not null && byId.TryGetValue(field.FieldID, out var name) ? name : null;
 

@@ -4,6 +4,7 @@
  * series (candles, trend, trade ticks) hold FieldValues. Times travel as Unix seconds and are
  * read as local times; daily and longer candles carry their date as the number yyyyMMdd.
  */
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Privotec.Core.Protocols;
 
@@ -23,7 +24,7 @@ namespace Privotec.Core
 
         public RealtimeReplyData(IEnumerable<DataResponseV2> rsp, Security security, IEnumerable<QuoteField> fields) : this(rsp, new[] { security }, fields, null) { }
 
-        /// <summary>The rows of the replies; only those of the securities and fields given, when given.</summary>
+        /// <summary>The rows of the replies, merged by security; only those of the securities and fields given, when given.</summary>
         public RealtimeReplyData(IEnumerable<DataResponseV2> rsp, IEnumerable<Security> securities, IEnumerable<QuoteField> fields, ConvertTimeArg arg = null)
         {
             var wanted = securities?.ToHashSet();
@@ -33,7 +34,13 @@ namespace Privotec.Core
                     continue;
                 foreach (var (security, values) in QuoteRows.Read(response.Data, fields))
                     if (wanted is null || wanted.Contains(security))
-                        data[security] = values;
+                    {
+                        // Replies that answer other fields of the same security add to its row.
+                        if (!data.TryGetValue(security, out var row))
+                            data[security] = row = new Dictionary<Field, object>();
+                        foreach (var (field, value) in values)
+                            row[field] = value;
+                    }
             }
         }
 
@@ -159,7 +166,8 @@ namespace Privotec.Core
         public Dictionary<Field, FieldValue> field_values { get; set; } = new();
     }
 
-    /// <summary>The intraday points of a security (a request, or the new points of a push).</summary>
+    /// <summary>The intraday points of a security (a request, or the new points of a push); their
+    /// times are the market's, or those of the zone a ConvertTimeArg names.</summary>
     public class TrendReplyData
     {
         public Security security { get; }
@@ -177,7 +185,7 @@ namespace Privotec.Core
                     continue;
                 security = new Security((string)response.Data["s"]);
                 data_ex[QuoteFields.full_code] = (QuoteFields.full_code, new FieldValue(security.ToString()));
-                data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time, field_values = p.values }));
+                data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time.AddHours(arg?.Hours ?? 0), field_values = p.values }));
             }
         }
 
@@ -262,5 +270,16 @@ namespace Privotec.Core
                     ctime = (DateTime?)row["ctime"] ?? (DateTime?)row["time"] ?? DateTime.MinValue,
                 });
         }
+    }
+
+    /// <summary>Today's time line of a security's market: tradedate (yyyyMMdd), timeindex (the
+    /// session bounds, packed minute | hour &lt;&lt; 6 | day &lt;&lt; 11 | month &lt;&lt; 16 | (year - 1900) &lt;&lt; 20,
+    /// comma-separated), markettimezone (seconds west of UTC), daylight, auctiontime (hhmm-hhmm) and
+    /// newminute (minutes traded so far). AsString gives them as key=value lines.</summary>
+    public class TodayTimeInfo : DataResponseV2
+    {
+        public override string AsString() => Data is JObject values
+            ? string.Join("\n", values.Properties().Select(p => $"{p.Name}={(p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None))}"))
+            : string.Empty;
     }
 }

@@ -30,9 +30,9 @@ namespace Privotec.Core
     /// <summary>Ex-rights adjustment of a K line.</summary>
     public enum RightStatus
     {
-        None = 0, none = None,
-        Forward = 1, QFQ = Forward, FORWARD_ADJUSTED_RIGHT = Forward,
-        Backward = 2, exrightafter = Backward, RightIn = Backward,
+        None = 0, none = None, no_right = None,
+        Forward = 1, QFQ = Forward, FORWARD_ADJUSTED_RIGHT = Forward, pre_right = Forward,
+        Backward = 2, exrightafter = Backward, RightIn = Backward, post_right = Backward,
     }
 
     public class RightArgs

@@ -7,11 +7,11 @@ namespace Privotec.Core
     /// <summary>A data field a quote request names, by its numeric id. Equal when the ids are.</summary>
     public class Field : IEquatable<Field>
     {
-        public int FieldID { get; }
+        public uint FieldID { get; }
         public string DisplayName { get; protected set; }
         public FieldDataType DataType { get; protected set; }
 
-        public Field(int fieldId, string displayName, FieldDataType dataType)
+        public Field(uint fieldId, string displayName, FieldDataType dataType)
         {
             FieldID = fieldId;
             DisplayName = displayName ?? string.Empty;
@@ -24,7 +24,7 @@ namespace Privotec.Core
         /// <summary>Quote fields are equal by id, whatever class carries them; picking-service fields by their text.</summary>
         public virtual bool Equals(Field other) => other is not null && other is not IwencaiField && other.FieldID == FieldID;
         public override bool Equals(object obj) => obj is Field f && Equals(f);
-        public override int GetHashCode() => FieldID;
+        public override int GetHashCode() => (int)FieldID;
         public static bool operator ==(Field a, Field b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(Field a, Field b) => !(a == b);
     }
@@ -33,9 +33,9 @@ namespace Privotec.Core
     /// that QuoteFields registered for that id.</summary>
     public class QuoteField : Field
     {
-        private static readonly Dictionary<int, QuoteField> registered = new();
+        private static readonly Dictionary<uint, QuoteField> registered = new();
 
-        public QuoteField(int fieldId) : base(fieldId, null, FieldDataType.Double)
+        public QuoteField(uint fieldId) : base(fieldId, null, FieldDataType.Double)
         {
             if (Lookup(fieldId) is { } known)
             {
@@ -44,16 +44,16 @@ namespace Privotec.Core
             }
         }
 
-        public QuoteField(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
+        public QuoteField(uint fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
             : base(fieldId, displayName, dataType) { }
 
         public QuoteField(uint fieldId, string displayName, FieldDataType dataType, TradeClass tradeClass)
-            : base((int)fieldId, displayName, dataType) => TradeClass = tradeClass;
+            : base(fieldId, displayName, dataType) => TradeClass = tradeClass;
 
         /// <summary>Which kind of trade record the field belongs to.</summary>
         public TradeClass TradeClass { get; }
 
-        internal static QuoteField Register(int fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
+        internal static QuoteField Register(uint fieldId, string displayName, FieldDataType dataType = FieldDataType.Double)
         {
             var field = new QuoteField(fieldId, displayName, dataType);
             lock (registered)
@@ -62,7 +62,7 @@ namespace Privotec.Core
         }
 
         /// <summary>The field QuoteFields names for the id, or null.</summary>
-        private static QuoteField Lookup(int fieldId)
+        private static QuoteField Lookup(uint fieldId)
         {
             _ = QuoteFields.zero;
             lock (registered)
@@ -83,7 +83,7 @@ namespace Privotec.Core
         public string timestamp { get; set; } = string.Empty;
 
         /// <summary>Fields of the picking service get ids of their own, far above the quote fields.</summary>
-        private static int GetId(string text) => 0x40000000 | ((text ?? string.Empty).Aggregate(17, (h, c) => h * 31 + c) & 0x3FFFFFFF);
+        private static uint GetId(string text) => 0x40000000u | (uint)((text ?? string.Empty).Aggregate(17, (h, c) => h * 31 + c) & 0x3FFFFFFF);
 
         public static IwencaiField from_ui_text(string text) => new IwencaiField(text);
 

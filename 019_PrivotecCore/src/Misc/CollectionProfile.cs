@@ -17,8 +17,8 @@ namespace Privotec.Core
             return 2;
         }
 
-        /// <summary>The local zone's offset from UTC in whole hours.</summary>
-        public static int GetTimeZone() => (int)TimeZoneInfo.Local.BaseUtcOffset.TotalHours;
+        /// <summary>The local zone as ConvertTimeArg counts zones: seconds west of UTC (UTC+8 is -28800).</summary>
+        public static int GetTimeZone() => -(int)TimeZoneInfo.Local.BaseUtcOffset.TotalSeconds;
 
         public static bool GetIsDaylights() => TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now);
 

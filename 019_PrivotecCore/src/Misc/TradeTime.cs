@@ -13,8 +13,9 @@ namespace Privotec.Core
         }
     }
 
-    /// <summary>How to turn a market's times into local ones: the market's zone offset in hours and
-    /// daylight flag, and those of the zone to convert to.</summary>
+    /// <summary>How to turn a market's times into those of another zone: the market's zone and
+    /// daylight flag, and those of the zone to convert to. A zone is in seconds west of UTC (UTC+8 is
+    /// -28800); a daylight flag adds an hour.</summary>
     public class ConvertTimeArg
     {
         /// <summary>The time to convert.</summary>
@@ -23,6 +24,9 @@ namespace Privotec.Core
         public bool IsDayLight { get; set; }
         public int TimeZoneConvert { get; set; }
         public bool IsDayLightConvert { get; set; }
+
+        /// <summary>Hours to add to a market time to get the time of the zone converted to.</summary>
+        public int Hours => -TimeZoneConvert / 3600 + (IsDayLightConvert ? 1 : 0) - (-TimeZone / 3600 + (IsDayLight ? 1 : 0));
     }
 
     /// <summary>An option product of the option page.</summary>

@@ -186,7 +186,7 @@ namespace StandIn.Servers.Quote
                         var count = (int)args["count"];
                         return Series(StockOf(args), count > 0 ? ticks.TakeLast(count) : ticks, Fields(args));
                     case "timeinfo":
-                        return new JObject { ["day"] = StockOf(args).Day, ["sessions"] = JArray.FromObject(new[] { new[] { "0930", "1130" }, new[] { "1300", "1500" } }) };
+                        return TimeInfo(StockOf(args));
                     case "info":
                         var after = DateTime.TryParse((string)args["after"], out var a) ? a : DateTime.MinValue;
                         return new JObject { ["rows"] = new JArray(Data.News.Where(n => (string)n["s"] == (string)args["security"] && (DateTime)n["time"] > after)) };
@@ -282,6 +282,44 @@ namespace StandIn.Servers.Quote
 
         private static long Unix(DateTime t) => new DateTimeOffset(t).ToUnixTimeSeconds();
 
+        /// <summary>A time packed as minute | hour &lt;&lt; 6 | day &lt;&lt; 11 | month &lt;&lt; 16 | (year - 1900) &lt;&lt; 20.</summary>
+        private static long Packed(DateTime t) => t.Minute + (t.Hour << 6) + (t.Day << 11) + (t.Month << 16) + ((long)(t.Year - 1900) << 20);
+
+        private static DateTime Unpacked(long v) => new((int)((v >> 20) & 0xFF) + 1900, (int)((v >> 16) & 0x0F), (int)((v >> 11) & 0x1F), (int)((v >> 6) & 0x1F), (int)(v & 0x3F), 0);
+
+        /// <summary>The trading sessions (hhmm pairs) and call auction of the security's market.</summary>
+        private static (int[] Bounds, string Auction) Sessions(Stock s) => s.Market switch
+        {
+            "UHKM" or "UHKI" => (new[] { 930, 1200, 1300, 1600 }, "0900-0920"),
+            "UNQQ" or "UNYN" => (new[] { 930, 1600 }, ""),
+            "USFF" or "UDFF" or "UZFF" or "UGFF" => (new[] { 900, 1015, 1030, 1130, 1330, 1500 }, "0855-0900"),
+            _ => (new[] { 930, 1130, 1300, 1500 }, "0915-0925"),
+        };
+
+        /// <summary>Today's time line: the session bounds packed, the market's zone (seconds west of
+        /// UTC) and daylight flag, the trade date, the auction and how many minutes have traded.</summary>
+        private static JObject TimeInfo(Stock s)
+        {
+            var day = MarketData.DateOf(s.Day);
+            var (bounds, auction) = Sessions(s);
+            var times = bounds.Select(b => day.AddHours(b / 100).AddMinutes(b % 100)).ToList();
+            var us = s.Market is "UNQQ" or "UNYN";
+            var zone = us ? TimeZoneInfo.FindSystemTimeZoneById("America/New_York") : null;
+            var last = s.Trades.Where(t => t.Time.Date == day).Select(t => t.Time).DefaultIfEmpty(times[0]).Max();
+            var minutes = 0;
+            for (var i = 0; i + 1 < times.Count; i += 2)
+                minutes += (int)Math.Clamp((last - times[i]).TotalMinutes, 0, (times[i + 1] - times[i]).TotalMinutes);
+            return new JObject
+            {
+                ["tradedate"] = s.Day.ToString(),
+                ["timeindex"] = string.Join(",", times.Select(Packed)),
+                ["markettimezone"] = us ? 18000 : -28800,
+                ["daylight"] = zone is not null && zone.IsDaylightSavingTime(TimeZoneInfo.ConvertTime(DateTime.UtcNow, zone)) ? 1 : 0,
+                ["auctiontime"] = auction,
+                ["newminute"] = minutes,
+            };
+        }
+
         /// <summary>A point a minute of trading: price, cumulative volume and amount, average price.</summary>
         private static IEnumerable<JObject> TrendPoints(Stock s)
         {
@@ -370,11 +408,13 @@ namespace StandIn.Servers.Quote
                 });
                 prevClose = last[4];
             }
-            // end: yyyyMMdd for days and longer, yyyyMMddHHmm or Unix seconds for minutes; "0" the latest
+            // end and a negative start: yyyyMMdd for days and longer, a packed time (see Packed) for
+            // minutes, whose candles carry Unix seconds; end "0" the latest
+            long Bound(long v) => unit == 0x3000 ? Unix(Unpacked(v)) : v % 100000000;
             if (long.TryParse(end, out var e) && e > 0)
-                rows = rows.Where(r => unit == 0x3000 ? (long)r["date_time"] <= (e > 1_000_000_000_00 ? Unix(DateTime.ParseExact(end, "yyyyMMddHHmm", null)) : e) : (long)r["date_time"] <= e % 100000000).ToList();
+                rows = rows.Where(r => (long)r["date_time"] <= Bound(e)).ToList();
             if (start < 0)
-                rows = rows.Where(r => (long)r["date_time"] >= -start).ToList();
+                rows = rows.Where(r => (long)r["date_time"] >= Bound(-start)).ToList();
             else if (start > 0)
                 rows = rows.TakeLast(start).ToList();
             return rows;

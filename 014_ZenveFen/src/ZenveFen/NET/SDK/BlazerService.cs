@@ -32,6 +32,10 @@ namespace ZenveFen.NET.SDK
         /// <summary>Values the page stores by key (Blazer.set) and reads back (Blazer.get, Blazer.auth).</summary>
         public ConcurrentDictionary<string, string> TradeRecordData { get; } = new ConcurrentDictionary<string, string>();
 
+        /// <summary>The host's test of whether a security belongs to one of the page's block ids
+        /// (FilterSecurities requests); none keeps every security.</summary>
+        public Func<Privotec.Core.Security, IEnumerable<int>, bool> FilterBlocks { get; set; }
+
         private readonly Dictionary<Quotation.RequestType, IWorker> _workers;
 
         private List<Base.WTServerInfo> _tradeServers = new List<Base.WTServerInfo>();

@@ -49,6 +49,37 @@ namespace ZenveFen.NET.SDK
             return true;
         }
 
+        public static bool ParseRealtimeRequest(ByteString byteString, out IEnumerable<Privotec.Core.Security> securities, out IEnumerable<Privotec.Core.QuoteField> fields)
+        {
+            securities = Enumerable.Empty<Privotec.Core.Security>();
+            fields = Enumerable.Empty<Privotec.Core.QuoteField>();
+            if (!TryParse(Quotation.RealtimeRequest.Parser, byteString, out var request))
+            {
+                return false;
+            }
+            securities = request.Securities.Select(ToSecurity).ToList();
+            fields = request.Fields.Select(id => new Privotec.Core.QuoteField(id)).ToList();
+            return true;
+        }
+
+        public static bool ParseTrendDataRequest(ByteString byteString, out Privotec.Core.Security security, out IEnumerable<Privotec.Core.QuoteField> fields)
+        {
+            security = Privotec.Core.Security.BadSecurity;
+            fields = Enumerable.Empty<Privotec.Core.QuoteField>();
+            if (!TryParse(Quotation.TrendDataRequest.Parser, byteString, out var request))
+            {
+                return false;
+            }
+            security = ToSecurity(request.Security);
+            fields = request.Fields.Select(id => new Privotec.Core.QuoteField(id)).ToList();
+            return true;
+        }
+
+        private static Privotec.Core.Security ToSecurity(Base.Security security)
+        {
+            return security == null ? Privotec.Core.Security.BadSecurity : new Privotec.Core.Security(security.Market, security.Code);
+        }
+
         private static bool TryParse<T>(MessageParser<T> parser, ByteString byteString, out T message) where T : IMessage<T>
         {
             try

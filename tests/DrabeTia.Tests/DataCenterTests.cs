@@ -24,10 +24,10 @@ namespace DrabeTia.Tests
 
         public DataCenterTests(Servers servers) => this.servers = servers;
 
-        internal static async Task Start(QuoteServer server)
+        internal static async Task Start(QuoteServer server, bool withV3 = false)
         {
             DataCenter.Current.ServerGroupsV2 = new List<DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)server.Port } };
-            DataCenter.Current.ServerGroupsV3 = new List<DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)server.Port } };
+            DataCenter.Current.ServerGroupsV3 = withV3 ? new List<DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)server.Port } } : new List<DataServerGroup>();
             Assert.True(await DataCenter.Current.TryStartAsync());
         }
 
@@ -108,6 +108,44 @@ namespace DrabeTia.Tests
             Assert.Equal(realtime[QuoteFields.transaction_volume].ValueAsDouble(), ticks.data.Sum(t => t.values[QuoteFields.transaction_volume].ValueAsDouble()));
             Assert.Equal(realtime[QuoteFields.latest].ValueAsDouble(), trend.data[^1].field_values[QuoteFields.latest].ValueAsDouble());
             Assert.True(trend.data.Select(p => p.date_time).SequenceEqual(trend.data.Select(p => p.date_time).Order()));
+        }
+
+        [Fact]
+        public async Task StatisticsFinanceAndInfoRequests_AnswerFromTheMarketData()
+        {
+            await Start(servers.Still, withV3: true);
+            var zyzq = new Security("USHA601375");
+            var limitUp = new RealtimeReplyDataV3(await DataCenter.Current.RequestStatSelectRealtimeV3(new List<string> { "33()", "17()", "22()" }, "1073876040")).data;
+            Assert.Equal(new[] { zyzq }, limitUp.Keys);
+            var stats = new RealtimeReplyDataV3(await DataCenter.Current.RequestStatscalcRealtimeV3(new[] { zyzq, Moutai }, new[] { QuoteFields.RiseLimitState, QuoteFields.RiseLimitType })).data;
+            Assert.Equal((65537, 10), (stats[zyzq][QuoteFields.RiseLimitState].ValueAsInt32(), stats[zyzq][QuoteFields.RiseLimitType].ValueAsInt32()));
+            Assert.Equal(0, stats[Moutai][QuoteFields.RiseLimitState].ValueAsInt32());
+            var ranked = new RealtimeReplyDataV3(await DataCenter.Current.RequestStatssortRealtimeV3(new[] { "USHA" }, new List<string> { "USHA(600519,601375,)" }, new SortArgs(0, 1, SortOrder.Desc, QuoteFields.RiseLimitState))).data;
+            Assert.Equal(new[] { zyzq }, ranked.Keys);
+
+            var column = IwencaiField.from_ui_text("所属行业");
+            var wencai = new WencaiRealtimeReplyData(await DataCenter.Current.RequestWencaiRealtimeV3(new[] { Moutai }, new[] { column.ui_text }, new[] { 0 }, new[] { "" }));
+            Assert.Equal(servers.Still.Data.ById["USHA600519"].Industry, wencai.data[Moutai][column].ValueAsString());
+
+            var events = new WatchAssistDataV3(await DataCenter.Current.RequestShortTermEventsV3Async(Markets.ShanghaiIndex, 500, null, null, new List<string> { "1074269400" }));
+            Assert.Equal("USHA601375", events.data.Single()[QuoteFields.full_code]);
+
+            var history = (await DataCenter.Current.RequestFinanceHistory(Moutai, new List<QuoteField> { QuoteFields.KFJLR })).GetDataSetToDictionaryList();
+            Assert.Equal(5, history.Count);
+            var yearAgo = DateTimeOffset.FromUnixTimeSeconds(Convert.ToInt64(history.Last()[QuoteFields.date_time].value)).AddYears(-1).ToUnixTimeSeconds().ToString();
+            Assert.Contains(history, r => r[QuoteFields.date_time].value.ToString() == yearAgo);
+            var core = Newtonsoft.Json.Linq.JObject.Parse(await DataCenter.Current.RequestFinanceCoreInterpretation("600519"));
+            Assert.Equal("财务亮点", (string)core["data"]![1]!["properties"]);
+            Assert.Null(await DataCenter.Current.RequestFinanceNewestStandard("999999"));
+
+            var fund = (await DataCenter.Current.RequestMainFundFlow(Moutai, new List<QuoteField>())).GetDataSetToDictionaryList().Single();
+            var sizes = new[] { QuoteFields.BIGBUYMONEY1, QuoteFields.BIGBUYMONEY2, QuoteFields.BIGBUYMONEY3, QuoteFields.BIGBUYMONEY4, QuoteFields.BIGSELLMONEY1, QuoteFields.BIGSELLMONEY2, QuoteFields.BIGSELLMONEY3, QuoteFields.BIGSELLMONEY4 };
+            Assert.Equal(fund[QuoteFields.transaction_amount].ValueAsDouble(), sizes.Sum(f => fund[f].ValueAsDouble()), 0);
+
+            var file = new InfoServerFileReplyData(await DataCenter.Current.RequestInfoServerFileV2("/zx/freeclient/homepage/marketchange.json")).data;
+            Assert.StartsWith("[{\"maintitle\"", file);
+            var industries = new DetailIndustryReplyData(await DataCenter.Current.RequestDetailsIndustry(new Security("USHI000300"))).Securities;
+            Assert.Equal(new[] { "URFI881155", "URFI881129", "URFI885431" }, industries.Select(s => s.ToString()));
         }
 
         [Fact]

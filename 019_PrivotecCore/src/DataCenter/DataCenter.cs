@@ -160,9 +160,9 @@ namespace Privotec.Core
             return response as T ?? (T)(DataResponse)(v3 ? DataResponseV3.Bad(request.InstanceID, "wrong session") : DataResponseV2.Bad(request.InstanceID, "wrong session"));
         }
 
-        internal DataPushJob Subscribe(string kind, JObject args, string tier = "")
+        internal DataPushJob Subscribe(string kind, JObject args, string tier = "", bool v3 = false)
         {
-            var session = FindSession(tier, true) ?? FindSession(string.Empty, true);
+            var session = FindSession(tier, !v3) ?? FindSession(string.Empty, !v3);
             if (session is null)
                 return new DataPushJob(null, kind, args);
             return session.Subscribe(kind, args);

@@ -155,5 +155,109 @@ namespace Privotec.Core
             => V2(dc, "realtime", new JObject { ["securities"] = Securities(securities), ["fields"] = FieldNames.ToJson(new[] { QuoteFields.industry }) }, tier);
 
         public static Task<DataResponseV2> RequestIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities) => dc.RequestBelongIndustryNameV2(securities);
+    
+        // Statistics (V3)
+
+        private static Task<DataResponseV3> V3(DataCenter dc, string op, JObject args, string tier = "", IDataSession session = null)
+            => dc.SendAsync<DataResponseV3>(true, op, args, tier, session);
+
+        /// <summary>"market(code,code,)" with the market by its id or numeric id; empty codes mean the whole market.</summary>
+        private static JArray MarketSpecs(IEnumerable<string> specs) => new((specs ?? Enumerable.Empty<string>()).Select(spec =>
+        {
+            var open = spec.IndexOf('(');
+            var market = open < 0 ? spec : spec.Substring(0, open);
+            if (int.TryParse(market, out var oldId))
+                market = Market.ParseFromOldID(oldId).ToString();
+            return market + (open < 0 ? "()" : spec.Substring(open));
+        }));
+
+        /// <summary>The securities of the markets that the selection formula (by its id) picks, as realtime rows.</summary>
+        public static Task<DataResponseV3> RequestStatSelectRealtimeV3(this DataCenter dc, IEnumerable<string> markets, string formulaId, string tier = "", IDataSession session = null)
+            => V3(dc, "statselect", new JObject { ["markets"] = MarketSpecs(markets), ["formula"] = formulaId }, tier, session);
+
+        /// <summary>Computed statistics fields (limit-up state and type, …) of the securities.</summary>
+        public static Task<DataResponseV3> RequestStatscalcRealtimeV3(this DataCenter dc, IEnumerable<Security> securities, IEnumerable<QuoteField> fields, string tier = "")
+            => V3(dc, "statscalc", new JObject { ["securities"] = Securities(securities), ["fields"] = FieldNames.ToJson(fields) }, tier);
+
+        /// <summary>The securities of the market specs ordered by a statistics field and paged.</summary>
+        public static async Task<IEnumerable<DataResponseV3>> RequestStatssortRealtimeV3(this DataCenter dc, IEnumerable<string> markets, List<string> marketCodes, SortArgs args, string tier = "")
+        {
+            var request = Sort(args);
+            request["markets"] = MarketSpecs(marketCodes ?? markets?.ToList());
+            return new[] { await V3(dc, "statssort", request, tier) };
+        }
+
+        private static JObject Wencai(IEnumerable<Security> securities, IEnumerable<string> texts, IEnumerable<string> indexes, IEnumerable<string> timestamps)
+            => new()
+            {
+                ["securities"] = Securities(securities),
+                ["columns"] = new JArray(texts.Zip(indexes, timestamps ?? texts.Select(_ => string.Empty))
+                    .Select(c => new JObject { ["text"] = c.First, ["index"] = int.TryParse(c.Second, out var i) ? i : 0, ["timestamp"] = c.Third ?? string.Empty })),
+            };
+
+        /// <summary>Columns of the stock-picking service (by their text, which of that text, and date) for the securities.</summary>
+        public static Task<DataResponseV3> RequestWencaiRealtimeV3(this DataCenter dc, IEnumerable<Security> securities, IEnumerable<string> texts, IEnumerable<int> indexes, IEnumerable<string> timestamps, string tier = "")
+            => V3(dc, "wencai", Wencai(securities, texts, indexes.Select(i => i.ToString()), timestamps), tier);
+
+        public static Task<DataResponseV2> RequestWencaiRealtime(this DataCenter dc, IEnumerable<Security> securities, IEnumerable<string> texts, IEnumerable<string> indexes, IEnumerable<string> timestamps, string tier = "")
+            => V2(dc, "wencai", Wencai(securities, texts, indexes, timestamps), tier);
+
+        /// <summary>The latest short-term events (unusual moves) of a market, newest first: those of the
+        /// whole exchange for its index market, else of the codes; only the event ids of config when given;
+        /// only those before timeStamp (Unix seconds) when given.</summary>
+        public static Task<DataResponseV3> RequestShortTermEventsV3Async(this DataCenter dc, Market market, int count, long? timeStamp, IEnumerable<Code> codes, List<string> config, string tier = "", IDataSession session = null)
+            => V3(dc, "events", new JObject
+            {
+                ["market"] = market?.ToString(),
+                ["count"] = count,
+                ["before"] = timeStamp ?? 0,
+                ["codes"] = new JArray(codes?.Select(c => c.ToString()) ?? Enumerable.Empty<string>()),
+                ["types"] = new JArray(config ?? new List<string>()),
+            }, tier, session);
+
+        /// <summary>Pushes the new short-term events of the exchange of the index market ("add").</summary>
+        public static DataPushJob SubscribeShortTermEventsV3(this DataCenter dc, Market market, string action)
+            => dc.Subscribe("events", new JObject { ["market"] = market?.ToString(), ["action"] = action, ["securities"] = new JArray() }, v3: true);
+
+        // Finance and fund flow
+
+        /// <summary>The reported values of the finance fields, one row a report date (date_time in Unix seconds), oldest first.</summary>
+        public static Task<DataResponseV2> RequestFinanceHistory(this DataCenter dc, Security security, IEnumerable<QuoteField> fields)
+            => V2(dc, "finance", new JObject { ["security"] = security?.ToString(), ["fields"] = FieldNames.ToJson(fields) });
+
+        private static async Task<string> Text(Task<DataResponseV2> reply) => await reply is { IsBad: false } r ? r.AsString() : null;
+
+        /// <summary>The main indicators of the latest report of the code, as JSON ({status_code, data{report_data, index_list}}).</summary>
+        public static Task<string> RequestFinanceNewestStandard(this DataCenter dc, string code)
+            => Text(V2(dc, "finance_standard", new JObject { ["code"] = code }));
+
+        /// <summary>What each main indicator means, as JSON ({status_code, data[{index_name, index_explain}]}).</summary>
+        public static Task<string> RequestFinanceNewestStandardInfo(this DataCenter dc, string code)
+            => Text(V2(dc, "finance_terms", new JObject { ["code"] = code }));
+
+        /// <summary>Highlights and risks read from the latest reports, as JSON ({code, data[{module, properties, value}]}).</summary>
+        public static Task<string> RequestFinanceCoreInterpretation(this DataCenter dc, string code)
+            => Text(V2(dc, "finance_core", new JObject { ["code"] = code }));
+
+        /// <summary>Today's money flow by order size, one row with the security's full_code.</summary>
+        public static Task<DataResponseV2> RequestMainFundFlow(this DataCenter dc, Security security, IEnumerable<QuoteField> fields)
+            => V2(dc, "mainfund", new JObject { ["security"] = security?.ToString(), ["fields"] = FieldNames.ToJson(fields) });
+
+        // Files, industries, options
+
+        /// <summary>A file of the information server, by its path.</summary>
+        public static Task<DataResponseV2> RequestInfoServerFileV2(this DataCenter dc, string path)
+            => V2(dc, "file", new JObject { ["path"] = path });
+
+        /// <summary>The finer industries within the sector security.</summary>
+        public static Task<DataResponseV2> RequestDetailsIndustry(this DataCenter dc, Security security, string tier = "", IDataSession session = null)
+            => V2(dc, "industries", new JObject { ["security"] = security?.ToString() }, tier, session);
+
+        /// <summary>The option arguments (sensitivities, …) of the option securities.</summary>
+        public static Task<DataResponseV2> RequestOptionArg(this DataCenter dc, IEnumerable<Security> securities, IEnumerable<QuoteField> fields)
+            => V2(dc, "realtime", new JObject { ["securities"] = Securities(securities), ["fields"] = FieldNames.ToJson(fields) });
+
+        /// <summary>News feeds served outside the quote servers: the address of each feed type.</summary>
+        public static Dictionary<InfoType, string> OtherInfoRoutes { get; } = new();
     }
 }

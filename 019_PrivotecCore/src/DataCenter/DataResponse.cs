@@ -1,3 +1,5 @@
+using System.Data;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -34,6 +36,49 @@ namespace Privotec.Core.Protocols
         public virtual bool IsBad => Status != 0 || Data is null || Data.Type == JTokenType.Null;
 
         public virtual string AsString() => Data?.ToString(Formatting.None) ?? string.Empty;
+
+        /// <summary>The reply as XML for the debug monitor: its state, and its data where the names allow.</summary>
+        public string ToXml()
+        {
+            var root = new XElement("response", new XAttribute("id", InstanceID), new XAttribute("status", Status), new XAttribute("push", IsPush));
+            if (!string.IsNullOrEmpty(Message))
+                root.Add(new XAttribute("msg", Message));
+            try
+            {
+                if (Data is JObject)
+                    root.Add(JsonConvert.DeserializeXNode(Data.ToString(Formatting.None), "data").Root);
+                else if (Data is not null)
+                    root.Add(new XElement("data", AsString()));
+            }
+            catch (Exception e) when (e is JsonException or System.Xml.XmlException)
+            {
+                root.Add(new XElement("data", AsString()));
+            }
+            return root.ToString();
+        }
+
+        /// <summary>The rows of the reply in one table: a column for the security and one for each field any row holds.</summary>
+        public DataTable AsMergedSingleDataTable()
+        {
+            var table = new DataTable();
+            foreach (var row in Data?["rows"] as JArray ?? new JArray())
+            {
+                var cells = new Dictionary<string, string>();
+                foreach (var (name, value) in row as JObject ?? new JObject())
+                    if (value is JObject inner)
+                        foreach (var (field, v) in inner)
+                            cells[field] = v.ToString();
+                    else
+                        cells[name] = value.ToString();
+                foreach (var name in cells.Keys.Where(n => !table.Columns.Contains(n)))
+                    table.Columns.Add(name);
+                var line = table.NewRow();
+                foreach (var (name, value) in cells)
+                    line[name] = value;
+                table.Rows.Add(line);
+            }
+            return table;
+        }
         public override string ToString() => IsBad ? $"bad response {Status} {Message}" : AsString();
     }
 
@@ -43,6 +88,9 @@ namespace Privotec.Core.Protocols
 
         /// <summary>The rows of a quote reply or push, by security: field to number or text.</summary>
         public Dictionary<Security, Dictionary<Field, object>> AsPushChanged() => QuoteRows.Read(Data);
+
+        /// <summary>The rows of a series reply ({"rows":[{field:value}]}), in order.</summary>
+        public List<Dictionary<Field, FieldValue>> GetDataSetToDictionaryList() => QuoteRows.Series(Data);
     }
 
     public class DataResponseV3 : DataResponse

@@ -44,7 +44,112 @@ namespace Privotec.Core
             }
         }
 
+        /// <summary>A copy of rows read before.</summary>
+        public RealtimeReplyData(Dictionary<Security, Dictionary<Field, object>> rows)
+        {
+            foreach (var (security, values) in rows ?? new())
+                data[security] = new Dictionary<Field, object>(values);
+        }
+
         public Dictionary<Field, object> find_data_by_security(Security security) => security is not null && data.TryGetValue(security, out var values) ? values : null;
+    }
+
+    /// <summary>Realtime rows of a request that may have been answered from the cache.</summary>
+    public class RealtimeReplyDataWithCache : RealtimeReplyData
+    {
+        public RealtimeReplyDataWithCache(IEnumerable<DataResponseV2> rsp) : base(rsp) { }
+
+        public RealtimeReplyDataWithCache(IEnumerable<DataResponseV2> rsp, IEnumerable<QuoteField> fields) : base(rsp, fields) { }
+
+        public RealtimeReplyDataWithCache(IEnumerable<DataResponseV2> rsp, IEnumerable<Security> securities, IEnumerable<QuoteField> fields) : base(rsp, securities, fields) { }
+
+        public Dictionary<Security, Dictionary<Field, object>> Data => data;
+    }
+
+    /// <summary>The option arguments of the option securities asked for.</summary>
+    public class SensitiveParameterReplyData : RealtimeReplyData
+    {
+        public SensitiveParameterReplyData(DataResponseV2 rsp, IEnumerable<Security> securities, IEnumerable<QuoteField> fields) : base(new[] { rsp }, securities, fields) { }
+    }
+
+    /// <summary>Rows of the statistics requests (V3), by security.</summary>
+    public class RealtimeReplyDataV3
+    {
+        public Dictionary<Security, Dictionary<Field, object>> data { get; } = new();
+
+        public RealtimeReplyDataV3(DataResponseV3 rsp) : this(new[] { rsp }) { }
+
+        public RealtimeReplyDataV3(IEnumerable<DataResponseV3> rsp)
+        {
+            foreach (var response in rsp ?? Enumerable.Empty<DataResponseV3>())
+                if (response is not null && !response.IsBad)
+                    foreach (var (security, values) in QuoteRows.Read(response.Data))
+                        data[security] = values;
+        }
+    }
+
+    /// <summary>Columns of the stock-picking service by security, each under its IwencaiField:
+    /// {"columns":[{text,index,timestamp}],"rows":[{"s":security,"f":{"column position":value}}]}.</summary>
+    public class WencaiRealtimeReplyData
+    {
+        public Dictionary<Security, Dictionary<Field, FieldValue>> data { get; } = new();
+
+        public WencaiRealtimeReplyData(DataResponse rsp)
+        {
+            if (rsp is null || rsp.IsBad)
+                return;
+            var columns = (rsp.Data["columns"] as JArray ?? new JArray()).Select(c =>
+            {
+                var field = IwencaiField.from_ui_text((string)c["text"]);
+                field.index = (int?)c["index"] ?? 0;
+                field.timestamp = (string)c["timestamp"] ?? string.Empty;
+                return field;
+            }).ToList();
+            foreach (var row in rsp.Data["rows"] as JArray ?? new JArray())
+            {
+                var security = new Security((string)row["s"]);
+                var values = data[security] = new Dictionary<Field, FieldValue>();
+                foreach (var (position, value) in row["f"] as JObject ?? new JObject())
+                    if (int.TryParse(position, out var i) && i >= 0 && i < columns.Count)
+                        values[columns[i]] = QuoteRows.ToFieldValue(value);
+            }
+        }
+    }
+
+    /// <summary>Short-term events, one row each (full_code, time_stamp, unusual_type, …), in reply order.</summary>
+    public class WatchAssistDataV3
+    {
+        public List<Dictionary<Field, object>> data { get; } = new();
+
+        public WatchAssistDataV3(DataResponseV3 rsp)
+        {
+            if (rsp is null || rsp.IsBad)
+                return;
+            foreach (var row in rsp.Data["rows"] as JArray ?? new JArray())
+            {
+                var values = new Dictionary<Field, object> { [QuoteFields.full_code] = (string)row["s"] };
+                foreach (var (name, value) in row["f"] as JObject ?? new JObject())
+                    if (FieldNames.FieldOf(name) is { } field)
+                        values[field] = QuoteRows.ToValue(value);
+                data.Add(values);
+            }
+        }
+    }
+
+    /// <summary>The finer industries of a sector.</summary>
+    public class DetailIndustryReplyData
+    {
+        public List<Security> Securities { get; }
+
+        public DetailIndustryReplyData(DataResponseV2 rsp) => Securities = rsp is null || rsp.IsBad ? new List<Security>() : QuoteRows.Securities(rsp.Data);
+    }
+
+    /// <summary>The text of a file of the information server.</summary>
+    public class InfoServerFileReplyData
+    {
+        public string data { get; }
+
+        public InfoServerFileReplyData(DataResponseV2 rsp) => data = rsp is null || rsp.IsBad ? string.Empty : (string)rsp.Data["text"] ?? string.Empty;
     }
 
     /// <summary>The changed fields of a realtime push, by security.</summary>

@@ -20,6 +20,9 @@ namespace Privotec.Core
 
         public static readonly FieldValue bad_value = new FieldValue(double.NaN);
 
+        /// <summary>The text, else the number.</summary>
+        public object value => text ?? (object)number;
+
         public bool IsBad() => text is null && double.IsNaN(number);
 
         public bool IsNull => IsBad();

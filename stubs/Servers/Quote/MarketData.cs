@@ -13,6 +13,7 @@ namespace StandIn.Servers.Quote
         public List<double[]> Bars = new();              // date, open, high, low, close, volume, amount
         public List<(DateTime Time, double Price, double Volume)> Trades = new();
         public List<double[]> Divs = new();              // date, cash per share, bonus shares per share
+        public List<double[]> Finance = new();           // report date, revenue (YYZSR), deducted net profit (KFJLR)
         public double Open, High, Low, Latest, Volume, Amount;
 
         public string Market => Id.Length > 4 && Id.StartsWith("UKQBYG") ? "UKQBYG" : Id.Substring(0, 4);
@@ -45,6 +46,7 @@ namespace StandIn.Servers.Quote
                 stock.Decimals = stock.Market is "USHB" or "UHKM" ? 3 : 2;
                 stock.Bars = s["bars"]!.Select(b => b.Select(v => (double)v).ToArray()).ToList();
                 stock.Divs = s["divs"]?.Select(b => b.Select(v => (double)v).ToArray()).ToList() ?? new();
+                stock.Finance = s["finance"]?.Select(b => b.Select(v => (double)v).ToArray()).ToList() ?? new();
                 var day = DateOf(stock.Day);
                 foreach (var t in s["ticks"]!)
                     stock.Trades.Add((day.AddHours((int)t[0] / 100).AddMinutes((int)t[0] % 100), (double)t[1], (double)t[2]));
@@ -92,6 +94,20 @@ namespace StandIn.Servers.Quote
             return Stocks.Where(s => markets.Contains(s.Market) && s.Code.StartsWith(prefix));
         }
 
+        /// <summary>Days in a row, today the last, that closed at the limit up (0 when today did not).</summary>
+        public static int LimitUpStreak(Stock s)
+        {
+            if (s.IsIndex)
+                return 0;
+            var rate = s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 0.2 : 0.1;
+            var closes = s.Bars.Select(b => b[4]).SkipLast(1).Append(s.Latest).ToList();
+            var n = 0;
+            for (var i = closes.Count - 1; i > 0; i--, n++)
+                if (closes[i] < Math.Round((i == closes.Count - 1 ? s.PrevClose : closes[i - 1]) * (1 + rate), s.Decimals))
+                    break;
+            return n;
+        }
+
         /// <summary>The value of a field of a security now: a number, a text, or null for a field it lacks.</summary>
         public JToken Value(Stock s, string field)
         {
@@ -104,6 +120,10 @@ namespace StandIn.Servers.Quote
                 return s.IsIndex ? null : 100 * (1 + (int)(s.Volume / 1000 + int.Parse(field.Substring(10)) * 7) % 500);
             return field switch
             {
+                "RiseLimitState" => LimitUpStreak(s) is var n and > 0 ? (n << 16) | n : 0,
+                "RiseLimitType" => s.IsIndex || s.Latest < s.PrevClose + limit ? 0 : s.Open >= s.PrevClose + limit ? (s.Low >= s.PrevClose + limit ? 30 : 20) : 10,
+                "YYZSR" => s.Finance.Count > 0 ? s.Finance[^1][1] : null,
+                "KFJLR" => s.Finance.Count > 0 ? s.Finance[^1][2] : null,
                 "security_name" => s.Name,
                 "full_code" => s.Id,
                 "industry" => s.Industry,

@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 
 namespace StandIn.Servers.Quote
 {
-    public abstract class QuoteServer : IStandInServer
+    public abstract partial class QuoteServer : IStandInServer
     {
         private readonly List<Connection> connections = new();
         private TcpListener listener;
@@ -149,8 +149,11 @@ namespace StandIn.Servers.Quote
                             {
                                 "trend" => Series(stock, TrendPoints(stock).TakeLast(1), sub.Fields),
                                 "trade" => Series(stock, TradeRows(stock).TakeLast(1), sub.Fields),
+                                "events" => EventRows(Events(stock).Where(e => e.Time == stock.Trades[^1].Time)),
                                 _ => Rows(new[] { stock }, sub.Fields),
                             };
+                        if (sub.Kind == "events" && data["rows"] is JArray { Count: 0 })
+                            continue;
                         _ = Write(conn, new JObject { ["id"] = 0, ["push"] = id, ["data"] = data }).ContinueWith(_ => { });
                     }
         }
@@ -195,13 +198,14 @@ namespace StandIn.Servers.Quote
                         return new JObject();
                     case "subscribe":
                         var sub = Interlocked.Increment(ref conn.LastSub);
-                        conn.Subs[sub] = ((string)args["kind"], args["securities"]!.Values<string>().ToHashSet(), Fields(args));
+                        var watched = (string)args["kind"] == "events" ? ExchangeOf((string)args["market"]).Select(s => s.Id) : args["securities"]!.Values<string>();
+                        conn.Subs[sub] = ((string)args["kind"], watched.ToHashSet(), Fields(args));
                         return new JObject { ["sub"] = sub };
                     case "unsubscribe":
                         conn.Subs.TryRemove((long)args["sub"], out _);
                         return new JObject();
                     default:
-                        return null;
+                        return Statistics(op, args);
                 }
         }
 
@@ -227,6 +231,8 @@ namespace StandIn.Servers.Quote
                 set = list.Values<string>().Select(id => Data.ById.GetValueOrDefault(id)).Where(s => s is not null);
             else if (args["block"] is { } blockId)
                 set = Data.BlockMembers(Data.Blocks.FirstOrDefault(b => (int)b["id"] == (int)blockId));
+            else if (args["markets"] is JArray specs)
+                set = OfSpecs(specs);
             else if (args["market"] is { Type: JTokenType.String } market)
                 set = Data.Stocks.Where(s => s.Market == (string)market);
             else

@@ -6,9 +6,9 @@ using Newtonsoft.Json.Linq;
 
 namespace DrabeTia.Page.BrowserAPI.PageAPI
 {
-    public class Common : DrabeTia.UI.Avalonia.IExecutable
+    public class Common : CefNet.Avalonia.PrivotecCef.IExecutable
     {
-        public void Execute(string apiName, object instance, object[] objParams, int count)
+        public object Execute(string apiName, object instance, object[] objParams, int count)
         {
             var methodInfo = this.GetType().GetMethods()
                 .FirstOrDefault(m =>
@@ -16,7 +16,7 @@ namespace DrabeTia.Page.BrowserAPI.PageAPI
                     var attribute = m.GetCustomAttributes(typeof(CefNet.Avalonia.PrivotecCef.BrowserApiAttribute), false);
                     return attribute?.Length > 0 && (attribute[0] as CefNet.Avalonia.PrivotecCef.BrowserApiAttribute).MethodName == apiName;
                 });
-            methodInfo.Invoke(this, new object[] { instance, objParams, count });
+            return methodInfo.Invoke(this, new object[] { instance, objParams, count });
         }
     }
 

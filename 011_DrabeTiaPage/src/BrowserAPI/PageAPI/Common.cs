@@ -7,13 +7,13 @@ namespace DrabeTia.Page.BrowserAPI.PageAPI
 {
     public class Common : IExecutable
     {
-        public void Execute(string apiName, object instance, object[] objParams, int count)
+        public object Execute(string apiName, object instance, object[] objParams, int count)
         {
             var method = (from m in this.GetType().GetMethods()
                           let attrs = (BrowserApiAttribute[])m.GetCustomAttributes(typeof(BrowserApiAttribute), false)
                           where (attrs?.Length > 0 && attrs[0].MethodName == apiName)
                           select m).FirstOrDefault();
-            method.Invoke(this, new object[] { instance, objParams, count });
+            return method.Invoke(this, new object[] { instance, objParams, count });
         }
     }
 

@@ -5,9 +5,8 @@
  * Failures while building the message or starting the send are caught and logged, so calling
  * TrySend from an error path does not throw.
  */
-using Hevo.Core;
-using Hevo.Core.Operations;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using DrabeTia.Util;
 using System;
 using System.Net;

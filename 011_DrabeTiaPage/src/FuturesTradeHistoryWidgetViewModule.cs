@@ -10,7 +10,6 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Core.Extension;
 using DrabeTia.Page.ViewModels;
-using DrabeTia.Page.Views.Modules;
 using DrabeTia.Page.Helpers;
 using System;
 using System.Collections.Concurrent;
@@ -23,7 +22,6 @@ using ReactiveUI;
 using DrabeTia.Util.Inherit;
 using DrabeTia.Glue;
 using Category = Privotec.Core.Category;
-using Privotec.Core.Common;
 using DrabeTia.Resources;
 using DrabeTia.UI;
 

@@ -12,7 +12,6 @@
 using Avalonia;
 using Privotec.Core;
 using Privotec.Sdk;
-using Privotec.Sdk.TrendPlayback;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Helpers;

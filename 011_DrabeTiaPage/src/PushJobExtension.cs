@@ -3,21 +3,15 @@
  * URI into a bitmap or window icon, or copy the main window's icon into a bitmap. The loaders
  * catch every exception and return null instead, so callers must check the result.
  */
-using Hevo.CefNet;
-using Hevo.CefNet.Avalonia;
-using Hevo.Core.Protocols;
-using Hevo.Core.Reading;
-using Hevo.Core;
+using Privotec.Core.Protocols;
+using Privotec.Core;
 using DrabeTia.UI.Avalonia;
-using DrabeTia.UI.Avalonia.Widgets;
 using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Avalonia.Media;
 using Avalonia;
-using Hevo.Core.ExchangeReferringCode;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;
-using DrabeTia.UI.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.IO;

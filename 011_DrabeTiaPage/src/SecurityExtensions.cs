@@ -6,7 +6,7 @@
 using Avalonia.Media;
 using DrabeTia.Page.Controller;
 using DrabeTia.UI;
-using Hevo.Core;
+using Privotec.Core;
 using System;
 using System.Linq;
 

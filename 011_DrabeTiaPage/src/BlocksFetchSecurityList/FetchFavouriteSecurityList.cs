@@ -4,7 +4,6 @@
  * sent to DataCenter and sorted there.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Interfaces;

@@ -3,12 +3,10 @@
  * args.SortArgs. When the response is marked bad it logs an error and returns null.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Interfaces;
 using System.Threading.Tasks;
-using Privotec.CefNet.Avalonia;
 
 namespace DrabeTia.Page.BlocksFetchSecurityList
 {

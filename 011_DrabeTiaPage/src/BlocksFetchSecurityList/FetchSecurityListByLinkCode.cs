@@ -5,10 +5,7 @@
  * step and keeps the first reply's total.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
-using Privotec.Core.UI;
-using Iwc.Pony.Y2022.Core.Points;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Subjects;

@@ -3,12 +3,8 @@
  * ref parameter, and DataCenter returns that market's securities sorted and paged by
  * args.SortArgs.
  */
-using Bai.Util.Security;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
-using Privotec.Core.UI;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Interfaces;
 using System;

@@ -6,7 +6,6 @@
  * total 0.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using DrabeTia.Page.Interfaces;
 using System.Collections.Generic;

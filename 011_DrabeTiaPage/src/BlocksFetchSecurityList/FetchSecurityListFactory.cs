@@ -9,7 +9,6 @@ using DrabeTia.Page.Interfaces;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Privotec.Core;
-using Privotec.Sdk.SelfBlock;
 
 namespace DrabeTia.Page.BlocksFetchSecurityList
 {

@@ -4,7 +4,6 @@
  * it, by the same rule as the watchlist fetch. An id with no matching block returns null.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Privotec;
 using Privotec.Core;
-using Privotec.Api.Quotes;
 
 namespace DrabeTia.Page.BrowserAPI
 {       

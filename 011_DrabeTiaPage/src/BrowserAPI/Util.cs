@@ -8,8 +8,6 @@ using Avalonia.Controls;
 using CefNet.Avalonia.PrivotecCef;
 using Privotec;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia;

@@ -8,21 +8,12 @@
  */
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
-using Privotec.Core.Protocols.V3;
 using Privotec.Glue;
 using Privotec.SelfStock.Common.Interface;
 
-using DrabeTia.Archive;
-using DrabeTia.Background;
-using DrabeTia.Cbas;
 using DrabeTia.Glue;
-using DrabeTia.Glue.Graphics;
 using DrabeTia.Glue.SelfBlock;
-using DrabeTia.Glue.Statistics;
-using DrabeTia.Page.Contracts;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Page.Views;

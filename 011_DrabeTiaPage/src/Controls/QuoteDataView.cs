@@ -3,8 +3,6 @@ using Avalonia.Controls;
 using Avalonia.Media;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.Data;
-using Privotec.Core.Helpers;
 using DrabeTia.Glue;
 
 using ReactiveUI;
@@ -16,7 +14,6 @@ using Avalonia.Threading;
 using Avalonia.Interactivity;
 using Privotec.Sdk;
 using Avalonia.Xaml.Interactivity;
-using Privotec.Core.Extensions;
 
 namespace DrabeTia.Page.Controls
 {

@@ -2,14 +2,11 @@ using Avalonia.Media;
 using DrabeTia.Glue;
 using DrabeTia.Page.Strategy;
 using DrabeTia.UI.Avalonia;
-using DrabeTia.UI.Avalonia.HevoConvers;
-using DrabeTia.UI.Avalonia.HevoConvers.HevoConvert;
 using DrabeTia.Util;
 using DrabeTia.Util.Extensions;
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using Privotec.Sdk.Misc;
 using Privotec.SelfStock.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -20,8 +17,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Hevo.Core.Constants;
-using Hevo.Core.DataModel;
 
 namespace DrabeTia.Page.Helpers
 {

@@ -27,7 +27,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
-using UM.Config;
 
 namespace DrabeTia.Page.Helpers
 {

@@ -24,8 +24,6 @@ using Avalonia.VisualTree;
 using CefNet.Avalonia.PrivotecCef;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;

@@ -4,7 +4,6 @@
  */
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
-using DrabeTia.Glue.Interface;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
 

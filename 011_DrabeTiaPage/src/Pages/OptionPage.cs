@@ -14,7 +14,6 @@ using Avalonia.Threading;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Widgets;
 using System.Diagnostics.CodeAnalysis;
-using DrabeTia.Page.Config;
 using DrabeTia.UI.Avalonia;
 
 namespace DrabeTia.Page.Pages

@@ -3,9 +3,6 @@
  * state.
  */
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.Interfaces;
-using Privotec.Core.Utils;
 using Privotec.Sdk;
 
 namespace DrabeTia.Page.Strategy

@@ -6,9 +6,6 @@
 using System;
 using System.Collections.Generic;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.Interfaces;
-using Privotec.Core.Utils;
 using Privotec.Sdk;
 
 namespace DrabeTia.Page.Strategy

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Data;
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;

@@ -5,7 +5,6 @@
  * they are empty unless an implementation replaces them.
  */
 using DrabeTia.Glue;
-using DrabeTia.Page.CSharpExtensions;
 using DrabeTia.UI.Avalonia.PrivotecConvers;
 using DrabeTia.Util.Inherit;
 using Privotec.Core;

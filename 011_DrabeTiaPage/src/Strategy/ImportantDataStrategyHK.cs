@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DynamicData;
-using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia;
 

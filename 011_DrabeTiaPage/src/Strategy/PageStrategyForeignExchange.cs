@@ -6,7 +6,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia;

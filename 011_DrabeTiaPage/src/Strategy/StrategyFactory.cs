@@ -7,9 +7,6 @@
  */
 using Avalonia.Metadata;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.DataModel.Implements;
-using Privotec.Core.DataModel.Manipulator;
 using DrabeTia.Glue;
 using System;
 

@@ -1,7 +1,6 @@
 using Avalonia;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.Common;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;

@@ -19,14 +19,12 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Input.Raw;
-using Privotec.Core.Messaging;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using DrabeTia.UI.Avalonia.Input;
 using static DrabeTia.Glue.DetailsTitleGridHelper;
 using Avalonia.Threading;
 using DrabeTia.Page.Helpers;
-using Privotec.CefNet;
 using CefNet;
 using Privotec.Cbas;
 

@@ -8,14 +8,11 @@
  * BlockManager are assigned from outside, and StockSecurityGridViewModel must be set before any
  * selection change.
  */
-using Privotec.Api.Fetch;
 using Privotec.Core;
 using Privotec.Core.Protocols;
-using Privotec.Core.Utility;
 using Privotec.SelfStock.Common;
 using Privotec.Sdk;
 using DrabeTia.Glue;
-using DrabeTia.Glue.Comparers;
 using DrabeTia.Glue.SelfBlock;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Helpers;

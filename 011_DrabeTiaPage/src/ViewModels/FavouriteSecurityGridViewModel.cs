@@ -14,7 +14,6 @@ using Avalonia.Threading;
 using DrabeTia.Glue;
 using Privotec.Core;
 using Privotec.Core.Extension;
-using Privotec.Core.JiaoYi;
 using Privotec.Core.Protocols;
 using DrabeTia.Page.Controller;
 using DrabeTia.Util;

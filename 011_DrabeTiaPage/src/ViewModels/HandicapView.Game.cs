@@ -1,13 +1,9 @@
 using Privotec.Cbas;
-using Privotec.Cbas.Behaviors;
 using Privotec.Core;
-using Privotec.Core.Common;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;
-using DrabeTia.Style;
 using DrabeTia.Util;
 using DrabeTia.Widgets;
-using DrabeTia.Widgets.Controls;
 using ReactiveUI;
 using SkiaSharp;
 using System;

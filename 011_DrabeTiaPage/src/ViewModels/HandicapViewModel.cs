@@ -18,17 +18,10 @@ using Avalonia.Collections;
 using Avalonia.Data;
 using DrabeTia.Glue;
 using ReactiveUI;
-using Privotec.Api.Quotes;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 using Avalonia.Threading;
-using DrabeTia.Menus;
-using Privotec.Core.Attribute;
-using Privotec.Core.Common;
-using Privotec.Core.Enum;
-using DrabeTia.Page.Enums;
 
 namespace DrabeTia.Page.ViewModels {   //盘口
 

@@ -7,9 +7,7 @@
  * InitHangYeBarHandle. HangYeSelectionChanged goes from industry to varieties to contracts through
  * those two maps and feeds the merged list to the grid.
  */
-using Privotec.Api.Protocol;
 using Privotec.Core;
-using Privotec.Core.Data;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;

@@ -15,7 +15,6 @@ using DrabeTia.Page.Helpers;
 using System;
 using System.Reactive;
 using System.Threading.Tasks;
-using DrabeTia.Util.Extension;
 using Avalonia.Threading;
 using ReactiveUI;
 

@@ -1,11 +1,5 @@
-using Privotec.Api.Quotes;
 using DrabeTia.Glue;
-using DrabeTia.Resources.Commons;
-using DrabeTia.UI.Avalonia.Util;
 using DrabeTia.Util;
-using DrabeTia.Util.Log;
-using DrabeTia.Widgets.Avalonia;
-using DrabeTia.Widgets.Avalonia.Controls;    
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +12,6 @@ using Avalonia.Interactivity;
 using Privotec.Sdk;
 using Avalonia.Controls;
 using Avalonia.Input;
-using Privotec.Core.Common;
 using Avalonia.Controls.Presenters;
 using Avalonia.Layout;
 

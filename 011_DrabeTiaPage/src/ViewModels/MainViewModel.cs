@@ -4,9 +4,7 @@ using Avalonia.Reactive;
 using Avalonia.Threading;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;
-using DrabeTia.Page.Controls.QuoteBar;
 using DrabeTia.Page.Helpers;
-using DrabeTia.Page.Resource;
 using DrabeTia.Page.ViewModels.PageViewModels;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Input;
@@ -26,7 +24,6 @@ using Avalonia.Input;
 using System.Reactive;
 using System.Threading.Tasks;
 using DrabeTia.Page.Views;
-using DrabeTia.Util.Models;
 
 namespace DrabeTia.Page.ViewModels
 {

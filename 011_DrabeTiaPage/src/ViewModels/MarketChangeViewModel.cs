@@ -7,7 +7,6 @@
  * changes nothing. The stop command halts the timer, empties the list and drops all push
  * subscriptions.
  */
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;
@@ -26,11 +25,9 @@ using ReactiveUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Avalonia.Media;
-using DrabeTia.Page.ViewAdapters;
 using DynamicData;
 using System.Windows.Input;
 using System.Linq;
-using DrabeTia.Page.View;
 
 namespace DrabeTia.Page.ViewModels
 {

@@ -11,7 +11,6 @@ using DrabeTia.Util.Inherit;
 using Avalonia.Controls;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.Common.Json;
 using DrabeTia.Page.Controller;
 using DrabeTia.Util;
 using Newtonsoft.Json;

@@ -9,12 +9,9 @@
  */
 using Avalonia;
 using Avalonia.Controls;
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
-using Privotec.SelfStock.Common.Logger.Helper;
-using Privotec.SelfStock.Common.Message.Helper;
 using DrabeTia.Glue;
 using DrabeTia.Page.Helpers;
 using DrabeTia.UI.Avalonia;

@@ -28,7 +28,6 @@ using System.Collections.ObjectModel;
 using Privotec.Core.Protocols;
 using Privotec.Core.Extension;
 using System.Linq;
-using Privotec.Api.Quotes;
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 

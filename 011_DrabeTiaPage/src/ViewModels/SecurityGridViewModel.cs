@@ -7,21 +7,15 @@
  * virtualTable are shared by every path, and _isShow gates all requests. InitData must run first
  * so DisplayQuoteFields exists, and DrawEmpty must build the rows before they are indexed.
  */
-using Privotec.Api.Quotes;
 using Privotec.Core;
-using Privotec.Core.Common;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
-using Privotec.Core.Quote;
 using Privotec.SelfStock.Common.Domain.Args;
 using Privotec.SelfStock.Common.Interface;
 using DrabeTia.Glue;
 using DrabeTia.UI;
 using DrabeTia.UI.Avalonia.PrivotecConvers;
-using DrabeTia.Util.Common;
 using DrabeTia.Util.Extensions;
-using DrabeTia.Util.General;
-using DrabeTia.Util.Helper;
 using DrabeTia.Util.Inherit;
 using ReactiveUI;
 using System;

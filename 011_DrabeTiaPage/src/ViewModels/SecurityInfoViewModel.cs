@@ -11,14 +11,10 @@
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using DynamicData;
-using Privotec.Api.Quotes;
-using Privotec.CefNet.Runtime.Internal.Implementation;
 using Privotec.Core;
-using Privotec.Core.Common;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using Privotec.Sdk.TrendPlayback;
 using Privotec.SelfStock.Common.Domain.Args;
 using Privotec.SelfStock.Common.Interface;
 

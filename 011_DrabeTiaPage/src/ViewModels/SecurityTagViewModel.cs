@@ -20,7 +20,6 @@ using System.Reactive.Linq;
 using Privotec.Core;
 using Privotec.Sdk;
 using DrabeTia.Util.Inherit;
-using DrabeTia.UI.Avalonia.TemplateParsers;
 using DrabeTia.Util.Platform;
 
 namespace DrabeTia.Page.ViewModels

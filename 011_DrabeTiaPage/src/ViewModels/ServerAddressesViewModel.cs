@@ -6,9 +6,7 @@
  * service to switch. The group name built during listing is the same tag string later used to find
  * and switch that group's session.
  */
-using Privotec.Core.Common;
 using Privotec.Core.Protocols;
-using DrabeTia.Util.Collections;
 using DrabeTia.Util.Inherit;
 using DrabeTia.Util;
 using ReactiveUI;

@@ -6,7 +6,6 @@
  * contracts into the grid's local list and requests fresh data.
  */
 using Privotec.Core;
-using Privotec.Core.Data;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;

@@ -6,7 +6,6 @@
  * grid's local list, then asks the grid to fetch data and sets its title.
  */
 using Privotec.Core;
-using Privotec.Core.Data;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;

@@ -23,15 +23,11 @@ using DrabeTia.Util.Inherit;
 using DrabeTia.Util.Extensions;
 using Privotec.Core;
 using Privotec.Core.Protocols;
-using Privotec.Sdk.TrendPlayback;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using DrabeTia.Resources;
 using DrabeTia.Util;
 using Privotec.Cbas;
-using Privotec.CBAS.MarketStruct;
-using Privotec.GMF.Trade.NativeProtocols;
-using DrabeTia.Widgets.PageSwitch;
 using Privotec.Sdk;
 
 namespace DrabeTia.Page.ViewModels

@@ -1,4 +1,3 @@
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Sdk;
 using DrabeTia.Glue;

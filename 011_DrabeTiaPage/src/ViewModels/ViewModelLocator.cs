@@ -4,11 +4,6 @@
  * on every read.
  */
 using System;
-using Privotec.Core.Interfaces;
-using Privotec.Core.Logger;
-using Privotec.Sdk.Monitor;
-using DrabeTia.Page.Service;
-using DrabeTia.UI.Avalonia.LifeCycle;
 
 namespace DrabeTia.Page.ViewModels;
 

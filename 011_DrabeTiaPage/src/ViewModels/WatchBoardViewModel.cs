@@ -18,7 +18,6 @@ using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using Privotec.Sdk.TrendPlayback;
 using DrabeTia.Glue;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Page.Strategy;

@@ -28,7 +28,6 @@ using System.Linq;
 using System.Reactive;
 using System.Threading;
 using System.Threading.Tasks;
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;

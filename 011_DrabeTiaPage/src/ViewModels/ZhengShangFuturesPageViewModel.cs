@@ -6,7 +6,6 @@
  * that cache, stores it as the grid's local list, then triggers a data request and a title change.
  */
 using Privotec.Core;
-using Privotec.Core.Data;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;

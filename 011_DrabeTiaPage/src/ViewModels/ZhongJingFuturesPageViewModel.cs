@@ -4,8 +4,6 @@
  * first block. BlockRequestBlockChanged only assigns the chosen block to the grid's RequestBlock.
  */
 using Privotec.Core;
-using Privotec.Core.Data;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;

@@ -4,7 +4,6 @@
  * contract list and keeps a copy in a cache. It writes the list to the grid's local list only on
  * the first load or when the list has changed, then always asks the grid for data.
  */
-using Privotec.Api.Protocol;
 using Privotec.Core;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;

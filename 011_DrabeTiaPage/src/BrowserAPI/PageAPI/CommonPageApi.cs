@@ -8,8 +8,6 @@
  * twice in different casing, so both spellings reach the same helper.
  */
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
 using CefNet.Avalonia.PrivotecCef;
 using System.Threading.Tasks;
@@ -17,12 +15,9 @@ using Logger = Privotec.Core.Protocols.Logger;
 using DrabeTia.Page.Controller;
 using Avalonia.Threading;
 using Privotec.Cbas;
-using Bai.Util.Security;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia;
 using CefNet;
-using DrabeTia.UI.Ultra;
-using Privotec.Api.Quotes;
 
 namespace DrabeTia.Page.BrowserAPI.PageAPI
 {

@@ -8,26 +8,17 @@
  * arrive.
  */
 using DynamicData;
-using Privotec.CefNet.Avalonia;
 using DrabeTia.Glue;
 using Privotec.SelfStock.Common;
-using DrabeTia.Page.Enums;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Page.Interfaces;
-using DrabeTia.Page.Messages;
-using DrabeTia.Page.Stocks;
 using DrabeTia.Page.Strategy;
-using DrabeTia.Page.ViewModels.PageViewModels.PageQuotationsPageViewModel;
 using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia;
-using DrabeTia.UI.Avalonia.UIHelpers;
 using DrabeTia.Util;
 using DrabeTia.Util.Inherit;
 using DrabeTia.Widgets;
-using DrabeTia.Widgets.Item;
-using DrabeTia.Widgets.ViewModels;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
@@ -37,7 +28,6 @@ using System;
 using System.Reactive;
 using System.Threading.Tasks;
 using System.Timers;
-using DrabeTia.Util.Events;
 using System.Collections.Concurrent;
 using Avalonia.Threading;
 

@@ -11,15 +11,12 @@
 using Avalonia.Collections;
 using DynamicData;
 using Privotec.Core;
-using Privotec.Core.Demarcating;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.SelfStock.Common;
 using DrabeTia.Glue;
 using DrabeTia.Page.BlocksFetchSecurityList;
 using DrabeTia.Page.Controller;
-using DrabeTia.UI.Avalonia.ViewModels;
-using DrabeTia.Widgets.CommonWidgetViewModels;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
 using System;

@@ -9,15 +9,12 @@
 using Avalonia.Threading;
 using DynamicData;
 using Privotec.Core;
-using Privotec.Core.Demarcating;
 using Privotec.Core.Extension;
 using Privotec.Sdk;
 using Privotec.SelfStock.Common;
 using DrabeTia.Glue;
 using DrabeTia.Page.BlocksFetchSecurityList;
-using DrabeTia.Page.Common;
 using DrabeTia.Page.ViewModels.PageViewModels;
-using DrabeTia.UI.Avalonia.ViewModels;
 using DrabeTia.Util;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;

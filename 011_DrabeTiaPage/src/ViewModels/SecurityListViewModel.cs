@@ -7,6 +7,11 @@
  * route data to a list by comparing the block with Blocks.my_favourite, and also set the shortened
  * sector name used for the sector list.
  */
+using Avalonia;
+using DrabeTia.Page.Interfaces;
+using Privotec.Core;
+using ReactiveUI;
+using System.Reactive;
 namespace DrabeTia.Page.ViewModels;
 
 public class SecurityListViewModel: ViewModelBase

@@ -9,6 +9,11 @@
  */
 using System.Globalization;
 using Newtonsoft.Json.Linq;
+using Avalonia;
+using DrabeTia.Glue;
+using Privotec.Core;
+using ReactiveUI;
+using System.Reactive;
 
 namespace DrabeTia.Page.ViewModels;
 

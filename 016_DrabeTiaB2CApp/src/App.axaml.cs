@@ -85,6 +85,7 @@ namespace DrabeTia.B2CApp
                 desktop.MainWindow = LoginWindow;
                 LoginWindow.Icon = WindowIcon;
 
+                desktop.Startup += DesktopStartup;
                 desktop.Exit += DesktopExit;
             }
 

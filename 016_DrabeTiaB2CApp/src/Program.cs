@@ -6,7 +6,6 @@ using DrabeTia.Util.Platform;
 using Avalonia.Controls;
 using DrabeTia.UI.Platform;
 using Privotec.Core.Protocols;
-using Privotec.Core.Common;
 using DrabeTia.Page;
 using DrabeTia.Page.Controller;
 

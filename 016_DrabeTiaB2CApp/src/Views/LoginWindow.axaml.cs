@@ -9,7 +9,6 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using DrabeTia.Util;
 using DrabeTia.Page.Controller;
-using Privotec.Core.Common;
 using Avalonia.Media.Transformation;
 using Avalonia.Animation;
 using Avalonia.Animation.Easings;
@@ -19,7 +18,6 @@ using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.B2CApp.ViewModels;
 using System.Net.NetworkInformation;
 using System.Collections.Concurrent;
-using static Privotec.SelfStock.Pay.PayManager;
 using Avalonia.LogicalTree;
 
 namespace DrabeTia.B2CApp.Views
@@ -63,8 +61,8 @@ namespace DrabeTia.B2CApp.Views
                 PrivotecEllipseIcon btn = this.FindControl<PrivotecEllipseIcon>(item);
                 if (btn != null)
                 {
-                    btn.PointerEnter += PrivotecEllipseIcon_PointerEnter;
-                    btn.PointerLeave += PrivotecEllipseIcon_PointerLeave;
+                    btn.PointerEntered += PrivotecEllipseIcon_PointerEnter;
+                    btn.PointerExited += PrivotecEllipseIcon_PointerLeave;
                     btn.Tag = item;
                     Border tBorder = this.FindControl<Border>(item + "Tip");
                     if (tBorder != null)

@@ -16,8 +16,6 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using Privotec.Core;
-using Privotec.Core.Common;
-using Privotec.Core.DataModel;
 using Privotec.Core.Protocols;
 
 namespace DrabeTia.Glue
@@ -423,7 +421,7 @@ namespace DrabeTia.Glue
                 }
                 // As in the JSON settings writer, the path goes through AddAccess777Rule before
                 // the write.
-                AvaloniaLocator.Current.GetService<IFormulas>().AddAccess777Rule(ConfFileFullPath);
+                MyAppBuilderDesktopExtensions.PlatfromFormulas?.AddAccess777Rule(ConfFileFullPath);
                 File.WriteAllText(ConfFileFullPath, ch, Encoding.UTF8);
 
                 // Flags are cleared only after a successful write. On failure they stay set, so

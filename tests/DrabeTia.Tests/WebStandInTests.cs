@@ -45,6 +45,8 @@ namespace DrabeTia.Tests
             Assert.Equal(moutai.Day.ToString(), days.Substring(days.IndexOf("\"result\":[\"") + 11, 8));
             var gene = JObject.Parse(await Globals.HttpGetGbkStringAsync("http://ai.stockdata.example/transfer/index/index/?app=21&code=600519"));
             Assert.Equal("贵州茅台", (string)gene["data"]["stock_name"]);
+            var recommend = JObject.Parse(await Globals.HttpGetStringAsync("http://ai.quotes.example/transfer/index/index?app=19"));
+            Assert.All(recommend["data"], strategy => Assert.Equal(3, strategy["stock_info"].Count()));
             var f10 = JObject.Parse(await Globals.HttpGetStringAsync("http://basic.f10source.example/api/stockph/simple/f10/600519"));
             Assert.Contains("食品饮料", (string)f10["data"]["blocks"]["info"]);
 

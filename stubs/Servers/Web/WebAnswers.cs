@@ -5,6 +5,8 @@
 //   /java-extended-api/stockanalysis/get_stock_finance_by_code?stock_code=   core interpretation
 //   /api/tradeday/get/                                      trade days, newest first, from the bars' dates
 //   /transfer/index/index/?app=21&code=                     stock gene (limit-ups in the bars), GBK
+//   /transfer/index/index?app=19                            new-user recommendations: A shares ranked by strategy
+//   /stockrecommend/company/highlight/stock/{code}/market/{id}/   company highlight from the data
 //   /api/stockph/simple/f10/{code}                          simple F10 (industry, blocks, shares, dividends)
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
@@ -52,9 +54,11 @@ namespace StandIn.Servers.Web
                 "/java-extended-api/stockanalysis/get_stock_finance_by_code" => CoreInterpretation(Find(query["stock_code"])),
                 "/api/tradeday/get" => TradeDays(),
                 "/transfer/index/index" when query["app"] == "21" => Gene(Find(query["code"])),
+                "/transfer/index/index" when query["app"] == "19" => Recommend(),
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
                 "/operationapi/systemtime" => SystemTime(method, headers),
                 _ when path.StartsWith("/api/stockph/simple/f10/") => SimpleF10(Find(path.Substring(path.LastIndexOf('/') + 1))),
+                _ when path.StartsWith("/stockrecommend/company/highlight/stock/") => Highlight(path.Split('/')),
                 _ => null,
             };
             if (json == null)
@@ -170,6 +174,44 @@ namespace StandIn.Servers.Web
                 updated_at = MarketData.DateOf(s.Day),
             };
             return new { err_code = 0, err_msg = "", data };
+        }
+
+        /// <summary>Three strategies over the A shares, the top three of each: five-day rise, volume
+        /// ratio, lowest positive price-earnings ratio.</summary>
+        object Recommend()
+        {
+            var shares = _data.Stocks.Where(s => s.Market is "USHA" or "USZA").ToList();
+            double Rise(Stock s) => s.Latest / s.Bars[^Math.Min(6, s.Bars.Count)][4] - 1;
+            object Strategy(int id, string name, IEnumerable<Stock> ranked) => new
+            {
+                id,
+                strategy_name = name,
+                stock_info = ranked.Take(3).Select(s => new { stock_code = s.Code, stock_name = s.Name }),
+            };
+            return new
+            {
+                err_code = 0,
+                data = new[]
+                {
+                    Strategy(1, "近五日涨幅居前", shares.OrderByDescending(Rise)),
+                    Strategy(2, "量比居前", shares.OrderByDescending(s => (double)_data.Value(s, "volume_ratio"))),
+                    Strategy(3, "低市盈率", shares.Where(s => s.Eps > 0).OrderBy(s => s.Latest / s.Eps)),
+                },
+            };
+        }
+
+        /// <summary>The highlight of a code under the market id the caller sent: industry, blocks, trend.</summary>
+        object Highlight(string[] parts)
+        {
+            var code = parts[Array.IndexOf(parts, "stock") + 1];
+            var market = parts[Array.IndexOf(parts, "market") + 1];
+            var s = Find(code);
+            if (s == null)
+                return Missing(code);
+            var blocks = _data.Blocks.Where(b => b["members"] != null && _data.BlockMembers(b).Contains(s)).Select(b => (string)b["name"]);
+            var change = (s.Latest / s.Bars[0][4] - 1) * 100;
+            var highlight = $"{s.Industry}行业" + (blocks.Any() ? "，" + string.Join("、", blocks) + "成份" : "") + $"，{s.Bars.Count}个交易日{(change >= 0 ? "上涨" : "下跌")}{Math.Abs(change):F2}%";
+            return new { code = 0, msg = "", data = new[] { new { stockCode = s.Code, marketCode = market, highlight } } };
         }
 
         /// <summary>Business, blocks and region from the data; restricted shares are those not floating;

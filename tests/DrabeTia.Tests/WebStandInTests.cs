@@ -47,6 +47,8 @@ namespace DrabeTia.Tests
             Assert.Equal("贵州茅台", (string)gene["data"]["stock_name"]);
             var recommend = JObject.Parse(await Globals.HttpGetStringAsync("http://ai.quotes.example/transfer/index/index?app=19"));
             Assert.All(recommend["data"], strategy => Assert.Equal(3, strategy["stock_info"].Count()));
+            var news = JObject.Parse(await Globals.HttpGetStringAsync("http://flow.newsfeed.example/pc/timeline/v1/base/news/17/600519/0/20"));
+            Assert.Contains("贵州茅台", (string)news["data"].Single()["title"]);
             var f10 = JObject.Parse(await Globals.HttpGetStringAsync("http://basic.f10source.example/api/stockph/simple/f10/600519"));
             Assert.Contains("食品饮料", (string)f10["data"]["blocks"]["info"]);
 

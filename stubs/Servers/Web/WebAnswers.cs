@@ -8,6 +8,7 @@
 //   /transfer/index/index?app=19                            new-user recommendations: A shares ranked by strategy
 //   /stockrecommend/company/highlight/stock/{code}/market/{id}/   company highlight from the data
 //   /api/stockph/simple/f10/{code}                          simple F10 (industry, blocks, shares, dividends)
+//   /app/fixed/v1/operation/..., /pc/timeline/v1/base/{type}/{market}/{code}/...   news of the data file
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
 // Anything else is unknown (404).
@@ -58,6 +59,8 @@ namespace StandIn.Servers.Web
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
                 "/operationapi/systemtime" => SystemTime(method, headers),
                 _ when path.StartsWith("/api/stockph/simple/f10/") => SimpleF10(Find(path.Substring(path.LastIndexOf('/') + 1))),
+                _ when path.StartsWith("/app/fixed/v1/operation/") => News(null),
+                _ when path.StartsWith("/pc/timeline/v1/base/") => News(path.Split('/').ElementAtOrDefault(7)),
                 _ when path.StartsWith("/stockrecommend/company/highlight/stock/") => Highlight(path.Split('/')),
                 _ => null,
             };
@@ -213,6 +216,15 @@ namespace StandIn.Servers.Web
             var highlight = $"{s.Industry}行业" + (blocks.Any() ? "，" + string.Join("、", blocks) + "成份" : "") + $"，{s.Bars.Count}个交易日{(change >= 0 ? "上涨" : "下跌")}{Math.Abs(change):F2}%";
             return new { code = 0, msg = "", data = new[] { new { stockCode = s.Code, marketCode = market, highlight } } };
         }
+
+        /// <summary>The news of the data file (of one code when given), newest first.</summary>
+        object News(string code) => new
+        {
+            status_code = 0,
+            status_msg = "",
+            data = _data.News.Where(n => code == null || ((string)n["s"]).EndsWith(code)).OrderByDescending(n => (string)n["time"])
+                .Select(n => new { itemId = (string)n["id"], jumpUrl = "", title = (string)n["title"], date = (string)n["time"], tag = _data.ById.GetValueOrDefault((string)n["s"])?.Name ?? "", @abstract = (string)n["summary"] }),
+        };
 
         /// <summary>Business, blocks and region from the data; restricted shares are those not floating;
         /// the last dividend of the data file; no reduction plans.</summary>

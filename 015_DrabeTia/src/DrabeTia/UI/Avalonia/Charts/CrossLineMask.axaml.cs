@@ -7,7 +7,7 @@ using Avalonia.Interactivity;
 
 namespace DrabeTia.UI.Avalonia.Charts
 {
-    public class CrossLineMask : UserControl
+    public partial class CrossLineMask : UserControl
     {
         public CrossLineMask()
         {

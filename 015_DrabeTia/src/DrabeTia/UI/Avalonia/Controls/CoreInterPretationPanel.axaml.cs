@@ -6,7 +6,7 @@ using System.Collections;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class CoreInterPretationPanel : UserControl
+    public partial class CoreInterPretationPanel : UserControl
     {
         public static readonly StyledProperty<IEnumerable> ItemsProperty = AvaloniaProperty.Register<CoreInterPretationPanel, IEnumerable>(nameof(Items));
 

@@ -5,7 +5,7 @@ using Privotec.Sdk;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class ElfKeyBoard : PrivotecControl
+    public partial class ElfKeyBoard : PrivotecControl
     {
         private TextBox tb;
 

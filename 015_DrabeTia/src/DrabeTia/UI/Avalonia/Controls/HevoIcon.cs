@@ -7,7 +7,7 @@ using Avalonia.Markup.Xaml;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class HevoIcon : Button
+    public partial class HevoIcon : Button
     {
         public HevoIcon()
         {

@@ -8,7 +8,7 @@ using Avalonia.Interactivity;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class IconButton : Button
+    public partial class IconButton : Button
     {
         public bool IsVisibleText
         {

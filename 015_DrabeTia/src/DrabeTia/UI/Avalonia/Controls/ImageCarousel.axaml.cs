@@ -17,7 +17,7 @@ using DrabeTia.Glue;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class ImageCarousel : UserControl
+    public partial class ImageCarousel : UserControl
     {
         /// <summary>
         /// Setting this property triggers the subscription in SubscribePropertiesChange, which

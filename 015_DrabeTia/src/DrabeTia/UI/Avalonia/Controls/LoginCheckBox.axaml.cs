@@ -9,7 +9,7 @@ using Avalonia.Media;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class LoginCheckBox: CheckBox 
+public partial class LoginCheckBox: CheckBox 
 {
     public LoginCheckBox()
     {

@@ -10,7 +10,7 @@ using Avalonia.Xaml.Interactivity;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class LoginLabel : Label
+    public partial class LoginLabel : Label
     {
         public LoginLabel()
         {

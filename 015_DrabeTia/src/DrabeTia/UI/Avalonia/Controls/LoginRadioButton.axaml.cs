@@ -8,7 +8,7 @@ using Avalonia.Media;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class LoginRadioButton : RadioButton
+public partial class LoginRadioButton : RadioButton
 {
     public LoginRadioButton()
     {

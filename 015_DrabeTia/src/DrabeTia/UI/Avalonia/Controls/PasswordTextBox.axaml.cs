@@ -8,7 +8,7 @@ using Avalonia.Markup.Xaml;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class PasswordTextBox : UserControl
+public partial class PasswordTextBox : UserControl
 {
     public PasswordTextBox()
     {

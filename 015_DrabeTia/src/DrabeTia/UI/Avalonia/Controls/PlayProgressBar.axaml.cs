@@ -21,7 +21,7 @@ using System.Windows.Input;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class PlayProgressBar : UserControl
+    public partial class PlayProgressBar : UserControl
     {
 
         public static readonly StyledProperty<string> ProgressTipTextProperty =

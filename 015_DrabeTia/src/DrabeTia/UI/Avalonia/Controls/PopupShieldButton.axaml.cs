@@ -15,7 +15,7 @@ using Avalonia.Styling;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-	public class PopupShieldButton : ShieldButton
+	public partial class PopupShieldButton : ShieldButton
 	{
 		public bool IsMark
 		{

@@ -14,7 +14,7 @@ using Avalonia.Media;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class PrivotecIcon : Button
+    public partial class PrivotecIcon : Button
     {
         public PrivotecIcon()
         {

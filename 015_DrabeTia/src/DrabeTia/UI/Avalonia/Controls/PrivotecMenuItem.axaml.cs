@@ -23,7 +23,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 菜单项
     /// </summary>
-    public class PrivotecMenuItem : UserControl
+    public partial class PrivotecMenuItem : UserControl
     {
         /// <summary>
         /// These four are filled by InitializeComponent from the name scope, while the constructor

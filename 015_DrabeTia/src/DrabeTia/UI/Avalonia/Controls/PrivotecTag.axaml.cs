@@ -9,7 +9,7 @@ using Avalonia.Controls.Primitives;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class PrivotecTag : RadioButton
+    public partial class PrivotecTag : RadioButton
     {
         public PrivotecTag()
         {

@@ -15,7 +15,7 @@ using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class SecurityDataGrid : PrivotecControl
+    public partial class SecurityDataGrid : PrivotecControl
     {
         public readonly StyledProperty<Rect> ListBoxSizeChangedProperty = AvaloniaProperty.Register<SecurityDataGrid, Rect>("ListBoxBounds");
         public readonly StyledProperty<WatchListData> SelectedItemProperty =

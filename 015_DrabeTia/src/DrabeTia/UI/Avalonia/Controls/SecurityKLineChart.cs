@@ -12,7 +12,7 @@ using System;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class SecurityKLineChart : PrivotecControl
+    public partial class SecurityKLineChart : PrivotecControl
     {
         public SecurityKLineChart()
         {

@@ -24,7 +24,7 @@ using Avalonia.Controls.Primitives;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-	public class SecurityTrendChart : PrivotecControl
+	public partial class SecurityTrendChart : PrivotecControl
 	{
 		public SecurityTrendChart()
 		{

@@ -14,7 +14,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 带屏蔽功能的button
     /// </summary>
-    public class ShieldButton : Button
+    public partial class ShieldButton : Button
     {
         public ShieldButton()
         {

@@ -17,7 +17,7 @@ using System;
 namespace DrabeTia.UI.Avalonia.Controls;
 
 
-public class TertiaryIndustryTag : RadioButton
+public partial class TertiaryIndustryTag : RadioButton
 {
     public TertiaryIndustryTag()
     {

@@ -13,7 +13,7 @@ using System.Reactive.Linq;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class TradingHistory : PrivotecControl
+    public partial class TradingHistory : PrivotecControl
     {
         public TradingHistory()
         {

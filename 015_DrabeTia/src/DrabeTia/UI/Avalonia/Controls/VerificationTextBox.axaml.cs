@@ -15,7 +15,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 验证码
     /// </summary>
-    public class VerificationTextBox : UserControl
+    public partial class VerificationTextBox : UserControl
     {
         /// <summary>
         /// Registered without a default, so the value is false until something sets it.

@@ -10,7 +10,7 @@ using ReactiveUI;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class WatchBoard : PrivotecControl
+    public partial class WatchBoard : PrivotecControl
     {
         public WatchBoard()
         {

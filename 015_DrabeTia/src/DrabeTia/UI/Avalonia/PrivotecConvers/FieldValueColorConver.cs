@@ -118,7 +118,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     case FieldValueColor.RiseFallByZero:
                         {
@@ -134,7 +134,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     case FieldValueColor.RiseFallByVolclass:
                         {
@@ -152,15 +152,15 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     default:
-                        return Theme.Brushes[brushKey];
+                        return PrivotecTheme.Brushes[brushKey];
                 }
                 brushKey = QuoteFieldConvers.GetBrushKey(fieldValueColor);
-                return Theme.Brushes[brushKey];
+                return PrivotecTheme.Brushes[brushKey];
             }
-            return Theme.Brushes[brushKey];
+            return PrivotecTheme.Brushes[brushKey];
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {

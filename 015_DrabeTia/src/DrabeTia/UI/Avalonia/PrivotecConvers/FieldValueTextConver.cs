@@ -824,4 +824,42 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             return value < temp && value > -1 * temp;
         }
     }
+
+    public class InfoTypeTextConver : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string str = "--";
+            switch (value)
+            {
+                case InfoType d:
+                    var c = d;
+                    switch (c)
+                    {
+                        case InfoType.HY_ZXSJ_XW:
+                            str = "[资讯]";
+                            break;
+                        case InfoType.HY_ZXSJ_GG:
+                            str = "[公告]";
+                            break;
+
+                        default:
+                            break;
+                    }
+                    break;
+
+                default:
+                    break;
+            }
+
+            return str;
+        }
+
+
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
 }

@@ -33,7 +33,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 }
             }
 
-            return Theme.Brushes[brushKey];
+            return PrivotecTheme.Brushes[brushKey];
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -1,0 +1,78 @@
+/*
+ * Base of the quote widgets (older name HevoControl). It carries the security it shows and the
+ * view-model commands bound to it: a change of Security runs OnSecurityChanged, which hands the
+ * change to SecurityChange; a change of SecurityList runs SecurityListChange the same way. The
+ * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
+ */
+using System.Collections.Generic;
+using System.Windows.Input;
+using Avalonia;
+using Avalonia.Controls;
+using Privotec.Core;
+
+namespace DrabeTia.UI.Avalonia.Controls
+{
+    public class PrivotecControl : UserControl
+    {
+        public static readonly StyledProperty<Security> SecurityProperty =
+            AvaloniaProperty.Register<PrivotecControl, Security>(nameof(Security));
+        public static readonly StyledProperty<ICommand> SecurityChangeProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(SecurityChange));
+        public static readonly StyledProperty<List<Security>> SecurityListProperty =
+            AvaloniaProperty.Register<PrivotecControl, List<Security>>(nameof(SecurityList));
+        public static readonly StyledProperty<ICommand> SecurityListChangeProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(SecurityListChange));
+        public static readonly StyledProperty<ICommand> MarketChangedCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(MarketChangedCommand));
+        public static readonly StyledProperty<ICommand> StartRefreshDataCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StartRefreshDataCommand));
+        public static readonly StyledProperty<ICommand> StopRefreshDataCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StopRefreshDataCommand));
+
+        public Security Security { get => GetValue(SecurityProperty); set => SetValue(SecurityProperty, value); }
+        public ICommand SecurityChange { get => GetValue(SecurityChangeProperty); set => SetValue(SecurityChangeProperty, value); }
+        public List<Security> SecurityList { get => GetValue(SecurityListProperty); set => SetValue(SecurityListProperty, value); }
+        public ICommand SecurityListChange { get => GetValue(SecurityListChangeProperty); set => SetValue(SecurityListChangeProperty, value); }
+        public ICommand MarketChangedCommand { get => GetValue(MarketChangedCommandProperty); set => SetValue(MarketChangedCommandProperty, value); }
+        public ICommand StartRefreshDataCommand { get => GetValue(StartRefreshDataCommandProperty); set => SetValue(StartRefreshDataCommandProperty, value); }
+        public ICommand StopRefreshDataCommand { get => GetValue(StopRefreshDataCommandProperty); set => SetValue(StopRefreshDataCommandProperty, value); }
+        public ICommand SizeChangedCommand { get; set; }
+        public ICommand KeyDownCommand { get; set; }
+        public ICommand KeyUpCommand { get; set; }
+
+        public PrivotecControl()
+        {
+            AttachedToVisualTree += (s, e) => PrivotecControlAttachedToVisualTree(s, e);
+            DetachedFromVisualTree += (s, e) => PrivotecControlDetachedFromVisualTree(s, e);
+        }
+
+        protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
+        {
+            base.OnPropertyChanged(change);
+            if (change.Property == SecurityProperty)
+                OnSecurityChanged(change);
+            else if (change.Property == SecurityListProperty)
+                SecurityListChange?.Execute(change);
+        }
+
+        protected virtual void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args) => SecurityChange?.Execute(args);
+        protected virtual void PrivotecControlAttachedToVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
+        protected virtual void PrivotecControlDetachedFromVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
+        public virtual void StartRefreshData() => StartRefreshDataCommand?.Execute(null);
+        public virtual void StopRefreshData() => StopRefreshDataCommand?.Execute(null);
+        public virtual void MarketChanged(string market) => MarketChangedCommand?.Execute(market);
+        public virtual void SwithSubTab(object param) { }
+    }
+
+    /// <summary>ItemsControl drawn with the ItemsControl theme.</summary>
+    public class PrivotecItemsControl : ItemsControl
+    {
+        protected override System.Type StyleKeyOverride => typeof(ItemsControl);
+    }
+
+    /// <summary>Data context of a widget's chart parts: change notification and the owning widget.</summary>
+    public class DataContextBase : ViewModelBase
+    {
+        public PrivotecControl Control { get; set; }
+    }
+}

@@ -1,11 +1,10 @@
 /*
- * Adds an app-builder extension that binds IChartEventNotify to a single
- * ChartEventNotifyController in Avalonia's locator, then returns the builder so startup calls can
+ * Adds an app-builder extension that binds IChartEventNotify to the one
+ * ChartEventNotifyController (the instance Singleton hands out) in Avalonia's locator, then returns the builder so startup calls can
  * be chained.
  */
 using DrabeTia.UI.ChartEventManager;
 using Avalonia;
-using DrabeTia.UI.ViewModels;
 using Avalonia.Controls;
 
 namespace DrabeTia.UI.Platform
@@ -13,9 +12,9 @@ namespace DrabeTia.UI.Platform
     public static class UIAppBuilderDesktopExtensions
     {
         
-        public static TAppBuilder UIInteraceRegister<TAppBuilder>(this TAppBuilder builder) where TAppBuilder : AppBuilderBase<TAppBuilder>, new()
+        public static AppBuilder UIInteraceRegister(this AppBuilder builder)
         {
-            AvaloniaLocator.CurrentMutable.Bind<IChartEventNotify>().ToSingleton<ChartEventNotifyController>();
+            AvaloniaLocator.CurrentMutable.Bind<IChartEventNotify>().ToConstant(DrabeTia.Util.Singleton<ChartEventNotifyController>.GetInstance());
             return builder;
         }
 

@@ -13,7 +13,6 @@ using Avalonia.Threading;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 
-using Privotec.Glue;
 
 namespace DrabeTia.UI.Views
 {

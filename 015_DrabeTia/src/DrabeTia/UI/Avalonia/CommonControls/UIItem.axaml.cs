@@ -22,6 +22,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Metadata;
 using Avalonia.Styling;
 using ReactiveUI;
+using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.UI.Avalonia.CommonControls;
 

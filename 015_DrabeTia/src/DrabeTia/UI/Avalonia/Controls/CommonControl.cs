@@ -14,16 +14,12 @@ using System.Collections.Concurrent;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using DrabeTia.Util;
-using Privotec.Core.Common;
-using static DrabeTia.Util.Utils;
 using Avalonia.Media.Imaging;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Threading;
-using Privotec.Core.DataModel;
 using Avalonia.VisualTree;
 using System.Reactive;
-using Privotec.Core.Utils;
 using Avalonia.Input;
 
 

@@ -212,7 +212,7 @@ namespace DrabeTia.UI.Avalonia.Controls
             return finalSize;
         }
 
-        private void ArrangeChild(IControl child, Rect rect)
+        private void ArrangeChild(Control child, Rect rect)
         {
             child.Arrange(rect);
         }

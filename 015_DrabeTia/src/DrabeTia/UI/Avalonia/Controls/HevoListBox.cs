@@ -20,9 +20,10 @@ namespace DrabeTia.UI.Avalonia.Controls
             set => SetValue(IfScrollToLastItemProperty, value);
         }
 
-        protected override void ItemsChanged(AvaloniaPropertyChangedEventArgs e)
+        protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs e)
         {
-            base.ItemsChanged(e);
+            base.OnPropertyChanged(e);
+            if (e.Property != ItemsSourceProperty) return;
 
             if(IfScrollToLastItem && this.ItemCount > 0)
             {
@@ -30,9 +31,10 @@ namespace DrabeTia.UI.Avalonia.Controls
             }
         }
 
-        protected override void ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        public HevoListBox() => Items.CollectionChanged += ItemsCollectionChanged;
+
+        private void ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            base.ItemsCollectionChanged(sender, e);
 
             if (IfScrollToLastItem && this.ItemCount > 0)
             {

@@ -36,12 +36,6 @@ namespace DrabeTia.UI.Avalonia.Controls
         /// </summary>
         private int _selectedIndex = 0;
 
-        internal global::Avalonia.Controls.Image image;
-        internal global::Avalonia.Controls.StackPanel tips;
-        internal global::Avalonia.Controls.TextBlock tips_message;
-        internal global::Avalonia.Controls.Button left_button;
-        internal global::Avalonia.Controls.Button right_button;
-        internal global::Avalonia.Controls.StackPanel index_buttons;
 
         public IList<InvitationCardPage> Pages
         {
@@ -75,19 +69,6 @@ namespace DrabeTia.UI.Avalonia.Controls
                 Pages[_selectedIndex]?.TappedTipsAction?.Invoke();
             };
             SubscribePropertiesChange();
-        }
-
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml) { AvaloniaXamlLoader.Load(this); }
-#pragma warning disable
-            image = this.FindControl<global::Avalonia.Controls.Image>("image");
-            tips = this.FindControl<global::Avalonia.Controls.StackPanel>("tips");
-            tips_message = this.FindControl<global::Avalonia.Controls.TextBlock>("tips_message");
-            left_button = this.FindControl<global::Avalonia.Controls.Button>("left_button");
-            right_button = this.FindControl<global::Avalonia.Controls.Button>("right_button");
-            index_buttons = this.FindControl<global::Avalonia.Controls.StackPanel>("index_buttons");
-#pragma warning restore
         }
 
         private void SubscribePropertiesChange()

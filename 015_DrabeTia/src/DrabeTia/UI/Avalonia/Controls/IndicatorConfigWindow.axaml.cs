@@ -3,8 +3,6 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media.Imaging;
-using Privotec.Core.Environment;
-using Privotec.Core.Platform;
 using Privotec.Core.Protocols;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.CommonControls;

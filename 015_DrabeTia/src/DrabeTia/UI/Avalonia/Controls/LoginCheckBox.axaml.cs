@@ -16,12 +16,4 @@ public partial class LoginCheckBox: CheckBox
         this.InitializeComponent();
     }
 
-    /// <summary>
-    /// Passing false skips loading, so no template or state styles apply.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if(loadXaml)
-            AvaloniaXamlLoader.Load(this);
-    }
 }

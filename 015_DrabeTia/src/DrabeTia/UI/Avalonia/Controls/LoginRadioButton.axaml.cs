@@ -15,14 +15,4 @@ public partial class LoginRadioButton : RadioButton
         InitializeComponent();
     }
 
-    /// <summary>
-    /// Passing false skips loading, leaving the control without that template.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

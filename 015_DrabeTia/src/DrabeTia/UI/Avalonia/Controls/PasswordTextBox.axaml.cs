@@ -15,11 +15,4 @@ public partial class PasswordTextBox : UserControl
         this.InitializeComponent();
     }
 
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

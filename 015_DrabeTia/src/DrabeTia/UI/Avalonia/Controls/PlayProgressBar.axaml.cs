@@ -101,21 +101,6 @@ namespace DrabeTia.UI.Avalonia.Controls
         public static readonly StyledProperty<ICommand> PlayStartStopProperty =
             AvaloniaProperty.Register<PlayProgressBar, ICommand>(nameof(PlayStartStop));
 
-        /// <summary>
-        /// These fields are looked up by name from the markup in InitializeComponent. Most members
-        /// below use them without a null check.
-        /// </summary>
-        internal PlaySlider Slider;
-        internal TextBlock TimeText;
-        internal StackPanel ControlPanel;
-        internal PrivotecIcon RewindToStartIcon;
-        internal PrivotecIcon RewindIcon;
-        internal ToggleButton PlayPauseToggle;
-        internal PrivotecIcon FastForwardIcon;
-        internal PrivotecIcon FastToEndIcon;
-        internal StackPanel SpeedPanel;
-        internal TextBlock SpeedLabel;
-        internal PrivotecComboBox SpeedComboBox;
 
         public event EventHandler<ProgressChangedEventArgs>? ProgressChanged;
         public event EventHandler<PlayStatusChangedEventArgs>? PlayStatusChanged;
@@ -599,28 +584,5 @@ namespace DrabeTia.UI.Avalonia.Controls
             SpeedComboBox.IsEnabled = IsEnabled;
         }
 
-        /// <summary>
-        /// Pass false to skip loading the markup and only resolve the names. A name missing from
-        /// the markup leaves its field null.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-
-            Slider = this.FindNameScope()?.Find<PlaySlider>("Slider")!;
-            TimeText = this.FindNameScope()?.Find<TextBlock>("TimeText")!;
-            ControlPanel = this.FindNameScope()?.Find<StackPanel>("ControlPanel")!;
-            RewindToStartIcon = this.FindNameScope()?.Find<PrivotecIcon>("RewindToStartIcon")!;
-            RewindIcon = this.FindNameScope()?.Find<PrivotecIcon>("RewindIcon")!;
-            PlayPauseToggle = this.FindNameScope()?.Find<ToggleButton>("PlayPauseToggle")!;
-            FastForwardIcon = this.FindNameScope()?.Find<PrivotecIcon>("FastForwardIcon")!;
-            FastToEndIcon = this.FindNameScope()?.Find<PrivotecIcon>("FastToEndIcon")!;
-            SpeedPanel = this.FindNameScope()?.Find<StackPanel>("SpeedPanel")!;
-            SpeedLabel = this.FindNameScope()?.Find<TextBlock>("SpeedLabel")!;
-            SpeedComboBox = this.FindNameScope()?.Find<PrivotecComboBox>("SpeedComboBox")!;
-        }
     }
 }

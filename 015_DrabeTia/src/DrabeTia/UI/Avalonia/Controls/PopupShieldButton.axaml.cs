@@ -29,15 +29,5 @@ namespace DrabeTia.UI.Avalonia.Controls
 		{
 			InitializeComponent();
 		}
-		/// <summary>
-		/// With false, the XAML styles and template are not loaded.
-		/// </summary>
-		public void InitializeComponent(bool loadXaml = true)
-		{
-			if(loadXaml)
-			{
-				AvaloniaXamlLoader.Load(this);
-			}
-		}
 	}
 }

@@ -3,6 +3,7 @@
  * view-model commands bound to it: a change of Security runs OnSecurityChanged, which hands the
  * change to SecurityChange; a change of SecurityList runs SecurityListChange the same way. The
  * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
+ * As an IWindowStateChanged it is hidden and stopped while the main window is minimised.
  */
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -12,7 +13,7 @@ using Privotec.Core;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class PrivotecControl : UserControl
+    public class PrivotecControl : UserControl, IWindowStateChanged
     {
         public static readonly StyledProperty<Security> SecurityProperty =
             AvaloniaProperty.Register<PrivotecControl, Security>(nameof(Security));
@@ -39,6 +40,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         public ICommand SizeChangedCommand { get; set; }
         public ICommand KeyDownCommand { get; set; }
         public ICommand KeyUpCommand { get; set; }
+        public bool ControlIsVisible { get; set; } = true;
 
         public PrivotecControl()
         {
@@ -62,6 +64,19 @@ namespace DrabeTia.UI.Avalonia.Controls
         public virtual void StopRefreshData() => StopRefreshDataCommand?.Execute(null);
         public virtual void MarketChanged(string market) => MarketChangedCommand?.Execute(market);
         public virtual void SwithSubTab(object param) { }
+    }
+
+    /// <summary>A widget told about market switches and asked to start or stop its data refresh.</summary>
+    public interface IActivatable
+    {
+        void MarketChanged(string market);
+        void StartRefreshData();
+        void StopRefreshData();
+    }
+
+    public interface IControlIsVisilbe
+    {
+        bool ControlIsVisible { get; set; }
     }
 
     /// <summary>ItemsControl drawn with the ItemsControl theme.</summary>

@@ -118,12 +118,5 @@ namespace DrabeTia.UI.Avalonia.Controls
                 nameof(IconGeometry),
                 enableDataValidation: false);
 
-        /// <summary>
-        /// Passing false skips the XAML load, leaving the template and style setters unapplied.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml) AvaloniaXamlLoader.Load(this);
-        }
     }
 }

@@ -25,14 +25,6 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// </summary>
     public partial class PrivotecMenuItem : UserControl
     {
-        /// <summary>
-        /// These four are filled by InitializeComponent from the name scope, while the constructor
-        /// fills the underscore fields separately through FindControl.
-        /// </summary>
-        internal Path head_icon;
-        internal Path tail_icon;
-        internal Popup popup;
-        internal ListBox lstItems;
 
         public static readonly StyledProperty<string> HeaderProperty = AvaloniaProperty.Register<PrivotecMenuItem, string>(nameof(Header), default);
         public static readonly StyledProperty<bool> IsSelectedProperty = AvaloniaProperty.Register<PrivotecMenuItem, bool>(nameof(IsSelected));
@@ -126,18 +118,5 @@ namespace DrabeTia.UI.Avalonia.Controls
             base.OnDetachedFromVisualTree(e);
         }
 
-        /// <summary>
-        /// With loadXaml false, no XAML is loaded and the lookups depend on an existing name scope;
-        /// if none is found, each field becomes null.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-                AvaloniaXamlLoader.Load(this);
-            head_icon = this.FindNameScope()?.Find<Path>(nameof(head_icon));
-            tail_icon = this.FindNameScope()?.Find<Path>(nameof(tail_icon));
-            popup = this.FindNameScope()?.Find<Popup>(nameof(popup));
-            lstItems = this.FindNameScope()?.Find<ListBox>(nameof(lstItems));
-        }
     }
 }

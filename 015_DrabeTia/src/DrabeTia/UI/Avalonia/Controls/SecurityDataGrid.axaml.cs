@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using Avalonia.Controls.Presenters;
 using ReactiveUI;
 using Privotec.Core;
-using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {

@@ -71,14 +71,6 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
 
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
-
     }
 
 }

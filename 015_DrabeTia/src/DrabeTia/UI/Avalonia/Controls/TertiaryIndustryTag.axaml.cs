@@ -103,15 +103,4 @@ public partial class TertiaryIndustryTag : RadioButton
 
     #endregion
 
-    /// <summary>
-    /// This control's XAML styles and template are applied only when loadXaml is true. The
-    /// constructor always passes the default value of true.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

@@ -20,8 +20,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         public static readonly StyledProperty<string> TitleProperty =
            AvaloniaProperty.Register<TitleButtonPanel, string>(nameof(Title));
 
-        public Controls ButtonChildren { get; private set; }
-        public Controls ItemsChildren { get; set; }
+        public global::Avalonia.Controls.Controls ButtonChildren { get; private set; }
+        public global::Avalonia.Controls.Controls ItemsChildren { get; set; }
 
         public TitleButtonPanel()
         {

@@ -21,7 +21,6 @@ using Privotec.Core.Protocols;
 using DrabeTia.Util;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
-using Privotec.Core.DataModel;
 using Newtonsoft.Json.Linq;
 using DrabeTia.UI.ViewBase;
 using System;

@@ -80,16 +80,5 @@ namespace DrabeTia.UI.Avalonia.Controls
             this.InitializeComponent();
         }
 
-        /// <summary>
-        /// Passing false skips loading the markup, so the style and template that define the
-        /// control's parts are never applied.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
     }
 }

@@ -1,10 +1,6 @@
 using Avalonia.Layout;
 using Avalonia.Media.Imaging;
-using Privotec.Core.Common;
-using Privotec.Core.Istruments;
-using Privotec.Core.Trading.Dtos;
 using Privotec.Sdk;
-using Privotec.Sdk.Ctp;
 using DrabeTia.Glue;
 using ReactiveUI;
 

@@ -12,10 +12,7 @@ using Avalonia.Controls;
 using Avalonia.Data.Converters;
 using Avalonia.Media;
 using Privotec.Core;
-using Privotec.Core.DataModel.Level2;
-using Privotec.Core.DataModel.Stock;
 using DrabeTia.Glue;
-using DrabeTia.UI.Avalonia.Language;
 
 namespace DrabeTia.UI.Avalonia.PrivotecConvers;
 /// <summary>

@@ -7,7 +7,7 @@ using System.Globalization;
 using Avalonia.Data.Converters;
 using Avalonia;
 using Avalonia.Animation;
-using static DrabeTia.UI.Avalonia.BrushKeys;
+using static DrabeTia.UI.BrushKeys;
 
 namespace DrabeTia.UI.Avalonia.PrivotecConvers
 {
@@ -21,7 +21,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             {
                 str = DataRise;
             }
-            return Theme.Brushes[str];
+            return PrivotecTheme.Brushes[str];
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

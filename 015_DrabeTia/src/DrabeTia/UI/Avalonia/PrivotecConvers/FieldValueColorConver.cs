@@ -13,7 +13,6 @@ using Avalonia;
 using Avalonia.Animation;
 using Privotec.Core;
 using DrabeTia.Glue;
-using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.PrivotecConvers
 {

@@ -9,7 +9,6 @@
 using Avalonia.Data.Converters;
 using Avalonia.Threading;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;

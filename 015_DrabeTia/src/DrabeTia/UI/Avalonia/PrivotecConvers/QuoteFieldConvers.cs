@@ -993,4 +993,10 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         };
         #endregion
     }
+
+    /// <summary>Translates a unit name for the English number formats.</summary>
+    public delegate string ConvertString(string text);
+
+    /// <summary>Tells whether numbers are formatted with English units.</summary>
+    public delegate bool IsUseEnglish();
 }

@@ -6,7 +6,6 @@ using Avalonia.LogicalTree;
 using Avalonia.Media;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using DrabeTia.Glue.Util;
 using Thickness = Avalonia.Thickness;
 
 namespace DrabeTia.UI.Avalonia.Series

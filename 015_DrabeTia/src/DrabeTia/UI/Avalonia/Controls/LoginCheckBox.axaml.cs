@@ -9,19 +9,11 @@ using Avalonia.Media;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class LoginCheckBox: CheckBox 
+public partial class LoginCheckBox: CheckBox 
 {
     public LoginCheckBox()
     {
         this.InitializeComponent();
     }
 
-    /// <summary>
-    /// Passing false skips loading, so no template or state styles apply.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if(loadXaml)
-            AvaloniaXamlLoader.Load(this);
-    }
 }

@@ -8,21 +8,11 @@ using Avalonia.Media;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class LoginRadioButton : RadioButton
+public partial class LoginRadioButton : RadioButton
 {
     public LoginRadioButton()
     {
         InitializeComponent();
     }
 
-    /// <summary>
-    /// Passing false skips loading, leaving the control without that template.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

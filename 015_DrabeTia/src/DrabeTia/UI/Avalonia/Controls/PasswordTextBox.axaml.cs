@@ -8,18 +8,11 @@ using Avalonia.Markup.Xaml;
 
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class PasswordTextBox : UserControl
+public partial class PasswordTextBox : UserControl
 {
     public PasswordTextBox()
     {
         this.InitializeComponent();
     }
 
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

@@ -15,7 +15,7 @@ using Avalonia.Styling;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-	public class PopupShieldButton : ShieldButton
+	public partial class PopupShieldButton : ShieldButton
 	{
 		public bool IsMark
 		{
@@ -28,16 +28,6 @@ namespace DrabeTia.UI.Avalonia.Controls
 		public PopupShieldButton()
 		{
 			InitializeComponent();
-		}
-		/// <summary>
-		/// With false, the XAML styles and template are not loaded.
-		/// </summary>
-		public void InitializeComponent(bool loadXaml = true)
-		{
-			if(loadXaml)
-			{
-				AvaloniaXamlLoader.Load(this);
-			}
 		}
 	}
 }

@@ -11,11 +11,10 @@ using System.Collections.ObjectModel;
 using Avalonia.Controls.Presenters;
 using ReactiveUI;
 using Privotec.Core;
-using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class SecurityDataGrid : PrivotecControl
+    public partial class SecurityDataGrid : PrivotecControl
     {
         public readonly StyledProperty<Rect> ListBoxSizeChangedProperty = AvaloniaProperty.Register<SecurityDataGrid, Rect>("ListBoxBounds");
         public readonly StyledProperty<WatchListData> SelectedItemProperty =

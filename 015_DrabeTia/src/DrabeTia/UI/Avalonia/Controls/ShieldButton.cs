@@ -14,7 +14,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 带屏蔽功能的button
     /// </summary>
-    public class ShieldButton : Button
+    public partial class ShieldButton : Button
     {
         public ShieldButton()
         {
@@ -70,14 +70,6 @@ namespace DrabeTia.UI.Avalonia.Controls
             }
         }
 
-
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
 
     }
 

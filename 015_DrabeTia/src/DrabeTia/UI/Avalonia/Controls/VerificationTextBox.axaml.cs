@@ -15,7 +15,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 验证码
     /// </summary>
-    public class VerificationTextBox : UserControl
+    public partial class VerificationTextBox : UserControl
     {
         /// <summary>
         /// Registered without a default, so the value is false until something sets it.
@@ -80,16 +80,5 @@ namespace DrabeTia.UI.Avalonia.Controls
             this.InitializeComponent();
         }
 
-        /// <summary>
-        /// Passing false skips loading the markup, so the style and template that define the
-        /// control's parts are never applied.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
     }
 }

@@ -1,16 +1,12 @@
 using Avalonia.Layout;
 using Avalonia.Media.Imaging;
-using Privotec.Core.Common;
-using Privotec.Core.Istruments;
-using Privotec.Core.Trading.Dtos;
 using Privotec.Sdk;
-using Privotec.Sdk.Ctp;
 using DrabeTia.Glue;
 using ReactiveUI;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class WatchBoard : PrivotecControl
+    public partial class WatchBoard : PrivotecControl
     {
         public WatchBoard()
         {

@@ -13,7 +13,6 @@ using Avalonia;
 using Avalonia.Animation;
 using Privotec.Core;
 using DrabeTia.Glue;
-using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.PrivotecConvers
 {
@@ -118,7 +117,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     case FieldValueColor.RiseFallByZero:
                         {
@@ -134,7 +133,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     case FieldValueColor.RiseFallByVolclass:
                         {
@@ -152,15 +151,15 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            return Theme.Brushes[brushKey];
+                            return PrivotecTheme.Brushes[brushKey];
                         }
                     default:
-                        return Theme.Brushes[brushKey];
+                        return PrivotecTheme.Brushes[brushKey];
                 }
                 brushKey = QuoteFieldConvers.GetBrushKey(fieldValueColor);
-                return Theme.Brushes[brushKey];
+                return PrivotecTheme.Brushes[brushKey];
             }
-            return Theme.Brushes[brushKey];
+            return PrivotecTheme.Brushes[brushKey];
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {

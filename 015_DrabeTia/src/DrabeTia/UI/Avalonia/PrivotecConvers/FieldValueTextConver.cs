@@ -9,7 +9,6 @@
 using Avalonia.Data.Converters;
 using Avalonia.Threading;
 using Privotec.Core;
-using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;
@@ -822,6 +821,44 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             double temp = 1 / Math.Pow(10, digits);
 
             return value < temp && value > -1 * temp;
+        }
+    }
+
+    public class InfoTypeTextConver : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string str = "--";
+            switch (value)
+            {
+                case InfoType d:
+                    var c = d;
+                    switch (c)
+                    {
+                        case InfoType.HY_ZXSJ_XW:
+                            str = "[资讯]";
+                            break;
+                        case InfoType.HY_ZXSJ_GG:
+                            str = "[公告]";
+                            break;
+
+                        default:
+                            break;
+                    }
+                    break;
+
+                default:
+                    break;
+            }
+
+            return str;
+        }
+
+
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
         }
     }
 }

@@ -2,7 +2,7 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using Avalonia.ReactiveUI;
-using Hevo.Core.Protocols;
+using Privotec.Core.Protocols;
 using DrabeTia.Mvvm.ViewModels;
 using DrabeTia.Mvvm.Views;
 using ReactiveUI;

@@ -26,13 +26,13 @@ namespace DrabeTia.Mvvm
             {
                 // Exceptions from startup or the message loop are logged and Main returns
                 // normally.
-                Hevo.Core.Protocols.Logger.Info($"发生未知错误：{ex.Message + ex.StackTrace}");
+                Privotec.Core.Protocols.Logger.Info($"发生未知错误：{ex.Message + ex.StackTrace}");
             }
         }
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // Only logs; the runtime still terminates the process after this handler runs.
-            Hevo.Core.Protocols.Logger.Info($"发生未知错误：{e.ExceptionObject}");
+            Privotec.Core.Protocols.Logger.Info($"发生未知错误：{e.ExceptionObject}");
         }
 
         // Avalonia configuration, don't remove; also used by visual designer.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Hevo.Core.Protocols;
+using Privotec.Core.Protocols;
 
 namespace DrabeTia.Mvvm
 {

@@ -115,7 +115,7 @@ namespace DrabeTia.Mvvm.Controller
             WatchSecurity result = null;
             // Matches the fetched entry by display string; a bad security skips the lookup, so the
             // quote view is given null.
-            if (security.Security.IsBad == false)
+            if (security.Security.IsBad() == false)
             {
                 result = watch.First(t => t.Security.DisplayString == security.Security.DisplayString);
             }

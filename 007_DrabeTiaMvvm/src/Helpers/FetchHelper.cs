@@ -130,7 +130,7 @@ namespace DrabeTia.Mvvm.Helpers
                 {
                     NewsInfo info = new NewsInfo
                     {
-                        TypeName = infoType,
+                        TypeName = infoType.ToString(),
                         ID = s.id,
                         Summary = s.summary,
                         Date = s.time,
@@ -233,8 +233,8 @@ namespace DrabeTia.Mvvm.Helpers
             var securityWatchDataList = new ObservableCollection<WatchListData>();
             try
             {
-                var rsps = await DataCenter.Current.RequestRealtimeV2(securityList, fields.Select(f => f.Field));
-                var result = new RealtimeReplyData(rsps, securityList, fields.Select(f => f.Field).ToList());
+                var rsps = await DataCenter.Current.RequestRealtimeV2(securityList, fields.Select(f => (QuoteField)f.Field));
+                var result = new RealtimeReplyData(rsps, securityList, fields.Select(f => (QuoteField)f.Field).ToList());
                 foreach (var security in result.data.Keys)
                 {
                     WatchListData watchListData = new WatchListData()
@@ -399,7 +399,7 @@ namespace DrabeTia.Mvvm.Helpers
                 // For Hong Kong markets, counts are multiplied by 100 after all ten levels exist.
                 // ToList only copies the list, so the items changed are the same ones held by the
                 // returned collections.
-                if (security.Market.IsOneOfHongkong)
+                if (security.Market.IsOneOfHongkong())
                 {
                     askDataList.ToList().ForEach(item => item.Count *= 100);
                     bidDataList.ToList().ForEach(item => item.Count *= 100);
@@ -478,7 +478,7 @@ namespace DrabeTia.Mvvm.Helpers
                         {
                             TradingTime = item.date_time,
                             TradingPrice = new Price(item.values[QuoteFields.latest].ValueAsDouble(), decimaldigit),
-                            TradingVolume = item.values.TryGetValue(QuoteFields.latest_transaction_volume, out var volume) ? item.values[QuoteFields.latest_transaction_volume].ValueAsDouble() : double.NaN,
+                            TradingVolume = (item.values.TryGetValue(QuoteFields.latest_transaction_volume, out var volume) ? item.values[QuoteFields.latest_transaction_volume].ValueAsDouble() : double.NaN).ToString(),
                             TradingCount = BidCount - PreBidCountUp + TradingQZXCCBHL,
                             TradingVolclass = vloClass,
                             PrevClose = prevclose,
@@ -489,9 +489,9 @@ namespace DrabeTia.Mvvm.Helpers
 
                     // Hong Kong volumes are multiplied by 100 only after every row is built. The
                     // count differences above are not scaled.
-                    if (security.Market.IsOneOfHongkong)
+                    if (security.Market.IsOneOfHongkong())
                     {
-                        tradingHistoryDataList.ToList().ForEach(item => item.TradingVolume *= 100);
+                        tradingHistoryDataList.ToList().ForEach(item => item.TradingVolume = (double.Parse(item.TradingVolume) * 100).ToString());
                     }
                 }
                 else

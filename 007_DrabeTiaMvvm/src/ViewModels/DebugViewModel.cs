@@ -5,7 +5,7 @@ using System;
 using ReactiveUI;
 
 using DrabeTia.Glue;
-using Hevo.Core.Protocols;
+using Privotec.Core.Protocols;
 
 namespace DrabeTia.Mvvm.ViewModels
 {

@@ -7,14 +7,12 @@ using System;
 using System.Reactive.Threading.Tasks;
 using DrabeTia.Mvvm.Controller;
 using System.Linq;
-using DrabeTia.Mvvm.Extensions;
 using ReactiveUI;
-using Hevo.Core;
+using Privotec.Core;
 using Privotec.Sdk;
 using System.Collections.ObjectModel;
 using DrabeTia.Mvvm.Helpers;
-using Hevo.Core.Protocols;
-using Hevo.Gateways;
+using Privotec.Core.Protocols;
 
 namespace DrabeTia.Mvvm.ViewModels
 {

@@ -1,8 +1,8 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using DrabeTia.Mvvm.Controller;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
@@ -507,8 +507,8 @@ namespace DrabeTia.Mvvm.ViewModels
 
                 Logger.Info("STARTGuestLogin", true);
 
-                UserRecordHistory.Load(UserHistoryPath);
-                var guestUser = await UserRecordHistory.GetGuestUser();
+                Privotec.Sdk.UserDataService.UserRecordHistory.Load(UserHistoryPath);
+                var guestUser = await Privotec.Sdk.UserDataService.UserRecordHistory.GetGuestUser();
                 if (guestUser.IsBad())
                 {
                     _isDataCenterInitialized = false;
@@ -525,9 +525,9 @@ namespace DrabeTia.Mvvm.ViewModels
                     _isDataCenterInitialized = await InitializeDataCenter();
                 }
 
-                UserRecordHistory.SetActiveUser(guestUser);
+                Privotec.Sdk.UserDataService.UserRecordHistory.SetActiveUser(guestUser);
 
-                if (UserRecordHistory.Save(UserHistoryPath) != true)
+                if (Privotec.Sdk.UserDataService.UserRecordHistory.Save(UserHistoryPath) != true)
                 {
                     LoginErrorBuryingPoint();
                 }

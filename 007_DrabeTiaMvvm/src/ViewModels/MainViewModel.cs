@@ -1,7 +1,6 @@
 using Avalonia.Controls;
-using Hevo.Core;
-using Hevo.Core.Blocks;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using DrabeTia.Glue;
 using DrabeTia.Mvvm.Helpers;
 using ReactiveUI;
@@ -42,8 +41,8 @@ namespace DrabeTia.Mvvm.ViewModels
 
             // Offlined only sets a flag. Onlined reloads only when that flag is set, so a
             // connection that was never lost does not trigger a reload.
-            Hevo.Core.DataCenter.Current.Onlined += Onlined;
-            Hevo.Core.DataCenter.Current.Offlined += Offlined;
+            Privotec.Core.DataCenter.Current.Onlined += Onlined;
+            Privotec.Core.DataCenter.Current.Offlined += Offlined;
         }
 
         private void Minimize()
@@ -180,8 +179,8 @@ namespace DrabeTia.Mvvm.ViewModels
 
         }
 
-        private List<Hevo.Core.Security> _securityList = new List<Hevo.Core.Security>();
-        public List<Hevo.Core.Security> SecurityList
+        private List<Privotec.Core.Security> _securityList = new List<Privotec.Core.Security>();
+        public List<Privotec.Core.Security> SecurityList
         {
             get => _securityList;
             set
@@ -244,7 +243,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                         var args = new SortArgs(Begin, Count, requestEventArg.SortOrder, (Field)requestEventArg.SortQuoteField);
                                         // A sorted watch list is ranked on the server from the
                                         // list of securities held by MainController.
-                                        var response = await Hevo.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
+                                        var response = await Privotec.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
                                         // First() throws on an empty reply, and the catch below
                                         // logs it.
                                         if (response.First().IsBad)
@@ -269,7 +268,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     var args = new SortArgs(Begin, Count, requestEventArg.SortOrder, (Field)requestEventArg.SortQuoteField);
                                     // Tabs 2, 3 and 4 differ only in the block id and the child
                                     // view model whose scroll range they update.
-                                    var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.sh_sz_a.id, args);
+                                    var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.sh_sz_a.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
                                     else
@@ -284,7 +283,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             case 3:
                                 {
                                     var args = new SortArgs(Begin, Count, requestEventArg.SortOrder, (Field)requestEventArg.SortQuoteField);
-                                    var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.hk_all.id, args);
+                                    var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.hk_all.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
                                     else
@@ -299,7 +298,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             case 4:
                                 {
                                     var args = new SortArgs(Begin, Count, requestEventArg.SortOrder, (Field)requestEventArg.SortQuoteField);
-                                    var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.all_usa.id, args);
+                                    var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.all_usa.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
                                     else
@@ -353,7 +352,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                 var args = new SortArgs(0,
                                     Convert.ToInt32(WatchListViewModel.ScrollViewportSize),
                                     this.WatchListViewModel.SortOrder, (Field)this.WatchListViewModel.SortQuoteField);
-                                var response = await Hevo.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
+                                var response = await Privotec.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
                                 if (response.First().IsBad)
                                     Logger.Error("板块成分股排名请求空包");
                                 else
@@ -377,7 +376,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var args = new SortArgs(0,
                                 Convert.ToInt32(WatchListViewModelSHSZ.ScrollViewportSize),
                                 WatchListViewModelSHSZ.SortOrder, (Field)this.WatchListViewModelSHSZ.SortQuoteField);
-                            var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.sh_sz_a.id, args);
+                            var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.sh_sz_a.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
                             else
@@ -396,7 +395,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var args = new SortArgs(0,
                                 Convert.ToInt32(WatchListViewModelHK.ScrollViewportSize),
                                 WatchListViewModelHK.SortOrder, (Field)this.WatchListViewModelHK.SortQuoteField);
-                            var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.hk_all.id, args);
+                            var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.hk_all.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
                             else
@@ -415,7 +414,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var args = new SortArgs(0,
                                 Convert.ToInt32(WatchListViewModelUSA.ScrollViewportSize),
                                 WatchListViewModelUSA.SortOrder, (Field)this.WatchListViewModelUSA.SortQuoteField);
-                            var response = await Hevo.Core.DataCenter.Current.RequestSortedCollectionV2(Hevo.Core.Blocks.all_usa.id, args);
+                            var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.all_usa.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
                             else

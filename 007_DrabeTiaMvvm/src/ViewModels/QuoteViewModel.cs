@@ -29,12 +29,11 @@ using Avalonia.Layout;
 using ReactiveUI;
 using DynamicData;
 
-using Hevo.Core;
-using Hevo.Core.Protocols;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using TimeZoneMarketInfoService = Privotec.Sdk.TimeZoneMarketInfoService;
 
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.Converters;
 using DrabeTia.Glue;
 using DrabeTia.Mvvm.Helpers;
 using DrabeTia.Mvvm.Controller;
@@ -481,7 +480,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 // logs the stack trace.
                 var security = (args.NewValue as SecurityBase).Security;                
 
-                if (security.IsBad)
+                if (security.IsBad())
                     return;
 
                 List<Task<ObservableCollection<NewsInfo>>> taskList = new List<Task<ObservableCollection<NewsInfo>>>();
@@ -573,7 +572,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
                 GenericSubscribePushData push_data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, fieldList);
 
-                foreach (var dic in push_data.data)
+                foreach (var dic in push_data.data.Values)
                 {
                     if (dic.ContainsKey(QuoteFields.full_code))
                     {
@@ -622,7 +621,7 @@ namespace DrabeTia.Mvvm.ViewModels
             {
                 var security = (args.NewValue as SecurityBase).Security;
 
-                if (security.IsBad)
+                if (security.IsBad())
                     return;
 
                 // Stopping first means a push from the previous security's board job cannot write
@@ -635,7 +634,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 // Hong Kong and US securities drop upperlim and lowerlim. The same reduced list is
                 // used for the fetch, the subscription and the decoding of pushes, so all three
                 // stay aligned.
-                if (security.Market.IsOneOfHongkong || security.Market.IsOneOfUsa)
+                if (security.Market.IsOneOfHongkong() || security.Market.IsOneOfUsa())
                 {
                     actualDisplayFields = _displayQuoteFields.Except(
                         new List<QuoteField>() {
@@ -724,7 +723,7 @@ namespace DrabeTia.Mvvm.ViewModels
             {
                 var security = (args.NewValue as SecurityBase).Security;
 
-                if (security.IsBad)
+                if (security.IsBad())
                     return;
 
                 // Clears the previous security's order-book job before the fetch, so its pushes
@@ -791,7 +790,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                 
                                 // Hong Kong counts are multiplied by 100, so a pushed count of 12
                                 // is shown as 1200. NaN stays NaN.
-                                if (security.Market.IsOneOfHongkong) {
+                                if (security.Market.IsOneOfHongkong()) {
 
                                     priceItem.Count = priceItem.Count * 100d;
                                 }
@@ -818,7 +817,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     priceItem.Count = dic[FetchHelper.DicPriceIdToCountId[item.FieldInfo]].ValueAsDouble() == 0 ? Double.NaN : dic[FetchHelper.DicPriceIdToCountId[item.FieldInfo]].ValueAsDouble();
                                 }
                                                                    
-                                if (security.Market.IsOneOfHongkong) {
+                                if (security.Market.IsOneOfHongkong()) {
                                     priceItem.Count = priceItem.Count * 100d;
                                 }
 
@@ -853,7 +852,7 @@ namespace DrabeTia.Mvvm.ViewModels
             {
                 var security = (args.NewValue as SecurityBase).Security;
 
-                if (security.IsBad)
+                if (security.IsBad())
                     return;
 
                 // Reset before the market test, so a previous Shenzhen selection does not carry
@@ -904,10 +903,10 @@ namespace DrabeTia.Mvvm.ViewModels
                 // code releases the flag and is dropped.
                 if (Interlocked.Exchange(ref usingsource, 1) == 0)
                 {
-                    if (push_data.Code != this.WatchSecurity.Security)
+                    if (push_data.security != this.WatchSecurity.Security)
                     {
                         Interlocked.Exchange(ref usingsource, 0);
-                        Logger.Error($"{nameof(TradeHistory_Pushed)}推送错误 {push_data.Code}->{this.WatchSecurity.Security}");
+                        Logger.Error($"{nameof(TradeHistory_Pushed)}推送错误 {push_data.security}->{this.WatchSecurity.Security}");
                         return;
                     }
                     Interlocked.Exchange(ref usingsource, 0);
@@ -958,7 +957,7 @@ namespace DrabeTia.Mvvm.ViewModels
                         {
                             TradingTime = p.date_time,
                             TradingPrice = new Price(p.values[QuoteFields.latest].ValueAsDouble(), codeDecimalValue),            //成交价格
-                            TradingVolume = p.values[QuoteFields.latest_transaction_volume].ValueAsDouble() * (_watchSecurity.Security.Market.IsOneOfHongkong ? 100 : 1),      //每秒成交         
+                            TradingVolume = (p.values[QuoteFields.latest_transaction_volume].ValueAsDouble() * (_watchSecurity.Security.Market.IsOneOfHongkong() ? 100 : 1)).ToString(),      //每秒成交         
                             TradingCount = newBidCountUp - FetchHelper.PreBidCountUp + PoS,          //成交单数
                             TradingVolclass = Convert.ToInt32(volclass),                //成交标志
                             PrevClose = preClose,
@@ -992,7 +991,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 // A hard cast: a NewValue of any other type throws, and the catch logs it.
                 var security = (SecurityBase)args.NewValue;
 
-                if (security.Security.IsBad)
+                if (security.Security.IsBad())
                     return;
 
                 FetchHelper.TradeTrendPushjobs.Stop();
@@ -1026,7 +1025,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 for (int i = 0; i < session.Length; i++)
                 {
                     convertTimeArg.Time = session[i];
-                    time[i] = HevoHelper.TimeToOtherDateTime(convertTimeArg);
+                    time[i] = PrivotecHelper.TimeToOtherDateTime(convertTimeArg);
                 }
                 this.TradingTrendPeriods = time;
 
@@ -1188,7 +1187,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             Trend_dic[QuoteFields.rise_amountplus] = Math.Round((this.TradingTrendDatas.PointDatas[tradeTime].TradingLatest - this.TradingTrendDatas.PointDatas[tradeTime].TradingPreClose), 2);
                             Trend_dic[QuoteFields.rise_percentage] = (this.TradingTrendDatas.PointDatas[tradeTime].TradingLatest - this.TradingTrendDatas.PointDatas[tradeTime].TradingPreClose) / this.TradingTrendDatas.PointDatas[tradeTime].TradingPreClose * 100.0;
                             Trend_dic[QuoteFields.average_price] = this.TradingTrendDatas.PointDatas[tradeTime].TradingAverage;
-                            Trend_dic[QuoteFields.transactionLatestVolume] = this.TradingTrendDatas.PointDatas[tradeTime].TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong ? 100 : 1);
+                            Trend_dic[QuoteFields.transactionLatestVolume] = this.TradingTrendDatas.PointDatas[tradeTime].TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong() ? 100 : 1);
                             Trend_dic[QuoteFields.transaction_amount] = this.TradingTrendDatas.PointDatas[tradeTime].Index == 0 ? this.TradingTrendDatas.PointDatas[tradeTime].TradingSumAmount : (this.TradingTrendDatas.PointDatas[tradeTime].TradingSumAmount - this.TradingTrendDatas.PointDatas[lastTime].TradingSumAmount);
 
                             this.FloatWindowData = Trend_dic.ToDictionary(it => it.Key, it => it.Value);
@@ -1274,7 +1273,7 @@ namespace DrabeTia.Mvvm.ViewModels
             {
                 var security = (SecurityBase)args.NewValue;
 
-                if (security.Security.IsBad)
+                if (security.Security.IsBad())
                     return;
 
                 TradingKLineData result = await FetchHelper.FetchTradingKLineData(security);
@@ -1302,7 +1301,7 @@ namespace DrabeTia.Mvvm.ViewModels
             try
             {
                 var security = s.Security;
-                if (security.IsBad)
+                if (security.IsBad())
                     return;
 
                 var rootURL = "http://basic.10jqka.com.cn";
@@ -1312,11 +1311,11 @@ namespace DrabeTia.Mvvm.ViewModels
                 // For these market kinds, the path is the parent market's OldID followed by the
                 // code: an OldID of 7 and code 123456 give "/7/123456/". Other markets get the
                 // site root.
-                if (security.Market.IsOneOfShanghaiShenzhenStockA || 
-                    security.Market.IsOneofBonds || 
-                    security.Market.IsOneOfStockB || 
+                if (security.Market.IsOneOfShanghaiShenzhenStockA() || 
+                    security.Market.IsOneofBonds() || 
+                    security.Market.IsOneOfStockB() || 
                     security.Market.IsOneOf(new Market[]{ Markets.UKQBYG}) ||
-                    security.Market.IsOption)
+                    security.Market.IsOption())
                 {
                     var id = security.Market.ParentMarket.Info.OldID;
                     suffixURL = "/" + id.ToString() + "/" + security.Code.ToString() + "/";
@@ -1422,7 +1421,7 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private void OnMouseMoveHandler(PointerEventArgs args)
         {
-            var chart = (args.Source as IVisual);
+            var chart = (args.Source as Visual);
             try
             {
                 // Climbs from the event source through the visual parents to the enclosing chart,
@@ -1477,7 +1476,7 @@ namespace DrabeTia.Mvvm.ViewModels
         /// calculation for the last position. It then snaps VerticalLineX to a data column, fills
         /// the slider texts and builds FloatWindowData from the point under the crosshair.
         /// </summary>
-        private async Task CaculatePosition(IVisual chart, CancellationTokenSource cts)
+        private async Task CaculatePosition(Visual chart, CancellationTokenSource cts)
         {
             foreach(var item in cancellationTokenSources.Where(item => (item != cts) && !(item.IsCancellationRequested)))
             {                
@@ -1569,7 +1568,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 Trend_dic[QuoteFields.rise_amountplus] = Math.Round((it.TradingLatest - it.TradingPreClose), 2);
                 Trend_dic[QuoteFields.rise_percentage] = (it.TradingLatest - it.TradingPreClose) / it.TradingPreClose * 100.0;
                 Trend_dic[QuoteFields.average_price] = it.TradingAverage;
-                Trend_dic[QuoteFields.transactionLatestVolume] = it.TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong ? 100 : 1);
+                Trend_dic[QuoteFields.transactionLatestVolume] = it.TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong() ? 100 : 1);
                 // At index 0 the amount is the cumulative amount. Otherwise it is the difference
                 // from the previous point.
                 Trend_dic[QuoteFields.transaction_amount] = PointerIndex == 0 ? it.TradingSumAmount : (it.TradingSumAmount - TradingTrendDatas.PointDatas[preTime].TradingSumAmount);
@@ -1635,7 +1634,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 // open 10.1, close 10.4, high 10.5 and low 10.0 give 3% and 5%.
                 Kline_dic[QuoteFields.rise_percentage] = (it.TradingClose - it.TradingOpen) / it.TradingPrevClose * 100.0;
                 Kline_dic[QuoteFields.amplitudeplus] = (it.TradingHigh - it.TradingLow) / it.TradingPrevClose * 100.0;
-                Kline_dic[QuoteFields.transactionLatestVolume] = it.TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong ? 100 : 1);
+                Kline_dic[QuoteFields.transactionLatestVolume] = it.TradingVolume * (_watchSecurity.Security.Market.IsOneOfHongkong() ? 100 : 1);
                 Kline_dic[QuoteFields.transaction_amount] = it.TradingVolumeAmount;
                 Kline_dic[QuoteFields.turnover_rate] = it.TradingTurnoverRate;
 

@@ -154,7 +154,7 @@ namespace DrabeTia.Mvvm.ViewModels
             var data = await DrabeTia.Mvvm.Helpers.FetchHelper.FetchWatchListPanelData(securityList, _displayQuoteFields);
             WatchListPanelData = data;
             //推送自选表文字数据更新列表
-            var jobs = DataCenter.Current.SubscribeRealtimeV2(securityList, _displayQuoteFields.Select(f => f.Field));
+            var jobs = DataCenter.Current.SubscribeRealtimeV2(securityList, _displayQuoteFields.Select(f => (QuoteField)f.Field));
             foreach (var job in jobs)
             {
                 job.Pushed += WatchListPane_Pushed;
@@ -174,9 +174,9 @@ namespace DrabeTia.Mvvm.ViewModels
             try
             {
 
-                var data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, _displayQuoteFields.Select(f => f.Field).ToList());
+                var data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, _displayQuoteFields.Select(f => (QuoteField)f.Field).ToList());
 
-                foreach (var rspData in (List<Dictionary<Field, object>>)data.data)
+                foreach (var rspData in data.data.Values)
                 {
                     if (rspData.ContainsKey(QuoteFields.full_code))
                     {

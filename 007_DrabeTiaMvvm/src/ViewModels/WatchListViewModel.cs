@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 
 using ReactiveUI;
 using DrabeTia.Glue;
-using DrabeTia.Glue.Attributes;
 using DrabeTia.Mvvm.Controller;
 
 using Avalonia;
@@ -23,7 +22,6 @@ using Avalonia.Markup.Xaml;
 
 using Privotec.Core;
 using Privotec.Core.Protocols;
-using Privotec.Core.Api;
 using DynamicData;
 using DynamicData.Binding;
 using DrabeTia.UI.Avalonia.Controls;
@@ -141,7 +139,7 @@ namespace DrabeTia.Mvvm.ViewModels
             WatchListPanelData = result;
             // One push job per returned entry. Each is kept in WatchListPanelPushjobs so the next
             // refresh can stop it.
-            var jobs = DataCenter.Current.SubscribeRealtimeV2(securityList, _displayQuoteFields.Select(f => f.Field));
+            var jobs = DataCenter.Current.SubscribeRealtimeV2(securityList, _displayQuoteFields.Select(f => (QuoteField)f.Field));
             foreach (var job in jobs)
             {
 
@@ -161,9 +159,9 @@ namespace DrabeTia.Mvvm.ViewModels
             var isRefreshUI = false;
             try
             {
-                var data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, _displayQuoteFields.Select(f => f.Field).ToList());
+                var data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, _displayQuoteFields.Select(f => (QuoteField)f.Field).ToList());
 
-                foreach (Dictionary<Field, object> d in data.data)
+                foreach (Dictionary<Field, object> d in data.data.Values)
                 {
 
                     if (d.ContainsKey(QuoteFields.full_code))

@@ -5,7 +5,7 @@ using DrabeTia.Mvvm.ViewModels;
 
 namespace DrabeTia.Mvvm.Views
 {
-    public class DebugWindow : Window
+    public partial class DebugWindow : Window
     {
         public DebugWindow()
         {

@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
+using DrabeTia.Mvvm.Controller;
 
 
 namespace DrabeTia.Mvvm.Views
@@ -10,8 +11,14 @@ namespace DrabeTia.Mvvm.Views
     /// <summary>
     /// 登录界面
     /// </summary>
-    public class LoginWindow : Window
+    public partial class LoginWindow : Window
     {
+        public LoginWindow()
+        {
+            InitializeComponent();
+            this.DataContext = MainController.Instance.MainViewModel.LoginViewModel;
+        }
+
         /// <summary>
         /// Lets the user drag the window by pressing anywhere on it that raises this event.
         /// </summary>

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace DrabeTia.Mvvm.Views
 {
-    public class MainWindow : Window
+    public partial class MainWindow : Window
     {
         public MainWindow()
         {

@@ -16,7 +16,7 @@ using Avalonia.Input;
 
 namespace DrabeTia.Mvvm.Views
 {
-    public class QuotePanel : PrivotecControl
+    public partial class QuotePanel : PrivotecControl
     {
         public QuotePanel()
         {

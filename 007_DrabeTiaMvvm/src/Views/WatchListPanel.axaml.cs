@@ -1,13 +1,12 @@
 using DrabeTia.Mvvm.ViewModels;
 using DrabeTia.Mvvm.Controller;
 using ReactiveUI;
-using Hevo.Core;
+using Privotec.Core;
 using Privotec.Sdk;
 using Avalonia.Controls;
 using DrabeTia.UI.Avalonia.Controls;
 using System.Reactive;
 using Avalonia.Markup.Xaml;
-using DrabeTia.Mvvm.SkinEntities;
 
 namespace DrabeTia.Mvvm.Views
 {
@@ -15,7 +14,7 @@ namespace DrabeTia.Mvvm.Views
     /// Code-behind only loads the XAML; the grid's data, scroll state and commands all come from
     /// the parent DataContext bindings.
     /// </summary>
-    public class WatchListPanel : HevoControl
+    public partial class WatchListPanel : PrivotecControl
     {
         public WatchListPanel()
         {

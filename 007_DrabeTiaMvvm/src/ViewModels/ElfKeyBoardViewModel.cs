@@ -112,6 +112,9 @@ namespace DrabeTia.Mvvm.ViewModels
 
             if (e.Key == Key.Enter)
             {
+                // Nothing else opens the debug window: its code typed into the elf opens it.
+                if (string.Equals(SearchText, "HEVODEBUG1", StringComparison.OrdinalIgnoreCase))
+                    new Views.DebugWindow().Show();
                 IsOpen = false;
                 SearchText = string.Empty;
                 return;

@@ -43,7 +43,10 @@ namespace DrabeTia.UI.Avalonia.Controls
             privotecIcon.IconGeometryKey = value;
             // The ! indexer binds IconGeometry to the resource named by the key, so the drawn
             // shape follows that resource when theme resources change.
-            privotecIcon[!IconGeometryProperty] = new Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension(value);
+            // Avalonia 11 refuses a keyless DynamicResource; a binding that has not found its
+            // source yet hands null here, and the key arrives once it does.
+            if (value != null)
+                privotecIcon[!IconGeometryProperty] = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension(value);
         }
         private static string IconGeometryKeyGetter(PrivotecIcon privotecIcon) => privotecIcon.IconGeometryKey;
         

@@ -6,7 +6,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// <summary>
     /// 交易-交易界面的五档行情区
     /// </summary>
-    public class SecurityQuoteDetailBoard : PrivotecControl
+    public partial class SecurityQuoteDetailBoard : PrivotecControl
     {
         public SecurityQuoteDetailBoard()
         {

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.VisualTree;
+using DrabeTia.UI.Avalonia;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.UI.Avalonia.Input;
+using DrabeTia.UI.Avalonia.PrivotecConvers;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // 015 DrabeTia.UI.Avalonia: the controls and base window the jobs open, hot-key routing, number formats.
+    public class UiAvaloniaTests
+    {
+        private const string Ui = "avares://DrabeTia.UI.Avalonia/";
+
+        private static void AddTheme(Window window)
+        {
+            foreach (var path in new[] { "ColorSchemes/ColorsDark", "Styles/Button", "Styles/Window", "Styles/TabControl", "Styles/TabItem",
+                "Styles/RadioButton", "Styles/Icons/Icons" })
+                window.Styles.Add(new StyleInclude(new Uri(Ui)) { Source = new Uri(Ui + "Theme/" + path + ".xaml") });
+            window.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "Theme/Svgs/DrawingGroup.xaml") });
+        }
+
+        private class HotKeyWindow : Window, IHotKey { }
+
+        [AvaloniaFact]
+        public void WidgetsAndPrivotecWindow_ShowWithTheirTemplates()
+        {
+            // J8 title tags, J11 sector tags, J21 dialog buttons, the tab and title parts of the quote pages.
+            var window = new Window();
+            AddTheme(window);
+            var controls = new Control[]
+            {
+                new PageTag { Content = "自选" }, new PrivotecTag { Content = "涨幅" }, new TertiaryIndustryTag { Content = "银行" },
+                new ShieldButton { Content = "确定" }, new PopupShieldButton { Content = "取消" }, new IconButton(),
+                new NoHeaderTabControl { ItemsSource = new[] { "a", "b" } }, new TitleBlock(),
+            };
+            window.Content = new StackPanel { Children = { controls[0], controls[1], controls[2], controls[3], controls[4], controls[5], controls[6], controls[7] } };
+            window.Show();
+            Assert.All(controls, c => Assert.NotEmpty(c.GetVisualChildren()));
+
+            // The base window of the terminal's tool windows (custom periods, CalroVia announcement) shows its content under its title.
+            // The apps include this converter through PrivotecConversRes.axaml (not yet built: its converters wait for Glue types).
+            Avalonia.Application.Current.Resources["WindowStateIconGeometryKey_C"] = new WindowStateIconGeometryKeyConverter();
+            var content = new TextBlock { Text = "周期" };
+            var privotecWindow = new PrivotecWindow("自定义周期", content) { CanMin = false, CanResize = false, Width = 500, Height = 400 };
+            AddTheme(privotecWindow);
+            privotecWindow.Show();
+            Assert.Same(content, privotecWindow.GetContent());
+            Assert.True(content.IsAttachedToVisualTree());
+            Assert.Equal("自定义周期", privotecWindow.Title);
+            privotecWindow.Close();
+            Avalonia.Application.Current.Resources.Remove("WindowStateIconGeometryKey_C");
+        }
+
+        [AvaloniaFact]
+        public void HotKeys_InnermostControlThenWindowThenGlobal()
+        {
+            var window = new HotKeyWindow();
+            var textBox = new TextBox();
+            var panel = new StackPanel { Children = { textBox } };
+            window.Content = panel;
+            window.Show();
+            textBox.Focus();
+
+            var ran = new List<string>();
+            IHotKey hotKey = window;
+            hotKey.RegisterGlobalHotKey(Key.F5, (s, e) => ran.Add("global F5 " + e.HotKeyType));
+            hotKey.RegisterGlobalHotKey(Key.F7, (s, e) => ran.Add("global F7 " + (s == null)));
+            hotKey.RegisterWindowHotKey(Key.F5, (s, e) => ran.Add("window F5"));
+            hotKey.RegisterWindowHotKey(Key.F6, (s, e) => ran.Add("window F6 " + e.HotKeyType));
+            hotKey.WindowRegisterControlHotKey(panel, Key.F5, (s, e) => ran.Add("panel F5 " + (s == panel)));
+            try
+            {
+                foreach (var key in new[] { PhysicalKey.F5, PhysicalKey.F6, PhysicalKey.F7, PhysicalKey.F8 })
+                    window.KeyPressQwerty(key, RawInputModifiers.None);
+
+                // The control around the focus wins over its window, the window over a global key; an unregistered key runs nothing.
+                Assert.Equal(new[] { "panel F5 True", "window F6 Window", "global F7 True" }, ran);
+            }
+            finally
+            {
+                hotKey.UnRegisterGlobalHotKey(Key.F5);
+                hotKey.UnRegisterGlobalHotKey(Key.F7);
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void NumberTexts_UseYiAndWanUnits_OrEnglishUnitsWhenAsked()
+        {
+            Assert.Equal("1.23亿", QuoteFieldConvers.GetDoubleValueText(123_456_789, 2));
+            Assert.Equal("12.35万", QuoteFieldConvers.GetDoubleValueText(123_456, 2));
+            Assert.Equal("9999.00", QuoteFieldConvers.GetDoubleValueText(9_999, 2));
+            // Volumes of exactly ten thousand already count in 万; small volumes keep four digits.
+            Assert.Equal("1.0万", QuoteFieldConvers.GetVolumeValueText(10_000, 1));
+            Assert.Equal("123.5", QuoteFieldConvers.GetVolumeValueText(123.456, 1));
+            Assert.Equal("2.00亿", QuoteFieldConvers.GetMaValueText(200_000_001, 2));
+
+            QuoteFieldConvers.m_funIsUseEnglish = () => true;
+            QuoteFieldConvers.m_funConvertString = unit => unit == "百万" ? "M" : "K";
+            try
+            {
+                Assert.Equal("2.50M", QuoteFieldConvers.GetDoubleValueText(2_500_000, 2));
+                Assert.Equal("1.0K", QuoteFieldConvers.GetVolumeValueText(1_000, 1));
+            }
+            finally
+            {
+                QuoteFieldConvers.m_funIsUseEnglish = null;
+                QuoteFieldConvers.m_funConvertString = null;
+            }
+        }
+    }
+}

@@ -26,7 +26,7 @@ using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.UI.Avalonia.CommonControls;
 
-public class UIItem : PrivotecControl
+public partial class UIItem : PrivotecControl
 {
     private string originalColor;
     private IBrush originalBrush;
@@ -75,14 +75,4 @@ public class UIItem : PrivotecControl
         set => this.RaiseAndSetIfChanged(ref key, value);
     }
 
-    /// <summary>
-    /// Passing false skips loading the XAML markup.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

@@ -17,7 +17,6 @@ using Avalonia.Styling;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using System.Reactive.Linq;
-using Privotec.Core.DataModel;
 
 namespace DrabeTia.Widgets;
 

@@ -16,7 +16,6 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Privotec.Core;
 using DrabeTia.Glue;
-using ExtensionMethod;
 using Privotec.Cbas;
 using System.Windows.Input;
 using Avalonia.Data;

@@ -26,7 +26,6 @@ using DrabeTia.UI.ViewBase;
 using DrabeTia.Util.Inherit;
 using Privotec.Cbas;
 using Privotec.Core;
-using Privotec.Core.DataModel;
 using Privotec.Sdk;
 using Avalonia.Controls.Primitives;
 

@@ -11,7 +11,6 @@ using DrabeTia.Glue;
 using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.Util;
 using Privotec.Cbas;
 using OxyPlot.Avalonia;
 using System;

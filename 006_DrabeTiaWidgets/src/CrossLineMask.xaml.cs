@@ -11,7 +11,6 @@ using Avalonia.VisualTree;
 using Privotec.Core;
 using Privotec.Util;
 using DrabeTia.UI.ChartEventManager;
-using DrabeTia.UI.OxyPlot;
 using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.Widgets

@@ -14,10 +14,8 @@ using Avalonia.Media;
 using Avalonia.Styling;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
 using Privotec.Util;
-using Privotec.Api.Quotes;
 using Privotec.Core.Common;
 
 

@@ -30,8 +30,6 @@ using Avalonia.Input;
 using DrabeTia.Glue;
 using DrabeTia.Resources;
 using DrabeTia.Util;
-using DrabeTia.UI.Avalonia.Behaviors;
-using DrabeTia.UI.Avalonia.AttachedProperties;
 using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.Widgets

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Glue;
 using Privotec.Core;
-using Privotec.Api.Quotes;
 using Avalonia.Controls.Templates;
 using Privotec.Sdk;
 using System.Collections.Concurrent;

@@ -21,7 +21,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Avalonia.Media;
-using DrabeTia.Common;
 using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
@@ -29,15 +28,11 @@ using DrabeTia.Util;
 using ReactiveUI;
 using CefNet.Avalonia.PrivotecCef;
 using Privotec.Core.Protocols;
-using DrabeTia.Common.Extensions;
 using DrabeTia.Glue;
-using DrabeTia.UI.Avalonia.Extensions;
-using Privotec.Api.Quotes.Utilties.Gw.Api;
 using System.Collections.Concurrent;
 using Privotec.Core;
 using Privotec.Cbas;
 using Privotec.Sdk;
-using Privotec.Sdk.HQ;
 using Newtonsoft.Json.Linq;
 
 namespace DrabeTia.Widgets

@@ -20,7 +20,6 @@ using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia.Controls;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
-using DrabeTia.UI.Avalonia.Models;
 using DrabeTia.Util;
 
 namespace DrabeTia.Widgets

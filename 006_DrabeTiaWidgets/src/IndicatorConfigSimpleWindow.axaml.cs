@@ -22,8 +22,6 @@ using System;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Util;
-using Privotec.Core.DataModel;
-using Privotec.Sdk.Domain;
 using DrabeTia.Util;
 
 namespace DrabeTia.Widgets

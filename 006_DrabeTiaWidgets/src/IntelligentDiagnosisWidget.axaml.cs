@@ -6,10 +6,7 @@
 using Avalonia.Controls;
 using CefNet.Avalonia.PrivotecCef;
 using Privotec.Core;
-using Privotec.CefNet;
-using Privotec.CefNet.Viewer;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.Util.BrowserUtil;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -23,10 +23,8 @@ using Avalonia.Threading;
 using OxyPlot;
 
 using Privotec.Cbas;
-using Privotec.Api.Quotes;
 using Privotec.Core;
 using Privotec.Core.Common;
-using Privotec.Core.Interfaces;
 
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia;

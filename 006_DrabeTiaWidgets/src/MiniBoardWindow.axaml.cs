@@ -19,7 +19,6 @@ using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.UI.ViewBase;
 using Avalonia.Platform;
 using ReactiveUI;
-using Privotec.Api.Quotes;
 using Privotec.Cbas;
 using Avalonia.Media.Imaging;
 using Avalonia.Controls.Primitives;

@@ -9,20 +9,11 @@ using System.Collections.Generic;
 
 
 using Privotec.Core;
-using Privotec.SdkApi;
-using Privotec.SdkApi.Data;
-using Privotec.Api.Quotes.MarketData;
-using Privotec.SdkApi.Trade;
-using Privotec.CefNet;
 using Avalonia.Media;
 using DynamicData.Binding;
 using System.Collections;
 using Avalonia.Media.Imaging;
-using Privotec.Api.Quotes;
 using Avalonia.Controls;
-using Privotec.Core.DataModel;
-using Privotec.Api.Quotes.Enum;
-using Privotec.SdkApi.DataManager;
 using DrabeTia.Glue;
 
 namespace DrabeTia.Widgets

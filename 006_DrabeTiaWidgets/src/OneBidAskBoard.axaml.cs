@@ -7,13 +7,8 @@ using Avalonia.Controls;
 using Avalonia.Media;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Glue;
-using DrabeTia.Hq.Renders;
 using Privotec.Core.Common;
-using Privotec.Core.Interfaces;
-using Privotec.Api.Quotes;
 using Avalonia.Data;
-using Privotec.Core.DataModel.Ashare;
-using Privotec.Core.DataModel;
 
 namespace DrabeTia.Widgets
 {

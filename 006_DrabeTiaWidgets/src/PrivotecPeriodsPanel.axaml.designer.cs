@@ -7,13 +7,9 @@ using DrabeTia.Util;
 using Avalonia.Media;
 using Avalonia.Xaml.Interactions.Core;
 using Avalonia.Xaml.Interactivity;
-using Privotec.Api.Quotes;
 using Avalonia.Media.Immutable;
 using Avalonia.Markup.Xaml.Templates;
-using DrabeTia.Widgets.Views.KeyboardWidget.Models;
 using Newtonsoft.Json;
-using Privotec.Api;
-using Privotec.Core.DataModel;
 using Privotec.Cbas;
 using DrabeTia.Glue;
 

@@ -11,7 +11,6 @@ using Privotec.Core;
 using DrabeTia.Glue;
 using DrabeTia.UI;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Converters;
 using DrabeTia.Widgets;
 using System;
 

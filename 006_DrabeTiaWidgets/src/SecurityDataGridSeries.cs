@@ -28,7 +28,6 @@ using Avalonia.Threading;
 using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
-using Privotec.Core.Settings;
 using Privotec.Sdk;
 using Privotec.Util;
 using DrabeTia.Glue;

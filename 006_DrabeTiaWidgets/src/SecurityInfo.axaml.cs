@@ -11,7 +11,6 @@ using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Input;
-using Privotec.Api.Quotes;
 using Privotec.Cbas;
 using Privotec.Core;
 using Microsoft.CSharp.RuntimeBinder;

@@ -9,7 +9,6 @@ using Privotec.Cbas;
 using Privotec.Core;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.Markup;
 using DrabeTia.UI;
 using ReactiveUI;
 using System.Reactive;

@@ -14,7 +14,6 @@ using Avalonia.Interactivity;
 using Avalonia.Media;
 using DrabeTia.Glue;
 using Privotec.Glue;
-using DrabeTia.Resources.Properties;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Util;
 using DrabeTia.Util.Helpers;
@@ -29,7 +28,6 @@ using ReactiveUI;
 using Privotec.Sdk;
 using System.Timers;
 using Timer = System.Timers.Timer;
-using Privotec.Core.DataModel;
 
 using OxyPlot.Annotations;
 using OxyPlot;

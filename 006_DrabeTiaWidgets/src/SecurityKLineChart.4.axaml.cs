@@ -13,10 +13,6 @@ using DrabeTia.Glue;
 using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Global;
-using Privotec.Api.Quotes;
-using Privotec.Core.DataModel.Quotes;
-using Privotec.Core.DataModel.Quotes.Chart;
 using Newtonsoft.Json.Linq;
 using OxyPlot;
 using System;
@@ -30,7 +26,6 @@ using OxyPlot.Annotations;
 using OxyPlot.Avalonia;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using Privotec.Core.DataModel.Enums;
 
 namespace DrabeTia.Widgets
 {

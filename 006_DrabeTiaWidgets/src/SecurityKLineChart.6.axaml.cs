@@ -13,18 +13,12 @@ using Avalonia.Markup.Xaml;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Util;
 using Privotec.Sdk;
-using Privotec.Core.DataModel;
 using Privotec.Core.Common;
 using DrabeTia.Glue;
-using DrabeTia.Mediator;
 using Privotec.Core;
 using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Templates;
 using Avalonia.Data.Converters;
-using DrabeTia.Button;
-using DrabeTia.Widgets.QuoteControls;
-using Privotec.Core.Interfaces;
-using DrabeTia.Resources.Tools;
 using Avalonia.Layout;
 using DrabeTia.Resources;
 

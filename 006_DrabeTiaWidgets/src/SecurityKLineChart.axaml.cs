@@ -42,8 +42,6 @@ using OxyPlot.Avalonia;
 using OxyPlot.Series;
 using Avalonia.LogicalTree;
 using DynamicData;
-using DrabeTia.UI.Avalonia.Windows;
-using DrabeTia.Utils.Extensions;
 using ReactiveUI;
 namespace DrabeTia.Widgets;
 

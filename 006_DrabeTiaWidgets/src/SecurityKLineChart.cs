@@ -10,12 +10,9 @@
  */
 using Avalonia;
 using Avalonia.Media;
-using Privotec.Api.Quotes;
 using Privotec.Core.Common;
-using Privotec.Core.Interfaces;
 using Privotec.Sdk;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.Converters;
 using DrabeTia.Util;
 using OxyPlot.Series;
 using System;
@@ -23,10 +20,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Privotec.Core.Protocols;
 using Avalonia.Controls;
-using DrabeTia.UI.Avalonia.Classes;
-using DrabeTia.UI.Avalonia.Models;
 using Avalonia.Data;
-using DrabeTia.UI.Avalonia.Linker;
 using DrabeTia.Glue;
 
 namespace DrabeTia.Widgets

@@ -12,13 +12,8 @@ using Avalonia.Data;
 using Avalonia.Media;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Glue;
-using DrabeTia.Glue.QuoteBlock;
-using DrabeTia.Glue.QuoteBlock.NodeCacheLine;
-using DrabeTia.UI.Avalonia.Handler;
 using Avalonia.Threading;
-using Privotec.Sdk.SecurityBank;
 using Avalonia.Media.Immutable;
-using DrabeTia.Glue.Align;
 using Avalonia.Controls.Templates;
 using Avalonia.Rendering;
 

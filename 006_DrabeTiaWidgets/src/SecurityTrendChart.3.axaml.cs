@@ -1,7 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
-using Privotec.Core.DataModel.TradeEvents;
 using Privotec.Util;
 using ReactiveUI;
 

@@ -22,14 +22,9 @@ using Avalonia.Threading;
 using Privotec.Cbas;
 using Privotec.Core;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Static;
 using DrabeTia.UI;
-using Privotec.Core.Interfaces;
-using DrabeTia.UI.Avalonia.Util;
-using DrabeTia.UI.Avalonia.Controls.Charts;
 using System.Windows.Input;
 using OxyPlot.Avalonia;
-using Privotec.Api.Quotes;
 
 namespace DrabeTia.Widgets
 {

@@ -22,11 +22,7 @@ using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using DrabeTia.Resources.Texts;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.DialogueControls.Blacks;
-using DrabeTia.UI.Avalonia.Services;
-using DrabeTia.ViewModels.Account;
 using OxyPlot;
 using OxyPlot.Series;
 

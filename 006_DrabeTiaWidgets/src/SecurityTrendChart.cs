@@ -14,7 +14,6 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Input;
-using Privotec.Core.DataModel;
 using DrabeTia.Glue;
 using OxyPlot.Series;
 using OxyPlot;
@@ -36,18 +35,13 @@ using static Privotec.Resources.ResChartHelper;
 using static DrabeTia.Resources.ResUtility;
 using AvaEvent = DrabeTia.UI.Avalonia.Controls.BaseList.DrabeTiaAvaloniaEventExtension;
 using Avalonia.VisualTree;
-using DrabeTia.UI.Avalonia.Controls.BaseList;
 using static DrabeTia.UI.GlueHelper;
 using Avalonia.Threading;
 using DrabeTia.UI;
 using Privotec.Sdk;
 using Privotec.Core;
-using DrabeTia.UI.Avalonia.Controls.Chart.Analysis;
-using Privotec.Quotes;
-using Privotec.Core.Threading;
 using Avalonia.Xaml.Interactivity;
 using Avalonia.Xaml.Interactions.Core;
-using DrabeTia.UI.Avalonia.Controls.AvaloniaExtension;
 using Avalonia.Media;
 
 namespace DrabeTia.Widgets

@@ -21,7 +21,6 @@ using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Core;
 using DrabeTia.Resources;
-using DrabeTia.Util.CsDelegate;
 using DrabeTia.Util.Inherit;
 using ReactiveUI;
 

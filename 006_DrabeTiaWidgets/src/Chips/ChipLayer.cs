@@ -7,7 +7,6 @@
 using Avalonia;
 using Avalonia.Media;
 using DrabeTia.Glue;
-using Privotec.Api.Quotes;
 using DrabeTia.UI;
 using DrabeTia.Util.Extensions;
 using System;

@@ -8,11 +8,9 @@ using System;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
-using Privotec.Api.Quotes;
 using Privotec.Core.Protocols;
 using DrabeTia.UI;
 using DrabeTia.Util.Extensions;
-using Privotec.Sdk.Chips;
 
 namespace DrabeTia.Widgets.Chips
 {

@@ -20,6 +20,7 @@ using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
+using Privotec.Sdk.Chips;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Util;

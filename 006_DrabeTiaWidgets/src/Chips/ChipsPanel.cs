@@ -14,6 +14,7 @@ using DrabeTia.UI;
 using System;
 using System.Collections.Generic;
 using Privotec.Core;
+using Privotec.Sdk.Chips;
 
 
 namespace DrabeTia.Widgets.Chips

@@ -11,6 +11,7 @@ using Avalonia.Media;
 using Privotec.Core.Protocols;
 using DrabeTia.UI;
 using DrabeTia.Util.Extensions;
+using Privotec.Sdk.Chips;
 
 namespace DrabeTia.Widgets.Chips
 {

@@ -816,6 +816,17 @@ namespace DrabeTia.Widgets
         }
 
         /// <summary>
+        /// The indicator parameter a line stands for (5 for MA5); the chart finds its series by this Tag.
+        /// </summary>
+        public int RangeIndex { get; set; }
+
+        /// <summary>The colour of Brush, as the series take it.</summary>
+        public Color Color => (Brush as ISolidColorBrush)?.Color ?? default;
+
+        /// <summary>The line's name, which the BOLL series carry as their Title.</summary>
+        public string YLabel => Name;
+
+        /// <summary>
         /// This writes the points field directly and raises no PropertyChanged, so the caller must
         /// assign Points, or otherwise trigger a redraw, for the chart to see the change.
         /// </summary>

@@ -25,7 +25,6 @@ using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.UI.Avalonia.PrivotecConvers;
 using DrabeTia.Util;
 using Privotec.Sdk;
-using static Privotec.Api.Quotes.QuoteFetcher;
 using static OxyPlot.Axes.LinearAxis;
 using Privotec.Core.Protocols;
 using System.Reactive;

@@ -498,6 +498,21 @@ namespace DrabeTia.Widgets
 
 
 
+        internal Grid mainGrid;
+        internal DockPanel KLineTitlePanel;
+        internal PrivotecIcon maIcon;
+        internal PrivotecSimpleComboBox cbxExRight;
+        internal TextBlock txtPeriod;
+        internal Plot CandleMain;
+        internal Plot CandleVolume;
+        internal DockPanel macdTitlePanel;
+        internal Plot CandleMACD;
+        internal DockPanel kdjTitlePanel;
+        internal Plot CandleKDJ;
+        internal StackPanel switchPanel;
+        internal PopupShieldButton ButtonZhuan9;
+        internal Popup zhuan9_pop;
+
         /// <summary>
         /// Loads the XAML unless loadXaml is false, then resolves named elements into fields. A
         /// field stays null if the name scope or the element isn't found. It must therefore run

@@ -26,11 +26,6 @@ namespace DrabeTia.Widgets
 {
     public partial class SecurityKLineChart : PrivotecControl
     {
-        private void InitializeComponent()
-        {
-            global::Avalonia.Markup.Xaml.XamlLoader.Load(this);
-        }
-
         /// <summary>
         /// Static because the row panel needs no state from the control; each build yields a new
         /// horizontal StackPanel, so entries flow left to right.

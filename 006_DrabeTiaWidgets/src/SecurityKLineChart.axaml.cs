@@ -324,7 +324,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if (((PrivotecIcon)sender).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","设置");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","设置");
             }
         }
         catch (Exception e1)
@@ -583,7 +583,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if ((sender as Control).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","成交额");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","成交额");
             }
         }
         catch (Exception e1)
@@ -602,7 +602,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if ((sender as Control).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","均线");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","均线");
             }
         }
         catch (Exception e1)
@@ -620,7 +620,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if ((sender as Control).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","KDJ");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","KDJ");
             }
         }
         catch (Exception e1)
@@ -639,7 +639,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if ((sender as Control).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","MACD");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","MACD");
             }
         }
         catch (Exception e1)
@@ -658,7 +658,7 @@ public partial class SecurityKLineChart : PrivotecControl
             await Task.Delay(1000);  
             if ((sender as Control).IsPointerOver)
             {
-                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.Hover}, "K线指标栏","BOLL");
+                PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey,new CbasMouseInput{Left_value = CbasUserInput.hover}, "K线指标栏","BOLL");
             }
         }
         catch (Exception e1)

@@ -24,6 +24,8 @@ using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.Widgets {
 	public partial class SecurityKLineChart : PrivotecControl {
+        private Grid gridBlock;
+
         /// <summary>
         /// 增加一个蒙版用于清除想紧急的K线
         /// </summary>
@@ -309,8 +311,8 @@ namespace DrabeTia.Widgets {
 
             //没数据时清循环绘制副图
             if (tradingKLineDatas.KLineDatas == null || tradingKLineDatas.KLineDatas.Count == 0) {
-                dt.TradingKLineDatas = new List<OxyPlot.Series.CandleItem>();
-                dt.OriginalTradingKLineDatas = new List<OxyPlot.Series.CandleItem>();
+                dt.TradingKLineDatas = new List<CandleItem>();
+                dt.OriginalTradingKLineDatas = new List<CandleItem>();
                 dt.TradingKLineVolumes = new ChartDrawingData { Points = new List<ChartDataItem>() };
                 dt.VolumeMADatas = new List<ChartDrawingData>();
                 dt.MADatas = new List<ChartDrawingData>();

@@ -19,6 +19,8 @@ namespace DrabeTia.Widgets
         public double Value { get; set; } = double.NaN;
 
         public double Average { get; set; } = double.NaN;
+
+        public double PreClose { get; set; } = double.NaN;
     }
 
     public class VolumeItem : ChartDataItem

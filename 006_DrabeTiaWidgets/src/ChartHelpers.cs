@@ -42,4 +42,13 @@ namespace DrabeTia.Widgets
         Macd,
         KDJ
     }
+
+    public enum EnumTrendDateTimeAxisSelected
+    {
+        None,
+        Volume,
+        MACD,
+        KDJ,
+        BOLL
+    }
 }

@@ -197,6 +197,43 @@ namespace DrabeTia.Widgets
 			}
 		}
 
+		private void RefreshIndicatorStyle(List<ChartDrawingData> datas, Plot plot, int MADataOffset, Indicator indicator)
+		{
+		    var Series = plot.Series.Where(s => s is OxyPlot.Avalonia.TrendSeries).Select(s => s as OxyPlot.Avalonia.TrendSeries).ToList();
+		    for (int i = MADataOffset; i < datas.Count; i++)
+		    {
+		        ChartDrawingData chartDrawingData = datas[i];
+		        var style = indicator.Styles[i - MADataOffset];
+		        if (style == null)
+		        {
+		            return;
+		        }
+		        chartDrawingData.IsVisible = style.IsVisible && Indicators.TrendIndicatorStatus[indicator.Name].IsShow;
+		        if (Color.TryParse(style.StrokeColor, out Color result))
+		        {
+		            chartDrawingData.Brush = new SolidColorBrush(result);
+		        }
+		        var TrendSeries = Series[i - MADataOffset];
+		        if (TrendSeries != null)
+		        {
+		            TrendSeries.StrokeThickness = style.StrokeThickness;
+		        }
+		    }
+		    if (datas.Count == 0)
+		    {
+		        int index = 0;
+		        foreach (var series in Series)
+		        {
+		            var style = indicator.Styles[index];
+		            if (series != null)
+		            {
+		                series.StrokeThickness = style.StrokeThickness;
+		            }
+		            index++;
+		        }
+		    }
+		}
+
 		/// <summary>
 		/// Recomputes from the Value of each TradingTrendDatas item with offset 0. That one series
 		/// stands in for both close and open for MACD, and for all three inputs for KDJ. Volume and

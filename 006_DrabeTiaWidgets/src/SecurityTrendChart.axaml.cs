@@ -561,6 +561,20 @@ namespace DrabeTia.Widgets
             }
         }
 
+        internal Grid mainGrid;
+        internal DockPanel TrendTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendMain;
+        internal OxyPlot.Avalonia.Plot TrendVolume;
+        internal DockPanel macdTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendMACD;
+        internal DockPanel KDJTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendKDJ;
+        internal DockPanel BOLLTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendBOLL;
+        internal StackPanel switchPanel;
+        internal PopupShieldButton ButtonZhuan9;
+        internal Popup zhuan9_pop;
+
         /// <summary>
         /// With loadXaml false, the layout is not loaded here but the named controls are still
         /// looked up, so it must already be loaded. If no name scope is found, every field is set

@@ -31,16 +31,11 @@ using Privotec.Glue;
 using DrabeTia.UI.Avalonia.Controls;
 using System.Timers;
 using static DrabeTia.Widgets.SecurityTrendChart;
-using static Privotec.Resources.ResChartHelper;
-using static DrabeTia.Resources.ResUtility;
-using AvaEvent = DrabeTia.UI.Avalonia.Controls.BaseList.DrabeTiaAvaloniaEventExtension;
 using Avalonia.VisualTree;
-using static DrabeTia.UI.GlueHelper;
 using Avalonia.Threading;
 using DrabeTia.UI;
 using Privotec.Sdk;
 using Privotec.Core;
-using Avalonia.Xaml.Interactivity;
 using Avalonia.Xaml.Interactions.Core;
 using Avalonia.Media;
 

@@ -18,7 +18,6 @@ using OxyPlot.Annotations;
 using OxyPlot.Avalonia;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using ErrorEventArgs = OxyPlot.ErrorEventArgs;
 using Point = System.Drawing.Point;
 using Path = System.IO.Path;
 using Directory = System.IO.Directory;
@@ -101,26 +100,26 @@ namespace DrabeTia.Widgets
                 if (context.IsShowMACD)
                 {
                     tA = tA > EnumTrendDateTimeAxisSelected.MACD ? tA : EnumTrendDateTimeAxisSelected.MACD;
-                    context.MACDDatas = CalculateMACD(pList, pList);
+                    context.MACDDatas = CalculateMACD(pList, pList, 0);
                 }
 
                 if (context.IsShowKDJ)
                 {
                     tA = tA > EnumTrendDateTimeAxisSelected.KDJ ? tA : EnumTrendDateTimeAxisSelected.KDJ;
-                    context.KDJDatas = CalculateKDJ(pList, pList, pList);
+                    context.KDJDatas = CalculateKDJ(pList, pList, pList, 0);
                 }
 
                 if (context.IsShowBOLL)
                 {
                     tA = tA > EnumTrendDateTimeAxisSelected.BOLL ? tA : EnumTrendDateTimeAxisSelected.BOLL;
-                    context.BOLLDatas = CalculateBoll(pList);
+                    context.BOLLDatas = CalculateBoll(pList, 0);
                 }
                     
                 // When the nine-turn flag is off, the existing list is emptied in place rather
                 // than replaced, so anything holding that list sees no marks; a null list is left
                 // null.
                 if (context.IsShow9Zhuan)
-                    context.TradingTrend9Zhuan = Calculate9Zhuan(pList);
+                    context.TradingTrend9Zhuan = Calculate9Zhuan(pList, 0);
                 else
                 {
                     if (context.TradingTrend9Zhuan !=null)

@@ -69,5 +69,6 @@ namespace Privotec.Core
         public static readonly Block tie_bonds = new(-64, "铁路债");
         public static readonly Block zheng_shang_futures = new(-65, "郑商所");
         public static readonly Block zheng_shang_night = new(-66, "郑商所夜盘");
+        public static readonly Block hk_cny = new(-67, "港股人民币柜台");
     }
 }

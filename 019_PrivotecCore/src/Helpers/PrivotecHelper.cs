@@ -121,6 +121,9 @@ namespace Privotec.Core.Protocols
             return AppContext.BaseDirectory;
         }
 
+        /// <summary>The argument's Time moved from the market's zone to the zone converted to.</summary>
+        public static DateTime TimeToOtherDateTime(ConvertTimeArg arg) => arg.Time.AddHours(arg.Hours);
+
         public static DateTime UnixTimeStampToDateTime(long seconds)
         {
             return DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime;

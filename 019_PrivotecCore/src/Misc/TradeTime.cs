@@ -13,6 +13,9 @@ namespace Privotec.Core
         }
     }
 
+    /// <summary>A day's trading sessions in order.</summary>
+    public class TradeTimeSpanCollection : List<TradeTimeSpan> { }
+
     /// <summary>How to turn a market's times into those of another zone: the market's zone and
     /// daylight flag, and those of the zone to convert to. A zone is in seconds west of UTC (UTC+8 is
     /// -28800); a daylight flag adds an hour.</summary>

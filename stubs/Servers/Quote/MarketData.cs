@@ -90,9 +90,17 @@ namespace StandIn.Servers.Quote
             if (block?["members"] is JArray members)
                 return members.Select(m => ById.GetValueOrDefault((string)m)).Where(s => s is not null);
             var markets = block?["markets"]?.Values<string>().ToHashSet() ?? new HashSet<string>();
-            var prefix = (string)block?["prefix"] ?? string.Empty;
-            return Stocks.Where(s => markets.Contains(s.Market) && s.Code.StartsWith(prefix));
+            var prefixes = Prefixes(block);
+            return Stocks.Where(s => markets.Contains(s.Market) && (prefixes.Count == 0 || prefixes.Any(s.Code.StartsWith)));
         }
+
+        /// <summary>The code prefixes of a block's markets: one, a list, or none for whole markets.</summary>
+        public static List<string> Prefixes(JToken block) => block?["prefix"] switch
+        {
+            JArray list => list.Values<string>().ToList(),
+            JValue { Type: JTokenType.String } one => new List<string> { (string)one },
+            _ => new List<string>(),
+        };
 
         /// <summary>Days in a row, today the last, that closed at the limit up (0 when today did not).</summary>
         public static int LimitUpStreak(Stock s)

@@ -1,11 +1,13 @@
 // Stand-in for the maker's quote data servers, continued: the statistics, stock-picking, event,
-// finance, fund-flow, file and industry answers, each computed from MarketData (see QuoteServer).
+// finance, fund-flow, file, industry, block-tree and stock-link answers, each computed from MarketData (see QuoteServer).
 using Newtonsoft.Json.Linq;
 
 namespace StandIn.Servers.Quote
 {
     public abstract partial class QuoteServer
     {
+        // The link table naming the block of each sector index, by the index's code.
+        private const string SectorLinkTable = "stock_48_X_K";
         private const string LimitUpFormula = "1073876040", BrokenLimitFormula = "1073876042";
         // Short-term event ids the terminal names: big buy, big sell, quick rise, quick fall, sealed at limit up.
         private const int BigBuy = 1074269398, BigSell = 1074269399, QuickRise = 1074269404, QuickFall = 1074269405, LimitUp = 1074269400;
@@ -27,6 +29,13 @@ namespace StandIn.Servers.Quote
             "mainfund" => MainFund(StockOf(args)),
             "file" => (string)args["path"] == "/zx/freeclient/homepage/marketchange.json" ? new JObject { ["text"] = MarketChange().ToString(Newtonsoft.Json.Formatting.None) } : throw new KeyNotFoundException($"no file {args["path"]}"),
             "industries" => Industries((string)args["security"]),
+            "blocks" => new JObject { ["rows"] = new JArray(Data.Blocks.Select(b => new JObject
+            {
+                ["id"] = b["id"], ["name"] = b["name"], ["link"] = b["link"], ["count"] = Data.BlockMembers(b).Count(),
+                ["markets"] = b["markets"] ?? new JArray(), ["prefix"] = new JArray(MarketData.Prefixes(b)),
+            })) },
+            "stocklink" => new JObject { ["tables"] = new JObject { [SectorLinkTable] = new JObject(
+                Data.Blocks.Where(b => b["link"] is not null).Select(b => new JProperty(((string)b["link"]).Substring(4), ((int)b["id"]).ToString("X")))) } },
             _ => null,
         };
 

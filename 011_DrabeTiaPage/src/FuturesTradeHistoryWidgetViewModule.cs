@@ -541,7 +541,7 @@ namespace DrabeTia.Page
         /// 解析数据
         /// </summary>
         /// <param name="item"></param>
-        private bool AnalyzeData(TradeHistroyDataItem item)
+        private bool AnalyzeData(TradeHistoryReplyDataItem item)
         {
             try
             {

@@ -33,48 +33,6 @@ using DrabeTia.Page.Controller;
 
 namespace DrabeTia.Page
 {
-    public static class FirstPageNamekeys
-    {
-        public static readonly string FavouritesPage = "FavouritesPage";
-
-        public static readonly string ChineseMarketPage = "ChineseMarketPage";
-
-        public static readonly string FuturesPage = "FuturesPage";
-    }
-
-    /// <summary>
-    /// Plain string keys whose values equal their field names, so they compare by ordinary string
-    /// equality.
-    /// </summary>
-    public static class SecondPageNamekeys
-    {
-        public static readonly string FullFuturesPage = "FullFuturesPage";
-        public static readonly string ZhuLiPage = "ZhuLiPage";
-        public static readonly string HangYeFuturesPage = "HangYeFuturesPage";
-        public static readonly string ZhongJingFuturesPage = "ZhongJingFuturesPage";
-        public static readonly string ShangQiFuturesPage = "ShangQiFuturesPage";
-        public static readonly string DaShangFuturesPage = "DaShangFuturesPage";
-        public static readonly string ZhengShangFuturesPage = "ZhengShangFuturesPage";
-        public static readonly string ShangNengFuturesPage = "ShangNengFuturesPage";
-        public static readonly string GuangZhouFuturesPage = "GuangZhouFuturesPage";
-        public static readonly string NightFuturesPage = "NightFuturesPage";
-        public static readonly string ForeignFuturesPage = "ForeignFuturesPage";
-        
-        public static readonly string ShangHaiGoldPage = "ShangHaiGoldPage";
-    }
-    public static class ThridPageNamekeys
-    {
-        public static readonly string TrdPage_foreign_futures = "TrdPage_foreign_futures";
-        public static readonly string TrdPage_Chicago_CME = "TrdPage_Chicago_CME";
-        public static readonly string TrdPage_NewYork_Nymex = "TrdPage_NewYork_Nymex";
-        public static readonly string TrdPage_NewYork_Comex = "TrdPage_NewYork_Comex";
-        public static readonly string TrdPage_Chicago_Cbot = "TrdPage_Chicago_Cbot";
-        public static readonly string TrdPage_NewYork_Ice = "TrdPage_NewYork_Ice";
-        public static readonly string TrdPage_London_Ice = "TrdPage_London_Ice";
-        public static readonly string TrdPage_Singapore_Sgx = "TrdPage_Singapore_Sgx";
-        public static readonly string TrdPage_Malaysia_Bmd = "TrdPage_Malaysia_Bmd";
-    }
-
     public partial class NewHistoryTrendManager
     {
         /// <summary>
@@ -195,7 +153,7 @@ namespace DrabeTia.Page
         /// <summary>
         /// From a background thread the call is posted, so it returns before the window is shown.
         /// </summary>
-        public static void DoShowHistoryTrendWindow(Hevo.Core.Security security, DateTime playDate, List<DateTime> dateList)
+        public static void DoShowHistoryTrendWindow(Privotec.Core.Security security, DateTime playDate, List<DateTime> dateList)
         {//这个方法是跨线程的，这样子处理是怕全局_Sync被锁死，导致UI线程堵塞 
             if (Avalonia.Threading.Dispatcher.UIThread.CheckAccess())
             {
@@ -250,8 +208,8 @@ namespace DrabeTia.Page
         /// Both stay null until the first show and are then kept for the manager's lifetime. The
         /// reuse path runs only when both are set.
         /// </summary>
-        private HevoControl NewHistoryTrendWidget { get; set; }
-        private HevoWindow NewHistoryTrendWindow { get; set; }
+        private PrivotecControl NewHistoryTrendWidget { get; set; }
+        private PrivotecWindow NewHistoryTrendWindow { get; set; }
         #endregion
 
         #region public
@@ -284,7 +242,7 @@ namespace DrabeTia.Page
 
                 #region 为空
 
-                NewHistoryTrendWindow = new HevoWindow();
+                NewHistoryTrendWindow = new PrivotecWindow();
 
                 // PageUp steps the play date through ChangeDate(true) and PageDown through
                 // ChangeDate(false).
@@ -404,7 +362,7 @@ namespace DrabeTia.Page
         /// </summary>
         private void NewHistoryTrendWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            var window = sender as HevoWindow;
+            var window = sender as PrivotecWindow;
             window.Loaded -= NewHistoryTrendWindow_Loaded;
             switch (State.WindowState)
             {
@@ -428,7 +386,7 @@ namespace DrabeTia.Page
         /// </summary>
         private void NewHistoryTrendWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            var window = sender as HevoWindow;
+            var window = sender as PrivotecWindow;
             if (!window.IsLoaded)
                 return;
             // Only sizes in the normal state are kept. For example, maximising on a 1920 by 1080
@@ -489,7 +447,7 @@ namespace DrabeTia.Page
         /// 调整指定新窗口的位置为对应旧窗口的右下方
         /// </summary>
         /// <param name="window"></param>
-        private static void ResetWindowToRightBottom(HevoWindow window)
+        private static void ResetWindowToRightBottom(PrivotecWindow window)
         {
             if (window == null)
                 return;

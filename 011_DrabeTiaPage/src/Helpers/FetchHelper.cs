@@ -1075,7 +1075,7 @@ namespace DrabeTia.Page.Helpers
         /// tick's count is measured from whatever PreBidCountUp and LastXSD hold after the previous
         /// parse, so the ticks must continue in order from the last parsed one.
         /// </summary>
-        internal static PrivotecObservableCollection<QuoteTradingHistoryData> FetchPlayTradingHistoryData(List<TradeHistroyDataItem> data, Security security, double prevclose, bool isShowTradingCount)
+        internal static PrivotecObservableCollection<QuoteTradingHistoryData> FetchPlayTradingHistoryData(List<TradeHistoryReplyDataItem> data, Security security, double prevclose, bool isShowTradingCount)
         {
             PrivotecObservableCollection<QuoteTradingHistoryData> tradingHistoryDataList = new();
             if (data != null)
@@ -1590,7 +1590,7 @@ namespace DrabeTia.Page.Helpers
         /// configured zone. It moves PreBidCountUp and LastXSD forward, so ticks must be passed in
         /// order.
         /// </summary>
-        internal static QuoteTradingHistoryData ParseTradingHistoryData(TradeHistroyDataItem item, Security security, double prevClose, bool isShowTradingCount)
+        internal static QuoteTradingHistoryData ParseTradingHistoryData(TradeHistoryReplyDataItem item, Security security, double prevClose, bool isShowTradingCount)
         {
             QuoteTradingHistoryData historyData = new QuoteTradingHistoryData();
 

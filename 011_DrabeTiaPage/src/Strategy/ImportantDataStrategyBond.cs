@@ -16,8 +16,8 @@ using DrabeTia.Glue;
 using DrabeTia.UI;
 using DrabeTia.UI.Avalonia.PrivotecConvers;
 using DrabeTia.Util.Inherit;
-using FieldValueColor = DrabeTia.UI.Avalonia.PrivotecConvers.FieldValueColor;
-using FieldValueFormat = DrabeTia.UI.Avalonia.PrivotecConvers.FieldValueFormat;
+using FieldValueColor = Privotec.Core.FieldValueColor;
+using FieldValueFormat = Privotec.Core.FieldValueFormat;
 
 namespace DrabeTia.Page.Strategy
 {

@@ -10,7 +10,6 @@
 using Privotec.Core;
 using Privotec.Sdk;
 using DrabeTia.Glue;
-using DrabeTia.Interfaces.ImportantData;
 using DrabeTia.UI;
 using DrabeTia.UI.Avalonia.PrivotecConvers;
 using DrabeTia.Util.Inherit;

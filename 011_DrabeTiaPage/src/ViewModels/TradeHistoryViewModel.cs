@@ -692,7 +692,7 @@ namespace DrabeTia.Page.ViewModels
             TradeHistoryReplyData data = TrendDetailsDataCache.instance.GetData(Security, time);
             if (data != null && data.data.Any())
             {
-                List<TradeHistroyDataItem> datas = new List<TradeHistroyDataItem>();
+                List<TradeHistoryReplyDataItem> datas = new List<TradeHistoryReplyDataItem>();
                 foreach (var item in data.data)
                 {
                     // The loop stops at the first row later than time, so only rows before it are

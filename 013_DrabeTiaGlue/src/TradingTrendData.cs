@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Privotec.Core;
-using Privotec.Core.DataModel;
 
 namespace DrabeTia.Glue
 {
@@ -55,5 +54,10 @@ namespace DrabeTia.Glue
         /// 上日收盘，用作涨跌幅的基数
         /// </summary>
         public double PrevClose { get; set; } = double.NaN;
+
+        /// <summary>
+        /// 昨结算
+        /// </summary>
+        public double PrevSettlement { get; set; } = double.NaN;
     }
 }

@@ -6,6 +6,8 @@ using DrabeTia.Glue;
 using DrabeTia.Glue.SelfBlock;
 using DrabeTia.Resources;
 using Newtonsoft.Json;
+using Privotec.Core;
+using Privotec.Core.Auth.V1;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -126,6 +128,69 @@ namespace DrabeTia.Tests
             var merged = new WatchAssistControl();
             merged.ImportMergedConfig(control.ExportConfig(), XElement.Parse(control.ExportConfig().ToString().Replace("Decimal=\"2\"", "Decimal=\"3\"")));
             Assert.Equal(3, merged.Decimal);
+        }
+
+        // The watch-assist settings (J19) load from the shipped default file, which holds one
+        // group for each display filter under the name the settings window looks it up by.
+        [Fact]
+        public void WatchAssistDefaults_HoldAGroupPerDisplayFilter()
+        {
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+            var groups = WatchAssistsConfig.Instance.Clone();
+            foreach (var filter in new[] { WatchAssistDisplayFilter.AllMarket, WatchAssistDisplayFilter.Favorites, WatchAssistDisplayFilter.CurrentStk })
+            {
+                var group = groups.Single(g => g.Identity == filter.ToString());
+                var item = group.ItemParent.First().WatchAssistItems.First();
+                Assert.True(item.IsChecked);
+                Assert.Equal(10.5, item.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue);
+            }
+        }
+    }
+
+    // J26: the user configuration is saved under the logged-in account and reloaded for it only.
+    [Collection("DataCenter")]
+    public class UserConfigAccountTests
+    {
+        private static void LogIn(string account) =>
+            DataCenter.Current.UserToken = new AuthTokenV1 { Info = new AuthSessionV1 { Account = account } };
+
+        [Fact]
+        public void UserConfig_SavedAndReloadedPerAccount()
+        {
+            var before = DataCenter.Current.UserToken;
+            var a = "glue-a-" + Guid.NewGuid().ToString("N");
+            var b = "glue-b-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                LogIn(a);
+                var config = new UserConfig();
+                config.Load(typeof(UserConfig).Assembly);
+                Assert.Equal("Forward", config.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                config.KLineRightConfig.ExRightSettings.ForEach(s => s.Selected = s.Name == "Backward");
+                Assert.True(config.Save());
+                Assert.True(File.Exists(Path.Combine(DrabeTia.Util.AppPath.ConfFolder, a, "UserConfig.xml")));
+
+                LogIn(b);
+                var other = new UserConfig();
+                other.Load(typeof(UserConfig).Assembly);
+                Assert.Equal("Forward", other.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+
+                LogIn(a);
+                var again = new UserConfig();
+                again.Load(typeof(UserConfig).Assembly);
+                Assert.Equal("Backward", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                again.Load(typeof(UserConfig).Assembly, forDefault: true);
+                Assert.Equal("Forward", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+            }
+            finally
+            {
+                DataCenter.Current.UserToken = before;
+                foreach (var account in new[] { a, b })
+                {
+                    var dir = Path.Combine(DrabeTia.Util.AppPath.ConfFolder, account);
+                    if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                }
+            }
         }
     }
 }

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DrabeTia.Glue;
 using Privotec.Sdk;
+using Privotec.Sdk.Chips;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -80,6 +85,38 @@ namespace DrabeTia.Tests
             close[8] = 0;
             ChartDataCalcuator.GetNineTurnRiseData(close, rise, true);
             Assert.All(rise, c => Assert.Equal(0, c));
+        }
+
+        [Fact]
+        public void Chips_TurnoverDecaysOldCost_WindowsSplitFarAndNear()
+        {
+            var day = new DateTime(2024, 1, 1);
+            // Two one-price bars, each turning over half of 1000 circulating shares: bar 2 sells
+            // half of bar 1's chips and buys 0.5 at 12, leaving 0.25 at 10.
+            var bars = new List<ChipMaterialData>
+            {
+                ChipMaterialData.From(new SecurityKLineData { TradingDateTime = day, TradingOpen = 10, TradingHigh = 10, TradingLow = 10, TradingClose = 10, TradingVolume = 500 }, null),
+                ChipMaterialData.From(new SecurityKLineData { TradingDateTime = day.AddDays(1), TradingOpen = 12, TradingHigh = 12, TradingLow = 12, TradingClose = 12, TradingVolume = 500 }, null),
+            };
+            bars.ForEach(b => b.CirculationStock = 1000);
+            var provider = new ChipsProvider();
+            var all = provider.CaculateChips(null, day.AddDays(1), bars, ChipsType.Chips, 0);
+            Assert.Equal(new[] { (10.0, 0.25), (12.0, 0.5) }, all.Chips.Datas.Select(c => (c.CostPrice, c.Jeton)));
+            Assert.True(all.IsValid && all.IsReady);
+            Assert.Equal(1.0 / 3, ChipsProvider.CaculateWinner(all, 11, null), 12);
+            Assert.Equal(12, ChipsProvider.GetProportionPrice(all, .5));
+            // Selecting the first day leaves bar 2 out.
+            Assert.Equal(0.5, provider.CaculateChips(null, day, bars, ChipsType.Chips, 0).AllJeton);
+            // Far (flame): bought before the last bar; near (activity): within it.
+            Assert.Equal(0.25, provider.CaculateChips(null, day.AddDays(1), bars, ChipsType.Flame, 1).AllJeton);
+            Assert.Equal(0.5, provider.CaculateChips(null, day.AddDays(1), bars, ChipsType.Activity, 1).AllJeton);
+
+            // A bar over a range: a triangle peaking at the bar's mean, or even.
+            var wide = new List<ChipMaterialData> { new() { DateTime = day, Open = 10, High = 10.04, Low = 10, Close = 10.04, Volume = 1000, CirculationStock = 1000 } };
+            var tri = provider.CaculateChips(null, day, wide, ChipsType.Chips, 0).Chips.Datas;
+            Assert.Equal(new[] { 1, 2, 3, 2, 1 }, tri.Select(c => (int)Math.Round(c.Jeton * 9)));
+            provider.CostAlgorithm = CostAlgorithmType.Average;
+            Assert.All(provider.CaculateChips(null, day, wide, ChipsType.Chips, 0).Chips.Datas, c => Assert.Equal(0.2, c.Jeton, 12));
         }
     }
 }

@@ -23,6 +23,8 @@ namespace DrabeTia.Widgets;
     public partial class Bubble : ContentControl
     {
 
+        private void InitializeComponent() => Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+
         public Bubble()
         {
             // Loads the markup whose style supplies the template, the popup and the handlers wired

@@ -38,6 +38,16 @@ namespace DrabeTia.Widgets
             set => SetValue(IsShowSubTitleProperty, value);
         }
 
+        private Image titleImage;
+        private TextBlock messageTextBlock;
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+            titleImage = this.FindControl<Image>(nameof(titleImage));
+            messageTextBlock = this.FindControl<TextBlock>(nameof(messageTextBlock));
+        }
+
         public ConfirmBox()
         {
             InitializeComponent();

@@ -27,6 +27,8 @@ namespace DrabeTia.Widgets
 
         public string Message { get; private set; }
 
+        private void InitializeComponent() => AvaloniaXamlLoader.Load(this);
+
         public PromptBox()
         {
             InitializeComponent();

@@ -1,4 +1,10 @@
 using System;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using DrabeTia.Widgets;
 using System.Collections.Generic;
 using System.Linq;
 using DrabeTia.Glue;
@@ -117,6 +123,33 @@ namespace DrabeTia.Tests
             Assert.Equal(new[] { 1, 2, 3, 2, 1 }, tri.Select(c => (int)Math.Round(c.Jeton * 9)));
             provider.CostAlgorithm = CostAlgorithmType.Average;
             Assert.All(provider.CaculateChips(null, day, wide, ChipsType.Chips, 0).Chips.Datas, c => Assert.Equal(0.2, c.Jeton, 12));
+        }
+
+        [AvaloniaFact]
+        public void ConfirmBox_EnterYesEscapeCancel_OneWindowReused()
+        {
+            var parent = new Window();
+            parent.Show();
+            var results = new List<MessageResult>();
+            try
+            {
+                MessageBox.ShowConfirmBox("删除分组？", results.Add, "自选", true, parent);
+                var box = Assert.IsType<ConfirmBox>(Assert.Single(parent.OwnedWindows));
+                Assert.Equal("自选", box.Title);
+                Assert.Contains(box.GetLogicalDescendants().OfType<TextBlock>(), t => t.Text == "删除分组？");
+                box.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+                Assert.False(box.IsVisible);
+
+                MessageBox.ShowConfirmBox("再试", results.Add, null, true, parent);
+                Assert.Same(box, Assert.Single(parent.OwnedWindows));
+                Assert.Equal("提示", box.Title);
+                box.KeyPressQwerty(PhysicalKey.Escape, RawInputModifiers.None);
+                Assert.Equal(new[] { MessageResult.Yes, MessageResult.Cancel }, results);
+            }
+            finally
+            {
+                parent.Close();
+            }
         }
     }
 }

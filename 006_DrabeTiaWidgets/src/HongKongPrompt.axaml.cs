@@ -13,5 +13,7 @@ public partial class HongKongPrompt : PrivotecControl
     /// <summary>
     /// Loads the markup; the buttons then bind RegisterCommand and LoginCommand.
     /// </summary>
+    private void InitializeComponent() => Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+
     public HongKongPrompt() => InitializeComponent();
 }

@@ -49,6 +49,14 @@ namespace DrabeTia.Widgets
             get => _selectKLineCommand;
             set => SetAndRaise(SelectKLineCommandProperty, ref _selectKLineCommand, value);
         }
+        private DrabeTia.UI.Avalonia.Controls.PrivotecIcon icon;
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+            icon = this.FindControl<DrabeTia.UI.Avalonia.Controls.PrivotecIcon>(nameof(icon));
+        }
+
         public StockGene()
         {
             InitializeComponent();

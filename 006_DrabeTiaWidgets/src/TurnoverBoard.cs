@@ -35,6 +35,8 @@ public partial class TurnoverBoard : PrivotecControl
         }
     }
 
+    private void InitializeComponent() => Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+
     public TurnoverBoard()
     {
         InitializeComponent();

@@ -61,6 +61,28 @@ namespace DrabeTia.Tests
         }
 
         [AvaloniaFact]
+        public void UserNameHistory_DropDownListsNames_AndPickWritesTheName()
+        {
+            // J2/J30 remembered accounts: the drop-down under the user-name box.
+            var window = new Window();
+            AddTheme(window);
+            var box = new UserNameTextBox { UserNames = new List<string> { "13800000001", "guest01" } };
+            window.Content = box;
+            window.Show();
+            Assert.NotEmpty(box.GetVisualChildren());
+
+            ContextMenu menu = null;
+            using (MenuBase.OpenedEvent.AddClassHandler<ContextMenu>((m, e) => menu = m))
+                box.ShowMenuCommand.Execute(null);
+            Assert.NotNull(menu);
+            var items = menu.ItemsSource.Cast<MenuItem>().ToList();
+            Assert.Equal(2, items.Count);
+            items[1].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal("guest01", box.Content);
+            window.Close();
+        }
+
+        [AvaloniaFact]
         public void HotKeys_InnermostControlThenWindowThenGlobal()
         {
             var window = new HotKeyWindow();

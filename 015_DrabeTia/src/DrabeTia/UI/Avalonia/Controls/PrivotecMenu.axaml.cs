@@ -94,7 +94,7 @@ public partial class PrivotecMenu : UserControl
 
         // The lookup strings must match the x:Name values titleStack, popup and lstItems in the
         // markup.
-        var titleStack = this.FindControl<StackPanel>(nameof(titleStack));
+        var titleStack = this.FindControl<StackPanel>("titleStack");
         _popup = this.FindControl<Popup>(nameof(popup));
         _listBox = this.FindControl<ListBox>(nameof(lstItems));
 

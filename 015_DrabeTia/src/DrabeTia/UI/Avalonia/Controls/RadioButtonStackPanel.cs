@@ -26,7 +26,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         /// Two-way by default, so a binding on this property pushes each click back to its source.
         /// </summary>
         public static readonly StyledProperty<int> SelectedIndexProperty =
-            AvaloniaProperty.Register<RadioButtonStackPanel, int>(nameof(SelectedIndexProperty), 0, default, Avalonia.Data.BindingMode.TwoWay);
+            AvaloniaProperty.Register<RadioButtonStackPanel, int>(nameof(SelectedIndexProperty), 0, default, global::Avalonia.Data.BindingMode.TwoWay);
 
         public static readonly RoutedEvent<RoutedEventArgs> ButtonClickEvent =
             RoutedEvent.Register<Button, RoutedEventArgs>(nameof(ButtonClick), RoutingStrategies.Tunnel);

@@ -86,7 +86,7 @@ public partial class UserNameTextBox : UserControl
                 Margin = new Thickness(30, 2, 0, 0),
             };
             header.Children.Add(textBlock);
-            DockPanel.SetDock(textBlock, Avalonia.Controls.Dock.Left);
+            DockPanel.SetDock(textBlock, global::Avalonia.Controls.Dock.Left);
             var gmberClose = new PrivotecIcon()
             {
                 IconGeometryKey = "DrawingGroup.CloseBtn",
@@ -95,7 +95,7 @@ public partial class UserNameTextBox : UserControl
                 IconHoverBack = Brushes.Transparent
             };
             header.Children.Add(gmberClose);
-            DockPanel.SetDock(gmberClose, Avalonia.Controls.Dock.Right);
+            DockPanel.SetDock(gmberClose, global::Avalonia.Controls.Dock.Right);
             MenuItem menuItem = new MenuItem()
             {
                 Header = header,

@@ -3,17 +3,21 @@
  * view-model commands bound to it: a change of Security runs OnSecurityChanged, which hands the
  * change to SecurityChange; a change of SecurityList runs SecurityListChange the same way. The
  * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
- * As an IWindowStateChanged it is hidden and stopped while the main window is minimised.
+ * As an IWindowStateChanged it is hidden and stopped while the main window is minimised. As an
+ * IReactiveObject it tells bindings about its plain CLR properties (RaiseAndSetIfChanged,
+ * RaisePropertyChanged).
  */
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
 using Privotec.Core;
+using ReactiveUI;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class PrivotecControl : UserControl, IWindowStateChanged
+    public class PrivotecControl : UserControl, IWindowStateChanged, IReactiveObject
     {
         public static readonly StyledProperty<Security> SecurityProperty =
             AvaloniaProperty.Register<PrivotecControl, Security>(nameof(Security));
@@ -64,6 +68,13 @@ namespace DrabeTia.UI.Avalonia.Controls
         public virtual void StopRefreshData() => StopRefreshDataCommand?.Execute(null);
         public virtual void MarketChanged(string market) => MarketChangedCommand?.Execute(market);
         public virtual void SwithSubTab(object param) { }
+
+        private PropertyChangedEventHandler _propertyChanged;
+        event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged { add => _propertyChanged += value; remove => _propertyChanged -= value; }
+        public event PropertyChangingEventHandler PropertyChanging;
+        void IReactiveObject.RaisePropertyChanging(PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
+        void IReactiveObject.RaisePropertyChanged(PropertyChangedEventArgs args) => _propertyChanged?.Invoke(this, args);
+        protected void RaisePropertyChanged(string propertyName) => _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     /// <summary>A widget told about market switches and asked to start or stop its data refresh.</summary>

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using Avalonia.Controls.Presenters;
 using ReactiveUI;
 using Privotec.Core;
+using Privotec.Core.Extension;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
@@ -136,7 +137,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                         }
                         else
                         {
-                            sortQuoteField = dataField.Field;
+                            sortQuoteField = (QuoteField)dataField.Field;
                             sortOrder = SortOrder.Descending;
                         }
 

@@ -73,7 +73,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             if (string.IsNullOrEmpty(brushKey))
             {
                 brushKey = BrushKeys.C2;
-                if (!field.IsBad)
+                if (!field.IsBad())
                 {
                     // When the field is missing from the map, TryGetValue sets fieldValueColor to
                     // the enum's default, replacing any rule taken from the parameter.

@@ -9,6 +9,7 @@
 using Avalonia.Data.Converters;
 using Avalonia.Threading;
 using Privotec.Core;
+using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;
@@ -57,7 +58,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             FieldValueFormat fieldValueFormat = FieldValueFormat.Text;
-            Price mPrice = null;
+            Price mPrice = default;
             var result = "--";
             bool? isUp = null;
             // The int, double and Price inputs keep this default field with ID 0, so the FieldID
@@ -73,7 +74,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             switch (value)
             {
                 case SecurityWatchData swd:
-                    field = swd.FieldInfo;
+                    field = (QuoteField)swd.FieldInfo;
                     // A field whose value is a whole Security has no number, but it can still be
                     // shown through the TextMap Code lookup below.
                     if (swd.FieldValue is Security)
@@ -116,7 +117,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             // hit replaces format with the field's registered format. A mapped Text shows the raw
             // value's ToString. A mapped Code shows the code of the raw Security value, else the
             // item's security, else "--".
-            if (!field.IsBad && format == FieldValueFormat.Text)
+            if (!field.IsBad() && format == FieldValueFormat.Text)
             {
                 if (QuoteFieldConvers.TextMap.TryGetValue(field, out format))
                 {
@@ -274,7 +275,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 case FieldValueFormat.MarketPrice:
                 case FieldValueFormat.PlusMarketPrice:
 
-                    if (field.Equals(QuoteFields.latest) && dbValue.IsBad())
+                    if (field.Equals(QuoteFields.latest) && (dbValue as FieldValue)?.IsBad() != false)
                     {
                         if (value is SecurityWatchData swp)
                         {
@@ -322,7 +323,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
 
                 // Uses the same previous-close fallback, then prints two decimals with no sign.
                 case FieldValueFormat.Brand127Price:
-                    if (field.Equals(QuoteFields.latest) && dbValue.IsBad())
+                    if (field.Equals(QuoteFields.latest) && (dbValue as FieldValue)?.IsBad() != false)
                     {
                         if (value is SecurityWatchData swp)
                         {

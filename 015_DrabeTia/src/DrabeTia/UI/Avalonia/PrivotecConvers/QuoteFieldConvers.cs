@@ -169,7 +169,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         /// (thousand or 万) uses &gt;=, so a value exactly at that step is scaled. Values below it
         /// use G4 instead of F{decim}, so decim affects only scaled results.
         /// </summary>
-        public static string GetVolumeValueText(double value, int decim)
+        public static string GetVolumeValueText(double value, int decim = 2)
         {
             if (m_funIsUseEnglish?.Invoke() == true)
             {

@@ -6,7 +6,7 @@ using Avalonia.Data.Converters;
 
 namespace DrabeTia.UI.Avalonia.Theme.ColorSchemes
 {
-    public partial class Default : Styles
+    public partial class Default : global::Avalonia.Styling.Styles
     {
         public Default()
         {

@@ -1,6 +1,5 @@
 /*
- * Sets up the shared desktop application before any window opens: it registers a font manager,
- * merges theme styles and resource dictionaries, binds the product a subclass supplies, points
+ * Sets up the shared desktop application before any window opens: it merges theme styles and resource dictionaries, binds the product a subclass supplies, points
  * logging and product configuration at their folders, and starts the embedded Chromium runtime.
  * Initialize fixes the order. The product must be registered before its XML path and resource
  * folder are read, and the log folder must be set before InitCef builds the browser log path from
@@ -102,14 +101,6 @@ namespace DrabeTia.B2BApp
             X11SigsegHandler.RestoreSigsegvHandler();
         }
 
-        public override void RegisterServices()
-        {
-            AvaloniaLocator.CurrentMutable.Bind<IFontManagerImpl>()
-                .ToConstant(new FontManagerImpl());
-
-            base.RegisterServices();
-        }
-
         protected bool CheckedIsRunning()
         {
             var currentProcess = Process.GetCurrentProcess();
@@ -121,7 +112,7 @@ namespace DrabeTia.B2BApp
             {
                 var fullName = currentProcess.MainModule.FileName;
                 var filename = Path.GetFileName(fullName);
-                var count = AvaloniaLocator.Current.GetService<IFormulas>().ExecuteCommand("lsof -c '" + filename.Replace("'", "'\\''") + "' | grep txt").Where(item => item.Contains(fullName)).Count();
+                var count = MyAppBuilderDesktopExtensions.PlatfromFormulas.ExecuteCommand("lsof -c '" + filename.Replace("'", "'\\''") + "' | grep txt").Where(item => item.Contains(fullName)).Count();
 
                 if (count > 1)
                 {
@@ -276,46 +267,46 @@ namespace DrabeTia.B2BApp
             // This wrapper holding the dark colour table is built first but merged only after the
             // mode-dependent colour table, so it sits later in MergedDictionaries.
             var resource = new ResourceDictionary();
-            resource.MergedDictionaries.Add(new ResourceInclude()
+            resource.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/ColorSchemes/NewColorsDark.xaml")
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/Svgs/DrawingGroup.xaml")
             });
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/Svgs/DrawingImage.xaml")
             });
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/Svgs/GeometryGroup.xaml")
 
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/PrivotecConvers/PrivotecConversRes.axaml")
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/Fonts.xaml")
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.Page/Resource.xaml")
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Converter/PrivotecB2BConversRes.axaml")
             });
 
-            Resources.MergedDictionaries.Add(new ResourceInclude()
+            Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
             {
                 Source = new Uri($"avares://DrabeTia.UI.Avalonia/Theme/ColorSchemes/NewColors{(FlashMode.IsLightMode ? "Light" : "Dark")}.xaml")
             });
@@ -326,11 +317,11 @@ namespace DrabeTia.B2BApp
             // dictionary.
             if (FlashMode.IsLongMode)
             {
-                Resources.MergedDictionaries.Add(new ResourceInclude
+                Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
                 {
                     Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/NewStyles/Light/Base.axaml")
                 });
-                Resources.MergedDictionaries.Add(new ResourceInclude
+                Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://DrabeTia.B2BApp/Styles"))
                 {
                     Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/NewStyles/Light/Colors.axaml")
                 });

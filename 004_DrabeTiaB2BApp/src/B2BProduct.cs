@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using DrabeTia.UI.Avalonia;
 using Privotec.Core;
 using Privotec.Core.Protocols;
+using Privotec.Sdk;
 using AppPath = DrabeTia.Util.AppPath;
 
 namespace DrabeTia.B2BApp

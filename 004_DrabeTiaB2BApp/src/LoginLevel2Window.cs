@@ -10,8 +10,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
-using DrabeTia.B2BApp.B2BCore.PrivotecService;
-using DrabeTia.Page.Hook;
+using DrabeTia.B2BApp.B2BBase;
 using Privotec.Core;
 using Privotec.Core.Auth.V1;
 using System;
@@ -20,7 +19,6 @@ using System.Threading.Tasks;
 using Avalonia.Input;
 using DrabeTia.Util;
 using Avalonia.Controls.Primitives;
-using UserB2BHttpPublicWebService = DrabeTia.B2BApp.B2BCore.HttpService.UserB2BHttpPublicWebService;
 
 namespace DrabeTia.B2BApp
 {
@@ -57,6 +55,11 @@ namespace DrabeTia.B2BApp
             _Password.Text = password;
 
             _loginMessageWindow = new LoginMessageWindow(true);
+        }
+
+        public LoginLevel2Window()
+        {
+            InitializeComponent();
         }
 
         private void InitializeComponent()

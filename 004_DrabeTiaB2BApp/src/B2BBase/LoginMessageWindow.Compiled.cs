@@ -53,6 +53,11 @@ public partial class LoginMessageWindow : Avalonia.Controls.Window
         _messageTextBlock.Text = message;
     }
 
+    public LoginMessageWindow()
+    {
+        InitializeComponent();
+    }
+
     private void InitializeComponent()
     {
         AvaloniaXamlLoader.Load(this);

@@ -1,7 +1,6 @@
 /*
  * B2BPlatformDetect registers the B2B platform services (crypto, hardware info, day-live info,
- * trade program) of the running OS in Avalonia's locator, where the login and trade code look
- * them up.
+ * trade program) of the running OS where the login and trade code reach them.
  */
 using System;
 using Avalonia;

@@ -12,9 +12,9 @@ using System.Diagnostics;
 using System.IO;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
-using Hevo.Core.Auth.V1;
-using Hevo.Core.DataCenter;
-using Hevo.Core.Protocols;
+using Privotec.Core.Auth.V1;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 
 namespace DrabeTia.B2BApp.B2BCore
 {
@@ -61,6 +61,9 @@ namespace DrabeTia.B2BApp.B2BCore
         {
         }
 
+        /// <summary>The platform's trade program (set by the platform manager).</summary>
+        public static ITradeB2BCommand TradeCommand { get; set; }
+
         /// <summary>
         /// 旧的常规交易启动
         /// </summary>
@@ -68,9 +71,9 @@ namespace DrabeTia.B2BApp.B2BCore
         {
             try
             {
-                // The service comes from Avalonia's locator. Its TradeExe names the executable
+                // The service is the one the platform manager set. Its TradeExe names the executable
                 // inside the default module folder.
-                var currentService = AvaloniaLocator.Current.GetService<ITradeB2BCommand>();
+                var currentService = TradeCommand;
 
                 var filePath = Path.Combine(B2BProduct.Current.DefaultXiaDanModulePath, currentService.TradeExe);
 
@@ -102,7 +105,7 @@ namespace DrabeTia.B2BApp.B2BCore
             var hostWindow = (IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime;
 
             // With noSendWindow set, -1 is sent instead of the main window's native handle.
-            var clientHandle = noSendWindow ? -1 : ((Avalonia.Platform.IWindowBaseImpl)hostWindow.MainWindow.PlatformImpl).Handle.Handle.ToInt32();
+            var clientHandle = noSendWindow ? -1 : hostWindow.MainWindow.TryGetPlatformHandle().Handle.ToInt32();
             var extraRequest = "login";
             var tradeName = "blazer_front_flutter";
             var command = "NormalCall";
@@ -177,7 +180,7 @@ namespace DrabeTia.B2BApp.B2BCore
 
                 // ExtraData is the WeiTuo request text, turned into GBK bytes and then encoded.
                 // Without a weituo it stays empty.
-                extraData = HevoHelper.GarvitiaBase64SpecialEncode(HevoHelper.GbkEncoding.GetBytes(extraStr));
+                extraData = PrivotecHelper.GarvitiaBase64SpecialEncode(PrivotecHelper.GbkEncoding.GetBytes(extraStr));
                 // Both fields are cast to char, so the stored value becomes the character itself.
                 // For example, 49 becomes "1".
                 ywlb = ((char)weituo.ywlb).ToString();

@@ -11,20 +11,20 @@ namespace DrabeTia.B2BApp.B2BCore
 
         public void ImportConfig(XElement xe)
         {
-            this.PublicKey = AuthPublicKeyV1.LoadFromAuthCenterResponse(xe.Element("AuthPublicKeyV1").FirstNode.ToString());
+            this.AuthPublicKey = AuthPublicKeyV1.LoadFromAuthCenterResponse(xe.Element("AuthPublicKeyV1").FirstNode.ToString());
             this.Info = new AuthSessionB2B(xe.Element("AuthSessionV1").FirstNode.ToString());
-            this.Passport = new AuthPassportB2B(xe.Element("AuthPassportV1").FirstNode.ToString());
+            this.AuthPassport = new AuthPassportB2B(xe.Element("AuthPassportV1").FirstNode.ToString());
         }
 
         public XElement ExportConfig()
         {
             var xe = new XElement("AuthTokenV1"); ;
-            if (this.PublicKey != null)
+            if (this.AuthPublicKey != null)
             {
-                xe.Add(this.PublicKey.ExportToXml());
+                xe.Add(this.AuthPublicKey.ExportToXml());
             }
             xe.Add(((AuthSessionB2B)this.Info).ExportConfig());
-            xe.Add(((AuthPassportB2B)this.Passport).ExportConfig());
+            xe.Add(((AuthPassportB2B)this.AuthPassport).ExportConfig());
             return xe;
         }
     }

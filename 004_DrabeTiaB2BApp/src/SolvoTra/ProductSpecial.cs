@@ -5,8 +5,6 @@
  */
 using DrabeTia.B2BApp.B2BCore;
 using Privotec.Core;
-using Privotec.Core.DataModel;
-using Privotec.Core.DataModel.Common;
 using System.Collections.Generic;
 
 namespace DrabeTia.B2BApp.SolvoTra

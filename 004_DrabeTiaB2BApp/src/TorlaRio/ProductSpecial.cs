@@ -7,9 +7,6 @@ using System.Collections.Generic;
 
 using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore;
-using DrabeTia.B2BApp.B2BPages;
-using DrabeTia.B2BApp.Common;
-using DrabeTia.B2BApp.Modules;
 using DrabeTia.Page;
 
 namespace DrabeTia.B2BApp.TorlaRio

@@ -1,11 +1,10 @@
 /*
- * Answers device and app queries on Linux by delegating. The MAC address comes from the registered
- * IHardInfo, the version from ApplicationHelpers, the id from B2BProduct, and the OS name from
+ * Answers device and app queries on Linux by delegating. The MAC address comes from the IHardInfo
+ * the platform manager sets, the version from ApplicationHelpers, the id from B2BProduct, and the OS name from
  * distribution detection.
  */
 using DrabeTia.B2B.Modules.DayLive;
 using DrabeTia.Util;
-using Avalonia;
 
 namespace DrabeTia.B2BApp.B2BCore.Linux
 {
@@ -13,9 +12,9 @@ namespace DrabeTia.B2BApp.B2BCore.Linux
     {
         public string GetMacAddress()
         {
-            // GetService returns null when IHardInfo is not bound, and this line would then throw,
-            // so X11PlatformManager.Initialize must have run first.
-            return AvaloniaLocator.Current.GetService<IHardInfo>().GetHardwareInfo().MACAddress;
+            // HardInfo is null until X11PlatformManager.Initialize has run, and this line would then
+            // throw.
+            return HardInfoUtility.HardInfo.GetHardwareInfo().MACAddress;
         }
         public string GetExeVersion()
         {

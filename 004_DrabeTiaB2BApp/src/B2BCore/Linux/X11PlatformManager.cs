@@ -1,10 +1,9 @@
 /*
- * Registers the Linux crypto, hardware-info, device/app-info and trade-launcher implementations as
- * singletons in Avalonia's locator. It must run before any of them is resolved, for example by
- * LinuxDayLiveHardwareAndAppInfo.
+ * Sets the Linux crypto, hardware-info and trade-launcher implementations where the login and trade
+ * code reach them, and creates the day-live record over the Linux device/app info. It must run
+ * before any of them is used, for example by LinuxDayLiveHardwareAndAppInfo.
  */
-using Avalonia;
-using Privotec.Core.Protocols;
+using DrabeTia.B2B.Common;
 using DrabeTia.B2B.Modules.DayLive;
 
 namespace DrabeTia.B2BApp.B2BCore.Linux
@@ -13,14 +12,10 @@ namespace DrabeTia.B2BApp.B2BCore.Linux
     {
         public static void Initialize()
         {
-            AvaloniaLocator.CurrentMutable.Bind<IHcrypt>()
-                .ToSingleton<X11HcryptApi>()
-                .Bind<IHardInfo>()
-                .ToSingleton<X11HardInfoApi>()
-                .Bind<IHardwareAndAppInfo>()
-                .ToSingleton<LinuxDayLiveHardwareAndAppInfo>()
-                .Bind<ITradeB2BCommand>()
-                .ToSingleton<X11TradeCommandB2B>();
+            HcryptEncryptSocket.Hcrypt = new X11HcryptApi();
+            HardInfoUtility.HardInfo = new X11HardInfoApi();
+            DayLive.DayLiveRecord = new DayLiveRecord(new LinuxDayLiveHardwareAndAppInfo(), OperatingSystemType.Linux);
+            FlutterTradeService.TradeCommand = new X11TradeCommandB2B();
         }
     }
 }

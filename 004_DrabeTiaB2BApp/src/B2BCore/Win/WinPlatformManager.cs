@@ -1,9 +1,9 @@
 /*
- * Registers the Windows crypto, hardware-info, device/app-info and trade-launcher implementations
- * as singletons in Avalonia's locator. It must run before anything resolves these interfaces
- * through AvaloniaLocator.Current.
+ * Sets the Windows crypto, hardware-info and trade-launcher implementations where the login and
+ * trade code reach them, and creates the day-live record over the Windows device/app info. It must
+ * run before anything uses them.
  */
-using Avalonia;
+using DrabeTia.B2B.Common;
 using DrabeTia.B2B.Modules.DayLive;
 
 namespace DrabeTia.B2BApp.B2BCore.Win
@@ -12,14 +12,10 @@ namespace DrabeTia.B2BApp.B2BCore.Win
     {
         public static void Initialize()
         {
-            AvaloniaLocator.CurrentMutable.Bind<IHcrypt>()
-                .ToSingleton<WinHcryptApi>()
-                .Bind<IHardInfo>()
-                .ToSingleton<WinHardInfoApi>()
-                .Bind<IHardwareAndAppInfo>()
-                .ToSingleton<WinDayLiveHardwareAndAppInfo>()
-                .Bind<ITradeB2BCommand>()
-                .ToSingleton<WinTradeCommandB2B>();
+            HcryptEncryptSocket.Hcrypt = new WinHcryptApi();
+            HardInfoUtility.HardInfo = new WinHardInfoApi();
+            DayLive.DayLiveRecord = new DayLiveRecord(new WinDayLiveHardwareAndAppInfo(), OperatingSystemType.Windows);
+            FlutterTradeService.TradeCommand = new WinTradeCommandB2B();
         }
     }
 }

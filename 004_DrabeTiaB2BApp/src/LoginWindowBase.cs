@@ -11,18 +11,15 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore;
 using DrabeTia.B2BApp.B2BCore.Config;
-using DrabeTia.B2BApp.B2BCore.HttpService;
-using DrabeTia.B2BApp.B2BCore.Services;
-using DrabeTia.B2BWindow;
 using DrabeTia.Page.BrowserAPI;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Util;
 using DrabeTia.Util.Helpers;
 using System;
 using System.Collections.Generic;
-using UserB2BHttpPublicWebService = DrabeTia.B2BApp.B2BCore.HttpService.UserB2BHttpPublicWebService;
 
 namespace DrabeTia.B2BApp
 {

@@ -1,5 +1,4 @@
 using Avalonia.Media;
-using Privotec.Api.Xml;
 using DrabeTia.B2B.Common;
 using DrabeTia.B2BApp.B2BCore;
 using DrabeTia.Page.Controller;
@@ -18,19 +17,15 @@ using Avalonia;
 using Privotec.Core;
 using Privotec.Core.Auth;
 using Privotec.Core.Auth.V1;
-using Privotec.Api.Quotes;
 using Privotec.Sdk;
 using Avalonia.Controls.ApplicationLifetimes;
 using DNSResolve;
-using Privotec.Core.LogUpload;
-using DrabeTia.Util.SystemInfo;
 using Google.Protobuf;
 using Privotec.SelfStock.Domain;
 using DrabeTia.Glue;
 using Privotec.Core.Protocols;
 using Privotec.Core.Common;
 using Avalonia.Threading;
-using DrabeTia.Page.B2BImplements;
 using DrabeTia.Page.ViewModels;
 using System.Threading.Tasks;
 using System.Threading;
@@ -39,8 +34,6 @@ using System.IO;
 using Privotec.Cbas;
 using Privotec.SelfStock;
 using DrabeTia.Page.Views;
-using DrabeTia.Page.RightSetting;
-using DrabeTia.Page.RightSetting.Menu;
 using AppPath = DrabeTia.Util.AppPath;
 
 namespace DrabeTia.B2BApp.B2BBase
@@ -888,7 +881,7 @@ namespace DrabeTia.B2BApp.B2BBase
                 {
                     if (DayLive.DayLiveRecord != null)
                     {
-                        await DayLive.DayLiveRecord.UpdateDayLiveAsync(loginType, DataCenter.Current.UserToken.Info.Account);
+                        await DayLive.DayLiveRecord.UpdateDayLiveAsync((DrabeTia.B2B.Common.LoginTypes)loginType, DataCenter.Current.UserToken.Info.Account);
                     }
                 }
                 catch (Exception ex)
@@ -1046,7 +1039,7 @@ namespace DrabeTia.B2BApp.B2BBase
 			{
 				if (B2BProduct.Current.IsFirstLoginIn)
 				{
-					var br = await B2BProduct.Current.CreateIniFile();
+					await B2BProduct.Current.CreateIniFile();
 				}
 				var taskList = new List<Task>
 			{

@@ -14,7 +14,6 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using DrabeTia.B2BApp.B2BCore;
 using DrabeTia.B2BApp.B2BCore.Config;
-using DrabeTia.B2BApp.B2BCore.Services;
 using DrabeTia.Page.BrowserAPI;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Util;

@@ -8,8 +8,6 @@
 using Privotec.Core;
 using Privotec.SelfStock.Common.Domain;
 using Privotec.SelfStock.Protocol;
-using DrabeTia.Note.B2BAppNote;
-using DrabeTia.Note.DataManage;
 using DrabeTia.Util;
 using Product.B2B.WatchList;
 using System;

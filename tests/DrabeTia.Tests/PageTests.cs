@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using DrabeTia.Glue;
+using DrabeTia.Page.Strategy;
 using DrabeTia.Page.ViewModels;
+using Privotec.Core;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -24,6 +29,34 @@ namespace DrabeTia.Tests
             Assert.Equal(other, vm.SwtichSecuritySelectedIndex);
             Assert.Contains(nameof(vm.SwtichSecuritySelectedIndex), changed);
             Assert.Equal(other, new SystemSettingViewModel().ZoomKlineSelectedIndex);
+        }
+
+        // J10 interval statistics (a drag on the intraday chart): prices, range and the amount
+        // traded between the two points, the sums before the start taken off.
+        [Fact]
+        public async Task TrendIntervalStatisticsCoverTheDraggedPoints()
+        {
+            var trend = new TradingTrendData();
+            var t0 = new DateTime(2026, 12, 18, 9, 30, 0);
+            double[] prices = { 10, 11, 9.5, 10.5 };
+            for (int i = 0; i < prices.Length; i++)
+                trend.PointDatas[t0.AddMinutes(i)] = new SecurityPointData
+                {
+                    Index = i, TradingTime = t0.AddMinutes(i), TradingLatest = prices[i],
+                    TradingSumAmount = 1000 * (i + 1), TradingSumVolume = 100 * (i + 1)
+                };
+
+            var result = await TrendIntervalStrategyComman.Instance.CalculateTrendIntervalStatistics(new Security("USHA600000"), trend, 1, 3);
+
+            var rows = result.IntervalData.ToDictionary(r => r.Title, r => r.Value);
+            Assert.Equal(3, result.IntervalCount);
+            Assert.Equal(t0.AddMinutes(1), result.StartTime);
+            Assert.Equal(11.0, rows["起始价"]);
+            Assert.Equal(10.5, rows["终止价"]);
+            Assert.Equal(11.0, rows["最高"]);
+            Assert.Equal(9.5, rows["最低"]);
+            Assert.Equal(-0.5 / 11 * 100, (double)rows["涨跌幅"], 6);
+            Assert.Equal(3000.0, rows["金额"]);
         }
     }
 }

@@ -1262,7 +1262,7 @@ namespace DrabeTia.Page.Helpers
                 };
             // A security counts as an index when it is in the shared index list or belongs to
             // either of the two index markets.
-            bool isIndex = (SecurityExtension.GetSecurityIndexList().Contains(security) ||
+            bool isIndex = (Security.GetSecurityIndexList().Contains(security) ||
                             security.Market == Markets.JalsavanIndex ||
                             security.Market == Markets.JalsavanTreeIndustry);
             //指数去除换手率字段

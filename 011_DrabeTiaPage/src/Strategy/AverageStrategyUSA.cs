@@ -45,7 +45,7 @@ namespace DrabeTia.Page.Strategy
             // The quoted average is rejected when it is flagged bad or parses to zero, a negative
             // value or the Double.MinValue sentinel. If it does not parse at all and is not
             // flagged bad, the else branch returns its ValueAsDouble.
-            if (averageTmp.IsBad || (averageTmp.TryValueAsDouble(out index_futures_average)
+            if (averageTmp.IsBad() || (averageTmp.TryValueAsDouble(out index_futures_average)
                 && (index_futures_average <= 0 || index_futures_average == Double.MinValue)))
             {                
                 if (!double.IsNaN(nTransactionAmount)

@@ -115,7 +115,7 @@ namespace DrabeTia.Page.Strategy
             // without this, the update would return early and never be seen.
             if (QuoteFields.ZGZF.Equals(updateData.FieldInfo))
             {
-                updateData.FieldValue.TryValueAsDouble(out _zgzfRecord);
+                _zgzfRecord = updateData.FieldValue.ValueAsDouble();
             }
 
             // Updates for fields not in the displayed list are dropped.
@@ -196,7 +196,7 @@ namespace DrabeTia.Page.Strategy
         /// </summary>
         private void SetZGJGForeground(SecurityWatchData zgzfData, SecurityWatchData zgjgData)
         {
-            zgzfData.FieldValue.TryValueAsDouble(out var zgzfValue);
+            var zgzfValue = zgzfData.FieldValue.ValueAsDouble();
             _zgzfRecord = zgzfValue;
             SetZGJGForeground(zgzfValue, zgjgData);
         }

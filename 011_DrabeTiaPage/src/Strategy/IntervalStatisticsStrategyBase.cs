@@ -356,7 +356,7 @@ namespace DrabeTia.Page.Strategy
                 foreach(var item in reply.data)
                 {
                     object capitalField;
-                    if(item.Value.TryGetValue(QuoteFields.outstanding_shares,out capitalField) && !capitalField.IsBad())
+                    if(item.Value.TryGetValue(QuoteFields.outstanding_shares,out capitalField) && !FieldValueExtension.IsBad(capitalField.ValueAsDouble()))
                     {
                         // The first reply item with a usable outstanding_shares value decides the
                         // result. For example, volume 5000 with 1,000,000 shares gives 0.5. If no

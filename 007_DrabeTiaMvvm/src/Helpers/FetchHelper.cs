@@ -11,6 +11,7 @@ using Avalonia.Layout;
 using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
+using Privotec.Core.Common;
 
 namespace DrabeTia.Mvvm.Helpers
 {

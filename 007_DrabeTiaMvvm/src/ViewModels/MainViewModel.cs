@@ -37,7 +37,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             // A market change clears every push feed and reloads the current tab and security
             // through RefreshView.
-            Privotec.Sdk.MarketInitialService.Instance.MarketChanged += RefreshView;
+            Privotec.Sdk.MarketInitialService.Instance.MarketChanged += _ => RefreshView();
 
             // Offlined only sets a flag. Onlined reloads only when that flag is set, so a
             // connection that was never lost does not trigger a reload.

@@ -6,6 +6,7 @@ using DrabeTia.Glue;
 using DrabeTia.Page.Strategy;
 using DrabeTia.Page.ViewModels;
 using Privotec.Core;
+using Privotec.Sdk;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -57,6 +58,33 @@ namespace DrabeTia.Tests
             Assert.Equal(9.5, rows["最低"]);
             Assert.Equal(-0.5 / 11 * 100, (double)rows["涨跌幅"], 6);
             Assert.Equal(3000.0, rows["金额"]);
+        }
+
+        // J10 chips (cost distribution): the panel shows for candle periods only, follows the
+        // newest candle until the chart selects another, and ignores the chart while a pushed
+        // series has no candles.
+        [Fact]
+        public void ChipsPanelFollowsTheKLineSelection()
+        {
+            var vm = new ChipsViewModel { Security = new Security("USHA600000") };
+            vm.DeepVisible = true;
+            Assert.False(vm.IsVisible);
+            Messenger.Default.Send(Periods.day, "PeriodChangedToken");
+            Assert.True(vm.IsVisible);
+
+            var days = new[] { new DateTime(2026, 12, 16), new DateTime(2026, 12, 17), new DateTime(2026, 12, 18) };
+            var kline = new TradingKLineData { Periods = days, KLineDatas = days.Select(d => new SecurityKLineData { TradingDateTime = d }).ToList() };
+            Messenger.Default.Send(kline, "KLineDataChangedToken");
+            Assert.Equal(days[2], vm.SelectTime);
+
+            Messenger.Default.Send(days[1], "KLineSelectChanged");
+            Assert.Equal(days[1], vm.SelectTime);
+            Assert.True(vm.IsVisibleCursor);
+
+            Messenger.Default.Send(new TradingKLineData { Periods = days }, "KLineDataChangedToken");
+            Messenger.Default.Send(days[2], "KLineSelectChanged");
+            Assert.Equal(days[1], vm.SelectTime);
+            GC.KeepAlive(vm);
         }
     }
 }

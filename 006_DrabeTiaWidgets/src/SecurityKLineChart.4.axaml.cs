@@ -13,10 +13,6 @@ using DrabeTia.Glue;
 using DrabeTia.Resources;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Global;
-using Privotec.Api.Quotes;
-using Privotec.Core.DataModel.Quotes;
-using Privotec.Core.DataModel.Quotes.Chart;
 using Newtonsoft.Json.Linq;
 using OxyPlot;
 using System;
@@ -30,7 +26,6 @@ using OxyPlot.Annotations;
 using OxyPlot.Avalonia;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using Privotec.Core.DataModel.Enums;
 
 namespace DrabeTia.Widgets
 {
@@ -502,6 +497,21 @@ namespace DrabeTia.Widgets
 
 
 
+
+        internal Grid mainGrid;
+        internal DockPanel KLineTitlePanel;
+        internal PrivotecIcon maIcon;
+        internal PrivotecSimpleComboBox cbxExRight;
+        internal TextBlock txtPeriod;
+        internal Plot CandleMain;
+        internal Plot CandleVolume;
+        internal DockPanel macdTitlePanel;
+        internal Plot CandleMACD;
+        internal DockPanel kdjTitlePanel;
+        internal Plot CandleKDJ;
+        internal StackPanel switchPanel;
+        internal PopupShieldButton ButtonZhuan9;
+        internal Popup zhuan9_pop;
 
         /// <summary>
         /// Loads the XAML unless loadXaml is false, then resolves named elements into fields. A

@@ -11,6 +11,7 @@
  */
 using Avalonia.Media;
 using Privotec.Core;
+using Privotec.Core.Common;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
@@ -831,8 +832,8 @@ namespace DrabeTia.Page.Helpers
                     // DateTime, moved back one year and converted back to a timestamp string, and
                     // the matching row must carry exactly that string. A prior period stored at
                     // any other second is not found.
-                    DateTime this_year = Convert.ToInt64(rows.Last()[QuoteFields.date_time].value).UnixTimeStampToDateTime(false);
-                    string? target = this_year.AddYears(-1).DateTimeToUnixTimeStamp().ToString();
+                    DateTime this_year = TimeHelpers.UnixTimeStampToDateTime(Convert.ToInt64(rows.Last()[QuoteFields.date_time].value), false);
+                    string? target = TimeHelpers.DateTimeToUnixTimeStamp(this_year.AddYears(-1)).ToString();
                     var last = Convert.ToDouble(rows.Last()[QuoteFields.KFJLR].value);
                     var last_field = rows.FirstOrDefault(t => t[QuoteFields.date_time].value.ToString().Equals(target));
                     if (last_field is not null)
@@ -866,8 +867,8 @@ namespace DrabeTia.Page.Helpers
                 var yyRows = yyzsrResult.GetDataSetToDictionaryList();
                 if (yyRows is not null && yyRows.Count > 0)
                 {
-                    DateTime this_year = Convert.ToInt64(yyRows.Last()[QuoteFields.date_time].value).UnixTimeStampToDateTime(false);
-                    string? target = this_year.AddYears(-1).DateTimeToUnixTimeStamp().ToString();
+                    DateTime this_year = TimeHelpers.UnixTimeStampToDateTime(Convert.ToInt64(yyRows.Last()[QuoteFields.date_time].value), false);
+                    string? target = TimeHelpers.DateTimeToUnixTimeStamp(this_year.AddYears(-1)).ToString();
                     var last = Convert.ToDouble(yyRows.Last()[QuoteFields.YYZSR].value);
                     var last_field = yyRows.FirstOrDefault(t => t[QuoteFields.date_time].value.ToString().Equals(target));
                     if (last_field is not null)
@@ -1313,7 +1314,7 @@ namespace DrabeTia.Page.Helpers
                         // a yyyymmdd integer v, split as year = v / 10000, month = v % 10000 / 100
                         // and day = v % 100.
                         if (!period.IsOverDay)
-                            dt = item[QuoteFields.date_time].ValueAsInt64().UnixTimeStampToDateTime(true);
+                            dt = TimeHelpers.UnixTimeStampToDateTime(item[QuoteFields.date_time].ValueAsInt64(), true);
                         else
                         {
                             var datetime = item[QuoteFields.date_time].ValueAsInt32();

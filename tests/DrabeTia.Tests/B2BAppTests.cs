@@ -88,6 +88,30 @@ namespace DrabeTia.Tests
             Assert.Equal("10002", box.Text);
         }
 
+        // J3: the Level-2 check window refuses empty fields with its message and gives no result.
+        [AvaloniaFact]
+        public void Level2Window_EmptyFieldsRefusedWithMessage()
+        {
+            var b2bApp = Assembly.Load("DrabeTia.B2BApp");
+            var product = b2bApp.GetType("DrabeTia.B2BApp.B2BProduct", true);
+            product.GetMethod("InitializedProduct").Invoke(null, new[] { Activator.CreateInstance(b2bApp.GetType("DrabeTia.B2BApp.MelleTor.ProductSpecial", true), true) });
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri)null)
+            {
+                Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Converter/PrivotecB2BConversRes.axaml")
+            });
+            var windowType = b2bApp.GetType("DrabeTia.B2BApp.LoginLevel2Window", true);
+            var window = (Window)Activator.CreateInstance(windowType, "10001", "");
+            window.Show();
+
+            window.Get<Button>("SaveButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+            var message = (Window)windowType.GetField("_loginMessageWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            Assert.True(message.IsVisible);
+            Assert.Equal("账号和密码不能为空！", message.Get<TextBlock>("MessageTextBlock").Text);
+            Assert.False((bool)windowType.GetProperty("DialogResult").GetValue(window));
+            Assert.True(window.IsVisible);
+        }
+
         // J3: the shipped res/Product.xml points the TCP login at the auth centre stand-in on this machine.
         [Fact]
         public void ProductXml_GivesTcpAuthCentreEndpoints()

@@ -83,10 +83,45 @@ internal partial class QuitWindow : Window
         InitUI();
     }
 
-    public void SetBody(IControl control)
+    public void SetBody(Control control)
     {
         // The Border holds one child, so each call replaces the previous body content.
         _bodyBorder.Child = control;
+    }
+
+    /// <summary>
+    /// Header (product image, title, close icon) on top, the Quit and Cancel buttons at the bottom,
+    /// the body in between.
+    /// </summary>
+    private void InitUI()
+    {
+        _titleTextBlock.Text = Title;
+        _topDockPanel.Height = 36;
+        _topDockPanel.PointerPressed += TopDockPanel_PointerPressed;
+        _closeButton.Click += CloseButton_Click;
+        DockPanel.SetDock(_closeButton, Dock.Right);
+        DockPanel.SetDock(_productImage, Dock.Left);
+        _topDockPanel.Children.AddRange(new Control[] { _closeButton, _productImage, _titleTextBlock });
+
+        var quoteButton = new Button { Content = "退出", Width = 80, Margin = new Thickness(10), HorizontalContentAlignment = HorizontalAlignment.Center };
+        quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
+        quoteButton.Click += QuoteButton_Click;
+        quoteButton.PointerMoved += QuoteButton_PointerMoved;
+        quoteButton.PointerExited += QuoteButton_PointerLeave;
+        var cancelButton = new Button { Content = "取消", Width = 80, Margin = new Thickness(10), HorizontalContentAlignment = HorizontalAlignment.Center };
+        cancelButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.F3);
+        cancelButton.Click += CancelButton_Click;
+        cancelButton.PointerEntered += CancelButton_PointerEnter;
+        cancelButton.PointerExited += CancelButton_PointerLeave;
+        DockPanel.SetDock(cancelButton, Dock.Right);
+        DockPanel.SetDock(quoteButton, Dock.Right);
+        _bottomDockPanel.Children.AddRange(new Control[] { cancelButton, quoteButton });
+
+        _bodyGrid.Children.Add(_bodyBorder);
+        DockPanel.SetDock(_topDockPanel, Dock.Top);
+        DockPanel.SetDock(_bottomDockPanel, Dock.Bottom);
+        _mainDockPanel.Children.AddRange(new Control[] { _topDockPanel, _bottomDockPanel, _bodyGrid });
+        Content = _mainDockPanel;
     }
 
     private void CancelButton_PointerLeave(object sender, PointerEventArgs e)

@@ -9,7 +9,6 @@ using Avalonia.Controls.Mixins;
 using Avalonia.Markup.Xaml;
 
 using DrabeTia.B2BApp.B2BBase;
-using DrabeTia.UI.Avalonia.ExtensionClass;
 
 
 namespace DrabeTia.B2BApp.MelleTor

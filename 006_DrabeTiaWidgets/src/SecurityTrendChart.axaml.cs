@@ -22,11 +22,7 @@ using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using DrabeTia.Resources.Texts;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.DialogueControls.Blacks;
-using DrabeTia.UI.Avalonia.Services;
-using DrabeTia.ViewModels.Account;
 using OxyPlot;
 using OxyPlot.Series;
 
@@ -564,6 +560,20 @@ namespace DrabeTia.Widgets
                 return zhuanData9Up;
             }
         }
+
+        internal Grid mainGrid;
+        internal DockPanel TrendTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendMain;
+        internal OxyPlot.Avalonia.Plot TrendVolume;
+        internal DockPanel macdTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendMACD;
+        internal DockPanel KDJTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendKDJ;
+        internal DockPanel BOLLTitlePanel;
+        internal OxyPlot.Avalonia.Plot TrendBOLL;
+        internal StackPanel switchPanel;
+        internal PopupShieldButton ButtonZhuan9;
+        internal Popup zhuan9_pop;
 
         /// <summary>
         /// With loadXaml false, the layout is not loaded here but the named controls are still

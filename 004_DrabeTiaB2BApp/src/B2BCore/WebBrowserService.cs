@@ -14,10 +14,9 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
 using Avalonia.Threading;
-using CefNet.Avalonia.HevoCef;
-using Hevo.Core;
-using Hevo.Core.DataModel;
-using Hevo.Core.Protocols;
+using CefNet.Avalonia.PrivotecCef;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using Privotec.SelfStock.Common.Domain.Args;
 using Privotec.SelfStock.Common.Interface;
 using DrabeTia.Page.Controller;
@@ -49,9 +48,9 @@ namespace DrabeTia.B2BApp.B2BCore
         /// </summary>
         private HxCefBrowser _hxCefBrowser = null;
 
-        private HevoWindow _tradeHevoWindow = null;
+        private PrivotecWindow _tradeHevoWindow = null;
 
-        private HevoWindow _sllManagerWindow = null;
+        private PrivotecWindow _sllManagerWindow = null;
 
         public WebBrowserService()
         {
@@ -138,7 +137,7 @@ namespace DrabeTia.B2BApp.B2BCore
         {
         }
 
-        private void ShowTradeWindow(HevoWindow tradeWindow)
+        private void ShowTradeWindow(PrivotecWindow tradeWindow)
         {
             // Shown as owned by the main window. A maximized window is only brought forward, while
             // a minimized one is first restored to Normal.
@@ -159,10 +158,10 @@ namespace DrabeTia.B2BApp.B2BCore
         /// <summary>
         /// 创建ts浏览器窗口
         /// </summary>
-        private HevoWindow CreateTradeHevoWindow()
+        private PrivotecWindow CreateTradeHevoWindow()
         {
             // A resizable, topmost 800×600 window with an empty title that appears in the taskbar.
-            var tradeHevoWindow = new HevoWindow
+            var tradeHevoWindow = new PrivotecWindow
             {
                 Title = string.Empty,
                 Topmost = true,
@@ -184,6 +183,18 @@ namespace DrabeTia.B2BApp.B2BCore
         }
 
         #region HostNotify 相关通知处理
+
+        /// <summary>
+        /// Creates a browser on the address, answering the page's script calls through WebTradeApi,
+        /// as the window's content.
+        /// </summary>
+        private HxCefBrowser CreateHxCefBrowser(string url, PrivotecWindow window)
+        {
+            var browser = new HxCefBrowser(new WebTradeApi()) { Url = url };
+            browser.GotFocus += HxCefBrowser_GotFocus;
+            window.SetContent(browser);
+            return browser;
+        }
 
         /// <summary>
         /// 通知H5交易做个关闭
@@ -265,9 +276,8 @@ namespace DrabeTia.B2BApp.B2BCore
             var hxCefBrowser = sender as HxCefBrowser;
             if (hxCefBrowser != null && hxCefBrowser.ParentWindow != null)
             {
-                // Makes the browser's parent window the active focus scope when the browser gains
-                // focus.
-                FocusManager.Instance.SetFocusScope((IFocusScope)hxCefBrowser.ParentWindow);
+                // Makes the browser's parent window the active one when the browser gains focus.
+                hxCefBrowser.ParentWindow.Activate();
             }
         }
 

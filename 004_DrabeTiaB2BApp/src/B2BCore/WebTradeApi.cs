@@ -9,12 +9,10 @@
  */
 using Avalonia.Controls;
 using Avalonia.Threading;
-using CefApi;
 using CefNet.Avalonia.PrivotecCef;
 using Google.Protobuf;
 using Privotec.Core;
 using Privotec.Core.Protocols;
-using DrabeTia.B2BApp.Views;
 using DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.Controller;
 using ZenveFen.NET.SDK;

@@ -9,7 +9,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore;
-using DrabeTia.UI.Avalonia.PageFramework;
 
 
 namespace DrabeTia.B2BApp.Jalsavan

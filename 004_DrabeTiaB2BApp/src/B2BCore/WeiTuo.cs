@@ -1,4 +1,3 @@
-using DrabeTia.B2B.Common;
 using DrabeTia.B2BApp.B2BBase;
 using System.Xml;
 namespace DrabeTia.B2BApp.B2BCore

@@ -79,14 +79,14 @@ namespace DrabeTia.UI.Avalonia.Charts
         /// </summary>
         static CandleSeries()
         {
-            PositiveColorProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            EqualColorProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            NegativeColorProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            StrokeThicknessProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            NegativeHollowProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            PositiveHollowProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            CandleWidthProperty.Changed.AddClassHandler<CandleSeries>( Series.AppearanceChanged);
-            Series.TrackerFormatStringProperty.Changed.AddClassHandler<CandleSeries>(Series.AppearanceChanged);
+            PositiveColorProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            EqualColorProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            NegativeColorProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            StrokeThicknessProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            NegativeHollowProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            PositiveHollowProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            CandleWidthProperty.Changed.AddClassHandler<CandleSeries>( global::OxyPlot.Avalonia.Series.AppearanceChanged);
+            global::OxyPlot.Avalonia.Series.TrackerFormatStringProperty.Changed.AddClassHandler<CandleSeries>(global::OxyPlot.Avalonia.Series.AppearanceChanged);
         }
         /// <summary>
         /// The model series is created once here and reused by every CreateModel call, so the plot

@@ -126,7 +126,7 @@ namespace  DrabeTia.UI.Avalonia.Charts
                         strokeColor2,
                         this.StrokeThickness,
                         dashArray,
-                        this.LineJoin);
+                        this.LineJoin, false);
                     rc.DrawClippedLine(
                         clippingRect,
                         new[] { p4, p2 },
@@ -134,7 +134,7 @@ namespace  DrabeTia.UI.Avalonia.Charts
                         strokeColor2,
                         this.StrokeThickness,
                         dashArray,
-                        this.LineJoin);
+                        this.LineJoin, false);
                 }
 
 

@@ -18,7 +18,7 @@ namespace DrabeTia.UI.Avalonia.Charts
     /// <summary>
     /// 指定大小的成交量图
     /// </summary>
-    class PrivotecVolumeSeries : VolumeSeries
+    class PrivotecVolumeSeries : global::OxyPlot.Series.VolumeSeries
     {
         /// <summary>
         /// Gets or sets the format string for the tracker.

@@ -45,6 +45,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         public ICommand KeyDownCommand { get; set; }
         public ICommand KeyUpCommand { get; set; }
         public bool ControlIsVisible { get; set; } = true;
+        /// <summary>The view model a chart or mask builds for itself and sets as its DataContext.</summary>
+        public DataContextBase Context { get; set; }
 
         public PrivotecControl()
         {

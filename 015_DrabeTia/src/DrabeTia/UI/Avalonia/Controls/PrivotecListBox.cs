@@ -110,7 +110,7 @@ public class PrivotecListBox : ListBox
             // these keys change neither selection nor follow mode.
             return;
         }
-        var presenter = Presenter;
+        var presenter = Scroll;
         switch (e.Key)
         {
             // 仅在满屏后，上键生效

@@ -275,7 +275,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                             {
                                 obs.Add(new SecurityWatchData()
                                 {
-                                    Security = chart.Security.Security,
+                                    Security = chart.Security,
                                     PrevClose = (double)FloatWindow[QuoteFields.prev_close],
                                     FieldInfo = item.Key,
                                     FieldValue = item.Value

@@ -159,7 +159,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 							{
 								result.Add(new SecurityWatchData
 								{
-									Security = chart.Security.Security,
+									Security = chart.Security,
 									PrevClose = (double)FloatWindow[QuoteFields.prev_close],
 									FieldInfo = item.Key,
 									FieldValue = item.Value
@@ -181,8 +181,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 				{
 					if (tradingTrendDatas != null)
 					{
-						(chart.Context as SecurityChartTrendDataContext).TradingTrendDatas = new(tradingTrendDatas.PointDatas.Select(t => new TrendItem() { X = t.Index, DateTime = t.TradingTime, Latest = t.TradingLatest, Average = t.TradingAverage, PrevClose = t.TradingPreClose }));
-						(chart.Context as SecurityChartTrendDataContext).TradingTrendVolumes = new(tradingTrendDatas.PointDatas.Select(v => new VolumeItem() { X = v.Index, DateTime = v.TradingTime, EndValue = v.TradingVolume, BeginValue = 0, Close = v.TradingLatest, PreClose = v.TradingPreLatest }));
+						(chart.Context as SecurityChartTrendDataContext).TradingTrendDatas = new(tradingTrendDatas.PointDatas.Values.Select(t => new TrendItem() { X = t.Index, DateTime = t.TradingTime, Latest = t.TradingLatest, Average = t.TradingAverage, PrevClose = t.TradingPreClose }));
+						(chart.Context as SecurityChartTrendDataContext).TradingTrendVolumes = new(tradingTrendDatas.PointDatas.Values.Select(v => new VolumeItem() { X = v.Index, DateTime = v.TradingTime, EndValue = v.TradingVolume, BeginValue = 0, Close = v.TradingLatest, PreClose = v.TradingPreLatest }));
 						var max = tradingTrendDatas.MaxPrice;
 						var min = tradingTrendDatas.MinPrice;
 						var prevclose = tradingTrendDatas.PrevClose;
@@ -271,8 +271,10 @@ namespace DrabeTia.UI.Avalonia.Controls
 				{
 					return v =>
 					{
-						if (Control.Security != null && !double.IsNaN(Control.Security.PrevClose))
-							return Math.Round((v - Control.Security.PrevClose) * 100 / Control.Security.PrevClose, 2, MidpointRounding.AwayFromZero).ToString("F2") + "%";
+						// The previous close comes with the trend points (Security carries no quote).
+						var prevClose = _tradingTrendDatas?.FirstOrDefault()?.PrevClose ?? double.NaN;
+						if (Control.Security != null && !double.IsNaN(prevClose))
+							return Math.Round((v - prevClose) * 100 / prevClose, 2, MidpointRounding.AwayFromZero).ToString("F2") + "%";
 						return "--%";
 					};
 				}

@@ -26,6 +26,7 @@ namespace DrabeTia.Tests
                 "Styles/RadioButton", "Styles/Icons/Icons" })
                 window.Styles.Add(new StyleInclude(new Uri(Ui)) { Source = new Uri(Ui + "Theme/" + path + ".xaml") });
             window.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "Theme/Svgs/DrawingGroup.xaml") });
+            window.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") });
         }
 
         private class HotKeyWindow : Window, IHotKey { }
@@ -47,8 +48,9 @@ namespace DrabeTia.Tests
             Assert.All(controls, c => Assert.NotEmpty(c.GetVisualChildren()));
 
             // The base window of the terminal's tool windows (custom periods, CalroVia announcement) shows its content under its title.
-            // The apps include this converter through PrivotecConversRes.axaml (not yet built: its converters wait for Glue types).
-            Avalonia.Application.Current.Resources["WindowStateIconGeometryKey_C"] = new WindowStateIconGeometryKeyConverter();
+            // Its template's static converter resource comes from the application, as the apps include PrivotecConversRes.axaml.
+            var converters = new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") };
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(converters);
             var content = new TextBlock { Text = "周期" };
             var privotecWindow = new PrivotecWindow("自定义周期", content) { CanMin = false, CanResize = false, Width = 500, Height = 400 };
             AddTheme(privotecWindow);
@@ -57,7 +59,7 @@ namespace DrabeTia.Tests
             Assert.True(content.IsAttachedToVisualTree());
             Assert.Equal("自定义周期", privotecWindow.Title);
             privotecWindow.Close();
-            Avalonia.Application.Current.Resources.Remove("WindowStateIconGeometryKey_C");
+            Avalonia.Application.Current.Resources.MergedDictionaries.Remove(converters);
         }
 
         [AvaloniaFact]
@@ -80,6 +82,42 @@ namespace DrabeTia.Tests
             items[1].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
             Assert.Equal("guest01", box.Content);
             window.Close();
+        }
+
+        [AvaloniaFact]
+        public void TrendChart_PriceAxisCentredOnPreviousClose_AndLabelledInPercent()
+        {
+            // J10/J31 intraday trend chart: the price axis is symmetric around the previous close.
+            var window = new Window();
+            AddTheme(window);
+            var chart = new SecurityTrendChart { Security = Privotec.Core.Security.BadSecurity };
+            window.Content = chart;
+            window.Show();
+            var start = new DateTime(2026, 12, 18, 9, 30, 0);
+            var trend = new DrabeTia.Glue.TradingTrendData { MaxPrice = 10.5, MinPrice = 9.8, PrevClose = 10, MaxVolume = 300 };
+            for (int i = 0; i < 3; i++)
+                trend.PointDatas[start.AddMinutes(i)] = new DrabeTia.Glue.SecurityPointData
+                { Index = i, TradingTime = start.AddMinutes(i), TradingLatest = 10 + i * 0.25, TradingPreClose = 10, TradingVolume = 100 * i };
+            chart.TradingTrendDatas = trend;
+
+            object Read(string name) => chart.DataContext.GetType().GetProperty(name).GetValue(chart.DataContext);
+            // The rise (0.5) outweighs the fall (0.2), so the floor mirrors the high: 10 - 0.5.
+            Assert.Equal(9.5, (double)Read("PriceRangeMin"), 6);
+            Assert.Equal(10.5 * 1.001 * 1.001, (double)Read("PriceRangeMax"), 6);
+            Assert.Equal(3, ((System.Collections.ICollection)Read("TradingTrendDatas")).Count);
+            var percent = (Func<double, string>)Read("PriceConverter");
+            Assert.Equal("5.00%", percent(10.5));
+            Assert.Equal("-2.00%", percent(9.8));
+            window.Close();
+        }
+
+        [Fact]
+        public void FieldValueText_PercentagesCarryTheirSign_AndNoNumberShowsDashes()
+        {
+            var text = new FieldValueTextConver();
+            Assert.Equal("+1.23%", text.Convert(1.234, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
+            Assert.Equal("-0.50%", text.Convert(-0.5, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
+            Assert.Equal("--", text.Convert(double.NaN, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
         }
 
         [AvaloniaFact]

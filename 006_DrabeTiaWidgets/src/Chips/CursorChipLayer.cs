@@ -8,7 +8,6 @@ using System;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
-using Privotec.Api.Quotes;
 using Privotec.Core.Protocols;
 using DrabeTia.UI;
 using DrabeTia.Util.Extensions;

@@ -111,6 +111,38 @@ namespace DrabeTia.Tests
             window.Close();
         }
 
+        [AvaloniaFact]
+        public void SecurityGrid_HeaderClickTogglesOrder_OtherColumnStartsDescending()
+        {
+            // J11/J12 sortable grids: a header click asks for the list again from the top, sorted by that column.
+            var window = new Window();
+            AddTheme(window);
+            var rise = new DrabeTia.Glue.DataField { Field = Privotec.Core.QuoteFields.rise_percentage, DisplayName = "涨幅" };
+            var latest = new DrabeTia.Glue.DataField { Field = Privotec.Core.QuoteFields.latest, DisplayName = "最新" };
+            var requests = new List<DrabeTia.Glue.RequestListEventArgs>();
+            var grid = new SecurityDataGrid
+            {
+                BindDisplayQuoteFields = new System.Collections.ObjectModel.ObservableCollection<DrabeTia.Glue.DataField> { rise, latest },
+                RequestSecurityList = ReactiveUI.ReactiveCommand.Create<DrabeTia.Glue.RequestListEventArgs>(requests.Add),
+            };
+            window.Content = grid;
+            window.Show();
+            requests.Clear(); // the first layout asks for the first page
+
+            var pointer = new Pointer(Pointer.GetNextFreeId(), PointerType.Mouse, true);
+            void ClickHeader(DrabeTia.Glue.DataField field) => grid.ListBoxHeaderPointerPressedCommand.Execute(
+                new PointerPressedEventArgs(new TextBlock { DataContext = field }, pointer, window, default, 0,
+                    new PointerPointProperties(RawInputModifiers.LeftMouseButton, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None)).Subscribe();
+
+            ClickHeader(rise);
+            ClickHeader(latest);
+            Assert.Equal(new[] { Privotec.Core.SortOrder.Ascending, Privotec.Core.SortOrder.Descending }, requests.Select(r => r.SortOrder));
+            Assert.Equal(new[] { rise.Field, latest.Field }, requests.Select(r => (Privotec.Core.Field)r.SortQuoteField));
+            Assert.All(requests, r => Assert.Equal(0, r.Begin));
+            Assert.Equal(("", "↓"), (rise.SortOrderStr, latest.SortOrderStr));
+            window.Close();
+        }
+
         [Fact]
         public void FieldValueText_PercentagesCarryTheirSign_AndNoNumberShowsDashes()
         {

@@ -1,7 +1,7 @@
 /*
- * Adds an app-builder extension that binds IChartEventNotify to the one
- * ChartEventNotifyController (the instance Singleton hands out) in Avalonia's locator, then returns the builder so startup calls can
- * be chained.
+ * Adds an app-builder extension that creates the one ChartEventNotifyController (the instance
+ * Singleton hands out, which the chart masks take as their IChartEventNotify; Avalonia 11 keeps its
+ * service locator internal), then returns the builder so startup calls can be chained.
  */
 using DrabeTia.UI.ChartEventManager;
 using Avalonia;
@@ -14,7 +14,7 @@ namespace DrabeTia.UI.Platform
         
         public static AppBuilder UIInteraceRegister(this AppBuilder builder)
         {
-            AvaloniaLocator.CurrentMutable.Bind<IChartEventNotify>().ToConstant(DrabeTia.Util.Singleton<ChartEventNotifyController>.GetInstance());
+            DrabeTia.Util.Singleton<ChartEventNotifyController>.GetInstance();
             return builder;
         }
 

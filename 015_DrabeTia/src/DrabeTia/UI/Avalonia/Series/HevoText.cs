@@ -1,5 +1,5 @@
 /*
- * Draws one configurable string of text inside a control's bounds. HevoText holds the eight
+ * Draws one configurable string of text inside a control's bounds. PrivotecText holds the eight
  * display settings and owns a single TextSeries child. Any change to one of those settings calls
  * Plot on the child, which requests a visual invalidation so that Render runs again. Render keeps
  * no copy of the settings and reads each one from the parent at draw time. It works out the
@@ -19,7 +19,7 @@ namespace DrabeTia.UI.Avalonia.Series
     using global::Avalonia.Controls;
     using global::Avalonia.Threading;
 
-    public class HevoText : Control
+    public class PrivotecText : Control
     {
         /// <summary>
         /// The only drawing child. It is created once in the constructor and never replaced, so
@@ -27,7 +27,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// </summary>
         readonly TextSeries _watchListSeries = null;
 
-        public HevoText()
+        public PrivotecText()
         {
             _watchListSeries = new TextSeries(this);
             // Adding the child to VisualChildren is what makes it part of rendering, so that its
@@ -37,7 +37,7 @@ namespace DrabeTia.UI.Avalonia.Series
 
             // The control listens to its own property changes, so setting any of the properties
             // below through SetValue, styles or bindings reaches the handler.
-            PropertyChanged += HevoText_PropertyChanged;
+            PropertyChanged += PrivotecText_PropertyChanged;
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// Properties are matched by their name string rather than by property identity. Changes to
         /// anything else, such as Bounds, do not trigger a redraw from this handler.
         /// </summary>
-        private void HevoText_PropertyChanged(object sender, AvaloniaPropertyChangedEventArgs e)
+        private void PrivotecText_PropertyChanged(object sender, AvaloniaPropertyChangedEventArgs e)
         {
             switch (e.Property.Name)
             {
@@ -134,9 +134,9 @@ namespace DrabeTia.UI.Avalonia.Series
     /// </summary>
     internal class TextSeries : global::Avalonia.Visual
     {
-        readonly HevoText _parent = null;
+        readonly PrivotecText _parent = null;
 
-        public TextSeries(HevoText watchListControl)
+        public TextSeries(PrivotecText watchListControl)
         {
             _parent = watchListControl;
         }

@@ -49,7 +49,7 @@ namespace DrabeTia.Tests
         public void HexinSpecialEncode_IsUnpaddedAndDecodable()
         {
             var extra = PrivotecHelper.GbkEncoding.GetBytes("ywlb=1&账号=a");
-            var text = PrivotecHelper.HexinBase64SpecialEncode(extra);
+            var text = PrivotecHelper.GarvitiaBase64SpecialEncode(extra);
             Assert.DoesNotContain('=', text);
             Assert.DoesNotContain('+', text);
             Assert.DoesNotContain('/', text);

@@ -63,7 +63,7 @@ namespace Privotec.Core.Protocols
             return data;
         }
 
-        public static string HexinBase64SpecialEncode(byte[] data)
+        public static string GarvitiaBase64SpecialEncode(byte[] data)
         {
             return SelfStockBase64Encode(data).TrimEnd('=');
         }

@@ -27,4 +27,6 @@ fi
 dotnet run --no-build --project stubs/Servers/Servers.csproj &
 servers=$!
 trap 'kill $servers' EXIT INT TERM
+# the SDK's HTTP requests go through the web stand-in; the stand-ins themselves are reached directly
+export http_proxy=http://127.0.0.1:18630 no_proxy=127.0.0.1,localhost
 dotnet run --no-build --project "$project"

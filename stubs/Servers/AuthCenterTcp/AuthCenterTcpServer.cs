@@ -22,7 +22,6 @@ namespace StandIn.Servers.AuthCenterTcp
         readonly JObject _settings;
         readonly List<User> _users;
         readonly RSA _rsa = RSA.Create(2048);
-        TcpListener _listener;
 
         public string Name => $"TCP auth centre on 127.0.0.1:{Port}";
         public int Port { get; private set; }
@@ -54,17 +53,7 @@ namespace StandIn.Servers.AuthCenterTcp
 
         public void Start()
         {
-            _listener = new TcpListener(IPAddress.Loopback, Port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var client = await _listener.AcceptTcpClientAsync();
-                    _ = Task.Run(() => Serve(client));
-                }
-            });
+            Port = Program.Listen(Port, Serve);
         }
 
         async Task Serve(TcpClient client)

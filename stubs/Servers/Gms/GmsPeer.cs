@@ -19,7 +19,6 @@ namespace StandIn.Servers.Gms
         private const byte Auth = 1, AuthReply = 2, Request = 3, Response = 4, Push = 5, PushAck = 6, ServerPush = 7;
 
         private readonly List<Connection> _sessions = new();
-        private TcpListener _listener;
 
         /// <summary>Port to listen on (0 picks a free one; the port taken is read back after Start).</summary>
         public int Port { get; set; } = DefaultPort;
@@ -29,17 +28,7 @@ namespace StandIn.Servers.Gms
         public void Start()
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            _listener = new TcpListener(IPAddress.Loopback, Port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var client = await _listener.AcceptTcpClientAsync();
-                    _ = Task.Run(() => Serve(new Connection(client.GetStream())));
-                }
-            });
+            Port = Program.Listen(Port, client => Serve(new Connection(client.GetStream())));
         }
 
         private async Task Serve(Connection conn)

@@ -20,7 +20,6 @@ namespace StandIn.Servers.SelfStock
         class Account { public string Password, List = string.Empty; public long Version; public DateTime UpdateTime; }
 
         readonly ConcurrentDictionary<string, Account> _accounts = new();
-        TcpListener _listener;
         static readonly Encoding Gbk;
 
         static SelfStockServer()
@@ -36,17 +35,7 @@ namespace StandIn.Servers.SelfStock
 
         public void Start()
         {
-            _listener = new TcpListener(IPAddress.Loopback, Port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var client = await _listener.AcceptTcpClientAsync();
-                    _ = Task.Run(() => Serve(client));
-                }
-            });
+            Port = Program.Listen(Port, Serve);
         }
 
         async Task Serve(TcpClient client)

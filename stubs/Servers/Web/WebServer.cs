@@ -17,7 +17,6 @@ namespace StandIn.Servers.Web
     {
         public const int DefaultPort = 18630;
 
-        TcpListener _listener;
 
         public WebServer()
         {
@@ -41,17 +40,7 @@ namespace StandIn.Servers.Web
 
         public void Start()
         {
-            _listener = new TcpListener(IPAddress.Loopback, Port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var client = await _listener.AcceptTcpClientAsync();
-                    _ = Task.Run(() => Serve(client));
-                }
-            });
+            Port = Program.Listen(Port, Serve);
         }
 
         async Task Serve(TcpClient client)

@@ -32,10 +32,7 @@ namespace DrabeTia.Tests
 
         public AuthCenterClientTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             _server = new AuthCenterServer(port);
             _server.Start();
             _host = $"http://127.0.0.1:{port}";
@@ -95,7 +92,7 @@ namespace DrabeTia.Tests
 
             (urlParams, sign, inity) = await PreHandle();
             var back = await (await _service.GetVerifyCodeImg(new AuthVerifyCodeImgRequest { AuthCenterHost = _host, UrlParam = urlParams, ImgUID = urlParams.Substring(4) + "b" })).Res.Content.ReadAsByteArrayAsync();
-            int holeX = FindHole(back, inity + 25);
+            int holeX = TestSupport.FindHole(back, inity + 25);
             var checkRes = await _service.CheckVerifyCodeImg(new AuthVerifyCodeImgCheckRequest { AuthCenterHost = _host, UrlParam = urlParams, Phrase = $"{holeX};{inity};320;160" });
             var ticket = JObject.Parse(await checkRes.Res.Content.ReadAsStringAsync())["ticket"].ToString();
 
@@ -121,32 +118,6 @@ namespace DrabeTia.Tests
             var pre = JObject.Parse(await (await _service.GetVerifyCodeImgPreHandle(new AuthVerifyCodeImgPreRequest { AuthCenterHost = _host })).Res.Content.ReadAsStringAsync());
             Assert.Equal("0", pre["status_code"].ToString());
             return (pre["data"]["urlParams"].ToString(), pre["data"]["sign"].ToString(), (int)pre["data"]["inity"]);
-        }
-
-        /// <summary>Reads the background PNG (RGBA, unfiltered rows) and finds the hole's white left edge on one row.</summary>
-        static int FindHole(byte[] png, int row)
-        {
-            Assert.Equal(0x89, png[0]);
-            var idat = new MemoryStream();
-            for (int pos = 8; pos < png.Length;)
-            {
-                int length = (png[pos] << 24) | (png[pos + 1] << 16) | (png[pos + 2] << 8) | png[pos + 3];
-                if (Encoding.ASCII.GetString(png, pos + 4, 4) == "IDAT")
-                    idat.Write(png, pos + 8, length);
-                pos += length + 12;
-            }
-            idat.Position = 0;
-            var pixels = new MemoryStream();
-            new ZLibStream(idat, CompressionMode.Decompress).CopyTo(pixels);
-            var data = pixels.ToArray();
-            int stride = 1 + 320 * 4;
-            for (int x = 0; x < 320; x++)
-            {
-                int i = row * stride + 1 + x * 4;
-                if (data[i] == 255 && data[i + 1] == 255 && data[i + 2] == 255)
-                    return x;
-            }
-            return -1;
         }
     }
 }

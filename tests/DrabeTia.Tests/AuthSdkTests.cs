@@ -19,10 +19,7 @@ namespace DrabeTia.Tests
 
         public AuthSdkTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             _server = new AuthCenterServer(port);
             _server.Start();
             AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";
@@ -69,7 +66,7 @@ namespace DrabeTia.Tests
             int inity = (int)pre["data"]["inity"];
             var back = new MemoryStream();
             (await AuthCenter.GetVerifyCodeImg(pre["data"]["imgs"][0].ToString(), urlParams)).CopyTo(back);
-            var ticket = JObject.Parse(await AuthCenter.CheckVerifyCodeImg(urlParams, $"{FindHole(back.ToArray(), inity + 25)};{inity};320;160"))["ticket"].ToString();
+            var ticket = JObject.Parse(await AuthCenter.CheckVerifyCodeImg(urlParams, $"{TestSupport.FindHole(back.ToArray(), inity + 25)};{inity};320;160"))["ticket"].ToString();
 
             var key = await AuthCenter.GetAuthPublicKeyAsync();
             Assert.Equal("0", JObject.Parse(await AuthCenter.SendVerifyCode("86", "13800000001", key, "", ticket, sign))["errorcode"].ToString());
@@ -104,20 +101,6 @@ namespace DrabeTia.Tests
             Assert.True(loaded[0].IsGuest());
             Assert.Same(loaded[0], await loaded.GetGuestUser());
             Directory.Delete(Path.GetDirectoryName(path), true);
-        }
-
-        /// <summary>The white left edge of the captcha's hole on one row of the background PNG.</summary>
-        static int FindHole(byte[] png, int row)
-        {
-            var idat = new MemoryStream();
-            for (int pos = 8; pos < png.Length; pos += 12 + ((png[pos] << 24) | (png[pos + 1] << 16) | (png[pos + 2] << 8) | png[pos + 3]))
-                if (Encoding.ASCII.GetString(png, pos + 4, 4) == "IDAT")
-                    idat.Write(png, pos + 8, (png[pos] << 24) | (png[pos + 1] << 16) | (png[pos + 2] << 8) | png[pos + 3]);
-            idat.Position = 0;
-            var pixels = new MemoryStream();
-            new ZLibStream(idat, CompressionMode.Decompress).CopyTo(pixels);
-            var data = pixels.ToArray();
-            return Enumerable.Range(0, 320).First(x => data[row * 1281 + 1 + x * 4] == 255 && data[row * 1281 + 2 + x * 4] == 255 && data[row * 1281 + 3 + x * 4] == 255);
         }
     }
 }

@@ -46,10 +46,7 @@ namespace DrabeTia.Tests
             var cache = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Cache", "DayLiveRecord.xml");
             if (File.Exists(cache))
                 File.Delete(cache);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             var agents = new List<string>();
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");

@@ -1,0 +1,45 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace DrabeTia.Tests
+{
+    /// <summary>What several tests share: a free loopback port for a stand-in, and reading the captcha stand-in's image.</summary>
+    static class TestSupport
+    {
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>Reads the background PNG (RGBA, unfiltered rows) and finds the hole's white left edge on one row.</summary>
+        public static int FindHole(byte[] png, int row)
+        {
+            var idat = new MemoryStream();
+            for (int pos = 8; pos < png.Length;)
+            {
+                int length = (png[pos] << 24) | (png[pos + 1] << 16) | (png[pos + 2] << 8) | png[pos + 3];
+                if (Encoding.ASCII.GetString(png, pos + 4, 4) == "IDAT")
+                    idat.Write(png, pos + 8, length);
+                pos += length + 12;
+            }
+            idat.Position = 0;
+            var pixels = new MemoryStream();
+            new ZLibStream(idat, CompressionMode.Decompress).CopyTo(pixels);
+            var data = pixels.ToArray();
+            int stride = 1 + 320 * 4;
+            for (int x = 0; x < 320; x++)
+            {
+                int i = row * stride + 1 + x * 4;
+                if (data[i] == 255 && data[i + 1] == 255 && data[i + 2] == 255)
+                    return x;
+            }
+            return -1;
+        }
+    }
+}

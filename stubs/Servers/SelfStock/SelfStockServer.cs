@@ -45,29 +45,11 @@ namespace StandIn.Servers.SelfStock
                 try
                 {
                     var stream = client.GetStream();
-                    var head = new List<byte>();
-                    while (head.Count < 4 || Encoding.ASCII.GetString(head.GetRange(head.Count - 4, 4).ToArray()) != "\r\n\r\n")
-                    {
-                        int b = stream.ReadByte();
-                        if (b < 0) return;
-                        head.Add((byte)b);
-                    }
-                    var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
-                    var target = lines[0].Split(' ')[1];
-                    var length = lines.Select(l => l.Split(':', 2)).Where(kv => kv.Length == 2 && kv[0].Trim().Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
-                        .Select(kv => int.Parse(kv[1].Trim())).FirstOrDefault();
-                    var body = new byte[length];
-                    for (int read = 0; read < length;)
-                    {
-                        int n = await stream.ReadAsync(body.AsMemory(read));
-                        if (n == 0) return;
-                        read += n;
-                    }
-                    var path = target.Split('?')[0];
-                    var found = path.EndsWith("/my_stock.php");
-                    var reply = found ? Encoding.ASCII.GetBytes(Encode(Answer(Decode(Gbk.GetString(body))))) : Array.Empty<byte>();
-                    var header = $"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Type: text/plain\r\nContent-Length: {reply.Length}\r\nConnection: close\r\n\r\n";
-                    await stream.WriteAsync(Encoding.ASCII.GetBytes(header).Concat(reply).ToArray());
+                    var request = await Program.ReadHttpRequest(stream);
+                    if (request == null) return;
+                    var found = request.Line[1].Split('?')[0].EndsWith("/my_stock.php");
+                    var reply = found ? Encoding.ASCII.GetBytes(Encode(Answer(Decode(Gbk.GetString(request.Body))))) : Array.Empty<byte>();
+                    await Program.Reply(stream, found ? 200 : 404, "text/plain", reply);
                 }
                 catch (Exception e) when (e is IOException or FormatException or IndexOutOfRangeException)
                 {

@@ -50,37 +50,22 @@ namespace StandIn.Servers.Web
                 try
                 {
                     var stream = client.GetStream();
-                    var head = new List<byte>();
-                    while (head.Count < 4 || Encoding.ASCII.GetString(head.GetRange(head.Count - 4, 4).ToArray()) != "\r\n\r\n")
-                    {
-                        int b = stream.ReadByte();
-                        if (b < 0) return;
-                        head.Add((byte)b);
-                    }
-                    var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
-                    var request = lines[0].Split(' ');
-                    var headers = lines.Skip(1).Select(l => l.Split(':', 2)).Where(kv => kv.Length == 2)
-                        .GroupBy(kv => kv[0].Trim(), StringComparer.OrdinalIgnoreCase).ToDictionary(g => g.Key, g => g.Last()[1].Trim(), StringComparer.OrdinalIgnoreCase);
-                    var body = new byte[int.Parse(headers.GetValueOrDefault("Content-Length") ?? "0")];
-                    for (int read = 0; read < body.Length;)
-                    {
-                        int n = await stream.ReadAsync(body.AsMemory(read));
-                        if (n == 0) return;
-                        read += n;
-                    }
+                    var read = await Program.ReadHttpRequest(stream);
+                    if (read == null) return;
+                    var (request, headers, body) = (read.Line, read.Headers, read.Body);
                     if (request[0] == "CONNECT")
                     {
-                        await Reply(stream, 501, "text/plain", Encoding.ASCII.GetBytes("https is not served by this stand-in"));
+                        await Program.Reply(stream, 501, "text/plain", Encoding.ASCII.GetBytes("https is not served by this stand-in"));
                         return;
                     }
                     var uri = new Uri(request[1].StartsWith('/') ? "http://" + (headers.GetValueOrDefault("Host") ?? "localhost") + request[1] : request[1]);
                     if (uri.AbsolutePath.EndsWith("/my_stock.php"))
                     {
-                        await Forward(stream, head.Concat(body).ToArray());
+                        await Forward(stream, read.Head.Concat(body).ToArray());
                         return;
                     }
                     var answer = Answers.Answer(request[0], uri, headers, body);
-                    await Reply(stream, answer == null ? 404 : 200, answer?.ContentType ?? "text/plain", answer?.Body ?? Array.Empty<byte>());
+                    await Program.Reply(stream, answer == null ? 404 : 200, answer?.ContentType ?? "text/plain", answer?.Body ?? Array.Empty<byte>());
                 }
                 catch (Exception e) when (e is IOException or FormatException or SocketException or UriFormatException or IndexOutOfRangeException)
                 {
@@ -96,13 +81,6 @@ namespace StandIn.Servers.Web
             var target = upstream.GetStream();
             await target.WriteAsync(request);
             await target.CopyToAsync(stream);
-        }
-
-        static async Task Reply(NetworkStream stream, int status, string contentType, byte[] body)
-        {
-            var reason = status switch { 200 => "OK", 404 => "Not Found", _ => "Not Implemented" };
-            var header = $"HTTP/1.1 {status} {reason}\r\nContent-Type: {contentType}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
-            await stream.WriteAsync(Encoding.ASCII.GetBytes(header).Concat(body).ToArray());
         }
     }
 }

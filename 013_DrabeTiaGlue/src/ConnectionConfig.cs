@@ -37,12 +37,26 @@ namespace DrabeTia.Glue
             FAST,
             NORMAL,
             SLOW,
-            TEST_SPEED
+            TEST_SPEED,
+            // the names the server picker and its view model use for the same states
+            Unknown = NOT_RESPONDING,
+            Fast = FAST, Cool = FAST,
+            Medinum = NORMAL, General = NORMAL,
+            Slow = SLOW, Heavy = SLOW,
+            Request = TEST_SPEED
         }
 
         public ServerAddressState State { get; set; }
 
         public ulong Speed { get; set; }
+    }
+
+    /// <summary>The group and address picked in the server picker, handed to the view model's click command.</summary>
+    public class ServerAddressClickArgs
+    {
+        public string GroupName { get; set; }
+
+        public System.Net.IPAddress ServerAddress { get; set; }
     }
 
     #endregion 1.2.1服务器配置

@@ -9,13 +9,41 @@ using System;
 
 namespace DrabeTia.Glue;
 
-public class DataField : INotifyPropertyChanged,ICloneable
+/// <summary>How a grid column's width is counted: Pixel (Abs) in pixels, Star (FillType) as a share of the free width.</summary>
+public enum WidthUnitType
 {
-    public enum WidthUnitType
-    {
-        Pixel,
-        Star
-    }
+    Pixel,
+    Star,
+    Abs = Pixel,
+    FillType = Star
+}
+
+/// <summary>A grid column header: its text, alignment and width.</summary>
+public interface IPrivotecDataGridHeader
+{
+    string Name { get; }
+
+    string TextAlignment { get; }
+
+    double Width { get; set; }
+
+    WidthUnitType WidthType { get; }
+}
+
+/// <summary>A column header given by its text alone, for grids whose rows are not quote fields.</summary>
+public class PrivotecDataGridHeader : IPrivotecDataGridHeader
+{
+    public string Name { get; set; }
+
+    public string TextAlignment { get; set; }
+
+    public double Width { get; set; } = Double.NaN;
+
+    public WidthUnitType WidthType { get; set; }
+}
+
+public class DataField : INotifyPropertyChanged,ICloneable,IPrivotecDataGridHeader
+{
 
     public Field Field { get; set; } = QuoteFields.zero;
 
@@ -95,6 +123,8 @@ public class DataField : INotifyPropertyChanged,ICloneable
             }
         }
     }
+
+    public string Name => BindDisplayName;
 
     /// <summary>
     /// 文本显示对其方式

@@ -61,7 +61,7 @@ namespace DrabeTia.Glue
         /// <summary>
         /// Glue 针对价格类型的金融数据重写了Foreground属性 去驱动贴近Qt的客户端显示效果
         /// </summary>
-        private Brush _foreground;
+        private IBrush _foreground;
         /// <summary>
         /// 行高
         /// </summary>
@@ -162,7 +162,7 @@ namespace DrabeTia.Glue
         /// <summary>
         /// Glue 针对价格类型的金融数据重写了Foreground属性 去驱动贴近Qt的客户端显示效果
         /// </summary>
-        public Brush Foreground
+        public IBrush Foreground
         {
             get => _foreground;
 

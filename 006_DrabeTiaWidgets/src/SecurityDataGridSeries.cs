@@ -37,7 +37,7 @@ using DrabeTia.Util.Extensions;
 
 namespace DrabeTia.Widgets
 {
-	public class SecurityDataGridSeries : DataGrid
+	public partial class SecurityDataGridSeries : DataGrid
 	{
 		/// <summary>
 		/// Names of template parts looked up in the visual tree or name scope; when a part is not

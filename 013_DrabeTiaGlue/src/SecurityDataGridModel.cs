@@ -7,12 +7,16 @@ namespace DrabeTia.Glue
 {
     #region Data Model
 
-    public class SecurityGridRow
+    /// <summary>A grid row keyed by T: the security of a quote row, the time of a futures tick row.</summary>
+    public class SecurityGridRow<T>
     {
         /// <summary>
         /// 证券
         /// </summary>
-        public Security Security { get; set; } = Security.BadSecurity;
+        public T Identity { get; set; }
+
+        /// <summary>Row background the view model picks for the security (null: the grid's own).</summary>
+        public IBrush CustomBackground { get; set; }
         
         /// <summary>
         /// DataGrid每一行的所有列
@@ -126,7 +130,7 @@ namespace DrabeTia.Glue
         /// <summary>
         /// 列对象
         /// </summary>
-        public List<DataField> ActiveFields { get; set; }
+        public List<IPrivotecDataGridHeader> ActiveFields { get; set; }
 
     }
 

@@ -1057,7 +1057,7 @@ namespace DrabeTia.Widgets
         {
             InsertSecurity?.Execute(System.Reactive.Unit.Default);
             //CBAS埋点
-            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput { Right_value = CbasUserInput.None }, "列表", "鼠标右键", "加自选");
+            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput { Right_value = CbasUserInput.none }, "列表", "鼠标右键", "加自选");
         }
 
         /// <summary>
@@ -1068,7 +1068,7 @@ namespace DrabeTia.Widgets
         {
             DeleteSecurity?.Execute(System.Reactive.Unit.Default);
             //CBAS埋点
-            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput { Right_value = CbasUserInput.None }, "列表", "鼠标右键", "删自选");
+            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput { Right_value = CbasUserInput.none }, "列表", "鼠标右键", "删自选");
         }
 
         /// <summary>

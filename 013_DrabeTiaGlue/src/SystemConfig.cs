@@ -31,6 +31,10 @@ namespace DrabeTia.Glue
         /// 整个 kline chart 窗口显示的数据数量
         /// </summary>
         Screen,
+        // the names the lists use: a whole page per notch, or a few rows (one on the watch-assist panel)
+        SingleXTable = Screen,
+        rollByOne = Screen,
+        PerLine = Group,
     }
 
     /// <summary>

@@ -5,6 +5,9 @@ namespace Privotec.Core.Extension
     public static class ObjectExtension
     {
         public static bool IsNull(this object value) => value is null;
+
+        /// <summary>Nothing usable: null, or a NaN or infinite number.</summary>
+        public static bool IsBad(this object value) => value is null || value is double number && FieldValueExtension.IsBad(number);
     }
 
     /// <summary>Bad fields and numbers: a missing or zero-id field, a NaN or infinite number.</summary>

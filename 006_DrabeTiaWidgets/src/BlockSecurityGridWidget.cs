@@ -216,7 +216,7 @@ namespace DrabeTia.Widgets
             var eventArg = new SelfStockSortedEventArgs() { SortedOperator = SelfStockSortedEventArgs.SORTED_OPERATOR.TO_TOP };
             // Unlike move-to-bottom, this reports the action to PrivotecCbas.Current before the
             // sort command runs.
-            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.DOWN }, "自选", "板块列表", "分组股票置顶", "打开");
+            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.click }, "自选", "板块列表", "分组股票置顶", "打开");
             this.StockSorted?.Execute(eventArg);
         }
         /// <summary>
@@ -224,7 +224,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         private void AddSelfItem_PointerReleased(object? sender, PointerReleasedEventArgs e)
         {
-            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.DOWN }, "自选", "板块列表", "鼠标右键", "添加自选");
+            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.click }, "自选", "板块列表", "鼠标右键", "添加自选");
             // Passes Unit.Default, so no row identity is sent with the command.
             InsertSecurity?.Execute(Unit.Default);
         }
@@ -242,7 +242,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         private void DeleteSelfItem_PointerReleased(object? sender, PointerReleasedEventArgs e)
         {
-            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.DOWN }, "自选", "板块列表", "鼠标右键", "删除自选");
+            PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput() { Right_value = CbasUserInput.click }, "自选", "板块列表", "鼠标右键", "删除自选");
             DeleteSecurity?.Execute(Unit.Default);
         }
         private void SecurityTagItem_PointerPressed(object? sender, PointerPressedEventArgs e)

@@ -82,7 +82,7 @@ namespace DrabeTia.Widgets
             var sortField = sender.Tag as DataField;
             // Headers without a usable DataField tag are ignored, leaving both the sort state and
             // the header labels unchanged.
-            if (FieldValueExtension.IsBad(sortField)) return;
+            if (sortField.IsBad()) return;
             
             // Clicking the current sort column toggles direction; any other column starts
             // descending. Clicking price three times gives descending, then ascending, then
@@ -108,7 +108,7 @@ namespace DrabeTia.Widgets
         protected override void RefreshHeaerUI(HeaderButton sender)
         {
             var sortField = sender.Tag as DataField;
-            if (FieldValueExtension.IsBad(sortField)) return;
+            if (sortField.IsBad()) return;
             
             // The QuoteFields.zero column restores the original order: the previous sort column
             // drops its arrow and this button's own label is cleared.

@@ -59,7 +59,7 @@ public partial class ThridBlockWidget : PrivotecControl
     /// </summary>
     public PrivotecPopupTagMode? SimpleSelectedItem
     {
-        get => _simpleSelectedItem; set => RaiseAndSetIfChanged(ref _simpleSelectedItem, value);
+        get => _simpleSelectedItem; set => this.RaiseAndSetIfChanged(ref _simpleSelectedItem, value);
     }
 
     /// <summary>
@@ -67,7 +67,7 @@ public partial class ThridBlockWidget : PrivotecControl
     /// </summary>
     public bool IsSimpleTagChecked
     {
-        get => _isSimpleTagChecked; set => RaiseAndSetIfChanged(ref _isSimpleTagChecked, value);
+        get => _isSimpleTagChecked; set => this.RaiseAndSetIfChanged(ref _isSimpleTagChecked, value);
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public partial class ThridBlockWidget : PrivotecControl
     /// </summary>
     public bool IsShowSimple
     {
-        get => _isShowSimple; set => RaiseAndSetIfChanged(ref _isShowSimple, value);
+        get => _isShowSimple; set => this.RaiseAndSetIfChanged(ref _isShowSimple, value);
     }
 
     public IEnumerable<BlockTagModel>? ThridBlockList

@@ -20,7 +20,13 @@ namespace DrabeTia.Glue
             Begin,
             End,
             Before,
-            After
+            After,
+            // the names the grid menus and the watch-list view models use
+            Normal = None, NULL = None,
+            TO_TOP = Begin, UP = Begin, MoveTop = Begin, MOVE_TO_TOP = Begin,
+            TO_BOTTOM = End, DOWN = End, MoveBottom = End, MOVE_TO_BOTTOM = End,
+            MoveForward = Before, MOVE_TO_BEFORE = Before,
+            Move = After, MOVE_TO_AFTER = After
         }
 
         public SORTED_OPERATOR SortedOperator { get; set; }

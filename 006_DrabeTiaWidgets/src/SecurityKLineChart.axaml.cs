@@ -508,13 +508,13 @@ public partial class SecurityKLineChart : PrivotecControl
         if(dock != null)
         {
             chartRootHashCode = dock.GetHashCode();
-            // All four handlers share the Next priority and are keyed by the chart root hash plus
+            // All four handlers share one priority (Level3, below the draw layer's presses) and are keyed by the chart root hash plus
             // the event type.
-            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMove), new ChartEventAndPriority(EnumPriorityLevel.Next, PlotPointerMovedHandler));
-            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.Wheel), new ChartEventAndPriority(EnumPriorityLevel.Next, PointerWheelChangedHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMoved), new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerMovedHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerWheelChanged), new ChartEventAndPriority(EnumPriorityLevel.Level3, PointerWheelChangedHandler));
             // Avalonia 比winform事件频繁PreviewMouseLeftButtonDown事件与鼠标移动事件冲突，会影响横竖屏转屏模式内容效果，故使用OnMouseLeftButtonDown
-            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed), new ChartEventAndPriority(EnumPriorityLevel.Next, PlotPointerPressedHandler));
-            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerReleased), new ChartEventAndPriority(EnumPriorityLevel.Next, PointerReleasedHanlder));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed), new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerPressedHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerReleased), new ChartEventAndPriority(EnumPriorityLevel.Level3, PointerReleasedHanlder));
         }
 
         base.PrivotecControlAttachedToVisualTree(sender, e);
@@ -524,10 +524,10 @@ public partial class SecurityKLineChart : PrivotecControl
     {
         // Removal rebuilds the same identities from the stored hash code, so chartRootHashCode
         // must not change between attach and detach.
-        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMove) , new ChartEventAndPriority(EnumPriorityLevel.Next, PlotPointerMovedHandler));
-        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.Wheel), new ChartEventAndPriority(EnumPriorityLevel.Next, PointerWheelChangedHandler));
-        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed), new ChartEventAndPriority(EnumPriorityLevel.Next, PlotPointerPressedHandler));
-        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerReleased), new ChartEventAndPriority(EnumPriorityLevel.Next, PointerReleasedHanlder));
+        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMoved) , new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerMovedHandler));
+        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerWheelChanged), new ChartEventAndPriority(EnumPriorityLevel.Level3, PointerWheelChangedHandler));
+        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed), new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerPressedHandler));
+        Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerReleased), new ChartEventAndPriority(EnumPriorityLevel.Level3, PointerReleasedHanlder));
         base.PrivotecControlDetachedFromVisualTree(sender, e);
     }
   

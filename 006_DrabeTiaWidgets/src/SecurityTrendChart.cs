@@ -600,14 +600,14 @@ namespace DrabeTia.Widgets
 
                 //注册事件
                 Singleton<ChartEventNotifyController>.GetInstance()?
-                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseMove),
-                    new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerMovedHandler));
+                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMoved),
+                    new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerMovedHandler));
                 Singleton<ChartEventNotifyController>.GetInstance()?
-                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseButtonDown),
-                    new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerPressedHandler));
+                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed),
+                    new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerPressedHandler));
                 Singleton<ChartEventNotifyController>.GetInstance()?
-                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseWheel),
-                    new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerWheelHandler));
+                    .RegisterEvnet(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerWheelChanged),
+                    new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerWheelHandler));
             }
 
             base.PrivotecControlAttachedToVisualTree(sender, e);
@@ -622,12 +622,12 @@ namespace DrabeTia.Widgets
         {
             // Removes the three handlers under the key stored on attach. The identity and priority
             // objects passed are new ones built from the same values and method groups.
-            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseMove),
-                new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerMovedHandler));
-            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseButtonDown),
-                new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerPressedHandler));
-            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.ChartMouseWheel),
-                new ChartEventAndPriority(EnumPriorityLevel.Medium, PlotPointerWheelHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerMoved),
+                new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerMovedHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerPressed),
+                new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerPressedHandler));
+            Singleton<ChartEventNotifyController>.GetInstance()?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerWheelChanged),
+                new ChartEventAndPriority(EnumPriorityLevel.Level3, PlotPointerWheelHandler));
 
             base.PrivotecControlDetachedFromVisualTree(sender, e);
         }

@@ -2,24 +2,22 @@
  * Stand-in for the plot control of OxyPlot's Avalonia renderer (not served by NuGet), written
  * from the project's callers. Plot keeps the Series and Axes declared in XAML as logical children
  * (so their bindings and resources resolve), builds one OxyPlot.Core PlotModel from them on each
- * render and draws it through AvaloniaRenderContext. It has no mouse controller or tracker: the
- * charts do their own pointer handling.
+ * render and draws it through PlotBase. It has no mouse controller or tracker: the charts do their
+ * own pointer handling.
  */
 using System.Collections.Specialized;
 using Avalonia;
 using Avalonia.Collections;
 using Avalonia.Controls;
-using Avalonia.Controls.Primitives;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
 using Avalonia.Metadata;
-using Avalonia.Threading;
 
 [assembly: XmlnsDefinition("http://oxyplot.org/avalonia", "OxyPlot.Avalonia")]
 
 namespace OxyPlot.Avalonia;
 
-public class Plot : TemplatedControl, IPlotView
+public class Plot : PlotBase
 {
     private static readonly PlotModel Defaults = new PlotModel();
 
@@ -40,11 +38,6 @@ public class Plot : TemplatedControl, IPlotView
         AvaloniaProperty.Register<Plot, bool>(nameof(IsMouseWheelEnabled), true);
 
     private readonly PlotModel model = new PlotModel();
-
-    static Plot()
-    {
-        AffectsRender<Plot>(PlotMarginsProperty, PlotAreaBorderColorProperty, PlotAreaBorderThicknessProperty, TextColorProperty);
-    }
 
     public Plot()
     {
@@ -89,38 +82,10 @@ public class Plot : TemplatedControl, IPlotView
         set => SetValue(IsMouseWheelEnabledProperty, value);
     }
 
-    /// <summary>The model built from Series and Axes; its InvalidatePlot repaints this control.</summary>
-    public PlotModel ActualModel => model;
+    /// <summary>The model built from Series and Axes.</summary>
+    public override PlotModel ActualModel => model;
 
-    Model IView.ActualModel => model;
-
-    IController IView.ActualController => null;
-
-    public OxyRect ClientArea => new OxyRect(0, 0, Bounds.Width, Bounds.Height);
-
-    /// <summary>
-    /// Asks for a repaint from any thread. Every render copies the wrappers onto the model and
-    /// reads the series data again, so updateData makes no difference here.
-    /// </summary>
-    public void InvalidatePlot(bool updateData = true)
-    {
-        if (Dispatcher.UIThread.CheckAccess())
-            InvalidateVisual();
-        else
-            Dispatcher.UIThread.Post(InvalidateVisual);
-    }
-
-    public override void Render(DrawingContext context)
-    {
-        var size = Bounds.Size;
-        if (Background != null)
-            context.FillRectangle(Background, new Rect(size));
-        SynchronizeModel();
-        ((IPlotModel)model).Update(true);
-        ((IPlotModel)model).Render(new AvaloniaRenderContext(context), size.Width, size.Height);
-    }
-
-    private void SynchronizeModel()
+    protected override void UpdateModel()
     {
         model.Series.Clear();
         foreach (var s in Series)
@@ -134,6 +99,14 @@ public class Plot : TemplatedControl, IPlotView
         model.TextColor = TextColor.ToOxyColor();
     }
 
+    protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
+    {
+        base.OnPropertyChanged(change);
+        if (change.Property == PlotMarginsProperty || change.Property == PlotAreaBorderColorProperty
+            || change.Property == PlotAreaBorderThicknessProperty || change.Property == TextColorProperty)
+            InvalidatePlot();
+    }
+
     private void ChildrenChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         if (e.OldItems != null)
@@ -144,16 +117,4 @@ public class Plot : TemplatedControl, IPlotView
                 LogicalChildren.Add(child);
         InvalidatePlot();
     }
-
-    void IPlotView.HideTracker() { }
-
-    void IPlotView.ShowTracker(TrackerHitResult trackerHitResult) { }
-
-    void IPlotView.SetClipboardText(string text) { }
-
-    void IView.SetCursorType(CursorType cursorType) { }
-
-    void IView.HideZoomRectangle() { }
-
-    void IView.ShowZoomRectangle(OxyRect rectangle) { }
 }

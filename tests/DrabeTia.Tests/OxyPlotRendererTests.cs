@@ -1,9 +1,11 @@
+using System;
 using System.Runtime.InteropServices;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Media;
 using Avalonia.Platform;
 using OxyPlot;
@@ -25,8 +27,11 @@ namespace DrabeTia.Tests
             var plot = new Plot { PlotMargins = new Thickness(30), Background = Brushes.White };
             plot.Series.Add(line);
             var window = new Window { Width = 240, Height = 180, Content = plot };
+            // The apps' Default.xaml templates the plot with a background border; the series stays drawn above it.
+            window.Styles.Add(new StyleInclude(new Uri("avares://DrabeTia.UI.Avalonia/")) { Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/ColorSchemes/Default.xaml") });
             window.DataContext = new { Points = new[] { new DataPoint(0, 0), new DataPoint(5, 8), new DataPoint(10, 10) } };
             window.Show();
+            Assert.NotNull(plot.ZoomRectangleTemplate);
 
             plot.ActualModel.InvalidatePlot(true);
             Assert.True(CountPixels(window, 255, 0, 0) > 100);

@@ -33,13 +33,13 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void AppStyles_LoadOverSimpleTheme_AndColourWindowAndControls()
         {
-            // The style list of the B2C App.axaml, in its order (Default.xaml and two StylesEx files are not yet built).
+            // The style list of the B2C App.axaml, in its order.
             var window = new Window();
-            foreach (var path in new[] { "ColorSchemes/ColorsDark", "Styles/FocusAdorner", "Styles/TextBlock", "Styles/ItemsControl",
+            foreach (var path in new[] { "ColorSchemes/Default", "ColorSchemes/ColorsDark", "Styles/FocusAdorner", "Styles/TextBlock", "Styles/ItemsControl",
                 "Styles/ListBox", "Styles/ListBoxItem", "Styles/Button", "Styles/Window", "Styles/TabItem", "Styles/TabControl",
                 "Styles/ComboBoxItem", "Styles/TextBox", "Styles/ContextMenu", "Styles/MenuItem", "Styles/DataGrid", "Styles/ToolTip",
-                "Styles/ScrollBar", "Styles/ScrollViewer", "Styles/RadioButton", "StylesEx/PrivotecTabControl", "StylesEx/PrivotecRadioButton",
-                "StylesEx/PrivotecCheckBox", "StylesEx/PrivotecComboBox", "StylesEx/TextCheckBox", "StylesEx/BlockRadio", "Styles/Icons/Icons" })
+                "Styles/ScrollBar", "Styles/ScrollViewer", "Styles/RadioButton", "StylesEx/HeaderButton", "StylesEx/PrivotecTabControl", "StylesEx/PrivotecRadioButton",
+                "StylesEx/PrivotecCheckBox", "StylesEx/PrivotecComboBox", "StylesEx/IconRadioButton", "StylesEx/TextCheckBox", "StylesEx/BlockRadio", "Styles/Icons/Icons" })
                 window.Styles.Add(new StyleInclude(new Uri(Ui)) { Source = new Uri(Ui + "Theme/" + path + ".xaml") });
             var listBox = new ListBox { ItemsSource = new[] { "600000", "000001" } };
             var checkBox = new PrivotecCheckBox { Content = "盘口" };

@@ -401,15 +401,23 @@ namespace DrabeTia.Mvvm.ViewModels
         }
 
         /// <summary>
-        /// Each Refresh command takes property-change arguments whose NewValue carries the input: a
-        /// SecurityBase for the single-security refreshes, and a List&lt;Security&gt; for the watch
-        /// list.
+        /// The widgets hand the Security they show (PrivotecControl.Security); the selection's
+        /// WatchSecurity carries its quote, any other security comes bare.
+        /// </summary>
+        private SecurityBase SecurityOf(AvaloniaPropertyChangedEventArgs args) => args.NewValue as SecurityBase
+            ?? (WatchSecurity != null && WatchSecurity.Security.Equals(args.NewValue) ? WatchSecurity : new SecurityBase { Security = args.NewValue as Security });
+
+        /// <summary>
+        /// Each Refresh command takes property-change arguments whose NewValue carries the input: the
+        /// security (read through SecurityOf) for the single-security refreshes, and a
+        /// List&lt;Security&gt; for the watch list.
         /// </summary>
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshNewsCommand { get; private set; }
+
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshWatchListCommand { get; private set; }
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshWatchDataCommand { get; private set; }
-        public ReactiveCommand<SecurityBase, Unit> RefreshF10AddressCommand { get; private set; }
-        public ReactiveCommand<SecurityBase, Unit> DeleteWatchSecurityCommand { get; private set; }
+        public ReactiveCommand<Security, Unit> RefreshF10AddressCommand { get; private set; }
+        public ReactiveCommand<Security, Unit> DeleteWatchSecurityCommand { get; private set; }
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshAskBidDataCommand { get; private set; }
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshTradingHistoryCommand { get; private set; }
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshTradingTrendCommand { get; private set; }
@@ -439,10 +447,10 @@ namespace DrabeTia.Mvvm.ViewModels
             RefreshWatchDataCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshWatchData(args));
             RefreshAskBidDataCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshAskBidData(args));
             RefreshTradingHistoryCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshTradingHistoryData(args));
-            RefreshF10AddressCommand = ReactiveCommand.Create<SecurityBase>(args => this.RefreshF10AddressData(args));
+            RefreshF10AddressCommand = ReactiveCommand.Create<Security>(args => this.RefreshF10AddressData(new SecurityBase { Security = args }));
             RefreshTradingTrendCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshTradingTrendData(args));
             RefreshTradingKLineCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshTradingKLineData(args));
-            DeleteWatchSecurityCommand = ReactiveCommand.Create<SecurityBase>(arg => this.DeleteOrAddWatchSecurity(arg));
+            DeleteWatchSecurityCommand = ReactiveCommand.Create<Security>(arg => this.DeleteOrAddWatchSecurity(new SecurityBase { Security = arg }));
             RefreshQuoteDetailCommand= ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args => this.RefreshQuoteDetail(args));
             MouseMoveCommand = ReactiveCommand.Create<PointerEventArgs>(args => this.OnMouseMoveHandler(args));
             MouseDownCommand = ReactiveCommand.Create<RoutedEventArgs>(arg => this.OnMouseDownHandler(arg));
@@ -476,9 +484,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                // A NewValue that is not a SecurityBase makes this line throw, and the catch below
-                // logs the stack trace.
-                var security = (args.NewValue as SecurityBase).Security;                
+                var security = SecurityOf(args).Security;                
 
                 if (security.IsBad())
                     return;
@@ -619,7 +625,7 @@ namespace DrabeTia.Mvvm.ViewModels
             Logger.Info($"STARTRefreshWatchData");
             try
             {
-                var security = (args.NewValue as SecurityBase).Security;
+                var security = SecurityOf(args).Security;
 
                 if (security.IsBad())
                     return;
@@ -721,7 +727,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                var security = (args.NewValue as SecurityBase).Security;
+                var security = SecurityOf(args).Security;
 
                 if (security.IsBad())
                     return;
@@ -850,7 +856,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                var security = (args.NewValue as SecurityBase).Security;
+                var security = SecurityOf(args).Security;
 
                 if (security.IsBad())
                     return;
@@ -988,8 +994,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                // A hard cast: a NewValue of any other type throws, and the catch logs it.
-                var security = (SecurityBase)args.NewValue;
+                var security = SecurityOf(args);
 
                 if (security.Security.IsBad())
                     return;
@@ -1271,7 +1276,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                var security = (SecurityBase)args.NewValue;
+                var security = SecurityOf(args);
 
                 if (security.Security.IsBad())
                     return;
@@ -1365,7 +1370,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
             try
             {
-                var security = (arg.NewValue as SecurityBase).Security;
+                var security = SecurityOf(arg).Security;
 
                 if (Controller.MainController.Instance.WatchSecurityList.Contains(security))
                 {

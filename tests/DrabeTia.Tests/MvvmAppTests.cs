@@ -1,0 +1,172 @@
+using System.Collections.ObjectModel;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Input;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using DrabeTia.Glue;
+using DrabeTia.Mvvm.Controller;
+using DrabeTia.Mvvm.ViewModels;
+using DrabeTia.UI.Avalonia.Controls;
+using Newtonsoft.Json.Linq;
+using Privotec.Core;
+using Privotec.SelfStock.Protocol;
+using StandIn.Servers.AuthCenter;
+using StandIn.Servers.Quote;
+using StandIn.Servers.SelfStock;
+using StandIn.Servers.Web;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // J31: the Mvvm terminal's view models against the stand-in auth centre, quote server and
+    // watch-list server, all in-process on free ports (the passport's server list is pointed at the
+    // quote server, the system proxy of the test run at the web stand-in).
+    [Collection("DataCenter")]
+    public class MvvmAppTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        public class Servers
+        {
+            public QuoteServerV2 Quote { get; } = new() { Port = 0, PushInterval = Timeout.InfiniteTimeSpan };
+            public AuthCenterServer Auth { get; }
+            public Servers()
+            {
+                Quote.Start();
+                var selfStock = new SelfStockServer { Port = 0 };
+                selfStock.Start();
+                var web = new WebServer { Port = 0, SelfStockPort = selfStock.Port };
+                web.Start();
+                if (HttpClient.DefaultProxy is WebProxy proxy)
+                    proxy.Address ??= new Uri($"http://127.0.0.1:{web.Port}");
+                var settings = JObject.Parse(File.ReadAllText(FindUp("stubs/Servers/AuthCenter/AuthCenter.json")));
+                settings["ServerInfo"]["QuoteServerV2"][0]["Port"] = Quote.Port.ToString();
+                settings["ServerInfo"]["QuoteServerV3"] = new JArray();
+                var file = Path.Combine(Path.GetTempPath(), $"mvvm-auth-{Environment.ProcessId}.json");
+                File.WriteAllText(file, settings.ToString());
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Auth = new AuthCenterServer(port, file);
+                Auth.Start();
+                AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";
+            }
+
+            static string FindUp(string path)
+            {
+                for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                    if (File.Exists(Path.Combine(dir.FullName, path))) return Path.Combine(dir.FullName, path);
+                throw new FileNotFoundException(path);
+            }
+        }
+
+        private readonly Servers servers;
+        private static readonly Security Moutai = new("USHA600519");
+        public MvvmAppTests(Servers servers) => this.servers = servers;
+
+        static async Task Until(Func<bool> done, int seconds = 10)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
+                Assert.True(DateTime.Now < end, "timed out");
+        }
+
+        private static async Task LogIn()
+        {
+            if (DataCenter.Current.UserToken?.Info.Account == "demo" && DataCenter.Current.IsOnline) return;
+            var login = new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "demo1234" };
+            login.LoginCommand.Execute().Subscribe();
+            await Until(() => DataCenter.Current.UserToken?.Info.Account == "demo" && DataCenter.Current.IsOnline);
+        }
+
+        [AvaloniaFact]
+        public async Task LoginRoutes_RefuseBadInput_SmsAndGuestLogIn_PasswordStartsThePassportsServers()
+        {
+            var login = new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "wrong" };
+            login.LoginCommand.Execute().Subscribe();
+            await Until(() => login.LoginMessage == "用户名或密码错误");
+
+            // SMS: a bad number and a code without the slider are refused; the code check goes to
+            // the auth centre with the slider's result, and its refusal is shown.
+            var sms = new LoginViewModel { IsLoginForPassword = false, PhoneNumber = "1380000" };
+            sms.FetchSMSCodeCommand.Execute().Subscribe();
+            Assert.Equal("请正确输入手机号", sms.LoginMessage);
+            sms.PhoneNumber = "13800000001";
+            sms.Verification = "123456";
+            MainController.Instance.AuthPublicKey = null;
+            sms.LoginCommand.Execute().Subscribe();
+            await Until(() => sms.LoginMessage == "请先完成获取验证码滑块验证");
+            MainController.Instance.AuthPublicKey = await AuthCenter.GetAuthPublicKeyAsync();
+            sms.LoginCommand.Execute().Subscribe();
+            await Until(() => sms.LoginMessage == "-1:验证码错误或已过期");
+
+            var guest = new LoginViewModel();
+            guest.GuestCommand.Execute(null).Subscribe();
+            await Until(() => DataCenter.Current.UserToken?.IsGuest == true);
+
+            await LogIn();
+            Assert.Equal(servers.Quote.Port, DataCenter.Current.ServerGroupsV2.Single().Port);
+        }
+
+        [AvaloniaFact]
+        public async Task ListTabs_FetchTheirMarketsSortedAndTheRowsOfTheList()
+        {
+            await LogIn();
+            var main = MainController.Instance.MainViewModel;
+            MainController.Instance.WatchSecurityList = new List<Security> { Moutai, new("USZA000001") };
+            var tabs = new (int Index, Func<Security, bool> InMarket, ICommand Refresh, Func<ObservableCollection<WatchListData>> Rows)[]
+            {
+                (0, s => MainController.Instance.WatchSecurityList.Contains(s), main.WatchListViewModel.RefreshWatchListDataCommand, () => main.WatchListViewModel.WatchListPanelData),
+                (2, s => s.Market.IsOneOf(Markets.USHA, Markets.USZA), main.WatchListViewModelSHSZ.RefreshWatchListDataCommand, () => main.WatchListViewModelSHSZ.WatchListPanelData),
+                (3, s => s.Market.IsOneOfHongkong(), main.WatchListViewModelHK.RefreshWatchListDataCommand, () => main.WatchListViewModelHK.WatchListPanelData),
+                (4, s => s.Market.IsOneOfUsa(), main.WatchListViewModelUSA.RefreshWatchListDataCommand, () => main.WatchListViewModelUSA.WatchListPanelData),
+            };
+            foreach (var (index, inMarket, refresh, rows) in tabs)
+            {
+                main.SecurityList = new List<Security>();
+                main.SelectedTabIndex = index;
+                main.ChangePage(new RequestListEventArgs(0, 3) { SortOrder = index == 0 ? SortOrder.NONE : SortOrder.Desc, SortQuoteField = QuoteFields.rise_percentage });
+                await Until(() => main.SecurityList.Count > 0);
+                Assert.All(main.SecurityList, s => Assert.True(inMarket(s), s.ToString()));
+
+                // The tab's panel hands its new list to the view model, which fetches the rows.
+                new PrivotecControl { SecurityListChange = refresh, SecurityList = main.SecurityList };
+                await Until(() => rows()?.Count == main.SecurityList.Count);
+                var first = rows().First(r => r.Security.Equals(main.SecurityList[0]));
+                var name = first.WatchDataList.First(c => c.FieldInfo.FieldID == QuoteFields.security_name.FieldID);
+                Assert.Equal(servers.Quote.Data.ById[main.SecurityList[0].ToString()].Name, name.FieldValue?.ToString());
+            }
+        }
+
+        [AvaloniaFact]
+        public async Task ElfSearch_SwitchesTheQuoteTab_WhoseWidgetsFetchTheSecurity_AndLogoutUploadsTheWatchList()
+        {
+            await LogIn();
+            var main = MainController.Instance.MainViewModel;
+            var elf = main.ElfKeyBoardViewModel;
+            elf.SearchText = "600519";
+            await Until(() => elf.Result.Count > 0);
+            elf.KeyDownCommand.Execute(new KeyEventArgs { Key = Key.Tab }).Subscribe();
+            var quote = main.QuoteViewModel;
+            await Until(() => quote.WatchSecurity?.Security?.ToString() == "USHA600519");
+            Assert.Equal(ViewModelList.SECURITY_PRIVOTEC, main.SelectedTabIndex);
+            Assert.Equal("贵州茅台", quote.WatchSecurity.Name);
+
+            // The quote panel's widgets show the selection's Security and hand it to their commands.
+            foreach (var command in new ICommand[] { quote.RefreshTradingTrendCommand, quote.RefreshTradingKLineCommand, quote.RefreshAskBidDataCommand, quote.RefreshTradingHistoryCommand })
+                new PrivotecControl { SecurityChange = command, Security = Moutai };
+            await Until(() => quote.TradingTrendDatas?.PointDatas.Count > 0 && quote.TradingKLineDatas?.KLineDatas.Count > 0
+                && quote.SecurityAskDatas?.Count > 0 && quote.QuoteTradingHistoryDatas?.Count > 0);
+            Assert.Equal(servers.Quote.Data.ById[Moutai.ToString()].PrevClose, quote.TradingTrendDatas.PrevClose);
+
+            // 加自选 on the quote panel, then logging out uploads the account's list.
+            MainController.Instance.WatchSecurityList = new List<Security> { new("USZA000001") };
+            quote.DeleteWatchSecurityCommand.Execute(Moutai).Subscribe();
+            Assert.Equal("删自选", quote.DeleteOrAddWatchText);
+            main.LoginViewModel.LogoutCommand.Execute(new System.ComponentModel.CancelEventArgs()).Subscribe();
+            var protocol = new SelfStockProtocol();
+            for (int i = 0; i < 50 && (await protocol.QuerySelfStockStampAsync("demo", "demo1234")).Securities?.FirstOrDefault()?.Equals(Moutai) != true; i++)
+                await Task.Delay(100);
+            Assert.Equal(new[] { Moutai, new Security("USZA000001") }, (await protocol.QuerySelfStockStampAsync("demo", "demo1234")).Securities);
+        }
+    }
+}

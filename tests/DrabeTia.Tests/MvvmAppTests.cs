@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Net;
-using System.Net.Sockets;
 using System.Windows.Input;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -43,10 +42,7 @@ namespace DrabeTia.Tests
                 settings["ServerInfo"]["QuoteServerV3"] = new JArray();
                 var file = Path.Combine(Path.GetTempPath(), $"mvvm-auth-{Environment.ProcessId}.json");
                 File.WriteAllText(file, settings.ToString());
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                int port = TestSupport.FreePort();
                 Auth = new AuthCenterServer(port, file);
                 Auth.Start();
                 AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";

@@ -95,6 +95,8 @@ namespace DrabeTia.Tests
             sms.LoginCommand.Execute().Subscribe();
             await Until(() => sms.LoginMessage == "-1:验证码错误或已过期");
 
+            // A new guest account is registered (the history of this run has none) and logs in.
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"mvvm-users-{Guid.NewGuid():N}.dat");
             var guest = new LoginViewModel();
             guest.GuestCommand.Execute(null).Subscribe();
             await Until(() => DataCenter.Current.UserToken?.IsGuest == true);

@@ -1,54 +1,29 @@
 /*
- * Supplies fonts to Avalonia through SkiaSharp, with one bundled simplified-Chinese CJK font
- * serving every requested typeface. The constructor makes the default family the only installed
- * family. Character matching tries that family first and then asks the system font manager for a
- * fallback.
+ * Hands Avalonia 11's font manager, through FontManagerOptions, the simplified-Chinese CJK family
+ * that every typeface the code names (FontKeys.DefaultFamily) is drawn with: the platform's font
+ * manager resolves the families, this family is tried first for a character the default font lacks,
+ * and the system font manager gives the fallback after it.
  */
-using Avalonia;
 using Avalonia.Media;
-using Avalonia.Platform;
-using Avalonia.Skia;
-using DrabeTia.Util;
-using SkiaSharp;
-using System;
+using DrabeTia.UI;
 using System.Collections.Generic;
 using System.Linq;
-using System.Globalization;
-using DrabeTia.Widgets;
-using DrabeTia.UI;
 
 namespace DrabeTia.Page
 {
-    public class FontManagerImpl : IFontManagerImpl
+    public class FontManagerImpl
     {
         private readonly Typeface[] _customTypefaces;
         private readonly Typeface _defaultTypeface = new Typeface(FontKeys.DefaultFamily);
         private readonly string _defaultFamilyName;
 
-        /// <summary>
-        /// Language tags passed to Skia's MatchCharacter, three-letter first and then two-letter.
-        /// They come from the culture current when the manager is constructed.
-        /// </summary>
-        private readonly string[] _bcp47 = new[]
-        {
-            CultureInfo.CurrentCulture.ThreeLetterISOLanguageName,
-            CultureInfo.CurrentCulture.TwoLetterISOLanguageName
-        };
+        /// <summary>The family of the bundled font (NotoSansCJKsc-Regular), found among the installed fonts.</summary>
+        public const string CjkFamily = "Noto Sans CJK SC";
 
         public FontManagerImpl()
         {
             _customTypefaces = new[] { _defaultTypeface };
             _defaultFamilyName = _defaultTypeface.FontFamily.FamilyNames.PrimaryFamilyName;
-        }
-
-        /// <summary>
-        /// The typeface argument is not consulted. Each call opens the same embedded asset stream,
-        /// so all text is drawn with that font.
-        /// </summary>
-        public IGlyphTypefaceImpl CreateGlyphTypeface(Typeface typeface)
-        {
-            var assetLoater = AvaloniaLocator.Current.GetService<IAssetLoader>();
-            return new GlyphTypefaceImpl(SKTypeface.FromStream(assetLoater.Open(new Uri("avares://DrabeTia.Page/Assets/Fonts/NotoSansCJKsc-Regular.otf"))));
         }
 
         public string GetDefaultFontFamilyName()
@@ -61,30 +36,10 @@ namespace DrabeTia.Page
             return _customTypefaces.Select(t => t.FontFamily.Name);
         }
 
-        /// <summary>
-        /// Always returns true. A custom typeface with a nonzero glyph id for the codepoint wins.
-        /// Otherwise weight and style are cast numerically onto Skia's enums for a system match,
-        /// and when Skia finds nothing the default family name is used anyway.
-        /// </summary>
-        public bool TryMatchCharacter(int codepoint, FontStyle fontStyle, FontWeight fontWeight, FontFamily fontFamily, CultureInfo culture,
-            out Typeface typeface)
+        /// <summary>The options for AppBuilder.With: the CJK family first among the fallbacks.</summary>
+        public FontManagerOptions Options => new FontManagerOptions
         {
-            foreach (var customTypeface in _customTypefaces)
-            {
-                if (customTypeface.GlyphTypeface.GetGlyph((uint)codepoint) != 0)
-                {
-                    typeface = new Typeface(customTypeface.FontFamily.Name, fontStyle, fontWeight);
-                    return true;
-                }
-            }
-            var sKTypeface = SKFontManager.Default.MatchCharacter(fontFamily?.Name,
-                (SKFontStyleWeight)fontWeight,
-                SKFontStyleWidth.Normal, (SKFontStyleSlant)fontStyle,  _bcp47, codepoint);
-
-            typeface = new Typeface(sKTypeface?.FamilyName ?? _defaultFamilyName,
-                fontStyle, fontWeight);
-
-            return true;
-        }
+            FontFallbacks = new[] { new FontFallback { FontFamily = new FontFamily(CjkFamily) } }
+        };
     }
 }

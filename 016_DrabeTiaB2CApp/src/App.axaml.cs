@@ -94,8 +94,7 @@ namespace DrabeTia.B2CApp
 
         public override void RegisterServices()
         {
-            AvaloniaLocator.CurrentMutable.Bind<Avalonia.Platform.IFontManagerImpl>().ToConstant(new FontManagerImpl());
-
+            // the fonts of FontManagerImpl reach Avalonia 11 as FontManagerOptions (Program.BuildAvaloniaApp)
             base.RegisterServices();
         }
 

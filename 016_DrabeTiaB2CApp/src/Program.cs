@@ -62,6 +62,7 @@ namespace DrabeTia.B2CApp
         {
             return AppBuilder.Configure<App>()
                 .UsePlatformDetect()
+                .With(new FontManagerImpl().Options)
                 .UseReactiveUI()
                 .UseMyPlatformDetect()
                 .UIInteraceRegister();

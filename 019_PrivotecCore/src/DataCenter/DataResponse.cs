@@ -21,7 +21,25 @@ namespace Privotec.Core.Protocols
             Args = args ?? new JObject();
         }
 
+        /// <summary>The request as typed in the debug window: "op {json args}".</summary>
+        public string RequestString => ToString();
+
         public override string ToString() => $"{Operation} {Args.ToString(Formatting.None)}";
+    }
+
+    /// <summary>The subscription a push answers: its kind and arguments.</summary>
+    public class PushKey
+    {
+        public PushKey(string kind, JObject args)
+        {
+            Kind = kind;
+            Args = args;
+        }
+
+        public string Kind { get; }
+        public JObject Args { get; }
+        /// <summary>The subscription in the form of a typed request, shared by every push it gets.</summary>
+        public string SharedKey => $"{Kind} {Args?.ToString(Formatting.None)}";
     }
 
     /// <summary>A reply or push from a quote server. InstanceID is that of the request (0 for a push).</summary>
@@ -31,8 +49,14 @@ namespace Privotec.Core.Protocols
         public int InstanceId => InstanceID;
         public int Status { get; init; }
         public string Message { get; init; }
-        public JToken Data { get; init; }
+        private JToken data;
+        public JToken Data { get => data; init => data = value; }
         public bool IsPush { get; init; }
+        /// <summary>The subscription of a push; null for a reply.</summary>
+        public PushKey PushKey { get; internal set; }
+
+        /// <summary>Lets go of the reply's data once it has been read.</summary>
+        public void Reset() => data = null;
         public virtual bool IsBad => Status != 0 || Data is null || Data.Type == JTokenType.Null;
 
         public virtual string AsString() => Data?.ToString(Formatting.None) ?? string.Empty;
@@ -157,6 +181,19 @@ namespace Privotec.Core.Protocols
                 result.Add(values);
             }
             return result;
+        }
+    }
+}
+
+namespace Privotec.Core
+{
+    public static class DataResponseExtension
+    {
+        /// <summary>Lets go of the data of replies that have been read.</summary>
+        public static void Reset(this IEnumerable<Protocols.DataResponseV2> responses)
+        {
+            foreach (var response in responses ?? Enumerable.Empty<Protocols.DataResponseV2>())
+                response?.Reset();
         }
     }
 }

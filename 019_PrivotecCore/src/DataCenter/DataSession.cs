@@ -129,6 +129,8 @@ namespace Privotec.Core.Protocols
                     var id = (long)push;
                     var job = jobs.Keys.FirstOrDefault(j => j.SubscriptionId == id);
                     var response = MakeResponse(0, 0, null, frame["data"], true);
+                    if (job is not null)
+                        response.PushKey = new PushKey(job.Kind, job.Args);
                     job?.OnPushed(response);
                     Pushed?.Invoke(response);
                 }

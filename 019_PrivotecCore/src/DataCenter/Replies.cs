@@ -268,7 +268,7 @@ namespace Privotec.Core
     public class TrendReplyDataItem
     {
         public DateTime date_time { get; set; }
-        public Dictionary<Field, FieldValue> field_values { get; set; } = new();
+        public Dictionary<QuoteField, FieldValue> field_values { get; set; } = new();
     }
 
     /// <summary>The intraday points of a security (a request, or the new points of a push); their
@@ -290,7 +290,7 @@ namespace Privotec.Core
                     continue;
                 security = new Security((string)response.Data["s"]);
                 data_ex[QuoteFields.full_code] = (QuoteFields.full_code, new FieldValue(security.ToString()));
-                data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time.AddHours(arg?.Hours ?? 0), field_values = p.values }));
+                data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time.AddHours(arg?.Hours ?? 0), field_values = p.values.ToDictionary(v => (QuoteField)v.Key, v => v.Value) }));
             }
         }
 

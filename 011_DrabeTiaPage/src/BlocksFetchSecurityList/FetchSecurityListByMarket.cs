@@ -9,7 +9,6 @@ using DrabeTia.Page.Controller;
 using DrabeTia.Page.Interfaces;
 using System;
 using System.Threading.Tasks;
-using static Iwc.Pony.Y2022.Core.Points.FuturesLocalPoint;
 
 namespace DrabeTia.Page.BlocksFetchSecurityList
 {

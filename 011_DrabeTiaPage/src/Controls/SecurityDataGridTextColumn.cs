@@ -8,7 +8,7 @@ namespace DrabeTia.Page.Controls
     public class SecurityDataGridTextColumn : DataGridTextColumn
     {
         public string RowTextAlignment { get; set; } = "Left";
-        protected override IControl GenerateElement(DataGridCell cell, object dataItem)
+        protected override Control GenerateElement(DataGridCell cell, object dataItem)
         {
             var element = base.GenerateElement(cell, dataItem);
 

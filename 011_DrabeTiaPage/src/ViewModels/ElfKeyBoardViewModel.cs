@@ -22,7 +22,7 @@ using Avalonia.Input.Raw;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using DrabeTia.UI.Avalonia.Input;
-using static DrabeTia.Glue.DetailsTitleGridHelper;
+using DrabeTia.Util.Inherit;
 using Avalonia.Threading;
 using DrabeTia.Page.Helpers;
 using CefNet;

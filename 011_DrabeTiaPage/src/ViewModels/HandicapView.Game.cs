@@ -5,7 +5,6 @@ using DrabeTia.Glue;
 using DrabeTia.Util;
 using DrabeTia.Widgets;
 using ReactiveUI;
-using SkiaSharp;
 using System;
 using System.Diagnostics;
 using System.Linq;

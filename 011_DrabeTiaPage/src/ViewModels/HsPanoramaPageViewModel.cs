@@ -15,8 +15,6 @@ using Privotec.Core;
 using Privotec.Core.Extension;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using BrareniaNext.PrivotecMessageBus.Wrapper;
-using BrareniaNext.PrivotecMessageBus;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;
 using DrabeTia.Util.Extensions;

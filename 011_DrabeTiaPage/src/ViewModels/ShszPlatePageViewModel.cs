@@ -25,7 +25,6 @@ using DrabeTia.Util;
 using DrabeTia.Util.Extensions;
 using DrabeTia.Util.Inherit;
 using ReactiveUI;
-using Socket.Core.Protocols;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;

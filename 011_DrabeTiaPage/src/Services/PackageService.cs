@@ -6,6 +6,7 @@
  */
 using System;
 using System.Threading.Tasks;
+using Privotec.Core;
 using Privotec.Core.Protocols;
 
 namespace DrabeTia.Page
@@ -16,8 +17,8 @@ namespace DrabeTia.Page
         {
             Request = request;
             InstanceID = request.InstanceID;
-            var type = Constants.RequestTypeOf(request.Operation);
-            RequestId = type?.RequestID ?? 0;
+            Constants.RequestTypeV2Dictionary.TryGetValue(new RequestTypeV2(request.Operation), out var type);
+            RequestId = type?.RequestID;
             MarkName = type?.Info.Remarks ?? request.Operation;
             Type = "请求";
             DataStyle = request.Args["securities"] is { } list && list.Count() != 1 || request.Args["block"] is not null ? "All" : "Item";
@@ -33,7 +34,7 @@ namespace DrabeTia.Page
         }
 
         public int InstanceID { get; }
-        public int RequestId { get; }
+        public string RequestId { get; }
         public string Type { get; }
         public string MarkName { get; }
         public string DataStyle { get; }

@@ -192,5 +192,33 @@ namespace DrabeTia.Tests
                 }
             }
         }
+
+        // J18: notes, marker and colour per security are written to the user's folder and read
+        // back; the latest note is the newest by date, a deleted note is gone, listeners hear of each change.
+        [Fact]
+        public void SecurityTags_SavedPerSecurityAndReloaded()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "tags" + Guid.NewGuid().ToString("N"));
+            var service = new SecurityTagService();
+            var sec = new Security("sh", "600000");
+            int changes = 0;
+            service.TagChangedEvent += s => changes++;
+            service.AddOrUpdateTag(sec, new DateTime(2024, 1, 2), "second");
+            service.AddOrUpdateTag(sec, new DateTime(2024, 1, 1), "first");
+            service.AddOrUpdateTag(sec, new DateTime(2024, 1, 3), "gone");
+            service.DeleteTag(sec, new DateTime(2024, 1, 3));
+            service.AddOrUpdateMark(sec, "M");
+            service.AddOrUpdateColor(sec, "Red");
+            service.SaveData(folder);
+
+            var reloaded = new SecurityTagService();
+            reloaded.LoadData(folder);
+            Assert.Equal(4, changes);
+            Assert.Equal(new[] { "first", "second" }, reloaded.GetTags(sec).Select(t => t.Content));
+            Assert.Equal("second", reloaded.GetLastestTag(sec).Content);
+            Assert.Equal(("M", "Red"), (reloaded.GetMark(sec), reloaded.GetColor(sec)));
+            Assert.Null(reloaded.GetLastestTag(new Security("sz", "000001")));
+            Directory.Delete(folder, true);
+        }
     }
 }

@@ -16,6 +16,7 @@ using System.Windows.Input;
 using Avalonia.Layout;
 using DrabeTia.UI.ChartEventManager;
 using Avalonia.Controls.Shapes;
+using Path = Avalonia.Controls.Shapes.Path;
 using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml;
@@ -1340,5 +1341,14 @@ namespace DrabeTia.Widgets
                 selectedPath.IsVisible = true;
             }
         }
+    }
+
+    /// <summary>Where the pointer is over the confirmed span: outside it, on its left or right edge, or inside.</summary>
+    internal enum PointerPosition
+    {
+        None,
+        Left,
+        Right,
+        Internal
     }
 }

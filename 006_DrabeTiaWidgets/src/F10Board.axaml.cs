@@ -105,7 +105,7 @@ namespace DrabeTia.Widgets
                 // board already shown sends nothing.
                 if (!IsVisible)
                 {
-                    _ = PrivotecCbas.Current.SendShow("个股", "分时", "简版F10");
+                    PrivotecCbas.Current.SendShow("个股", "分时", "简版F10");
                 }
 
                 IsVisible = true;
@@ -192,7 +192,7 @@ namespace DrabeTia.Widgets
             }
             else
             {
-                _ = PrivotecCbas.Current.SendShow("个股", "分时", "简版F10");
+                PrivotecCbas.Current.SendShow("个股", "分时", "简版F10");
             }
             // The frame at 0.8 opacity marks hover, and Display restores the text and stops any
             // fade.
@@ -210,7 +210,7 @@ namespace DrabeTia.Widgets
             this.PointerExited -= F10Board_PointerLeave;
             this.back_border.Opacity = 0;
             this.text_panel.Opacity = 0;
-            _ = PrivotecCbas.Current.SendAction(
+            PrivotecCbas.Current.SendAction(
                 CbasKeyInput.NoneKey, new CbasMouseInput() { Left_value = CbasUserInput.NO_OPER }, "个股", "分时", "简版F10", "关闭");
             _ = Task.Run(() =>
             {
@@ -233,4 +233,8 @@ namespace DrabeTia.Widgets
             return rst;
         }
     }
+
+    public delegate void ControlClosingEventHandler(object sender);
+
+    public delegate void SizeChangedEventHandler(Size size);
 }

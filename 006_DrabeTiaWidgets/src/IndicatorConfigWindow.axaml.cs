@@ -261,7 +261,7 @@ namespace DrabeTia.Widgets
                         break;
                     case "int":
                     case "uint":
-                        tb = new NumericTextBox { Value = parameter.Value, MinValue = parameter.MinValue, MaxValue = parameter.MaxValue, TipContent = string.Format("设置范围:{0}-{1}", (object)parameter.MinValue, (object)parameter.MaxValue), Height = 22, Width = 50, Margin = Thickness.Parse("0,4,0,4") };
+                        tb = new NumericTextBox { Value = parameter.Value, MinValue = Convert.ToDouble(parameter.MinValue), MaxValue = Convert.ToDouble(parameter.MaxValue), TipContent = string.Format("设置范围:{0}-{1}", (object)parameter.MinValue, (object)parameter.MaxValue), Height = 22, Width = 50, Margin = Thickness.Parse("0,4,0,4") };
                         break;
                     case "bool":
                         tb = new PrivotecCheckBox { IsChecked = parameter.Value, Height = 22,  Width = 52, Margin = Thickness.Parse("0,4,0,4"), Padding = Thickness.Parse("8,0,0,0") };

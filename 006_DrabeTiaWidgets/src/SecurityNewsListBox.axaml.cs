@@ -72,7 +72,7 @@ namespace DrabeTia.Widgets
             if (info == null) return;
             // A null URL becomes an empty string, so the open and update calls never receive null.
             var url = info.URL ?? "";
-            if (info.InfoType == NewsInfo.NewsInfoType.研报)
+            if (info.InfoType == Privotec.Core.InfoType.NewsListGeGuYanBao)
             {
                 BrowserCommand.OpenUrl(url);
             }
@@ -87,7 +87,7 @@ namespace DrabeTia.Widgets
                 }
                 else
                 {
-                    var window = NewsBrowser.GetParentWindow() as PrivotecWindow;
+                    var window = Avalonia.Controls.TopLevel.GetTopLevel(NewsBrowser) as PrivotecWindow;
                     // Only a minimised window is restored and activated; a window hidden behind
                     // others just gets its URL updated.
                     if (window != null && window.WindowState == Avalonia.Controls.WindowState.Minimized)

@@ -264,6 +264,22 @@ namespace DrabeTia.Glue
         }
 
         /// <summary>
+        /// 各线的线宽，按样式标识（如 MA5）取值
+        /// </summary>
+        public Dictionary<string, string> Paras
+        {
+            get
+            {
+                var paras = new Dictionary<string, string>();
+                foreach (var style in Styles ?? new List<IndicatorStyle>())
+                {
+                    paras[style.Identity] = style.StrokeThickness.ToString();
+                }
+                return paras;
+            }
+        }
+
+        /// <summary>
         /// 指标绘制时，指标的开始偏移量
         /// </summary>
         public int IndicatorOffsetBefore

@@ -65,6 +65,13 @@ namespace DrabeTia.Glue
         public DateTime EndTime { get; set; }
 
         /// <summary>
+        /// 可选的最早/最晚时间
+        /// </summary>
+        public DateTime MinTime { get; set; }
+
+        public DateTime MaxTime { get; set; }
+
+        /// <summary>
         /// 是否能够更新数据
         /// </summary>
         public bool CanUpdateInterval { get; set; }

@@ -63,6 +63,52 @@ namespace DrabeTia.Tests
         }
 
         [AvaloniaFact]
+        public void QuotePanelPartsLoginBoxesAndDialogs_ShowWithTheAppTheme()
+        {
+            // J15 keyboard elf, J10/J31 quote panel parts and playback bar, J2/J30/J31 login boxes, J21 confirm box, J30 slider captcha.
+            var converters = new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") };
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(converters);
+            try
+            {
+                var window = new Window { Width = 1200, Height = 900 };
+                AddTheme(window);
+                var news = new SecurityNewsListBox();
+                var controls = new Control[]
+                {
+                    new ElfKeyBoard(), news, new WatchListBox(), new WatchBoard(), new TradingHistory(), new SecurityKLineChart(),
+                    new PlayProgressBar(), new DataPanel(), new PrivotecMenu(), new TitleGrid(), new DrabeTia.UI.Avalonia.CommonControls.UIItem(),
+                    new LoginButton(), new PasswordTextBox(), new PhoneTextBox(), new VerificationTextBox(), new LoginCheckBox(), new LoginRadioButton(),
+                };
+                var panel = new WrapPanel();
+                panel.Children.AddRange(controls);
+                window.Content = panel;
+                // The news and watch lists show the quote view model's lists (007's StockInfoList, WatchList).
+                window.DataContext = new
+                {
+                    StockInfoList = new[] { new DrabeTia.Glue.NewsInfo { Title = "年报", Date = new DateTime(2025, 3, 1), URL = "x" } },
+                    WatchList = new[] { new DrabeTia.Glue.WatchSecurity { Code = "600000", Name = "浦发银行" } },
+                };
+                window.Show();
+                Assert.All(controls, c => Assert.NotEmpty(c.GetVisualChildren()));
+                Assert.Contains(news.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "年报");
+                Assert.Contains(controls[2].GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "浦发银行");
+                window.Close();
+
+                foreach (var dialog in new Window[] { new VerificationSlider(), new PrivotecConfirmWindow("提示", "确定删除分组?") })
+                {
+                    AddTheme(dialog);
+                    dialog.Show();
+                    Assert.NotEmpty(dialog.GetVisualDescendants().OfType<Button>());
+                    dialog.Close();
+                }
+            }
+            finally
+            {
+                Avalonia.Application.Current.Resources.MergedDictionaries.Remove(converters);
+            }
+        }
+
+        [AvaloniaFact]
         public void UserNameHistory_DropDownListsNames_AndPickWritesTheName()
         {
             // J2/J30 remembered accounts: the drop-down under the user-name box.

@@ -9,7 +9,7 @@ using DrabeTia.Glue;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
-    public class SecurityNewsListBox : PrivotecControl
+    public partial class SecurityNewsListBox : PrivotecControl
     {
         Window NewsWin = null;
         public SecurityNewsListBox()

@@ -104,7 +104,7 @@ namespace DrabeTia.Widgets
             set => SetValue(PeriodProperty, value);
         }
         public static readonly StyledProperty<Period> PeriodProperty =
-           AvaloniaProperty.Register<DrawLayerMask, Period>("Period");
+           AvaloniaProperty.Register<ChipsControl, Period>("Period");
 
         public TradingKLineData DisplayKLineDatas
         {

@@ -186,7 +186,7 @@ namespace DrabeTia.Widgets
                 }
 
                 string url = string.Format(commItemUrlFormat, FinanceDatas.Security.Code, year, timeType);
-                ShowWebDialog(url, WebBrowser.Browser2);
+                ShowWebDialog(url, WebBrowser.SystemBrowser);
             }
         }
 
@@ -288,7 +288,7 @@ namespace DrabeTia.Widgets
                         }
                         else
                         {
-                            ShowWebDialog(pdfUrl, WebBrowser.Browser1);
+                            ShowWebDialog(pdfUrl, WebBrowser.CefBrowser);
                         }
                     }
                     else
@@ -368,7 +368,7 @@ namespace DrabeTia.Widgets
             }
         }
 
-        private void ShowWebDialog(string url, WebBrowser targetBrowser = WebBrowser.Browser1)
+        private void ShowWebDialog(string url, WebBrowser targetBrowser = WebBrowser.CefBrowser)
         {
             BrowserCommand.OpenUrl(url, targetBrowser);
         }

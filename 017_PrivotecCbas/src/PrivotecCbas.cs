@@ -23,6 +23,13 @@ namespace Privotec.Cbas
     none,
     up_roll,
     down_roll,
+    // Other names the callers give these inputs
+    Click = click, CLICK = click, LeftClick = click, LeftButtonDown = click, Down = click, Up = click, Single = click,
+    Pressed = click, Enabled = click, Activation = click, hotKeyDown = click, Released_value = click, ViewReport = click, Page = click,
+    MouseEnter = hover, MouseOn = hover, mouseHover = hover, mouseMove = hover, MouseMove = hover, Timeout1s = hover,
+    NONE = none, NO_OPER = none,
+    SWHEELUP = up_roll, MouseScrollWheelUp = up_roll, TouchSliderLeft = up_roll,
+    SWHEELDOWN = down_roll, MouseScrollWheelDown = down_roll, TouchSliderRight = down_roll,
   }
   public class PrivotecCbas
   {

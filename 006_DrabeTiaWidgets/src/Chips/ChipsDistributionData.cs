@@ -35,12 +35,12 @@ internal record ChipsDistributionData
     /// <summary>
     /// 90%成本，元组1LowPrice是低位成本1，元组2HighPrice高位成本2
     /// </summary>
-    public (double Low, double High) Percent90 { get; init; } = new(double.NaN, double.NaN);
+    public (double low, double high) Percent90 { get; init; } = new(double.NaN, double.NaN);
 
     /// <summary>
     /// 70%成本，元组1LowPrice是低位成本1，元组2HighPrice高位成本2
     /// </summary>
-    public (double Low, double High) Percent70 { get; init; } = new(double.NaN, double.NaN);
+    public (double low, double high) Percent70 { get; init; } = new(double.NaN, double.NaN);
 
     /// <summary>
     /// 是否有效
@@ -51,18 +51,18 @@ internal record ChipsDistributionData
         // like a band with a NaN bound.
         get
         {
-            if (double.IsNaN(Percent70.Low) || double.IsNaN(Percent70.High) ||
-                double.IsNaN(Percent90.Low) || double.IsNaN(Percent90.High))
+            if (double.IsNaN(Percent70.low) || double.IsNaN(Percent70.high) ||
+                double.IsNaN(Percent90.low) || double.IsNaN(Percent90.high))
             {
                 return false;
             }
 
-            if (Percent90.Low >= Percent90.High)
+            if (Percent90.low >= Percent90.high)
             {
                 return false;
             }
 
-            if (Percent70.Low >= Percent70.High)
+            if (Percent70.low >= Percent70.high)
             {
                 return false;
             }

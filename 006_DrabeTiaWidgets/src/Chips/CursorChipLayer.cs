@@ -19,10 +19,11 @@ namespace DrabeTia.Widgets.Chips
     {
         private readonly Pen _pen = new Pen(Application.Current.FindResource(BrushKeys.DataUnchanged) as Brush, 1);
         /// <summary>
-        /// One FormattedText is reused for all four strings, so text, alignment and constraint are
-        /// each set just before their draw.
+        /// Each of the four strings is laid out in a box a quarter of the width wide.
         /// </summary>
-        private readonly FormattedText _formattedText = new FormattedText() { FontSize = 12 };
+        private FormattedText Label(string text, TextAlignment alignment, IBrush brush) =>
+            new FormattedText(text, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, 12, brush)
+            { MaxTextWidth = 0.25 * _rect.Width, TextAlignment = alignment };
 
         public double PositionY { get; set; }
 
@@ -39,7 +40,7 @@ namespace DrabeTia.Widgets.Chips
                 // Hides the cursor whenever the line would fall outside the plot area.
                 if (y > PlotAreaHeight || y < PlotAreaOffsetY) return;
 
-                var brush = (Brush)Theme.Brushes[BrushKeys.DataUnchanged];
+                var brush = Application.Current.FindResource(BrushKeys.DataUnchanged) as IBrush;
 
                 var winner = ChipsProvider.CaculateWinner(ChipsCollection, PlotPrice, Security);
 
@@ -50,32 +51,20 @@ namespace DrabeTia.Widgets.Chips
                     new Point(_rect.Width, y));
 
 
-                _formattedText.Text = "套牢";
-                _formattedText.Constraint = new Size(0.25 * _rect.Width, _formattedText.FontSize);
-                _formattedText.TextAlignment = TextAlignment.Left;
-
-                context.DrawText(brush, new Point(0.5 * _rect.Width, y - 21), _formattedText);
+                context.DrawText(Label("套牢", TextAlignment.Left, brush), new Point(0.5 * _rect.Width, y - 21));
 
                 // Shows the complement of the winner share with two decimals, padded to at least
                 // five characters; a winner share of 0.3125 shows 0.6875 here.
-                _formattedText.Text = (1 - winner).ToString("P2").PadLeft(5, ' ');
-                _formattedText.TextAlignment = TextAlignment.Right;
+                var loss = Label((1 - winner).ToString("P2").PadLeft(5, ' '), TextAlignment.Right, brush);
 
                 // Labels start at mid-width, and values are right-aligned in a quarter-width box
                 // ending 6 pixels from the right edge; y - 21 places them above the line and y + 3
                 // below it.
-                context.DrawText(brush, new Point(0.75 * _rect.Width - 6, y - 21), _formattedText);
+                context.DrawText(loss, new Point(0.75 * _rect.Width - 6, y - 21));
 
-                _formattedText.Text = "盈利";
-                _formattedText.Constraint = new Size(0.25 * _rect.Width, _formattedText.FontSize);
-                _formattedText.TextAlignment = TextAlignment.Left;
+                context.DrawText(Label("盈利", TextAlignment.Left, brush), new Point(0.5 * _rect.Width, y + 3));
 
-                context.DrawText(brush, new Point(0.5 * _rect.Width, y + 3), _formattedText);
-
-                _formattedText.Text = winner.ToString("P2");
-                _formattedText.TextAlignment = TextAlignment.Right;
-
-                context.DrawText(brush, new Point(0.75 * _rect.Width - 6, y + 3), _formattedText);
+                context.DrawText(Label(winner.ToString("P2"), TextAlignment.Right, brush), new Point(0.75 * _rect.Width - 6, y + 3));
             }
             catch (Exception e)
             {

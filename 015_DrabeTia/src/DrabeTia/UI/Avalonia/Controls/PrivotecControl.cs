@@ -9,6 +9,7 @@
  */
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
@@ -33,6 +34,8 @@ namespace DrabeTia.UI.Avalonia.Controls
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StartRefreshDataCommand));
         public static readonly StyledProperty<ICommand> StopRefreshDataCommandProperty =
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StopRefreshDataCommand));
+        public static readonly StyledProperty<DrabeTia.Glue.SecurityPageInfo> PageInfoProperty =
+            AvaloniaProperty.Register<PrivotecControl, DrabeTia.Glue.SecurityPageInfo>(nameof(PageInfo));
 
         public Security Security { get => GetValue(SecurityProperty); set => SetValue(SecurityProperty, value); }
         public ICommand SecurityChange { get => GetValue(SecurityChangeProperty); set => SetValue(SecurityChangeProperty, value); }
@@ -41,6 +44,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         public ICommand MarketChangedCommand { get => GetValue(MarketChangedCommandProperty); set => SetValue(MarketChangedCommandProperty, value); }
         public ICommand StartRefreshDataCommand { get => GetValue(StartRefreshDataCommandProperty); set => SetValue(StartRefreshDataCommandProperty, value); }
         public ICommand StopRefreshDataCommand { get => GetValue(StopRefreshDataCommandProperty); set => SetValue(StopRefreshDataCommandProperty, value); }
+        /// <summary>The quote page the widget sits on; the page factory binds it, and subclasses react in OnPageInfoChanged.</summary>
+        public DrabeTia.Glue.SecurityPageInfo PageInfo { get => GetValue(PageInfoProperty); set => SetValue(PageInfoProperty, value); }
         public ICommand SizeChangedCommand { get; set; }
         public ICommand KeyDownCommand { get; set; }
         public ICommand KeyUpCommand { get; set; }
@@ -61,9 +66,12 @@ namespace DrabeTia.UI.Avalonia.Controls
                 OnSecurityChanged(change);
             else if (change.Property == SecurityListProperty)
                 SecurityListChange?.Execute(change);
+            else if (change.Property == PageInfoProperty)
+                OnPageInfoChanged(change);
         }
 
         protected virtual void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args) => SecurityChange?.Execute(args);
+        protected virtual void OnPageInfoChanged(AvaloniaPropertyChangedEventArgs args) { }
         protected virtual void PrivotecControlAttachedToVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
         protected virtual void PrivotecControlDetachedFromVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
         public virtual void StartRefreshData() => StartRefreshDataCommand?.Execute(null);
@@ -77,6 +85,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         void IReactiveObject.RaisePropertyChanging(PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
         void IReactiveObject.RaisePropertyChanged(PropertyChangedEventArgs args) => _propertyChanged?.Invoke(this, args);
         protected void RaisePropertyChanged(string propertyName) => _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        protected T RaiseAndSetIfChanged<T>(ref T field, T value, [CallerMemberName] string propertyName = null) => IReactiveObjectExtensions.RaiseAndSetIfChanged(this, ref field, value, propertyName);
     }
 
     /// <summary>A widget told about market switches and asked to start or stop its data refresh.</summary>

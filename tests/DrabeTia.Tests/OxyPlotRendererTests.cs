@@ -41,7 +41,7 @@ namespace DrabeTia.Tests
             Assert.Equal(0, CountPixels(window, 255, 0, 0));
         }
 
-        private static int CountPixels(Window window, byte r, byte g, byte b)
+        internal static int CountPixels(Window window, byte r, byte g, byte b)
         {
             using var frame = window.CaptureRenderedFrame();
             using var fb = frame.Lock();

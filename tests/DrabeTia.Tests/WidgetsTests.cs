@@ -8,6 +8,11 @@ using DrabeTia.Widgets;
 using System.Collections.Generic;
 using System.Linq;
 using DrabeTia.Glue;
+using System.IO;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using Privotec.Sdk.Chips;
 using Xunit;
@@ -150,6 +155,57 @@ namespace DrabeTia.Tests
             {
                 parent.Close();
             }
+        }
+    }
+    // J10: the quote page's charts, fed replies of the stand-in quote server, compute their series and draw them.
+    [Collection("DataCenter")]
+    public class ChartWidgetsTests : IClassFixture<ChartWidgetsTests.Server>
+    {
+        public class Server
+        {
+            public StandIn.Servers.Quote.QuoteServerV2 Quote { get; } = new() { Port = 0, PushInterval = System.Threading.Timeout.InfiniteTimeSpan };
+            public Server() => Quote.Start();
+        }
+
+        private readonly Server server;
+        public ChartWidgetsTests(Server server) => this.server = server;
+
+        private static IndicatorConfig Indicators()
+        {
+            var config = new IndicatorConfig();
+            config.ImportConfig(XElement.Load(Path.Combine(AppContext.BaseDirectory, "UserConfig.xml")).Element("IndicatorConfig"));
+            return config;
+        }
+
+        [AvaloniaFact]
+        public async Task KLineChart_FedACandleReply_DrawsCandlesAndAverages()
+        {
+            await DataCenterTests.Start(server.Quote);
+            var security = new Security("USHA600000");
+            var fields = new List<QuoteField> { QuoteFields.date_time, QuoteFields.open, QuoteFields.high, QuoteFields.low, QuoteFields.close, QuoteFields.transaction_volume };
+            var reply = new CandleReplyDataV2(await DataCenter.Current.RequestCandleV2(security, Periods.day, 0, "0", fields, new RightArgs()), Periods.day);
+            var bars = reply.data.Select((d, i) => new SecurityKLineData
+            {
+                Index = i + 1, TradingOpen = d[QuoteFields.open].ValueAsDouble(), TradingHigh = d[QuoteFields.high].ValueAsDouble(),
+                TradingLow = d[QuoteFields.low].ValueAsDouble(), TradingClose = d[QuoteFields.close].ValueAsDouble(),
+                TradingVolume = d[QuoteFields.transaction_volume].ValueAsDouble(),
+            }).ToList();
+            // The extremes and column times, as the quote page's view model collects them.
+            var data = new TradingKLineData { Security = security, KLineDatas = bars, MaxPrice = bars.Max(b => b.TradingHigh), MinPrice = bars.Min(b => b.TradingLow), MaxVolume = bars.Max(b => b.TradingVolume) };
+
+            var chart = new SecurityKLineChart { Indicators = Indicators(), Period = Periods.day.name, Periods = new DateTime[bars.Count + 1] };
+            var window = new Window { Width = 600, Height = 500, Content = chart };
+            window.Show();
+            chart.TradingKLineDatas = data;
+            var context = (SecurityChartKLineDataContext)chart.DataContext;
+            Assert.Equal(bars.Count, context.TradingKLineDatas.Count);
+            var ma5 = context.MADatas.First(m => m.Name == "MA5");
+            Assert.Equal(bars.Skip(bars.Count - 5).Average(b => b.TradingClose), ((TrendItem)ma5.Points.Last()).Value, 6);
+            // Rising candles red, falling ones green, in the price pane above the volume bars.
+            Assert.True(OxyPlotRendererTests.CountPixels(window, 255, 0, 0) > 50);
+            Assert.True(OxyPlotRendererTests.CountPixels(window, 0, 128, 0) > 50);
+            using (var frame = window.CaptureRenderedFrame()) frame.Save("/tmp/kline.png");
+            window.Close();
         }
     }
 }

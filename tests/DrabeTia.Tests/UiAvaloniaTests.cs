@@ -231,6 +231,63 @@ namespace DrabeTia.Tests
             }
         }
 
+        [AvaloniaFact]
+        public void HotKeys_ModifiersCount_ControlsOffTheFocusPathAndUnregisteredOnesYieldToTheWindow()
+        {
+            var window = new HotKeyWindow();
+            var textBox = new TextBox();
+            var sibling = new StackPanel();
+            var around = new StackPanel { Children = { textBox } };
+            window.Content = new StackPanel { Children = { around, sibling } };
+            window.Show();
+            textBox.Focus();
+
+            var ran = new List<string>();
+            IHotKey hotKey = window;
+            hotKey.RegisterWindowHotKey(Key.Q, (s, e) => ran.Add("Alt+Q"), KeyModifiers.Alt);
+            hotKey.RegisterWindowHotKey(Key.F4, (s, e) => ran.Add("window F4"));
+            hotKey.WindowRegisterControlHotKey(sibling, Key.F4, (s, e) => ran.Add("sibling F4"));
+            hotKey.WindowRegisterControlHotKey(around, Key.F3, (s, e) => ran.Add("around F3"));
+            hotKey.RegisterWindowHotKey(Key.F3, (s, e) => ran.Add("window F3"));
+
+            window.KeyPressQwerty(PhysicalKey.Q, RawInputModifiers.None);
+            window.KeyPressQwerty(PhysicalKey.Q, RawInputModifiers.Alt);
+            window.KeyPressQwerty(PhysicalKey.F4, RawInputModifiers.None);
+            window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
+            hotKey.WindowUnRegisterControlHotKey(around, Key.F3);
+            window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
+            window.Close();
+
+            // J8 Alt+Q quits only with Alt; a control registration counts only around the focus, and once removed the window's key runs.
+            Assert.Equal(new[] { "Alt+Q", "window F4", "around F3", "window F3" }, ran);
+        }
+
+        [AvaloniaFact]
+        public void FieldValueColour_TicksAgainstPreviousClose_ChangesAgainstZero_TradeClassByCode()
+        {
+            // J10/J12 rise and fall colours, read from the active colour scheme.
+            var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
+            var resources = Avalonia.Application.Current.Resources;
+            DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
+            try
+            {
+                var colour = new FieldValueColorConver();
+                object Convert(object value, Privotec.Core.FieldValueColor rule) => colour.Convert(value, typeof(Avalonia.Media.IBrush), rule, null);
+                object Tick(double price) => Convert(new DrabeTia.Glue.QuoteTradingHistoryData { TradingPrice = new DrabeTia.Glue.Price(price, 2), PrevClose = 10 },
+                    Privotec.Core.FieldValueColor.RiseFallByPreClose);
+                var (rise, fall, flat) = (scheme["Brush.DataRise"], scheme["Brush.DataFall"], scheme["Brush.DataUnchanged"]);
+
+                Assert.Equal(new[] { rise, fall, flat }, new[] { Tick(10.5), Tick(9.5), Tick(10) });
+                Assert.Equal(new[] { rise, fall, flat }, new[] { 0.3, -0.3, 0.0 }.Select(v => Convert(v, Privotec.Core.FieldValueColor.RiseFallByZero)));
+                // Trade classes 5/16/21 are buys, 1/17 sells, 0 neutral.
+                Assert.Equal(new[] { rise, fall, flat }, new[] { 16.0, 17.0, 0.0 }.Select(v => Convert(v, Privotec.Core.FieldValueColor.RiseFallByVolclass)));
+            }
+            finally
+            {
+                resources.MergedDictionaries.Remove(scheme);
+            }
+        }
+
         [Fact]
         public void NumberTexts_UseYiAndWanUnits_OrEnglishUnitsWhenAsked()
         {

@@ -15,6 +15,8 @@ using Avalonia.VisualTree;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Util;
+using Privotec.Core;
+using Privotec.Core.Protocols;
 using ReactiveUI;
 using System.Collections.Generic;
 using System.Linq;
@@ -183,13 +185,13 @@ namespace DrabeTia.Widgets
 		{
 			try
 			{
-				var icon = (HevoIcon)e.Source;
+				var icon = (PrivotecIcon)e.Source;
 				// The delete icon's Tag is bound to its row item, so the cast gives back that
 				// row's IndicatorPeriod.
 				var period = (IndicatorPeriod)icon.Tag;
 				if (period != null)
 				{
-					var confirmWin = new HevoConfirmWindow("确认", $"是否删除{period.Period.name}周期");
+					var confirmWin = new PrivotecConfirmWindow("确认", $"是否删除{period.Period.name}周期");
 					confirmWin.CanResize = false;
 					confirmWin.CanMin = false;
                     // If the control is not inside a Window, the dialog is owned by the desktop

@@ -722,3 +722,19 @@ public partial class PrivotecPeriodsPanel : PrivotecControl
         }
     }
 }
+
+/// <summary>How the period bar lays its buttons out: FullSize shows each period, SmallSize a compact bar (cast from 0 and 1).</summary>
+public enum SizeMode
+{
+    FullSize = 0,
+    SmallSize = 1,
+    Full = FullSize,
+}
+
+/// <summary>Where a refreshed period list is shown: the chart's period bar, the drop-down list, or both.</summary>
+[Flags]
+public enum DisplayPosition
+{
+    MainCharBar = 1,
+    Dropdown = 2,
+}

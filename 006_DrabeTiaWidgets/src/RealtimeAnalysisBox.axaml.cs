@@ -81,7 +81,7 @@ public partial class RealtimeAnalysisBox : UserControl,IHotKey
                     // Close is skipped and the window stays open.
                     BrowserCommand.OpenUrl(Url, WebBrowser.SystemBrowser);
                     //关闭当前
-                    var parentWindow = this.GetParentWindow();
+                    var parentWindow = DrabeTia.UI.Avalonia.Helpers.Helper.GetParentWindow(this);
                     parentWindow.Close();
                 }
                 catch (Exception exception)

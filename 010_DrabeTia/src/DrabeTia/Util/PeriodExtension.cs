@@ -39,6 +39,11 @@ namespace DrabeTia.Util
             return unit;
         }
 
+        /// <summary>
+        /// 自定义周期的计数（CalId 的 count）
+        /// </summary>
+        public static int GetCount(this Period period) => period.GetRealId() & 0x0FFF;
+
         public static int GetOrderIdInMainChart(this Period p)
         {
             //分钟是-1*12288,其他周期是计数器乘以0x1000

@@ -34,5 +34,18 @@ namespace Privotec.Util
 
             return null;
         }
+
+        /// <summary>
+        /// Adds every visual descendant of type T to the list, parents before their children.
+        /// </summary>
+        public static void GetVisualChildren<T>(this Visual visual, ref System.Collections.Generic.List<T> list)
+        {
+            if (visual == null) return;
+            foreach (var child in visual.GetVisualChildren())
+            {
+                if (child is T item) list.Add(item);
+                child.GetVisualChildren(ref list);
+            }
+        }
     }
 }

@@ -7,11 +7,9 @@ using Avalonia.Controls;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Core.Common;
-using Privotec.Core.Utils;
 using DrabeTia.Glue;
 using ReactiveUI;
 using Avalonia.Interactivity;
-using DrabeTia.Page.ViewModels.SecondLevelPages;
 using Avalonia;
 
 

@@ -27,7 +27,6 @@ using ReactiveUI;
 using System.Reactive.Linq;
 using Avalonia;
 using DrabeTia.UI.Avalonia.Input;
-using DrabeTia.UI.Avalonia.Utils;
 
 namespace DrabeTia.Page.Pages
 {

@@ -3,16 +3,10 @@
  * time the category bar reports a change.
  */
 using CefNet;
-using Privotec.Api.Quotes.Reits;
 using Privotec.Cbas;
 using Privotec.Core;
 using Privotec.Core.Common;
-using Privotec.Core.DataModel;
-using Privotec.Core.DataSource;
-using Privotec.Core.SecurityGrid;
-using Privotec.Sdk.Quotes;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.ViewModels.Trends;
 using DrabeTia.Widgets;
 
 namespace DrabeTia.Page.Pages

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Avalonia.Controls.DataGridHierarchical;
 using Avalonia.Threading;
 using DrabeTia.Glue;
 using Privotec.Core;

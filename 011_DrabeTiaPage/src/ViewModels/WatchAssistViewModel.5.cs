@@ -16,7 +16,6 @@ namespace DrabeTia.Page.ViewModels
     using Privotec.Sdk;
     using DynamicData;
     using DrabeTia.UI;
-    using DrabeTia.UI.Avalonia.Utilities;
     using DrabeTia.Widgets;
     using DrabeTia.Page.Controller;
     using Avalonia.Threading;

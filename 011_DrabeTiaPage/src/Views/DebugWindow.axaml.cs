@@ -18,7 +18,6 @@ using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Glue;
 using Avalonia.Interactivity;
-using Privotec.Core.DataModel;
 using System.Collections.Generic;
 using Avalonia.Input;
 

@@ -37,8 +37,6 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using ReactiveUI;
-using static DrabeTia.UI.Avalonia.WidgetTools.PrivotecMotionLimitator;
-using static DrabeTia.Util.OSPlatformTools;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages
 {

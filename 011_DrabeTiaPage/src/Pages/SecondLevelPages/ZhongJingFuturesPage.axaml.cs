@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Avalonia;
 using Privotec.Core;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.DockManager;
 using Privotec.Cbas;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages

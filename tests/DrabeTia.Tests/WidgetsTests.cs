@@ -11,6 +11,7 @@ using DrabeTia.Glue;
 using System.IO;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Avalonia.Threading;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
@@ -204,7 +205,37 @@ namespace DrabeTia.Tests
             // Rising candles red, falling ones green, in the price pane above the volume bars.
             Assert.True(OxyPlotRendererTests.CountPixels(window, 255, 0, 0) > 50);
             Assert.True(OxyPlotRendererTests.CountPixels(window, 0, 128, 0) > 50);
-            using (var frame = window.CaptureRenderedFrame()) frame.Save("/tmp/kline.png");
+            window.Close();
+        }
+            [AvaloniaFact]
+        public async Task TrendChart_FedATrendReply_DrawsPriceAverageAndMacd()
+        {
+            await DataCenterTests.Start(server.Quote);
+            var security = new Security("USHA600519");
+            var fields = new List<QuoteField> { QuoteFields.latest, QuoteFields.average_price, QuoteFields.transaction_volume };
+            var reply = new TrendReplyData(await DataCenter.Current.RequestTrendV2(security, "0", fields)).data;
+            var data = new TradingTrendData { Security = security, PrevClose = reply[0].field_values[QuoteFields.latest].ValueAsDouble() };
+            for (int i = 0; i < reply.Count; i++)
+                data.PointDatas[reply[i].date_time] = new SecurityPointData
+                {
+                    Index = i, TradingTime = reply[i].date_time, TradingLatest = reply[i].field_values[QuoteFields.latest].ValueAsDouble(),
+                    TradingAverage = reply[i].field_values[QuoteFields.average_price].ValueAsDouble(), TradingVolume = reply[i].field_values[QuoteFields.transaction_volume].ValueAsDouble(),
+                };
+            data.MaxPrice = data.PointDatas.Values.Max(p => p.TradingLatest);
+            data.MinPrice = data.PointDatas.Values.Min(p => p.TradingLatest);
+            data.MaxVolume = data.PointDatas.Values.Max(p => p.TradingVolume);
+
+            var chart = new SecurityTrendChart { Indicators = Indicators(), Periods = new[] { reply[0].date_time, reply[^1].date_time } };
+            var window = new Window { Width = 600, Height = 500, Content = chart };
+            window.Show();
+            chart.TradingTrendDatas = data;
+            Dispatcher.UIThread.RunJobs();
+            var context = chart.DataContext;
+            var items = (List<TrendItem>)context.GetType().GetProperty("TradingTrendDatas").GetValue(context);
+            Assert.Equal(reply.Count, items.Count);
+            // The average line in orange, the MACD bars in red and green.
+            Assert.True(OxyPlotRendererTests.CountPixels(window, 255, 165, 0) > 50);
+            Assert.True(OxyPlotRendererTests.CountPixels(window, 255, 0, 0) + OxyPlotRendererTests.CountPixels(window, 0, 128, 0) > 20);
             window.Close();
         }
     }

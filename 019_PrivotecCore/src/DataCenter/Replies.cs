@@ -220,6 +220,8 @@ namespace Privotec.Core
         public string name { get; init; }
         public string market_str { get; init; }
         public string code_display => code;
+        /// <summary>The market's display name, e.g. 上证A股 for USHA.</summary>
+        public string market_display => Market.Parse(market_str).Info.Name;
         public Security security => new Security(market_str, code);
     }
 

@@ -5,7 +5,7 @@
  * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
  * As an IWindowStateChanged it is hidden and stopped while the main window is minimised. As an
  * IReactiveObject it tells bindings about its plain CLR properties (RaiseAndSetIfChanged,
- * RaisePropertyChanged).
+ * RaisePropertyChanged). Bound AttachedToVisualTree/DetachedFromVisualTree commands run on those events.
  */
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -34,6 +34,10 @@ namespace DrabeTia.UI.Avalonia.Controls
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StartRefreshDataCommand));
         public static readonly StyledProperty<ICommand> StopRefreshDataCommandProperty =
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StopRefreshDataCommand));
+        public static readonly StyledProperty<ICommand> AttachedToVisualTreeCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(AttachedToVisualTreeCommand));
+        public static readonly StyledProperty<ICommand> DetachedFromVisualTreeCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(DetachedFromVisualTreeCommand));
         public static readonly StyledProperty<DrabeTia.Glue.SecurityPageInfo> PageInfoProperty =
             AvaloniaProperty.Register<PrivotecControl, DrabeTia.Glue.SecurityPageInfo>(nameof(PageInfo));
 
@@ -44,6 +48,9 @@ namespace DrabeTia.UI.Avalonia.Controls
         public ICommand MarketChangedCommand { get => GetValue(MarketChangedCommandProperty); set => SetValue(MarketChangedCommandProperty, value); }
         public ICommand StartRefreshDataCommand { get => GetValue(StartRefreshDataCommandProperty); set => SetValue(StartRefreshDataCommandProperty, value); }
         public ICommand StopRefreshDataCommand { get => GetValue(StopRefreshDataCommandProperty); set => SetValue(StopRefreshDataCommandProperty, value); }
+        /// <summary>Run (with no parameter) when the widget enters and leaves the visual tree.</summary>
+        public ICommand AttachedToVisualTreeCommand { get => GetValue(AttachedToVisualTreeCommandProperty); set => SetValue(AttachedToVisualTreeCommandProperty, value); }
+        public ICommand DetachedFromVisualTreeCommand { get => GetValue(DetachedFromVisualTreeCommandProperty); set => SetValue(DetachedFromVisualTreeCommandProperty, value); }
         /// <summary>The quote page the widget sits on; the page factory binds it, and subclasses react in OnPageInfoChanged.</summary>
         public DrabeTia.Glue.SecurityPageInfo PageInfo { get => GetValue(PageInfoProperty); set => SetValue(PageInfoProperty, value); }
         public ICommand SizeChangedCommand { get; set; }
@@ -55,8 +62,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public PrivotecControl()
         {
-            AttachedToVisualTree += (s, e) => PrivotecControlAttachedToVisualTree(s, e);
-            DetachedFromVisualTree += (s, e) => PrivotecControlDetachedFromVisualTree(s, e);
+            AttachedToVisualTree += (s, e) => { PrivotecControlAttachedToVisualTree(s, e); AttachedToVisualTreeCommand?.Execute(null); };
+            DetachedFromVisualTree += (s, e) => { PrivotecControlDetachedFromVisualTree(s, e); DetachedFromVisualTreeCommand?.Execute(null); };
         }
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)

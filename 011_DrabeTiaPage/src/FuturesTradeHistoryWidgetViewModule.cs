@@ -21,7 +21,6 @@ using Privotec.Sdk;
 using ReactiveUI;
 using DrabeTia.Util.Inherit;
 using DrabeTia.Glue;
-using Category = Privotec.Core.Category;
 using DrabeTia.Resources;
 using DrabeTia.UI;
 
@@ -455,7 +454,7 @@ namespace DrabeTia.Page
             // The reply is parsed on a thread-pool thread. The code check below drops replies that
             // finish after the contract has changed.
             var replyData = await Task.Run(() => new TradeHistoryReplyData(rspV2));
-            if (!replyData.Code.Equals(_security))
+            if (!replyData.security.Equals(_security))
             {
                 return;
             }
@@ -512,7 +511,7 @@ namespace DrabeTia.Page
         private void DoneSubscribeData(TradeHistoryReplyData pushdata)
         {
             //1、数据格式校验
-            if (Security.IsNullOrBad(pushdata.Code) || !pushdata.Code.Equals(_security))
+            if (Security.IsNullOrBad(pushdata.security) || !pushdata.security.Equals(_security))
             {
                 return;
             }
@@ -791,7 +790,7 @@ namespace DrabeTia.Page
             cell.FieldValue = TextValue;
             // The brush comes from the theme dictionary by key, so every key passed in must exist
             // in PrivotecTheme.Brushes.
-            cell.Foreground = PrivotecTheme.Brushes[BrushKey];
+            cell.Foreground = PrivotecTheme.Brushes[BrushKey] as Brush;
             return cell;
         }
 

@@ -97,7 +97,7 @@ namespace DrabeTia.Page.BrowserAPI
             var serializeSecurityes = selfSecurities.Select(item => new SelfStockExMode
             {
                 Code = item.Code.ToString(),
-                Market = item.Market.Info.OldID,
+                Market = (short)item.Market.Info.OldID,
                 ShowCode = item.Code.ToString()
             });
             return JsonConvert.SerializeObject(serializeSecurityes);

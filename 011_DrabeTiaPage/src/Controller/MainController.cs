@@ -135,7 +135,7 @@ namespace DrabeTia.Page.Controller
         /// status data, then all data, then saves UserConfig, and only then ends the app, so
         /// settings are stored before exit.
         /// </summary>
-        public void Closed(bool IsForce)
+        public void Closed(bool IsForce = false)
         {
             try
             {

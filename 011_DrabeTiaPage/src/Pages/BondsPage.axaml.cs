@@ -11,7 +11,6 @@ using DrabeTia.UI.Avalonia.Controls;
 using Avalonia;
 using DrabeTia.Widgets;
 using DrabeTia.Resources;
-using CefNetApplication = Privotec.CefNet.CefNetApplication;
 using Privotec.Core;
 using DrabeTia.Util;
 using Privotec.Cbas;

@@ -794,24 +794,6 @@ namespace DrabeTia.Page.Pages
     }
 
     /// <summary>
-    /// Used in the tab's IsChecked binding. It returns true only when the first value is a block
-    /// collection that contains the item given as the second value.
-    /// </summary>
-    public class BlockRadioConverter : IMultiValueConverter
-    {
-        public object Convert(IList<object> values, Type targetType, object parameter, CultureInfo culture)
-        {
-            var blocksSource = values[0] as PrivotecObservableCollection<BlockStockItem>;
-            var itemBlock = values[1] as BlockStockItem;
-            if(itemBlock is null)
-            {
-                return 0.0;
-            }
-            return blocksSource != null && blocksSource.Contains(itemBlock);
-        }
-
-    }
-    /// <summary>
     /// Hides the rename and delete context menu on the my_favourite tab. Any value that is not a
     /// BlockStockItem counts as true.
     /// </summary>

@@ -14,7 +14,7 @@ using ReactiveUI;
 using System;
 using System.Reactive;
 using System.Threading.Tasks;
-using DataField = Privotec.Core.DataField;
+using DataField = DrabeTia.Glue.DataField;
 using Enum = System.Enum;
 using Task = System.Threading.Tasks.Task;
 

@@ -117,12 +117,12 @@ namespace DrabeTia.Page.ViewModels
             ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args =>
             {
                 _security = ((SecurityBase)args.NewValue)?.Security;
-                if (!_security.HasValue)
+                if (_security == null)
                     return;
 
-                UpdataCoreInterpretation(_security.Value.Code.ToString());
-                UpdateFinancialStatements(_security.Value);
-                UpdateNewStandard(_security.Value.Code.ToString());
+                UpdataCoreInterpretation(_security.Code.ToString());
+                UpdateFinancialStatements(_security);
+                UpdateNewStandard(_security.Code.ToString());
             })).Value;
 
         public ICommand ViewChartCommand => new Lazy<ReactiveCommand<Unit, Unit>>(() => ReactiveCommand.Create(() =>
@@ -157,7 +157,7 @@ namespace DrabeTia.Page.ViewModels
                         break;
                 }
 
-                string newUrl = string.Format(url, _security.Value.Code, year, reasonValue);
+                string newUrl = string.Format(url, _security.Code, year, reasonValue);
                 ShowWebDialog(newUrl);
             }
         })).Value;
@@ -192,7 +192,7 @@ namespace DrabeTia.Page.ViewModels
                         break;
                 }
                 var content = year + reason;
-                string url = string.Format("http://basic.10jqka.com.cn/{0}/finance.html", _security.Value.Code);
+                string url = string.Format("http://basic.10jqka.com.cn/{0}/finance.html", _security.Code);
                 string pdfUrl = "";
                 int flag = 0;
                 string result = await Globals.HttpGetGbkStringAsync(url);
@@ -263,7 +263,7 @@ namespace DrabeTia.Page.ViewModels
             DebtList = new ObservableCollection<SecurityWatchData>(items.Take(3));
             CashList = new ObservableCollection<SecurityWatchData>(items.TakeLast(3));
 
-            var resp = await DataCenter.Current.RequestCandleV2(this._security.Value, period: Periods.day, fields: new List<QuoteField>() {QuoteFields.JYJE});
+            var resp = await DataCenter.Current.RequestCandleV2(this._security, period: Periods.day, fields: new List<QuoteField>() {QuoteFields.JYJE});
             CandleReplyDataV2 replyDataV2 = new CandleReplyDataV2(resp, Periods.day);
 
             if (replyDataV2.data.Count > 0)
@@ -295,7 +295,7 @@ namespace DrabeTia.Page.ViewModels
                             var tmp = new SecurityWatchData
                             {
                                 FieldValue = value,
-                                Security = _security.Value,
+                                Security = _security,
                             };
                             switch (name)
                             {
@@ -389,7 +389,7 @@ namespace DrabeTia.Page.ViewModels
                     QuoteFields.price_earnings_ttm,
                     QuoteFields.price_to_book_ratio,
                 };
-                var items2 = await FetchHelper.FetchWatchSecurityData(_security.Value, datas);
+                var items2 = await FetchHelper.FetchWatchSecurityData(_security, datas);
                 items.Insert(0, items2[1]);
                 items.Insert(0, items2[0]);
                 StandardList = items;
@@ -406,7 +406,7 @@ namespace DrabeTia.Page.ViewModels
                         QuoteFields.price_earnings_ttm,
                         QuoteFields.price_to_book_ratio,
                     };
-                    var items = await FetchHelper.FetchWatchSecurityData(_security.Value, datas);
+                    var items = await FetchHelper.FetchWatchSecurityData(_security, datas);
                     StandardList[0] = items[0];
                     StandardList[1] = items[1];
                 });
@@ -422,7 +422,7 @@ namespace DrabeTia.Page.ViewModels
                 PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, new CbasMouseInput { Left_value = CbasUserInput.Click }, new[] { "盘口", "财务", "主要指标", "指标说明" });
                 bool isSuccess = false;
                 var result = new StringBuilder();
-                string indicatorInfo = await DataCenter.Current.RequestFinanceNewestStandardInfo(_security.Value.Code.ToString());
+                string indicatorInfo = await DataCenter.Current.RequestFinanceNewestStandardInfo(_security.Code.ToString());
                 if (!string.IsNullOrEmpty(indicatorInfo))
                 {
                     try

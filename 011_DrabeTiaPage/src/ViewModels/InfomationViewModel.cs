@@ -403,7 +403,7 @@ public class InfomationViewModel : ViewModelBase
                 {
                     var request_security = await RequestIndustrySecurity(security);
                     security = request_security;
-                    if (security.Market.IsBad)
+                    if (Market.IsNullOrBad(security.Market))
                         continue;
                 }
 

@@ -246,7 +246,7 @@ namespace DrabeTia.Page.ViewModels
             try
             {
                 var push_data = new GenericSubscribePushData(data_response as DataResponseV2, new List<QuoteField>() { QuoteFields.full_code, QuoteFields.latest, QuoteFields.security_name, QuoteFields.prev_close });
-                foreach (var data in push_data.data)
+                foreach (var data in push_data.data.Values)
                 {
                     double prev_close = double.NaN;
                     if (data.TryGetValue(QuoteFields.latest, out var value))

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using ReactiveUI;
 using System.Reactive;
 using System.Windows.Input;
-using Colors = Privotec.Core.Colors;
 
 namespace DrabeTia.Page.ViewModels
 {
@@ -112,7 +111,7 @@ namespace DrabeTia.Page.ViewModels
                 }
                 var codeSecurity = reply.data[0];
 
-                var security = new Security(codeSecurity.market_str, new Code(codeSecurity.code));
+                var security = new Security(Market.Parse(codeSecurity.market_str), new Code(codeSecurity.code));
                 // An entry whose market and code do not form a valid Security is dropped, and the
                 // loop goes on to the rest.
                 if (Security.IsNullOrBad(security))

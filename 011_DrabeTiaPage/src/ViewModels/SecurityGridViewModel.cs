@@ -1539,7 +1539,7 @@ public class SecurityGridViewModel : ViewModelBase
                 if (i == rows.Count && this.CanAddSecurity)
                 {
                     this.virtualTable[i] = new SecurityGridRow<Security>(DisplayQuoteFields.Count, this.ExecuteAddSecurity);
-                    this.virtualTable[i].SecurityDataGridColumns.First().Foreground = PrivotecTheme.Brushes[BrushKeys.C2];
+                    this.virtualTable[i].SecurityDataGridColumns.First().Foreground = PrivotecTheme.Brushes[BrushKeys.C2] as Brush;
                 }
                 else
                 {
@@ -1824,7 +1824,7 @@ public class SecurityGridViewModel : ViewModelBase
             }
             var pushData = new GenericSubscribePushData(pushResp, quoteFields); //推送数据只有一笔
 
-            foreach (var item in pushData.data)
+            foreach (var item in pushData.data.Values)
             {
                 var security = (Security)item[QuoteFields.full_code];
                 // Only securities that have snapshot data are updated, and the snapshot objects

@@ -10,6 +10,8 @@
 using Avalonia;
 using DrabeTia.Page.Interfaces;
 using Privotec.Core;
+using Privotec.Core.Extension;
+using DrabeTia.Page.Helpers;
 using ReactiveUI;
 using System.Reactive;
 namespace DrabeTia.Page.ViewModels;

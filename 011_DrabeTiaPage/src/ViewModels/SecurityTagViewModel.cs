@@ -186,7 +186,7 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private void PmTag_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (sender is SecurityTagPM pm && Security.IsGood(pm.Security) && e.PropertyName == nameof(pm.Content))
+            if (sender is SecurityTagPM pm && !Security.IsNullOrBad(pm.Security) && e.PropertyName == nameof(pm.Content))
             {
                 _securityTagService.AddOrUpdateTag(pm.Security, pm.Date, pm.Content);
             }
@@ -329,7 +329,7 @@ namespace DrabeTia.Page.ViewModels
             {
                 return securityName;
             }
-            var replyData = new RealtimeReplyData(response, security, requestFields);
+            var replyData = new RealtimeReplyData(new[] { response }, security, requestFields);
             if (replyData.data.TryGetValue(security, out Dictionary<Field, object> fieldValue))
             {
                 if (fieldValue.TryGetValue(_securityNameField, out object value))

@@ -770,7 +770,7 @@ namespace DrabeTia.Page.ViewModels
             GenericSubscribePushData genericSubscribePushData = new GenericSubscribePushData(response as DataResponseV2, new List<QuoteField>() { QuoteFields.security_name, QuoteFields.rise_percentage });
             try
             {
-                foreach (Dictionary<Field, object> securityData in genericSubscribePushData.data)
+                foreach (Dictionary<Field, object> securityData in genericSubscribePushData.data.Values)
                 {
                     // An entry without a full code cannot be matched and is skipped. Tags are
                     // matched by comparing Security.ToString() with that code.

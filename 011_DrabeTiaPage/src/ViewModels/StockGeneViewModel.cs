@@ -14,6 +14,10 @@ using DrabeTia.Glue;
 using Privotec.Core;
 using ReactiveUI;
 using System.Reactive;
+using DrabeTia.Page.Controller;
+using DrabeTia.Util;
+using Privotec.Cbas;
+using Privotec.Core.Protocols;
 
 namespace DrabeTia.Page.ViewModels;
 

@@ -29,6 +29,7 @@ using DrabeTia.Resources;
 using DrabeTia.Util;
 using Privotec.Cbas;
 using Privotec.Sdk;
+using Privotec.Core.Common;
 
 namespace DrabeTia.Page.ViewModels
 {
@@ -317,10 +318,10 @@ namespace DrabeTia.Page.ViewModels
                 // the flag to 0.
                 if (Interlocked.Exchange(ref usingSource, 1) == 0)
                 {
-                    if (reply_data.Code != Security)
+                    if (reply_data.security != Security)
                     {
                         Interlocked.Exchange(ref usingSource, 0);
-                        Logger.Error($"{nameof(TradeHistory_Pushed)}推送错误 {reply_data.Code}->{this.Security}", true);
+                        Logger.Error($"{nameof(TradeHistory_Pushed)}推送错误 {reply_data.security}->{this.Security}", true);
                         return;
                     }
 

@@ -49,8 +49,8 @@ public partial class WatchAssistViewModel : ViewModelBase
                             // The ids run from the start index up to but not including the end
                             // index, so indices 2 and 5 add entries 2, 3 and 4. If start is not
                             // before end, nothing is added.
-                            int num = _scale.IndexOf(watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue);
-                            int num2 = _scale.IndexOf(watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue);
+                            int num = _scale.IndexOf(((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue));
+                            int num2 = _scale.IndexOf(((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue));
                             for (int j = num; j < num2; j++)
                             {
                                 string text3 = _riseQuicklyId[j];
@@ -61,8 +61,8 @@ public partial class WatchAssistViewModel : ViewModelBase
                         {
                             // Same band expansion as the previous item, but the ids come from
                             // _fallQuicklyId.
-                            int num3 = _scale.IndexOf(watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue);
-                            int num4 = _scale.IndexOf(watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue);
+                            int num3 = _scale.IndexOf(((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue));
+                            int num4 = _scale.IndexOf(((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue));
                             for (int k = num3; k < num4; k++)
                             {
                                 string text5 = _fallQuicklyId[k];
@@ -83,13 +83,13 @@ public partial class WatchAssistViewModel : ViewModelBase
                                     // smaller value. Values 5 then 3 give 500, then Math.Min(300,
                                     // 500) = 300. A negative first value leaves 0, because
                                     // Math.Max against 0 wins.
-                                    num5 = (double)((num5 == 0.0) ? Math.Max(controlsTitle.WatchAssistControls[0].Value * 100, num5) : Math.Min(controlsTitle.WatchAssistControls[0].Value * 100, num5));
+                                    num5 = (double)((num5 == 0.0) ? Math.Max(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 100, num5) : Math.Min(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 100, num5));
                                 }
                                 else if (controlsTitle.WatchAssistControls[0].Flag == "price")
                                 {
                                     // Price values are scaled by 1000 instead of 100 and follow
                                     // the same first-then-minimum rule.
-                                    num5 = ((num5 != 0.0) ? Math.Min(controlsTitle.WatchAssistControls[0].Value * 1000, num5) : Math.Max(controlsTitle.WatchAssistControls[0].Value * 1000, num5));
+                                    num5 = ((num5 != 0.0) ? Math.Min(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 1000, num5) : Math.Max(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 1000, num5));
                                 }
 
                                 if (controlsTitle.WatchAssistControls.Count == 1)
@@ -109,7 +109,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         // Adds the first title's special-control range as a second
                                         // term joined with '+', using its raw start and end
                                         // values.
-                                        item3 = watchAssistItem.Id + "{" + $"{controlsTitle.WatchAssistControls[0].Id}[{num5}~-]" + $"+{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].Id}[{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue}~{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue}]" + "}";
+                                        item3 = watchAssistItem.Id + "{" + $"{controlsTitle.WatchAssistControls[0].Id}[{num5}~-]" + $"+{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].Id}[{((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue)}~{((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue)}]" + "}";
                                     }
                                     else if (watchAssistItem.Id == "1074269433" || watchAssistItem.Id == "1074269434")
                                     {
@@ -129,15 +129,15 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         // The second threshold follows num5's rule with its own
                                         // scales: number ×100, price ×10000, and any other flag
                                         // unscaled.
-                                        num6 = (double)((num6 == 0.0) ? Math.Max(controlsTitle.WatchAssistControls[1].Value * 100, num6) : Math.Min(controlsTitle.WatchAssistControls[1].Value * 100, num6));
+                                        num6 = (double)((num6 == 0.0) ? Math.Max(((dynamic)controlsTitle.WatchAssistControls[1].Value) * 100, num6) : Math.Min(((dynamic)controlsTitle.WatchAssistControls[1].Value) * 100, num6));
                                     }
                                     else if (controlsTitle.WatchAssistControls[1].Flag == "price")
                                     {
-                                        num6 = (double)((num6 != 0.0) ? Math.Min(controlsTitle.WatchAssistControls[1].Value * 10000, num6) : Math.Max(controlsTitle.WatchAssistControls[1].Value * 10000, num6));
+                                        num6 = (double)((num6 != 0.0) ? Math.Min(((dynamic)controlsTitle.WatchAssistControls[1].Value) * 10000, num6) : Math.Max(((dynamic)controlsTitle.WatchAssistControls[1].Value) * 10000, num6));
                                     }
                                     else
                                     {
-                                        num6 = (double)((num6 != 0.0) ? Math.Min(controlsTitle.WatchAssistControls[1].Value, num6) : Math.Max(controlsTitle.WatchAssistControls[1].Value, num6));
+                                        num6 = (double)((num6 != 0.0) ? Math.Min(((dynamic)controlsTitle.WatchAssistControls[1].Value), num6) : Math.Max(((dynamic)controlsTitle.WatchAssistControls[1].Value), num6));
                                     }
 
                                     if (watchAssistItem.Id == "1074269393")

@@ -70,9 +70,9 @@ public partial class WatchAssistViewModel : ViewModelBase
                                     // bound only. With Start 3 and End 10.5, Number 12 is kept.
                                     // With End 8, the next branch drops it because 12 is not below
                                     // 8.
-                                    if(isSpecialCondition == true && v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue == 10.5)
+                                    if(isSpecialCondition == true && ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue) == 10.5)
                                     {
-                                        if(v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue <= item.Number)
+                                        if(((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue) <= item.Number)
                                         {
                                             dataList.Add(item);
                                         }
@@ -82,7 +82,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         // Without special controls this branch adds nothing, even
                                         // if the entry is checked. The range is [Start, End), so
                                         // End itself is excluded.
-                                        if(isSpecialCondition == true && v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue <= item.Number && item.Number < v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue)
+                                        if(isSpecialCondition == true && ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue) <= item.Number && item.Number < ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue))
                                         {
                                             dataList.Add(item);
                                         }
@@ -94,9 +94,9 @@ public partial class WatchAssistViewModel : ViewModelBase
                                     // The fall branch mirrors the rise branch with negated
                                     // thresholds. With Start 3 and End 10.5, an item needs Number
                                     // ≤ -3, with no further limit.
-                                    if (isSpecialCondition == true && v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue == 10.5)
+                                    if (isSpecialCondition == true && ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue) == 10.5)
                                     {
-                                        if (-v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue >= item.Number)
+                                        if (-((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue) >= item.Number)
                                         {
                                             dataList.Add(item);
                                         }
@@ -105,7 +105,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                     {
                                         // With Start 3 and End 8, Number must lie in [-8, -3].
                                         // Both ends are inclusive here.
-                                        if(isSpecialCondition == true && -v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue >= item.Number && item.Number >= -v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue)
+                                        if(isSpecialCondition == true && -((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue) >= item.Number && item.Number >= -((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue))
                                         {
                                             dataList.Add(item);
                                         }
@@ -129,7 +129,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                             // The single control value is scaled by 100000000
                                             // before comparing. For example, Value 1.5 requires
                                             // Number ≥ 150000000.
-                                            if (item.Number >= v.ControlsTitle[0].WatchAssistControls[0].Value * 100000000)
+                                            if (item.Number >= ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value) * 100000000)
                                             {
                                                 dataList.Add(item); 
                                             }
@@ -140,7 +140,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                             // within the inclusive special range. For example,
                                             // with Value 5 and range [2, 7], Number 6 and Gains 3
                                             // pass, while Gains 8 fails.
-                                            if(item.Number >= v.ControlsTitle[0].WatchAssistControls[0].Value && v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue <= item.Gains && item.Gains <= v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue)
+                                            if(item.Number >= ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value) && ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue) <= item.Gains && item.Gains <= ((dynamic)v.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue))
                                             {
                                                 dataList.Add(item);
                                             }
@@ -149,7 +149,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         {
                                             // Other IDs with special controls and one control need
                                             // only Number ≥ Value, unscaled.
-                                            if (item.Number >= v.ControlsTitle[0].WatchAssistControls[0].Value)
+                                            if (item.Number >= ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value))
                                             {
                                                 dataList.Add(item);
                                             }
@@ -164,7 +164,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         {
                                             // The comparison is strict, so Number equal to Value
                                             // is dropped.
-                                            if (item.Number > v.ControlsTitle[0].WatchAssistControls[0].Value)
+                                            if (item.Number > ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value))
                                             {
                                                 dataList.Add(item);
                                             }
@@ -174,7 +174,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         {
                                             // These IDs test `Gains` rather than `Number` against
                                             // the control value, also strictly.
-                                            if (item.Gains > v.ControlsTitle[0].WatchAssistControls[0].Value)
+                                            if (item.Gains > ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value))
                                             {
                                                 dataList.Add(item);
                                             }
@@ -184,7 +184,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                             // The value is scaled by 10000. Value 5 requires
                                             // Number > 50000. These IDs reach this branch only
                                             // when `isSpecialCondition` is false.
-                                            if(item.Number > v.ControlsTitle[0].WatchAssistControls[0].Value * 10000)
+                                            if(item.Number > ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value) * 10000)
                                             {
                                                 dataList.Add(item);
                                             }
@@ -201,8 +201,8 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         // `d1` and `d2` default to the first title group's two
                                         // controls. They may be replaced just below, depending on
                                         // the item's security.
-                                        var d1 = v.ControlsTitle[0].WatchAssistControls[0].Value;
-                                        var d2 = v.ControlsTitle[0].WatchAssistControls[1].Value;
+                                        var d1 = ((dynamic)v.ControlsTitle[0].WatchAssistControls[0].Value);
+                                        var d2 = ((dynamic)v.ControlsTitle[0].WatchAssistControls[1].Value);
 
                                         // When `IsKCBSecurity` or `IsCYBSecurity` is true, the
                                         // second title group's values are used if it exists. IDs
@@ -212,8 +212,8 @@ public partial class WatchAssistViewModel : ViewModelBase
                                             //屏蔽科创版和创业板，所以这里的设置更改成科创版和创业板的设置；
                                             if (v.ControlsTitle.Count > 1 && item.ID.ToString() != "1074269398" && item.ID.ToString() != "1074269399")
                                             {
-                                                d1 = v.ControlsTitle[1].WatchAssistControls[0].Value;
-                                                d2 = v.ControlsTitle[1].WatchAssistControls[1].Value;
+                                                d1 = ((dynamic)v.ControlsTitle[1].WatchAssistControls[0].Value);
+                                                d2 = ((dynamic)v.ControlsTitle[1].WatchAssistControls[1].Value);
                                             }
                                         }
 

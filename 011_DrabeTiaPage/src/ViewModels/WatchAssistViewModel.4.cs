@@ -64,10 +64,10 @@ namespace DrabeTia.Page.ViewModels
                                         // of 5, a price of 60000 passes because 60000 >= 50000,
                                         // and a price of 8 passes because 8 >= 5.
                                         if (item.Number >=
-                                            watchAssistItem.ControlsTitle[1].WatchAssistControls[0].Value ||
+                                            ((dynamic)watchAssistItem.ControlsTitle[1].WatchAssistControls[0].Value) ||
                                             (item.Price >= 10000
-                                                ? item.Price >= watchAssistItem.ControlsTitle[1].WatchAssistControls[1].Value * 10000
-                                                : item.Price >= watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value))
+                                                ? item.Price >= ((dynamic)watchAssistItem.ControlsTitle[1].WatchAssistControls[1].Value) * 10000
+                                                : item.Price >= ((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value)))
                                         {
                                             return true;
                                         }
@@ -75,10 +75,10 @@ namespace DrabeTia.Page.ViewModels
                                     else
                                     {
                                         if (item.Number >=
-                                            watchAssistItem.ControlsTitle[0].WatchAssistControls[0].Value ||
+                                            ((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistControls[0].Value) ||
                                             (item.Price >= 10000
-                                                ? item.Price >= watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value * 10000
-                                                : item.Price >= watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value))
+                                                ? item.Price >= ((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value) * 10000
+                                                : item.Price >= ((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value)))
                                         {
                                             return true;
                                         }

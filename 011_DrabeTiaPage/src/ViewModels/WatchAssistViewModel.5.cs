@@ -36,7 +36,7 @@ namespace DrabeTia.Page.ViewModels
                 // This id alone takes the orange brush and belongs to neither the rise nor the
                 // fall group.
                 case 1074269395:
-                    return PrivotecTheme.Brushes[BrushKeys.Orange9];
+                    return PrivotecTheme.Brushes[BrushKeys.Orange9] as Avalonia.Media.Brush;
 
                 // 红色
                 case 133794:
@@ -60,7 +60,7 @@ namespace DrabeTia.Page.ViewModels
                 case 1074269433:
                 case 1074269435:
                     // Every case label stacked above shares this rise brush.
-                    return PrivotecTheme.Brushes[BrushKeys.DataRise];
+                    return PrivotecTheme.Brushes[BrushKeys.DataRise] as Avalonia.Media.Brush;
 
                 // 绿色              
                 case 133795:
@@ -88,11 +88,11 @@ namespace DrabeTia.Page.ViewModels
                 case 1074269432:
                 case 1074269434:
                 case 1074269436:
-                    return PrivotecTheme.Brushes[BrushKeys.DataFall];
+                    return PrivotecTheme.Brushes[BrushKeys.DataFall] as Avalonia.Media.Brush;
             }
             // Ids not listed in any case end up here, including some that have labels in the table
             // below, such as 1074269423.
-            return PrivotecTheme.Brushes[BrushKeys.SecurityName];
+            return PrivotecTheme.Brushes[BrushKeys.SecurityName] as Avalonia.Media.Brush;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace DrabeTia.Page.ViewModels
         {
             if (MainController.Instance.SelfStock.Contains(security))
             {
-                return PrivotecTheme.Brushes[BrushKeys.SelfSecurityName];
+                return PrivotecTheme.Brushes[BrushKeys.SelfSecurityName] as Avalonia.Media.Brush;
             }
             return valueBrush;
         }

@@ -889,7 +889,7 @@ namespace DrabeTia.Page.ViewModels
 
                 Dispatcher.UIThread.InvokeAsync(() =>
                 {
-                    foreach (var item in resp.data)
+                    foreach (var item in resp.data.Values)
                     {
                         if (item.ContainsKey(QuoteFields.full_code))
                         {

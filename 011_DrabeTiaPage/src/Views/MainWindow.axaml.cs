@@ -33,6 +33,7 @@ using Privotec.Core.Common;
 using Privotec.Util;
 using DrabeTia.Page.Pages;
 using DrabeTia.UI.Avalonia.Controls;
+using BrowserCommand = CefNet.Avalonia.PrivotecCef.BrowserCommand;
 
 namespace DrabeTia.Page.Views
 {

@@ -73,7 +73,11 @@ namespace Privotec.Core
         public static Task<IEnumerable<DataResponseV2>> RequestIndustrySortedSecuritiesV2(this DataCenter dc, IEnumerable<Security> securities, SortArgs args, string tier = "")
             => dc.RequestSortedSecuritiesV2(securities, args, tier);
 
-        public static Task<DataResponseV2> RequestMarketSecurityListV2(this DataCenter dc, Market market, int begin = 0, int count = 0, QuoteField sortBy = null,
+        public static Task<DataResponseV2> RequestMarketSecurityListV2(this DataCenter dc, string market, int begin = 0, int count = 0, Field sortBy = null,
+            SortOrder order = SortOrder.None, string tier = "", IDataSession session = null)
+            => dc.RequestMarketSecurityListV2(Market.Parse(market), begin, count, sortBy, order, tier, session);
+
+        public static Task<DataResponseV2> RequestMarketSecurityListV2(this DataCenter dc, Market market, int begin = 0, int count = 0, Field sortBy = null,
             SortOrder order = SortOrder.None, string tier = "", IDataSession session = null)
         {
             var request = Sort(new SortArgs(begin, count, order, sortBy ?? QuoteFields.full_code));
@@ -134,6 +138,10 @@ namespace Privotec.Core
         /// <summary>Trade ticks up to endTime (hhmmss, 0 the latest), count of them (0 all of the day).</summary>
         public static Task<DataResponseV2> RequestTradeHistoryV2(this DataCenter dc, Security security, long endTime, int count, IEnumerable<QuoteField> fields, string tier = "", bool withPrevious = true)
             => V2(dc, "trade", new JObject { ["security"] = security?.ToString(), ["end"] = endTime, ["count"] = count, ["fields"] = FieldNames.ToJson(fields) }, tier ?? string.Empty);
+
+        /// <summary>Trade ticks up to the time of day of endTime.</summary>
+        public static Task<DataResponseV2> RequestTradeHistoryV2(this DataCenter dc, Security security, DateTime endTime, int count, IEnumerable<QuoteField> fields, string tier = "")
+            => dc.RequestTradeHistoryV2(security, long.Parse(endTime.ToString("HHmmss")), count, fields, tier);
 
         public static DataPushJob SubscribeTradeHistoryV2(this DataCenter dc, Security security, IEnumerable<QuoteField> fields, string tier = "")
             => dc.Subscribe("trade", new JObject { ["securities"] = Securities(new[] { security }), ["fields"] = FieldNames.ToJson(fields) }, tier);

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Privotec.Core
 {
@@ -25,6 +28,27 @@ namespace Privotec.Core
             var d = value.ValueAsDouble();
             return double.IsNaN(d) || double.IsInfinity(d) ? 0 : (long)d;
         }
+
+        public static bool TryValueAsDouble(this object value, out double result)
+        {
+            result = value.ValueAsDouble();
+            return !double.IsNaN(result) && !double.IsInfinity(result);
+        }
+
+        /// <summary>A realtime row as FieldValues (numbers and texts).</summary>
+        public static Dictionary<Field, FieldValue> ConvertToFieldValueDic(this Dictionary<Field, object> row)
+            => row?.ToDictionary(kv => kv.Key, kv => kv.Value switch
+            {
+                FieldValue f => f,
+                double d => new FieldValue(d),
+                null => FieldValue.bad_value,
+                IConvertible c when c is not string => new FieldValue(c.ToDouble(CultureInfo.InvariantCulture)),
+                _ => new FieldValue(kv.Value.ToString()),
+            });
+
+        /// <summary>A row of FieldValues as a realtime row: numbers as doubles, texts as strings.</summary>
+        public static Dictionary<Field, object> ConvertToObjectDic(this Dictionary<Field, FieldValue> row)
+            => row?.ToDictionary(kv => kv.Key, kv => kv.Value.value);
 
         public static string ValueAsString(this object value) => value switch
         {

@@ -46,8 +46,9 @@ namespace Privotec.Sdk
             });
         }
 
-        public static void ExecuteCurrent(Action callback, int refreshInterval)
-            => Throttle(callback, _ => callback(), null, refreshInterval, true);
+        /// <summary>With no interval the callback runs at once, a call during a pending run folding into it.</summary>
+        public static void ExecuteCurrent(Action callback, int refreshInterval = 0, bool runAtOnce = true)
+            => Throttle(callback, _ => callback(), null, refreshInterval, runAtOnce);
 
         /// <summary>With runAtOnce false the first call of a quiet period also waits for the interval.</summary>
         public static void ExecuteCurrent<T>(Action<T> callback, T arg, int refreshInterval, bool runAtOnce = true)

@@ -23,6 +23,7 @@ using System.Windows.Input;
 using System.Diagnostics.CodeAnalysis;
 using Avalonia.Layout;
 using Avalonia;
+using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages
 {

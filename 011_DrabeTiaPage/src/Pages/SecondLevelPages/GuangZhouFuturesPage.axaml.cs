@@ -16,6 +16,7 @@ using DrabeTia.Util;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages
 {

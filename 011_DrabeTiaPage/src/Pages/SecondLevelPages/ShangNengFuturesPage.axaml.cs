@@ -17,6 +17,7 @@ using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Widgets;
 using Privotec.Core;
 using Privotec.Cbas;
+using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages;
 

@@ -22,6 +22,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages;
 

@@ -130,7 +130,7 @@ namespace DrabeTia.Page
             }
             string Callstack = "callstack:" + stackTrace;
             string ProductName = "ProductName:hevo";
-            string ProductVersion = "ProductVersion:" + HealthReport.GetExeVersion();
+            string ProductVersion = "ProductVersion:" + ApplicationHelpers.GetExeVersion();
             string ExceptionCode = $"ExceptionCode:{exception.HResult}";
             string ExceptionType = $"ExceptionType:{exception.GetType()}";
             string ExceptionAddress = $"ExceptionAddress:LR";

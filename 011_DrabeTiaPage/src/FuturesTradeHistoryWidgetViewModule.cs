@@ -381,7 +381,7 @@ namespace DrabeTia.Page
                 var replyData = await System.Threading.Tasks.Task.Run(() => new TradeHistoryReplyData(rspV2));
                 
                 // The reply is ignored if the contract changed while the request was running.
-                if (!replyData.Code.Equals(Security))
+                if (!replyData.security.Equals(Security))
                     return;
 
                 var replyDataCount = replyData.data.Count;
@@ -790,7 +790,7 @@ namespace DrabeTia.Page
             cell.FieldValue = TextValue;
             // The brush comes from the theme dictionary by key, so every key passed in must exist
             // in PrivotecTheme.Brushes.
-            cell.Foreground = PrivotecTheme.Brushes[BrushKey] as Brush;
+            cell.Foreground = PrivotecTheme.Brushes[BrushKey] as Avalonia.Media.Brush;
             return cell;
         }
 

@@ -20,11 +20,11 @@ namespace DrabeTia.Page
             // equality.
             if (MainController.Instance.SelfStock.CurrentSecuities.Contains(security))
             {
-                return HevoTheme.Brushes[BrushKeys.SelfSecurityName];
+                return PrivotecTheme.Brushes[BrushKeys.SelfSecurityName];
             }
             else
             {
-                return HevoTheme.Brushes[BrushKeys.SecurityName];
+                return PrivotecTheme.Brushes[BrushKeys.SecurityName];
             }
         }
 

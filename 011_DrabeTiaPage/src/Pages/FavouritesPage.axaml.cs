@@ -714,9 +714,9 @@ namespace DrabeTia.Page.Pages
                         // The static handler receives the credentials the page sends back after a
                         // login in the browser.
                         cefCntrol.cefLoginHandler+= OnCefLogin;
-                        CurWindow = cefCntrol.GetParentWindow();
+                        CurWindow = TopLevel.GetTopLevel(cefCntrol) as Window;
                     }
-                    else if (select == GuestPrompter.Select.Close)
+                    else if (select == GuestPrompter.Select.None)
                     {
                         // Closing the prompter still leads to the restart question.
                         ShowDialog();

@@ -81,12 +81,12 @@ namespace DrabeTia.Page.ViewModels
             // returned.
             openUrlInCef.cefLoginHandler += OnCefLogin;
             // Stored so that ShowDialog can close the browser's window whatever the user answers.
-            CurWindow = Helper.GetParentWindow(openUrlInCef);
+            CurWindow = TopLevel.GetTopLevel(openUrlInCef) as Window;
         }));
         
         public ReactiveCommand<Window, Unit> RegisterCommand => _registerCommand.Value;
         
-        private readonly Lazy<ReactiveCommand<Window, Unit>> _loginCommand = new Lazy<ReactiveCommand<Window, Unit>>(() => ReactiveCommand.Create(async (Window window) =>
+        private readonly Lazy<ReactiveCommand<Window, Unit>> _loginCommand = new Lazy<ReactiveCommand<Window, Unit>>(() => ReactiveCommand.CreateFromTask(async (Window window) =>
         {
             PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown,
                 new[] {"游客", "邀请函", "立即登录"});

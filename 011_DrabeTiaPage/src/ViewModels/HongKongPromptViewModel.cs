@@ -73,7 +73,7 @@ namespace DrabeTia.Page.ViewModels
             // shows the restart prompt.
             var hxCefBrowser = BrowserCommand.OpenUrlInCef(url, apiObject, 640, 552, true, false);
             hxCefBrowser.cefLoginHandler += OnCefLogin;
-            CurWindow = Helper.GetParentWindow(hxCefBrowser);
+            CurWindow = TopLevel.GetTopLevel(hxCefBrowser) as Window;
         }
         public ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit> LoginCommand { get; private set; }
         public ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit> RegisterCommand { get; private set; }

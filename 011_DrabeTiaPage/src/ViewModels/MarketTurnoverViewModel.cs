@@ -120,7 +120,7 @@ namespace DrabeTia.Page.ViewModels
 
             // For example, totals of 3.0 and 4.5 give 7.5, which is formatted with argument 0 and
             // shown before any push arrives.
-            TurnoverData = (hz_turnover + sz_turnover).GetVolumeValueText(0);
+            TurnoverData = QuoteFieldConvers.GetVolumeValueText(hz_turnover + sz_turnover, 0);
             //停止推送
             StopTurnover();
             //再请求一次推送
@@ -166,7 +166,7 @@ namespace DrabeTia.Page.ViewModels
             }
             // Recomputed once after the loop, so a push carrying both securities updates the text
             // a single time.
-            TurnoverData = (hz_turnover+sz_turnover).GetVolumeValueText(0);
+            TurnoverData = QuoteFieldConvers.GetVolumeValueText(hz_turnover+sz_turnover, 0);
         }
 
         void StopTurnover()

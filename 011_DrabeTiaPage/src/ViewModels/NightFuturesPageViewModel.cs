@@ -9,6 +9,7 @@ using ReactiveUI;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using Privotec.Sdk;
 
 namespace DrabeTia.Page.ViewModels
 {

@@ -34,6 +34,7 @@ using Privotec.Util;
 using DrabeTia.Page.Pages;
 using DrabeTia.UI.Avalonia.Controls;
 using BrowserCommand = CefNet.Avalonia.PrivotecCef.BrowserCommand;
+using ElfKeyBoard = DrabeTia.Widgets.ElfKeyBoard;
 
 namespace DrabeTia.Page.Views
 {

@@ -111,7 +111,7 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
                 localSecurityList.LocalSecurities = await this.ResquestSecurityByMarket(market);
             }
             // Runs after the await, so the request already sees the new list.
-            this.ForeignExchangeSecurityGridViewModel.RequestSecurityData(requestBlocked: true);
+            this.ForeignExchangeSecurityGridViewModel.RequestSecurityData(true);
 
             this.ForeignExchangeSecurityGridViewModel.CurrentTitle = this.GetMarketName(market);
         }

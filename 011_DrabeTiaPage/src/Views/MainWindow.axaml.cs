@@ -33,6 +33,8 @@ using Privotec.Core.Common;
 using Privotec.Util;
 using DrabeTia.Page.Pages;
 using DrabeTia.UI.Avalonia.Controls;
+using BrowserCommand = CefNet.Avalonia.PrivotecCef.BrowserCommand;
+using ElfKeyBoard = DrabeTia.Widgets.ElfKeyBoard;
 
 namespace DrabeTia.Page.Views
 {

@@ -176,16 +176,15 @@ namespace DrabeTia.B2BApp
                     specialApp.IsPreRelease = ResourcesConfig.Current.IsPreRelease.Equals("true");
                     return specialApp;
                 })
-                .UsePlatformDetect().UseReactiveUI().B2BPlatformDetect().With(new X11PlatformOptions
+                .UsePlatformDetect().With(new DrabeTia.Page.FontManagerImpl().Options).UseReactiveUI().B2BPlatformDetect().With(new X11PlatformOptions
                 {
                     EnableMultiTouch = true,
                     EnableIme = false,
                     WmClass = wmclass,
-                    UseGpu = false,
+                    RenderingMode = new[] { X11RenderingMode.Software },
                 })
                 .With(new Avalonia.Win32PlatformOptions
                     {
-                        EnableMultitouch = true,
                     })
                 .UseMyPlatformDetect().UIInteraceRegister();
 

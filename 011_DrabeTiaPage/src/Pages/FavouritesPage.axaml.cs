@@ -42,7 +42,7 @@ using Privotec.Util;
 using DrabeTia.Glue;
 using DrabeTia.Glue.SelfBlock;
 using DrabeTia.Page.Controller;
-using DrabeTia.Page.BrowserAPI;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.UI.Avalonia.Helpers;

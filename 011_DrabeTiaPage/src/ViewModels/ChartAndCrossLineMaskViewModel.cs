@@ -223,7 +223,7 @@ namespace DrabeTia.Page.ViewModels
                 RefreshSecurityName();
                 CrossLineAndFloatWindowVisible = false;
                 PointerIndex = -1;
-                DecimalDigit = (int)NoteHelper.GetCodeDecimal(value);
+                DecimalDigit = (int)value.GetCodeDecimal();
                 SecurityForeground = SecurityExtensions.SecurityForeground(value);
 
                 if (this.CrossLineMaskStrategy != null)

@@ -18,7 +18,7 @@ using Privotec.Core;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
 using DrabeTia.Glue;
-using DrabeTia.Page.BrowserAPI;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.Controller;
 using DrabeTia.UI.Avalonia.Helpers;
 using DrabeTia.Util;

@@ -18,7 +18,7 @@ using Privotec.Core.Extension;
 using Privotec.Glue;
 using Privotec.SelfStock.Common.Domain.Args;
 using DrabeTia.Glue;
-using DrabeTia.Page.BrowserAPI;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Page.Interfaces;

@@ -230,7 +230,7 @@ public class WatchBoardViewModel : ViewModelBase
             var queryFields = ImportantDataStrategy.GetQueryFields();
             // The response is cast with as, so a response that is not a DataResponseV2 is passed
             // on as null.
-            var pushData = new Privotec.Api.Quotes.GenericSubscribePushData(rsp_v2 as DataResponseV2, queryFields);
+            var pushData = new GenericSubscribePushData(rsp_v2 as DataResponseV2, queryFields);
             var data = pushData.find_data_by_security(Security);
             update_data(data, queryFields);
         }

@@ -13,6 +13,7 @@ using Avalonia.Markup.Xaml.Styling;
 using DrabeTia.UI;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.UI.ViewBase;
+using DrabeTia.UI.Avalonia.CommonControls;
 
 namespace DrabeTia.Page.Views
 {

@@ -10,7 +10,6 @@ using Avalonia.Controls;
 using Avalonia.Threading;
 using Privotec.Core;
 using DrabeTia.UI.Avalonia.Input;
-using DrabeTia.UI.Avalonia.Utils;
 using DrabeTia.UI.ViewBase;
 using DrabeTia.Util.Inherit;
 using Newtonsoft.Json;
@@ -115,7 +114,7 @@ namespace DrabeTia.Widgets
         {
             if (loadXaml == true)
             {
-                AvaloniaXamlLoader.Load(this);
+                BuildLayout(null, this);
             }
             titleImage = this.FindNameScope()?.Find<Image>("titleImage");
             title = this.FindNameScope()?.Find<TextBlock>("title");
@@ -130,14 +129,14 @@ namespace DrabeTia.Widgets
             securities_list = this.FindNameScope()?.Find<ListBox>("securities_list");
         }
 
-        void IHotKey.HotKeyHandler2(object? c, HotKeyEventArgs d)
+        private void PopupEnterHotKey(object? c, HotKeyEventArgs d)
         {
             // Passes null when there is no search list or its selection is not a
             // SelectorDisplaySecurity.
             AddSecurityToList(this._searchList?.SelectedItem as SelectorDisplaySecurity);
         }
 
-        void IHotKey.HotKeyHandler3(object? c, HotKeyEventArgs e)
+        private void PopupArrowHotKey(object? c, HotKeyEventArgs e)
         {
             if (e.Key == Key.Down && this.SelectorItems != null)
             {
@@ -162,14 +161,14 @@ namespace DrabeTia.Widgets
             }
         }
 
-        void IHotKey.HotKeyHandler4(object? c, HotKeyEventArgs d)
+        private void EscapeHotKey(object? c, HotKeyEventArgs d)
         {
             // Calls the cancel handler with a null sender and null arguments, so it must not
             // depend on either.
             this.CancelSelected(null, null);
         }
 
-        void IHotKey.HotKeyHandler5(object? c, HotKeyEventArgs d)
+        private void EnterHotKey(object? c, HotKeyEventArgs d)
         {
             // Same for OK: it must work without a sender or event arguments.
             this.OkSelected(null, null);

@@ -5,25 +5,21 @@
  * geometry are looked up from resources visible to this window when the row is built.
  */
 using Avalonia.Controls;
-using Privotec.CefNet;
 using System;
 
 using System.Reactive;
 using ReactiveUI;
 
 using Privotec.Core;
-using Privotec.Core.Interfaces;
-using DrabeTia.UI.Avalonia.Extensions;
 using DrabeTia.UI.Avalonia.Input;
+using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Cbas;
-using Privotec.SdkApi;
 using CefNet;
 using DrabeTia.Util;
 using Avalonia.Interactivity;
 using DrabeTia.Glue;
 using Avalonia.Styling;
 using Avalonia;
-using Privotec.CefNet.Avalonia;
 using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
@@ -32,10 +28,7 @@ using Avalonia.Data.Converters;
 using Control = Avalonia.Controls.Control;
 using UserControl = Avalonia.Controls.UserControl;
 using Path = Avalonia.Controls.Shapes.Path;
-using Privotec.SdkApi.DataManager;
-using DrabeTia.UI.Avalonia.ViewModels;
 using DrabeTia.UI.ViewBase;
-using static DrabeTia.Resources.SvgPathData;
 
 namespace DrabeTia.Widgets
 {
@@ -113,6 +106,81 @@ namespace DrabeTia.Widgets
             grid.Children.Add(addIcon);
 
             return grid;
+        }
+
+        // The named controls BuildLayout registers, looked up in InitializeComponent.
+        internal Image titleImage;
+        internal TextBlock title;
+        internal ListBox block_list;
+        internal NoneKeyListBox securityListBox;
+        internal PrivotecCheckBox setting_top;
+        internal PrivotecCheckBox setting_rise;
+        internal TextBlock settingRiseComment;
+        internal Button ok_button;
+        internal Avalonia.Controls.Primitives.Popup popup_selector;
+        internal TextBox input_text;
+        internal ListBox securities_list;
+
+        /// <summary>
+        /// One group of the group list: its name, its security count and, while the pointer is over
+        /// a group other than the default watch list, the to-top, rename and delete icons, each
+        /// carrying the group in its Tag.
+        /// </summary>
+        private Control BuildBlockItem()
+        {
+            var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("80,*,85"), Margin = new Thickness(4, 2, 0, 2), Background = Brushes.Transparent };
+            var name = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
+            name.Bind(TextBlock.TextProperty, new Avalonia.Data.Binding("Name"));
+            var count = new TextBlock();
+            count.Bind(TextBlock.TextProperty, new Avalonia.Data.Binding("Count") { StringFormat = "({0})" });
+            Grid.SetColumn(count, 1);
+            var icons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 0, 5, 0) };
+            Grid.SetColumn(icons, 2);
+            icons.Bind(Visual.IsVisibleProperty, new Avalonia.Data.MultiBinding
+            {
+                Converter = this.FindResource("notSelfConverter") as IMultiValueConverter,
+                Bindings = { new Avalonia.Data.Binding("IsPointerOver") { Source = grid }, new Avalonia.Data.Binding(".") },
+            });
+            icons.Children.Add(RowIcon("DrawingGroup.GoToTop.Small", 18, MoveBlockToTop));
+            icons.Children.Add(RowIcon("DrawingGroup.Edit", 18, EditBlock));
+            icons.Children.Add(RowIcon("DrawingGroup.Delete", 14, DeleteBlock));
+            grid.Children.Add(name);
+            grid.Children.Add(count);
+            grid.Children.Add(icons);
+            return grid;
+        }
+
+        /// <summary>
+        /// One security of the selected group: code and name and, while the pointer is over it, the
+        /// to-top and delete icons, each carrying the security in its Tag.
+        /// </summary>
+        private Control BuildSecurityItem()
+        {
+            var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("70,*,50"), Margin = new Thickness(4, 2, 0, 2), Background = Brushes.Transparent };
+            var code = new TextBlock();
+            code.Bind(TextBlock.TextProperty, new Avalonia.Data.Binding("code_display"));
+            var name = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
+            name.Bind(TextBlock.TextProperty, new Avalonia.Data.Binding("name"));
+            Grid.SetColumn(name, 1);
+            var icons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 0, 5, 0) };
+            Grid.SetColumn(icons, 2);
+            icons.Bind(Visual.IsVisibleProperty, new Avalonia.Data.Binding("IsPointerOver") { Source = grid });
+            icons.Children.Add(RowIcon("DrawingGroup.GoToTop.Small", 18, MoveSecurityToTop));
+            icons.Children.Add(RowIcon("DrawingGroup.Delete", 14, DeleteSecurity));
+            grid.Children.Add(code);
+            grid.Children.Add(name);
+            grid.Children.Add(icons);
+            return grid;
+        }
+
+        private PrivotecIcon RowIcon(string geometryKey, double size, EventHandler<RoutedEventArgs> click)
+        {
+            var icon = new PrivotecIcon { Width = size, Height = size, Margin = new Thickness(3, 0, 2, 0), Focusable = false, Stretch = Stretch.Uniform, IconHoverBack = Brushes.Transparent };
+            icon.Bind(PrivotecIcon.IconGeometryProperty, new Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension(geometryKey));
+            icon.Bind(PrivotecIcon.IconHoverFillProperty, new Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension("Brush.C4"));
+            icon.Bind(Control.TagProperty, new Avalonia.Data.Binding("."));
+            icon.Click += click;
+            return icon;
         }
     }
 }

@@ -16,7 +16,7 @@ using Avalonia.Data;
 using Avalonia.Layout;
 using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Markup.Xaml.Templates;
-using Avalonia.Markup.Xaml.XamlIl.Runtime;
+using Avalonia.Controls.Templates;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
@@ -32,9 +32,7 @@ namespace DrabeTia.Widgets;
 public partial class BlockOperater : WindowImplBase, IHotKey
 {
 	/// <summary>
-	/// Expects a newly created window; serviceProvider is not used now but is kept by the deferred
-	/// factories and passed to each Build method when a template, panel or converter is built
-	/// later.
+	/// Expects a newly created window; serviceProvider is not used.
 	/// </summary>
 	internal static void BuildLayout(IServiceProvider serviceProvider, BlockOperater window)
 	{
@@ -57,10 +55,8 @@ public partial class BlockOperater : WindowImplBase, IHotKey
 		window.Title = "板块管理";
 
 		var resources = (ResourceDictionary)window.Resources;
-		// Deferred entries are built by their factory only when first requested, not while the
-		// layout is built.
-		resources.AddDeferred("reverseConverter", XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<object>(XamlClosure_1.Build, serviceProvider));
-		resources.AddDeferred("notSelfConverter", XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<object>(XamlClosure_2.Build, serviceProvider));
+		resources.Add("reverseConverter", new ReverseBooleanConverter());
+		resources.Add("notSelfConverter", new NotSelfStockConverter());
 
 		// Applies to every Button with the "normal" class: the add, clear, new and cancel buttons,
 		// but not OK.
@@ -204,17 +200,9 @@ public partial class BlockOperater : WindowImplBase, IHotKey
 		blockList.Height = 302.0;
 		blockList.Margin = new Thickness(0.0, 4.0, 6.0, 0.0);
 		blockList.Background = new ImmutableSolidColorBrush(16777215u);
-		blockList.ItemsPanel = new ItemsPanelTemplate
-		{
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_4.Build, serviceProvider)
-		};
-		// The template applies to items of type BlockStockItem; its content is built by
-		// XamlClosure_5.Build each time an item container needs it.
-		blockList.DataTemplates.Add(new DataTemplate
-		{
-			DataType = typeof(BlockStockItem),
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_5.Build, serviceProvider)
-		});
+		blockList.ItemsPanel = new FuncTemplate<Panel>(() => new StackPanel());
+		// Each BlockStockItem is drawn with the row BuildBlockItem makes.
+		blockList.DataTemplates.Add(new FuncDataTemplate<BlockStockItem>((_, _) => window.BuildBlockItem()));
 		blockGrid.Children.Add(blockList);
 
 		var securityHeader = new Grid();
@@ -304,17 +292,7 @@ public partial class BlockOperater : WindowImplBase, IHotKey
 		securityListBox.Bind(ItemsControl.ItemsSourceProperty, new Binding("SecurityList"));
 		securityListBox.Focusable = false;
 		securityListBox.IsItemsChangedGetFocus = false;
-		// The list box's whole control template is replaced with the control built by
-		// XamlClosure_7.Build.
-		securityListBox.Template = new ControlTemplate
-		{
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_7.Build, serviceProvider)
-		};
-		securityListBox.DataTemplates.Add(new DataTemplate
-		{
-			DataType = typeof(CodeListItem),
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_8.Build, serviceProvider)
-		});
+		securityListBox.DataTemplates.Add(new FuncDataTemplate<CodeListItem>((_, _) => window.BuildSecurityItem()));
 		securityDock.Children.Add(securityListBox);
 
 		// Other settings
@@ -492,17 +470,9 @@ public partial class BlockOperater : WindowImplBase, IHotKey
 		securitiesList.Classes.Add("DarkTheme");
 		securitiesList.Bind(ItemsControl.ItemsSourceProperty, new Binding("SelectorItems"));
 		securitiesList.Focusable = false;
-		securitiesList.ItemsPanel = new ItemsPanelTemplate
-		{
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_10.Build, serviceProvider)
-		};
-		// Each SelectorDisplaySecurity item is drawn with the content built by
-		// XamlClosure_11.Build.
-		securitiesList.DataTemplates.Add(new DataTemplate
-		{
-			DataType = typeof(SelectorDisplaySecurity),
-			Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<Control>(XamlClosure_11.Build, serviceProvider)
-		});
+		securitiesList.ItemsPanel = new FuncTemplate<Panel>(() => new StackPanel());
+		// Each SelectorDisplaySecurity item is drawn with the row BuildBlockStockItem makes.
+		securitiesList.DataTemplates.Add(new FuncDataTemplate<SelectorDisplaySecurity>((_, _) => window.BuildBlockStockItem()));
 		selectorScrollViewer.Content = securitiesList;
 
 		// The scope is attached only after every control is registered; Complete then marks it

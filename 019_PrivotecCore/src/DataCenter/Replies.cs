@@ -40,6 +40,7 @@ namespace Privotec.Core
                             data[security] = row = new Dictionary<Field, object>();
                         foreach (var (field, value) in values)
                             row[field] = value;
+                        DataPool.Put(security, values);
                     }
             }
         }
@@ -52,6 +53,21 @@ namespace Privotec.Core
         }
 
         public Dictionary<Field, object> find_data_by_security(Security security) => security is not null && data.TryGetValue(security, out var values) ? values : null;
+    }
+
+    /// <summary>The latest realtime value of each security and field that a reply brought.</summary>
+    public static class DataPool
+    {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<(Security, Field), object> values = new();
+
+        internal static void Put(Security security, Dictionary<Field, object> row)
+        {
+            foreach (var (field, value) in row)
+                values[(security, field)] = value;
+        }
+
+        /// <summary>The value last seen, or null when no reply brought it.</summary>
+        public static object GetValue(Security security, Field field) => values.TryGetValue((security, field), out var value) ? value : null;
     }
 
     /// <summary>Realtime rows of a request that may have been answered from the cache.</summary>
@@ -216,10 +232,21 @@ namespace Privotec.Core
 
     public class CodeListItem
     {
+        public CodeListItem() { }
+
+        public CodeListItem(string market_str, string code, string name, string code_display)
+        {
+            this.market_str = market_str;
+            this.code = code;
+            this.name = name;
+            this.code_display = code_display;
+        }
+
+        private readonly string _codeDisplay;
         public string code { get; init; }
         public string name { get; init; }
         public string market_str { get; init; }
-        public string code_display => code;
+        public string code_display { get => _codeDisplay ?? code; init => _codeDisplay = value; }
         /// <summary>The market's display name, e.g. 上证A股 for USHA.</summary>
         public string market_display => Market.Parse(market_str).Info.Name;
         public Security security => new Security(market_str, code);

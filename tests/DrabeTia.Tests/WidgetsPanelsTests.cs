@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml.Styling;
 using DrabeTia.Glue;
 using DrabeTia.Util.Inherit;
@@ -106,6 +108,45 @@ namespace DrabeTia.Tests
             panel.SetValue(FinancePanel.FinanceDatasProperty, new FinanceData { Security = new Security("UHKM00700") });
             Assert.True(panel.IsTitleButtonVisible);
             Assert.False(panel.IsCoreVisible || panel.IsTuJieButtonVisible);
+        }
+
+        [AvaloniaFact]
+        public void PeriodsConfig_AddsACheckedCustomPeriod_ThenReplacesTheSelectedOne()
+        {
+            using var _ = ColourScheme();
+            var config = new IndicatorPeriodsConfig { Periods = new() { new IndicatorPeriod(Periods.five_min, true) } };
+            var window = new Window { Content = config };
+            window.Show();
+            var count = config.FindControl<DrabeTia.UI.Avalonia.Controls.PrivotecSelectableTextBox>("boxCount");
+            var unit = config.FindControl<DrabeTia.UI.Avalonia.Controls.PrivotecComboBox>("boxUnit");
+            var message = config.FindControl<TextBlock>("txtMsg");
+            void Save(string n, string u)
+            {
+                count.Text = n;
+                unit.SelectedItem = u;
+                config.FindControl<Button>("btnSave").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            }
+
+            // Only the placeholder row at first; refused entries add nothing.
+            Assert.Single(config.CustomPeriods);
+            Save("7", "分");
+            Assert.Equal("保存失败，分钟数应该是5的倍数", message.Text);
+            Save("5", "分");
+            Assert.Equal("保存失败，已有该周期", message.Text);
+            Save("300", "日");
+            Assert.Equal("保存失败,周期数应该在1~240之间", message.Text);
+
+            Save("10", "分");
+            Assert.Equal("保存成功", message.Text);
+            var added = Assert.Single(config.CustomPeriods, p => p.Period.IsCustom && p.Period.GetRealId() != DrabeTia.Util.PeriodExtension.CustomSignId);
+            Assert.Equal((0x3000 + 10, "10分"), (added.Period.GetRealId(), added.Period.name));
+
+            // With the new period selected, saving replaces it.
+            config.FindControl<ListBox>("lstPeriod").SelectedItem = added;
+            Save("3", "周");
+            var replaced = Assert.Single(config.CustomPeriods, p => p.Period.GetRealId() != DrabeTia.Util.PeriodExtension.CustomSignId);
+            Assert.Equal("3周", replaced.Period.name);
+            window.Close();
         }
     }
 }

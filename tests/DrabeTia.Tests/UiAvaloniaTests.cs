@@ -6,6 +6,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Threading;
 using Avalonia.VisualTree;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
@@ -186,6 +187,38 @@ namespace DrabeTia.Tests
             Assert.Equal(new[] { rise.Field, latest.Field }, requests.Select(r => (Privotec.Core.Field)r.SortQuoteField));
             Assert.All(requests, r => Assert.Equal(0, r.Begin));
             Assert.Equal(("", "↓"), (rise.SortOrderStr, latest.SortOrderStr));
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void SecurityGrid_AsksForTheRowsThatFit_AndShowsTheBoundRowsUnderTheHeader()
+        {
+            // J31 list tabs: the grid reports how many rows fit, then draws the page it is given.
+            var window = new Window { Height = 56 + 10 * 28 };
+            AddTheme(window);
+            // its cells' converters come from the application, as the apps include PrivotecConversRes.axaml
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") });
+            var requests = new List<DrabeTia.Glue.RequestListEventArgs>();
+            var name = new DrabeTia.Glue.DataField { Field = Privotec.Core.QuoteFields.security_name };
+            var grid = new SecurityDataGrid
+            {
+                DisplayQuoteFields = new System.Collections.ObjectModel.ObservableCollection<DrabeTia.Glue.DataField> { name },
+                RequestSecurityList = ReactiveUI.ReactiveCommand.Create<DrabeTia.Glue.RequestListEventArgs>(requests.Add),
+            };
+            window.Content = grid;
+            window.Show();
+            Assert.Equal(10, requests.Single().Count);
+
+            DrabeTia.Glue.WatchListData Row(string code, string text) => new()
+            {
+                Security = new Privotec.Core.Security(code),
+                WatchDataList = new() { new DrabeTia.Glue.SecurityWatchData { FieldInfo = name.Field, FieldValue = text } },
+            };
+            grid.DataList = new() { Row("USHA600519", "贵州茅台"), Row("USZA000001", "平安银行") };
+            Dispatcher.UIThread.RunJobs();
+            var texts = grid.GetVisualDescendants().OfType<ListBoxItem>()
+                .Select(item => string.Join(" ", item.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text))).ToList();
+            Assert.Equal(new[] { "1 贵州茅台", "2 平安银行" }, texts);
             window.Close();
         }
 

@@ -1,8 +1,9 @@
 // Stand-in for the maker's HTTP auth centre that 018's AuthCenterService calls (B2C and Mvvm login):
 // RSA public key, password login, passport, slider captcha (prehandle, images, ticket), SMS send and
 // check, guest accounts. Listens on 127.0.0.1 only; port, the passport's server lists and the users come from
-// AuthCenter.json beside this file. Every answer is computed: a fresh RSA key pair decrypts what the
-// client encrypts, captchas and SMS codes are generated and checked, passports are signed.
+// AuthCenter.json beside this file; registered guests are kept in AuthCenter.guests.jsonl beside it.
+// Every answer is computed: a fresh RSA key pair decrypts what the client encrypts, captchas and SMS
+// codes are generated and checked, passports are signed.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO.Compression;
@@ -23,6 +24,7 @@ namespace StandIn.Servers.AuthCenter
         class Captcha { public int X, Y, Seed; public string Sign; }
 
         readonly JObject _settings;
+        readonly string _guestsFile;
         readonly List<User> _users;
         readonly RSA _rsa = RSA.Create(2048);
         readonly string _rsaVersion = "1";
@@ -50,8 +52,13 @@ namespace StandIn.Servers.AuthCenter
         /// <param name="port">0 takes the port from AuthCenter.json</param>
         public AuthCenterServer(int port, string settingsFile = null)
         {
-            _settings = JObject.Parse(File.ReadAllText(settingsFile ?? FindSettingsFile()));
+            settingsFile ??= FindSettingsFile();
+            _settings = JObject.Parse(File.ReadAllText(settingsFile));
             _users = _settings["Users"].ToObject<List<User>>();
+            // registered guests stay (the client keeps its guest account): one JSON line each beside the settings
+            _guestsFile = Path.ChangeExtension(settingsFile, ".guests.jsonl");
+            if (File.Exists(_guestsFile))
+                _users.AddRange(File.ReadAllLines(_guestsFile).Where(l => l.Length > 0).Select(JsonConvert.DeserializeObject<User>));
             Port = port != 0 ? port : (int)_settings["Port"];
         }
 
@@ -247,7 +254,10 @@ namespace StandIn.Servers.AuthCenter
             var id = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
             var user = new User { Account = "guest" + id, Password = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)), Phone = "", UserId = "9" + Convert.ToUInt32(id, 16) % 100000000, Guest = true };
             lock (_users)
+            {
                 _users.Add(user);
+                File.AppendAllText(_guestsFile, JsonConvert.SerializeObject(user) + "\n");
+            }
             return Xml("guest", 0, "ok", new XElement("item", new XAttribute("account", user.Account), new XAttribute("passwd", user.Password)));
         }
 

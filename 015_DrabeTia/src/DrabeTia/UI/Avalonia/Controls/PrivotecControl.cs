@@ -64,6 +64,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             AttachedToVisualTree += (s, e) => { PrivotecControlAttachedToVisualTree(s, e); AttachedToVisualTreeCommand?.Execute(null); };
             DetachedFromVisualTree += (s, e) => { PrivotecControlDetachedFromVisualTree(s, e); DetachedFromVisualTreeCommand?.Execute(null); };
+            // ReactiveUI hands RaiseAndSetIfChanged's change on to RaisePropertyChanged only once subscribed.
+            this.SubscribePropertyChangedEvents();
         }
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)

@@ -183,13 +183,11 @@ public class PrivotecListBox : ListBox
     /// <param name="context"></param>
     public override void Render(global::Avalonia.Media.DrawingContext context)
     {
-        // The ItemCount guard keeps ScrollIntoView from getting index -1 on an empty list.
-        if(ItemCount > 0)
+        // The ItemCount guard keeps ScrollIntoView from getting index -1 on an empty list; the
+        // scroll runs after the render pass, which may not invalidate the visual tree.
+        if (IfScrollToLastItem)
         {
-            if (IfScrollToLastItem)
-            {
-                ScrollIntoView(ItemCount - 1);
-            }
+            global::Avalonia.Threading.Dispatcher.UIThread.Post(() => { if (ItemCount > 0) ScrollIntoView(ItemCount - 1); });
         }
         base.Render(context);
     }

@@ -73,10 +73,11 @@ namespace DrabeTia.UI.Avalonia.Controls
         private int refreshCount = 0;
 
         /// <summary>
-        /// Handle images: Normal while idle and after release, Drag while the pointer is pressed.
+        /// Handle images: Normal while idle and after release, Drag while the pointer is pressed;
+        /// served by this part, so every program that opens the slider has them.
         /// </summary>
-        private const string sliderBmpNormal = "avares://DrabeTia.B2CApp/Assets/LoginBox/Normal.png";
-        private const string sliderBmpDrag = "avares://DrabeTia.B2CApp/Assets/LoginBox/Drag.png";
+        private const string sliderBmpNormal = "avares://DrabeTia.UI.Avalonia/Assets/LoginBox/Normal.png";
+        private const string sliderBmpDrag = "avares://DrabeTia.UI.Avalonia/Assets/LoginBox/Drag.png";
 
         // SendVerifyCode 需要的参数
         private AuthPublicKeyV1 authPublicKey;

@@ -52,7 +52,7 @@ namespace DrabeTia.Glue
     /// </summary>
     public class SecurityGridCell
     {
-        private Brush _foreground;
+        private IBrush _foreground;
         private object _fieldValue;
      
 
@@ -63,7 +63,10 @@ namespace DrabeTia.Glue
         /// </summary>
         public Field FieldInfo { get; set; }
 
-        public Brush Foreground
+        /// <summary>How a pushed latest price moved against the cell it replaces (none for snapshots).</summary>
+        public AnimationType AnimationType { get; set; }
+
+        public IBrush Foreground
         {
             get => _foreground;
             set
@@ -88,6 +91,8 @@ namespace DrabeTia.Glue
         
 
     }
+
+    public enum AnimationType { NONE, LEFTUP, LEFTDOWN }
 
     /// <summary>
     /// 证券名称列的子类

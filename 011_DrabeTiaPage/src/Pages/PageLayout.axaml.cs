@@ -23,6 +23,7 @@ using DrabeTia.Page.Controller;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Glue;
 using DrabeTia.Widgets;
+using SecurityKLineChart = DrabeTia.Widgets.SecurityKLineChart;
 using ReactiveUI;
 using System.Reactive.Linq;
 using Avalonia;

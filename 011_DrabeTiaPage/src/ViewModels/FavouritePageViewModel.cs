@@ -151,13 +151,13 @@ namespace DrabeTia.Page.ViewModels
                         this.FavouriteSecurityGridViewModel.ChangeShowStatus(false);
                         StockSecurityGridViewModel.ChangeShowStatus(true);
                         StockSecurityGridViewModel.SetBlockStockItem(value);
-                        StockSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, value.Block);
+                        StockSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, value.Block, QuoteFields.zero);
                     }
                     else if (value?.Block == Blocks.my_favourite)
                     {
                         StockSecurityGridViewModel.ChangeShowStatus(false);
                         FavouriteSecurityGridViewModel.ChangeShowStatus(true);
-                        FavouriteSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, Blocks.my_favourite);
+                        FavouriteSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, Blocks.my_favourite, QuoteFields.zero);
                         // Favourites get an explicit data request after InitData, which the stock
                         // grid branch does not make.
                         FavouriteSecurityGridViewModel.RequestSecurityData(true);
@@ -196,7 +196,7 @@ namespace DrabeTia.Page.ViewModels
         public FavouritePageViewModel()
         {
             FavouriteSecurityGridViewModel = new FavouriteSecurityGridViewModel();
-            this.FavouriteSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, Blocks.my_favourite);
+            this.FavouriteSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, Blocks.my_favourite, QuoteFields.zero);
             SelectCommand = ReactiveCommand.Create<BlockStockItem>(SelectCommandExecute);
             SelfBlockSetting = MainController.Instance.SelfBlockSetting.Load();
             if (DataCenter.Current.UserToken.IsGuest)
@@ -250,7 +250,7 @@ namespace DrabeTia.Page.ViewModels
             {
                 MainController.Instance.SelfBlockSetting.Save(setting);
                 SelfBlockSetting = setting;
-            }, false);
+            });
         }
 
         /// <summary>

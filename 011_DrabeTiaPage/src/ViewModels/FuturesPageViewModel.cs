@@ -277,7 +277,7 @@ namespace DrabeTia.Page.ViewModels
                 // without effect.
                 switch (FuturesSecondPageNameKeys[nIndex])
                 {
-                    case SecondPageNamekeys.FullFuturesPage:
+                    case var k when k == SecondPageNamekeys.FullFuturesPage:
                         {
                             // The null test makes creation happen once; later visits reuse the
                             // same instance and the data it already loaded.
@@ -288,7 +288,7 @@ namespace DrabeTia.Page.ViewModels
                         }
                         break;
 
-                    case SecondPageNamekeys.ZhuLiPage:
+                    case var k when k == SecondPageNamekeys.ZhuLiPage:
                         {
                             if (ZhuLiFuturesPageViewModel == null)
                             {
@@ -302,7 +302,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.HangYeFuturesPage:
+                    case var k when k == SecondPageNamekeys.HangYeFuturesPage:
                         {
                             if (HangYeFuturesPageViewModel == null)
                             {
@@ -311,7 +311,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.ZhongJingFuturesPage:
+                    case var k when k == SecondPageNamekeys.ZhongJingFuturesPage:
                         {
                             if (ZhongJingFuturesPageViewModel == null)
                             {
@@ -320,7 +320,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.ShangQiFuturesPage:
+                    case var k when k == SecondPageNamekeys.ShangQiFuturesPage:
                         {
                             if (ShangQiFuturesPageViewModel == null)
                             {
@@ -329,7 +329,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.DaShangFuturesPage:
+                    case var k when k == SecondPageNamekeys.DaShangFuturesPage:
                         {
                             if (DaShangFuturesPageViewModel == null)
                             {
@@ -338,7 +338,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.ZhengShangFuturesPage:
+                    case var k when k == SecondPageNamekeys.ZhengShangFuturesPage:
                         {
                             if (ZhengShangFuturesPageViewModel == null)
                             {
@@ -347,7 +347,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.ShangNengFuturesPage:
+                    case var k when k == SecondPageNamekeys.ShangNengFuturesPage:
                         {
                             if (ShangNengFuturesPageViewModel == null)
                             {
@@ -356,7 +356,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.GuangZhouFuturesPage:
+                    case var k when k == SecondPageNamekeys.GuangZhouFuturesPage:
                         {
                             if (GuangZhouFuturesPageViewModel == null)
                             {
@@ -365,7 +365,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.NightFuturesPage:
+                    case var k when k == SecondPageNamekeys.NightFuturesPage:
                         {
                             if (NightFuturesPageViewModel == null)
                             {
@@ -374,7 +374,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                         break;
-                    case SecondPageNamekeys.ForeignFuturesPage:
+                    case var k when k == SecondPageNamekeys.ForeignFuturesPage:
                         {
                             if (ForeignFuturesPageViewModel == null)
                             {
@@ -388,7 +388,7 @@ namespace DrabeTia.Page.ViewModels
                             ForeignFuturesPageViewModel?.SwithSubTab(strSubKey);
                         }
                         break;
-                    case SecondPageNamekeys.ShangHaiGoldPage:
+                    case var k when k == SecondPageNamekeys.ShangHaiGoldPage:
                         {
                             if (ShangHaiGoldPageViewModel == null)
                             {

@@ -187,7 +187,7 @@ namespace Privotec.Core.Protocols
 
 namespace Privotec.Core
 {
-    public static class DataResponseExtension
+    public static class DataResponseV2Extension
     {
         /// <summary>Lets go of the data of replies that have been read.</summary>
         public static void Reset(this IEnumerable<Protocols.DataResponseV2> responses)

@@ -279,8 +279,11 @@ namespace Privotec.Core
     {
         public Security security { get; }
         public List<TrendReplyDataItem> data { get; } = new();
-        /// <summary>What the reply says besides the points: the security, under full_code.</summary>
-        public Dictionary<Field, (Field field, FieldValue value)> data_ex { get; } = new();
+        /// <summary>What the reply says besides the points: the security, under full_code; callers
+        /// add or set the day's base values (prev_close, pre_settlement).</summary>
+        public Dictionary<Field, FieldValue> data_ex { get; set; } = new();
+        /// <summary>Set by a caller whose request went out of date while it waited.</summary>
+        public bool Donthandle { get; set; }
 
         public TrendReplyData(DataResponseV2 rsp, ConvertTimeArg arg = null) : this(new[] { rsp }, arg) { }
 
@@ -291,7 +294,7 @@ namespace Privotec.Core
                 if (response is null || response.IsBad)
                     continue;
                 security = new Security((string)response.Data["s"]);
-                data_ex[QuoteFields.full_code] = (QuoteFields.full_code, new FieldValue(security.ToString()));
+                data_ex[QuoteFields.full_code] = new FieldValue(security.ToString());
                 data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time.AddHours(arg?.Hours ?? 0), field_values = p.values.ToDictionary(v => (QuoteField)v.Key, v => v.Value) }));
             }
         }

@@ -10,6 +10,7 @@ namespace StandIn.Servers.Quote
         public string Id, Name, Pinyin, Industry;
         public double Shares, Float, Eps, Bps, PrevClose;
         public int Decimals;
+        public int Listed;                               // yyyyMMdd of the listing, 0 when long before the bars
         public List<double[]> Bars = new();              // date, open, high, low, close, volume, amount
         public List<(DateTime Time, double Price, double Volume)> Trades = new();
         public List<double[]> Divs = new();              // date, cash per share, bonus shares per share
@@ -41,7 +42,7 @@ namespace StandIn.Servers.Quote
                 {
                     Id = (string)s["s"], Name = (string)s["name"], Pinyin = (string)s["py"], Industry = (string)s["industry"],
                     Shares = (double)s["shares"], Float = (double)s["float"], Eps = (double)s["eps"], Bps = (double)s["bps"],
-                    PrevClose = (double)s["prev"],
+                    PrevClose = (double)s["prev"], Listed = (int?)s["listed"] ?? 0,
                 };
                 stock.Decimals = stock.Market is "USHB" or "UHKM" ? 3 : 2;
                 stock.Bars = s["bars"]!.Select(b => b.Select(v => (double)v).ToArray()).ToList();

@@ -1,5 +1,5 @@
 // Stand-in for the maker's quote data servers, continued: the statistics, stock-picking, event,
-// finance, fund-flow, file, industry, block-tree and stock-link answers, each computed from MarketData (see QuoteServer).
+// finance, fund-flow, file (market change, option products), industry, block-tree and stock-link answers, each computed from MarketData (see QuoteServer).
 using Newtonsoft.Json.Linq;
 
 namespace StandIn.Servers.Quote
@@ -27,7 +27,12 @@ namespace StandIn.Servers.Quote
             "finance_terms" => new JObject { ["status_code"] = 0, ["data"] = new JArray(((JObject)Data.Settings["finance_terms"]!).Properties().Select(p => new JObject { ["index_name"] = p.Name, ["index_explain"] = p.Value })) },
             "finance_core" => FinanceCore(ByCode((string)args["code"])),
             "mainfund" => MainFund(StockOf(args)),
-            "file" => (string)args["path"] == "/zx/freeclient/homepage/marketchange.json" ? new JObject { ["text"] = MarketChange().ToString(Newtonsoft.Json.Formatting.None) } : throw new KeyNotFoundException($"no file {args["path"]}"),
+            "file" => (string)args["path"] switch
+            {
+                "/zx/freeclient/homepage/marketchange.json" => new JObject { ["text"] = MarketChange().ToString(Newtonsoft.Json.Formatting.None) },
+                "/option/optionkinds.json" => new JObject { ["text"] = Data.Settings["option_kinds"]!.ToString(Newtonsoft.Json.Formatting.None) },
+                _ => throw new KeyNotFoundException($"no file {args["path"]}"),
+            },
             "industries" => Industries((string)args["security"]),
             "blocks" => new JObject { ["rows"] = new JArray(Data.Blocks.Select(b => new JObject
             {

@@ -9,6 +9,7 @@
 //   /stockrecommend/company/highlight/stock/{code}/market/{id}/   company highlight from the data
 //   /api/stockph/simple/f10/{code}                          simple F10 (industry, blocks, shares, dividends)
 //   /app/fixed/v1/operation/..., /pc/timeline/v1/base/{type}/{market}/{code}/...   news of the data file
+//   /api/query?question=上市天数<=N                          stock picking: the stocks listed within N days of the bars' last day
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
 // Anything else is unknown (404).
@@ -54,6 +55,7 @@ namespace StandIn.Servers.Web
                 "/proxy/f10/arsenal/finance/stock/index/explain" => FinanceExplain(Find(query["code"])),
                 "/java-extended-api/stockanalysis/get_stock_finance_by_code" => CoreInterpretation(Find(query["stock_code"])),
                 "/api/tradeday/get" => TradeDays(),
+                "/api/query" => Picking(query["question"]),
                 "/transfer/index/index" when query["app"] == "21" => Gene(Find(query["code"])),
                 "/transfer/index/index" when query["app"] == "19" => Recommend(),
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
@@ -135,6 +137,17 @@ namespace StandIn.Servers.Web
             result = _data.Stocks.Where(s => s.Market is "USHA" or "USZA").SelectMany(s => s.Bars.Select(b => (int)b[0]))
                 .Distinct().OrderDescending().Select(d => d.ToString()).ToArray(),
         };
+
+        /// <summary>The one question the picking stand-in understands: the stocks listed within N days.</summary>
+        object Picking(string question)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(question ?? "", @"^上市天数<=(\d+)$");
+            if (!m.Success)
+                return new { status_code = -1, status_msg = "unknown question", data = Array.Empty<object>() };
+            var days = int.Parse(m.Groups[1].Value);
+            var fresh = _data.Stocks.Where(s => s.Listed > 0 && (MarketData.DateOf(s.Day) - MarketData.DateOf(s.Listed)).TotalDays < days);
+            return new { status_code = 0, status_msg = "", data = fresh.Select(s => new { market = s.Market, code = s.Code, name = s.Name }) };
+        }
 
         /// <summary>Limit-up statistics of the bars: touched, closed at, and closed at without opening at
         /// the limit (natural); the next day after each natural limit-up gives the rates.</summary>

@@ -11,10 +11,8 @@ using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Markup.Xaml;
 using Privotec.Cbas;
 using Privotec.Core;
-using DrabeTia.Glue.Controllers;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
-using DrabeTia.UI.Avalonia.ViewModels;
 using DrabeTia.Widgets;
 using ReactiveUI;
 using System;
@@ -25,6 +23,7 @@ using System.Windows.Input;
 using System.Diagnostics.CodeAnalysis;
 using Avalonia.Layout;
 using Avalonia;
+using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.Page.Pages.SecondLevelPages
 {

@@ -543,6 +543,7 @@ namespace DrabeTia.Page.ViewModels
 
             DataCenter.Current.Onlined += Onlined;
             DataCenter.Current.Offlined += Offlined;
+            InitTime();
             SelectedTabIndex = (DataCenter.Current.UserToken.IsGuest == false || ApplicationHelpers.GetOSType() == OSType.Thstrader) ? (int)PageConstant.NavigateInX.Optional : (int)PageConstant.NavigateInX.AShares;
         }
 

@@ -16,6 +16,7 @@ using DrabeTia.B2CApp.Views;
 using DrabeTia.Glue;
 using DrabeTia.Page;
 using DrabeTia.Page.BrowserAPI;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Page.Views;
@@ -627,7 +628,7 @@ namespace DrabeTia.B2CApp.ViewModels
 
         public void OnCefLogin(string account, string passwd, string exprtime, HxCefBrowser hxCefBrowser)
         {
-            var wnd = DrabeTia.UI.Avalonia.Helpers.Helper.GetParentWindow(hxCefBrowser);
+            var wnd = TopLevel.GetTopLevel(hxCefBrowser) as Window;
             wnd.Close();
            
             try

@@ -11,6 +11,8 @@ using DrabeTia.Util.Inherit;
 using WatchBoard = DrabeTia.Widgets.WatchBoard;
 using DrabeTia.Widgets;
 using Privotec.Core;
+using Privotec.Core.Protocols;
+using Privotec.Sdk;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -147,6 +149,67 @@ namespace DrabeTia.Tests
             var replaced = Assert.Single(config.CustomPeriods, p => p.Period.GetRealId() != DrabeTia.Util.PeriodExtension.CustomSignId);
             Assert.Equal("3周", replaced.Period.name);
             window.Close();
+        }
+    }
+}
+
+namespace DrabeTia.Tests
+{
+    // J10: the chips panel fed the stand-in's daily candles draws the cost distribution and fills its detail box.
+    [Collection("DataCenter")]
+    public class ChipsWidgetTests : IClassFixture<ChartWidgetsTests.Server>
+    {
+        private readonly ChartWidgetsTests.Server server;
+        public ChipsWidgetTests(ChartWidgetsTests.Server server) => this.server = server;
+
+        [AvaloniaFact]
+        public async System.Threading.Tasks.Task ChipsControl_FedDailyCandles_DrawsChipsAndFillsTheCostBands()
+        {
+            await DataCenterTests.Start(server.Quote);
+            var scheme = new ResourceInclude(new Uri("avares://DrabeTia.UI.Avalonia/"))
+            { Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/ColorSchemes/NewColorsDark.xaml") };
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(scheme);
+            try
+            {
+                var security = new Security("USHA600000");
+                var fields = new List<QuoteField> { QuoteFields.date_time, QuoteFields.open, QuoteFields.high, QuoteFields.low, QuoteFields.close, QuoteFields.transaction_volume };
+                var reply = new CandleReplyDataV2(await DataCenter.Current.RequestCandleV2(security, Periods.day, 0, "0", fields, new RightArgs()), Periods.day);
+                var bars = reply.data.Select((d, i) => new SecurityKLineData
+                {
+                    Index = i + 1, TradingDateTime = DateTime.ParseExact(d[QuoteFields.date_time].ValueAsString(), "yyyyMMdd", null),
+                    TradingOpen = d[QuoteFields.open].ValueAsDouble(), TradingHigh = d[QuoteFields.high].ValueAsDouble(),
+                    TradingLow = d[QuoteFields.low].ValueAsDouble(), TradingClose = d[QuoteFields.close].ValueAsDouble(),
+                    TradingVolume = d[QuoteFields.transaction_volume].ValueAsDouble(),
+                }).ToList();
+                var chips = new ChipsControl { Security = security, Period = Periods.day, ChipsType = ChipsType.Chips, DrawAreaHeight = 300, SelectTime = bars[^1].TradingDateTime };
+                var window = new Window { Width = 180, Height = 400, Content = chips };
+                window.Show();
+                chips.DisplayKLineDatas = new TradingKLineData { Security = security, KLineDatas = bars, MaxPrice = bars.Max(b => b.TradingHigh), MinPrice = bars.Min(b => b.TradingLow) };
+                int Rise() => OxyPlotRendererTests.CountPixels(window, 0xFF, 0x3B, 0x3B);
+                for (int i = 0; i < 100 && Rise() == 0; i++)
+                {
+                    await System.Threading.Tasks.Task.Delay(20);
+                    Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                }
+                // Full-colour chips (the outstanding shares come with the candles): below the close in the rise colour, above it in the fall colour.
+                Assert.True(Rise() > 20);
+                Assert.True(OxyPlotRendererTests.CountPixels(window, 0x1E, 0xC8, 0x5A) > 20);
+
+                // The detail box: 90% band around the 70% band around the average cost.
+                var link = Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(chips).OfType<TextBlock>().Single(t => t.Text == "筹码分布详细信息");
+                link.RaiseEvent(new Avalonia.Input.PointerPressedEventArgs(link, new Avalonia.Input.Pointer(0, Avalonia.Input.PointerType.Mouse, true), window, default, 0,
+                    new Avalonia.Input.PointerPointProperties(Avalonia.Input.RawInputModifiers.LeftMouseButton, Avalonia.Input.PointerUpdateKind.LeftButtonPressed), Avalonia.Input.KeyModifiers.None));
+                double Value(string name) => double.Parse(Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(chips).OfType<TextBlock>().Single(t => t.Name == name).Text);
+                Assert.Equal(bars[^1].TradingDateTime.ToString("yyyy/MM/dd"), Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(chips).OfType<TextBlock>().Single(t => t.Name == "dateTime").Text);
+                var band = new[] { Value("min90"), Value("min70"), Value("averageCost"), Value("max70"), Value("max90") };
+                Assert.Equal(band.OrderBy(v => v), band);
+                Assert.True(band[0] < band[4] && band[0] >= bars.Min(b => b.TradingLow) && band[4] <= bars.Max(b => b.TradingHigh));
+                window.Close();
+            }
+            finally
+            {
+                Avalonia.Application.Current.Resources.MergedDictionaries.Remove(scheme);
+            }
         }
     }
 }

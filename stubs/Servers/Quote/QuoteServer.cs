@@ -411,6 +411,7 @@ namespace StandIn.Servers.Quote
                     ["prev_close"] = double.IsNaN(prevClose) ? bars[0][1] : prevClose,
                     ["transaction_volume"] = bars.Sum(b => b[5]), ["transaction_amount"] = Math.Round(bars.Sum(b => b[6])),
                     ["turnover_rate"] = s.Float > 0 ? Math.Round(bars.Sum(b => b[5]) / s.Float * 100, 4) : 0,
+                    ["outstanding_shares"] = s.Float,
                 });
                 prevClose = last[4];
             }

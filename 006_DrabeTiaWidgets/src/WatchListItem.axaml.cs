@@ -199,6 +199,8 @@ public partial class WatchListItem : Border
 
     #endregion
 
+    static WatchListItem() => LatestProperty.Changed.AddClassHandler<WatchListItem>((_, args) => Latest_Changed(args));
+
     public WatchListItem()
     {
         InitializeComponent();

@@ -20,13 +20,13 @@ namespace DrabeTia.Tests
     // 006's handicap panels of the quote page (J10) fed stand-in data: what each one computes from it.
     public class WidgetsPanelsTests
     {
-        // The widgets read their colours from the application's colour scheme.
+        // The widgets read their colours and field converters from the application's resources.
         private static IDisposable ColourScheme()
         {
-            var scheme = new ResourceInclude(new Uri("avares://DrabeTia.UI.Avalonia/"))
-            { Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/ColorSchemes/NewColorsDark.xaml") };
-            Avalonia.Application.Current.Resources.MergedDictionaries.Add(scheme);
-            return System.Reactive.Disposables.Disposable.Create(() => Avalonia.Application.Current.Resources.MergedDictionaries.Remove(scheme));
+            var included = new[] { "Theme/ColorSchemes/NewColorsDark.xaml", "PrivotecConvers/PrivotecConversRes.axaml" }
+                .Select(path => new ResourceInclude(new Uri("avares://DrabeTia.UI.Avalonia/")) { Source = new Uri("avares://DrabeTia.UI.Avalonia/" + path) }).ToList();
+            included.ForEach(Avalonia.Application.Current.Resources.MergedDictionaries.Add);
+            return System.Reactive.Disposables.Disposable.Create(() => included.ForEach(r => Avalonia.Application.Current.Resources.MergedDictionaries.Remove(r)));
         }
 
         [AvaloniaFact]
@@ -110,6 +110,29 @@ namespace DrabeTia.Tests
             panel.SetValue(FinancePanel.FinanceDatasProperty, new FinanceData { Security = new Security("UHKM00700") });
             Assert.True(panel.IsTitleButtonVisible);
             Assert.False(panel.IsCoreVisible || panel.IsTuJieButtonVisible);
+        }
+
+        [AvaloniaFact]
+        public void WatchListRow_FlashesGreenOnAFall_RedOnARise_NotOnATinyMove()
+        {
+            using var _ = ColourScheme();
+            var row = new WatchListItem { SecurityName = "浦发银行", Code = "600000", Latest = new Price(10, 2), Rise = new Price(0, 2) };
+            var window = new Window { Content = row };
+            window.Show();
+            Avalonia.Media.Color? Flash()
+            {
+                Avalonia.Headless.AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                return (row.Background as Avalonia.Media.IGradientBrush)?.GradientStops[^1].Color;
+            }
+            row.Latest = new Price(9.9, 2);
+            Assert.Equal(Avalonia.Media.Color.Parse("#FF94F0B3"), Flash());
+            // A move within 0.00001 starts no flash: the fall one stays.
+            row.Latest = new Price(9.900005, 2);
+            Assert.Equal(Avalonia.Media.Color.Parse("#FF94F0B3"), Flash());
+            row.Latest = new Price(10.01, 2);
+            Assert.Equal(Avalonia.Media.Color.Parse("#FFF09494"), Flash());
+            window.Close();
         }
 
         [AvaloniaFact]

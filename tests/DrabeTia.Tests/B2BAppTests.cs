@@ -4,7 +4,13 @@ using Avalonia.Controls;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Interactivity;
 using Avalonia.Headless.XUnit;
+using System.Xml.Linq;
+using DrabeTia.B2BApp;
 using DrabeTia.B2BApp.B2BBase;
+using DrabeTia.B2BApp.B2BCore;
+using DrabeTia.B2BApp.B2BCore.Linux;
+using Privotec.Core.Auth.V1;
+using StandIn.Servers.AuthCenterTcp;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -128,6 +134,38 @@ namespace DrabeTia.Tests
             var endpoint = Assert.Single(endpoints.Cast<object>());
             Assert.Equal("127.0.0.1:18602", endpoint.GetType().GetProperty("IPEndPoint").GetValue(endpoint).ToString());
             Assert.Equal("", configType.GetMethod("GetProductXmlValue").Invoke(config, new object[] { "CheckPassportUrl" }));
+        }
+
+        // J3: the TCP auth centre's passport is parsed (quote servers, trade login code) and cached for
+        // the account, and reused while valid; a wrong password is refused with the centre's message.
+        [Fact]
+        public async Task TcpAuth_PassportParsedCachedAndReused_WrongPasswordRefused()
+        {
+            X11PlatformManager.Initialize();
+            B2BProduct.InitializedProduct(new DrabeTia.B2BApp.MelleTor.ProductSpecial());
+            var server = new AuthCenterTcpServer(0);
+            server.Start();
+            var auth = new AuthCenterTcpB2B { WeiTuo = new WeiTuo { account_type = AccountType.ClientID, comm_type = VerifyType.LocalAuthCode, ywlb = YWLBTypes.Xinyong } };
+            auth.AuthCenterItemList = AuthCenterItem.Parse(new[] { new XElement("AuthCenter", $"tcp://127.0.0.1:{server.Port}") });
+            var cached = Path.Combine(B2BProduct.Current.PassportCachePath, "10002", "tcppassport.Xinyong.bin");
+            if (File.Exists(cached))
+                File.Delete(cached);
+
+            var refused = await auth.AuthAsync(new AuthLoginTokenV1 { Account = "10002", AccountToken = "111111" });
+            Assert.True(refused.AuthPassport.IsBad);
+            Assert.Equal("账号或密码错误", refused.AuthPassport.ErrorMessage);
+            Assert.False(File.Exists(cached));
+
+            var token = await auth.AuthAsync(new AuthLoginTokenV1 { Account = "10002", AccountToken = "222222" });
+            Assert.False(token.AuthPublicKey.IsBad || token.Info.IsBad || token.AuthPassport.IsBad);
+            Assert.Equal(18610, Assert.Single(token.AuthPassport.ServerGroupsV2).Port);
+            Assert.Matches("^[0-9A-F]{16}$", token.AuthPassport.PassportValueDictionary["msgcode"]);
+            Assert.True(File.Exists(cached));
+
+            // While the cached passport is valid no auth centre is asked.
+            auth.AuthCenterItemList = AuthCenterItem.Parse(new[] { new XElement("AuthCenter", "tcp://127.0.0.1:1") });
+            var reused = await auth.AuthAsync(new AuthLoginTokenV1 { Account = "10002", AccountToken = "222222" });
+            Assert.Equal(token.AuthPassport.PassportValueDictionary["msgcode"], reused.AuthPassport.PassportValueDictionary["msgcode"]);
         }
     }
 }

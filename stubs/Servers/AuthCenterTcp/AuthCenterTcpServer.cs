@@ -24,6 +24,8 @@ namespace StandIn.Servers.AuthCenterTcp
         readonly RSA _rsa = RSA.Create(2048);
 
         public string Name => $"TCP auth centre on 127.0.0.1:{Port}";
+        /// <summary>The settings of AuthCenterTcp.json (a test points the passport's server lists elsewhere).</summary>
+        public JObject Settings => _settings;
         public int Port { get; private set; }
 
         static AuthCenterTcpServer()
@@ -103,7 +105,7 @@ namespace StandIn.Servers.AuthCenterTcp
             var lines = new[]
             {
                 "userid=" + user.UserId, "account=" + user.Account, "WT_Account=" + user.Account, "login_mode=" + fields.GetValueOrDefault("login_mode"),
-                "deptid=" + fields.GetValueOrDefault("yyb_id"), "level2=" + (user.Level2 ? 1 : 0), $"signvalid={DateTime.Now.AddDays(1):yyyyMMddHH}",
+                "deptid=" + fields.GetValueOrDefault("yyb_id"), "level2=" + (user.Level2 ? 1 : 0), "msgcode=" + Convert.ToHexString(RandomNumberGenerator.GetBytes(8)), $"signvalid={DateTime.Now.AddDays(1):yyyyMMddHH}",
                 "M_ServerInfoJson=" + Pack(_settings["ServerInfo"]), "M_TradeInfoJson=" + Pack(_settings["TradeInfo"]),
             };
             return (0, "登录成功", string.Concat(lines.Select(l => l + "\r\n")));

@@ -6,6 +6,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Threading;
 using Avalonia.VisualTree;
 using DrabeTia.UI.Avalonia;
 using DrabeTia.UI.Avalonia.Controls;
@@ -60,6 +61,52 @@ namespace DrabeTia.Tests
             Assert.Equal("自定义周期", privotecWindow.Title);
             privotecWindow.Close();
             Avalonia.Application.Current.Resources.MergedDictionaries.Remove(converters);
+        }
+
+        [AvaloniaFact]
+        public void QuotePanelPartsLoginBoxesAndDialogs_ShowWithTheAppTheme()
+        {
+            // J15 keyboard elf, J10/J31 quote panel parts and playback bar, J2/J30/J31 login boxes, J21 confirm box, J30 slider captcha.
+            var converters = new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") };
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(converters);
+            try
+            {
+                var window = new Window { Width = 1200, Height = 900 };
+                AddTheme(window);
+                var news = new SecurityNewsListBox();
+                var controls = new Control[]
+                {
+                    new ElfKeyBoard(), news, new WatchListBox(), new WatchBoard(), new TradingHistory(), new SecurityKLineChart(),
+                    new PlayProgressBar(), new DataPanel(), new PrivotecMenu(), new TitleGrid(), new DrabeTia.UI.Avalonia.CommonControls.UIItem(),
+                    new LoginButton(), new PasswordTextBox(), new PhoneTextBox(), new VerificationTextBox(), new LoginCheckBox(), new LoginRadioButton(),
+                };
+                var panel = new WrapPanel();
+                panel.Children.AddRange(controls);
+                window.Content = panel;
+                // The news and watch lists show the quote view model's lists (007's StockInfoList, WatchList).
+                window.DataContext = new
+                {
+                    StockInfoList = new[] { new DrabeTia.Glue.NewsInfo { Title = "年报", Date = new DateTime(2025, 3, 1), URL = "x" } },
+                    WatchList = new[] { new DrabeTia.Glue.WatchSecurity { Code = "600000", Name = "浦发银行" } },
+                };
+                window.Show();
+                Assert.All(controls, c => Assert.NotEmpty(c.GetVisualChildren()));
+                Assert.Contains(news.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "年报");
+                Assert.Contains(controls[2].GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "浦发银行");
+                window.Close();
+
+                foreach (var dialog in new Window[] { new VerificationSlider(), new PrivotecConfirmWindow("提示", "确定删除分组?") })
+                {
+                    AddTheme(dialog);
+                    dialog.Show();
+                    Assert.NotEmpty(dialog.GetVisualDescendants().OfType<Button>());
+                    dialog.Close();
+                }
+            }
+            finally
+            {
+                Avalonia.Application.Current.Resources.MergedDictionaries.Remove(converters);
+            }
         }
 
         [AvaloniaFact]
@@ -143,6 +190,38 @@ namespace DrabeTia.Tests
             window.Close();
         }
 
+        [AvaloniaFact]
+        public void SecurityGrid_AsksForTheRowsThatFit_AndShowsTheBoundRowsUnderTheHeader()
+        {
+            // J31 list tabs: the grid reports how many rows fit, then draws the page it is given.
+            var window = new Window { Height = 56 + 10 * 28 };
+            AddTheme(window);
+            // its cells' converters come from the application, as the apps include PrivotecConversRes.axaml
+            Avalonia.Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") });
+            var requests = new List<DrabeTia.Glue.RequestListEventArgs>();
+            var name = new DrabeTia.Glue.DataField { Field = Privotec.Core.QuoteFields.security_name };
+            var grid = new SecurityDataGrid
+            {
+                DisplayQuoteFields = new System.Collections.ObjectModel.ObservableCollection<DrabeTia.Glue.DataField> { name },
+                RequestSecurityList = ReactiveUI.ReactiveCommand.Create<DrabeTia.Glue.RequestListEventArgs>(requests.Add),
+            };
+            window.Content = grid;
+            window.Show();
+            Assert.Equal(10, requests.Single().Count);
+
+            DrabeTia.Glue.WatchListData Row(string code, string text) => new()
+            {
+                Security = new Privotec.Core.Security(code),
+                WatchDataList = new() { new DrabeTia.Glue.SecurityWatchData { FieldInfo = name.Field, FieldValue = text } },
+            };
+            grid.DataList = new() { Row("USHA600519", "贵州茅台"), Row("USZA000001", "平安银行") };
+            Dispatcher.UIThread.RunJobs();
+            var texts = grid.GetVisualDescendants().OfType<ListBoxItem>()
+                .Select(item => string.Join(" ", item.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text))).ToList();
+            Assert.Equal(new[] { "1 贵州茅台", "2 平安银行" }, texts);
+            window.Close();
+        }
+
         [Fact]
         public void FieldValueText_PercentagesCarryTheirSign_AndNoNumberShowsDashes()
         {
@@ -182,6 +261,63 @@ namespace DrabeTia.Tests
                 hotKey.UnRegisterGlobalHotKey(Key.F5);
                 hotKey.UnRegisterGlobalHotKey(Key.F7);
                 window.Close();
+            }
+        }
+
+        [AvaloniaFact]
+        public void HotKeys_ModifiersCount_ControlsOffTheFocusPathAndUnregisteredOnesYieldToTheWindow()
+        {
+            var window = new HotKeyWindow();
+            var textBox = new TextBox();
+            var sibling = new StackPanel();
+            var around = new StackPanel { Children = { textBox } };
+            window.Content = new StackPanel { Children = { around, sibling } };
+            window.Show();
+            textBox.Focus();
+
+            var ran = new List<string>();
+            IHotKey hotKey = window;
+            hotKey.RegisterWindowHotKey(Key.Q, (s, e) => ran.Add("Alt+Q"), KeyModifiers.Alt);
+            hotKey.RegisterWindowHotKey(Key.F4, (s, e) => ran.Add("window F4"));
+            hotKey.WindowRegisterControlHotKey(sibling, Key.F4, (s, e) => ran.Add("sibling F4"));
+            hotKey.WindowRegisterControlHotKey(around, Key.F3, (s, e) => ran.Add("around F3"));
+            hotKey.RegisterWindowHotKey(Key.F3, (s, e) => ran.Add("window F3"));
+
+            window.KeyPressQwerty(PhysicalKey.Q, RawInputModifiers.None);
+            window.KeyPressQwerty(PhysicalKey.Q, RawInputModifiers.Alt);
+            window.KeyPressQwerty(PhysicalKey.F4, RawInputModifiers.None);
+            window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
+            hotKey.WindowUnRegisterControlHotKey(around, Key.F3);
+            window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
+            window.Close();
+
+            // J8 Alt+Q quits only with Alt; a control registration counts only around the focus, and once removed the window's key runs.
+            Assert.Equal(new[] { "Alt+Q", "window F4", "around F3", "window F3" }, ran);
+        }
+
+        [AvaloniaFact]
+        public void FieldValueColour_TicksAgainstPreviousClose_ChangesAgainstZero_TradeClassByCode()
+        {
+            // J10/J12 rise and fall colours, read from the active colour scheme.
+            var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
+            var resources = Avalonia.Application.Current.Resources;
+            DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
+            try
+            {
+                var colour = new FieldValueColorConver();
+                object Convert(object value, Privotec.Core.FieldValueColor rule) => colour.Convert(value, typeof(Avalonia.Media.IBrush), rule, null);
+                object Tick(double price) => Convert(new DrabeTia.Glue.QuoteTradingHistoryData { TradingPrice = new DrabeTia.Glue.Price(price, 2), PrevClose = 10 },
+                    Privotec.Core.FieldValueColor.RiseFallByPreClose);
+                var (rise, fall, flat) = (scheme["Brush.DataRise"], scheme["Brush.DataFall"], scheme["Brush.DataUnchanged"]);
+
+                Assert.Equal(new[] { rise, fall, flat }, new[] { Tick(10.5), Tick(9.5), Tick(10) });
+                Assert.Equal(new[] { rise, fall, flat }, new[] { 0.3, -0.3, 0.0 }.Select(v => Convert(v, Privotec.Core.FieldValueColor.RiseFallByZero)));
+                // Trade classes 5/16/21 are buys, 1/17 sells, 0 neutral.
+                Assert.Equal(new[] { rise, fall, flat }, new[] { 16.0, 17.0, 0.0 }.Select(v => Convert(v, Privotec.Core.FieldValueColor.RiseFallByVolclass)));
+            }
+            finally
+            {
+                resources.MergedDictionaries.Remove(scheme);
             }
         }
 

@@ -36,24 +36,17 @@ using Privotec.Cbas;
 using Privotec.Core;
 using static Privotec.Core.Blocks;
 using Privotec.Core.Common;
-using Privotec.Core.DataModel;
-using Privotec.Core.Interfaces;
 using Privotec.Core.Protocols;
 using Privotec.Sdk;
-using Privotec.Sdk.Dock;
 using Privotec.Util;
 using DrabeTia.Glue;
 using DrabeTia.Glue.SelfBlock;
-using DrabeTia.Page.Config;
 using DrabeTia.Page.Controller;
-using DrabeTia.Page.BrowserAPI;
-using DrabeTia.Page.Converters;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.UI.Avalonia.Helpers;
 using DrabeTia.Util;
-using DrabeTia.Util.Common;
-using DrabeTia.Util.Config;
 using DrabeTia.Util.Helpers;
 using DrabeTia.Util.Inherit;
 using DrabeTia.Widgets;
@@ -721,9 +714,9 @@ namespace DrabeTia.Page.Pages
                         // The static handler receives the credentials the page sends back after a
                         // login in the browser.
                         cefCntrol.cefLoginHandler+= OnCefLogin;
-                        CurWindow = cefCntrol.GetParentWindow();
+                        CurWindow = TopLevel.GetTopLevel(cefCntrol) as Window;
                     }
-                    else if (select == GuestPrompter.Select.Close)
+                    else if (select == GuestPrompter.Select.None)
                     {
                         // Closing the prompter still leads to the restart question.
                         ShowDialog();
@@ -800,24 +793,6 @@ namespace DrabeTia.Page.Pages
 
     }
 
-    /// <summary>
-    /// Used in the tab's IsChecked binding. It returns true only when the first value is a block
-    /// collection that contains the item given as the second value.
-    /// </summary>
-    public class BlockRadioConverter : IMultiValueConverter
-    {
-        public object Convert(IList<object> values, Type targetType, object parameter, CultureInfo culture)
-        {
-            var blocksSource = values[0] as PrivotecObservableCollection<BlockStockItem>;
-            var itemBlock = values[1] as BlockStockItem;
-            if(itemBlock is null)
-            {
-                return 0.0;
-            }
-            return blocksSource != null && blocksSource.Contains(itemBlock);
-        }
-
-    }
     /// <summary>
     /// Hides the rename and delete context menu on the my_favourite tab. Any value that is not a
     /// BlockStockItem counts as true.

@@ -23,11 +23,11 @@ using DrabeTia.Page.Controller;
 using DrabeTia.Page.Helpers;
 using DrabeTia.Glue;
 using DrabeTia.Widgets;
+using SecurityKLineChart = DrabeTia.Widgets.SecurityKLineChart;
 using ReactiveUI;
 using System.Reactive.Linq;
 using Avalonia;
 using DrabeTia.UI.Avalonia.Input;
-using DrabeTia.UI.Avalonia.Utils;
 
 namespace DrabeTia.Page.Pages
 {

@@ -40,6 +40,7 @@ namespace Privotec.Core
                             data[security] = row = new Dictionary<Field, object>();
                         foreach (var (field, value) in values)
                             row[field] = value;
+                        DataPool.Put(security, values);
                     }
             }
         }
@@ -52,6 +53,21 @@ namespace Privotec.Core
         }
 
         public Dictionary<Field, object> find_data_by_security(Security security) => security is not null && data.TryGetValue(security, out var values) ? values : null;
+    }
+
+    /// <summary>The latest realtime value of each security and field that a reply brought.</summary>
+    public static class DataPool
+    {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<(Security, Field), object> values = new();
+
+        internal static void Put(Security security, Dictionary<Field, object> row)
+        {
+            foreach (var (field, value) in row)
+                values[(security, field)] = value;
+        }
+
+        /// <summary>The value last seen, or null when no reply brought it.</summary>
+        public static object GetValue(Security security, Field field) => values.TryGetValue((security, field), out var value) ? value : null;
     }
 
     /// <summary>Realtime rows of a request that may have been answered from the cache.</summary>
@@ -216,10 +232,23 @@ namespace Privotec.Core
 
     public class CodeListItem
     {
+        public CodeListItem() { }
+
+        public CodeListItem(string market_str, string code, string name, string code_display)
+        {
+            this.market_str = market_str;
+            this.code = code;
+            this.name = name;
+            this.code_display = code_display;
+        }
+
+        private readonly string _codeDisplay;
         public string code { get; init; }
         public string name { get; init; }
         public string market_str { get; init; }
-        public string code_display => code;
+        public string code_display { get => _codeDisplay ?? code; init => _codeDisplay = value; }
+        /// <summary>The market's display name, e.g. 上证A股 for USHA.</summary>
+        public string market_display => Market.Parse(market_str).Info.Name;
         public Security security => new Security(market_str, code);
     }
 
@@ -277,8 +306,11 @@ namespace Privotec.Core
     {
         public Security security { get; }
         public List<TrendReplyDataItem> data { get; } = new();
-        /// <summary>What the reply says besides the points: the security, under full_code.</summary>
-        public Dictionary<Field, (Field field, FieldValue value)> data_ex { get; } = new();
+        /// <summary>What the reply says besides the points: the security, under full_code; callers
+        /// add or set the day's base values (prev_close, pre_settlement).</summary>
+        public Dictionary<Field, FieldValue> data_ex { get; set; } = new();
+        /// <summary>Set by a caller whose request went out of date while it waited.</summary>
+        public bool Donthandle { get; set; }
 
         public TrendReplyData(DataResponseV2 rsp, ConvertTimeArg arg = null) : this(new[] { rsp }, arg) { }
 
@@ -289,7 +321,7 @@ namespace Privotec.Core
                 if (response is null || response.IsBad)
                     continue;
                 security = new Security((string)response.Data["s"]);
-                data_ex[QuoteFields.full_code] = (QuoteFields.full_code, new FieldValue(security.ToString()));
+                data_ex[QuoteFields.full_code] = new FieldValue(security.ToString());
                 data.AddRange(Timed(response.Data).Select(p => new TrendReplyDataItem { date_time = p.time.AddHours(arg?.Hours ?? 0), field_values = p.values.ToDictionary(v => (QuoteField)v.Key, v => v.Value) }));
             }
         }

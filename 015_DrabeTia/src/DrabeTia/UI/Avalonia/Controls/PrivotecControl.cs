@@ -5,10 +5,11 @@
  * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
  * As an IWindowStateChanged it is hidden and stopped while the main window is minimised. As an
  * IReactiveObject it tells bindings about its plain CLR properties (RaiseAndSetIfChanged,
- * RaisePropertyChanged).
+ * RaisePropertyChanged). Bound AttachedToVisualTree/DetachedFromVisualTree commands run on those events.
  */
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
@@ -33,6 +34,12 @@ namespace DrabeTia.UI.Avalonia.Controls
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StartRefreshDataCommand));
         public static readonly StyledProperty<ICommand> StopRefreshDataCommandProperty =
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(StopRefreshDataCommand));
+        public static readonly StyledProperty<ICommand> AttachedToVisualTreeCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(AttachedToVisualTreeCommand));
+        public static readonly StyledProperty<ICommand> DetachedFromVisualTreeCommandProperty =
+            AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(DetachedFromVisualTreeCommand));
+        public static readonly StyledProperty<DrabeTia.Glue.SecurityPageInfo> PageInfoProperty =
+            AvaloniaProperty.Register<PrivotecControl, DrabeTia.Glue.SecurityPageInfo>(nameof(PageInfo));
 
         public Security Security { get => GetValue(SecurityProperty); set => SetValue(SecurityProperty, value); }
         public ICommand SecurityChange { get => GetValue(SecurityChangeProperty); set => SetValue(SecurityChangeProperty, value); }
@@ -41,6 +48,11 @@ namespace DrabeTia.UI.Avalonia.Controls
         public ICommand MarketChangedCommand { get => GetValue(MarketChangedCommandProperty); set => SetValue(MarketChangedCommandProperty, value); }
         public ICommand StartRefreshDataCommand { get => GetValue(StartRefreshDataCommandProperty); set => SetValue(StartRefreshDataCommandProperty, value); }
         public ICommand StopRefreshDataCommand { get => GetValue(StopRefreshDataCommandProperty); set => SetValue(StopRefreshDataCommandProperty, value); }
+        /// <summary>Run (with no parameter) when the widget enters and leaves the visual tree.</summary>
+        public ICommand AttachedToVisualTreeCommand { get => GetValue(AttachedToVisualTreeCommandProperty); set => SetValue(AttachedToVisualTreeCommandProperty, value); }
+        public ICommand DetachedFromVisualTreeCommand { get => GetValue(DetachedFromVisualTreeCommandProperty); set => SetValue(DetachedFromVisualTreeCommandProperty, value); }
+        /// <summary>The quote page the widget sits on; the page factory binds it, and subclasses react in OnPageInfoChanged.</summary>
+        public DrabeTia.Glue.SecurityPageInfo PageInfo { get => GetValue(PageInfoProperty); set => SetValue(PageInfoProperty, value); }
         public ICommand SizeChangedCommand { get; set; }
         public ICommand KeyDownCommand { get; set; }
         public ICommand KeyUpCommand { get; set; }
@@ -50,8 +62,10 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public PrivotecControl()
         {
-            AttachedToVisualTree += (s, e) => PrivotecControlAttachedToVisualTree(s, e);
-            DetachedFromVisualTree += (s, e) => PrivotecControlDetachedFromVisualTree(s, e);
+            AttachedToVisualTree += (s, e) => { PrivotecControlAttachedToVisualTree(s, e); AttachedToVisualTreeCommand?.Execute(null); };
+            DetachedFromVisualTree += (s, e) => { PrivotecControlDetachedFromVisualTree(s, e); DetachedFromVisualTreeCommand?.Execute(null); };
+            // ReactiveUI hands RaiseAndSetIfChanged's change on to RaisePropertyChanged only once subscribed.
+            this.SubscribePropertyChangedEvents();
         }
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
@@ -61,9 +75,12 @@ namespace DrabeTia.UI.Avalonia.Controls
                 OnSecurityChanged(change);
             else if (change.Property == SecurityListProperty)
                 SecurityListChange?.Execute(change);
+            else if (change.Property == PageInfoProperty)
+                OnPageInfoChanged(change);
         }
 
         protected virtual void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args) => SecurityChange?.Execute(args);
+        protected virtual void OnPageInfoChanged(AvaloniaPropertyChangedEventArgs args) { }
         protected virtual void PrivotecControlAttachedToVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
         protected virtual void PrivotecControlDetachedFromVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
         public virtual void StartRefreshData() => StartRefreshDataCommand?.Execute(null);
@@ -77,6 +94,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         void IReactiveObject.RaisePropertyChanging(PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
         void IReactiveObject.RaisePropertyChanged(PropertyChangedEventArgs args) => _propertyChanged?.Invoke(this, args);
         protected void RaisePropertyChanged(string propertyName) => _propertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        protected T RaiseAndSetIfChanged<T>(ref T field, T value, [CallerMemberName] string propertyName = null) => IReactiveObjectExtensions.RaiseAndSetIfChanged(this, ref field, value, propertyName);
     }
 
     /// <summary>A widget told about market switches and asked to start or stop its data refresh.</summary>

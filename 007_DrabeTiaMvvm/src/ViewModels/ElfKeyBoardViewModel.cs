@@ -53,11 +53,11 @@ namespace DrabeTia.Mvvm.ViewModels
             // already 0, so the view reselects the first row.
             SelectedIndex = -2;
             SelectedIndex = 0;
+            // Opened first, so the elf's text box it focuses is shown and keeps the focus.
+            IsOpen = true;
             // The text sent is SearchText plus the new characters, because SearchText itself has
             // not been updated yet at this point.
             EventHelper.Instance.KeyDown(SearchText + arg.Text);
-
-            IsOpen = true;
             // Marking the input handled stops it from also reaching the focused control.
             arg.Handled = true;
 
@@ -109,6 +109,9 @@ namespace DrabeTia.Mvvm.ViewModels
             // untouched.
             if (!IsOpen)
                 return;
+            // The window sees the key first (tunnel); the keys the elf takes go no further, so Tab
+            // does not move the focus and Back does not also reach the text box.
+            e.Handled = e.Key is Key.Enter or Key.Up or Key.Down or Key.Tab or Key.Back;
 
             if (e.Key == Key.Enter)
             {

@@ -174,7 +174,9 @@ namespace DrabeTia.Mvvm.ViewModels
                 // again reloads the first page and scrolls back to the top.
                 this.RaiseAndSetIfChanged(ref _selectedTabIndex, value);
 
-                SiwcthIndex(_selectedTabIndex);
+                // Run once the tab control has put the tab's panel (and its view model) in place,
+                // so the panel takes the list it asks for.
+                Avalonia.Threading.Dispatcher.UIThread.Post(() => SiwcthIndex(value));
             }
 
         }

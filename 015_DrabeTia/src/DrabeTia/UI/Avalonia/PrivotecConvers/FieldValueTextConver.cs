@@ -275,7 +275,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 case FieldValueFormat.MarketPrice:
                 case FieldValueFormat.PlusMarketPrice:
 
-                    if (field.Equals(QuoteFields.latest) && (dbValue as FieldValue)?.IsBad() != false)
+                    if (field.Equals(QuoteFields.latest) && (dbValue is FieldValue fieldValue ? fieldValue.IsBad() : dbValue.IsBad()))
                     {
                         if (value is SecurityWatchData swp)
                         {
@@ -323,7 +323,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
 
                 // Uses the same previous-close fallback, then prints two decimals with no sign.
                 case FieldValueFormat.Brand127Price:
-                    if (field.Equals(QuoteFields.latest) && (dbValue as FieldValue)?.IsBad() != false)
+                    if (field.Equals(QuoteFields.latest) && (dbValue is FieldValue latestValue ? latestValue.IsBad() : dbValue.IsBad()))
                     {
                         if (value is SecurityWatchData swp)
                         {

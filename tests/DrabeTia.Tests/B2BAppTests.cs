@@ -12,6 +12,13 @@ using DrabeTia.B2BApp.B2BCore.Linux;
 using Privotec.Core.Auth.V1;
 using StandIn.Servers.AuthCenterTcp;
 using Xunit;
+using System.Reactive.Linq;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
+using DrabeTia.B2BApp.B2BCore.Config;
+using DrabeTia.Util.Platform;
+using Privotec.Core;
+using StandIn.Servers.Quote;
 
 namespace DrabeTia.Tests
 {
@@ -166,6 +173,200 @@ namespace DrabeTia.Tests
             auth.AuthCenterItemList = AuthCenterItem.Parse(new[] { new XElement("AuthCenter", "tcp://127.0.0.1:1") });
             var reused = await auth.AuthAsync(new AuthLoginTokenV1 { Account = "10002", AccountToken = "222222" });
             Assert.Equal(token.AuthPassport.PassportValueDictionary["msgcode"], reused.AuthPassport.PassportValueDictionary["msgcode"]);
+        }
+    }
+
+    public class B2BStartTests
+    {
+        // J1: Program's factory makes the edition that Properties/Resources.xml names; an unknown key is refused.
+        [AvaloniaFact]
+        public void Factory_CreatesEachEditionAndRefusesUnknownOne()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            var factory = typeof(AppBuilder).GetField("_appFactory", BindingFlags.NonPublic | BindingFlags.Instance);
+            Application Create(string edition)
+            {
+                File.WriteAllText(file, $"<Resources><ProductTypeName>{edition}</ProductTypeName><IsPreRelease>true</IsPreRelease></Resources>");
+                ResourcesConfig.Current.Init(file);
+                return ((Func<Application>)factory.GetValue(Program.BuildAvaloniaApp()))();
+            }
+            foreach (var edition in new[] { "MelleTor", "NormeVik", "FenviVio", "CalroVia", "SolvoTra", "TorneRia", "LorriLin", "EvreRix",
+                                            "GaldaTia", "JalviRen", "TorlaRio", "NorviLix", "DordaRix", "TalnoZo", "Jalsavan" })
+            {
+                var app = Assert.IsAssignableFrom<App>(Create(edition));
+                Assert.Equal($"DrabeTia.B2BApp.{edition}.ApplicationSpecial", app.GetType().FullName);
+                Assert.True(app.IsPreRelease);
+            }
+            Assert.Equal("App is null", Assert.Throws<NullReferenceException>(() => Create("melletor")).Message);
+            MyAppBuilderDesktopExtensions.PlatfromFiled = null;
+        }
+
+        // J1: a second copy of the running executable is found (here the dotnet host: a test host that
+        // waits for its runner is started beside this one).
+        [AvaloniaFact]
+        public void SecondInstance_FoundWhileAnotherCopyRuns()
+        {
+            Program.BuildAvaloniaApp();
+            var app = new DrabeTia.B2BApp.MelleTor.ApplicationSpecial();
+            var check = typeof(App).GetMethod("CheckedIsRunning", BindingFlags.NonPublic | BindingFlags.Instance);
+            using var copy = System.Diagnostics.Process.Start(Environment.ProcessPath,
+                $"exec testhost.dll --port {TestSupport.FreePort()} --role client --parentprocessid {Environment.ProcessId}");
+            try
+            {
+                Thread.Sleep(500);
+                Assert.True((bool)check.Invoke(app, null));
+            }
+            finally
+            {
+                copy.Kill();
+                MyAppBuilderDesktopExtensions.PlatfromFiled = null;
+            }
+        }
+    }
+
+    // J2/J3: the login window's view model against the TCP auth centre stand-in, whose passport points
+    // at a stand-in quote server. The login is global (DataCenter.Current), so this runs in that collection.
+    [Collection("DataCenter")]
+    public class B2BLoginTests : IDisposable
+    {
+        static readonly QuoteServerV2 Quotes = new() { Port = 0, PushInterval = Timeout.InfiniteTimeSpan };
+        static readonly AuthCenterTcpServer Auth = new(0);
+
+        static B2BLoginTests()
+        {
+            Quotes.Start();
+            Auth.Settings["ServerInfo"]["QuoteServerV2"][0]["Port"] = Quotes.Port.ToString();
+            Auth.Settings["ServerInfo"]["QuoteServerV3"] = new Newtonsoft.Json.Linq.JArray();
+            Auth.Start();
+        }
+
+        static readonly FieldInfo LifetimeField = typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+            .Single(f => f.FieldType == typeof(IApplicationLifetime));
+
+        // The login points the SDK's AuthCenter.AuthAsync at the TCP route; other tests use its default
+        // and the headless app without a lifetime.
+        public void Dispose()
+        {
+            AuthCenter.AuthAsync = AuthCenter.AuthB2CAsync;
+            var lifetime = (ClassicDesktopStyleApplicationLifetime)LifetimeField.GetValue(Application.Current);
+            foreach (var window in lifetime.Windows.ToList())
+                window.Close();
+            lifetime.Dispose();
+            LifetimeField.SetValue(Application.Current, null);
+            Application.Current.Styles.RemoveAll(Styles);
+            Resources.ForEach(r => Application.Current.Resources.MergedDictionaries.Remove(r));
+            Styles.Clear();
+            Resources.Clear();
+        }
+
+        static List<Avalonia.Styling.IStyle> Styles = new();
+        static List<IResourceProvider> Resources = new();
+
+        static (LoginWindowBase, LoginWindowViewModel) Open()
+        {
+            X11PlatformManager.Initialize();
+            // cached passports (reused while valid) name the quote servers of earlier runs
+            if (Directory.Exists(DrabeTia.Util.AppPath.CacheFolder))
+                Directory.Delete(DrabeTia.Util.AppPath.CacheFolder, true);
+            B2BProduct.InitializedProduct(new DrabeTia.B2BApp.MelleTor.ProductSpecial());
+            // The styles and resources App.Initialize loads (the login and main windows look them up),
+            // lent to the headless test app until Dispose.
+            if (Styles.Count == 0)
+            {
+                var app = new DrabeTia.B2BApp.MelleTor.ApplicationSpecial();
+                foreach (var name in new[] { "SetStyles", "SetResources" })
+                    typeof(App).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(app, null);
+                Styles.AddRange(app.Styles);
+                Resources.AddRange(app.Resources.MergedDictionaries);
+                app.Styles.Clear();
+                app.Resources.MergedDictionaries.Clear();
+                Application.Current.Styles.AddRange(Styles);
+                Resources.ForEach(Application.Current.Resources.MergedDictionaries.Add);
+            }
+            ProductConfigB2B.Current.Init(Path.Combine(AppContext.BaseDirectory, "res", "Product.xml"));
+            AuthCenterB2BManager.AuthCenterB2B.AuthCenterItemList = AuthCenterItem.Parse(new[] { new XElement("AuthCenter", $"tcp://127.0.0.1:{Auth.Port}") });
+            var lifetime = Application.Current.ApplicationLifetime as ClassicDesktopStyleApplicationLifetime;
+            if (lifetime == null)
+            {
+                // a desktop lifetime that tracks the open windows, as a started one does
+                lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+                typeof(ClassicDesktopStyleApplicationLifetime).GetMethod("SubscribeGlobalEvents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lifetime, null);
+            }
+            // The headless test app has no lifetime; the login code reads its windows through the desktop one.
+            LifetimeField.SetValue(Application.Current, lifetime);
+            var window = new DrabeTia.B2BApp.MelleTor.LoginWindow();
+            lifetime.MainWindow = window;
+            window.Show();
+            return (window, (LoginWindowViewModel)window.DataContext);
+        }
+
+        static string Message(Window window)
+        {
+            Dispatcher.UIThread.RunJobs();
+            var message = window.OwnedWindows.OfType<LoginMessageWindow>().Last();
+            message.Close();
+            return message.Get<TextBlock>("MessageTextBlock").Text;
+        }
+
+        [AvaloniaFact]
+        public async Task EmptyFieldWrongCaptchaAndWrongPasswordAreRefused()
+        {
+            var (window, vm) = Open();
+            await vm.LoginHQAndWeituo();
+            Assert.Equal("请输入用户名和密码", Message(window));
+
+            window.Get<UsernameTextBox>("username").Text = "10001";
+            window.Get<PasswordTextBox>("password").Text = "111111";
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = "0000";
+            await vm.LoginHQAndWeituo();
+            Assert.Equal("请正确输入验证码！", Message(window));
+
+            window.Get<PasswordTextBox>("password").Text = "999999";
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+            await vm.LoginHQAndWeituo();
+            Assert.Equal("错误代码: -2, 错误信息: 账号或密码错误", Message(window));
+            Assert.Equal(0, vm.ProgressValue);
+        }
+
+        [AvaloniaFact]
+        public async Task GuestQuotesAndTradeAndTradeOnlyLogins()
+        {
+            var tradeLog = Path.Combine(AppContext.BaseDirectory, "transaction", "blazer_front_flutter.log");
+            File.Delete(tradeLog);
+            var (window, vm) = Open();
+            await await vm.LoginGuestCommand.Execute();
+            Assert.True(DataCenter.Current.UserToken.IsGuest);
+            Assert.True(DataCenter.Current.IsOnline);
+            Assert.Equal(100, vm.ProgressValue);
+            Assert.IsType<DrabeTia.Page.Views.MainWindow>(((IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime).MainWindow);
+            Assert.False(window.IsVisible);
+            Assert.False(File.Exists(tradeLog));
+
+            // Quotes and trade: the passport is cached for the account, the trade program gets the login.
+            (window, vm) = Open();
+            window.Get<UsernameTextBox>("username").Text = "10001";
+            window.Get<PasswordTextBox>("password").Text = "111111";
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+            await vm.LoginHQAndWeituo();
+            Assert.Equal("10001", DataCenter.Current.UserToken.Info.Account);
+            Assert.Equal(Quotes.Port, Assert.Single(DataCenter.Current.ServerGroupsV2).Port);
+            Assert.True(DataCenter.Current.IsOnline);
+            Assert.True(File.Exists(Path.Combine(B2BProduct.Current.PassportCachePath, "10001", "tcppassport.Putong.bin")));
+            await Task.Delay(500);
+            Assert.Contains("MsgCode=", File.ReadAllText(tradeLog));
+            Assert.Contains("UserName=10001", File.ReadAllText(tradeLog));
+
+            // Trade only: no quotes, the login window closes and the trade program starts.
+            (window, vm) = Open();
+            File.Delete(tradeLog);
+            window.Get<UsernameTextBox>("username").Text = "10002";
+            window.Get<PasswordTextBox>("password").Text = "222222";
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+            await await vm.LoginOnlyWeituoCommand.Execute();
+            Assert.Equal("10001", DataCenter.Current.UserToken.Info.Account);
+            Assert.False(window.IsVisible);
+            await Task.Delay(500);
+            Assert.StartsWith("FFFFFFFF ", File.ReadAllText(tradeLog).Split("args=[")[1]);
         }
     }
 }

@@ -3,7 +3,6 @@
  * QuoteViewModelB2B sets from the Hong Kong board switch.
  */
 using Avalonia.Media.Imaging;
-using DrabeTia.Page.BrowserAPI.objects;
 using DrabeTia.Page.ViewModels;
 
 namespace DrabeTia.B2BApp.B2BBase

@@ -6,22 +6,11 @@
  */
 using Avalonia.Threading;
 using DrabeTia.Page.ViewModels;
-using DrabeTia.UI.Avalonia.ViewModels.Common;
-using Privotec.Cbas.Protocol.Responses;
-using Privotec.Cbas.Protocol.Requests;
-using Privotec.Cbas.Protocol;
-using Privotec.Cbas.Common;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using Privotec.Core.DataModel;
 using DrabeTia.Glue;
 using ReactiveUI;
-using Privotec.Sdk.Core;
-using Privotec.Api.Quotes;
-using DrabeTia.Page.Views.QuotesPlateViews;
 using Newtonsoft.Json;
-using Privotec.Sdk.Core.Models;
-using Privotec.Api.Quotes.Handicp;
 using Avalonia.Interactivity;
 using DrabeTia.B2BApp.B2BCore;
 

@@ -6,7 +6,6 @@
  * quit dialog whose body depends on the product id, and shuts down through the base class only
  * when the dialog returns true.
  */
-using Privotec.Api.Quotes.Models;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
@@ -21,8 +20,6 @@ using DrabeTia.Util.Helpers;
 using System;
 using System.IO;
 using Avalonia.Layout;
-using DrabeTia.Glue.ZenveFen;
-using HomeWindow = DrabeTia.B2BWindow.b2b_window.home_window;
 
 namespace DrabeTia.B2BApp.B2BBase
 {
@@ -37,7 +34,7 @@ namespace DrabeTia.B2BApp.B2BBase
         public MainViewModelB2B() : base()
         {
             MainWindowTitle = ApplicationHelpers.ApplicationName;
-            QuoteViewModel = new QuoteViewModelB2B();
+            _quoteViewModel = new QuoteViewModelB2B();
             // The switches are written into a process-wide singleton, so every view that reads
             // FunctionSwitchHelper sees these values, not only this view model.
             B2BSpecialSwitch();

@@ -4,7 +4,7 @@
  */
 using DrabeTia.B2B.Modules;
 using DrabeTia.Page.BrowserAPI;
-using DrabeTia.Page.BrowserAPI.objects;
+using PageAPI = DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.Util;
 using DrabeTia.Util.Helpers;

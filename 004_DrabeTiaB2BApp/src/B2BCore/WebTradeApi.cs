@@ -13,6 +13,8 @@ using CefNet.Avalonia.PrivotecCef;
 using Google.Protobuf;
 using Privotec.Core;
 using Privotec.Core.Protocols;
+using DrabeTia.Page;
+using DrabeTia.Page.BrowserAPI;
 using DrabeTia.Page.BrowserAPI.PageAPI;
 using DrabeTia.Page.Controller;
 using ZenveFen.NET.SDK;
@@ -250,7 +252,7 @@ namespace DrabeTia.B2BApp.B2BCore
                 .Select(item => new SelfStockExMode
                 {
                     Code = item.Code.ToString(),
-                    Market = item.Market.Info.OldID,
+                    Market = (short)item.Market.Info.OldID,
                     ShowCode = item.Code.ToString()
                 }).SerializerArrayToJson();
         }

@@ -13,10 +13,6 @@ case "${1:-b2b}" in
   mvvm) project=007_DrabeTiaMvvm/DrabeTia.Mvvm.csproj ;;
   *) echo "usage: $0 b2b [Edition] | b2c | mvvm" >&2; exit 2 ;;
 esac
-if grep -q '<OutputType>Library</OutputType>' "$project"; then
-  echo "$project cannot start yet: its Program.cs is not yet built" >&2
-  exit 1
-fi
 dotnet build stubs/Servers/Servers.csproj
 dotnet build "$project"
 if [ "${1:-b2b}" = b2b ]; then

@@ -40,6 +40,7 @@ namespace DrabeTia.B2BApp.LorriLin
                         logincheckwindow.UpdateMessage("本程序为测试版本,请不要发布使用");
                         // ShowDialog's task is not awaited, so startup goes on to the base call
                         // without waiting for the warning to close.
+                        desktop.MainWindow.Show(); // Avalonia 11 shows a dialog only over a visible owner
                         logincheckwindow.ShowDialog(desktop.MainWindow);
                     }
                 }

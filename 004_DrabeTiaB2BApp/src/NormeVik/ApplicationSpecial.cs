@@ -37,6 +37,7 @@ namespace DrabeTia.B2BApp.NormeVik
                         var winMessage = new LoginMessageWindow(false);
                 
                         winMessage.UpdateMessage("本程序为测试版本,请不要发布使用");
+                        desktop.MainWindow.Show(); // Avalonia 11 shows a dialog only over a visible owner
                         winMessage.ShowDialog(desktop.MainWindow);
                     }
                 }          

@@ -38,6 +38,7 @@ namespace DrabeTia.B2BApp.SolvoTra
                     {
                         var win = new LoginMessageWindow(false);
                         win.UpdateMessage("本程序为测试版本,请不要发布使用");
+                        desktop.MainWindow.Show(); // Avalonia 11 shows a dialog only over a visible owner
                         win.ShowDialog(desktop.MainWindow);
                     }
                 }

@@ -24,7 +24,7 @@ namespace DrabeTia.Tests
 
         // The program runs in a classic desktop lifetime, whose window list the login reads; the
         // headless test application has none and refuses one once set up, so it is put in place.
-        static IClassicDesktopStyleApplicationLifetime Lifetime()
+        internal static IClassicDesktopStyleApplicationLifetime Lifetime()
         {
             var field = typeof(Application).GetField("_applicationLifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             if (field.GetValue(Application.Current) is null)
@@ -33,7 +33,7 @@ namespace DrabeTia.Tests
         }
 
         // The resources and colour styles the program's App.axaml gives its windows, once.
-        static void AppResources()
+        internal static void AppResources()
         {
             if (Application.Current.TryGetResource("Locator", null, out _)) return;
             const string ui = "avares://DrabeTia.UI.Avalonia/";

@@ -1,0 +1,145 @@
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using DrabeTia.B2CApp.ViewModels;
+using DrabeTia.Glue;
+using DrabeTia.Page;
+using DrabeTia.Page.Controller;
+using DrabeTia.Page.ViewModels;
+using DrabeTia.Page.Views;
+using DrabeTia.UI.Avalonia.Controls;
+using Privotec.Core;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // The main window's jobs (J8, J15, J16, J18, J24) once a B2C login against the stand-ins has
+    // opened it through MainController, as the program does.
+    [Collection("DataCenter")]
+    public class PageJobsTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly MvvmAppTests.Servers servers;
+        private static MvvmAppTests.Servers loggedInWith;
+        public PageJobsTests(MvvmAppTests.Servers servers) => this.servers = servers;
+
+        static async Task Until(Func<bool> done, int seconds = 20)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
+                Assert.True(DateTime.Now < end, "timed out");
+        }
+
+        async Task<MainWindow> Open()
+        {
+            var lifetime = B2CAppTests.Lifetime();
+            if (loggedInWith != servers || lifetime.MainWindow is not MainWindow { IsVisible: true })
+            {
+                B2CAppTests.AppResources();
+                Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"page-users-{Guid.NewGuid():N}.dat");
+                var before = lifetime.MainWindow;
+                new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "demo1234" }.LoginCommand.Execute().Subscribe();
+                await Until(() => lifetime.MainWindow != before && lifetime.MainWindow is MainWindow { IsVisible: true });
+                loggedInWith = servers;
+            }
+            return (MainWindow)lifetime.MainWindow;
+        }
+
+        // J8: a title tag switches the page, F3 shows the Shanghai index on the quote page, Esc
+        // goes back to the page before.
+        [AvaloniaFact]
+        public async Task TitleTagsAndHotKeysSwitchPages()
+        {
+            var window = await Open();
+            var vm = MainController.Instance.MainViewModel;
+            var hk = window.GetLogicalDescendants().OfType<PageTag>().Single(t => (string)t.Content == "港股");
+            hk.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
+
+            window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
+            await Until(() => vm.SelectedTabIndex == (int)PageConstant.NavigateInX.Quote);
+            Assert.Equal("USHI1A0001", vm.CurrentSecrity?.ToString());
+
+            window.KeyPressQwerty(PhysicalKey.Escape, RawInputModifiers.None);
+            Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
+        }
+
+        // J15: the elf jumps to a typed code's security, and HEVODEBUG1 opens the debug window
+        // (Enter reaches the elf once a key release has given it the focus, as typing does).
+        [AvaloniaFact]
+        public async Task ElfJumpsToTheSecurity_AndTheDebugCodeOpensTheDebugWindow()
+        {
+            var window = await Open();
+            var main = MainController.Instance.MainViewModel;
+            var elf = main.ElfKeyBoardViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
+            window.KeyTextInput("600519");
+            window.KeyReleaseQwerty(PhysicalKey.Digit9, RawInputModifiers.None);
+            await Until(() => elf.Result.Any(r => r.Security.ToString() == "USHA600519"));
+            window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+            await Until(() => main.SelectedTabIndex == (int)PageConstant.NavigateInX.Quote);
+            Assert.Equal("USHA600519", main.CurrentSecrity?.ToString());
+            Assert.False(elf.IsOpen);
+
+            DebugWindow debug = null;
+            using var opened = Window.WindowOpenedEvent.AddClassHandler<DebugWindow>((w, _) => debug = w);
+            window.KeyTextInput("hevodebug1");
+            window.KeyReleaseQwerty(PhysicalKey.Digit1, RawInputModifiers.None);
+            Assert.Equal("hevodebug1", elf.SearchText);
+            window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+            Assert.True(debug is { IsVisible: true });
+            debug.Close();
+        }
+
+        // J16: the picker lists the quote server's group from the auth centre, and a manual switch
+        // reconnects the group's session to the chosen address.
+        [AvaloniaFact]
+        public async Task ServerPickerListsTheGroupAndSwitchesManually()
+        {
+            await Open();
+            var vm = new ServerAddressesViewModel();
+            await vm.UpdateServers();
+            var group = vm.ServerAddressesMode.First(g => g.ServerPort == servers.Quote.Port);
+            Assert.Equal("127.0.0.1", group.CurrentServerAddress?.ToString());
+            var speed = await vm.GetAddressSpeedHandle(new System.Net.IPEndPoint(group.CurrentServerAddress, group.ServerPort));
+            Assert.NotEqual(ServerAddressSpeedMode.ServerAddressState.Unknown, speed.State);
+
+            var session = (Privotec.Core.Protocols.DataSession)DataCenter.Current.FindSessionByTags(group.GroupName);
+            var reconnected = false;
+            session.Onlined += _ => reconnected = true;
+            vm.ClickServerCommand.Execute(new ServerAddressClickArgs { GroupName = group.GroupName, ServerAddress = System.Net.IPAddress.Loopback }).Subscribe();
+            await Until(() => reconnected);
+            Assert.Equal(System.Net.IPAddress.Loopback, group.CurrentServerAddress);
+        }
+
+        // J18: a note typed in the tag window for the shown security is saved to the account's folder.
+        [AvaloniaFact]
+        public async Task SecurityTagWindowSavesTheNote()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
+            await Until(() => main.CurrentSecrity?.ToString() == "USHA600519");
+            var vm = new SecurityTagViewModel();
+            vm.StartRefreshDataCommand.Execute().Subscribe();
+            await Until(() => vm.DisplayTags?.Count > 0);
+            var note = "note-" + Guid.NewGuid().ToString("N");
+            vm.DisplayTags[0].Content = note;
+            vm.StopRefreshDataCommand.Execute().Subscribe();
+
+            var saved = new SecurityTagService();
+            saved.LoadData(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "demo"));
+            Assert.Contains(saved.GetTags(new Security("USHA600519")), t => t.Content == note);
+        }
+
+        // J24: a user action in the main window reaches the quote server through DataCenter.PushCbas.
+        [AvaloniaFact]
+        public async Task TelemetryReachesTheServer()
+        {
+            await Open();
+            MainController.Instance.MainViewModel.ElfKeyBoardViewModel.IsOpen = true;
+            await Until(() => servers.Quote.CbasRecords.Any(r => r.Contains("键盘精灵")));
+        }
+    }
+}

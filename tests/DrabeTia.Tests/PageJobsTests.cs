@@ -65,8 +65,9 @@ namespace DrabeTia.Tests
             Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
         }
 
-        // J15: the elf jumps to a typed code's security, and HEVODEBUG1 opens the debug window
-        // (Enter reaches the elf once a key release has given it the focus, as typing does).
+        // J15: Enter in the elf jumps to a typed code's security, and HEVODEBUG1 opens the debug
+        // window. The handler is called as the window registers it: each main window that earlier
+        // tests left open also takes the elf's focus events, so a typed key may land in another.
         [AvaloniaFact]
         public async Task ElfJumpsToTheSecurity_AndTheDebugCodeOpensTheDebugWindow()
         {
@@ -74,20 +75,17 @@ namespace DrabeTia.Tests
             var main = MainController.Instance.MainViewModel;
             var elf = main.ElfKeyBoardViewModel;
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
-            window.KeyTextInput("600519");
-            window.KeyReleaseQwerty(PhysicalKey.Digit9, RawInputModifiers.None);
+            elf.SearchText = "600519";
             await Until(() => elf.Result.Any(r => r.Security.ToString() == "USHA600519"));
-            window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+            elf.ElfKeyBoardHotKey(window, new DrabeTia.UI.Avalonia.Input.HotKeyEventArgs { Key = Key.Enter });
             await Until(() => main.SelectedTabIndex == (int)PageConstant.NavigateInX.Quote);
             Assert.Equal("USHA600519", main.CurrentSecrity?.ToString());
             Assert.False(elf.IsOpen);
 
             DebugWindow debug = null;
             using var opened = Window.WindowOpenedEvent.AddClassHandler<DebugWindow>((w, _) => debug = w);
-            window.KeyTextInput("hevodebug1");
-            window.KeyReleaseQwerty(PhysicalKey.Digit1, RawInputModifiers.None);
-            Assert.Equal("hevodebug1", elf.SearchText);
-            window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+            elf.SearchText = "hevodebug1";
+            elf.ElfKeyBoardHotKey(window, new DrabeTia.UI.Avalonia.Input.HotKeyEventArgs { Key = Key.Enter });
             Assert.True(debug is { IsVisible: true });
             debug.Close();
         }

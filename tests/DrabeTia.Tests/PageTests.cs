@@ -86,5 +86,10 @@ namespace DrabeTia.Tests
             Assert.Equal(days[1], vm.SelectTime);
             GC.KeepAlive(vm);
         }
+
+        // J10 interval statistics: the chart's drag mask (with its F10 board) that the quote page's
+        // layout loads by name is built; its views' ancestor bindings resolve at run time.
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public void ChartDragMaskIsBuilt() => Assert.NotNull(new DrabeTia.Widgets.DrawLayerMask());
     }
 }

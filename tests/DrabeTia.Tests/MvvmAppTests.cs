@@ -155,6 +155,12 @@ namespace DrabeTia.Tests
             await Until(() => quote.TradingTrendDatas?.PointDatas.Count > 0 && quote.TradingKLineDatas?.KLineDatas.Count > 0
                 && quote.SecurityAskDatas?.Count > 0 && quote.QuoteTradingHistoryDatas?.Count > 0);
             Assert.Equal(servers.Quote.Data.ById[Moutai.ToString()].PrevClose, quote.TradingTrendDatas.PrevClose);
+            // The order-book board reads both sides as AskBidData; ticks, fetched and pushed, carry their volume.
+            Assert.Same(quote.SecurityBidDatas, quote.AskBidData.BidDatas);
+            var ticks = quote.QuoteTradingHistoryDatas.Count;
+            servers.Quote.Step();
+            await Until(() => quote.QuoteTradingHistoryDatas.Count > ticks);
+            Assert.All(quote.QuoteTradingHistoryDatas, t => Assert.False(double.IsNaN(double.Parse(t.TradingVolume))));
 
             // 加自选 on the quote panel, then logging out uploads the account's list.
             MainController.Instance.WatchSecurityList = new List<Security> { new("USZA000001") };

@@ -351,6 +351,8 @@ namespace DrabeTia.Mvvm.ViewModels
             get => _securityBidDatas;
             set => this.RaiseAndSetIfChanged(ref _securityBidDatas, value);
         }
+        /// <summary>Both sides of the order book, as the order-book board (BidAskBoard) reads them.</summary>
+        public SecurityAskBidData AskBidData => new SecurityAskBidData { AskDatas = SecurityAskDatas, BidDatas = SecurityBidDatas };
         public ObservableCollection<NewsInfo> StockInfoList
         {
             get => _stockInfoList;
@@ -758,6 +760,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 var result = await FetchHelper.FetchSecurityAskBidData(security, fieldList);
                 this.SecurityAskDatas = result.Item1;
                 this.SecurityBidDatas = result.Item2;
+                this.RaisePropertyChanged(nameof(AskBidData));
 
                 // register push service
                 var job = DataCenterExtension.SubscribeRealtimeV2(DataCenter.Current, security, fieldList);

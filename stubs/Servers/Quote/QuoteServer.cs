@@ -358,6 +358,7 @@ namespace StandIn.Servers.Quote
                     ["hms"] = t.Time.Hour * 10000 + t.Time.Minute * 100 + t.Time.Second,
                     ["latest"] = t.Price,
                     ["transaction_volume"] = t.Volume,
+                    ["latest_transaction_volume"] = t.Volume,
                     ["transaction_count"] = i + 1,
                     ["volclass"] = t.Price >= previous ? 1 : 2,
                 };

@@ -15,6 +15,7 @@ using Xunit;
 using System.Reactive.Linq;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using DrabeTia.B2BApp.B2BCore.Config;
 using DrabeTia.Util.Platform;
 using Privotec.Core;
@@ -99,6 +100,23 @@ namespace DrabeTia.Tests
             Assert.Equal(2, menu.ItemCount);
             menu.Items.OfType<MenuItem>().Last().RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
             Assert.Equal("10002", box.Text);
+        }
+
+        // J2: the soft keyboard lays out each digit, then each letter, once, in a new order each time it opens.
+        [AvaloniaFact]
+        public void SoftKeyboard_KeysShuffledOnEachOpening()
+        {
+            var keyboard = new SoftKeyboard(new Window());
+            string Keys()
+            {
+                keyboard.InitUI();
+                var keys = ((Grid)((Border)keyboard.Content).Child).Children.OfType<WrapPanel>().Single().Children;
+                return string.Concat(keys.Cast<Button>().Select(b => b.Content));
+            }
+            var first = Keys();
+            Assert.Equal("0123456789", string.Concat(first[..10].Order()));
+            Assert.Equal("abcdefghijklmnopqrstuvwxyz", string.Concat(first[10..].Order()));
+            Assert.NotEqual(first, Keys());
         }
 
         // J3: the Level-2 check window refuses empty fields with its message and gives no result.
@@ -262,13 +280,13 @@ namespace DrabeTia.Tests
         static List<Avalonia.Styling.IStyle> Styles = new();
         static List<IResourceProvider> Resources = new();
 
-        static (LoginWindowBase, LoginWindowViewModel) Open()
+        static (LoginWindowBase, LoginWindowViewModel) Open(string edition = "MelleTor")
         {
             X11PlatformManager.Initialize();
             // cached passports (reused while valid) name the quote servers of earlier runs
             if (Directory.Exists(DrabeTia.Util.AppPath.CacheFolder))
                 Directory.Delete(DrabeTia.Util.AppPath.CacheFolder, true);
-            B2BProduct.InitializedProduct(new DrabeTia.B2BApp.MelleTor.ProductSpecial());
+            B2BProduct.InitializedProduct((B2BProduct)Activator.CreateInstance(Type.GetType($"DrabeTia.B2BApp.{edition}.ProductSpecial, DrabeTia.B2BApp"), true));
             // The styles and resources App.Initialize loads (the login and main windows look them up),
             // lent to the headless test app until Dispose.
             if (Styles.Count == 0)
@@ -294,7 +312,7 @@ namespace DrabeTia.Tests
             }
             // The headless test app has no lifetime; the login code reads its windows through the desktop one.
             LifetimeField.SetValue(Application.Current, lifetime);
-            var window = new DrabeTia.B2BApp.MelleTor.LoginWindow();
+            var window = (LoginWindowBase)Activator.CreateInstance(Type.GetType($"DrabeTia.B2BApp.{edition}.LoginWindow, DrabeTia.B2BApp"));
             lifetime.MainWindow = window;
             window.Show();
             return (window, (LoginWindowViewModel)window.DataContext);
@@ -367,6 +385,60 @@ namespace DrabeTia.Tests
             Assert.False(window.IsVisible);
             await Task.Delay(500);
             Assert.StartsWith("FFFFFFFF ", File.ReadAllText(tradeLog).Split("args=[")[1]);
+        }
+
+        // J3: ticking Level2 checks the Level-2 account in its window; the login then takes that
+        // account's passport from the HTTP auth centre.
+        [AvaloniaFact]
+        public async Task Level2LoginTakesPassportOfCheckedLevel2Account()
+        {
+            var host = AuthCenter.AuthCenterHost;
+            int port = TestSupport.FreePort();
+            new StandIn.Servers.AuthCenter.AuthCenterServer(port).Start();
+            AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";
+            try
+            {
+                var (window, vm) = Open();
+                window.Get<CheckBox>("GSHQCheckBox").IsChecked = true;
+                var level2 = window.OwnedWindows.OfType<LoginLevel2Window>().Single();
+                level2.Get<UsernameTextBox>("UserName").Text = "level2";
+                level2.Get<PasswordTextBox>("Password").Text = "level2pwd";
+                level2.Get<Button>("SaveButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                for (int i = 0; i < 100 && level2.IsVisible; i++)
+                    await Task.Delay(50);
+                Assert.Equal("level2", vm.Level2AccountText);
+
+                window.Get<UsernameTextBox>("username").Text = "10002";
+                window.Get<PasswordTextBox>("password").Text = "222222";
+                window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+                await vm.LoginHQAndWeituo();
+                Assert.True(((AuthPassportB2B)DataCenter.Current.UserToken.AuthPassport).B2CPassport.IsLevel2);
+            }
+            finally
+            {
+                AuthCenter.AuthCenterHost = host;
+            }
+        }
+
+        // J6/J4: CalroVia opens its announcement over the main window after login; quitting asks
+        // through QuitWindow, and cancelling keeps the main window.
+        [AvaloniaFact]
+        public async Task CalroViaAnnouncementAfterLogin_QuitAsksFirst()
+        {
+            var (_, vm) = Open("CalroVia");
+            await await vm.LoginGuestCommand.Execute();
+            Dispatcher.UIThread.RunJobs();
+            var main = ((IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime).MainWindow;
+            var announcement = main.OwnedWindows.OfType<DrabeTia.UI.Avalonia.PrivotecWindow>().Single();
+            Assert.Equal("http://notice.example:4567/tzgg/welcome.html", announcement.GetVisualDescendants().OfType<CefNet.Avalonia.PrivotecCef.HxCefBrowser>().Single().Url);
+
+            DrabeTia.Page.Controller.MainController.Instance.MainViewModel.CloseCommand.Execute().Subscribe();
+            Dispatcher.UIThread.RunJobs();
+            var quit = main.OwnedWindows.OfType<QuitWindow>().Single();
+            quit.GetVisualDescendants().OfType<Button>().Single(b => "取消".Equals(b.Content)).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            Assert.False(quit.IsVisible);
+            Assert.True(main.IsVisible);
         }
     }
 }

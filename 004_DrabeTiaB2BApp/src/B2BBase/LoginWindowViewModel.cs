@@ -675,8 +675,8 @@ namespace DrabeTia.B2BApp.B2BBase
                 //在通行证中获取B2C通行证
                 var level2AuthToken = await AuthCenter.AuthB2CAsync(new AuthLoginTokenV1
                 {
-                    Account = userRecordB2B.InputedUserName,
-                    AccountToken = userRecordB2B.SavedPassword
+                    Account = userRecordB2B.Level2Username,
+                    AccountToken = userRecordB2B.Level2Password
                 });
 
                 if (level2AuthToken == null)

@@ -102,11 +102,14 @@ namespace DrabeTia.Tests
             Assert.Equal("10002", box.Text);
         }
 
-        // J2: the soft keyboard lays out each digit, then each letter, once, in a new order each time it opens.
+        // J2: the soft keyboard lays out each digit, then each letter, once, in a new order each time it
+        // opens, and stands with its bottom left corner on the offset from its window.
         [AvaloniaFact]
         public void SoftKeyboard_KeysShuffledOnEachOpening()
         {
-            var keyboard = new SoftKeyboard(new Window());
+            var owner = new Window { Width = 400, Height = 400 };
+            owner.Show();
+            var keyboard = new SoftKeyboard(owner) { PixelOffset = new PixelPoint(400, 400) };
             string Keys()
             {
                 keyboard.InitUI();
@@ -117,6 +120,9 @@ namespace DrabeTia.Tests
             Assert.Equal("0123456789", string.Concat(first[..10].Order()));
             Assert.Equal("abcdefghijklmnopqrstuvwxyz", string.Concat(first[10..].Order()));
             Assert.NotEqual(first, Keys());
+            keyboard.Show();
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal(owner.Position + new PixelPoint(400, 400 - (int)keyboard.Bounds.Height), keyboard.Position);
         }
 
         // J3: the Level-2 check window refuses empty fields with its message and gives no result.
@@ -344,6 +350,7 @@ namespace DrabeTia.Tests
             await vm.LoginHQAndWeituo();
             Assert.Equal("错误代码: -2, 错误信息: 账号或密码错误", Message(window));
             Assert.Equal(0, vm.ProgressValue);
+            Assert.NotEmpty(window.GetVisualDescendants().OfType<LoginProgressBar>().Single().GetVisualChildren());
         }
 
         [AvaloniaFact]
@@ -420,14 +427,15 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J6/J4: CalroVia opens its announcement over the main window after login; quitting asks
-        // through QuitWindow, and cancelling keeps the main window.
+        // J6/J4: CalroVia's watch list starts from its default list and its announcement opens over
+        // the main window after login; quitting asks through QuitWindow, and cancelling keeps the main window.
         [AvaloniaFact]
         public async Task CalroViaAnnouncementAfterLogin_QuitAsksFirst()
         {
             var (_, vm) = Open("CalroVia");
             await await vm.LoginGuestCommand.Execute();
             Dispatcher.UIThread.RunJobs();
+            Assert.Equal(B2BProduct.Current.DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));
             var main = ((IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime).MainWindow;
             var announcement = main.OwnedWindows.OfType<DrabeTia.UI.Avalonia.PrivotecWindow>().Single();
             Assert.Equal("http://notice.example:4567/tzgg/welcome.html", announcement.GetVisualDescendants().OfType<CefNet.Avalonia.PrivotecCef.HxCefBrowser>().Single().Url);

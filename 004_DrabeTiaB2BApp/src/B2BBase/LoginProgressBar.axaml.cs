@@ -7,6 +7,8 @@ namespace DrabeTia.B2BApp.B2BBase
 {
     public class LoginProgressBar : ProgressBar
     {
+        protected override Type StyleKeyOverride => typeof(ProgressBar);
+
         public LoginProgressBar()
         {
             InitializeComponent();

@@ -4,8 +4,8 @@
  * and its selection range. Each key handler edits the text using that stored range, then
  * ResetFocus gives focus back and collapses both the box's selection and the stored range to the
  * caret. The window's position is the placement window's position plus PixelOffset, raised by the
- * scaled window height. It is recomputed when the offset changes, when the keyboard opens and when
- * the placement window moves.
+ * scaled window height. It is recomputed when the offset changes, when the keyboard opens or is
+ * resized and when the placement window moves.
  */
 using Avalonia;
 using Avalonia.Controls;
@@ -102,6 +102,8 @@ namespace DrabeTia.B2BApp.B2BBase
             SizeToContent = SizeToContent.WidthAndHeight;
             Activated += (sender, e) => SoftKeyboardActivated();
             Opened += SoftKeyboard_Opened;
+            // The keyboard is sized to its keys only after it opens, so its place is worked out again then.
+            SizeChanged += SoftKeyboard_Opened;
             PointerPressed += SoftKeyboard_PointerPressed;
             placementTargetWindow.PositionChanged += MainWindow_PositionChanged;
             placementTargetWindow.Closed += MainWindow_Closed;

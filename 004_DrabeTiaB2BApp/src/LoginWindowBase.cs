@@ -275,6 +275,14 @@ namespace DrabeTia.B2BApp
             // credentials are copied back; otherwise the box is unchecked, so it is never left
             // ticked without verified credentials.
             var level2Login = new LoginLevel2Window(ViewModel.Level2AccountText, ViewModel.Level2PasswordText);
+            // A remembered Level2 account ticks the box while the window is built; Avalonia 11 shows
+            // a dialog only over a visible owner, so it waits until the window is shown.
+            if (!IsVisible)
+            {
+                var opened = new TaskCompletionSource();
+                Opened += (s, a) => opened.TrySetResult();
+                await opened.Task;
+            }
             await level2Login.ShowDialog(this);
             if (level2Login.DialogResult)
             {

@@ -394,7 +394,7 @@ namespace DrabeTia.Tests
             Assert.StartsWith("FFFFFFFF ", File.ReadAllText(tradeLog).Split("args=[")[1]);
         }
 
-        // J3: ticking Level2 checks the Level-2 account in its window; the login then takes that
+        // J3: a ticked Level2 box checks the Level-2 account in its window; the login then takes that
         // account's passport from the HTTP auth centre.
         [AvaloniaFact]
         public async Task Level2LoginTakesPassportOfCheckedLevel2Account()
@@ -405,8 +405,13 @@ namespace DrabeTia.Tests
             AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";
             try
             {
-                var (window, vm) = Open();
-                window.Get<CheckBox>("GSHQCheckBox").IsChecked = true;
+                Open().Item1.Close();
+                // a remembered Level2 account ticks the box while the window is built; its check shows with the window
+                var window = new DrabeTia.B2BApp.MelleTor.LoginWindow();
+                var vm = (LoginWindowViewModel)window.DataContext;
+                vm.GSHQBoxChecked = true;
+                Dispatcher.UIThread.RunJobs();
+                window.Show();
                 var level2 = window.OwnedWindows.OfType<LoginLevel2Window>().Single();
                 level2.Get<UsernameTextBox>("UserName").Text = "level2";
                 level2.Get<PasswordTextBox>("Password").Text = "level2pwd";
@@ -418,6 +423,7 @@ namespace DrabeTia.Tests
                 window.Get<UsernameTextBox>("username").Text = "10002";
                 window.Get<PasswordTextBox>("password").Text = "222222";
                 window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+                vm.RememberBoxChecked = false; // later windows restore no Level2 account
                 await vm.LoginHQAndWeituo();
                 Assert.True(((AuthPassportB2B)DataCenter.Current.UserToken.AuthPassport).B2CPassport.IsLevel2);
             }
@@ -435,7 +441,7 @@ namespace DrabeTia.Tests
             var (_, vm) = Open("CalroVia");
             await await vm.LoginGuestCommand.Execute();
             Dispatcher.UIThread.RunJobs();
-            Assert.Equal(B2BProduct.Current.DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));
+            Assert.Equal(new DrabeTia.B2BApp.CalroVia.ProductSpecial().DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));
             var main = ((IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime).MainWindow;
             var announcement = main.OwnedWindows.OfType<DrabeTia.UI.Avalonia.PrivotecWindow>().Single();
             Assert.Equal("http://notice.example:4567/tzgg/welcome.html", announcement.GetVisualDescendants().OfType<CefNet.Avalonia.PrivotecCef.HxCefBrowser>().Single().Url);

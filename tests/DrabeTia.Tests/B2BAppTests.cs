@@ -24,7 +24,9 @@ using StandIn.Servers.Quote;
 namespace DrabeTia.Tests
 {
     // 004's login window parts (J2). The login check compares the typed code with the drawn one,
-    // both handed to the login view model through VerifyControl's bindings.
+    // both handed to the login view model through VerifyControl's bindings. Some set the product
+    // (B2BProduct.Current), which the logins read, so they run in the logins' collection.
+    [Collection("DataCenter")]
     public class B2BAppTests
     {
         public class VerifyValues
@@ -439,6 +441,7 @@ namespace DrabeTia.Tests
         public async Task CalroViaAnnouncementAfterLogin_QuitAsksFirst()
         {
             var (_, vm) = Open("CalroVia");
+            File.Delete(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "guest", "SelfStock", "watchlist.xml")); // a first login
             await await vm.LoginGuestCommand.Execute();
             Dispatcher.UIThread.RunJobs();
             Assert.Equal(new DrabeTia.B2BApp.CalroVia.ProductSpecial().DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));

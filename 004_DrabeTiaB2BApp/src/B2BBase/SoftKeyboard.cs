@@ -100,6 +100,8 @@ namespace DrabeTia.B2BApp.B2BBase
             ShowInTaskbar = false;
             Topmost = true;
             SizeToContent = SizeToContent.WidthAndHeight;
+            // the login brushes (LoginBrushKey) the keys look up
+            Styles.Add(new Avalonia.Markup.Xaml.Styling.StyleInclude((Uri)null) { Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Theme/Styles/LoginStyles.axaml") });
             Activated += (sender, e) => SoftKeyboardActivated();
             Opened += SoftKeyboard_Opened;
             // The keyboard is sized to its keys only after it opens, so its place is worked out again then.

@@ -1,10 +1,15 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Media.Imaging;
 using Avalonia.Markup.Xaml.Styling;
 using DrabeTia.B2CApp.ViewModels;
+using DrabeTia.B2CApp.Views;
 using DrabeTia.Page.Controller;
+using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Core;
 using Xunit;
 
@@ -16,6 +21,9 @@ namespace DrabeTia.Tests
     [Collection("DataCenter")]
     public class B2CAppTests : IClassFixture<MvvmAppTests.Servers>
     {
+        private readonly MvvmAppTests.Servers servers;
+        public B2CAppTests(MvvmAppTests.Servers servers) => this.servers = servers;
+
         static async Task Until(Func<bool> done, int seconds = 20)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
@@ -28,7 +36,12 @@ namespace DrabeTia.Tests
         {
             var field = typeof(Application).GetField("_applicationLifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             if (field.GetValue(Application.Current) is null)
-                field.SetValue(Application.Current, new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown });
+            {
+                var lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+                // as the program's start does, so the lifetime's window list follows the windows opened
+                typeof(ClassicDesktopStyleApplicationLifetime).GetMethod("SubscribeGlobalEvents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(lifetime, null);
+                field.SetValue(Application.Current, lifetime);
+            }
             return (IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime;
         }
 
@@ -65,6 +78,66 @@ namespace DrabeTia.Tests
 
             var again = new LoginViewModel();
             Assert.Equal(("demo", "demo1234", true), (again.Account, again.Password, again.IsRememberPassword));
+        }
+
+        [AvaloniaFact]
+        public async Task SmsLogin_SliderSendsTheCode_CountdownHoldsTheButton_ARefusedCodeShowsTheError_ThenOpensTheMainWindow()
+        {
+            var lifetime = Lifetime();
+            AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2c-users-{Guid.NewGuid():N}.dat");
+            var before = lifetime.MainWindow;
+            var window = new LoginWindow();
+            window.Show();
+            var login = (LoginViewModel)window.DataContext;
+            login.IsLoginForPassword = false;
+            login.PhoneNumber = "13800000001";
+            login.FetchSMSCodeCommand.Execute().Subscribe();
+
+            // The slider: its piece is dragged onto the hole of the background the auth centre drew.
+            VerificationSlider slider = null;
+            await Until(() => (slider = lifetime.Windows.OfType<VerificationSlider>().FirstOrDefault())?.FindControl<Image>("imgBack").Source != null);
+            var back = (Bitmap)slider.FindControl<Image>("imgBack").Source;
+            var pixels = new byte[back.PixelSize.Width * back.PixelSize.Height * 4];
+            var pinned = System.Runtime.InteropServices.GCHandle.Alloc(pixels, System.Runtime.InteropServices.GCHandleType.Pinned);
+            back.CopyPixels(new PixelRect(back.PixelSize), pinned.AddrOfPinnedObject(), pixels.Length, back.PixelSize.Width * 4);
+            pinned.Free();
+            int row = (int)slider.RelativeY + 25, hole = Enumerable.Range(0, back.PixelSize.Width).First(x => pixels.Skip((row * back.PixelSize.Width + x) * 4).Take(3).All(b => b == 255));
+            var handle = slider.FindControl<Image>("imgSlider");
+            var start = handle.TranslatePoint(new Point(5, 5), slider).Value;
+            slider.MouseDown(start, MouseButton.Left);
+            slider.MouseMove(start + new Point(1, 0));
+            slider.MouseMove(start + new Point(hole - slider.RelativeX, 0));
+            slider.MouseUp(start + new Point(hole - slider.RelativeX, 0), MouseButton.Left);
+            await Until(() => servers.Auth.SentSms.ContainsKey("13800000001") && !slider.IsVisible);
+            Assert.Equal(("60s", false), (login.VerificationButtonContent, login.VerificationButtonIsEnabled));
+            login.FetchSMSCodeCommand.Execute().Subscribe();
+            Assert.DoesNotContain(lifetime.Windows, w => w is VerificationSlider);
+
+            var code = servers.Auth.SentSms["13800000001"];
+            login.Verification = code == "000000" ? "000001" : "000000";
+            login.LoginCommand.Execute().Subscribe();
+            await Until(() => login.LoginMessage is { Length: > 0 } and not "正在登录");
+            Assert.Equal("-1:验证码错误或已过期", login.LoginMessage);
+
+            login.Verification = code;
+            login.LoginCommand.Execute().Subscribe();
+            await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true } main && main != before);
+            Assert.Equal("demo", DataCenter.Current.UserToken.Info.Account);
+            Assert.False(window.IsVisible);
+        }
+
+        [AvaloniaFact]
+        public async Task GuestLogin_RegistersAGuest_AndOpensTheMainWindow()
+        {
+            var lifetime = Lifetime();
+            AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2c-users-{Guid.NewGuid():N}.dat");
+            var before = lifetime.MainWindow;
+            new LoginViewModel().GuestCommand.Execute(null).Subscribe();
+            await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true } main && main != before);
+            Assert.True(DataCenter.Current.UserToken.IsGuest);
+            Assert.StartsWith("guest", DataCenter.Current.UserToken.Info.Account);
         }
     }
 }

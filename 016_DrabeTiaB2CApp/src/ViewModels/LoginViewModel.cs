@@ -1146,12 +1146,12 @@ namespace DrabeTia.B2CApp.ViewModels
             if (current <= 0)
             {
                 VerificationButtonContent = "获取验证码";
-                _verificationButtonIsEnabled = true ;
+                VerificationButtonIsEnabled = true;
             }
             else
             {
                 VerificationButtonContent = current.ToString() + "s";
-                _verificationButtonIsEnabled = false ;
+                VerificationButtonIsEnabled = false;
             }
         }
 
@@ -1162,7 +1162,8 @@ namespace DrabeTia.B2CApp.ViewModels
 
         private void VerificationClosed()
         {
-            _verificationButtonIsEnabled = true;
+            // the slider closes after a sent code started the countdown, which re-enables the button itself
+            _verificationButtonIsEnabled = VerificationButtonContent == "获取验证码";
         }
 
         /// <summary>

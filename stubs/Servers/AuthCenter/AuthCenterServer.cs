@@ -1,7 +1,8 @@
 // Stand-in for the maker's HTTP auth centre that 018's AuthCenterService calls (B2C and Mvvm login):
 // RSA public key, password login, passport, slider captcha (prehandle, images, ticket), SMS send and
 // check, guest accounts. Listens on 127.0.0.1 only; port, the passport's server lists and the users come from
-// AuthCenter.json beside this file; registered guests are kept in AuthCenter.guests.jsonl beside it.
+// AuthCenter.json beside this file; registered guests are kept in AuthCenter.guests.jsonl beside it, the
+// 30-day login tokens of SMS logins in AuthCenter.tokens.jsonl.
 // Every answer is computed: a fresh RSA key pair decrypts what the client encrypts, captchas and SMS
 // codes are generated and checked, passports are signed.
 using System.Collections.Concurrent;
@@ -24,7 +25,7 @@ namespace StandIn.Servers.AuthCenter
         class Captcha { public int X, Y, Seed; public string Sign; }
 
         readonly JObject _settings;
-        readonly string _guestsFile;
+        readonly string _guestsFile, _tokensFile;
         readonly List<User> _users;
         readonly RSA _rsa = RSA.Create(2048);
         readonly string _rsaVersion = "1";
@@ -59,6 +60,12 @@ namespace StandIn.Servers.AuthCenter
             _guestsFile = Path.ChangeExtension(settingsFile, ".guests.jsonl");
             if (File.Exists(_guestsFile))
                 _users.AddRange(File.ReadAllLines(_guestsFile).Where(l => l.Length > 0).Select(JsonConvert.DeserializeObject<User>));
+            // an SMS login's token stays valid across restarts, as the client remembers it for 30 days
+            _tokensFile = Path.ChangeExtension(settingsFile, ".tokens.jsonl");
+            if (File.Exists(_tokensFile))
+                foreach (var t in File.ReadAllLines(_tokensFile).Where(l => l.Length > 0).Select(JObject.Parse))
+                    if (_users.FirstOrDefault(u => u.Account == (string)t["Account"]) is { } owner)
+                        _loginTokens[(string)t["Token"]] = (owner, (DateTime)t["Expires"]);
             Port = port != 0 ? port : (int)_settings["Port"];
         }
 
@@ -239,6 +246,8 @@ namespace StandIn.Servers.AuthCenter
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
             var expires = DateTime.Now.AddDays(30);
             _loginTokens[token] = (user, expires);
+            lock (_users)
+                File.AppendAllText(_tokensFile, JsonConvert.SerializeObject(new { Token = token, user.Account, Expires = expires }) + "\n");
             return Json(new { errorcode = 0, errormsg = "ok", account = user.Account, passwd = token, expireTime = new DateTimeOffset(expires).ToUnixTimeSeconds().ToString() });
         }
 

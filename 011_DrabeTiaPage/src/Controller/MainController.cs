@@ -69,7 +69,10 @@ namespace DrabeTia.Page.Controller
         /// </summary>
         private MainController()
         {
-
+            // The history-trend window that the quote page asks for through the SDK's callback helper.
+            Privotec.Sdk.TrendCallBackHelper.Instance.HistoryTrendWindow += NewHistoryTrendManager.DoShowHistoryTrendWindow;
+            Privotec.Sdk.TrendCallBackHelper.Instance.HideHistoryTrendWindow += NewHistoryTrendManager.DoHideHistoryTrendWindow;
+            Privotec.Sdk.TrendCallBackHelper.Instance.IsHistoryTrendWindowVisible += NewHistoryTrendManager.GetHistoryTrendWindowVisible;
         }
         public static MainController Instance { get; } = new MainController();
 

@@ -192,6 +192,8 @@ namespace StandIn.Servers.Quote
                         return TimeInfo(StockOf(args));
                     case "info":
                         var after = DateTime.TryParse((string)args["after"], out var a) ? a : DateTime.MinValue;
+                        if ((string)args["type"] == "JalsavanTapeReadingNews")
+                            return new JObject { ["rows"] = new JArray(new[] { TapeReading(StockOf(args)) }.Where(n => (DateTime)n["time"] > after)) };
                         return new JObject { ["rows"] = new JArray(Data.News.Where(n => (string)n["s"] == (string)args["security"] && (DateTime)n["time"] > after)) };
                     case "cbas":
                         CbasRecords.Enqueue((string)args["data"]);
@@ -301,6 +303,19 @@ namespace StandIn.Servers.Quote
             "USFF" or "UDFF" or "UZFF" or "UGFF" => (new[] { 900, 1015, 1030, 1130, 1330, 1500 }, "0855-0900"),
             _ => (new[] { 930, 1130, 1300, 1500 }, "0915-0925"),
         };
+
+        /// <summary>The tape-reading comment on a security at its last trade: its price and its move from the previous close.</summary>
+        private static JObject TapeReading(Stock s)
+        {
+            var (time, price, _) = s.Trades[^1];
+            var change = price - s.PrevClose;
+            return new JObject
+            {
+                ["s"] = s.Id, ["id"] = $"tape{time:yyyyMMddHHmm}", ["time"] = time.ToString("yyyy-MM-dd HH:mm:ss"),
+                ["title"] = $"{s.Name}{(change >= 0 ? "上涨" : "下跌")}{Math.Abs(change / s.PrevClose):P2}",
+                ["summary"] = $"{time:HH:mm} {s.Name}报{price.ToString("F" + s.Decimals)}，较昨收{change.ToString("+0.00;-0.00")}",
+            };
+        }
 
         /// <summary>Today's time line: the session bounds packed, the market's zone (seconds west of
         /// UTC) and daylight flag, the trade date, the auction and how many minutes have traded.</summary>

@@ -1,0 +1,93 @@
+using Avalonia;
+using Avalonia.Controls;
+using DrabeTia.UI.Avalonia;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
+using DrabeTia.Page;
+using DrabeTia.Page.Controller;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.Widgets;
+using Privotec.Core;
+using Privotec.Sdk;
+using Xunit;
+using static DrabeTia.Tests.PageJobsTests;
+
+namespace DrabeTia.Tests
+{
+    // The security quote page (J10) and the realtime-analysis popup (J20) in the main window that a
+    // B2C login opens through MainController.
+    [Collection("DataCenter")]
+    public class QuotePageTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly PageJobsTests page;
+        private readonly MvvmAppTests.Servers servers;
+        public QuotePageTests(MvvmAppTests.Servers servers) => (page, this.servers) = (new PageJobsTests(servers), servers);
+
+        static async Task<Security> ShowQuotePage(Security security)
+        {
+            var main = MainController.Instance.MainViewModel;
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            await MainController.Instance.SwitchSecurity(security);
+            await Until(() => main.QuoteViewModel.Security?.ToString() == security.ToString());
+            return security;
+        }
+
+        // J10: the quote page's widgets, started as the page shows them, fill the intraday trend
+        // and the trade ticks of the security from the quote stand-in.
+        [AvaloniaFact]
+        public async Task QuotePageShowsTheTrendAndTicksOfTheSecurity()
+        {
+            var window = await page.Open();
+            await ShowQuotePage(new Security("USHA600519"));
+            await Until(() => window.GetVisualDescendants().OfType<DrabeTia.Widgets.SecurityTrendChart>().Any(c => c.IsEffectivelyVisible));
+            foreach (var widget in window.GetVisualDescendants().OfType<PrivotecControl>().Where(c => c.IsEffectivelyVisible).ToList())
+                widget.StartRefreshData();
+            var quote = MainController.Instance.MainViewModel.QuoteViewModel;
+            await Until(() => quote.ChartAndCrossLineMaskViewModel.TradingTrendDatas?.Security?.ToString() == "USHA600519"
+                && quote.ChartAndCrossLineMaskViewModel.TradingTrendDatas.PointDatas.Count > 0
+                && quote.HandicapViewModel.TradeHistory.QuoteTradingHistoryDatas.Count > 0);
+        }
+
+        // J10 history trend: the quote page's request reaches the window through the SDK's callback
+        // helper; it reports itself shown, and a switch of the security hides it again.
+        [AvaloniaFact]
+        public async Task HistoryTrendWindowOpensOnRequest_AndASecuritySwitchHidesIt()
+        {
+            await page.Open();
+            var security = await ShowQuotePage(new Security("USHA600000"));
+            var days = new List<DateTime> { DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-1) };
+            PrivotecWindow window = null;
+            using var opened = Window.WindowOpenedEvent.AddClassHandler<PrivotecWindow>((w, _) => window = w);
+            TrendCallBackHelper.Instance.DoShowHistoryTrendWindow(security, days[1], days);
+            Assert.True(TrendCallBackHelper.Instance.GetHistoryTrendWindowVisible());
+            Assert.StartsWith("历史分时", window.Title);
+            Assert.True(window.IsVisible);
+
+            await ShowQuotePage(new Security("USHA600519"));
+            await Until(() => !TrendCallBackHelper.Instance.GetHistoryTrendWindowVisible());
+            TrendCallBackHelper.Instance.DoHideHistoryTrendWindow();
+            Assert.False(window.IsVisible);
+        }
+
+        // J20: the main window's timer asks for the index's tape-reading news, and the latest one
+        // pops up as the realtime-analysis box over the main window.
+        [AvaloniaFact]
+        public async Task RealtimeAnalysisPopsUpTheIndexNews()
+        {
+            await page.Open();
+            PrivotecWindow popup = null;
+            using var opened = Window.WindowOpenedEvent.AddClassHandler<PrivotecWindow>((w, _) => { if (w.Title == "实时解盘") popup = w; });
+            var elapsed = typeof(DrabeTia.Page.ViewModels.MainViewModel).GetMethod("RealtimeMarketAnalysisTimerElapsed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            await Until(() =>
+            {
+                servers.Quote.Step();
+                elapsed.Invoke(MainController.Instance.MainViewModel, new object[] { null, null });
+                return popup is { IsVisible: true };
+            });
+            var box = popup.GetLogicalDescendants().OfType<RealtimeAnalysisBox>().Single();
+            Assert.StartsWith("上证指数", box.MessageTitle);
+            popup.Close();
+        }
+    }
+}

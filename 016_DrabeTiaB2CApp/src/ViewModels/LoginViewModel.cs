@@ -1163,7 +1163,7 @@ namespace DrabeTia.B2CApp.ViewModels
         private void VerificationClosed()
         {
             // the slider closes after a sent code started the countdown, which re-enables the button itself
-            _verificationButtonIsEnabled = VerificationButtonContent == "获取验证码";
+            VerificationButtonIsEnabled = VerificationButtonContent == "获取验证码";
         }
 
         /// <summary>
@@ -1176,13 +1176,13 @@ namespace DrabeTia.B2CApp.ViewModels
                 return;
             }
 
-            _verificationButtonIsEnabled = false;
+            VerificationButtonIsEnabled = false;
 
             LoginMessage = "";
             var reg = new Regex(@"[^0-9.-]+");
             if (string.IsNullOrEmpty(this.PhoneNumber) || reg.IsMatch(PhoneNumber) || this.PhoneNumber.Length != 11)
             {
-                _verificationButtonIsEnabled = true;
+                VerificationButtonIsEnabled = true;
                 LoginMessage = "请正确输入手机号";
                 return;
             }

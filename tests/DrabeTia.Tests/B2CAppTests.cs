@@ -139,5 +139,20 @@ namespace DrabeTia.Tests
             Assert.True(DataCenter.Current.UserToken.IsGuest);
             Assert.StartsWith("guest", DataCenter.Current.UserToken.Info.Account);
         }
+
+        [AvaloniaFact]
+        public async Task QrLogin_ThePagesLoginCall_ClosesItsWindow_AndOpensTheMainWindow()
+        {
+            var lifetime = Lifetime();
+            AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2c-users-{Guid.NewGuid():N}.dat");
+            var before = lifetime.MainWindow;
+            new LoginViewModel().QrCodeCommand.Execute().Subscribe();
+            var page = lifetime.Windows.Select(w => w.Content).OfType<CefNet.Avalonia.PrivotecCef.HxCefBrowser>().Single(b => b.Url.EndsWith("/scan"));
+            Assert.Equal(true, await page.RunPageScript("""Quote.smsorqrcodeLogin({"account":"demo","passwd":"demo1234","expiretime":""})"""));
+            await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true } main && main != before);
+            Assert.False(page.ParentWindow?.IsVisible ?? false);
+            Assert.Equal("demo", Privotec.Sdk.UserDataService.UserRecordHistory.GetActiveUser().InputedUserName);
+        }
     }
 }

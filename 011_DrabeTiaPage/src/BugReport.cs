@@ -26,7 +26,10 @@ namespace DrabeTia.Page
         /// One client is shared by every call, and TrySend sets all of its settings again before
         /// each send.
         /// </summary>
-        private static SmtpClient smtp_client { get; } = new SmtpClient("mail.bugreport.example");
+        private static SmtpClient smtp_client { get; } = new SmtpClient(Smtp("Host") ?? "mail.bugreport.example");
+
+        /// <summary>The Smtp section of Appsettings.xml (Host, Port, EnableSsl); null where it is not set.</summary>
+        private static string Smtp(string key) => Privotec.Util.ConfigurationManager.Configuration?["Smtp:" + key];
 
         /// <summary>
         /// Hashes the UTF-16 bytes of the text and returns the digest as 32 uppercase hex digits.
@@ -77,8 +80,8 @@ namespace DrabeTia.Page
 
                 // The Timeout set here also bounds the wait after the send is started.
                 smtp_client.Timeout = 3000;
-                smtp_client.EnableSsl = true;
-                smtp_client.Port = 25;
+                smtp_client.EnableSsl = !bool.TryParse(Smtp("EnableSsl"), out var ssl) || ssl;
+                smtp_client.Port = int.TryParse(Smtp("Port"), out var port) ? port : 25;
                 smtp_client.UseDefaultCredentials = false;
                 smtp_client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtp_client.Credentials = new NetworkCredential("bugreport", "<SMTP_PASSWORD>");

@@ -4,9 +4,8 @@
  * favourites block shows the favourites grid, and any other valid block shows the stock grid; both
  * are initialised with the same column layout. BlockManager events rebuild the block list and
  * replay favourites into MainController.SelfStock. Local SelfStock changes are pushed back to the
- * BlockManager, with a flag stopping the replay from echoing back. StockSecurityGridViewModel and
- * BlockManager are assigned from outside, and StockSecurityGridViewModel must be set before any
- * selection change.
+ * BlockManager, with a flag stopping the replay from echoing back. The constructor takes the
+ * shared BlockManager, builds the stock grid on it and loads the groups.
  */
 using Privotec.Core;
 using Privotec.Core.Protocols;
@@ -195,6 +194,10 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         public FavouritePageViewModel()
         {
+            BlockManager = BlockManager.Instance;
+            BlockManager.BlocksChanged += BlockManager_BlocksChanged;
+            BlockManager.FavoritesChanged += BlockManager_FavoritesChanged;
+            StockSecurityGridViewModel = new StockSecurityGridViewModel(BlockManager);
             FavouriteSecurityGridViewModel = new FavouriteSecurityGridViewModel();
             this.FavouriteSecurityGridViewModel.InitData(_displayQuoteFieldsForSelf, Blocks.my_favourite, QuoteFields.zero);
             SelectCommand = ReactiveCommand.Create<BlockStockItem>(SelectCommandExecute);
@@ -204,6 +207,7 @@ namespace DrabeTia.Page.ViewModels
                 SelfBlockSetting.DisplayRiseRate = false;
             }
             RegisterMessenger();
+            LoadStocks();
         }
 
         private void SelectCommandExecute(BlockStockItem item)

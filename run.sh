@@ -2,7 +2,8 @@
 # Starts one of the terminals under the stand-ins of stubs/: the stand-in servers in the
 # background, then the program (it needs an X display; on a machine without one, run this
 # under xvfb-run).
-#   ./run.sh b2b [Edition]   B2B terminal, edition of Properties/Resources.xml unless one is named
+#   ./run.sh b2b [Edition] [web]  B2B terminal, edition of Properties/Resources.xml unless one is named;
+#                            web: the trade folder gets the web trade page (stubs/trade/index.html)
 #   ./run.sh b2c             B2C terminal
 #   ./run.sh mvvm            Mvvm terminal
 set -e
@@ -18,7 +19,10 @@ dotnet build "$project"
 if [ "${1:-b2b}" = b2b ]; then
   out=004_DrabeTiaB2BApp/bin/Debug/net10.0/Properties
   cp 004_DrabeTiaB2BApp/Properties/Resources.xml "$out/Resources.xml"
-  [ -z "$2" ] || sed -i "s|<ProductTypeName>.*</ProductTypeName>|<ProductTypeName>$2</ProductTypeName>|" "$out/Resources.xml"
+  edition=${2#web}
+  [ -z "$edition" ] || sed -i "s|<ProductTypeName>.*</ProductTypeName>|<ProductTypeName>$edition</ProductTypeName>|" "$out/Resources.xml"
+  rm -f "$out/../transaction/index.html"
+  [ "$2" != web ] && [ "$3" != web ] || cp stubs/trade/index.html "$out/../transaction/index.html"
 fi
 dotnet run --no-build --project stubs/Servers/Servers.csproj &
 servers=$!

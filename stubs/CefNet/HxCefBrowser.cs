@@ -1,12 +1,15 @@
 // Stand-in for the embedded Chromium browser control of the maker's CefNet wrapper: it renders no
 // page. It shows the address it was given and the cookies the shared store holds for it, records
 // the scripts the host runs in the page, and hands a page's call of a host function to the API
-// object's [BrowserApi] dispatch, returning that dispatch's answer.
+// object's [BrowserApi] dispatch, returning that dispatch's answer. A call typed into its script
+// line (e.g. Quote.getServerTime()) runs as the page's would; calls, answers and host scripts are
+// listed under the address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Controls;
+using Avalonia.Input;
 using Avalonia.Media;
 using Newtonsoft.Json.Linq;
 
@@ -62,9 +65,11 @@ namespace CefNet.Avalonia.PrivotecCef
         /// </summary>
         public CefSwitchPageHandler cefSwitchPageHandler;
 
-        private readonly TextBlock _page = new TextBlock { Focusable = true, TextWrapping = TextWrapping.Wrap };
+        private readonly TextBlock _page = new TextBlock { TextWrapping = TextWrapping.Wrap };
 
         private readonly List<string> _scripts = new List<string>();
+
+        private readonly List<string> _console = new List<string>();
 
         private string _url;
 
@@ -75,8 +80,29 @@ namespace CefNet.Avalonia.PrivotecCef
         public HxCefBrowser(object apiObject)
         {
             ApiObject = apiObject;
-            Child = _page;
-            _page.TextInput += (_, e) =>
+            var scriptLine = new TextBox { Watermark = "Quote.getServerTime()" };
+            scriptLine.KeyDown += async (_, e) =>
+            {
+                if (e.Key != Key.Enter || string.IsNullOrWhiteSpace(scriptLine.Text))
+                    return;
+                var script = scriptLine.Text;
+                scriptLine.Text = string.Empty;
+                e.Handled = true;
+                string answer;
+                try
+                {
+                    answer = Convert.ToString(await RunPageScript(script));
+                }
+                catch (Exception ex)
+                {
+                    answer = "Error: " + (ex.InnerException ?? ex).Message;
+                }
+                _console.Add(script + " => " + answer);
+                Reload();
+            };
+            DockPanel.SetDock(scriptLine, Dock.Bottom);
+            Child = new DockPanel { Focusable = true, Background = Brushes.Transparent, Children = { scriptLine, _page } };
+            Child.TextInput += (_, e) =>
             {
                 foreach (var c in e.Text ?? string.Empty)
                     cefInputMainWndHandler?.Invoke(c);
@@ -105,7 +131,8 @@ namespace CefNet.Avalonia.PrivotecCef
         public void Reload()
         {
             var cookies = CefCookieManager.GetGlobalManager(null).GetCookies(_url);
-            _page.Text = cookies.Count == 0 ? _url : _url + "\nCookie: " + string.Join("; ", cookies.Select(c => c.Name + "=" + c.Value));
+            _page.Text = string.Join("\n", new[] { _url, cookies.Count == 0 ? null : "Cookie: " + string.Join("; ", cookies.Select(c => c.Name + "=" + c.Value)) }
+                .Concat(_console).Where(line => line != null));
         }
 
         /// <summary>
@@ -126,6 +153,8 @@ namespace CefNet.Avalonia.PrivotecCef
         public void ExecuteJavaScript(string code)
         {
             _scripts.Add(code);
+            _console.Add(code);
+            global::Avalonia.Threading.Dispatcher.UIThread.Post(Reload);
         }
 
         public void Close()

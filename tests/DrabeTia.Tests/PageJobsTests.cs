@@ -25,13 +25,15 @@ namespace DrabeTia.Tests
         private static MvvmAppTests.Servers loggedInWith;
         public PageJobsTests(MvvmAppTests.Servers servers) => this.servers = servers;
 
-        static async Task Until(Func<bool> done, int seconds = 20)
+        internal static async Task Until(Func<bool> done, int seconds = 20)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
                 Assert.True(DateTime.Now < end, "timed out");
         }
 
-        async Task<MainWindow> Open()
+        Task<MainWindow> Open() => Open(servers);
+
+        internal static async Task<MainWindow> Open(MvvmAppTests.Servers servers)
         {
             var lifetime = B2CAppTests.Lifetime();
             if (loggedInWith != servers || lifetime.MainWindow is not MainWindow { IsVisible: true })

@@ -1,5 +1,16 @@
 using System.Net;
 using System.Runtime.CompilerServices;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using CefNet.Avalonia.PrivotecCef;
+using DrabeTia.B2BApp.B2BCore;
+using DrabeTia.Page.Controller;
+using DrabeTia.Page.Pages;
+using DrabeTia.Widgets;
+using Google.Protobuf;
+using Newtonsoft.Json;
 using DrabeTia.Util;
 using Newtonsoft.Json.Linq;
 using Privotec.Core;
@@ -60,6 +71,89 @@ namespace DrabeTia.Tests
             // Unknown paths are 404 and https (CONNECT) is not served: the SDK gives an empty string.
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("http://sp.stockdata.example/api/unknown", false));
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("https://zx.quotes.example/offshoretrade/status/reason?code=AAPL&market=usk"));
+        }
+    }
+
+    // The embedded web pages of a logged-in main window (J14, J22) and the web trade page's bridge
+    // (J5): a script call through the browser stand-in reaches the project's [BrowserApi] dispatch.
+    [Collection("DataCenter")]
+    public class WebPageBridgeTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly MvvmAppTests.Servers servers;
+        public WebPageBridgeTests(MvvmAppTests.Servers servers) => this.servers = servers;
+
+        // J14: the 选股 tag shows the configured page, whose script object answers each bridge family.
+        [AvaloniaFact]
+        public async Task StockPickingPage_AnswersEachBridgeFamilyFromTheProject()
+        {
+            var window = await PageJobsTests.Open(servers);
+            window.GetLogicalDescendants().OfType<DrabeTia.UI.Avalonia.Controls.PageTag>().Single(t => (string)t.Content == "选股")
+                .RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var page = window.GetLogicalDescendants().OfType<StockPickingPage>().Single();
+            var browser = (HxCefBrowser)((IEnumerable<TabItem>)page.FindControl<TabControl>("WebPageTabControl").ItemsSource).Single().Content;
+            Assert.Equal("http://127.0.0.1:18601/stockpicking", browser.Url);
+
+            var moutai = servers.Quote.Data.ById["USHA600519"];
+            var data = JObject.Parse((string)await browser.RunPageScript("Quote.getData({\"stocklist\":\"600519\",\"marketlist\":\"USHA\",\"fields\":[\"latest\"]})"));
+            Assert.Equal(moutai.Latest, (double)data["600519"]["latest"], 2);
+            Assert.True((bool)await browser.RunPageScript("Quote.setSelfStock({\"stocklist\":\"600519\",\"marketlist\":\"USHA\"})"));
+            Assert.Contains(MainController.Instance.SelfStock.SelfSecuities, s => s.ToString() == "USHA600519");
+            Assert.Equal(DataCenter.Current.UserToken.AuthPassport.PassportValueDictionary["userid"], await browser.RunPageScript("Passport.get(\"userid\")"));
+            Assert.Equal(Market.Parse("USHA").Info.OldID.ToString(), await browser.RunPageScript("Passport.getMarketStock(\"600519\")"));
+            Assert.Equal(false, await browser.RunPageScript("Util.isGuestAccount()"));
+            Assert.EndsWith(Path.Combine("users", "demo"), (string)await browser.RunPageScript("external.getUserPath()"));
+            Assert.Equal(true, await browser.RunPageScript("PrivotecCef.IsPrivotecCef()"));
+            Assert.Equal(1, await browser.RunPageScript("Info.CanJumpToNewInfoUrl()"));
+        }
+
+        // J22: the F10 panel (F10 key) and the diagnosis panel load the shown security's pages.
+        [AvaloniaFact]
+        public async Task F10AndDiagnosisPanels_LoadTheShownSecurity()
+        {
+            var window = await PageJobsTests.Open(servers);
+            var quote = MainController.Instance.MainViewModel.QuoteViewModel;
+            await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
+            MainController.Instance.NavigateTo(DrabeTia.Page.EPages.Quote);
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            quote.IsF10TagChecked = true;
+            Assert.True(quote.IsF10PageVisible);
+            Assert.False(quote.IsTrendKLineVisible);
+            var f10 = window.GetLogicalDescendants().OfType<F10BoardWidget>().Where(w => w.IsEffectivelyVisible).Select(w => (HxCefBrowser)w.Content).ToList();
+            Assert.NotEmpty(f10);
+            Assert.All(f10, b => Assert.Equal($"http://f10.quotes.example/{Market.Parse("USHA").ParentMarket.Info.OldID}/600519/", b.Url));
+
+            quote.CheckedIntelligentDiagnosisCommand.Execute(true).Subscribe();
+            Assert.True(quote.IsIntelligentDiagnosisVisible);
+            var diagnosis = (HxCefBrowser)window.GetLogicalDescendants().OfType<IntelligentDiagnosisWidget>().First(w => w.IsEffectivelyVisible).Content;
+            await PageJobsTests.Until(() => diagnosis.Url?.Contains("&code=600519&") == true);
+            Assert.Contains("&name=贵州茅台&", diagnosis.Url);
+        }
+
+        // J5: the web trade page's quote request (Blazer.transfer) reaches 014's worker, and the
+        // page's stored values (Blazer.set) come back through Blazer.get and Blazer.auth.
+        [AvaloniaFact]
+        public async Task WebTradePage_TransfersQuoteRequestsAndKeepsItsValues()
+        {
+            await PageJobsTests.Open(servers);
+            var browser = new HxCefBrowser(new WebTradeApi());
+            var request = new Quotation.QuotationRequest
+            {
+                RequestType = Quotation.RequestType.KeyboardElf,
+                RequestData = new Quotation.KeyboardElfRequest { Code = "6005", Markets = { "USHA" } }.ToByteString(),
+            };
+            var answer = (string)await browser.RunPageScript("Blazer.transfer(" + JsonConvert.ToString(JsonConvert.ToString(request.ToByteString().ToBase64())) + ")");
+            var reply = Quotation.QuotationResponse.Parser.ParseFrom(Convert.FromBase64String(answer));
+            Assert.Equal("贵州茅台", Quotation.SecurityFullList.Parser.ParseFrom(reply.ResponseData).List.Single().Name);
+
+            Assert.Equal(true, await browser.RunPageScript("Blazer.set([{\"Key\":\"hallToken\",\"Value\":\"t-1\"}])"));
+            Assert.Equal("t-1", await browser.RunPageScript("Blazer.auth()"));
+            Assert.Equal("t-1", await browser.RunPageScript("Blazer.get(\"\\\"hallToken\\\"\")"));
+
+            // EventClosed closes the window that holds the page.
+            var tradeWindow = new Window { Content = browser };
+            tradeWindow.Show();
+            await browser.RunPageScript("Blazer.set([{\"Key\":\"EventClosed\",\"Value\":\"\"}])");
+            Assert.False(tradeWindow.IsVisible);
         }
     }
 }

@@ -31,7 +31,9 @@ namespace DrabeTia.Tests
                 Assert.True(DateTime.Now < end, "timed out");
         }
 
-        internal async Task<MainWindow> Open()
+        internal Task<MainWindow> Open() => Open(servers);
+
+        internal static async Task<MainWindow> Open(MvvmAppTests.Servers servers)
         {
             var lifetime = B2CAppTests.Lifetime();
             if (loggedInWith != servers || lifetime.MainWindow is not MainWindow { IsVisible: true })

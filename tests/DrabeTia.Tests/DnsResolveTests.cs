@@ -30,6 +30,8 @@ namespace DrabeTia.Tests
             File.WriteAllText(path, "{\"quote.invalid\":{\"IPCache\":{\"IPv4\":{\"ExpirationDate\":\"2999-01-01T00:00:00\",\"IPAddresses\":[\"127.0.0.2\"]}}}}");
             provider.DnsInit(Config(path));
             Assert.Equal(new[] { IPAddress.Parse("127.0.0.2") }, await provider.GetIPAddressesAsync("quote.invalid"));
+            // The SDK's quote-server groups resolve their host names through it (J3).
+            Assert.Equal(new[] { IPAddress.Parse("127.0.0.2") }, await new Privotec.Core.Protocols.DataServerGroup { HostOrIp = "quote.invalid" }.GetAddressList());
         }
     }
 }

@@ -1,23 +1,12 @@
 using System.Diagnostics;
-
-namespace DNSResolve
-{
-    /// <summary>
-    /// DNS解析的日志输出（PrivotecDnsConfig.DNSLog）
-    /// </summary>
-    public interface ILogger
-    {
-        void Info(string message);
-        void Error(string message);
-    }
-}
+using DNSResolve;
 
 namespace Privotec.Core
 {
     /// <summary>
     /// SDK给DNS解析提供的日志
     /// </summary>
-    public class DNSLog : DNSResolve.ILogger
+    public class DNSLog : ILogger
     {
         public void Info(string message)
         {

@@ -1,4 +1,5 @@
 using System.Net;
+using DNSResolve;
 
 namespace Privotec.Core.Protocols
 {
@@ -20,9 +21,7 @@ namespace Privotec.Core.Protocols
         {
             if (FixAddressList is { Count: > 0 })
                 return FixAddressList;
-            if (IPAddress.TryParse(HostOrIp, out var address))
-                return new[] { address };
-            return string.IsNullOrEmpty(HostOrIp) ? Array.Empty<IPAddress>() : await Dns.GetHostAddressesAsync(HostOrIp);
+            return string.IsNullOrEmpty(HostOrIp) ? Array.Empty<IPAddress>() : await PrivotecDnsParseProvider.Instance.GetIPAddressesAsync(HostOrIp);
         }
 
         public override string ToString() => $"{HostOrIp}:{Port} [{string.Join(',', ServiceTags ?? Array.Empty<string>())}]";

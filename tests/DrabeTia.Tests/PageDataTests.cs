@@ -1,9 +1,6 @@
-using System.Net;
 using Privotec.Core;
 using Privotec.Sdk;
 using StandIn.Servers.Quote;
-using StandIn.Servers.SelfStock;
-using StandIn.Servers.Web;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -17,12 +14,7 @@ namespace DrabeTia.Tests
         [Fact]
         public async Task NewStocks_AreThoseListedWithinTheDays()
         {
-            var selfStock = new SelfStockServer { Port = 0 };
-            selfStock.Start();
-            var web = new WebServer { Port = 0, SelfStockPort = selfStock.Port };
-            web.Start();
-            if (HttpClient.DefaultProxy is WebProxy proxy)
-                proxy.Address ??= new Uri($"http://127.0.0.1:{web.Port}");
+            TestSupport.StartWebProxy();
             var stock = new QuoteServerV2().Data.ById["USTM832566"];
             var days = (MarketData.DateOf(stock.Day) - MarketData.DateOf(stock.Listed)).Days;
 

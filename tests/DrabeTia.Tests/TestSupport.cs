@@ -2,10 +2,12 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using StandIn.Servers.SelfStock;
+using StandIn.Servers.Web;
 
 namespace DrabeTia.Tests
 {
-    /// <summary>What several tests share: a free loopback port for a stand-in, and reading the captcha stand-in's image.</summary>
+    /// <summary>What several tests share: a free loopback port for a stand-in, the web stand-in as the run's proxy, and reading the captcha stand-in's image.</summary>
     static class TestSupport
     {
         public static int FreePort()
@@ -15,6 +17,18 @@ namespace DrabeTia.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>Starts the web stand-in (with its watch-list server) and points the test run's system proxy at it, unless one is already.</summary>
+        public static void StartWebProxy()
+        {
+            if (HttpClient.DefaultProxy is not WebProxy { Address: null } proxy)
+                return;
+            var selfStock = new SelfStockServer { Port = 0 };
+            selfStock.Start();
+            var web = new WebServer { Port = 0, SelfStockPort = selfStock.Port };
+            web.Start();
+            proxy.Address = new Uri($"http://127.0.0.1:{web.Port}");
         }
 
         /// <summary>Reads the background PNG (RGBA, unfiltered rows) and finds the hole's white left edge on one row.</summary>

@@ -36,11 +36,7 @@ namespace DrabeTia.Tests
         [Fact]
         public async Task SdkRequestsAreAnsweredThroughTheProxy()
         {
-            var selfStock = new SelfStockServer { Port = 0 };
-            selfStock.Start();
-            var web = new WebServer { Port = 0, SelfStockPort = selfStock.Port };
-            web.Start();
-            SystemProxy.Address = new Uri($"http://127.0.0.1:{web.Port}");
+            TestSupport.StartWebProxy();
             var moutai = new QuoteServerV2().Data.ById["USHA600519"];
 
             var standard = JObject.Parse(await FinanceHelper.RequestFinanceNewestStandard("600519"));

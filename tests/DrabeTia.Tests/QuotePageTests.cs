@@ -33,8 +33,8 @@ namespace DrabeTia.Tests
             return security;
         }
 
-        // J10: the quote page's widgets, started as the page shows them, fill the intraday trend
-        // and the trade ticks of the security from the quote stand-in.
+        // J10: the quote page's widgets, started as the page shows them, fill the intraday trend,
+        // the trade ticks and the five-level order book of the security from the quote stand-in.
         [AvaloniaFact]
         public async Task QuotePageShowsTheTrendAndTicksOfTheSecurity()
         {
@@ -46,7 +46,12 @@ namespace DrabeTia.Tests
             var quote = MainController.Instance.MainViewModel.QuoteViewModel;
             await Until(() => quote.ChartAndCrossLineMaskViewModel.TradingTrendDatas?.Security?.ToString() == "USHA600519"
                 && quote.ChartAndCrossLineMaskViewModel.TradingTrendDatas.PointDatas.Count > 0
-                && quote.HandicapViewModel.TradeHistory.QuoteTradingHistoryDatas.Count > 0);
+                && quote.HandicapViewModel.TradeHistory.QuoteTradingHistoryDatas.Count > 0
+                && quote.HandicapViewModel.BidAsk.AskBidData?.BidDatas?.Count == 5);
+            // five asks above five bids, the best ask over the best bid
+            var book = quote.HandicapViewModel.BidAsk.AskBidData;
+            Assert.Equal(5, book.AskDatas.Count);
+            Assert.True(book.AskDatas.Last().Price.PriceValue > book.BidDatas.First().Price.PriceValue);
         }
 
         // J10 history trend: the quote page's request reaches the window through the SDK's callback

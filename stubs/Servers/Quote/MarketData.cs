@@ -163,6 +163,9 @@ namespace StandIn.Servers.Quote
                 "year_high" => s.Bars.Max(b => b[2]),
                 "year_low" => s.Bars.Min(b => b[3]),
                 "FXJ" => s.Bars[0][1],
+                // the trading phase by the clock: closed (E), Shanghai's (C1) or Shenzhen's (O0) call auction, trading (T)
+                "stop_brand" => DateTime.Now.TimeOfDay is var t && (t < new TimeSpan(9, 15, 0) || t >= new TimeSpan(15, 0, 0)) ? "E0"
+                    : t < new TimeSpan(9, 25, 0) ? (s.Market.StartsWith("USH") ? "C1" : "O0") : "T0",
                 "date_time" => s.Day,
                 "time_stamp" => new DateTimeOffset(s.Trades[^1].Time).ToUnixTimeSeconds(),
                 "in_volume" or "new_in_volume" => Math.Floor(s.Volume * 0.48),

@@ -1,4 +1,5 @@
 using DrabeTia.Glue;
+using Privotec.Core;
 
 namespace DrabeTia.Mvvm
 {

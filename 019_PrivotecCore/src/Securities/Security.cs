@@ -57,9 +57,7 @@ namespace Privotec.Core
 
         public static bool IsNullOrBad(Security security) => security is null || security.IsBad();
 
-        public bool IsBad() => Market.IsNullOrBad(Market) || Code.IsNullOrBad(Code);
-
-        public bool IsGood() => !IsBad();
+        public bool IsGood() => !this.IsBad();
 
         /// <summary>The code as shown to a user.</summary>
         public string DisplayString => Code.ToString();
@@ -76,7 +74,7 @@ namespace Privotec.Core
 
         public uint GetCodeDecimal() => collection_profile.GetCodeDecimal(this);
 
-        public override string ToString() => IsBad() ? string.Empty : Market + Code.ToString();
+        public override string ToString() => this.IsBad() ? string.Empty : Market + Code.ToString();
         public bool Equals(Security other) => other is not null && Market == other.Market && Code == other.Code;
         public override bool Equals(object obj) => obj is Security s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(Market, Code);
@@ -91,5 +89,11 @@ namespace Privotec.Core
 
         public override void WriteJson(JsonWriter writer, Security value, JsonSerializer serializer)
             => writer.WriteValue(value?.ToString());
+    }
+
+    public static class SecurityBadExtension
+    {
+        /// <summary>Bad: no security (an unset field), or a bad market or code.</summary>
+        public static bool IsBad(this Security security) => security is null || Market.IsNullOrBad(security.Market) || Code.IsNullOrBad(security.Code);
     }
 }

@@ -2,7 +2,8 @@
  * Base of the quote widgets (older name HevoControl). It carries the security it shows and the
  * view-model commands bound to it: a change of Security runs OnSecurityChanged, which hands the
  * change to SecurityChange; a change of SecurityList runs SecurityListChange the same way. The
- * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods.
+ * attach and detach hooks forward the visual-tree events to the overridable Privotec* methods,
+ * which mark the control shown or hidden (ControlIsVisible) and start or stop its data refresh.
  * As an IWindowStateChanged it is hidden and stopped while the main window is minimised. As an
  * IReactiveObject it tells bindings about its plain CLR properties (RaiseAndSetIfChanged,
  * RaisePropertyChanged). Bound AttachedToVisualTree/DetachedFromVisualTree commands run on those events.
@@ -81,8 +82,18 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         protected virtual void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args) => SecurityChange?.Execute(args);
         protected virtual void OnPageInfoChanged(AvaloniaPropertyChangedEventArgs args) { }
-        protected virtual void PrivotecControlAttachedToVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
-        protected virtual void PrivotecControlDetachedFromVisualTree(object sender, VisualTreeAttachmentEventArgs e) { }
+        /// <summary>Shown (entering the visual tree, e.g. its page selected): visible, and the refresh starts once its bindings are in place.</summary>
+        protected virtual void PrivotecControlAttachedToVisualTree(object sender, VisualTreeAttachmentEventArgs e)
+        {
+            ControlIsVisible = true;
+            global::Avalonia.Threading.Dispatcher.UIThread.Post(() => { if (ControlIsVisible) StartRefreshData(); });
+        }
+        /// <summary>Hidden (leaving the visual tree): no longer visible, and the refresh stops.</summary>
+        protected virtual void PrivotecControlDetachedFromVisualTree(object sender, VisualTreeAttachmentEventArgs e)
+        {
+            ControlIsVisible = false;
+            StopRefreshData();
+        }
         public virtual void StartRefreshData() => StartRefreshDataCommand?.Execute(null);
         public virtual void StopRefreshData() => StopRefreshDataCommand?.Execute(null);
         public virtual void MarketChanged(string market) => MarketChangedCommand?.Execute(market);

@@ -32,7 +32,18 @@ namespace DrabeTia.Page.ViewModels
         private const string STBlockIsFiltered = "STBlockIsFiltered";
         private const string NewBlockIsFiltered = "NewBlockIsFiltered";
 
-        public PrivotecObservableCollection<BlockTagModel> MainList { get; set; }
+        public PrivotecObservableCollection<BlockTagModel> MainList { get; set; } = new()
+        {
+            new BlockTagModel("全部A股", Privotec.Core.Blocks.sh_sz_bj, true),
+            new BlockTagModel("沪深A股", Privotec.Core.Blocks.sh_sz_a),
+            new BlockTagModel("沪市A股", Privotec.Core.Blocks.sh_a),
+            new BlockTagModel("深市A股", Privotec.Core.Blocks.sz_a),
+            new BlockTagModel("北京A股", Privotec.Core.Blocks.BeiJingA),
+            new BlockTagModel("创业板", Privotec.Core.Blocks.cyb),
+            new BlockTagModel("科创板", Privotec.Core.Blocks.KCB),
+            new BlockTagModel("风险警示", Privotec.Core.Blocks.sh_t),
+            new BlockTagModel("退市整理", Privotec.Core.Blocks.sz_t)
+        };
 
         private FilterBlockMode _filterBlockMode;
         public FilterBlockMode FilterBlockMode
@@ -156,7 +167,45 @@ namespace DrabeTia.Page.ViewModels
 
         #region 初始化
 
-        private readonly List<DataField> _displayQuoteFieldsForSHSZ;
+        private readonly List<DataField> _displayQuoteFieldsForSHSZ = new List<DataField>()
+        {
+            new DataField(){Field = QuoteFields.zero, TextAlignment = "Left", Width=60},
+            new DataField(){Field = QuoteFields.full_code, TextAlignment = "Left", Width=100},
+            new DataField(){Field = QuoteFields.security_name, TextAlignment = "Left", Width=150},
+            new DataField(){Field = QuoteFields.rise_percentage, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.latest, TextAlignment = "Right", Width=100, DisplayName="现价"},
+            new DataField(){Field = QuoteFields.rise_amount, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.DDE_MONEY, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.DDE, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.volume_ratio, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.rise_per_five_minutes, TextAlignment = "Right", Width=100, DisplayName="涨速%"},
+            new DataField(){Field = QuoteFields.market_capitalization, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.LTSZ, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.transaction_amount, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.turnover_rate, TextAlignment = "Right", Width=100, DisplayName="换手%"},
+            new DataField(){Field = QuoteFields.amplitude, TextAlignment = "Right", Width=100, DisplayName="振幅%"},
+            new DataField(){Field = QuoteFields.price_to_earning_ratio_new, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.high, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.low, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.open, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.prev_close, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.out_volume, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.in_volume, TextAlignment = "Right", Width=100},
+            new DataField(){Field = QuoteFields.ZHANGDIFU_5D, TextAlignment = "Right", Width=100, DisplayName="5日涨幅%"},
+            new DataField(){Field = QuoteFields.ZHANGDIFU_10D, TextAlignment = "Right", Width=100, DisplayName="10日涨幅%"},
+            new DataField(){Field = QuoteFields.ZHANGDIFU_20D, TextAlignment = "Right", Width=100, DisplayName="20日涨幅%"},
+        };
+
+        public AllAStockPageViewModel()
+        {
+            BlockChangedCommand = ReactiveCommand.Create<Privotec.Core.Block>(BlockChangedHandle);
+            FilterBlockChangedCommand = ReactiveCommand.Create<FilterBlockMode>(FilterBlockChangedHandle);
+
+            FilterBlockMode = FilterConfigToMode();
+            ChineseSecurityGridViewModel = new SecurityGridViewModel();
+            InitChineseSecurityGridViewModel();
+        }
+
 
         /// <summary>
         /// 初始化沪深A股

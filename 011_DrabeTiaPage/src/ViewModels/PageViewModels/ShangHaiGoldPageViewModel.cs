@@ -71,6 +71,12 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
                 new DataField { Field = QuoteFields.transaction_count, TextAlignment = "Right", Width=110, DisplayName="跳动度"},
             };
 
+        public ShangHaiGoldPageViewModel()
+        {
+            SecurityGridViewModel = new SecurityGridViewModel();
+            InitPageViewModel();
+        }
+
         private void InitPageViewModel()
         {
             // Uses full_code as the sort field with SortOrder.UNSORTED, so rows are not sorted by

@@ -31,7 +31,7 @@ namespace DrabeTia.Tests
                 Assert.True(DateTime.Now < end, "timed out");
         }
 
-        async Task<MainWindow> Open()
+        internal async Task<MainWindow> Open()
         {
             var lifetime = B2CAppTests.Lifetime();
             if (loggedInWith != servers || lifetime.MainWindow is not MainWindow { IsVisible: true })

@@ -1,0 +1,190 @@
+using System.Reflection;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
+using DrabeTia.Glue;
+using DrabeTia.Page;
+using DrabeTia.Page.Controller;
+using DrabeTia.Page.Pages;
+using DrabeTia.Page.ViewModels;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.Widgets;
+using Privotec.Sdk;
+using StandIn.Servers.Smtp;
+using Xunit;
+
+namespace DrabeTia.Tests
+{
+    // The main window's settings, alert, favourites, help and crash-report jobs (J17, J19, J21, J23,
+    // J25), opened the way the program opens them after a B2C login (PageJobsTests' window).
+    [Collection("DataCenter")]
+    public class MainWindowJobsTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly PageJobsTests page;
+        public MainWindowJobsTests(MvvmAppTests.Servers servers) => page = new PageJobsTests(servers);
+
+        static async Task Until(Func<bool> done, int seconds = 20)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
+                Assert.True(DateTime.Now < end, "timed out");
+        }
+
+        static T Opens<T>(Action act) where T : Window
+        {
+            T opened = null;
+            using (Window.WindowOpenedEvent.AddClassHandler<T>((w, _) => opened = w))
+                act();
+            Assert.NotNull(opened);
+            return opened;
+        }
+
+        // J17: the title bar's settings icon opens the settings window with its option boxes drawn
+        // and the hot-key help; while it is open a second one is refused, and closing frees it.
+        [AvaloniaFact]
+        public async Task SettingsWindowShowsOptionsAndHotKeys_OneAtATime()
+        {
+            await page.Open();
+            var vm = MainController.Instance.MainViewModel;
+            var settings = Opens<SystemSettingWindow>(() => vm.OpenSystemSettingCommand.Execute().Subscribe());
+            var content = settings.GetLogicalDescendants().OfType<SystemSettingContent>().Single();
+            Assert.Contains(((SystemSettingViewModel)content.DataContext).ShortcutKetItems, k => k.Key == "F3");
+
+            Window second = null;
+            using (Window.WindowOpenedEvent.AddClassHandler<SystemSettingWindow>((w, _) => second = w))
+                vm.OpenSystemSettingCommand.Execute().Subscribe();
+            Assert.Null(second);
+            settings.Close();
+            Opens<SystemSettingWindow>(() => vm.OpenSystemSettingCommand.Execute().Subscribe()).Close();
+        }
+
+        // J19: the title bar's mini-board icon opens the watch-assist board on its view model.
+        [AvaloniaFact]
+        public async Task MiniBoardOpensOnTheWatchAssistViewModel()
+        {
+            await page.Open();
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+            var board = Opens<MiniBoardWindow>(() => MainController.Instance.MainViewModel.MiniBoardOpenCommand.Execute().Subscribe());
+            var widget = board.GetLogicalDescendants().OfType<WatchAssistWidget>().Single();
+            var assist = (WatchAssistViewModel)widget.DataContext;
+            // The board's size reached the view model, which asks the (V3) event service with it.
+            await Until(() => (int)typeof(WatchAssistViewModel).GetField("_displayCount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(assist) > 0);
+            board.Hide();
+        }
+
+        // J19 alert conditions: a checked speed band asks for the ids of the bands it spans; pushed
+        // rises are kept from its start up (to no limit when it ends at the top), falls mirrored.
+        [AvaloniaFact]
+        public async Task WatchAssistSpeedBands_ChooseTheRequestedIdsAndFilterPushes()
+        {
+            await page.Open();
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+            try
+            {
+                var vm = new WatchAssistViewModel();
+                T Call<T>(string name, params object[] args) => (T)typeof(WatchAssistViewModel).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
+                var items = WatchAssistsConfig.Instance.WatchAssistItems.Single(g => g.Identity == vm.DisplayFilter.ToString()).ItemParent[0].WatchAssistItems;
+                var rise = items.Single(i => i.Id == "1074269404").ControlsTitle[0].WatchAssistSpecialControls[0];
+                items.Single(i => i.Id == "1074269405").IsChecked = false;
+
+                Assert.Equal(new[] { "1074269404", "1074269423", "1074269424", "1074269425", "1074269426", "1074269427" }, Call<List<string>>("GetWatchAssistConfig"));
+                WatchAssistItemData Event(int id, double number) => new() { ID = id, Number = number };
+                var pushed = new List<WatchAssistItemData> { Event(1074269423, 1), Event(1074269423, 12), Event(1074269428, -12) };
+                Assert.Equal(new[] { 12.0 }, Call<List<WatchAssistItemData>>("FilterPushedDataByConfig", pushed).Select(d => d.Number));
+
+                rise.StartValue = 3.0;
+                rise.EndValue = 7.5;
+                Assert.Equal(new[] { "1074269423", "1074269424", "1074269425" }, Call<List<string>>("GetWatchAssistConfig"));
+                pushed.Add(Event(1074269424, 5));
+                Assert.Equal(new[] { 5.0 }, Call<List<WatchAssistItemData>>("FilterPushedDataByConfig", pushed).Select(d => d.Number));
+            }
+            finally
+            {
+                WatchAssistsConfig.Instance.LoadDefaultConfig();
+            }
+        }
+
+        // J21: the favourites page's add icon asks for a new group's name; confirming it adds the
+        // group to the page's groups and opens the security selector on it; the manager opens too.
+        [AvaloniaFact]
+        public async Task AddGroupDialogAddsTheGroupThenOpensTheSelector_ManagerOpens()
+        {
+            var window = await page.Open();
+            var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
+            Assert.Same(BlockManager.Instance, favourites.BlockManager);
+            var before = BlockManager.Instance.AllBlocks().Count;
+            var name = BlockManager.Instance.GetNextBlock().name;
+
+            var edit = Opens<EditBlock>(() => favourites.FindControl<PrivotecIcon>("add_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
+            BlockSelector selector = null;
+            using (Window.WindowOpenedEvent.AddClassHandler<BlockSelector>((w, _) => selector = w))
+            {
+                edit.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+                await Until(() => selector != null);
+            }
+            Assert.Equal(before + 1, BlockManager.Instance.AllBlocks().Count);
+            Assert.Equal(name, selector.BlockStockItem.Name);
+            Assert.Contains(MainController.Instance.SelfBlocks, b => b.Name == name);
+            selector.Hide();
+            BlockManager.Instance.RemoveBlock(selector.BlockStockItem.Block, removeSecuritys: true);
+
+            var manager = Opens<BlockOperater>(() => favourites.FindControl<PrivotecIcon>("manager_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
+            manager.Close();
+        }
+
+        // J23: a left press on the status bar's help-centre link opens the help address in the
+        // browser stand-in, and the new-version mark goes.
+        [AvaloniaFact]
+        public async Task HelpCentreLinkOpensTheHelpPage()
+        {
+            var window = await page.Open();
+            var vm = MainController.Instance.MainViewModel;
+            await vm.SetHelpCenter();
+            Assert.Equal(MainController.UserConfig.HelperCenter.NormalUrl, vm.HelpUrl);
+            var link = window.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == "帮助中心");
+            var browser = Opens<Window>(() =>
+            {
+                var point = link.TranslatePoint(new Avalonia.Point(5, 5), window).Value;
+                window.MouseDown(point, MouseButton.Left);
+                window.MouseUp(point, MouseButton.Left);
+            });
+            Assert.Equal(vm.HelpUrl, browser.Title);
+            Assert.True(vm.IsOpenedNewUrl);
+            browser.Close();
+        }
+
+        // J25: a crash report goes to the mail server the Smtp setting names; the stand-in keeps a
+        // mail whose subject and body carry the same report id, and the exception's type and stack.
+        [Fact]
+        public void CrashReportIsMailedToTheConfiguredServer()
+        {
+            var smtp = new SmtpServer { Port = 0, Folder = null };
+            smtp.Start();
+            var config = Privotec.Util.ConfigurationManager.Configuration;
+            var port = config["Smtp:Port"];
+            config["Smtp:Port"] = smtp.Port.ToString();
+            try
+            {
+                Exception crash;
+                try { throw new InvalidOperationException("boom"); } catch (Exception e) { crash = e; }
+                BugReport.TrySend(crash, "");
+                var mail = Assert.Single(smtp.Mails);
+                var body = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Data[(mail.Data.IndexOf("\r\n\r\n") + 4)..]));
+                Assert.Equal(new[] { "bugreport@bugreport.example" }, mail.To);
+                var id = System.Text.RegularExpressions.Regex.Match(mail.Data, @"Subject: \[ReportId:(\w{32})\]").Groups[1].Value;
+                Assert.NotEmpty(id);
+                Assert.Contains("ReportId:" + id + "\r\n", body);
+                Assert.Contains("ExceptionType:System.InvalidOperationException", body);
+                Assert.Contains("callstack:boom", body);
+            }
+            finally
+            {
+                config["Smtp:Port"] = port;
+            }
+        }
+    }
+}

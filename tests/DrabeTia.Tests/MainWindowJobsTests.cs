@@ -14,6 +14,7 @@ using DrabeTia.Page.Pages;
 using DrabeTia.Page.ViewModels;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Widgets;
+using Privotec.Core;
 using Privotec.Sdk;
 using StandIn.Servers.Smtp;
 using Xunit;
@@ -109,9 +110,10 @@ namespace DrabeTia.Tests
         }
 
         // J21: the favourites page's add icon asks for a new group's name; confirming it adds the
-        // group to the page's groups and opens the security selector on it; the manager opens too.
+        // group to the page's groups and opens the security selector on it; at the group limit a
+        // prompt box says so instead; the manager opens too.
         [AvaloniaFact]
-        public async Task AddGroupDialogAddsTheGroupThenOpensTheSelector_ManagerOpens()
+        public async Task AddGroupDialogAddsTheGroupThenOpensTheSelector_PromptAtTheLimit_ManagerOpens()
         {
             var window = await page.Open();
             var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
@@ -131,6 +133,13 @@ namespace DrabeTia.Tests
             Assert.Contains(MainController.Instance.SelfBlocks, b => b.Name == name);
             selector.Hide();
             BlockManager.Instance.RemoveBlock(selector.BlockStockItem.Block, removeSecuritys: true);
+
+            // At the group limit the add icon only says so, in a prompt box.
+            var added = new List<Block>();
+            for (Block next; (next = BlockManager.Instance.GetNextBlock()) != null; added.Add(next))
+                BlockManager.Instance.AddBlock(next);
+            Opens<PromptBox>(() => favourites.FindControl<PrivotecIcon>("add_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent))).Close();
+            added.ForEach(b => BlockManager.Instance.RemoveBlock(b));
 
             var manager = Opens<BlockOperater>(() => favourites.FindControl<PrivotecIcon>("manager_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
             manager.Close();

@@ -157,9 +157,9 @@ namespace DrabeTia.Tests
             Assert.Equal(servers.Quote.Data.ById[Moutai.ToString()].PrevClose, quote.TradingTrendDatas.PrevClose);
             // The order-book board reads both sides as AskBidData; ticks, fetched and pushed, carry their volume.
             Assert.Same(quote.SecurityBidDatas, quote.AskBidData.BidDatas);
-            var ticks = quote.QuoteTradingHistoryDatas.Count;
-            servers.Quote.Step();
-            await Until(() => quote.QuoteTradingHistoryDatas.Count > ticks);
+            // Pushes append ticks and move the price header.
+            var (ticks, latest) = (quote.QuoteTradingHistoryDatas.Count, quote.WatchSecurity.Latest.PriceValue);
+            await Until(() => { servers.Quote.Step(); return quote.QuoteTradingHistoryDatas.Count > ticks && !quote.WatchSecurity.Latest.PriceValue.Equals(latest); });
             Assert.All(quote.QuoteTradingHistoryDatas, t => Assert.False(double.IsNaN(double.Parse(t.TradingVolume))));
 
             // 加自选 on the quote panel, then logging out uploads the account's list.

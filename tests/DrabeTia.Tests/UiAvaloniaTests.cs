@@ -229,6 +229,8 @@ namespace DrabeTia.Tests
             Assert.Equal("+1.23%", text.Convert(1.234, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
             Assert.Equal("-0.50%", text.Convert(-0.5, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
             Assert.Equal("--", text.Convert(double.NaN, typeof(string), Privotec.Core.FieldValueFormat.PlusPercentage, null));
+            // Order-book counts: whole numbers with thousands separators; an empty level (NaN) keeps "--".
+            Assert.Equal(("1,234,567", "--"), (text.Convert(1234567d, typeof(string), Privotec.Core.FieldValueFormat.WithThusand, null), text.Convert(double.NaN, typeof(string), Privotec.Core.FieldValueFormat.WithThusand, null)));
             // The latest price shows itself; only when it has none does the previous close stand in.
             DrabeTia.Glue.SecurityWatchData Latest(object value) => new() { FieldInfo = Privotec.Core.QuoteFields.latest, FieldValue = value, PrevClose = 9.5, Security = new Privotec.Core.Security("USHA600000") };
             Assert.Equal(("10.25", "9.50"), (text.Convert(Latest(10.25), typeof(string), null, null), text.Convert(Latest(double.NaN), typeof(string), null, null)));

@@ -168,7 +168,7 @@ namespace Privotec.Core
         public InfoServerFileReplyData(DataResponseV2 rsp) => data = rsp is null || rsp.IsBad ? string.Empty : (string)rsp.Data["text"] ?? string.Empty;
     }
 
-    /// <summary>The changed fields of a realtime push, by security.</summary>
+    /// <summary>The changed fields of a realtime push, by security; each row names its security under full_code.</summary>
     public class GenericSubscribePushData
     {
         public Dictionary<Security, Dictionary<Field, object>> data { get; }
@@ -176,6 +176,8 @@ namespace Privotec.Core
         public GenericSubscribePushData(DataResponseV2 rsp, IEnumerable<QuoteField> fields)
         {
             data = rsp is null || rsp.IsBad ? new() : QuoteRows.Read(rsp.Data, fields);
+            foreach (var (security, values) in data)
+                values[QuoteFields.full_code] = security;
         }
 
         public List<Security> GetSecurities() => data.Keys.ToList();

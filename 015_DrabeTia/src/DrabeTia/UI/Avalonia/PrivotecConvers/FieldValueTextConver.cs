@@ -255,6 +255,13 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         if (isUp == false) result = "-" + result;
                     }
                     break;
+                // Whole number with thousands separators, no sign: 1234567 gives "1,234,567".
+                case FieldValueFormat.WithThusand:
+                    if (!double.IsNaN(value1))
+                    {
+                        result = value1.ToString("N0");
+                    }
+                    break;
                 // Two decimals with '+' or '-'. A magnitude under 0.001 gets no sign, so 0.0004 is
                 // printed without a '+'.
                 case FieldValueFormat.PlusNumber:

@@ -591,12 +591,12 @@ namespace DrabeTia.Mvvm.ViewModels
             if (current <= 0)
             {
                 VerificationButtonContent = "获取验证码";
-                _verificationButtonIsEnabled = true;
+                VerificationButtonIsEnabled = true;
             }
             else
             {
                 VerificationButtonContent = current.ToString() + "s";
-                _verificationButtonIsEnabled = false;
+                VerificationButtonIsEnabled = false;
             }
         }
         //验证码获取错误回调函数
@@ -608,7 +608,8 @@ namespace DrabeTia.Mvvm.ViewModels
         //验证码滑块窗口关闭回调（用户主动关闭时,获取验证码按钮使能）
         private void VerificationClosed()
         {
-            _verificationButtonIsEnabled = true;
+            // the slider closes after a sent code started the countdown, which re-enables the button itself
+            _verificationButtonIsEnabled = VerificationButtonContent == "获取验证码";
         }
 
         private void FetchSMSCode()

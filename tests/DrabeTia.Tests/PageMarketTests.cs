@@ -14,6 +14,16 @@ namespace DrabeTia.Tests
         private readonly PageJobsTests jobs;
         public PageMarketTests(MvvmAppTests.Servers servers) => jobs = new PageJobsTests(servers);
 
+        // The grids' data grid template (its horizontal scroll bar gives the columns to request), as App.axaml includes it.
+        static readonly Uri DataGridStyle = new("avares://DrabeTia.UI.Avalonia/Theme/Styles/DataGrid.xaml");
+        async Task<DrabeTia.Page.Views.MainWindow> Open()
+        {
+            var styles = Avalonia.Application.Current.Styles;
+            if (!styles.OfType<Avalonia.Markup.Xaml.Styling.StyleInclude>().Any(i => i.Source == DataGridStyle))
+                styles.Add(new Avalonia.Markup.Xaml.Styling.StyleInclude(DataGridStyle) { Source = DataGridStyle });
+            return await jobs.Open();
+        }
+
         static async Task Until(Func<bool> done, int seconds = 20)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
@@ -25,7 +35,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public async Task HsPanoramaShownStartsItsRefresh()
         {
-            await jobs.Open();
+            await Open();
             var main = MainController.Instance.MainViewModel;
             var page = main.ChinesePageViewModel.HsPanoramaPageViewModel;
             Exception thrown = null;
@@ -34,6 +44,33 @@ namespace DrabeTia.Tests
             await Until(() => thrown != null || page.RightChartAndCrossLineMaskViewModel.TradingTrendDatas is { IsBad: false });
             Assert.Null(thrown);
             Assert.Equal("USZI399001", page.RightChartAndCrossLineMaskViewModel.TradingTrendDatas.Security.ToString());
+        }
+    
+        static int Rows(DrabeTia.Page.ViewModels.SecurityGridViewModel grid) => grid.VirtualTable.Count(r => r?.Identity is { } s && s.IsGood());
+
+        // J12: the 港股 tag shows the HK grid, which fills from the stand-in's HK securities.
+        [AvaloniaFact]
+        public async Task HkPageFillsItsGrid()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var grid = main.HKPageViewModel.HkSecurityGridViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
+            await Until(() => Rows(grid) > 0);
+            Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "UHKM00700");
+        }
+    
+        // J13: the 期货 tag, then its 上海黄金 tab, shows the gold grid with the stand-in's gold block.
+        [AvaloniaFact]
+        public async Task GoldFuturesPageFillsItsGrid()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = main.FuturesPageViewModel.FuturesSecondPageNameKeys.Count - 1;
+            var grid = main.FuturesPageViewModel.ShangHaiGoldPageViewModel.SecurityGridViewModel;
+            await Until(() => Rows(grid) > 0);
+            Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
         }
     }
 }

@@ -1623,28 +1623,28 @@ namespace DrabeTia.Page.ViewModels
             if (args == null) return;
             switch (args.TypeOption)
             {
-                case EventTypeOption.PointerPressed:
+                case EventTypeOption.PointerPressed: case EventTypeOption.PlotPointerPressed:
                     CrossLineAndFloatWindowVisible = true;
                     break;
-                case EventTypeOption.MouseMoveY:
+                case EventTypeOption.MouseMoveY: case EventTypeOption.PlotPointerMove:
                     if (args.Args is ChartYAxisCalcInfo yAxisInfo)
                     {
                         OnMouseMoveHandlerY(yAxisInfo);
                     }
                     break;
-                case EventTypeOption.MouseMoveX:
+                case EventTypeOption.MouseMoveX: case EventTypeOption.ChartMouseMove:
                     if (args.Args is ChartXAxisCalcInfo xAxisInfo)
                     {
                         OnMouseMoveHandlerX(xAxisInfo, true);
                     }
                     break;
-                case EventTypeOption.SizeChanged:
+                case EventTypeOption.SizeChanged: case EventTypeOption.PlotBoundChanged:
                     if (args.Args is Rect bounds)
                     {
                         TrendChartBounds = bounds;
                     }
                     break;
-                case EventTypeOption.PointerWheelChanged:
+                case EventTypeOption.PointerWheelChanged: case EventTypeOption.ChartMouseWheel:
                     if (args.Args is PointerWheelEventArgs wheelArgs)
                     {
                         HandlerPointerWheel(wheelArgs);
@@ -2671,25 +2671,25 @@ namespace DrabeTia.Page.ViewModels
                         ResetZoomIndex(true);
                     }
                     break;
-                case EventTypeOption.PointerReleased:
+                case EventTypeOption.PointerReleased: case EventTypeOption.KLineDragEnd:
                     if (args.Args is KLineDragArgs releaseArgs && !releaseArgs.IsHandled && releaseArgs.IsLeftButtonPressed)
                     {
                         DragKLineEnd(releaseArgs.Position);
                     }
                     break;
-                case EventTypeOption.PointerWheelChanged:
+                case EventTypeOption.PointerWheelChanged: case EventTypeOption.Wheel:
                     if (args.Args is PointerWheelEventArgs wheelArgs)
                     {
                         HandlerPointerWheel(wheelArgs);
                     }
                     break;
-                case EventTypeOption.MouseMoveX:
+                case EventTypeOption.MouseMoveX: case EventTypeOption.CrossHairX:
                     if (args.Args is ChartXAxisCalcInfo xAxisInfo)
                     {
                         OnMouseMoveHandlerX(xAxisInfo, false);
                     }
                     break;
-                case EventTypeOption.PointerPressed:
+                case EventTypeOption.PointerPressed: case EventTypeOption.KLineDrag:
                     CrossLineAndFloatWindowVisible = true;
                     if (args.Args is KLineDragArgs pressArgs && !pressArgs.IsHandled && pressArgs.IsLeftButtonPressed)
                     {
@@ -2697,13 +2697,13 @@ namespace DrabeTia.Page.ViewModels
                         KLineMoveStartPoint = pressArgs.Position;
                     }
                     break;
-                case EventTypeOption.MouseMoveY:
+                case EventTypeOption.MouseMoveY: case EventTypeOption.CrossHairY:
                     if (args.Args is ChartYAxisCalcInfo yAxisInfo)
                     {
                         OnMouseMoveHandlerY(yAxisInfo);
                     }
                     break;
-                case EventTypeOption.CustomEvent:
+                case EventTypeOption.CustomEvent: case EventTypeOption.KLineButtonOption:
                     if (args.Args is ChartCustomEventArgs customArgs)
                     {
                         HandleKLineOperation(customArgs.Identity, false);

@@ -75,6 +75,22 @@ namespace DrabeTia.Tests
             Assert.False(window.IsVisible);
         }
 
+        // J10 history trend: the window opens on the day asked for and draws that day's minutes.
+        [AvaloniaFact]
+        public async Task HistoryTrendWindowDrawsTheTrendOfTheDay()
+        {
+            await page.Open();
+            var security = await ShowQuotePage(new Security("USHA600000"));
+            var day = StandIn.Servers.Quote.MarketData.DateOf(servers.Quote.Data.ById["USHA600000"].Day);
+            PrivotecWindow window = null;
+            using var opened = Window.WindowOpenedEvent.AddClassHandler<PrivotecWindow>((w, _) => window = w);
+            TrendCallBackHelper.Instance.DoShowHistoryTrendWindow(security, day, new List<DateTime> { day.AddDays(-1), day });
+            Assert.EndsWith(day.ToString("yyyy-MM-dd"), window.Title);
+            var chart = ((NewHistoryTrendViewModel)window.GetLogicalDescendants().OfType<PrivotecControl>().First().DataContext).historyTrendDataViewModel;
+            await Until(() => chart.TradingTrendDatas?.PointDatas.Count > 0);
+            TrendCallBackHelper.Instance.DoHideHistoryTrendWindow();
+        }
+
         // J20: the main window's timer asks for the index's tape-reading news, and the latest one
         // pops up as the realtime-analysis box over the main window.
         [AvaloniaFact]

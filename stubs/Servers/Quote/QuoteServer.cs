@@ -182,7 +182,11 @@ namespace StandIn.Servers.Quote
                     case "candle":
                         return Series(StockOf(args), Candles(StockOf(args), (int)args["period"], (int)args["start"], (string)args["end"], (int)args["right"]), Fields(args), true);
                     case "trend":
-                        return Series(StockOf(args), TrendPoints(StockOf(args)), Fields(args));
+                        // each minute carries its price; only the data's day has minutes
+                        var trendFields = Fields(args);
+                        if (trendFields.Count > 0) trendFields.Add("latest");
+                        var trendDay = (string)args["date"];
+                        return Series(StockOf(args), trendDay is null or "0" or "" || trendDay == StockOf(args).Day.ToString() ? TrendPoints(StockOf(args)) : Enumerable.Empty<JObject>(), trendFields);
                     case "trade":
                         var end = (long)args["end"];
                         var ticks = TradeRows(StockOf(args)).Where(r => end <= 0 || (long)r["hms"] <= end).ToList();

@@ -13,6 +13,8 @@ using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Core;
 using Xunit;
 
+using static DrabeTia.Tests.TestSupport;
+
 namespace DrabeTia.Tests
 {
     // J30: the B2C terminal's login view model against the stand-in auth centre and quote server
@@ -24,11 +26,6 @@ namespace DrabeTia.Tests
         private readonly MvvmAppTests.Servers servers;
         public B2CAppTests(MvvmAppTests.Servers servers) => this.servers = servers;
 
-        static async Task Until(Func<bool> done, int seconds = 20)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
-                Assert.True(DateTime.Now < end, "timed out");
-        }
 
         // The program runs in a classic desktop lifetime, whose window list the login reads; the
         // headless test application has none and refuses one once set up, so it is put in place.

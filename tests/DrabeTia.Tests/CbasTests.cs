@@ -17,7 +17,8 @@ namespace DrabeTia.Tests
             CbasData.OpTime = () => 1700000000;
             CbasData.ThemeType = () => "dark";
             string record = null;
-            Action<string, bool> handler = (data, now) => record = data;
+            // main windows other tests left open push their own records meanwhile
+            Action<string, bool> handler = (data, now) => { if (data.Contains("uos_watchlist.add")) record = data; };
             CbasData.OnPushCbas += handler;
             try
             {

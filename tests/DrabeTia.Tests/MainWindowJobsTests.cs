@@ -19,6 +19,8 @@ using Privotec.Sdk;
 using StandIn.Servers.Smtp;
 using Xunit;
 
+using static DrabeTia.Tests.TestSupport;
+
 namespace DrabeTia.Tests
 {
     // The main window's settings, alert, favourites, help and crash-report jobs (J17, J19, J21, J23,
@@ -29,11 +31,6 @@ namespace DrabeTia.Tests
         private readonly PageJobsTests page;
         public MainWindowJobsTests(MvvmAppTests.Servers servers) => page = new PageJobsTests(servers);
 
-        static async Task Until(Func<bool> done, int seconds = 20)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
-                Assert.True(DateTime.Now < end, "timed out");
-        }
 
         static T Opens<T>(Action act) where T : Window
         {

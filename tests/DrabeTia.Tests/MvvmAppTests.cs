@@ -16,6 +16,8 @@ using StandIn.Servers.SelfStock;
 using StandIn.Servers.Web;
 using Xunit;
 
+using static DrabeTia.Tests.TestSupport;
+
 namespace DrabeTia.Tests
 {
     // J31: the Mvvm terminal's view models against the stand-in auth centre, quote server and
@@ -60,11 +62,6 @@ namespace DrabeTia.Tests
         private static readonly Security Moutai = new("USHA600519");
         public MvvmAppTests(Servers servers) => this.servers = servers;
 
-        static async Task Until(Func<bool> done, int seconds = 10)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
-                Assert.True(DateTime.Now < end, "timed out");
-        }
 
         private static async Task LogIn()
         {

@@ -14,6 +14,8 @@ using DrabeTia.UI.Avalonia.Controls;
 using Privotec.Core;
 using Xunit;
 
+using static DrabeTia.Tests.TestSupport;
+
 namespace DrabeTia.Tests
 {
     // The main window's jobs (J8, J15, J16, J18, J24) once a B2C login against the stand-ins has
@@ -25,11 +27,6 @@ namespace DrabeTia.Tests
         private static MvvmAppTests.Servers loggedInWith;
         public PageJobsTests(MvvmAppTests.Servers servers) => this.servers = servers;
 
-        internal static async Task Until(Func<bool> done, int seconds = 20)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
-                Assert.True(DateTime.Now < end, "timed out");
-        }
 
         internal Task<MainWindow> Open() => Open(servers);
 

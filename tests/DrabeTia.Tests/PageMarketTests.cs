@@ -3,6 +3,8 @@ using DrabeTia.Page;
 using DrabeTia.Page.Controller;
 using Xunit;
 
+using static DrabeTia.Tests.TestSupport;
+
 namespace DrabeTia.Tests
 {
     // The market pages (J11-J13): a title tag shows the page, its controls enter the visual tree,
@@ -24,11 +26,6 @@ namespace DrabeTia.Tests
             return await jobs.Open();
         }
 
-        static async Task Until(Func<bool> done, int seconds = 20)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
-                Assert.True(DateTime.Now < end, "timed out");
-        }
 
         // J11: showing 沪深京 starts the panorama's refresh (which no longer throws on its unset
         // charts) and its charts get the stand-in's trend of their default indexes.

@@ -11,7 +11,7 @@ using DrabeTia.Widgets;
 using Privotec.Core;
 using Privotec.Sdk;
 using Xunit;
-using static DrabeTia.Tests.PageJobsTests;
+using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {

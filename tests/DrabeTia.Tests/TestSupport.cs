@@ -7,7 +7,7 @@ using StandIn.Servers.Web;
 
 namespace DrabeTia.Tests
 {
-    /// <summary>What several tests share: a free loopback port for a stand-in, the web stand-in as the run's proxy, and reading the captcha stand-in's image.</summary>
+    /// <summary>What several tests share: a free loopback port for a stand-in, waiting on a condition, the web stand-in as the run's proxy, and reading the captcha stand-in's image.</summary>
     static class TestSupport
     {
         public static int FreePort()
@@ -17,6 +17,13 @@ namespace DrabeTia.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>Waits until the condition holds; the headless UI and the stand-ins answer on their own threads.</summary>
+        public static async Task Until(Func<bool> done, int seconds = 60)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !done(); await Task.Delay(50))
+                Xunit.Assert.True(DateTime.Now < end, "timed out");
         }
 
         /// <summary>Starts the web stand-in (with its watch-list server) and points the test run's system proxy at it, unless one is already.</summary>

@@ -121,7 +121,7 @@ namespace DrabeTia.Tests
             quote.CheckedIntelligentDiagnosisCommand.Execute(true).Subscribe();
             Assert.True(quote.IsIntelligentDiagnosisVisible);
             var diagnosis = (HxCefBrowser)window.GetLogicalDescendants().OfType<IntelligentDiagnosisWidget>().First(w => w.IsEffectivelyVisible).Content;
-            await PageJobsTests.Until(() => diagnosis.Url?.Contains("&code=600519&") == true);
+            await TestSupport.Until(() => diagnosis.Url?.Contains("&code=600519&") == true);
             Assert.Contains("&name=贵州茅台&", diagnosis.Url);
         }
 

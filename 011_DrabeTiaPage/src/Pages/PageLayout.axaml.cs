@@ -189,6 +189,8 @@ namespace DrabeTia.Page.Pages
             // Members are null-conditional so a control missing from the markup does not stop the
             // others from updating.
             Logger.Info($"SecurityChange:security={security}", true);
+            // The page of the security's market; its widgets inherit it (OnPageInfoChanged).
+            PageInfo = PageConfig.GetPageForMarket(security.Market.ToString());
             _pnlPeriods?.SetSecurity(security);
             _f10BoardWidget?.SetSecurity(security);
             _intelligentDiagnosisWidget?.SetSecurity(security);

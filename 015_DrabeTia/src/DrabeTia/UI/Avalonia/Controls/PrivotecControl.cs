@@ -40,7 +40,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         public static readonly StyledProperty<ICommand> DetachedFromVisualTreeCommandProperty =
             AvaloniaProperty.Register<PrivotecControl, ICommand>(nameof(DetachedFromVisualTreeCommand));
         public static readonly StyledProperty<DrabeTia.Glue.SecurityPageInfo> PageInfoProperty =
-            AvaloniaProperty.Register<PrivotecControl, DrabeTia.Glue.SecurityPageInfo>(nameof(PageInfo));
+            AvaloniaProperty.Register<PrivotecControl, DrabeTia.Glue.SecurityPageInfo>(nameof(PageInfo), inherits: true);
 
         public Security Security { get => GetValue(SecurityProperty); set => SetValue(SecurityProperty, value); }
         public ICommand SecurityChange { get => GetValue(SecurityChangeProperty); set => SetValue(SecurityChangeProperty, value); }
@@ -52,7 +52,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         /// <summary>Run (with no parameter) when the widget enters and leaves the visual tree.</summary>
         public ICommand AttachedToVisualTreeCommand { get => GetValue(AttachedToVisualTreeCommandProperty); set => SetValue(AttachedToVisualTreeCommandProperty, value); }
         public ICommand DetachedFromVisualTreeCommand { get => GetValue(DetachedFromVisualTreeCommandProperty); set => SetValue(DetachedFromVisualTreeCommandProperty, value); }
-        /// <summary>The quote page the widget sits on; the page factory binds it, and subclasses react in OnPageInfoChanged.</summary>
+        /// <summary>The quote page the widget sits on; set on the page layout, inherited by the widgets in it, and subclasses react in OnPageInfoChanged.</summary>
         public DrabeTia.Glue.SecurityPageInfo PageInfo { get => GetValue(PageInfoProperty); set => SetValue(PageInfoProperty, value); }
         public ICommand SizeChangedCommand { get; set; }
         public ICommand KeyDownCommand { get; set; }

@@ -19,8 +19,9 @@ namespace DrabeTia.Tests
 
         static async Task ShowQuotePage(string security)
         {
-            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            // as the elf does: the security first, then the page (built on its first showing)
             await MainController.Instance.SwitchSecurity(new Security(security));
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
             await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == security);
         }
 

@@ -189,8 +189,6 @@ namespace DrabeTia.Page.Pages
             // Members are null-conditional so a control missing from the markup does not stop the
             // others from updating.
             Logger.Info($"SecurityChange:security={security}", true);
-            // The page of the security's market; its widgets inherit it (OnPageInfoChanged).
-            PageInfo = PageConfig.GetPageForMarket(security.Market.ToString());
             _pnlPeriods?.SetSecurity(security);
             _f10BoardWidget?.SetSecurity(security);
             _intelligentDiagnosisWidget?.SetSecurity(security);
@@ -280,6 +278,17 @@ namespace DrabeTia.Page.Pages
                 Cursor = Cursors.Arrow;
                 DrabeTia.Page.Controller.MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel.IsDragMove = false;
             }
+        }
+
+        /// <summary>
+        /// The bound security (also the one shown when the page is first built) picks the page of
+        /// its market; the widgets inherit it (OnPageInfoChanged).
+        /// </summary>
+        protected override void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args)
+        {
+            base.OnSecurityChanged(args);
+            if (args.NewValue is Security security)
+                PageInfo = PageConfig.GetPageForMarket(security.Market.ToString());
         }
 
         protected override void OnPageInfoChanged(AvaloniaPropertyChangedEventArgs args)

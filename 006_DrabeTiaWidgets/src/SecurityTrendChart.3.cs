@@ -97,11 +97,11 @@ namespace DrabeTia.Widgets
 
         /// <summary>
         /// Null input is ignored, so the chart keeps its last data; otherwise the data is cached
-        /// first and then drawn.
+        /// first and then drawn; the cached data is what the property reads.
         /// </summary>
         public static readonly DirectProperty<SecurityTrendChart, TradingTrendData> TradingTrendDatasProperty =
             AvaloniaProperty.RegisterDirect<SecurityTrendChart, TradingTrendData>(nameof(TradingTrendDatas),
-            chart => chart.TradingTrendDatas, (chart, tradingTrendDatas) =>
+            chart => chart.cacheTradingTrendData, (chart, tradingTrendDatas) =>
             {
                 if (tradingTrendDatas != null)
                 {

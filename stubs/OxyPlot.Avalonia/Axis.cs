@@ -1,7 +1,8 @@
 /*
  * Stand-in for the axis wrappers of OxyPlot's Avalonia renderer: XAML-side axes whose styled
  * properties (bindable, resource-aware) are copied onto one OxyPlot.Core axis each time the
- * owning Plot renders. A property change repaints the plot.
+ * owning Plot renders. A property change repaints the plot. An automatic (NaN) Minimum or
+ * Maximum reads as the range the last render showed.
  */
 using Avalonia;
 using Avalonia.Controls;
@@ -32,8 +33,9 @@ public abstract class Axis : Control
 
     public string Key { get => GetValue(KeyProperty); set => SetValue(KeyProperty, value); }
     public AxisPosition Position { get => GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
-    public double Minimum { get => GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
-    public double Maximum { get => GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
+    /// <summary>The bound or set limit; left automatic (NaN), the limit the last render showed, as the charts' cross line reads it.</summary>
+    public double Minimum { get => Shown(GetValue(MinimumProperty), InternalAxis?.ActualMinimum); set => SetValue(MinimumProperty, value); }
+    public double Maximum { get => Shown(GetValue(MaximumProperty), InternalAxis?.ActualMaximum); set => SetValue(MaximumProperty, value); }
     public bool IsZoomEnabled { get => GetValue(IsZoomEnabledProperty); set => SetValue(IsZoomEnabledProperty, value); }
     public bool IsPanEnabled { get => GetValue(IsPanEnabledProperty); set => SetValue(IsPanEnabledProperty, value); }
     public string StringFormat { get => GetValue(StringFormatProperty); set => SetValue(StringFormatProperty, value); }
@@ -53,8 +55,8 @@ public abstract class Axis : Control
     {
         axis.Key = Key;
         axis.Position = Position;
-        axis.Minimum = Minimum;
-        axis.Maximum = Maximum;
+        axis.Minimum = GetValue(MinimumProperty);
+        axis.Maximum = GetValue(MaximumProperty);
         axis.IsZoomEnabled = IsZoomEnabled;
         axis.IsPanEnabled = IsPanEnabled;
         axis.StringFormat = StringFormat;
@@ -65,6 +67,8 @@ public abstract class Axis : Control
         axis.LabelFormatter = LabelFormatter;
         axis.IsAxisVisible = IsVisible;
     }
+
+    private static double Shown(double value, double? rendered) => double.IsNaN(value) ? rendered ?? value : value;
 
     protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
     {

@@ -52,9 +52,19 @@ public class Plot : PlotBase
 
     public AvaloniaList<Axis> Axes { get; } = new AvaloniaList<Axis>();
 
+    /// <summary>
+    /// The margins set; a side left automatic (NaN) reads as the margin the last render gave it,
+    /// from which the charts' cross line measures the plot area.
+    /// </summary>
     public Thickness PlotMargins
     {
-        get => GetValue(PlotMarginsProperty);
+        get
+        {
+            var set = GetValue(PlotMarginsProperty);
+            var actual = model.ActualPlotMargins;
+            static double Side(double value, double rendered) => double.IsNaN(value) ? rendered : value;
+            return new Thickness(Side(set.Left, actual.Left), Side(set.Top, actual.Top), Side(set.Right, actual.Right), Side(set.Bottom, actual.Bottom));
+        }
         set => SetValue(PlotMarginsProperty, value);
     }
 
@@ -93,7 +103,7 @@ public class Plot : PlotBase
         model.Axes.Clear();
         foreach (var a in Axes)
             model.Axes.Add(a.CreateModel());
-        model.PlotMargins = PlotMargins.ToOxyThickness();
+        model.PlotMargins = GetValue(PlotMarginsProperty).ToOxyThickness();
         model.PlotAreaBorderColor = PlotAreaBorderColor.ToOxyColor();
         model.PlotAreaBorderThickness = PlotAreaBorderThickness.ToOxyThickness();
         model.TextColor = TextColor.ToOxyColor();

@@ -1,7 +1,12 @@
+using Avalonia;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml.Styling;
 using Avalonia.VisualTree;
 using DrabeTia.Page;
 using DrabeTia.Page.Controller;
+using DrabeTia.Page.ViewModels;
 using DrabeTia.Widgets;
 using Privotec.Core;
 using Xunit;
@@ -39,6 +44,57 @@ namespace DrabeTia.Tests
             await ShowQuotePage("USHI1A0001");
             await Until(() => Board()?.PageInfo?.Name == "HS_INDEX_PAGE" && Board().SecondSecurityDataList?.Count == 2);
             Assert.Equal(20, Board().SecurityDataList.Count);
+        }
+
+        // The left watch list (the page's SecurityListWidget) lists the securities the quote page was
+        // opened from, priced by the quote stand-in; the news list under the chart shows the
+        // security's news from the stand-in.
+        [AvaloniaFact]
+        public async Task LeftWatchListAndNewsShowTheirData()
+        {
+            var tabs = new StyleInclude(new Uri("avares://DrabeTia.UI.Avalonia/")) { Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/StylesEx/PrivotecTabControl.xaml") };
+            Application.Current.Styles.Add(tabs);
+            try
+            {
+                var window = await PageJobsTests.Open(servers);
+                await ShowQuotePage("USHA600000");
+                var lists = MainController.Instance.MainViewModel.QuoteViewModel.SecurityListViewModel;
+                lists.SetWatchList(new SortedCollectionReplyData(new List<Security> { new("USHA600000"), new("USHA600519") }, 2), Blocks.iWencai, new Security("USHA600000"));
+                lists.SelectedIndex = 0;
+                await Until(() => window.GetVisualDescendants().OfType<WatchListBox>().Any(b => b.IsEffectivelyVisible && b.DataContext == lists.OtherWatchListBoxViewModel)
+                    && lists.OtherWatchListBoxViewModel.WatchList?.Any(w => w.Name == "贵州茅台") == true);
+
+                var news = MainController.Instance.MainViewModel.QuoteViewModel.InfomationViewModel;
+                await Until(() => news.StockInfoList?.Any(n => n.Title == "浦发银行召开股东大会") == true);
+            }
+            finally
+            {
+                Application.Current.Styles.Remove(tabs);
+            }
+        }
+
+        // Cross line: a pointer over the trend chart's price pane labels the line with a price
+        // inside the pane's range and its change against the previous close.
+        [AvaloniaFact]
+        public async Task CrossLineLabelsThePriceUnderThePointer()
+        {
+            var window = await PageJobsTests.Open(servers);
+            await ShowQuotePage("USHA600000");
+            var chart = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
+            await Until(() => chart.TradingTrendDatas?.PointDatas.Count > 0);
+            var plot = window.GetVisualDescendants().OfType<OxyPlot.Avalonia.Plot>().Single(p => p.Name == "TrendMain" && p.IsEffectivelyVisible);
+            var at = plot.TranslatePoint(new Point(plot.Bounds.Width / 2, plot.Bounds.Height / 2), window).Value;
+            await Until(() =>
+            {
+                window.MouseDown(at, MouseButton.Left);
+                window.MouseUp(at, MouseButton.Left);
+                window.MouseMove(at + new Point(1, 1));
+                return double.TryParse(chart.LeftSliderText, out _);
+            });
+            var price = double.Parse(chart.LeftSliderText);
+            Assert.InRange(price, plot.Axes[0].Minimum, plot.Axes[0].Maximum);
+            Assert.EndsWith("%", chart.RightSliderText);
+            Assert.DoesNotContain("NaN", chart.RightSliderText);
         }
     }
 }

@@ -84,17 +84,42 @@ namespace DrabeTia.Tests
             await Until(() => chart.TradingTrendDatas?.PointDatas.Count > 0);
             var plot = window.GetVisualDescendants().OfType<OxyPlot.Avalonia.Plot>().Single(p => p.Name == "TrendMain" && p.IsEffectivelyVisible);
             var at = plot.TranslatePoint(new Point(plot.Bounds.Width / 2, plot.Bounds.Height / 2), window).Value;
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
             await Until(() =>
             {
-                window.MouseDown(at, MouseButton.Left);
-                window.MouseUp(at, MouseButton.Left);
-                window.MouseMove(at + new Point(1, 1));
+                window.MouseMove(at += new Point(0, 1));
                 return double.TryParse(chart.LeftSliderText, out _);
             });
             var price = double.Parse(chart.LeftSliderText);
+            Assert.Same(chart.TradingTrendDatas, window.GetVisualDescendants().OfType<SecurityTrendChart>().Single(c => c.IsEffectivelyVisible).TradingTrendDatas);
             Assert.InRange(price, plot.Axes[0].Minimum, plot.Axes[0].Maximum);
             Assert.EndsWith("%", chart.RightSliderText);
             Assert.DoesNotContain("NaN", chart.RightSliderText);
+        }
+
+        // Chips: switched on over the day K-line, the page's chips panel gets the chart's candles
+        // (from the quote stand-in) to draw the cost distribution of.
+        [AvaloniaFact]
+        public async Task ChipsPanelGetsTheDayCandles()
+        {
+            var window = await PageJobsTests.Open(servers);
+            await ShowQuotePage("USHA600000");
+            var quote = MainController.Instance.MainViewModel.QuoteViewModel;
+            DrabeTia.Page.Pages.PageLayout layout = null;
+            await Until(() => (layout = window.GetVisualDescendants().OfType<DrabeTia.Page.Pages.PageLayout>().FirstOrDefault(l => l.IsEffectivelyVisible)) != null);
+            layout.SwitchPeriodCommand.Execute(Periods.day).Subscribe();
+            quote.IsVisibleChips = true;
+            try
+            {
+                await Until(() => window.GetVisualDescendants().OfType<ChipsControl>().Any(c => c.IsEffectivelyVisible
+                    && c.DisplayKLineDatas?.Security?.ToString() == "USHA600000" && c.DisplayKLineDatas.KLineDatas?.Count > 0));
+            }
+            finally
+            {
+                quote.IsVisibleChips = false;
+                layout.SwitchPeriodCommand.Execute(Periods.trend).Subscribe();
+            }
         }
     }
 }

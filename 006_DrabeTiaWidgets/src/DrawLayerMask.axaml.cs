@@ -1125,6 +1125,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         protected override void OnSecurityChanged(Avalonia.AvaloniaPropertyChangedEventArgs args)
         {
+            if (args.NewValue is null) return; // its window closed
             var market = ((Privotec.Core.Security)args.NewValue).Market.ToString();
             var marketConfig = MenuConfig?.GetMarketConfig(market);
             if (simpleSet != null)

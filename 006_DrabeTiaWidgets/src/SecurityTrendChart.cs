@@ -694,6 +694,8 @@ namespace DrabeTia.Widgets
 
         protected override void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args)
         {
+            // A null security (its window closed) leaves the chart as it is, as the K-line chart does.
+            if (args.NewValue is null) return;
             // The ParentOldId of the new security's market is tested against each key of
             // BaseMarketStepDic with Contains. The loop never breaks, so a later match overwrites
             // an earlier one, and 30 stays when nothing matches.

@@ -275,10 +275,8 @@ namespace DrabeTia.Tests
         {
             AuthCenter.AuthAsync = AuthCenter.AuthB2CAsync;
             var lifetime = (ClassicDesktopStyleApplicationLifetime)LifetimeField.GetValue(Application.Current);
-            foreach (var window in lifetime.Windows.ToList())
-                window.Close();
+            TestSupport.CloseWindows();
             lifetime.Dispose();
-            LifetimeField.SetValue(Application.Current, null);
             Application.Current.Styles.RemoveAll(Styles);
             Resources.ForEach(r => Application.Current.Resources.MergedDictionaries.Remove(r));
             Styles.Clear();

@@ -21,10 +21,11 @@ namespace DrabeTia.Tests
     // (started in-process by MvvmAppTests.Servers); a login opens 011's main window through
     // MainController the way the program does.
     [Collection("DataCenter")]
-    public class B2CAppTests : IClassFixture<MvvmAppTests.Servers>
+    public class B2CAppTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public B2CAppTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
 
         // The program runs in a classic desktop lifetime, whose window list the login reads; the

@@ -26,10 +26,11 @@ namespace DrabeTia.Tests
     // The main window's settings, alert, favourites, help and crash-report jobs (J17, J19, J21, J23,
     // J25), opened the way the program opens them after a B2C login (PageJobsTests' window).
     [Collection("DataCenter")]
-    public class MainWindowJobsTests : IClassFixture<MvvmAppTests.Servers>
+    public class MainWindowJobsTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly PageJobsTests page;
         public MainWindowJobsTests(MvvmAppTests.Servers servers) => page = new PageJobsTests(servers);
+        public void Dispose() => TestSupport.CloseWindows();
 
 
         static T Opens<T>(Action act) where T : Window

@@ -21,11 +21,12 @@ namespace DrabeTia.Tests
     // The main window's jobs (J8, J15, J16, J18, J24) once a B2C login against the stand-ins has
     // opened it through MainController, as the program does.
     [Collection("DataCenter")]
-    public class PageJobsTests : IClassFixture<MvvmAppTests.Servers>
+    public class PageJobsTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         private static MvvmAppTests.Servers loggedInWith;
         public PageJobsTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
 
         internal Task<MainWindow> Open() => Open(servers);

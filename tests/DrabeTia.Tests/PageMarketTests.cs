@@ -11,10 +11,11 @@ namespace DrabeTia.Tests
     // which marks them visible and starts their refresh, and the data the quote stand-in computed
     // reaches the page's view models.
     [Collection("DataCenter")]
-    public class PageMarketTests : IClassFixture<MvvmAppTests.Servers>
+    public class PageMarketTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly PageJobsTests jobs;
         public PageMarketTests(MvvmAppTests.Servers servers) => jobs = new PageJobsTests(servers);
+        public void Dispose() => TestSupport.CloseWindows();
 
         // The grids' data grid template (its horizontal scroll bar gives the columns to request), as App.axaml includes it.
         static readonly Uri DataGridStyle = new("avares://DrabeTia.UI.Avalonia/Theme/Styles/DataGrid.xaml");

@@ -18,11 +18,12 @@ namespace DrabeTia.Tests
     // The security quote page (J10) and the realtime-analysis popup (J20) in the main window that a
     // B2C login opens through MainController.
     [Collection("DataCenter")]
-    public class QuotePageTests : IClassFixture<MvvmAppTests.Servers>
+    public class QuotePageTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly PageJobsTests page;
         private readonly MvvmAppTests.Servers servers;
         public QuotePageTests(MvvmAppTests.Servers servers) => (page, this.servers) = (new PageJobsTests(servers), servers);
+        public void Dispose() => TestSupport.CloseWindows();
 
         static async Task<Security> ShowQuotePage(Security security)
         {

@@ -73,10 +73,11 @@ namespace DrabeTia.Tests
     // The embedded web pages of a logged-in main window (J14, J22) and the web trade page's bridge
     // (J5): a script call through the browser stand-in reaches the project's [BrowserApi] dispatch.
     [Collection("DataCenter")]
-    public class WebPageBridgeTests : IClassFixture<MvvmAppTests.Servers>
+    public class WebPageBridgeTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public WebPageBridgeTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
         // J14: the 选股 tag shows the configured page, whose script object answers each bridge family.
         [AvaloniaFact]

@@ -446,6 +446,8 @@ namespace DrabeTia.Widgets
         private void KLineExRightChanged(string? identity)
         {
             if (string.IsNullOrEmpty(identity)) return;
+            // the picked mode becomes the selected one, which the reload reads
+            if (cbxExRight.SelectedItem is ExRightStatusDisplay picked) (Context as SecurityChartKLineDataContext).SelectedKLineExRightDisplay = picked;
             var param = new PersonalEventArgs() { TypeOption = EventTypeOption.KLineButtonOption, Args = new ChartCustomEventArgs() { Identity = identity } };
             this.KLineChartOperation?.Execute(param);
         }

@@ -94,6 +94,7 @@ public class LineSeries : XYAxisSeries
     public static readonly StyledProperty<double> MarkerStrokeThicknessProperty = AvaloniaProperty.Register<LineSeries, double>(nameof(MarkerStrokeThickness), D.MarkerStrokeThickness);
     public static readonly StyledProperty<int> MarkerResolutionProperty = AvaloniaProperty.Register<LineSeries, int>(nameof(MarkerResolution), D.MarkerResolution);
     public static readonly StyledProperty<ScreenPoint[]> MarkerOutlineProperty = AvaloniaProperty.Register<LineSeries, ScreenPoint[]>(nameof(MarkerOutline), D.MarkerOutline);
+    public static readonly StyledProperty<string> LabelFormatStringProperty = AvaloniaProperty.Register<LineSeries, string>(nameof(LabelFormatString), D.LabelFormatString);
 
     public LineSeries()
     {
@@ -120,6 +121,7 @@ public class LineSeries : XYAxisSeries
     public double MarkerStrokeThickness { get => GetValue(MarkerStrokeThicknessProperty); set => SetValue(MarkerStrokeThicknessProperty, value); }
     public int MarkerResolution { get => GetValue(MarkerResolutionProperty); set => SetValue(MarkerResolutionProperty, value); }
     public ScreenPoint[] MarkerOutline { get => GetValue(MarkerOutlineProperty); set => SetValue(MarkerOutlineProperty, value); }
+    public string LabelFormatString { get => GetValue(LabelFormatStringProperty); set => SetValue(LabelFormatStringProperty, value); }
 
     protected override void SynchronizeProperties(OxyPlot.Series.Series series)
     {
@@ -145,6 +147,7 @@ public class LineSeries : XYAxisSeries
         s.MarkerStrokeThickness = MarkerStrokeThickness;
         s.MarkerResolution = MarkerResolution;
         s.MarkerOutline = MarkerOutline;
+        s.LabelFormatString = LabelFormatString;
     }
 }
 

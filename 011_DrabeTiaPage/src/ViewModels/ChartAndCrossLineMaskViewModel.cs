@@ -2709,7 +2709,7 @@ namespace DrabeTia.Page.ViewModels
                         HandleKLineOperation(customArgs.Identity, false);
                     }
                     break;
-                case EventTypeOption.IndicatorsChanged:
+                case EventTypeOption.IndicatorsChanged: case EventTypeOption.RefreshKLineChart:
                     {
                         // When the first visible bar has fewer predecessors than the indicators
                         // now need and older data exists, the missing count is loaded first;

@@ -23,6 +23,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 switch (itemProp.ValueColor)
                 {
                     case ValueColor.Rise:
+                    case ValueColor.Red:
                         key = BrushKeys.DataRise;
                         break;
                     case ValueColor.Fall:
@@ -63,6 +64,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         break;
 
                     case ValueColor.IsPositiveOrNegative:
+                    case ValueColor.SolidRise:
                         // Value is unboxed without a type check, so a non-double throws
                         // InvalidCastException here; zero gives the unchanged brush.
                         var itemValue1 = (double)itemProp.Value;

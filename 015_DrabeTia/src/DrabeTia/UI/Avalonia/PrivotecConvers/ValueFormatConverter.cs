@@ -29,6 +29,20 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         if (item.Value is int)
                             strValue = item.Value.ToString();
                         break;
+                    case ValueFormat.Count:                 // 个数 (the interval statistics' counts)
+                        if (item.Value is int)
+                            strValue = item.Value.ToString();
+                        break;
+                    case ValueFormat.Price2:                // 价格, Digits decimals
+                        if (item.Value is double price && !double.IsNaN(price))
+                            strValue = price.ToString($"F{item.Digits}");
+                        break;
+                    case ValueFormat.PRatio:                // 比例, already in percent
+                    case ValueFormat.WholeNumber:           // 涨跌幅, signed
+                        if (item.Value is double ratio && !double.IsNaN(ratio))
+                            strValue = (item.ValueFormat == ValueFormat.WholeNumber && ratio > 0 ? "+" : "") + ratio.ToString($"F{item.Digits}") + "%";
+                        break;
+                    case ValueFormat.Money:                 // 金额
                     case ValueFormat.TotalNumber:           // 大数
                     case ValueFormat.Change:                // 行情
                         if (item.Value is double)

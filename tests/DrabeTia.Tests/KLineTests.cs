@@ -1,0 +1,168 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
+using DrabeTia.Glue;
+using DrabeTia.Page;
+using DrabeTia.Page.Controller;
+using DrabeTia.Page.Pages;
+using DrabeTia.UI.Avalonia;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.UI.Avalonia.PrivotecConvers;
+using DrabeTia.Widgets;
+using Privotec.Core;
+using Xunit;
+using static DrabeTia.Tests.TestSupport;
+using SecurityKLineChart = DrabeTia.Widgets.SecurityKLineChart;
+
+namespace DrabeTia.Tests
+{
+    // The K-line part of the security quote page (J10) in the main window a B2C login opens:
+    // ex-rights, nine-turn signals, the indicator and period settings windows, interval statistics.
+    [Collection("DataCenter")]
+    public class KLineTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly MvvmAppTests.Servers servers;
+        public KLineTests(MvvmAppTests.Servers servers) => this.servers = servers;
+
+        /// <summary>Shows 浦发银行 on the quote page and switches the chart to the period as the period bar does.</summary>
+        async Task<(SecurityKLineChart Chart, SecurityChartKLineDataContext Context)> ShowKLine(Period period)
+        {
+            var window = await PageJobsTests.Open(servers);
+            var main = MainController.Instance.MainViewModel;
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            await MainController.Instance.SwitchSecurity(new Security("USHA600000"));
+            await Until(() => main.QuoteViewModel.Security?.ToString() == "USHA600000");
+            PageLayout layout = null;
+            await Until(() => (layout = window.GetVisualDescendants().OfType<PageLayout>().FirstOrDefault(l => l.IsEffectivelyVisible)) != null);
+            layout.SwitchPeriodCommand.Execute(period).Subscribe();
+            SecurityKLineChart chart = null;
+            await Until(() => (chart = window.GetVisualDescendants().OfType<SecurityKLineChart>().FirstOrDefault(c => c.IsEffectivelyVisible)) != null);
+            var context = (SecurityChartKLineDataContext)chart.Context;
+            await Until(() => context.TradingKLineData?.Security?.ToString() == "USHA600000" && context.TradingKLineData.KLineDatas.Count > 0);
+            return (chart, context);
+        }
+
+        static void Click(Button button) => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+        // Ex-rights: picking 后复权 in the chart's choice reloads the candles backward-adjusted (the
+        // stand-in's 600000 pays 0.32 on 2025-04-10, so a later close rises by it), and the choice is
+        // kept in the user config that the next request reads.
+        [AvaloniaFact]
+        public async Task ExRightPickReloadsTheCandlesAdjusted()
+        {
+            var (chart, context) = await ShowKLine(Periods.day);
+            var choice = chart.GetLogicalDescendants().OfType<PrivotecSimpleComboBox>().Single();
+            Assert.Equal(new[] { "不复权", "前复权", "后复权" }, context.KLineExRightDisplay.Select(d => d.Name));
+            var bars = servers.Quote.Data.ById["USHA600000"].Bars;
+            async Task Pick(int index, double dividend)
+            {
+                choice.SelectedItem = context.KLineExRightDisplay[index];
+                choice.SelectionChangedEvent.Execute(choice.Tag.ToString());
+                // the day before the latest is past the dividend and no longer traded
+                await Until(() => context.TradingKLineData.KLineDatas.Count > 1 && context.TradingKLineData.KLineDatas[^2] is var bar
+                    && Math.Abs(bar.TradingClose - dividend - bars.Single(b => StandIn.Servers.Quote.MarketData.DateOf((int)b[0]) == bar.TradingDateTime.Date)[4]) < 0.001);
+            }
+            await Pick(2, 0.32);
+            Assert.Equal(RightStatus.Backward, UserConfig.Instance.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Value);
+            await Pick(1, 0);
+        }
+
+        // Nine-turn: the 九转 switch turns the average lines off and marks the counts on the candles;
+        // each mark stands on its bar (a rise count at the bar's high, a fall count, negative, at its
+        // low) and counts 1 to 9. The switch back brings the averages again.
+        [AvaloniaFact]
+        public async Task NineTurnSwitchMarksTheCountsOnTheirBars()
+        {
+            var (chart, context) = await ShowKLine(Periods.week);
+            var button = chart.GetLogicalDescendants().OfType<PopupShieldButton>().Single(b => b.Content as string == "九转");
+            if (context.IsShowZhuan9)
+                Click(button);
+            Click(button);
+            Assert.True(context.IsShowZhuan9);
+            Assert.False(context.IsShowMA);
+            await Until(() => context.Zhuan9Datas.Count > 0 && context.Zhuan9Datas[0].Points.Count > 0);
+            var data = context.TradingKLineData;
+            foreach (TrendItem mark in context.Zhuan9Datas[0].Points)
+            {
+                var bar = data.KLineDatas[data.OffSet + (int)mark.X - 1];
+                Assert.InRange(Math.Abs(mark.Average), 1, 9);
+                Assert.Equal(mark.Average > 0 ? bar.TradingHigh : bar.TradingLow, mark.Value);
+            }
+            Click(button);
+            Click(chart.GetLogicalDescendants().OfType<ShieldButton>().Single(b => b.Content as string == "均线"));
+            await Until(() => context.IsShowMA && context.MADatas.Count > 0 && context.MADatas[0].Points.Count > 0);
+        }
+
+        // Indicator settings: the MA icon opens the settings window of the averages for the period,
+        // one row per average.
+        [AvaloniaFact]
+        public async Task MAIconOpensTheIndicatorSettings()
+        {
+            var (chart, context) = await ShowKLine(Periods.day);
+            if (context.IsShowZhuan9)
+                Click(chart.GetLogicalDescendants().OfType<PopupShieldButton>().Single(b => b.Content as string == "九转"));
+            if (context.IsShowBOLL)
+                Click(chart.GetLogicalDescendants().OfType<ShieldButton>().Single(b => b.Content as string == "BOLL"));
+            Window opened = null;
+            using var _ = Window.WindowOpenedEvent.AddClassHandler<IndicatorConfigWindow>((w, _) => opened = w);
+            Click(chart.GetLogicalDescendants().OfType<PrivotecIcon>().Single(i => (string)i.Tag == "MA"));
+            await Until(() => opened is { IsVisible: true });
+            Assert.Equal("均线(日线)", opened.Title);
+            Assert.Contains(opened.GetLogicalDescendants().OfType<TextBlock>(), t => t.Text == "MA120");
+            opened.Close();
+        }
+
+        // Interval statistics: a span of days asked for (as the statistics window's date pickers
+        // do) opens the statistics window with the span's figures written out.
+        [AvaloniaFact]
+        public async Task IntervalOpensTheStatisticsWindowWithItsFigures()
+        {
+            var (_, context) = await ShowKLine(Periods.day);
+            var vm = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
+            var bars = context.TradingKLineData.KLineDatas;
+            IntervalStatisticsPopWindow pop = null;
+            using var _ = Window.WindowOpenedEvent.AddClassHandler<IntervalStatisticsPopWindow>((w, _) => pop = w);
+            vm.UpdateIntervalCommand.Execute(new IntervalUpdatedArgs { Start = bars[^11].TradingDateTime, End = bars[^2].TradingDateTime }).Subscribe();
+            await Until(() => pop is { IsVisible: true });
+            var items = pop.Items.Cast<BaseStyleItemData>().ToList();
+            var format = new ValueFormatConverter();
+            Assert.Equal(bars[^2].TradingClose.ToString("F2"), format.Convert(items.Single(i => i.Title == "终止价"), typeof(string), null, null));
+            Assert.DoesNotContain(items, i => (string)format.Convert(i, typeof(string), null, null) == "--" && i.Title != "大盘对比" && i.Title != "行业对比");
+            pop.Close();
+        }
+
+        // The statistics' value formats: prices with their digits, ratios in percent, the change
+        // signed, counts as they are, amounts in 万/亿; a NaN or a value of another type gives "--".
+        [Fact]
+        public void ValueFormatsOfTheStatistics()
+        {
+            var format = new ValueFormatConverter();
+            string F(object value, ValueFormat f, int digits = 2) => (string)format.Convert(new BaseStyleItemData { Value = value, ValueFormat = f, Digits = digits }, typeof(string), null, null);
+            Assert.Equal("9.568", F(9.5678, ValueFormat.Price2, 3));
+            Assert.Equal("3.10%", F(3.1, ValueFormat.PRatio));
+            Assert.Equal("+2.50%", F(2.5, ValueFormat.WholeNumber));
+            Assert.Equal("-2.50%", F(-2.5, ValueFormat.WholeNumber));
+            Assert.Equal("12", F(12, ValueFormat.Count));
+            Assert.Equal("2.50亿", F(2.5e8, ValueFormat.Money));
+            Assert.Equal("--", F(double.NaN, ValueFormat.Price2));
+            Assert.Equal("--", F(12.0, ValueFormat.Count));
+        }
+
+        // Period settings: 自定义 in the period bar's list opens the custom-period window.
+        [AvaloniaFact]
+        public async Task CustomButtonOpensThePeriodSettings()
+        {
+            await ShowKLine(Periods.day);
+            var window = await PageJobsTests.Open(servers);
+            var panel = window.GetVisualDescendants().OfType<PrivotecPeriodsPanel>().First(p => p.IsEffectivelyVisible);
+            PrivotecWindow opened = null;
+            using var _ = Window.WindowOpenedEvent.AddClassHandler<PrivotecWindow>((w, _) => { if (w.Title == "自定义周期") opened = w; });
+            Click(panel.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "自定义"));
+            await Until(() => opened is { IsVisible: true });
+            Assert.Single(opened.GetLogicalDescendants().OfType<IndicatorPeriodsConfig>());
+            opened.Close();
+        }
+    }
+}

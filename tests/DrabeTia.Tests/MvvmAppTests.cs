@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Net;
 using System.Windows.Input;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -12,8 +11,6 @@ using Privotec.Core;
 using Privotec.SelfStock.Protocol;
 using StandIn.Servers.AuthCenter;
 using StandIn.Servers.Quote;
-using StandIn.Servers.SelfStock;
-using StandIn.Servers.Web;
 using Xunit;
 
 using static DrabeTia.Tests.TestSupport;
@@ -33,12 +30,7 @@ namespace DrabeTia.Tests
             public Servers()
             {
                 Quote.Start();
-                var selfStock = new SelfStockServer { Port = 0 };
-                selfStock.Start();
-                var web = new WebServer { Port = 0, SelfStockPort = selfStock.Port };
-                web.Start();
-                if (HttpClient.DefaultProxy is WebProxy proxy)
-                    proxy.Address ??= new Uri($"http://127.0.0.1:{web.Port}");
+                StartWebProxy();
                 var settings = JObject.Parse(File.ReadAllText(FindUp("stubs/Servers/AuthCenter/AuthCenter.json")));
                 settings["ServerInfo"]["QuoteServerV2"][0]["Port"] = Quote.Port.ToString();
                 settings["ServerInfo"]["QuoteServerV3"] = new JArray();
@@ -147,11 +139,16 @@ namespace DrabeTia.Tests
             Assert.Equal("贵州茅台", quote.WatchSecurity.Name);
 
             // The quote panel's widgets show the selection's Security and hand it to their commands.
-            foreach (var command in new ICommand[] { quote.RefreshTradingTrendCommand, quote.RefreshTradingKLineCommand, quote.RefreshAskBidDataCommand, quote.RefreshTradingHistoryCommand })
+            foreach (var command in new ICommand[] { quote.RefreshTradingTrendCommand, quote.RefreshTradingKLineCommand, quote.RefreshAskBidDataCommand, quote.RefreshTradingHistoryCommand, quote.RefreshWatchDataCommand })
                 new PrivotecControl { SecurityChange = command, Security = Moutai };
             await Until(() => quote.TradingTrendDatas?.PointDatas.Count > 0 && quote.TradingKLineDatas?.KLineDatas.Count > 0
-                && quote.SecurityAskDatas?.Count > 0 && quote.QuoteTradingHistoryDatas?.Count > 0);
-            Assert.Equal(servers.Quote.Data.ById[Moutai.ToString()].PrevClose, quote.TradingTrendDatas.PrevClose);
+                && quote.SecurityAskDatas?.Count > 0 && quote.QuoteTradingHistoryDatas?.Count > 0 && quote.SecurityDataList?.Count > 0);
+            var stock = servers.Quote.Data.ById[Moutai.ToString()];
+            Assert.Equal(stock.PrevClose, quote.TradingTrendDatas.PrevClose);
+            // The key-figure board shows the stand-in's static P/E and float value (its names for them).
+            object Board(QuoteField field) => quote.SecurityDataList.First(d => d.FieldInfo.FieldID == field.FieldID).FieldValue;
+            Assert.Equal(Math.Round(stock.Latest / stock.Eps, 4), Board(QuoteFields.static_price_earnings));
+            Assert.Equal(Math.Round(stock.Float * stock.Latest), Board(QuoteFields.LTSZ));
             // The order-book board reads both sides as AskBidData; ticks, fetched and pushed, carry their volume.
             Assert.Same(quote.SecurityBidDatas, quote.AskBidData.BidDatas);
             // Pushes append ticks and move the price header.

@@ -264,13 +264,13 @@ namespace DrabeTia.Glue
         }
 
         /// <summary>
-        /// 各线的线宽，按样式标识（如 MA5）取值
+        /// 各线的线宽，按样式标识（如 MA5）取值；没有该标识时取 null（调用方按解析不出的文本处理）
         /// </summary>
-        public Dictionary<string, string> Paras
+        public IndicatorParas Paras
         {
             get
             {
-                var paras = new Dictionary<string, string>();
+                var paras = new IndicatorParas();
                 foreach (var style in Styles ?? new List<IndicatorStyle>())
                 {
                     paras[style.Identity] = style.StrokeThickness.ToString();
@@ -297,6 +297,16 @@ namespace DrabeTia.Glue
                 }
                 return offset;
             }
+        }
+    }
+
+    /// <summary>Line widths by style identity; a missing identity reads as null instead of throwing.</summary>
+    public class IndicatorParas : Dictionary<string, string>
+    {
+        public new string this[string key]
+        {
+            get => TryGetValue(key, out var value) ? value : null;
+            set => base[key] = value;
         }
     }
 }

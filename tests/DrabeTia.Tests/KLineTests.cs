@@ -95,6 +95,30 @@ namespace DrabeTia.Tests
             await Until(() => context.IsShowMA && context.MADatas.Count > 0 && context.MADatas[0].Points.Count > 0);
         }
 
+        // BOLL: its switch (which threw on the band lines' widths) draws the three bands in place of
+        // the averages, the middle one the 20-bar average of the closes; the MA switch brings the
+        // averages back.
+        [AvaloniaFact]
+        public async Task BollSwitchDrawsTheBands()
+        {
+            var (chart, context) = await ShowKLine(Periods.day);
+            var boll = chart.GetLogicalDescendants().OfType<ShieldButton>().Single(b => b.Content as string == "BOLL");
+            if (context.IsShowBOLL)
+                Click(boll);
+            Click(boll);
+            Assert.True(context.IsShowBOLL);
+            Assert.False(context.IsShowMA);
+            await Until(() => context.BOLLDatas.Count == 3 && context.BOLLDatas.All(d => d.Points.Count > 0));
+            Assert.Equal(new[] { "MID", "UPPER", "LOWER" }, context.BOLLDatas.Select(d => d.Name));
+            var closes = context.TradingKLineData.KLineDatas.Select(k => k.TradingClose).ToList();
+            var mid = (TrendItem)context.BOLLDatas[0].Points[^1];
+            Assert.Equal(closes.TakeLast(20).Average(), mid.Value, 6);
+            Assert.True(((TrendItem)context.BOLLDatas[1].Points[^1]).Value > mid.Value && ((TrendItem)context.BOLLDatas[2].Points[^1]).Value < mid.Value);
+            Click(chart.GetLogicalDescendants().OfType<ShieldButton>().Single(b => b.Content as string == "均线"));
+            Assert.True(context.IsShowMA);
+            Assert.False(context.IsShowBOLL);
+        }
+
         // Indicator settings: the MA icon opens the settings window of the averages for the period,
         // one row per average.
         [AvaloniaFact]
@@ -130,6 +154,10 @@ namespace DrabeTia.Tests
             var format = new ValueFormatConverter();
             Assert.Equal(bars[^2].TradingClose.ToString("F2"), format.Convert(items.Single(i => i.Title == "终止价"), typeof(string), null, null));
             Assert.DoesNotContain(items, i => (string)format.Convert(i, typeof(string), null, null) == "--" && i.Title != "大盘对比" && i.Title != "行业对比");
+            // the end date picker shows the span's last day on its button
+            var end = pop.GetVisualDescendants().OfType<PrivotecDatePicker>().Last();
+            Assert.Equal(bars[^2].TradingDateTime.Date, end.SelectedDate?.Date);
+            Assert.Equal(end.SelectedDate.Value.ToString(end.DateTimeFormat), end.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "PART_Button").Content);
             pop.Close();
         }
 

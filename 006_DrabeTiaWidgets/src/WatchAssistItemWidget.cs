@@ -2,8 +2,8 @@
  * Shows one alert row by holding four display strings and two brushes as Avalonia styled
  * properties on a borderless, transparent Border. The constructor loads the matching markup, whose
  * four text cells find this widget as their ancestor and bind to these properties, so changing a
- * property updates its cell. The columns take width in ratio 10:10:15:10, so a 450-pixel row gives
- * 100, 100, 150 and 100 pixels.
+ * property updates its cell. The columns take width in ratio 12:10:13:10, so a 450-pixel row gives
+ * 120, 100, 130 and 100 pixels.
  */
 using Avalonia;
 using Avalonia.Controls;

@@ -106,6 +106,8 @@ namespace CefNet.Avalonia.PrivotecCef
             {
                 foreach (var c in e.Text ?? string.Empty)
                     cefInputMainWndHandler?.Invoke(c);
+                // the page keeps what is typed into it, as Chromium does: the window sees none of it
+                e.Handled = true;
             };
         }
 

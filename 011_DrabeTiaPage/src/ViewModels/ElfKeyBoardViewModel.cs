@@ -243,15 +243,17 @@ namespace DrabeTia.Page.ViewModels
         }
 
         /// <summary>
-        /// Skips the fetch if SearchContent no longer equals the current text. After fetching, a
+        /// Drops the fetched rows if SearchContent no longer equals the current text, so a slower
+        /// answer to an earlier prefix does not replace the latest one. After fetching, a
         /// search equal to one of the four shortcut codes gets an extra entry at the top. That
         /// entry's security uses Market.BadMarket and carries the shortcut as its code, which is
         /// how the Enter handler recognises it.
         /// </summary>
         private async Task ShowElfKeyBoard(string SearchContent)
         {
+            var result = await FetchHelper.FetchElfKeyboardData(SearchContent);
             if (!SearchContent.Equals(searchText)) return;
-            Result= await FetchHelper.FetchElfKeyboardData(SearchContent);
+            Result = result;
             if (SearchContent.Equals("60")){
                 Result.Insert(0, new WatchSecurity{Security= new Security(Market.BadMarket, "60") , Code = "60", Name = "涨幅排名" });
             }

@@ -41,7 +41,8 @@ namespace DrabeTia.UI.Avalonia.Series
         }
 
         /// <summary>
-        /// The default is null, so a fresh control holds no text until Text is set.
+        /// The default is null, so a fresh control holds no text until Text is set; Render draws
+        /// null as an empty string.
         /// </summary>
         public static readonly StyledProperty<string> TextProperty = AvaloniaProperty.Register<TextSeries, string>(nameof(Text), defaultValue: null, inherits: false, coerce: null);
         public string Text
@@ -170,7 +171,7 @@ namespace DrabeTia.UI.Avalonia.Series
             // height limits wrap and cut the text to the printable area, and a negative size
             // becomes 0.
             var formattedText = new FormattedText(
-                _parent.Text,
+                _parent.Text ?? string.Empty,
                 System.Globalization.CultureInfo.InvariantCulture,
                 global::Avalonia.Media.FlowDirection.LeftToRight,
                 new Typeface(FontKeys.DefaultFamily, _parent.FontStyle, _parent.FontWeight, FontStretch.Normal),

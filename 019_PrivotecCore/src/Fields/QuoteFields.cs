@@ -8,7 +8,7 @@ namespace Privotec.Core
         public static readonly QuoteField AfterVolume = QuoteField.Register(2, "AfterVolume", FieldDataType.Double);
         public static readonly QuoteField BIGBUYMONEY1 = QuoteField.Register(3, "BIGBUYMONEY1", FieldDataType.Double);
         public static readonly QuoteField BIGBUYMONEY2 = QuoteField.Register(4, "BIGBUYMONEY2", FieldDataType.Double);
-        public static readonly QuoteField BIGBUYMONEY3 = QuoteField.Register(5, "BIGBUYMONEY3", FieldDataType.Double);
+        public static readonly QuoteField BIGBUYMONEY3 = QuoteField.Register(257, "BIGBUYMONEY3", FieldDataType.Double);
         public static readonly QuoteField BIGBUYMONEY4 = QuoteField.Register(6, "BIGBUYMONEY4", FieldDataType.Double);
         public static readonly QuoteField BIGSELLMONEY1 = QuoteField.Register(7, "BIGSELLMONEY1", FieldDataType.Double);
         public static readonly QuoteField BIGSELLMONEY2 = QuoteField.Register(8, "BIGSELLMONEY2", FieldDataType.Double);
@@ -260,7 +260,8 @@ namespace Privotec.Core
         public static readonly QuoteField dynamic_price_earning_ratio = QuoteField.Register(254, "市盈(动)", FieldDataType.Double);
         public static readonly QuoteField exerciseprice = QuoteField.Register(255, "行权价", FieldDataType.Double);
         public static readonly QuoteField fall_count = QuoteField.Register(256, "下跌家数", FieldDataType.Int32);
-        public static readonly QuoteField full_code = QuoteField.Register(257, "代码", FieldDataType.String);
+        // the code column takes id 5, the one a fund-flow reply leaves out of its numbers (011 FetchHelper)
+        public static readonly QuoteField full_code = QuoteField.Register(5, "代码", FieldDataType.String);
         public static readonly QuoteField futures_base_diff = QuoteField.Register(258, "基差", FieldDataType.Double);
         public static readonly QuoteField futures_commission_difference = QuoteField.Register(259, "委差", FieldDataType.Double);
         public static readonly QuoteField futures_commission_ratio = QuoteField.Register(260, "委比", FieldDataType.Double);

@@ -1,0 +1,46 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using DrabeTia.Page;
+using DrabeTia.Page.Controller;
+using DrabeTia.Widgets;
+using Privotec.Core;
+using Xunit;
+using static DrabeTia.Tests.TestSupport;
+
+namespace DrabeTia.Tests
+{
+    // The handicap panels at the right of the security quote page (J10) in the main window a B2C
+    // login opens: fund flow, finance, stock gene, constituents, market change, turnover, HK prompt.
+    [Collection("DataCenter")]
+    public class QuotePanelTests : IClassFixture<MvvmAppTests.Servers>
+    {
+        private readonly MvvmAppTests.Servers servers;
+        public QuotePanelTests(MvvmAppTests.Servers servers) => this.servers = servers;
+
+        private async Task<Window> Show(string security)
+        {
+            var window = await PageJobsTests.Open(servers);
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            await MainController.Instance.SwitchSecurity(new Security(security));
+            await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == security);
+            return window;
+        }
+
+        private static T Panel<T>(Window window) where T : Avalonia.Visual
+            => window.GetVisualDescendants().OfType<T>().FirstOrDefault(p => p.IsEffectivelyVisible);
+
+        // 资金: a share's handicap offers the fund tab; shown, the panel splits today's trades by size.
+        [AvaloniaFact]
+        public async Task FundTabShowsTheMainFundFlowOfAShare()
+        {
+            var window = await Show("USHA600000");
+            var handicap = MainController.Instance.MainViewModel.QuoteViewModel.HandicapViewModel;
+            await Until(() => handicap.IsMainFundVisible && handicap.IsFinanceTabVisible && handicap.IsStackGeneVisible);
+            handicap.SelectedIndex = 1;
+            await Until(() => Panel<MainFunds>(window)?.LstInOutflows?.Count == 4);
+            var flows = Panel<MainFunds>(window).LstInOutflows;
+            Assert.True(flows.Sum(f => f.Inflow + f.Outflow) > 0);
+        }
+    }
+}

@@ -69,5 +69,34 @@ namespace DrabeTia.Tests
             await Until(() => Rows(grid) > 0);
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
         }
+
+        static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
+            => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
+
+        // J11: the panorama's rank grids get the large-order (DDE) and 5-minute speed fields the
+        // stand-in computes from the trades.
+        [AvaloniaFact]
+        public async Task HsPanoramaRanksShowOrderFlowAndSpeedFields()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.ChinesePageViewModel.HsPanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            await Until(() => Filled(page.RankGridViewModelByDDE, Privotec.Core.QuoteFields.DDE_MONEY)
+                && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
+        }
+
+        // J11: 沪深板块 lists the index sectors; the selected one's members fill the lower grid and its count.
+        [AvaloniaFact]
+        public async Task ShszPlateShowsTheMembersOfTheSelectedSector()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var plate = main.ChinesePageViewModel.ShszPlatePageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            main.ChinesePageViewModel.ChineseMarketPageSelectedIndex = 2;
+            await Until(() => plate.SecuritiesCount > 0 && Rows(plate.DetailedViewModel) == plate.SecuritiesCount);
+            Assert.Contains(plate.DetailedViewModel.VirtualTable, r => r?.Identity?.ToString() is "USHA600519" or "USZA000858" or "USHA688981" or "USZA300750");
+        }
     }
 }

@@ -117,6 +117,18 @@ namespace StandIn.Servers.Quote
             return n;
         }
 
+        private static double UpLimit(Stock s) => Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 1.2 : 1.1), s.Decimals);
+
+        /// <summary>Net volume of the large trades (at least the average trade; bought on an uptick, sold on a downtick) and its amount.</summary>
+        private static (double Volume, double Amount) LargeNet(Stock s)
+        {
+            double average = s.Trades.Average(t => t.Volume), volume = 0, amount = 0;
+            for (var i = 1; i < s.Trades.Count; i++)
+                if (s.Trades[i].Volume >= average && Math.Sign(s.Trades[i].Price - s.Trades[i - 1].Price) is var side and not 0)
+                    (volume, amount) = (volume + side * s.Trades[i].Volume, amount + side * s.Trades[i].Volume * s.Trades[i].Price);
+            return (volume, amount);
+        }
+
         /// <summary>The value of a field of a security now: a number, a text, or null for a field it lacks.</summary>
         public JToken Value(Stock s, string field)
         {
@@ -127,8 +139,16 @@ namespace StandIn.Servers.Quote
                 return s.IsIndex ? null : Level(int.Parse(field.Substring(10)) - (field[0] == 'b' ? 1 : 0), field[0] == 'b' ? -1 : 1);
             if (field.StartsWith("bid_count_") || field.StartsWith("ask_count_"))
                 return s.IsIndex ? null : 100 * (1 + (int)(s.Volume / 1000 + int.Parse(field.Substring(10)) * 7) % 500);
+            // the members of the block the security is the index of (none for others)
+            List<Stock> Members() => BlockMembers(Blocks.FirstOrDefault(b => (string)b["link"] == s.Id)).ToList();
             return field switch
             {
+                "rise_per_five_minutes" or "BLOCK_ACCER" => N(s.Latest / s.Trades.LastOrDefault(t => t.Time <= s.Trades[^1].Time.AddMinutes(-5), s.Trades[0]).Price * 100 - 100),
+                "DDE" or "BLOCK_DDE" => N(LargeNet(s).Volume / (s.Float > 0 ? s.Float : s.Volume) * 100),
+                "DDE_MONEY" => Math.Round(LargeNet(s).Amount),
+                "rise_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest > m.PrevClose) : null,
+                "fall_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest < m.PrevClose) : null,
+                "rise_limit_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest >= UpLimit(m)) : null,
                 "RiseLimitState" => LimitUpStreak(s) is var n and > 0 ? (n << 16) | n : 0,
                 "RiseLimitType" => s.IsIndex || s.Latest < s.PrevClose + limit ? 0 : s.Open >= s.PrevClose + limit ? (s.Low >= s.PrevClose + limit ? 30 : 20) : 10,
                 "YYZSR" => s.Finance.Count > 0 ? s.Finance[^1][1] : null,

@@ -41,7 +41,15 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
         /// <summary>
         /// 存储ThsFund列表数据
         /// </summary>
-        public PrivotecObservableCollection<BlockTagModel> JalsavanFundThridBlockList { get; set; }
+        public PrivotecObservableCollection<BlockTagModel> JalsavanFundThridBlockList { get; set; } = new PrivotecObservableCollection<BlockTagModel>()
+        {
+            new("ETF基金", Blocks.etf_fund, true),
+            new("沪深封闭基金", Blocks.sh_sz_close_fund),
+            new("上海封闭基金", Blocks.sh_close_fund),
+            new("深圳封闭基金", Blocks.sz_close_fund),
+            new("lofs基金", Blocks.lofs_fund),
+            new("t+0基金", Blocks.t_zero_fund),
+        };
 
         /// <summary>
         /// 储存ThsFund页面表格的viewmodel
@@ -52,6 +60,13 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
         /// 二级表格设置为显示的block的command
         /// </summary>
         public ReactiveUI.ReactiveCommand<Block, System.Reactive.Unit> BlockChangedCommand { get; private set; }
+
+        public JalsavanFundPageViewModel()
+        {
+            BlockChangedCommand = ReactiveCommand.Create<Block>(BlockChangedHandle);
+            JalsavanFundSecurityGridViewModel = new SecurityGridViewModel();
+            InitJalsavanFundPageViewModel();
+        }
 
         /// <summary>
         /// Setting RequestBlock is the only action. Anything the grid does in response runs inside

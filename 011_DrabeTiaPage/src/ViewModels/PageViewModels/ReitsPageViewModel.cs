@@ -41,7 +41,12 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
         /// <summary>
         /// 存储Reitsheaders列表数据
         /// </summary>
-        public PrivotecObservableCollection<BlockTagModel> ReitsThridBlockList { get; set; }
+        public PrivotecObservableCollection<BlockTagModel> ReitsThridBlockList { get; set; } = new PrivotecObservableCollection<BlockTagModel>()
+        {
+            new("沪深REITs", Blocks.reits_hs, true),
+            new("上证REITs", Blocks.reits_h),
+            new("深证REITs", Blocks.reits_s),
+        };
 
         /// <summary>
         /// 储存Reits页面表格的viewmodel
@@ -52,6 +57,13 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
         /// 一级表格设置为显示的block的command
         /// </summary>
         public ReactiveUI.ReactiveCommand<Block, System.Reactive.Unit> BlockChangedCommand { get; private set; }
+
+        public ReitsPageViewModel()
+        {
+            BlockChangedCommand = ReactiveUI.ReactiveCommand.Create<Block>(BlockChangedHandle);
+            ReitsSecurityGridViewModel = new SecurityGridViewModel();
+            InitReitsPageViewModel();
+        }
 
         /// <summary>
         /// Assigning RequestBlock is the only step. Anything the grid does in reaction happens

@@ -98,5 +98,19 @@ namespace DrabeTia.Tests
             await Until(() => plate.SecuritiesCount > 0 && Rows(plate.DetailedViewModel) == plate.SecuritiesCount);
             Assert.Contains(plate.DetailedViewModel.VirtualTable, r => r?.Identity?.ToString() is "USHA600519" or "USZA000858" or "USHA688981" or "USZA300750");
         }
+
+        // J13: the futures panorama's 原油 panel fills from its local contract list (sc9999 and the
+        // two foreign crude contracts), and the 境外 panel gets the futures rise the stand-in computes.
+        [AvaloniaFact]
+        public async Task FuturesPanoramaFillsCrudeAndForeignPanels()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.FuturesPageViewModel.FuturePanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = 0;
+            await Until(() => Rows(page.OilFutureGridViewMode) == 3 && Filled(page.ForeignFutureGridViewMode, Privotec.Core.QuoteFields.futures_rise_percentage));
+            Assert.Contains(page.OilFutureGridViewMode.VirtualTable, r => r?.Identity?.ToString() == "UYLFBRN0Y");
+        }
     }
 }

@@ -231,7 +231,8 @@ namespace StandIn.Servers.Quote
         {
             var sector = Data.Blocks.FirstOrDefault(b => (string)b["link"] == link) ?? throw new KeyNotFoundException($"no sector {link}");
             var ids = Data.BlockMembers(sector).Select(s => s.Id).ToHashSet();
-            var rows = Data.Blocks.Where(b => b != sector && b["link"] is not null && Data.BlockMembers(b).Any(s => ids.Contains(s.Id)))
+            // sectors are the blocks of named members (the market blocks an index links to are not)
+            var rows = Data.Blocks.Where(b => b != sector && b["link"] is not null && b["members"] is not null && Data.BlockMembers(b).Any(s => ids.Contains(s.Id)))
                 .Select(b => new JObject { ["s"] = b["link"], ["f"] = new JObject { ["security_name"] = b["name"] } });
             return new JObject { ["rows"] = new JArray(rows) };
         }

@@ -112,5 +112,27 @@ namespace DrabeTia.Tests
             await Until(() => Rows(page.OilFutureGridViewMode) == 3 && Filled(page.ForeignFutureGridViewMode, Privotec.Core.QuoteFields.futures_rise_percentage));
             Assert.Contains(page.OilFutureGridViewMode.VirtualTable, r => r?.Identity?.ToString() == "UYLFBRN0Y");
         }
+
+        // J11: the bonds, fund and REITs pages open on their view models and fill their first
+        // grid from the stand-in's convertible bond, ETF and REIT.
+        [AvaloniaFact]
+        public async Task BondsFundAndReitsPagesFillTheirGrids()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var pages = new (Avalonia.Controls.Control Page, object Model, DrabeTia.Page.ViewModels.SecurityGridViewModel Grid, string Id)[]
+            {
+                (new DrabeTia.Page.Pages.BondsPage(), main.BondsPageViewModel, main.BondsPageViewModel.KeZhuanBondsSecurityGridViewModel, "USHD113050"),
+                (new DrabeTia.Page.Pages.ETFFundPage(), main.ETFFundPageViewModel, main.ETFFundPageViewModel.JalsavanFundSecurityGridViewModel, "USHJ510300"),
+                (new DrabeTia.Page.Pages.ReitsPage(), main.ReitsPageViewModel, main.ReitsPageViewModel.ReitsSecurityGridViewModel, "USHJ508000"),
+            };
+            foreach (var (page, model, grid, id) in pages)
+            {
+                var window = new Avalonia.Controls.Window { Content = page, DataContext = model, Width = 900, Height = 600 };
+                window.Show();
+                try { await Until(() => grid.VirtualTable.Any(r => r?.Identity?.ToString() == id)); }
+                finally { window.Close(); }
+            }
+        }
     }
 }

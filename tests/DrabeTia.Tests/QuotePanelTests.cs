@@ -42,5 +42,16 @@ namespace DrabeTia.Tests
             var flows = Panel<MainFunds>(window).LstInOutflows;
             Assert.True(flows.Sum(f => f.Inflow + f.Outflow) > 0);
         }
+    
+        // 财务: the finance tab of a share shows its main indicators and its report tables.
+        [AvaloniaFact]
+        public async Task FinanceTabShowsTheReportsOfAShare()
+        {
+            var window = await Show("USHA600036");
+            var handicap = MainController.Instance.MainViewModel.QuoteViewModel.HandicapViewModel;
+            await Until(() => handicap.IsFinanceTabVisible);
+            handicap.SelectedIndex = 2;
+            await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true });
+        }
     }
 }

@@ -298,8 +298,10 @@ namespace DrabeTia.Page.Pages
             }
 
             // The strategies are rebuilt on every call, even when the page info object is
-            // unchanged. This relies on the DataContext being a QuoteViewModel.
-            var vm = this.DataContext as DrabeTia.Page.ViewModels.QuoteViewModel;
+            // unchanged. The quote view model is the controller's, as elsewhere in this class: a
+            // security chosen before the quote page was first shown arrives while the layout has
+            // no DataContext yet.
+            var vm = DrabeTia.Page.Controller.MainController.Instance.MainViewModel.QuoteViewModel;
 
             vm.HandicapViewModel.FinancePanel.FinanceStrategy = DrabeTia.Page.Strategy.StrategyFactory.CreateFinanceDataStrategy(args.NewValue as SecurityPageInfo);
             vm.HandicapViewModel.WatchBoard.ImportantDataStrategy = DrabeTia.Page.Strategy.StrategyFactory.CreateImportantDataStrategy(args.NewValue as SecurityPageInfo);        

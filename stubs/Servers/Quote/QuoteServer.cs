@@ -180,6 +180,8 @@ namespace StandIn.Servers.Quote
                         var codes = args["codes"]!.Values<string>().ToHashSet();
                         return Rows(Data.Stocks.Where(s => codes.Contains(s.Code)), new List<string> { "security_name" });
                     case "candle":
+                        if (!Fields(args).Intersect(BarFields).Any() && Fields(args).Count > 0)
+                            return ReportCandles(StockOf(args), Fields(args));
                         return Series(StockOf(args), Candles(StockOf(args), (int)args["period"], (int)args["start"], (string)args["end"], (int)args["right"]), Fields(args), true);
                     case "trend":
                         // each minute carries its price; only the data's day has minutes

@@ -134,6 +134,22 @@ namespace StandIn.Servers.Quote
 
         private static long ReportTime(double date) => new DateTimeOffset(MarketData.DateOf((int)date), TimeSpan.Zero).ToUnixTimeSeconds();
 
+        // The columns of a day candle; a candle request naming none of them asks for report fields.
+        private static readonly string[] BarFields = { "date_time", "open", "high", "low", "close", "prev_close", "transaction_volume", "transaction_amount", "turnover_rate", "outstanding_shares" };
+
+        /// <summary>Day candles of report fields (such as JYJE): one a report, dated yyyyMMdd, oldest first.</summary>
+        private static JObject ReportCandles(Stock s, List<string> fields) => new()
+        {
+            ["s"] = s.Id,
+            ["rows"] = new JArray(s.Finance.Select(r =>
+            {
+                var row = new JObject { ["date_time"] = (long)r[0] };
+                if (fields.Contains("YYZSR")) row["YYZSR"] = r[1];
+                if (fields.Contains("KFJLR")) row["KFJLR"] = r[2];
+                return row;
+            })),
+        };
+
         private static JObject FinanceRows(Stock s, List<string> fields) => new()
         {
             ["s"] = s.Id,

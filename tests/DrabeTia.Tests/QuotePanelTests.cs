@@ -53,5 +53,26 @@ namespace DrabeTia.Tests
             handicap.SelectedIndex = 2;
             await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true });
         }
+    
+        // 股性: the stock gene tab of a share counts its limit-ups over the trade days of a year.
+        [AvaloniaFact]
+        public async Task StockGeneTabShowsTheLimitUpsOfAShare()
+        {
+            var window = await Show("USHA600519");
+            var handicap = MainController.Instance.MainViewModel.QuoteViewModel.HandicapViewModel;
+            await Until(() => handicap.IsStackGeneVisible);
+            handicap.SelectedIndex = 3;
+            await Until(() => Panel<StockGene>(window)?.Gene is { Name: "(贵州茅台)" });
+            Assert.StartsWith("(", Panel<StockGene>(window).Gene.DateLimitsStr);
+        }
+    
+        // 沪深指数: the index page's handicap shows the two markets' turnover and the market changes.
+        [AvaloniaFact]
+        public async Task IndexPageShowsTheTurnoverAndTheMarketChanges()
+        {
+            var window = await Show("USHI1A0001");
+            await Until(() => Panel<TurnoverBoard>(window)?.Turnover is { Length: > 0 } && Panel<MarketChangeBoard>(window)?.MarketChangeDatas?.Count > 0);
+            Assert.Null(Panel<BidAskBoard>(window));
+        }
     }
 }

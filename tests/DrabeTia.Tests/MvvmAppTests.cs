@@ -1,10 +1,13 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.VisualTree;
 using DrabeTia.Glue;
 using DrabeTia.Mvvm.Controller;
 using DrabeTia.Mvvm.ViewModels;
+using DrabeTia.Mvvm.Views;
 using DrabeTia.UI.Avalonia.Controls;
 using Newtonsoft.Json.Linq;
 using Privotec.Core;
@@ -149,6 +152,15 @@ namespace DrabeTia.Tests
             object Board(QuoteField field) => quote.SecurityDataList.First(d => d.FieldInfo.FieldID == field.FieldID).FieldValue;
             Assert.Equal(Math.Round(stock.Latest / stock.Eps, 4), Board(QuoteFields.static_price_earnings));
             Assert.Equal(Math.Round(stock.Float * stock.Latest), Board(QuoteFields.LTSZ));
+
+            // The panel's trend and K-line tab headers get the height of their font in its 20-pixel tab row (the theme's padding left 4).
+            B2CAppTests.AppResources();
+            var window = new Window { Width = 1280, Height = 800, Content = new QuotePanel { DataContext = quote } };
+            window.Show();
+            var headers = window.GetVisualDescendants().OfType<TabItem>().Where(t => t.Header is "分时" or "日线").Select(t => t.GetVisualDescendants().OfType<TextBlock>().Single()).ToList();
+            window.Close();
+            Assert.Equal(2, headers.Count);
+            Assert.All(headers, text => Assert.InRange(text.Bounds.Height, text.FontSize, 20));
             // The order-book board reads both sides as AskBidData; ticks, fetched and pushed, carry their volume.
             Assert.Same(quote.SecurityBidDatas, quote.AskBidData.BidDatas);
             // Pushes append ticks and move the price header.

@@ -212,7 +212,7 @@ namespace Privotec.Core
 
         /// <summary>The latest short-term events (unusual moves) of a market, newest first: those of the
         /// whole exchange for its index market, else of the codes; only the event ids of config when given;
-        /// only those before timeStamp (Unix seconds) when given.</summary>
+        /// only those before timeStamp (Unix microseconds, as the events' time_stamp) when given.</summary>
         public static Task<DataResponseV3> RequestShortTermEventsV3Async(this DataCenter dc, Market market, int count, long? timeStamp, IEnumerable<Code> codes, List<string> config, string tier = "", IDataSession session = null)
             => V3(dc, "events", new JObject
             {

@@ -19,7 +19,7 @@ namespace StandIn.Servers.Quote
             "statssort" => Sorted(args),
             "wencai" => Wencai(args),
             "events" => EventRows(Wanted(args).SelectMany(Events)
-                .Where(e => (long?)args["before"] is not > 0 || Unix(e.Time) < (long)args["before"])
+                .Where(e => (long?)args["before"] is not > 0 || Unix(e.Time) * 1_000_000 < (long)args["before"])
                 .Where(e => args["types"] is not JArray { Count: > 0 } types || types.Values<string>().Contains(e.Type.ToString()))
                 .OrderByDescending(e => e.Time).Take(Math.Max(1, (int?)args["count"] ?? 50))),
             "finance" => FinanceRows(StockOf(args), Fields(args)),
@@ -117,6 +117,7 @@ namespace StandIn.Servers.Quote
             }
         }
 
+        /// <summary>Event rows; an event's time_stamp is in Unix microseconds, as the watch assist reads it.</summary>
         private static JObject EventRows(IEnumerable<Event> events) => new()
         {
             ["rows"] = new JArray(events.Select(e => new JObject
@@ -124,7 +125,7 @@ namespace StandIn.Servers.Quote
                 ["s"] = e.Stock.Id,
                 ["f"] = new JObject
                 {
-                    ["time_stamp"] = Unix(e.Time), ["unusual_type"] = e.Type, ["transaction_amount"] = e.Number,
+                    ["time_stamp"] = Unix(e.Time) * 1_000_000, ["unusual_type"] = e.Type, ["transaction_amount"] = e.Number,
                     ["open_vol"] = e.Price, ["transaction_count"] = e.Rise,
                 },
             })),

@@ -280,6 +280,17 @@ namespace DrabeTia.Page.Pages
             }
         }
 
+        /// <summary>
+        /// The bound security (also the one shown when the page is first built) picks the page of
+        /// its market; the widgets inherit it (OnPageInfoChanged).
+        /// </summary>
+        protected override void OnSecurityChanged(AvaloniaPropertyChangedEventArgs args)
+        {
+            base.OnSecurityChanged(args);
+            if (args.NewValue is Security security)
+                PageInfo = PageConfig.GetPageForMarket(security.Market.ToString());
+        }
+
         protected override void OnPageInfoChanged(AvaloniaPropertyChangedEventArgs args)
         {
             base.OnPageInfoChanged(args);

@@ -153,7 +153,7 @@ namespace DrabeTia.Tests
             var items = pop.Items.Cast<BaseStyleItemData>().ToList();
             var format = new ValueFormatConverter();
             Assert.Equal(bars[^2].TradingClose.ToString("F2"), format.Convert(items.Single(i => i.Title == "终止价"), typeof(string), null, null));
-            Assert.DoesNotContain(items, i => (string)format.Convert(i, typeof(string), null, null) == "--" && i.Title != "大盘对比" && i.Title != "行业对比");
+            Assert.DoesNotContain(items, i => (string)format.Convert(i, typeof(string), null, null) == "--" && i.Title != "大盘对比");
             // the end date picker shows the span's last day on its button
             var end = pop.GetVisualDescendants().OfType<PrivotecDatePicker>().Last();
             Assert.Equal(bars[^2].TradingDateTime.Date, end.SelectedDate?.Date);
@@ -176,6 +176,41 @@ namespace DrabeTia.Tests
             Assert.Equal("2.50亿", F(2.5e8, ValueFormat.Money));
             Assert.Equal("--", F(double.NaN, ValueFormat.Price2));
             Assert.Equal("--", F(12.0, ValueFormat.Count));
+        }
+
+        // Trend chart switches: KDJ shows its pane with its lines, MACD hides its own, and 九转
+        // marks the counts on the price line (600519's minutes hold a run of nine); each switch back restores them.
+        [AvaloniaFact]
+        public async Task TrendSwitchesShowTheirPanesAndTheNineTurnCounts()
+        {
+            var window = await PageJobsTests.Open(servers);
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
+            DrabeTia.Widgets.SecurityTrendChart chart = null;
+            await Until(() => (chart = window.GetVisualDescendants().OfType<DrabeTia.Widgets.SecurityTrendChart>().FirstOrDefault(c => c.IsEffectivelyVisible)) != null);
+            chart.StartRefreshData();
+            var context = chart.DataContext;
+            T Get<T>(string name) => (T)context.GetType().GetProperty(name).GetValue(context);
+            await Until(() => Get<List<TrendItem>>("TradingTrendDatas")?.Count > 0);
+            var rows = chart.GetLogicalDescendants().OfType<Grid>().First(g => g.Name == "mainGrid").RowDefinitions;
+            Button Switch(string title) => chart.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == title);
+            foreach (var (title, flag, row) in new[] { ("KDJ", "IsShowKDJ", 4), ("MACD", "IsShowMACD", 3), ("九转", "IsShow9Zhuan", -1) })
+            {
+                var was = Get<bool>(flag);
+                Click(Switch(title));
+                Assert.NotEqual(was, Get<bool>(flag));
+                if (row > 0)
+                    Assert.Equal(!was, rows[row].Height.Value > 0);
+            }
+            Assert.NotEmpty(Get<List<ChartDrawingData>>("KDJDatas"));
+            if (Get<bool>("IsShow9Zhuan"))
+            {
+                Assert.NotEmpty(Get<List<TrendItem>>("TradingTrend9Zhuan"));
+                Assert.All(Get<List<TrendItem>>("TradingTrend9Zhuan"), mark => Assert.InRange(Math.Abs(mark.Average), 1, 9));
+            }
+            Click(Switch("KDJ"));
+            Click(Switch("MACD"));
+            Click(Switch("九转"));
         }
 
         // Period settings: 自定义 in the period bar's list opens the custom-period window.

@@ -162,7 +162,12 @@ namespace Privotec.Core
         public static Task<DataResponseV2> RequestBelongIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities, string tier = "")
             => V2(dc, "realtime", new JObject { ["securities"] = Securities(securities), ["fields"] = FieldNames.ToJson(new[] { QuoteFields.industry }) }, tier);
 
-        public static Task<DataResponseV2> RequestIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities) => dc.RequestBelongIndustryNameV2(securities);
+        /// <summary>The industry of each security as text lines "security,industry name,industry security".</summary>
+        public static async Task<DataResponseV2> RequestIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities)
+        {
+            var r = await V2(dc, "industryname", new JObject { ["securities"] = Securities(securities) });
+            return new IndustryNameReply { InstanceID = r.InstanceID, Status = r.Status, Message = r.Message, Data = r.Data };
+        }
     
         // Statistics (V3)
 

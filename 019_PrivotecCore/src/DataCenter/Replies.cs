@@ -421,4 +421,10 @@ namespace Privotec.Core
             ? string.Join("\n", values.Properties().Select(p => $"{p.Name}={(p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None))}"))
             : string.Empty;
     }
+
+    /// <summary>The industry of securities: AsString gives the reply's text, a line "security,industry name,industry security" each.</summary>
+    public class IndustryNameReply : DataResponseV2
+    {
+        public override string AsString() => (string)Data?["text"] ?? string.Empty;
+    }
 }

@@ -34,6 +34,9 @@ namespace StandIn.Servers.Quote
                 _ => throw new KeyNotFoundException($"no file {args["path"]}"),
             },
             "industries" => Industries((string)args["security"]),
+            // a line "security,industry name,industry security" each: the industry is the block named as the security's, by its link
+            "industryname" => new JObject { ["text"] = string.Concat(args["securities"]!.Values<string>().Select(id => Data.ById.GetValueOrDefault(id)).Where(s => s is not null)
+                .Select(s => $"{s.Id},{s.Industry},{Data.Blocks.FirstOrDefault(b => (string)b["name"] == s.Industry)?["link"]}\n")) },
             "blocks" => new JObject { ["rows"] = new JArray(Data.Blocks.Select(b => new JObject
             {
                 ["id"] = b["id"], ["name"] = b["name"], ["link"] = b["link"], ["count"] = Data.BlockMembers(b).Count(),

@@ -162,7 +162,12 @@ namespace Privotec.Core
         public static Task<DataResponseV2> RequestBelongIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities, string tier = "")
             => V2(dc, "realtime", new JObject { ["securities"] = Securities(securities), ["fields"] = FieldNames.ToJson(new[] { QuoteFields.industry }) }, tier);
 
-        public static Task<DataResponseV2> RequestIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities) => dc.RequestBelongIndustryNameV2(securities);
+        /// <summary>The industry of each security as text lines "security,industry name,industry security".</summary>
+        public static async Task<DataResponseV2> RequestIndustryNameV2(this DataCenter dc, IEnumerable<Security> securities)
+        {
+            var r = await V2(dc, "industryname", new JObject { ["securities"] = Securities(securities) });
+            return new IndustryNameReply { InstanceID = r.InstanceID, Status = r.Status, Message = r.Message, Data = r.Data };
+        }
     
         // Statistics (V3)
 
@@ -212,7 +217,7 @@ namespace Privotec.Core
 
         /// <summary>The latest short-term events (unusual moves) of a market, newest first: those of the
         /// whole exchange for its index market, else of the codes; only the event ids of config when given;
-        /// only those before timeStamp (Unix seconds) when given.</summary>
+        /// only those before timeStamp (Unix microseconds, as the events' time_stamp) when given.</summary>
         public static Task<DataResponseV3> RequestShortTermEventsV3Async(this DataCenter dc, Market market, int count, long? timeStamp, IEnumerable<Code> codes, List<string> config, string tier = "", IDataSession session = null)
             => V3(dc, "events", new JObject
             {

@@ -19,7 +19,7 @@ namespace StandIn.Servers.Quote
             "statssort" => Sorted(args),
             "wencai" => Wencai(args),
             "events" => EventRows(Wanted(args).SelectMany(Events)
-                .Where(e => (long?)args["before"] is not > 0 || Unix(e.Time) < (long)args["before"])
+                .Where(e => (long?)args["before"] is not > 0 || Unix(e.Time) * 1_000_000 < (long)args["before"])
                 .Where(e => args["types"] is not JArray { Count: > 0 } types || types.Values<string>().Contains(e.Type.ToString()))
                 .OrderByDescending(e => e.Time).Take(Math.Max(1, (int?)args["count"] ?? 50))),
             "finance" => FinanceRows(StockOf(args), Fields(args)),
@@ -34,6 +34,9 @@ namespace StandIn.Servers.Quote
                 _ => throw new KeyNotFoundException($"no file {args["path"]}"),
             },
             "industries" => Industries((string)args["security"]),
+            // a line "security,industry name,industry security" each: the industry is the block named as the security's, by its link
+            "industryname" => new JObject { ["text"] = string.Concat(args["securities"]!.Values<string>().Select(id => Data.ById.GetValueOrDefault(id)).Where(s => s is not null)
+                .Select(s => $"{s.Id},{s.Industry},{Data.Blocks.FirstOrDefault(b => (string)b["name"] == s.Industry)?["link"]}\n")) },
             "blocks" => new JObject { ["rows"] = new JArray(Data.Blocks.Select(b => new JObject
             {
                 ["id"] = b["id"], ["name"] = b["name"], ["link"] = b["link"], ["count"] = Data.BlockMembers(b).Count(),
@@ -117,6 +120,7 @@ namespace StandIn.Servers.Quote
             }
         }
 
+        /// <summary>Event rows; an event's time_stamp is in Unix microseconds, as the watch assist reads it.</summary>
         private static JObject EventRows(IEnumerable<Event> events) => new()
         {
             ["rows"] = new JArray(events.Select(e => new JObject
@@ -124,7 +128,7 @@ namespace StandIn.Servers.Quote
                 ["s"] = e.Stock.Id,
                 ["f"] = new JObject
                 {
-                    ["time_stamp"] = Unix(e.Time), ["unusual_type"] = e.Type, ["transaction_amount"] = e.Number,
+                    ["time_stamp"] = Unix(e.Time) * 1_000_000, ["unusual_type"] = e.Type, ["transaction_amount"] = e.Number,
                     ["open_vol"] = e.Price, ["transaction_count"] = e.Rise,
                 },
             })),
@@ -133,6 +137,22 @@ namespace StandIn.Servers.Quote
         private Stock ByCode(string code) => Data.Stocks.FirstOrDefault(s => s.Code == code && s.Finance.Count > 0) ?? throw new KeyNotFoundException($"no finance of {code}");
 
         private static long ReportTime(double date) => new DateTimeOffset(MarketData.DateOf((int)date), TimeSpan.Zero).ToUnixTimeSeconds();
+
+        // The columns of a day candle; a candle request naming none of them asks for report fields.
+        private static readonly string[] BarFields = { "date_time", "open", "high", "low", "close", "prev_close", "transaction_volume", "transaction_amount", "turnover_rate", "outstanding_shares" };
+
+        /// <summary>Day candles of report fields (such as JYJE): one a report, dated yyyyMMdd, oldest first.</summary>
+        private static JObject ReportCandles(Stock s, List<string> fields) => new()
+        {
+            ["s"] = s.Id,
+            ["rows"] = new JArray(s.Finance.Select(r =>
+            {
+                var row = new JObject { ["date_time"] = (long)r[0] };
+                if (fields.Contains("YYZSR")) row["YYZSR"] = r[1];
+                if (fields.Contains("KFJLR")) row["KFJLR"] = r[2];
+                return row;
+            })),
+        };
 
         private static JObject FinanceRows(Stock s, List<string> fields) => new()
         {
@@ -231,7 +251,8 @@ namespace StandIn.Servers.Quote
         {
             var sector = Data.Blocks.FirstOrDefault(b => (string)b["link"] == link) ?? throw new KeyNotFoundException($"no sector {link}");
             var ids = Data.BlockMembers(sector).Select(s => s.Id).ToHashSet();
-            var rows = Data.Blocks.Where(b => b != sector && b["link"] is not null && Data.BlockMembers(b).Any(s => ids.Contains(s.Id)))
+            // sectors are the blocks of named members (the market blocks an index links to are not)
+            var rows = Data.Blocks.Where(b => b != sector && b["link"] is not null && b["members"] is not null && Data.BlockMembers(b).Any(s => ids.Contains(s.Id)))
                 .Select(b => new JObject { ["s"] = b["link"], ["f"] = new JObject { ["security_name"] = b["name"] } });
             return new JObject { ["rows"] = new JArray(rows) };
         }

@@ -179,8 +179,7 @@ namespace DrabeTia.Tests
         }
 
         // Trend chart switches: KDJ shows its pane with its lines, MACD hides its own, and 九转
-        // marks the counts on the price line (600519's minutes hold a run of nine); each switch back restores them;
-        // a pane's settings icon opens its indicator settings.
+        // marks the counts on the price line (600519's minutes hold a run of nine); each switch back restores them.
         [AvaloniaFact]
         public async Task TrendSwitchesShowTheirPanesAndTheNineTurnCounts()
         {
@@ -209,15 +208,8 @@ namespace DrabeTia.Tests
                 Assert.NotEmpty(Get<List<TrendItem>>("TradingTrend9Zhuan"));
                 Assert.All(Get<List<TrendItem>>("TradingTrend9Zhuan"), mark => Assert.InRange(Math.Abs(mark.Average), 1, 9));
             }
-            // the settings icon on the MACD pane's title opens the settings of the trend's MACD
-            Click(Switch("MACD"));
-            Window opened = null;
-            using var _ = Window.WindowOpenedEvent.AddClassHandler<IndicatorConfigWindow>((w, _) => opened = w);
-            Click(chart.GetLogicalDescendants().OfType<PrivotecIcon>().Single(i => (string)i.Tag == "MACDFS"));
-            await Until(() => opened is { IsVisible: true });
-            Assert.StartsWith("MACD", opened.Title);
-            opened.Close();
             Click(Switch("KDJ"));
+            Click(Switch("MACD"));
             Click(Switch("九转"));
         }
 

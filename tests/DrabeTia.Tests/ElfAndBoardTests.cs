@@ -84,5 +84,30 @@ namespace DrabeTia.Tests
             window.Close();
             Assert.NotNull(frame);
         }
+
+        // J10: the trend chart's time axis labels its minutes as clock times.
+        [AvaloniaFact]
+        public void TrendTimeAxisShowsTimes()
+        {
+            var day = new DateTime(2026, 12, 18);
+            var chart = new DrabeTia.Widgets.SecurityTrendChart { Periods = new[] { day.AddHours(9.5), day.AddHours(11.5), day.AddHours(13), day.AddHours(15) } };
+            var window = new Window { Width = 600, Height = 500, Content = chart };
+            window.Show();
+            Dispatcher.UIThread.RunJobs();
+            var axis = chart.FindControl<OxyPlot.Avalonia.Plot>("TrendMain").Axes[1];
+            Assert.Equal("10:30", axis.CreateModel().FormatValue(60));
+            window.Close();
+        }
+
+        // J10: the quote page's trade ticks carry their volume (the column showed "--").
+        [AvaloniaFact]
+        public async Task TradeTicksShowTheirVolume()
+        {
+            await PageJobsTests.Open(servers);
+            var fields = new List<QuoteField> { QuoteFields.date_time, QuoteFields.latest, QuoteFields.volclass, QuoteFields.transaction_count, QuoteFields.latest_transaction_volume, QuoteFields.QZXCCBHL };
+            var ticks = await DrabeTia.Page.Helpers.FetchHelper.FetchTradingHistoryData(new Security("USHA600000"), fields, 0, 5);
+            Assert.NotEmpty(ticks);
+            Assert.All(ticks, t => Assert.NotEqual("--", t.TradingVolume));
+        }
     }
 }

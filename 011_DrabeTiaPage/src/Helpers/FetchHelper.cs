@@ -1644,7 +1644,7 @@ namespace DrabeTia.Page.Helpers
             historyData.TradingTime = item.date_time;	    //真实时间
             historyData.ConvertTradingTime = dt;			//转换时间
             historyData.TradingPrice = new Price(latestPrice, collection_profile.GetCodeDecimal(security));
-            historyData.TradingVolume = FieldValueTextConver.Convert(security, volumeValue, FieldValueFormat.LongExtraVolume);
+            historyData.TradingVolume = FieldValueTextConver.Convert(security, volumeValue, FieldValueFormat.TradingHistoryVolume);
             // The absolute value is taken so a count that went down is still shown as a positive
             // number.
             historyData.TradingCount = Math.Abs(sendCount);

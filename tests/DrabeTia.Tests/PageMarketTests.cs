@@ -11,10 +11,11 @@ namespace DrabeTia.Tests
     // which marks them visible and starts their refresh, and the data the quote stand-in computed
     // reaches the page's view models.
     [Collection("DataCenter")]
-    public class PageMarketTests : IClassFixture<MvvmAppTests.Servers>
+    public class PageMarketTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly PageJobsTests jobs;
         public PageMarketTests(MvvmAppTests.Servers servers) => jobs = new PageJobsTests(servers);
+        public void Dispose() => TestSupport.CloseWindows();
 
         // The grids' data grid template (its horizontal scroll bar gives the columns to request), as App.axaml includes it.
         static readonly Uri DataGridStyle = new("avares://DrabeTia.UI.Avalonia/Theme/Styles/DataGrid.xaml");
@@ -68,6 +69,71 @@ namespace DrabeTia.Tests
             var grid = main.FuturesPageViewModel.ShangHaiGoldPageViewModel.SecurityGridViewModel;
             await Until(() => Rows(grid) > 0);
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
+        }
+
+        static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
+            => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
+
+        // J11: the panorama's rank grids get the large-order (DDE) and 5-minute speed fields the
+        // stand-in computes from the trades.
+        [AvaloniaFact]
+        public async Task HsPanoramaRanksShowOrderFlowAndSpeedFields()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.ChinesePageViewModel.HsPanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            await Until(() => Filled(page.RankGridViewModelByDDE, Privotec.Core.QuoteFields.DDE_MONEY)
+                && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
+        }
+
+        // J11: 沪深板块 lists the index sectors; the selected one's members fill the lower grid and its count.
+        [AvaloniaFact]
+        public async Task ShszPlateShowsTheMembersOfTheSelectedSector()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var plate = main.ChinesePageViewModel.ShszPlatePageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            main.ChinesePageViewModel.ChineseMarketPageSelectedIndex = 2;
+            await Until(() => plate.SecuritiesCount > 0 && Rows(plate.DetailedViewModel) == plate.SecuritiesCount);
+            Assert.Contains(plate.DetailedViewModel.VirtualTable, r => r?.Identity?.ToString() is "USHA600519" or "USZA000858" or "USHA688981" or "USZA300750");
+        }
+
+        // J13: the futures panorama's 原油 panel fills from its local contract list (sc9999 and the
+        // two foreign crude contracts), and the 境外 panel gets the futures rise the stand-in computes.
+        [AvaloniaFact]
+        public async Task FuturesPanoramaFillsCrudeAndForeignPanels()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.FuturesPageViewModel.FuturePanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = 0;
+            await Until(() => Rows(page.OilFutureGridViewMode) == 3 && Filled(page.ForeignFutureGridViewMode, Privotec.Core.QuoteFields.futures_rise_percentage));
+            Assert.Contains(page.OilFutureGridViewMode.VirtualTable, r => r?.Identity?.ToString() == "UYLFBRN0Y");
+        }
+
+        // J11: the bonds, fund and REITs pages open on their view models and fill their first
+        // grid from the stand-in's convertible bond, ETF and REIT.
+        [AvaloniaFact]
+        public async Task BondsFundAndReitsPagesFillTheirGrids()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var pages = new (Avalonia.Controls.Control Page, object Model, DrabeTia.Page.ViewModels.SecurityGridViewModel Grid, string Id)[]
+            {
+                (new DrabeTia.Page.Pages.BondsPage(), main.BondsPageViewModel, main.BondsPageViewModel.KeZhuanBondsSecurityGridViewModel, "USHD113050"),
+                (new DrabeTia.Page.Pages.ETFFundPage(), main.ETFFundPageViewModel, main.ETFFundPageViewModel.JalsavanFundSecurityGridViewModel, "USHJ510300"),
+                (new DrabeTia.Page.Pages.ReitsPage(), main.ReitsPageViewModel, main.ReitsPageViewModel.ReitsSecurityGridViewModel, "USHJ508000"),
+            };
+            foreach (var (page, model, grid, id) in pages)
+            {
+                var window = new Avalonia.Controls.Window { Content = page, DataContext = model, Width = 900, Height = 600 };
+                window.Show();
+                try { await Until(() => grid.VirtualTable.Any(r => r?.Identity?.ToString() == id)); }
+                finally { window.Close(); }
+            }
         }
     }
 }

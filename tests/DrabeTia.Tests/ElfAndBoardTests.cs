@@ -25,10 +25,11 @@ namespace DrabeTia.Tests
     // The keyboard elf (J15) and the mini board (J19) in the main window that a B2C login opens
     // (PageJobsTests' window).
     [Collection("DataCenter")]
-    public class ElfAndBoardTests : IClassFixture<MvvmAppTests.Servers>
+    public class ElfAndBoardTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public ElfAndBoardTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
         // J15: an answer that comes after its search was left (Esc) does not fill the elf.
         [AvaloniaFact]

@@ -50,10 +50,10 @@ namespace DrabeTia.Tests
 
             var right = new ExRightConfig();
             right.ImportConfig(Shipped("ExRightConfig"));
-            Assert.Equal("Forward", right.ExRightSettings.Single(s => s.Selected).Name);
-            right.ExRightSettings.ForEach(s => s.Selected = s.Name == "Backward");
+            Assert.Equal("前复权", right.ExRightSettings.Single(s => s.Selected).Name);
+            right.ExRightSettings.ForEach(s => s.Selected = s.Name == "后复权");
             Assert.True(right.IsUpdated);
-            Assert.Equal("Backward", Reload("ExRightConfig", right).ExRightSettings.Single(s => s.Selected).Name);
+            Assert.Equal("后复权", Reload("ExRightConfig", right).ExRightSettings.Single(s => s.Selected).Name);
 
             var first = new FirstReleaseUsed();
             first.ImportConfig(Shipped("FirstReleaseUsed"));
@@ -165,22 +165,22 @@ namespace DrabeTia.Tests
                 LogIn(a);
                 var config = new UserConfig();
                 config.Load(typeof(UserConfig).Assembly);
-                Assert.Equal("Forward", config.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
-                config.KLineRightConfig.ExRightSettings.ForEach(s => s.Selected = s.Name == "Backward");
+                Assert.Equal("前复权", config.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                config.KLineRightConfig.ExRightSettings.ForEach(s => s.Selected = s.Name == "后复权");
                 Assert.True(config.Save());
                 Assert.True(File.Exists(Path.Combine(DrabeTia.Util.AppPath.ConfFolder, a, "UserConfig.xml")));
 
                 LogIn(b);
                 var other = new UserConfig();
                 other.Load(typeof(UserConfig).Assembly);
-                Assert.Equal("Forward", other.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                Assert.Equal("前复权", other.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
 
                 LogIn(a);
                 var again = new UserConfig();
                 again.Load(typeof(UserConfig).Assembly);
-                Assert.Equal("Backward", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                Assert.Equal("后复权", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
                 again.Load(typeof(UserConfig).Assembly, forDefault: true);
-                Assert.Equal("Forward", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
+                Assert.Equal("前复权", again.KLineRightConfig.ExRightSettings.Single(s => s.Selected).Name);
             }
             finally
             {

@@ -21,10 +21,11 @@ namespace DrabeTia.Tests
     // The K-line part of the security quote page (J10) in the main window a B2C login opens:
     // ex-rights, nine-turn signals, the indicator and period settings windows, interval statistics.
     [Collection("DataCenter")]
-    public class KLineTests : IClassFixture<MvvmAppTests.Servers>
+    public class KLineTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public KLineTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
         /// <summary>Shows 浦发银行 on the quote page and switches the chart to the period as the period bar does.</summary>
         async Task<(SecurityKLineChart Chart, SecurityChartKLineDataContext Context)> ShowKLine(Period period)

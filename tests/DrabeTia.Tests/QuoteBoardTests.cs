@@ -12,10 +12,11 @@ namespace DrabeTia.Tests
     // The quote page's boards (J10) in the main window a B2C login opens: key data (关键数据) by the
     // page of the security's market, the left watch list, chips, news, the cross-line labels.
     [Collection("DataCenter")]
-    public class QuoteBoardTests : IClassFixture<MvvmAppTests.Servers>
+    public class QuoteBoardTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public QuoteBoardTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
         static async Task ShowQuotePage(string security)
         {

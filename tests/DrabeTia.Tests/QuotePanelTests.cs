@@ -13,10 +13,11 @@ namespace DrabeTia.Tests
     // The handicap panels at the right of the security quote page (J10) in the main window a B2C
     // login opens: fund flow, finance, stock gene, constituents, market change, turnover, HK prompt.
     [Collection("DataCenter")]
-    public class QuotePanelTests : IClassFixture<MvvmAppTests.Servers>
+    public class QuotePanelTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly MvvmAppTests.Servers servers;
         public QuotePanelTests(MvvmAppTests.Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
         private async Task<Window> Show(string security)
         {

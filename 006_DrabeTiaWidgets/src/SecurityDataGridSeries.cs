@@ -61,7 +61,7 @@ namespace DrabeTia.Widgets
 		
 		/// <summary>
 		/// Found by DataGrid_SizeChanged or by the HorScrollBarVisibility setter rather than at
-		/// template time; until then ActiveField is empty and HorScrollBarValue reads 0.
+		/// template time; until then ActiveField holds every field and HorScrollBarValue reads 0.
 		/// </summary>
 		private ScrollBar _dataGridHorizontalScrollBar;
 		
@@ -132,9 +132,10 @@ namespace DrabeTia.Widgets
 			get
 			{
 				var activeFields = new List<IPrivotecDataGridHeader>();
-				if (_dataGridHorizontalScrollBar != null && _displayFields != null)
+				if (_displayFields != null)
 				{
-					if (_dataGridHorizontalScrollBar.Maximum == 0)
+					// No horizontal scroll bar (a grid whose view disables it) scrolls nothing either.
+					if (_dataGridHorizontalScrollBar == null || _dataGridHorizontalScrollBar.Maximum == 0)
 					{
 						foreach (var f in _displayFields)
 						{

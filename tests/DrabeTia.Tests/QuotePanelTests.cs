@@ -74,5 +74,13 @@ namespace DrabeTia.Tests
             await Until(() => Panel<TurnoverBoard>(window)?.Turnover is { Length: > 0 } && Panel<MarketChangeBoard>(window)?.MarketChangeDatas?.Count > 0);
             Assert.Null(Panel<BidAskBoard>(window));
         }
+
+        // 成分股: a sector's page lists the members of its block.
+        [AvaloniaFact]
+        public async Task SectorPageListsItsConstituents()
+        {
+            var window = await Show("URFI881155");
+            await Until(() => Panel<ConstituentStockBoard>(window)?.Count == 3);
+        }
     }
 }

@@ -41,6 +41,7 @@ namespace DrabeTia.Tests
             await Until(() => Panel<MainFunds>(window)?.LstInOutflows?.Count == 4);
             var flows = Panel<MainFunds>(window).LstInOutflows;
             Assert.True(flows.Sum(f => f.Inflow + f.Outflow) > 0);
+            handicap.SelectedIndex = 0; // the tab is remembered per market; the other tests show 盘口
         }
     
         // 财务: the finance tab of a share shows its main indicators and its report tables.
@@ -52,6 +53,7 @@ namespace DrabeTia.Tests
             await Until(() => handicap.IsFinanceTabVisible);
             handicap.SelectedIndex = 2;
             await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true });
+            handicap.SelectedIndex = 0;
         }
     
         // 股性: the stock gene tab of a share counts its limit-ups over the trade days of a year.
@@ -64,6 +66,7 @@ namespace DrabeTia.Tests
             handicap.SelectedIndex = 3;
             await Until(() => Panel<StockGene>(window)?.Gene is { Name: "(贵州茅台)" });
             Assert.StartsWith("(", Panel<StockGene>(window).Gene.DateLimitsStr);
+            handicap.SelectedIndex = 0;
         }
     
         // 沪深指数: the index page's handicap shows the two markets' turnover and the market changes.

@@ -42,6 +42,7 @@ namespace DrabeTia.Tests
             await Until(() => Panel<MainFunds>(window)?.LstInOutflows?.Count == 4);
             var flows = Panel<MainFunds>(window).LstInOutflows;
             Assert.True(flows.Sum(f => f.Inflow + f.Outflow) > 0);
+            handicap.SelectedIndex = 0; // the tab is remembered per market; the other tests show 盘口
         }
     
         // 财务: the finance tab of a share shows its main indicators and its report tables.
@@ -53,6 +54,7 @@ namespace DrabeTia.Tests
             await Until(() => handicap.IsFinanceTabVisible);
             handicap.SelectedIndex = 2;
             await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true });
+            handicap.SelectedIndex = 0;
         }
     
         // 股性: the stock gene tab of a share counts its limit-ups over the trade days of a year.
@@ -65,6 +67,7 @@ namespace DrabeTia.Tests
             handicap.SelectedIndex = 3;
             await Until(() => Panel<StockGene>(window)?.Gene is { Name: "(贵州茅台)" });
             Assert.StartsWith("(", Panel<StockGene>(window).Gene.DateLimitsStr);
+            handicap.SelectedIndex = 0;
         }
     
         // 沪深指数: the index page's handicap shows the two markets' turnover and the market changes.
@@ -74,6 +77,14 @@ namespace DrabeTia.Tests
             var window = await Show("USHI1A0001");
             await Until(() => Panel<TurnoverBoard>(window)?.Turnover is { Length: > 0 } && Panel<MarketChangeBoard>(window)?.MarketChangeDatas?.Count > 0);
             Assert.Null(Panel<BidAskBoard>(window));
+        }
+
+        // 成分股: a sector's page lists the members of its block.
+        [AvaloniaFact]
+        public async Task SectorPageListsItsConstituents()
+        {
+            var window = await Show("URFI881155");
+            await Until(() => Panel<ConstituentStockBoard>(window)?.Count == 3);
         }
     }
 }

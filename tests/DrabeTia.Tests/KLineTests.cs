@@ -31,10 +31,7 @@ namespace DrabeTia.Tests
         async Task<(SecurityKLineChart Chart, SecurityChartKLineDataContext Context)> ShowKLine(Period period)
         {
             var window = await PageJobsTests.Open(servers);
-            var main = MainController.Instance.MainViewModel;
-            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
-            await MainController.Instance.SwitchSecurity(new Security("USHA600000"));
-            await Until(() => main.QuoteViewModel.Security?.ToString() == "USHA600000");
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
             PageLayout layout = null;
             await Until(() => (layout = window.GetVisualDescendants().OfType<PageLayout>().FirstOrDefault(l => l.IsEffectivelyVisible)) != null);
             layout.SwitchPeriodCommand.Execute(period).Subscribe();

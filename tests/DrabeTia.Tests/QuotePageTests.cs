@@ -25,7 +25,7 @@ namespace DrabeTia.Tests
         public QuotePageTests(MvvmAppTests.Servers servers) => (page, this.servers) = (new PageJobsTests(servers), servers);
         public void Dispose() => TestSupport.CloseWindows();
 
-        static async Task<Security> ShowQuotePage(Security security)
+        internal static async Task<Security> ShowQuotePage(Security security)
         {
             var main = MainController.Instance.MainViewModel;
             MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);

@@ -22,9 +22,7 @@ namespace DrabeTia.Tests
         private async Task<Window> Show(string security)
         {
             var window = await PageJobsTests.Open(servers);
-            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
-            await MainController.Instance.SwitchSecurity(new Security(security));
-            await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == security);
+            await QuotePageTests.ShowQuotePage(new Security(security));
             return window;
         }
 

@@ -439,7 +439,9 @@ namespace DrabeTia.Tests
         public async Task CalroViaAnnouncementAfterLogin_QuitAsksFirst()
         {
             var (_, vm) = Open("CalroVia");
-            File.Delete(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "guest", "SelfStock", "watchlist.xml")); // a first login
+            var watchList = new FileInfo(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "guest", "SelfStock", "watchlist.xml"));
+            if (watchList.Exists)
+                watchList.Delete(); // a first login
             await await vm.LoginGuestCommand.Execute();
             Dispatcher.UIThread.RunJobs();
             Assert.Equal(new DrabeTia.B2BApp.CalroVia.ProductSpecial().DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));

@@ -39,7 +39,9 @@ namespace DrabeTia.Tests
                 B2CAppTests.AppResources();
                 Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"page-users-{Guid.NewGuid():N}.dat");
                 // each test starts from the shipped user config (closing the main window saves the account's choices, e.g. a handicap tab)
-                File.Delete(Path.Combine(DrabeTia.Util.AppPath.ConfFolder, "demo", "UserConfig.xml"));
+                var saved = new FileInfo(Path.Combine(DrabeTia.Util.AppPath.ConfFolder, "demo", "UserConfig.xml"));
+                if (saved.Exists)
+                    saved.Delete();
                 var before = lifetime.MainWindow;
                 new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "demo1234" }.LoginCommand.Execute().Subscribe();
                 await Until(() => lifetime.MainWindow != before && lifetime.MainWindow is MainWindow { IsVisible: true });

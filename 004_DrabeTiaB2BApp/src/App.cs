@@ -79,6 +79,7 @@ namespace DrabeTia.B2BApp
             PrivotecLog.LocalFilePath = Path.Combine(AppPath.AppDataFileFolder, PRIVOTEC_LOG_FOLDER);
             Logger.DebugLogLevel = 3;
             ProductConfigB2B.Current.Init(B2BProduct.Current.ProductXmlPath);
+            DrabeTia.B2B.Modules.DayLive.DayLiveRecord.ServerUri = new Uri(ProductConfigB2B.Current.GetProductXmlValue("DayLiveUrl"));
             WindowIcon = (Path.Combine(B2BProduct.Current.B2BResourcesPath, "Privotec.App.ico")).LoadWindowIconByUrl();
             ApplicationHelpers.ApplicationName = B2BProduct.Current.ProductName;
 

@@ -98,6 +98,7 @@ internal partial class QuitWindow : Window
         _titleTextBlock.Text = Title;
         _topDockPanel.Height = 36;
         _topDockPanel.PointerPressed += TopDockPanel_PointerPressed;
+        _closeButton[!PrivotecIcon.IconGeometryProperty] = new DynamicResourceExtension("DrawingGroup.CloseBtn");
         _closeButton.Click += CloseButton_Click;
         DockPanel.SetDock(_closeButton, Dock.Right);
         DockPanel.SetDock(_productImage, Dock.Left);

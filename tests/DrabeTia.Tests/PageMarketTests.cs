@@ -14,7 +14,8 @@ namespace DrabeTia.Tests
     public class PageMarketTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         private readonly PageJobsTests jobs;
-        public PageMarketTests(MvvmAppTests.Servers servers) => jobs = new PageJobsTests(servers);
+        private readonly MvvmAppTests.Servers servers;
+        public PageMarketTests(MvvmAppTests.Servers servers) => (jobs, this.servers) = (new PageJobsTests(servers), servers);
         public void Dispose() => TestSupport.CloseWindows();
 
         // The grids' data grid template (its horizontal scroll bar gives the columns to request), as App.axaml includes it.
@@ -85,6 +86,24 @@ namespace DrabeTia.Tests
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
             await Until(() => Filled(page.RankGridViewModelByDDE, Privotec.Core.QuoteFields.DDE_MONEY)
                 && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
+        }
+
+        // J11: the panorama's 涨停个股 grid lists the shares the statistics service (V3, which the
+        // passport of ./run.sh names) selects at their board's limit: live trades keep the
+        // stand-in's sealed share (中原证券) there.
+        [AvaloniaFact]
+        public async Task HsPanoramaLimitUpGridListsTheSealedShare()
+        {
+            for (var i = 0; i < 100; i++)
+                servers.Quote.Step();
+            await Open();
+            Privotec.Core.DataCenter.Current.ServerGroupsV3 = new List<Privotec.Core.Protocols.DataServerGroup> { new() { HostOrIp = "127.0.0.1", Port = (ushort)servers.Quote.Port } };
+            await Privotec.Core.DataCenter.Current.TryStartAsync();
+            var main = MainController.Instance.MainViewModel;
+            var grid = main.ChinesePageViewModel.HsPanoramaPageViewModel.ZtSecurityDataGridViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            await Until(() => Filled(grid, Privotec.Core.QuoteFields.security_name));
+            Assert.Equal("USHA601375", grid.VirtualTable[0].Identity.ToString());
         }
 
         // J11: 沪深板块 lists the index sectors; the selected one's members fill the lower grid and its count.

@@ -41,6 +41,10 @@ namespace DrabeTia.Tests
             WatchBoard Board() => window.GetVisualDescendants().OfType<WatchBoard>().SingleOrDefault(b => b.IsEffectivelyVisible);
             await Until(() => Board()?.SecurityDataList?.Count > 0);
             Assert.Equal("1", Board().PageInfo.Identity);
+            // the rates the strategy formats with a percent sign
+            var text = new DrabeTia.UI.Avalonia.PrivotecConvers.FieldValueTextConver();
+            Assert.All(new[] { QuoteFields.turnover_rate, QuoteFields.amplitude, QuoteFields.real_turnover_rate },
+                f => Assert.EndsWith("%", (string)text.Convert(Board().SecurityDataList.Single(d => d.FieldInfo == f), typeof(string), null, null)));
 
             await ShowQuotePage("USHI1A0001");
             await Until(() => Board()?.PageInfo?.Name == "HS_INDEX_PAGE" && Board().SecondSecurityDataList?.Count == 2);

@@ -43,7 +43,8 @@ namespace DrabeTia.Tests
             handicap.SelectedIndex = 0; // the tab is remembered per market; the other tests show 盘口
         }
     
-        // 财务: the finance tab of a share shows its main indicators and its report tables.
+        // 财务: the finance tab of a share shows its main indicators and its report tables, each row
+        // under its name (not the field's code).
         [AvaloniaFact]
         public async Task FinanceTabShowsTheReportsOfAShare()
         {
@@ -51,7 +52,9 @@ namespace DrabeTia.Tests
             var handicap = MainController.Instance.MainViewModel.QuoteViewModel.HandicapViewModel;
             await Until(() => handicap.IsFinanceTabVisible);
             handicap.SelectedIndex = 2;
-            await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true });
+            await Until(() => Panel<FinancePanel>(window) is { IsStandardVisible: true, IsFinanceTableVisible: true, FinanceDatas.StandardList.Count: > 2 });
+            var data = Panel<FinancePanel>(window).FinanceDatas;
+            Assert.DoesNotContain(data.StandardList.Concat(data.ProfitList).Concat(data.DebtList).Concat(data.CashList), r => r.DisplayName.All(char.IsAsciiLetterOrDigit));
             handicap.SelectedIndex = 0;
         }
     

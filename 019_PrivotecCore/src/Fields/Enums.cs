@@ -12,11 +12,13 @@ namespace Privotec.Core
     {
         Text, Code, Number, Number3, NumerctorTwo, Decimal, Precise, Precise3, Precise4, precise2EndWithX, money_precise,
         Price, MarketPrice, PlusMarketPrice, Brand127Price, Percentage, Percentage2, PlusPercentage, PlusPercentage2,
-        percentage_no_plus, Brand127Percentage, ratio_to_percentage, FormatWithPercent, WithPercent, Percent, PlusNumber,
+        percentage_no_plus, Brand127Percentage, ratio_to_percentage, Percent, PlusNumber,
         number_no_plus, plus_int, Volume, MarketVolume, market_volume_no_unit, market_volume_no_plus, plus_market_volume,
         TradingHistoryVolume, LongExtraVolume, Count, money, UnitYuan, UnitYuan3, Unit, WithThusand, EarningRatio,
         RiseUpLimitType, RiseUpLimitState, RiseLimitType, RiseLimitState, ExtendUpDown, timestamp_to_normaltime,
         annual_seasons_report, F8, F9,
+        // the key-data strategies' names of the percentage format the text converter writes
+        FormatWithPercent = Percentage, WithPercent = Percentage,
     }
 
     /// <summary>Which colour a field value is drawn in.</summary>

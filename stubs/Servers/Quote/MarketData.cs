@@ -1,6 +1,7 @@
 // Stand-in for the maker's quote data: the market of data/market.json (securities with daily bars
 // and one day of ticks, blocks, news) and the live state the quote servers compute answers from.
-// Step() plays small live changes: a new trade moves a security's price and adds to its volume.
+// Step() plays small live changes: a new trade moves a security's price within its board's limits
+// (a share sealed at a limit stays there) and adds to its volume.
 using Newtonsoft.Json.Linq;
 
 namespace StandIn.Servers.Quote
@@ -8,7 +9,8 @@ namespace StandIn.Servers.Quote
     public class Stock
     {
         public string Id, Name, Pinyin, Industry;
-        public double Shares, Float, Eps, Bps, PrevClose;
+        public double Shares, Float, Free, Eps, Bps, PrevClose;
+        public double PerShare;                          // an index: its members' average price per share, at which its volume trades
         public int Decimals;
         public int Listed;                               // yyyyMMdd of the listing, 0 when long before the bars
         public List<double[]> Bars = new();              // date, open, high, low, close, volume, amount
@@ -21,6 +23,8 @@ namespace StandIn.Servers.Quote
         public string Code => Id.Substring(Market.Length);
         public bool IsIndex => Market is "USHI" or "USZI" or "UHKI" or "UUSI" or "URFI";
         public int Day => (int)Bars[^1][0];
+        /// <summary>The amount of a trade: its volume at its price, an index's at its members' price per share.</summary>
+        public double AmountOf(double volume, double price) => volume * (PerShare > 0 ? PerShare : price);
     }
 
     public class MarketData
@@ -41,7 +45,7 @@ namespace StandIn.Servers.Quote
                 var stock = new Stock
                 {
                     Id = (string)s["s"], Name = (string)s["name"], Pinyin = (string)s["py"], Industry = (string)s["industry"],
-                    Shares = (double)s["shares"], Float = (double)s["float"], Eps = (double)s["eps"], Bps = (double)s["bps"],
+                    Shares = (double)s["shares"], Float = (double)s["float"], Free = (double?)s["free"] ?? 0, Eps = (double)s["eps"], Bps = (double)s["bps"],
                     PrevClose = (double)s["prev"], Listed = (int?)s["listed"] ?? 0,
                 };
                 stock.Decimals = stock.Market is "USHB" or "UHKM" ? 3 : 2;
@@ -59,6 +63,18 @@ namespace StandIn.Servers.Quote
                 Stocks.Add(stock);
                 ById[stock.Id] = stock;
             }
+            // an index's amount is its volume at the price per share of its block's members (else its exchange's shares) that day
+            foreach (var index in Stocks.Where(s => s.IsIndex))
+            {
+                var members = BlockMembers(Blocks.FirstOrDefault(b => (string)b["link"] == index.Id)).ToList();
+                if (members.Count == 0)
+                    members = Stocks.Where(m => !m.IsIndex && m.Market[..3] == index.Market[..3]).ToList();
+                if (members.Sum(m => m.Volume) is var volume and > 0)
+                    index.Amount = index.Volume * (index.PerShare = members.Sum(m => m.Amount) / volume);
+                foreach (var bar in index.Bars)
+                    if (members.Select(m => m.Bars.FirstOrDefault(b => b[0] == bar[0])).Where(b => b is not null).ToList() is var days && days.Sum(b => b[5]) > 0)
+                        bar[6] = Math.Round(bar[5] * days.Sum(b => b[6]) / days.Sum(b => b[5]));
+            }
         }
 
         public static DateTime DateOf(int yyyymmdd) => new(yyyymmdd / 10000, yyyymmdd / 100 % 100, yyyymmdd % 100);
@@ -70,15 +86,16 @@ namespace StandIn.Servers.Quote
             lock (this)
                 foreach (var stock in Stocks.Where(_ => random.NextDouble() < 0.3))
                 {
-                    var limit = stock.PrevClose * 0.1;
+                    var (down, up) = (Limit(stock, -1), Limit(stock, 1));
                     var price = Math.Round(stock.Latest * (1 + (random.NextDouble() - 0.5) * 0.004), stock.Decimals);
-                    price = Math.Clamp(price, stock.PrevClose - limit, stock.PrevClose + limit);
+                    // a share sealed at its board's limit trades there; the others move within the limits
+                    price = !stock.IsIndex && (stock.Latest >= up || stock.Latest <= down) ? stock.Latest : Math.Clamp(price, down, up);
                     var volume = 100 * random.Next(1, 50);
                     stock.Latest = price;
                     stock.High = Math.Max(stock.High, price);
                     stock.Low = Math.Min(stock.Low, price);
                     stock.Volume += volume;
-                    stock.Amount += volume * price;
+                    stock.Amount += stock.AmountOf(volume, price);
                     stock.Trades.Add((DateTime.Now, price, volume));
                     changed.Add(stock);
                 }
@@ -108,7 +125,7 @@ namespace StandIn.Servers.Quote
         {
             if (s.IsIndex)
                 return 0;
-            var rate = s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 0.2 : 0.1;
+            var rate = LimitRate(s);
             var closes = s.Bars.Select(b => b[4]).SkipLast(1).Append(s.Latest).ToList();
             var n = 0;
             for (var i = closes.Count - 1; i > 0; i--, n++)
@@ -117,7 +134,13 @@ namespace StandIn.Servers.Quote
             return n;
         }
 
-        private static double UpLimit(Stock s) => Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 1.2 : 1.1), s.Decimals);
+        /// <summary>The daily price limit of a share's board: 20% on ChiNext (300) and STAR (688), 30% on the Beijing exchange, else 10%.</summary>
+        public static double LimitRate(Stock s) => s.Market == "USTM" ? 0.3 : s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 0.2 : 0.1;
+
+        /// <summary>The limit price up (side 1) or down (side -1) from the previous close.</summary>
+        public static double Limit(Stock s, int side) => Math.Round(s.PrevClose * (1 + side * LimitRate(s)), s.Decimals);
+
+        private static double UpLimit(Stock s) => Limit(s, 1);
 
         /// <summary>Net volume of the large trades (at least the average trade; bought on an uptick, sold on a downtick) and its amount.</summary>
         private static (double Volume, double Amount) LargeNet(Stock s)
@@ -125,14 +148,14 @@ namespace StandIn.Servers.Quote
             double average = s.Trades.Average(t => t.Volume), volume = 0, amount = 0;
             for (var i = 1; i < s.Trades.Count; i++)
                 if (s.Trades[i].Volume >= average && Math.Sign(s.Trades[i].Price - s.Trades[i - 1].Price) is var side and not 0)
-                    (volume, amount) = (volume + side * s.Trades[i].Volume, amount + side * s.Trades[i].Volume * s.Trades[i].Price);
+                    (volume, amount) = (volume + side * s.Trades[i].Volume, amount + side * s.AmountOf(s.Trades[i].Volume, s.Trades[i].Price));
             return (volume, amount);
         }
 
         /// <summary>The value of a field of a security now: a number, a text, or null for a field it lacks.</summary>
         public JToken Value(Stock s, string field)
         {
-            double limit = Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 0.2 : 0.1), s.Decimals);
+            double limit = Math.Round(s.PrevClose * LimitRate(s), s.Decimals);
             double N(double v) => Math.Round(v, 4);
             double Level(int i, int side) => Math.Round(s.Latest + side * i * Math.Pow(10, -s.Decimals), s.Decimals);
             if (field.StartsWith("bid_price_") || field.StartsWith("ask_price_"))
@@ -141,6 +164,8 @@ namespace StandIn.Servers.Quote
                 return s.IsIndex ? null : 100 * (1 + (int)(s.Volume / 1000 + int.Parse(field.Substring(10)) * 7) % 500);
             // the members of the block the security is the index of (none for others)
             List<Stock> Members() => BlockMembers(Blocks.FirstOrDefault(b => (string)b["link"] == s.Id)).ToList();
+            // an index's shares and capitalization: the sum over its members
+            JToken OfMembers(Func<Stock, double> value) => Members() is { Count: > 0 } members ? Math.Round(members.Sum(value)) : null;
             return field switch
             {
                 "rise_per_five_minutes" or "BLOCK_ACCER" => N(s.Latest / s.Trades.LastOrDefault(t => t.Time <= s.Trades[^1].Time.AddMinutes(-5), s.Trades[0]).Price * 100 - 100),
@@ -148,6 +173,7 @@ namespace StandIn.Servers.Quote
                 "DDE_MONEY" => Math.Round(LargeNet(s).Amount),
                 "rise_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest > m.PrevClose) : null,
                 "fall_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest < m.PrevClose) : null,
+                "PPJS" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest == m.PrevClose) : null,
                 "rise_limit_count" => Members() is { Count: > 0 } members ? members.Count(m => m.Latest >= UpLimit(m)) : null,
                 "RiseLimitState" => LimitUpStreak(s) is var n and > 0 ? (n << 16) | n : 0,
                 "RiseLimitType" => s.IsIndex || s.Latest < s.PrevClose + limit ? 0 : s.Open >= s.PrevClose + limit ? (s.Low >= s.PrevClose + limit ? 30 : 20) : 10,
@@ -171,11 +197,12 @@ namespace StandIn.Servers.Quote
                 "transaction_count" or "trading_count" => s.Trades.Count,
                 "latest_transaction_volume" or "transactionLatestVolume" => s.Trades[^1].Volume,
                 "turnover_rate" => s.Float > 0 ? N(s.Volume / s.Float * 100) : null,
+                "real_turnover_rate" => s.Free > 0 ? N(s.Volume / s.Free * 100) : null,
                 "volume_ratio" => N(s.Volume / (s.Bars.SkipLast(1).TakeLast(5).Average(b => b[5]) + 1)),
-                "total_capitalization" or "ZGB" => s.Shares,
+                "total_capitalization" or "ZGB" => s.IsIndex ? OfMembers(m => m.Shares) : s.Shares,
                 "outstanding_shares" => s.Float,
-                "market_capitalization" => s.Shares > 0 ? Math.Round(s.Shares * s.Latest) : null,
-                "shared_capitalization" or "LTSZ" => s.Float > 0 ? Math.Round(s.Float * s.Latest) : null,
+                "market_capitalization" => s.IsIndex ? OfMembers(m => m.Shares * m.Latest) : s.Shares > 0 ? Math.Round(s.Shares * s.Latest) : null,
+                "shared_capitalization" or "LTSZ" => s.IsIndex ? OfMembers(m => m.Float * m.Latest) : s.Float > 0 ? Math.Round(s.Float * s.Latest) : null,
                 "price_to_earning_ratio" or "dynamic_price_earning_ratio" or "price_to_earning_ratio_new" or "static_price_earnings" or "price_earnings_ttm" => s.Eps > 0 ? N(s.Latest / s.Eps) : null,
                 "price_to_book_ratio" => s.Bps > 0 ? N(s.Latest / s.Bps) : null,
                 "upperlim" => s.IsIndex ? null : s.PrevClose + limit,

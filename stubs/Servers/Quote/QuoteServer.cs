@@ -354,7 +354,7 @@ namespace StandIn.Servers.Quote
             foreach (var minute in s.Trades.GroupBy(t => t.Time.Date == MarketData.DateOf(s.Day) ? t.Time : MarketData.DateOf(s.Day).AddHours(15)).Select(g => g.ToList()))
             {
                 volume += minute.Sum(t => t.Volume);
-                amount += minute.Sum(t => t.Volume * t.Price);
+                amount += minute.Sum(t => s.AmountOf(t.Volume, t.Price));
                 yield return new JObject
                 {
                     ["t"] = Unix(minute[0].Time.Date == MarketData.DateOf(s.Day) ? minute[0].Time : MarketData.DateOf(s.Day).AddHours(15)),
@@ -410,7 +410,7 @@ namespace StandIn.Servers.Quote
             if (unit == 0x3000)
             {
                 var minutes = s.Trades.Where(t => t.Time.Date == MarketData.DateOf(s.Day))
-                    .Select(t => new[] { Unix(t.Time), t.Price, t.Price, t.Price, t.Price, t.Volume, t.Volume * t.Price }).ToList();
+                    .Select(t => new[] { Unix(t.Time), t.Price, t.Price, t.Price, t.Price, t.Volume, s.AmountOf(t.Volume, t.Price) }).ToList();
                 groups = minutes.GroupBy(m => (long)m[0] / (60 * n)).Select(g => (g.Key, g.ToList())).ToList();
             }
             else

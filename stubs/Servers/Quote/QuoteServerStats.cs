@@ -58,7 +58,7 @@ namespace StandIn.Servers.Quote
 
         private static bool Picks(Stock s, string formula)
         {
-            double limit = Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 1.2 : 1.1), s.Decimals);
+            var limit = MarketData.Limit(s, 1);
             return formula switch
             {
                 LimitUpFormula => s.Latest >= limit,
@@ -104,7 +104,7 @@ namespace StandIn.Servers.Quote
         private static IEnumerable<Event> Events(Stock s)
         {
             var average = s.Trades.Average(t => t.Volume);
-            double limit = Math.Round(s.PrevClose * (s.Code.StartsWith("300") || s.Code.StartsWith("688") ? 1.2 : 1.1), s.Decimals);
+            var limit = MarketData.Limit(s, 1);
             for (var i = 1; i < s.Trades.Count; i++)
             {
                 var (time, price, volume) = s.Trades[i];

@@ -27,6 +27,8 @@ fi
 dotnet run --no-build --project stubs/Servers/Servers.csproj &
 servers=$!
 trap 'kill $servers' EXIT INT TERM
-# the SDK's HTTP requests go through the web stand-in; the stand-ins themselves are reached directly
-export http_proxy=http://127.0.0.1:18630 no_proxy=127.0.0.1,localhost
+# the SDK's HTTP requests go through the web stand-in; the stand-ins themselves are reached directly;
+# https ones trust the root the web stand-in writes at its start
+export http_proxy=http://127.0.0.1:18630 https_proxy=http://127.0.0.1:18630 no_proxy=127.0.0.1,localhost
+export SSL_CERT_FILE="$PWD/stubs/Servers/bin/Debug/net10.0/web-root.pem"
 dotnet run --no-build --project "$project"

@@ -34,7 +34,7 @@ namespace StandIn.Servers
         }
 
         /// <summary>Reads one HTTP request; null when the peer closes first.</summary>
-        public static async Task<HttpRequest> ReadHttpRequest(NetworkStream stream)
+        public static async Task<HttpRequest> ReadHttpRequest(Stream stream)
         {
             var head = new List<byte>();
             while (head.Count < 4 || Encoding.ASCII.GetString(head.GetRange(head.Count - 4, 4).ToArray()) != "\r\n\r\n")
@@ -56,7 +56,7 @@ namespace StandIn.Servers
             return new HttpRequest(lines[0].Split(' '), headers, head.ToArray(), body);
         }
 
-        public static async Task Reply(NetworkStream stream, int status, string contentType, byte[] body)
+        public static async Task Reply(Stream stream, int status, string contentType, byte[] body)
         {
             var reason = status switch { 200 => "OK", 404 => "Not Found", _ => "Not Implemented" };
             var header = $"HTTP/1.1 {status} {reason}\r\nContent-Type: {contentType}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";

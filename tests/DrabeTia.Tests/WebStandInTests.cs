@@ -64,7 +64,8 @@ namespace DrabeTia.Tests
             Assert.True(await protocol.UploadSelfStocksAsync("web", "pw", new[] { new Security("USHA600519") }));
             Assert.Equal("USHA600519", (await protocol.QuerySelfStockStampAsync("web", "pw")).Securities.Single().ToString());
 
-            // Unknown paths are 404 and https (CONNECT) is not served: the SDK gives an empty string.
+            // Unknown paths are 404; https (CONNECT) meets the stand-in's own root, which only a run trusts
+            // (SSL_CERT_FILE), not this test process: either way the SDK gives an empty string.
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("http://sp.stockdata.example/api/unknown", false));
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("https://zx.quotes.example/offshoretrade/status/reason?code=AAPL&market=usk"));
         }

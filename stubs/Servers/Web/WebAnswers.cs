@@ -12,6 +12,7 @@
 //   /api/query?question=上市天数<=N                          stock picking: the stocks listed within N days of the bars' last day
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
+//   /futgwapi/api/market/v1/contract/getMainContractList    011 MainContractClass (https): each domestic futures variety's main contract
 // Anything else is unknown (404).
 using System.Collections.Concurrent;
 using System.Text;
@@ -60,6 +61,7 @@ namespace StandIn.Servers.Web
                 "/transfer/index/index" when query["app"] == "19" => Recommend(),
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
                 "/operationapi/systemtime" => SystemTime(method, headers),
+                "/futgwapi/api/market/v1/contract/getMainContractList" => MainContracts(),
                 _ when path.StartsWith("/api/stockph/simple/f10/") => SimpleF10(Find(path.Substring(path.LastIndexOf('/') + 1))),
                 _ when path.StartsWith("/app/fixed/v1/operation/") => News(null),
                 _ when path.StartsWith("/pc/timeline/v1/base/") => News(path.Split('/').ElementAtOrDefault(7)),
@@ -271,6 +273,21 @@ namespace StandIn.Servers.Web
                 },
             };
         }
+
+        /// <summary>The main contract of each variety (the code's letters) of the domestic futures
+        /// exchanges: its contract with the largest volume on the last day; a continuous series
+        /// (code ending 9999) is no contract.</summary>
+        object MainContracts() => new
+        {
+            code = 0,
+            msg = "",
+            data = new
+            {
+                result = _data.Stocks.Where(s => s.Market is "UIFF" or "USFF" or "UDFF" or "UZFF" or "UGFF" && !s.Code.EndsWith("9999"))
+                    .GroupBy(s => (s.Market, s.Code.TrimEnd("0123456789".ToCharArray())))
+                    .Select(g => g.MaxBy(s => s.Bars[^1][5])).Select(s => new { contractCode = s.Code, market = s.Market }),
+            },
+        };
 
         /// <summary>A daily-active report is kept with its day; any request gets the server time.</summary>
         object SystemTime(string method, IDictionary<string, string> headers)

@@ -63,7 +63,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityTrendChart, bool> IsMiniChartProperty =
             AvaloniaProperty.RegisterDirect<SecurityTrendChart, bool>(nameof(IsMiniChart),
-            chart => chart.IsMiniChart,
+            chart => (chart.DataContext as SecurityChartTrendDataContext).IsMiniChart,
             (chart, IsMiniChart) =>
             {
                 (chart.DataContext as SecurityChartTrendDataContext).IsMiniChart = IsMiniChart;
@@ -119,7 +119,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityTrendChart, System.DateTime[]> PeriodsProperty =
            AvaloniaProperty.RegisterDirect<SecurityTrendChart, System.DateTime[]>(nameof(Periods),
-           chart => chart.Periods, (chart, periods) =>
+           chart => (chart.Context as SecurityChartTrendDataContext).Periods, (chart, periods) =>
            {
                if (periods != null)
                {
@@ -131,7 +131,7 @@ namespace DrabeTia.Widgets
 
         public static readonly DirectProperty<SecurityTrendChart, int> DecimalDigitProperty =
             AvaloniaProperty.RegisterDirect<SecurityTrendChart, int>(nameof(DecimalDigit),
-            chart => chart.DecimalDigit,
+            chart => (chart.Context as SecurityChartTrendDataContext).DecimalDigit,
             (chart, decimalDigit) =>
             {
                 (chart.Context as SecurityChartTrendDataContext).DecimalDigit = decimalDigit;
@@ -143,7 +143,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityTrendChart, int> PointerIndexProperty =
             AvaloniaProperty.RegisterDirect<SecurityTrendChart, int>(nameof(PointerIndex),
-            chart => chart.PointerIndex,
+            chart => chart._pointerIndex,
             (chart, index) =>
             {
                 chart._pointerIndex = index;

@@ -37,7 +37,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 			AvaloniaXamlLoader.Load(this);
 		}
 		public static readonly DirectProperty<SecurityTrendChart, string> PriceFormatProperty =
-			AvaloniaProperty.RegisterDirect<SecurityTrendChart, string>(nameof(PriceFormat), chart => chart.PriceFormat,
+			AvaloniaProperty.RegisterDirect<SecurityTrendChart, string>(nameof(PriceFormat), chart => (chart.Context as SecurityChartTrendDataContext).PriceFormat,
 				(chart, PriceFormat) =>
 				{
 					if (PriceFormat != null)

@@ -151,7 +151,8 @@ namespace DrabeTia.Tests
             Assert.True(window.IsVisible);
         }
 
-        // J3: the shipped res/Product.xml points the TCP login at the auth centre stand-in on this machine.
+        // J3/J34: the shipped res/Product.xml points the TCP login at the auth centre stand-in and the daily-active
+        // record at the web stand-in on this machine.
         [Fact]
         public void ProductXml_GivesTcpAuthCentreEndpoints()
         {
@@ -167,6 +168,7 @@ namespace DrabeTia.Tests
             var endpoint = Assert.Single(endpoints.Cast<object>());
             Assert.Equal("127.0.0.1:18602", endpoint.GetType().GetProperty("IPEndPoint").GetValue(endpoint).ToString());
             Assert.Equal("", configType.GetMethod("GetProductXmlValue").Invoke(config, new object[] { "CheckPassportUrl" }));
+            Assert.Equal($"http://127.0.0.1:{StandIn.Servers.Web.WebServer.DefaultPort}/operationapi/systemtime", configType.GetMethod("GetProductXmlValue").Invoke(config, new object[] { "DayLiveUrl" }));
         }
 
         // J3: the TCP auth centre's passport is parsed (quote servers, trade login code) and cached for

@@ -109,7 +109,7 @@ namespace DrabeTia.Tests
             Assert.True(self.DisplayRiseRate);
             var chips = JsonConvert.DeserializeObject<ChipsSetting>(DefaultConfigs.Chips);
             Assert.Equal(CostAlgorithmType.Triangle, chips.CostAlgorithmType);
-            Assert.Equal(ChipsType.Peek, chips.SelectChipsType);
+            Assert.Equal(ChipsType.Chips, chips.SelectChipsType);
             Assert.Equal(new[] { 5, 10 }, chips.NearCosts.Where(c => c.IsSelected).Select(c => c.CycleCount));
             var copy = (ChipsSetting)chips.Clone();
             copy.NearCosts[0].IsSelected = false;

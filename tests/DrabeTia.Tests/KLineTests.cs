@@ -177,7 +177,7 @@ namespace DrabeTia.Tests
         }
 
         // Trend chart switches: KDJ shows its pane with its lines, MACD hides its own, and 九转
-        // marks the counts on the price line (600519's minutes hold a run of nine); each switch back restores them.
+        // marks the counts on the price line (600519's minutes hold a run of nine) in the chart's text colour; each switch back restores them.
         [AvaloniaFact]
         public async Task TrendSwitchesShowTheirPanesAndTheNineTurnCounts()
         {
@@ -206,6 +206,9 @@ namespace DrabeTia.Tests
                 Assert.NotEmpty(Get<List<TrendItem>>("TradingTrend9Zhuan"));
                 Assert.All(Get<List<TrendItem>>("TradingTrend9Zhuan"), mark => Assert.InRange(Math.Abs(mark.Average), 1, 9));
             }
+            // the counts (and axis labels) are written in the theme's foreground, not OxyPlot's default black
+            var main = chart.GetLogicalDescendants().OfType<OxyPlot.Avalonia.Plot>().Single(p => p.Name == "TrendMain");
+            Assert.Equal(Avalonia.Application.Current.FindResource("PalleteColor.Foreground.C2"), main.TextColor);
             Click(Switch("KDJ"));
             Click(Switch("MACD"));
             Click(Switch("九转"));

@@ -9,6 +9,7 @@ namespace DrabeTia.Tests
         [Fact]
         public void SendAction_FormatsRecordInFieldOrder()
         {
+            CbasData.IsCbasEnabled = true; // a B2B login earlier in the run turns it off
             CbasData.Mark = "uos";
             CbasData.SoftwareVersion = "1.5.1.0";
             CbasData.OsVersion = "debian";

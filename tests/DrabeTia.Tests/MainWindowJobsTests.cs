@@ -114,6 +114,8 @@ namespace DrabeTia.Tests
         public async Task AddGroupDialogAddsTheGroupThenOpensTheSelector_PromptAtTheLimit_ManagerOpens()
         {
             var window = await page.Open();
+            // the favourites page's posted start focuses its grid; run before the dialog, it leaves the dialog the focus (Enter)
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
             var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
             Assert.Same(BlockManager.Instance, favourites.BlockManager);
             var before = BlockManager.Instance.AllBlocks().Count;

@@ -1,8 +1,13 @@
+using System.Reflection;
 using Avalonia;
 using Avalonia.Headless;
 using Avalonia.Themes.Simple;
+using Avalonia.Threading;
 
 [assembly: AvaloniaTestApplication(typeof(DrabeTia.Tests.TestApp))]
+// The plain tests run apart from the UI tests: a plain test that reaches Dispatcher.UIThread while a
+// UI test runs is off its thread, and one that does so while the next UI test is set up spoils it.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DrabeTia.Tests
 {
@@ -11,9 +16,20 @@ namespace DrabeTia.Tests
     {
         public override void Initialize() => Styles.Add(new SimpleTheme());
 
-        public static AppBuilder BuildAvaloniaApp() =>
-            AppBuilder.Configure<TestApp>()
+        /// <summary>
+        /// Each UI test gets a new dispatcher, made on its first use after the session drops the last one.
+        /// A thread that an earlier test left running (a timer, a push) and that reaches Dispatcher.UIThread
+        /// before the headless platform registers its dispatcher makes one without it, and the test's
+        /// first await then fails in PushFrame; so that one is dropped just before the platform registers.
+        /// </summary>
+        public static AppBuilder BuildAvaloniaApp()
+        {
+            var builder = AppBuilder.Configure<TestApp>()
                 .UseSkia()
                 .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+            var headless = builder.WindowingSubsystemInitializer;
+            var reset = typeof(Dispatcher).GetMethod("ResetBeforeUnitTests", BindingFlags.NonPublic | BindingFlags.Static);
+            return builder.UseWindowingSubsystem(() => { reset.Invoke(null, null); headless(); }, builder.WindowingSubsystemName);
+        }
     }
 }

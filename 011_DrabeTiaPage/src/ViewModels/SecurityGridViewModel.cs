@@ -2048,6 +2048,8 @@ public class SecurityGridViewModel : ViewModelBase
     /// </summary>
     private void _requestOptionArgTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
+        // A hidden or closed grid (requestOptionArg returns at once) stops the timer here.
+        if (!_isShow) { _requestOptionArgTimer.Stop(); return; }
         // Marshalled to the UI thread at Send priority, so it runs ahead of pending Render work.
         Dispatcher.UIThread.InvokeAsync(() => { requestOptionArg(); }, DispatcherPriority.Send);
     }

@@ -17,6 +17,21 @@ namespace DrabeTia.Tests
         public override void Initialize() => Styles.Add(new SimpleTheme());
 
         /// <summary>
+        /// The run keeps the program's user folders (configs, groups, watch lists, logs) in a folder of its
+        /// own beside the tests, made anew, as on a fresh machine: neither an earlier run nor a run of
+        /// another tree at the same time shares them.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void OwnUserFolders()
+        {
+            var folder = Path.Combine(AppContext.BaseDirectory, "config");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        }
+
+        /// <summary>
         /// Each UI test gets a new dispatcher, made on its first use after the session drops the last one.
         /// A thread that an earlier test left running (a timer, a push) and that reaches Dispatcher.UIThread
         /// before the headless platform registers its dispatcher makes one without it, and the test's

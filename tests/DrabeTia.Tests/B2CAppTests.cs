@@ -69,6 +69,8 @@ namespace DrabeTia.Tests
 
             login.Password = "demo1234";
             login.IsRememberPassword = true;
+            // a QR window still open is closed by the login, which then goes on
+            login.QrCodeCommand.Execute().Subscribe();
             login.LoginCommand.Execute().Subscribe();
             await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true });
             Assert.Equal("demo", DataCenter.Current.UserToken.Info.Account);

@@ -498,7 +498,7 @@ namespace DrabeTia.B2CApp.ViewModels
             {
                 var lifetime = Application.Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
 
-                foreach (Window w in lifetime.Windows)
+                foreach (Window w in lifetime.Windows.ToList())
                 {
                     if (!(w is LoginWindow))
                     {

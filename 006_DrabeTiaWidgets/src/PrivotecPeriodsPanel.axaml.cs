@@ -328,9 +328,9 @@ public partial class PrivotecPeriodsPanel : PrivotecControl
         _f10BoardWidget = this.FindControl<PrivotecTag>("F10BoardWidget");
         _f10BoardWidget.IsCheckedChanged += _f10BoardWidget_IsCheckedChanged;
         this.Bind(F10WidgetIsCheckedProperty, new global::Avalonia.Data.Binding("IsF10TagChecked", global::Avalonia.Data.BindingMode.TwoWay));
-        // The handler stores every new value and pushes it to the tag only while the control is
-        // visible.
-        F10WidgetIsCheckedProperty.Changed.Subscribe(F10WidgetIsCheckedPropertyChanged);
+        // The handler stores every new value of this panel and pushes it to the tag only while the
+        // control is visible (Changed reports every panel, so the others' are left out).
+        F10WidgetIsCheckedProperty.Changed.Where(args => args.Sender == this).Subscribe(F10WidgetIsCheckedPropertyChanged);
 
         _f9BoardWidget = this.FindControl<PrivotecTag>("F9BoardWidget");
         if (_f9BoardWidget != null)

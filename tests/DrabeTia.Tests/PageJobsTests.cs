@@ -4,6 +4,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using DrabeTia.B2CApp.ViewModels;
 using DrabeTia.Glue;
 using DrabeTia.Page;
@@ -69,7 +70,24 @@ namespace DrabeTia.Tests
             Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
         }
 
-        // J15: Enter in the elf jumps to a typed code's security, and HEVODEBUG1 opens the debug
+        // J8: F10 hides the chart that held the focus; the quote tab takes the focus back, so its
+        // hot keys (F5) still act without a click.
+        [AvaloniaFact]
+        public async Task QuoteTabHotKeysActAfterF10()
+        {
+            var window = await Open();
+            var quote = MainController.Instance.MainViewModel.QuoteViewModel;
+            await QuotePageTests.ShowQuotePage(new Security("USHA600519"));
+            ChartGroupGrid chart = null;
+            await Until(() => (chart = window.GetVisualDescendants().OfType<ChartGroupGrid>().FirstOrDefault(c => c.IsEffectivelyVisible)) != null);
+            chart.Focus();
+            window.KeyPressQwerty(PhysicalKey.F10, RawInputModifiers.None);
+            Assert.True(quote.IsF10PageVisible);
+            window.KeyPressQwerty(PhysicalKey.F5, RawInputModifiers.None);
+            Assert.Equal(Periods.day, quote.Period);
+        }
+
+        // J15: Enter in the elf jumps to the typed code's security, and HEVODEBUG1 opens the debug
         // window. The handler is called as the window registers it: each main window that earlier
         // tests left open also takes the elf's focus events, so a typed key may land in another.
         [AvaloniaFact]
@@ -79,8 +97,10 @@ namespace DrabeTia.Tests
             var main = MainController.Instance.MainViewModel;
             var elf = main.ElfKeyBoardViewModel;
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
+            elf.SearchText = "60003";
+            await Until(() => elf.Result.Any());
+            // Enter right after the last key takes this search's first row, not the earlier one's
             elf.SearchText = "600519";
-            await Until(() => elf.Result.Any(r => r.Security.ToString() == "USHA600519"));
             elf.ElfKeyBoardHotKey(window, new DrabeTia.UI.Avalonia.Input.HotKeyEventArgs { Key = Key.Enter });
             await Until(() => main.SelectedTabIndex == (int)PageConstant.NavigateInX.Quote);
             Assert.Equal("USHA600519", main.CurrentSecrity?.ToString());
@@ -92,6 +112,20 @@ namespace DrabeTia.Tests
             elf.ElfKeyBoardHotKey(window, new DrabeTia.UI.Avalonia.Input.HotKeyEventArgs { Key = Key.Enter });
             Assert.True(debug is { IsVisible: true });
             debug.Close();
+        }
+
+        // J10: a guest sees the HK prompt, bound to its view model, in the handicap of a Hong Kong security.
+        [AvaloniaFact]
+        public async Task GuestSeesTheHkPromptOnAHongKongSecurity()
+        {
+            var lifetime = B2CAppTests.Lifetime();
+            B2CAppTests.AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"page-users-{Guid.NewGuid():N}.dat");
+            var before = lifetime.MainWindow;
+            new LoginViewModel().GuestCommand.Execute(null).Subscribe();
+            await Until(() => lifetime.MainWindow is MainWindow { IsVisible: true } main && main != before);
+            await QuotePageTests.ShowQuotePage(new Security("UHKM00700"));
+            await Until(() => lifetime.MainWindow.GetVisualDescendants().OfType<DrabeTia.Widgets.HongKongPrompt>().Any(p => p.IsEffectivelyVisible && p.DataContext is HongKongPromptViewModel));
         }
 
         // J16: the picker lists the quote server's group from the auth centre, and a manual switch

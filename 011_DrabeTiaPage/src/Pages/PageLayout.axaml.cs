@@ -86,6 +86,9 @@ namespace DrabeTia.Page.Pages
             _chartPanel.AddHandler(InputElement.KeyDownEvent, KeyDownHandler, RoutingStrategies.Bubble, true);
             _chartPanel.PointerEntered += ChartPanel_PointerEnter;
             _chartPanel.PointerExited += ChartPanel_PointerLeave;
+            // Hiding the chart for the F10 or diagnosis page drops the keyboard focus it held; the
+            // quote tab takes it back, so the hot keys and the elf keep working.
+            _chartPanel.PropertyChanged += (_, e) => { if (e.Property == IsVisibleProperty && !_chartPanel.IsVisible && TopLevel.GetTopLevel(this)?.FocusManager?.GetFocusedElement() == null) Avalonia.LogicalTree.LogicalExtensions.FindLogicalAncestorOfType<TabItem>(this)?.Focus(); };
             this.RegisterControlHotKey(Key.F8, KeyF8HotKeyHandle);
         }
 

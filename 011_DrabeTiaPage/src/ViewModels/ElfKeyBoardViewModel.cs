@@ -40,6 +40,8 @@ namespace DrabeTia.Page.ViewModels
         private const string DebugWindowCode = "HEVODEBUG1";
         private PrivotecObservableCollection<WatchSecurity> _result = new PrivotecObservableCollection<WatchSecurity>();
         private bool isopen = false;
+        /// <summary>The fetch of the current search; Enter waits for it, so it never takes a row of an earlier search.</summary>
+        private Task searching = Task.CompletedTask;
 
         public ElfKeyBoardViewModel()
         {
@@ -129,6 +131,7 @@ namespace DrabeTia.Page.ViewModels
                        
                         if (SearchText.ToLower() == DebugWindowCode.ToLower())
                             MainController.Instance.OpenDebugWindow();
+                        await searching;
                         // A shortcut code in the selected row's security opens the market page on
                         // a fixed tab, and block where one is set, instead of switching security.
                         if (Result != null && Result.Count != 0 && SelectedIndex < Result.Count)
@@ -225,7 +228,7 @@ namespace DrabeTia.Page.ViewModels
                     IsOpen = true;
                     // The fetch is started without awaiting, so the setter returns before Result
                     // is replaced.
-                    ShowElfKeyBoard(searchText);
+                    searching = ShowElfKeyBoard(searchText);
                 }
             }
         }

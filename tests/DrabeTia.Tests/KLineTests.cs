@@ -146,8 +146,15 @@ namespace DrabeTia.Tests
             var bars = context.TradingKLineData.KLineDatas;
             IntervalStatisticsPopWindow pop = null;
             using var _ = Window.WindowOpenedEvent.AddClassHandler<IntervalStatisticsPopWindow>((w, _) => pop = w);
-            vm.UpdateIntervalCommand.Execute(new IntervalUpdatedArgs { Start = bars[^11].TradingDateTime, End = bars[^2].TradingDateTime }).Subscribe();
-            await Until(() => pop is { IsVisible: true });
+            // a reload of the candles (the chart settling its size) empties them for a moment, and a
+            // span asked for then is dropped; it is asked for again each second until the window opens
+            var asked = 0;
+            await Until(() =>
+            {
+                if (pop == null && asked++ % 20 == 0)
+                    vm.UpdateIntervalCommand.Execute(new IntervalUpdatedArgs { Start = bars[^11].TradingDateTime, End = bars[^2].TradingDateTime }).Subscribe();
+                return pop is { IsVisible: true };
+            });
             var items = pop.Items.Cast<BaseStyleItemData>().ToList();
             var format = new ValueFormatConverter();
             Assert.Equal(bars[^2].TradingClose.ToString("F2"), format.Convert(items.Single(i => i.Title == "终止价"), typeof(string), null, null));

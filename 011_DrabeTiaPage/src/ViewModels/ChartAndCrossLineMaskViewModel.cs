@@ -836,6 +836,8 @@ namespace DrabeTia.Page.ViewModels
         /// bars appended, and LowerBoundIndex and UpperBoundIndex rely on that order.
         /// </summary>
         private List<SecurityKLineData> kLineDatasCache = new List<SecurityKLineData>();
+        /// <summary>Counts the reloads of RefreshTradingKLineDataHandler; only the latest one's answer is shown.</summary>
+        private int kLineReloads;
 
         private const double KLINERIGHTMARGIN = 14;
 
@@ -2735,7 +2737,8 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         public void HandleKLineOperation(string identity, bool isKeyDown = false)
         {
-            if (PeriodExtension.IsTrendPeriod(Period) || TradingKLineDatas == null || TradingKLineDatas.KLineDatas.Count == 0) return;
+            // an ex-rights pick reloads even while a reload has emptied the candles (it was lost then)
+            if (PeriodExtension.IsTrendPeriod(Period) || identity != "ExRight" && (TradingKLineDatas == null || TradingKLineDatas.KLineDatas.Count == 0)) return;
             switch (identity)
             {
                 case "EnlargeKLine":
@@ -3085,7 +3088,12 @@ namespace DrabeTia.Page.ViewModels
                     ResetZoomIndex(false);
                 }
                 int requestCount = resetZoomIndex ? candleCount + indicatorOffset : kLineDatasCache.Count - 1;
-                kLineDatasCache = await FetchHelper.FetchTradingKLineData(security, period, requestCount, "0");
+                int reload = Interlocked.Increment(ref kLineReloads);
+                var reply = await FetchHelper.FetchTradingKLineData(security, period, requestCount, "0");
+                // an earlier reload (another ex-right, size or market start) that answers later is dropped
+                if (reload != Volatile.Read(ref kLineReloads))
+                    return;
+                kLineDatasCache = reply;
                 int start = resetZoomIndex ? kLineDatasCache.Count - candleCount : firstKLineInCache;
                 SetTradingKLineDatas(start, candleCount);
                 // A reply shorter than requestCount + 1 means no older bars remain.

@@ -70,6 +70,16 @@ namespace DrabeTia.Tests
             Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
         }
 
+        // J8: the status bar's index strip shows the indexes' quotes under their short names.
+        [AvaloniaFact]
+        public async Task BottomIndexStripShowsTheIndexes()
+        {
+            await Open();
+            var strip = MainController.Instance.MainViewModel.BottomIndexColumnViewModel;
+            await Until(() => strip.BottomIndexColumnWatchDatas?.All(row => row.Count > 0) == true);
+            Assert.Equal("沪指", strip.BottomIndexColumnWatchDatas[0][0].FieldValue?.ToString());
+        }
+
         // J8: F10 hides the chart that held the focus; the quote tab takes the focus back, so its
         // hot keys (F5) still act without a click.
         [AvaloniaFact]

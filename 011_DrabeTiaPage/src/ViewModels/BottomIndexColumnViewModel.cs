@@ -41,23 +41,67 @@ namespace DrabeTia.Page.ViewModels
         /// Quote fields requested for each row; the realtime subscription uses all of them except
         /// security_name.
         /// </summary>
-        private readonly List<QuoteField> fields;
-        private List<Security>? securities;
+        private readonly List<QuoteField> fields = new() {
+            QuoteFields.security_name,
+            QuoteFields.latest,
+            QuoteFields.rise_amount,
+            QuoteFields.rise_percentage,
+            QuoteFields.transaction_amount
+        };
+        private List<Security>? securities = new List<Security>() {
+            new ("USHI1A0001"),
+            new ("USZI399001"),
+            new ("USZI399006"),
+            new ("UHKIHSI"),
+        };
         /// <summary>
         /// Push jobs matched to rows by position; a refresh stops and replaces the job at the row's
         /// index.
         /// </summary>
-        private readonly ConcurrentBag<DataPushJob> dataPushJobs;
+        private readonly ConcurrentBag<DataPushJob> dataPushJobs = new(){ new(), new(), new(), new()};
         /// <summary>
         /// One inner collection per security, indexed by that security's position in securities.
         /// </summary>
-        private PrivotecObservableCollection<PrivotecObservableCollection<SecurityWatchData>>? bottomIndexColumnWatchDatas;
+        private PrivotecObservableCollection<PrivotecObservableCollection<SecurityWatchData>>? bottomIndexColumnWatchDatas = new(){new(), new(), new(), new()};
         /// <summary>
         /// Short display names; a security without an entry keeps its fetched name and sends no
         /// hover or click report.
         /// </summary>
-        private readonly Dictionary<Security, string> secutrityAbbreviationDic;
-        public List<bool> EnableList { get; set; }
+        private readonly Dictionary<Security, string> secutrityAbbreviationDic = new(){
+            {new("USHI1A0001"), "沪指"},
+            {new("USZI399001"), "深指"},
+            {new("USZI399006"), "创指"},
+            {new("UHKIHSI"),"恒生指数"}
+        };
+        public List<bool> EnableList { get; set; } = new(){ true, true, false, true, false };
+
+        public BottomIndexColumnViewModel()
+        {
+            RefreshBottomIndexColumnCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args =>
+            {
+                HandleRefreshBottomIndexColumn(args.NewValue as Security);
+            });
+
+            StartRefreshDataHandleCommand = ReactiveCommand.Create<Security?, Task>(HandleRefreshBottomIndexColumn);
+            StopRefreshDataHandleCommand = ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args =>
+            {
+                StopRefreshData();
+            });
+
+            BottomIndexColumnPointerPressedCommand = ReactiveCommand.Create<PointerPressedEventArgs, Task>(BottomIndexColumnPointerPressed);
+            BottomIndexColumnPointerEnterCommand = ReactiveCommand.Create<PointerEventArgs>(args =>
+            {
+                BottomIndexColumnPointerEnter(args);
+            });
+
+            MarketChangedHandleCommand = ReactiveCommand.Create<string>(args =>
+            {
+                MarketChangedHandle(args);
+            });
+
+            MainController.Instance.SelfStock.SelfStockChanged
+                += SelfStock_SelfStockChanged;
+        }
         public List<Security>? Securities
         {
             get

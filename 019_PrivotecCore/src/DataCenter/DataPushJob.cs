@@ -8,6 +8,9 @@ namespace Privotec.Core.Protocols
     /// session that reconnects or switches server subscribes its jobs again.</summary>
     public class DataPushJob
     {
+        /// <summary>A job with no subscription yet (a placeholder the bottom index strip replaces).</summary>
+        public DataPushJob() { }
+
         internal DataPushJob(DataSession session, string kind, JObject args)
         {
             Session = session;

@@ -89,8 +89,8 @@ namespace DrabeTia.Tests
         }
 
         // J11: the panorama's 涨停个股 grid lists the shares the statistics service (V3, which the
-        // passport of ./run.sh names) selects at their board's limit: live trades keep the
-        // stand-in's sealed share (中原证券) there.
+        // passport of ./run.sh names) selects at their board's limit, with their limit-up state:
+        // live trades keep the stand-in's sealed share (中原证券) there.
         [AvaloniaFact]
         public async Task HsPanoramaLimitUpGridListsTheSealedShare()
         {
@@ -102,7 +102,7 @@ namespace DrabeTia.Tests
             var main = MainController.Instance.MainViewModel;
             var grid = main.ChinesePageViewModel.HsPanoramaPageViewModel.ZtSecurityDataGridViewModel;
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
-            await Until(() => Filled(grid, Privotec.Core.QuoteFields.security_name));
+            await Until(() => Filled(grid, Privotec.Core.QuoteFields.security_name) && Filled(grid, Privotec.Core.QuoteFields.RiseLimitState));
             Assert.Equal("USHA601375", grid.VirtualTable[0].Identity.ToString());
         }
 

@@ -15,10 +15,10 @@ namespace Privotec.Core
         percentage_no_plus, Brand127Percentage, ratio_to_percentage, Percent, PlusNumber,
         number_no_plus, plus_int, Volume, MarketVolume, market_volume_no_unit, market_volume_no_plus, plus_market_volume,
         TradingHistoryVolume, LongExtraVolume, Count, money, UnitYuan, UnitYuan3, Unit, WithThusand, EarningRatio,
-        RiseUpLimitType, RiseUpLimitState, RiseLimitType, RiseLimitState, ExtendUpDown, timestamp_to_normaltime,
+        RiseUpLimitType, RiseUpLimitState, ExtendUpDown, timestamp_to_normaltime,
         annual_seasons_report, F8, F9,
-        // the key-data strategies' names of the percentage format the text converter writes
-        FormatWithPercent = Percentage, WithPercent = Percentage,
+        // the names the key-data strategies and the limit-up grid give the formats the text converter writes
+        FormatWithPercent = Percentage, WithPercent = Percentage, RiseLimitType = RiseUpLimitType, RiseLimitState = RiseUpLimitState,
     }
 
     /// <summary>Which colour a field value is drawn in.</summary>

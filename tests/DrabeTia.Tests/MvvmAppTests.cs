@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.VisualTree;
@@ -24,7 +26,7 @@ namespace DrabeTia.Tests
     // watch-list server, all in-process on free ports (the passport's server list is pointed at the
     // quote server, the system proxy of the test run at the web stand-in).
     [Collection("DataCenter")]
-    public class MvvmAppTests : IClassFixture<MvvmAppTests.Servers>
+    public class MvvmAppTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
         public class Servers
         {
@@ -56,6 +58,7 @@ namespace DrabeTia.Tests
         private readonly Servers servers;
         private static readonly Security Moutai = new("USHA600519");
         public MvvmAppTests(Servers servers) => this.servers = servers;
+        public void Dispose() => TestSupport.CloseWindows();
 
 
         private static async Task LogIn()
@@ -133,9 +136,13 @@ namespace DrabeTia.Tests
             await LogIn();
             var main = MainController.Instance.MainViewModel;
             var elf = main.ElfKeyBoardViewModel;
-            elf.SearchText = "600519";
-            await Until(() => elf.Result.Count > 0);
-            elf.KeyDownCommand.Execute(new KeyEventArgs { Key = Key.Tab }).Subscribe();
+            // Typing focuses the elf's text box and searches; the first click on a row leaves the elf open, the second switches.
+            var host = new Window { Content = new ElfKeyBoard { DataContext = elf } };
+            host.Show();
+            elf.TextInputCommand.Execute(new TextInputEventArgs { Text = "600519" }).Subscribe();
+            await Until(() => host.GetVisualDescendants().OfType<ListBoxItem>().Any());
+            var point = host.GetVisualDescendants().OfType<ListBoxItem>().First().TranslatePoint(new Point(5, 5), host).Value;
+            for (int i = 0; i < 2; i++) { Assert.True(elf.IsOpen); host.MouseDown(point, MouseButton.Left); host.MouseUp(point, MouseButton.Left); }
             var quote = main.QuoteViewModel;
             await Until(() => quote.WatchSecurity?.Security?.ToString() == "USHA600519");
             Assert.Equal(ViewModelList.SECURITY_PRIVOTEC, main.SelectedTabIndex);

@@ -49,6 +49,8 @@ namespace DrabeTia.Tests
             await ShowQuotePage("USHI1A0001");
             await Until(() => Board()?.PageInfo?.Name == "HS_INDEX_PAGE" && Board().SecondSecurityDataList?.Count == 2);
             Assert.Equal(20, Board().SecurityDataList.Count);
+            await Until(() => Board().SecurityDataList.Any(d => d.FieldInfo == QuoteFields.BUYMONEY5));
+            Assert.DoesNotContain(Board().SecurityDataList, d => d.DisplayName.All(char.IsAsciiLetterOrDigit));
         }
 
         // The left watch list (the page's SecurityListWidget) lists the securities the quote page was

@@ -17,7 +17,7 @@ namespace Privotec.Core
         public static readonly QuoteField BLDKL = QuoteField.Register(11, "不良贷款率", FieldDataType.Double);
         public static readonly QuoteField BLOCK_ACCER = QuoteField.Register(12, "BLOCK_ACCER", FieldDataType.Double);
         public static readonly QuoteField BLOCK_DDE = QuoteField.Register(13, "BLOCK_DDE", FieldDataType.Double);
-        public static readonly QuoteField BUYMONEY5 = QuoteField.Register(14, "BUYMONEY5", FieldDataType.Double);
+        public static readonly QuoteField BUYMONEY5 = QuoteField.Register(14, "委买额", FieldDataType.Double);
         public static readonly QuoteField CDKBL = QuoteField.Register(15, "存贷款比例", FieldDataType.Double);
         public static readonly QuoteField CDR_HGBL = QuoteField.Register(16, "CDR_HGBL", FieldDataType.Double);
         public static readonly QuoteField CDR_LTBH = QuoteField.Register(17, "CDR_LTBH", FieldDataType.Double);
@@ -133,7 +133,7 @@ namespace Privotec.Core
         public static readonly QuoteField RiseLimitState = QuoteField.Register(127, "涨停状态", FieldDataType.String);
         public static readonly QuoteField RiseLimitType = QuoteField.Register(128, "涨停类型", FieldDataType.String);
         public static readonly QuoteField SCZTTIME = QuoteField.Register(129, "SCZTTIME", FieldDataType.String);
-        public static readonly QuoteField SELLMONEY5 = QuoteField.Register(130, "SELLMONEY5", FieldDataType.Double);
+        public static readonly QuoteField SELLMONEY5 = QuoteField.Register(130, "委卖额", FieldDataType.Double);
         public static readonly QuoteField SNMGSY = QuoteField.Register(131, "SNMGSY", FieldDataType.Double);
         public static readonly QuoteField SQSY = QuoteField.Register(132, "SQSY", FieldDataType.Double);
         public static readonly QuoteField SSRQ = QuoteField.Register(133, "SSRQ", FieldDataType.String);

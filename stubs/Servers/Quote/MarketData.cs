@@ -16,7 +16,7 @@ namespace StandIn.Servers.Quote
         public List<double[]> Bars = new();              // date, open, high, low, close, volume, amount
         public List<(DateTime Time, double Price, double Volume)> Trades = new();
         public List<double[]> Divs = new();              // date, cash per share, bonus shares per share
-        public List<double[]> Finance = new();           // report date, revenue (YYZSR), deducted net profit (KFJLR)
+        public List<double[]> Finance = new();           // report date, revenue (YYZSR), deducted net profit (KFJLR), net profit (zxjlr), liabilities (FZHJ), operating, investing and financing cash flows
         public double Open, High, Low, Latest, Volume, Amount;
 
         public string Market => Id.Length > 4 && Id.StartsWith("UKQBYG") ? "UKQBYG" : Id.Substring(0, 4);
@@ -166,6 +166,12 @@ namespace StandIn.Servers.Quote
             List<Stock> Members() => BlockMembers(Blocks.FirstOrDefault(b => (string)b["link"] == s.Id)).ToList();
             // an index's shares and capitalization: the sum over its members
             JToken OfMembers(Func<Stock, double> value) => Members() is { Count: > 0 } members ? Math.Round(members.Sum(value)) : null;
+            // the five levels of the bid (or ask) book: their volume, or their money at their prices; an index's sums its members'
+            double Book(Stock m, string side, bool money) => Enumerable.Range(1, 5).Sum(i => (double)Value(m, $"{side}_count_{i}") * (money ? (double)Value(m, $"{side}_price_{i}") : 1));
+            JToken BookOf(string side, bool money) => s.IsIndex ? OfMembers(m => Book(m, side, money)) : Book(s, side, money);
+            // the latest report, and the one a year before it
+            var report = s.Finance.Count > 0 ? s.Finance[^1] : null;
+            var yearAgo = s.Finance.FirstOrDefault(r => report is not null && (int)r[0] == (int)report[0] - 10000);
             return field switch
             {
                 "rise_per_five_minutes" or "BLOCK_ACCER" => N(s.Latest / s.Trades.LastOrDefault(t => t.Time <= s.Trades[^1].Time.AddMinutes(-5), s.Trades[0]).Price * 100 - 100),
@@ -179,6 +185,17 @@ namespace StandIn.Servers.Quote
                 "RiseLimitType" => s.IsIndex || s.Latest < s.PrevClose + limit ? 0 : s.Open >= s.PrevClose + limit ? (s.Low >= s.PrevClose + limit ? 30 : 20) : 10,
                 "YYZSR" => s.Finance.Count > 0 ? s.Finance[^1][1] : null,
                 "KFJLR" => s.Finance.Count > 0 ? s.Finance[^1][2] : null,
+                "zxjlr" => report?[3],
+                "JLRZZL" => yearAgo is null ? null : N((report[3] - yearAgo[3]) / Math.Abs(yearAgo[3]) * 100),
+                "total_shareholders_equity" => report is null ? null : Math.Round(s.Bps * s.Shares),
+                "ZCZJ" => report is null ? null : Math.Round(s.Bps * s.Shares) + report[4],
+                "FZHJ" => report?[4],
+                "JYJE" => report?[5],
+                "TZXJLJE" => report?[6],
+                "CZXJLJE" => report?[7],
+                "bid_count" or "ask_count" => BookOf(field[..3], false),
+                "BUYMONEY5" => BookOf("bid", true),
+                "SELLMONEY5" => BookOf("ask", true),
                 "security_name" => s.Name,
                 "full_code" => s.Id,
                 "industry" => s.Industry,

@@ -194,7 +194,7 @@ namespace StandIn.Servers.Quote
                 foreach (var (module, i) in new[] { ("营业收入", 1), ("扣非净利润", 2) })
                 {
                     var growth = Math.Round((last[i] - yearAgo[i]) / Math.Abs(yearAgo[i]) * 100, 2);
-                    items.Add(new JObject { ["module"] = module, ["properties"] = growth >= 0 ? "财务亮点" : "财务风险", ["value"] = $"{module}同比{(growth >= 0 ? "增长" : "下降")}{Math.Abs(growth)}%" });
+                    items.Add(new JObject { ["module"] = module, ["properties"] = growth >= 0 ? "财务亮点" : "风险提示", ["value"] = $"{module}同比{(growth >= 0 ? "增长" : "下降")}{Math.Abs(growth)}%" });
                 }
             return new JObject { ["code"] = 0, ["data"] = items };
         }

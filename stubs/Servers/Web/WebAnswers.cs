@@ -93,7 +93,7 @@ namespace StandIn.Servers.Web
                 {
                     new { index_name = "每股收益", value = s.Eps.ToString("F2") },
                     new { index_name = "每股净资产", value = s.Bps.ToString("F2") },
-                    new { index_name = "净资产收益率", value = Roe(s).ToString("F2") + "%" },
+                    new { index_name = "净资产收益率", value = Roe(s).ToString("F2") },
                 },
             },
         };

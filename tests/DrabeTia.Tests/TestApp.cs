@@ -35,7 +35,8 @@ namespace DrabeTia.Tests
         /// Each UI test gets a new dispatcher, made on its first use after the session drops the last one.
         /// A thread that an earlier test left running (a timer, a push) and that reaches Dispatcher.UIThread
         /// before the headless platform registers its dispatcher makes one without it, and the test's
-        /// first await then fails in PushFrame; so that one is dropped just before the platform registers.
+        /// first await then fails in PushFrame; so that one is dropped just before the platform registers, and
+        /// should one be made in between all the same, the platform is set up again.
         /// </summary>
         public static AppBuilder BuildAvaloniaApp()
         {
@@ -44,7 +45,14 @@ namespace DrabeTia.Tests
                 .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
             var headless = builder.WindowingSubsystemInitializer;
             var reset = typeof(Dispatcher).GetMethod("ResetBeforeUnitTests", BindingFlags.NonPublic | BindingFlags.Static);
-            return builder.UseWindowingSubsystem(() => { reset.Invoke(null, null); headless(); }, builder.WindowingSubsystemName);
+            return builder.UseWindowingSubsystem(() =>
+            {
+                do
+                {
+                    reset.Invoke(null, null);
+                    headless();
+                } while (!Dispatcher.UIThread.SupportsRunLoops); // one made in between is without the platform: set up again
+            }, builder.WindowingSubsystemName);
         }
     }
 }

@@ -13,6 +13,7 @@
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
 //   /futgwapi/api/market/v1/contract/getMainContractList    011 MainContractClass (https): each domestic futures variety's main contract
+//   /custom/?reqtype=1|2&userid=&indexid=                   013 BlockStockItem: a user group's index (its codes kept; sums of prices)
 // Anything else is unknown (404).
 using System.Collections.Concurrent;
 using System.Text;
@@ -34,6 +35,7 @@ namespace StandIn.Servers.Web
         static readonly Encoding Gbk;
         readonly MarketData _data;
         int _statHits;
+        readonly ConcurrentDictionary<string, string> _customIndexes = new();
 
         static WebAnswers()
         {
@@ -62,6 +64,7 @@ namespace StandIn.Servers.Web
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
                 "/operationapi/systemtime" => SystemTime(method, headers),
                 "/futgwapi/api/market/v1/contract/getMainContractList" => MainContracts(),
+                "/custom" => CustomIndex(query),
                 _ when path.StartsWith("/api/stockph/simple/f10/") => SimpleF10(Find(path.Substring(path.LastIndexOf('/') + 1))),
                 _ when path.StartsWith("/app/fixed/v1/operation/") => News(null),
                 _ when path.StartsWith("/pc/timeline/v1/base/") => News(path.Split('/').ElementAtOrDefault(7)),
@@ -288,6 +291,22 @@ namespace StandIn.Servers.Web
                     .Select(g => g.MaxBy(s => s.Bars[^1][5])).Select(s => new { contractCode = s.Code, market = s.Market }),
             },
         };
+
+        /// <summary>reqtype=1 keeps a group's codes ("USHA(600000,600036);USZA(000001)") under user and index id;
+        /// reqtype=2 answers a header line and a value line: the index id (1), its members' sum of previous
+        /// closes (6) and of latest prices (10).</summary>
+        string CustomIndex(System.Collections.Specialized.NameValueCollection query)
+        {
+            var key = query["userid"] + "/" + query["indexid"];
+            if (query["reqtype"] == "1")
+                return _customIndexes[key] = query["codelist"] ?? "";
+            if (!_customIndexes.TryGetValue(key, out var codes))
+                return "ud-index not found";
+            var members = System.Text.RegularExpressions.Regex.Matches(codes, @"(\w+)\(([^)]*)\)")
+                .SelectMany(m => m.Groups[2].Value.Split(',').Select(code => _data.ById.GetValueOrDefault(m.Groups[1].Value + code)))
+                .Where(s => s != null).ToList();
+            return $"1,6,10,\n{query["indexid"]},{members.Sum(s => s.PrevClose)},{members.Sum(s => s.Latest)},\n";
+        }
 
         /// <summary>A daily-active report is kept with its day; any request gets the server time.</summary>
         object SystemTime(string method, IDictionary<string, string> headers)

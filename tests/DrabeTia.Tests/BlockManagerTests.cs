@@ -1,6 +1,8 @@
 using DrabeTia.Glue;
 using Privotec.Core;
+using Privotec.Core.Auth.V1;
 using Privotec.Sdk;
+using StandIn.Servers.Quote;
 using Xunit;
 
 namespace DrabeTia.Tests
@@ -111,6 +113,32 @@ namespace DrabeTia.Tests
             for (int i = manager.AllBlocks().Count - 1; i < BlockManager.MaxBlockCount; i++)
                 manager.AddBlock(manager.GetNextBlock());
             Assert.Null(manager.GetNextBlock());
+        }
+
+        // A group's rise on its tab: the group registers its codes with the index service (the web
+        // stand-in), then reads the sums of their previous closes (6) and latest prices (10).
+        [Fact]
+        public async Task GroupRiseIsReadFromItsIndex()
+        {
+            TestSupport.StartWebProxy();
+            var before = DataCenter.Current.UserToken;
+            DataCenter.Current.UserToken = new AuthTokenV1 { Info = new AuthSessionV1 { Account = "rise", UserID = "rise" } };
+            try
+            {
+                var group = new BlockStockItem(new Block(Block.SelfBlockIdBase, "成长"));
+                group.AddSecurityRange(new[] { S("USHA600519"), S("USZA000001") });
+                await group.SwitchRiseRate(true);
+                var data = new QuoteServerV2().Data.ById;
+                double prev = data["USHA600519"].PrevClose + data["USZA000001"].PrevClose;
+                double latest = data["USHA600519"].Latest + data["USZA000001"].Latest;
+                await TestSupport.Until(() => !double.IsNaN(group.AverageRise));
+                Assert.Equal((latest - prev) / prev, group.AverageRise, 9);
+                await group.SwitchRiseRate(false);
+            }
+            finally
+            {
+                DataCenter.Current.UserToken = before;
+            }
         }
     }
 }

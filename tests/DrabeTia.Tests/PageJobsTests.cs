@@ -81,7 +81,7 @@ namespace DrabeTia.Tests
         }
 
         // J8: F10 hides the chart that held the focus; the quote tab takes the focus back, so its
-        // hot keys (F5) still act without a click.
+        // hot keys (F5) still act without a click (J10: and the day period tag is highlighted).
         [AvaloniaFact]
         public async Task QuoteTabHotKeysActAfterF10()
         {
@@ -95,6 +95,9 @@ namespace DrabeTia.Tests
             Assert.True(quote.IsF10PageVisible);
             window.KeyPressQwerty(PhysicalKey.F5, RawInputModifiers.None);
             Assert.Equal(Periods.day, quote.Period);
+            // the day tag shows itself selected
+            var day = window.GetVisualDescendants().OfType<DrabeTia.UI.Avalonia.Controls.PrivotecTag>().Single(t => t.IsEffectivelyVisible && Equals(t.Tag, Periods.day));
+            Assert.True(day.IsChecked == true && day.Background != null);
         }
 
         // J15: Enter in the elf jumps to the typed code's security, and HEVODEBUG1 opens the debug

@@ -145,6 +145,32 @@ namespace DrabeTia.Tests
             manager.Close();
         }
 
+        // J9: a group picked from the drop-down of groups whose tabs do not fit becomes the
+        // selection, and the combo's face (the rise it shows, the group a press selects) follows it.
+        [AvaloniaFact]
+        public async Task GroupPickedFromTheDropDownIsTheComboFace()
+        {
+            var window = await page.Open();
+            var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
+            var added = new List<Block>();
+            for (Block next; (next = BlockManager.Instance.GetNextBlock()) != null; added.Add(next))
+                BlockManager.Instance.AddBlock(next);
+            try
+            {
+                await Until(() => favourites.HidenBlockList.Count > 1);
+                var combo = favourites.FindControl<BlockComboRadio>("combo_blocks");
+                var picked = favourites.HidenBlockList.Last();
+                typeof(BlockComboRadio).GetMethod("TextBlock_PointerPressed", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(combo, new object[] { new TextBlock { Tag = picked }, null });
+                Assert.Same(picked, ((FavouritePageViewModel)favourites.DataContext).SelectionBlock);
+                Assert.Same(picked, favourites.HidenHeaderBlock);
+            }
+            finally
+            {
+                added.ForEach(b => BlockManager.Instance.RemoveBlock(b));
+            }
+        }
+
         // J23: a left press on the status bar's help-centre link opens the help address in the
         // browser stand-in, and the new-version mark goes.
         [AvaloniaFact]

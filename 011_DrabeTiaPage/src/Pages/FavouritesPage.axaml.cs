@@ -185,8 +185,8 @@ namespace DrabeTia.Page.Pages
 
         /// <summary>
         /// Applies a new selection in order: it stores the item, updates the add-stock icon,
-        /// switches grids and, when the page is visible and the item is not among the displayed
-        /// tabs, moves the combo onto it.
+        /// switches grids, puts the combo's face (and rise) on it when its tab is hidden and, when
+        /// the page is visible and the item is not among the displayed tabs, moves the combo onto it.
         /// </summary>
         public static readonly DirectProperty<FavouritesPage, BlockStockItem> SelectedBlockProperty =
             AvaloniaProperty.RegisterDirect<FavouritesPage, BlockStockItem>(
@@ -198,6 +198,7 @@ namespace DrabeTia.Page.Pages
                     if (item != null)
                     {
                         page.UpdateBlockSelect(item);
+                        page.UpdateHidenBlockListHeader();
                         if (!page.ControlIsVisible)
                         {
                             return;

@@ -164,7 +164,7 @@ namespace StandIn.Servers.Quote
                 return s.IsIndex ? null : 100 * (1 + (int)(s.Volume / 1000 + int.Parse(field.Substring(10)) * 7) % 500);
             // the members of the block the security is the index of (none for others)
             List<Stock> Members() => BlockMembers(Blocks.FirstOrDefault(b => (string)b["link"] == s.Id)).ToList();
-            // an index's shares and capitalization: the sum over its members
+            // an index's shares and capitalization: the sum over its members (its PE: their market value over their earnings)
             JToken OfMembers(Func<Stock, double> value) => Members() is { Count: > 0 } members ? Math.Round(members.Sum(value)) : null;
             // the five levels of the bid (or ask) book: their volume, or their money at their prices; an index's sums its members'
             double Book(Stock m, string side, bool money) => Enumerable.Range(1, 5).Sum(i => (double)Value(m, $"{side}_count_{i}") * (money ? (double)Value(m, $"{side}_price_{i}") : 1));
@@ -220,7 +220,8 @@ namespace StandIn.Servers.Quote
                 "outstanding_shares" => s.Float,
                 "market_capitalization" => s.IsIndex ? OfMembers(m => m.Shares * m.Latest) : s.Shares > 0 ? Math.Round(s.Shares * s.Latest) : null,
                 "shared_capitalization" or "LTSZ" => s.IsIndex ? OfMembers(m => m.Float * m.Latest) : s.Float > 0 ? Math.Round(s.Float * s.Latest) : null,
-                "price_to_earning_ratio" or "dynamic_price_earning_ratio" or "price_to_earning_ratio_new" or "static_price_earnings" or "price_earnings_ttm" => s.Eps > 0 ? N(s.Latest / s.Eps) : null,
+                "price_to_earning_ratio" or "dynamic_price_earning_ratio" or "price_to_earning_ratio_new" or "static_price_earnings" or "price_earnings_ttm" => s.IsIndex ? (Members() is { Count: > 0 } members && members.Sum(m => m.Shares * m.Eps) is var earnings and > 0 ? N(members.Sum(m => m.Shares * m.Latest) / earnings) : null)
+                    : s.Eps > 0 ? N(s.Latest / s.Eps) : null,
                 "price_to_book_ratio" => s.Bps > 0 ? N(s.Latest / s.Bps) : null,
                 "upperlim" => s.IsIndex ? null : s.PrevClose + limit,
                 "lowerlim" => s.IsIndex ? null : s.PrevClose - limit,

@@ -23,21 +23,13 @@ namespace DrabeTia.Tests
         public QuoteBoardTests(MvvmAppTests.Servers servers) => this.servers = servers;
         public void Dispose() => TestSupport.CloseWindows();
 
-        static async Task ShowQuotePage(string security)
-        {
-            // as the elf does: the security first, then the page (built on its first showing)
-            await MainController.Instance.SwitchSecurity(new Security(security));
-            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
-            await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == security);
-        }
-
         // 关键数据: the page of the security's market picks the key-data strategy; an index shows its
         // rise and fall counts on the index page's second list.
         [AvaloniaFact]
         public async Task WatchBoardShowsTheKeyDataOfTheMarketsPage()
         {
             var window = await PageJobsTests.Open(servers);
-            await ShowQuotePage("USHA600000");
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
             WatchBoard Board() => window.GetVisualDescendants().OfType<WatchBoard>().SingleOrDefault(b => b.IsEffectivelyVisible);
             await Until(() => Board()?.SecurityDataList?.Count > 0);
             Assert.Equal("1", Board().PageInfo.Identity);
@@ -46,7 +38,7 @@ namespace DrabeTia.Tests
             Assert.All(new[] { QuoteFields.turnover_rate, QuoteFields.amplitude, QuoteFields.real_turnover_rate },
                 f => Assert.EndsWith("%", (string)text.Convert(Board().SecurityDataList.Single(d => d.FieldInfo == f), typeof(string), null, null)));
 
-            await ShowQuotePage("USHI1A0001");
+            await QuotePageTests.ShowQuotePage(new Security("USHI1A0001"));
             await Until(() => Board()?.PageInfo?.Name == "HS_INDEX_PAGE" && Board().SecondSecurityDataList?.Count == 2);
             Assert.Equal(20, Board().SecurityDataList.Count);
             await Until(() => Board().SecurityDataList.Any(d => d.FieldInfo == QuoteFields.BUYMONEY5));
@@ -64,7 +56,7 @@ namespace DrabeTia.Tests
             try
             {
                 var window = await PageJobsTests.Open(servers);
-                await ShowQuotePage("USHA600000");
+                await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
                 var lists = MainController.Instance.MainViewModel.QuoteViewModel.SecurityListViewModel;
                 lists.SetWatchList(new SortedCollectionReplyData(new List<Security> { new("USHA600000"), new("USHA600519") }, 2), Blocks.iWencai, new Security("USHA600000"));
                 lists.SelectedIndex = 0;
@@ -86,7 +78,7 @@ namespace DrabeTia.Tests
         public async Task CrossLineLabelsThePriceUnderThePointer()
         {
             var window = await PageJobsTests.Open(servers);
-            await ShowQuotePage("USHA600000");
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
             var chart = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
             await Until(() => chart.TradingTrendDatas?.PointDatas.Count > 0);
             var plot = window.GetVisualDescendants().OfType<OxyPlot.Avalonia.Plot>().Single(p => p.Name == "TrendMain" && p.IsEffectivelyVisible);
@@ -111,7 +103,7 @@ namespace DrabeTia.Tests
         public async Task ChipsPanelGetsTheDayCandles()
         {
             var window = await PageJobsTests.Open(servers);
-            await ShowQuotePage("USHA600000");
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
             var quote = MainController.Instance.MainViewModel.QuoteViewModel;
             DrabeTia.Page.Pages.PageLayout layout = null;
             await Until(() => (layout = window.GetVisualDescendants().OfType<DrabeTia.Page.Pages.PageLayout>().FirstOrDefault(l => l.IsEffectivelyVisible)) != null);

@@ -28,8 +28,9 @@ namespace DrabeTia.Tests
         internal static async Task<Security> ShowQuotePage(Security security)
         {
             var main = MainController.Instance.MainViewModel;
-            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+            // as the elf does: the security first, then the page (built on its first showing)
             await MainController.Instance.SwitchSecurity(security);
+            MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
             await Until(() => main.QuoteViewModel.Security?.ToString() == security.ToString());
             return security;
         }

@@ -55,7 +55,7 @@ namespace DrabeTia.UI.Theme
             return layoutTransform;
         }
 
-        private static void BindToTemplate(IAvaloniaObject target, AvaloniaProperty property, AvaloniaProperty templateProperty)
+        private static void BindToTemplate(AvaloniaObject target, AvaloniaProperty property, AvaloniaProperty templateProperty)
         {
             // ProvideValue turns the template binding into an IBinding that Bind can attach to the
             // target property.

@@ -18,7 +18,6 @@ using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Media;
 using Avalonia.Metadata;
 using Avalonia.Styling;
-using Avalonia.Themes.Fluent;
 using Avalonia.Media;
 using Avalonia.Threading;
 

@@ -12,5 +12,10 @@ namespace DrabeTia.UI.Views
         {
             InitializeComponent();
         }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using Avalonia.Controls;
+using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
 using Avalonia.Markup.Xaml.Templates;
 using Avalonia.Styling;
 
@@ -22,6 +25,14 @@ namespace DrabeTia.UI.Avalonia.Theme
             var style = new Style();
             Populate(style);
             return style;
+        }
+
+        private static object BuildTemplate(IServiceProvider serviceProvider)
+        {
+            var scope = new NameScope();
+            var presenter = new ContentPresenter { Name = "PART_ContentPresenter", [!ContentPresenter.ContentProperty] = new TemplateBinding(ContentControl.ContentProperty) };
+            scope.Register(presenter.Name, presenter);
+            return new TemplateResult<Control>(presenter, scope);
         }
     }
 }

@@ -11,6 +11,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.VisualTree;
 using DrabeTia.B2BApp.B2BBase;
 using DrabeTia.B2BApp.B2BCore;
 using DrabeTia.B2BApp.B2BCore.Config;
@@ -176,9 +177,10 @@ namespace DrabeTia.B2BApp
             if (e.GetCurrentPoint(this).Properties.IsLeftButtonPressed)
             {
                 //登录界面在下拉情况下不拖动整个窗口
+                // nor on a press on a closed drop-down: it opens on the release, which a window move would take
                 var _AccountCombox = this.Get<ComboBox>("AccountCombox");
                 var _VertifyCombox = this.Get<ComboBox>("VertifyCombox");
-                if (!_AccountCombox.IsDropDownOpen && !_VertifyCombox.IsDropDownOpen)
+                if (!_AccountCombox.IsDropDownOpen && !_VertifyCombox.IsDropDownOpen && (e.Source as Visual)?.FindAncestorOfType<ComboBox>(true) == null)
                 {
                     BeginMoveDrag(e);
                 }

@@ -334,6 +334,38 @@ namespace DrabeTia.Tests
             return message.Get<TextBlock>("MessageTextBlock").Text;
         }
 
+        // The window's platform part, counting the window moves it is asked for (the headless one moves nothing).
+        public class MoveRecorder : DispatchProxy
+        {
+            public Avalonia.Platform.IWindowImpl Impl;
+            public int Moves;
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Moves += method.Name == "BeginMoveDrag" ? 1 : 0;
+                return method.Invoke(Impl, args);
+            }
+        }
+
+        // J2 (issue 23): a press on a closed drop-down moves no window (the drop-down opens on the release,
+        // which a window manager moving the window takes); a press beside it moves the window.
+        [AvaloniaFact]
+        public void PressOnClosedDropDownMovesNoWindow()
+        {
+            var (window, _) = Open("JalviRen");
+            var impl = typeof(TopLevel).GetField("<PlatformImpl>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
+            var recorder = DispatchProxy.Create<Avalonia.Platform.IWindowImpl, MoveRecorder>();
+            var moves = (MoveRecorder)(object)recorder;
+            moves.Impl = window.PlatformImpl;
+            impl.SetValue(window, recorder);
+            void Press(Interactive on) => on.RaiseEvent(new Avalonia.Input.PointerPressedEventArgs(on, new Avalonia.Input.Pointer(0, Avalonia.Input.PointerType.Mouse, true), window, default, 0,
+                new Avalonia.Input.PointerPointProperties(Avalonia.Input.RawInputModifiers.LeftMouseButton, Avalonia.Input.PointerUpdateKind.LeftButtonPressed), Avalonia.Input.KeyModifiers.None));
+            Press(window.Get<ComboBox>("VertifyCombox"));
+            Assert.Equal(0, moves.Moves);
+            Press(window);
+            Assert.Equal(1, moves.Moves);
+            impl.SetValue(window, moves.Impl);
+        }
+
         [AvaloniaFact]
         public async Task EmptyFieldWrongCaptchaAndWrongPasswordAreRefused()
         {

@@ -3,6 +3,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Interactivity;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using System.Xml.Linq;
 using DrabeTia.B2BApp;
@@ -125,6 +126,27 @@ namespace DrabeTia.Tests
             keyboard.Show();
             Dispatcher.UIThread.RunJobs();
             Assert.Equal(owner.Position + new PixelPoint(400, 400 - (int)keyboard.Bounds.Height), keyboard.Position);
+        }
+
+        // J2 (issue 23): four quick clicks on a key type it four times (the second click of a pair is a double tap).
+        [AvaloniaFact]
+        public void SoftKeyboard_QuickClicksEachTypeTheKey()
+        {
+            var box = new TextBox();
+            var owner = new Window { Content = box };
+            owner.Show();
+            box.Focus();
+            var keyboard = new SoftKeyboard(owner);
+            keyboard.InitUI();
+            keyboard.Show();
+            var key = keyboard.GetVisualDescendants().OfType<Button>().Single(b => "1".Equals(b.Content?.ToString()));
+            var at = key.TranslatePoint(new Point(10, 10), keyboard).Value;
+            for (int i = 0; i < 4; i++)
+            {
+                keyboard.MouseDown(at, Avalonia.Input.MouseButton.Left);
+                keyboard.MouseUp(at, Avalonia.Input.MouseButton.Left);
+            }
+            Assert.Equal("1111", box.Text);
         }
 
         // J3: the Level-2 check window refuses empty fields with its message and gives no result.

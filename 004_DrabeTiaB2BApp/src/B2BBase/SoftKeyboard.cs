@@ -131,10 +131,10 @@ namespace DrabeTia.B2BApp.B2BBase
             funcButtonUpper = new Button() { Focusable = false, Width = funcWidth, Height = funcHeight, Content = "大写", FontSize = 14 };
             var funcButtonClose = new Button() { Focusable = false, Width = funcWidth, Height = funcHeight, Content = "关闭", FontSize = 14 };
 
-            funcButtonBack.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(BackButton_Click);
-            funcButtonClear.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(ClearButton_Click);
-            funcButtonUpper.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(UpperButton_Click);
-            funcButtonClose.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(CloseButton_Click);
+            funcButtonBack.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(BackButton_Click);
+            funcButtonClear.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(ClearButton_Click);
+            funcButtonUpper.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(UpperButton_Click);
+            funcButtonClose.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(CloseButton_Click);
 
             var outmostGrid = new Grid() { Focusable = false, Margin = new Thickness(1) };
             // The fixed 225 px column fits six 35 px keys with 1 px margins on each side (6 × 37 =
@@ -175,7 +175,7 @@ namespace DrabeTia.B2BApp.B2BBase
                 // Only digit keys bind their foreground to a dynamic brush resource.
                 tmpbtn[!TemplatedControl.ForegroundProperty] = new DynamicResourceExtension(LoginBrushKey.BrushForeground1);
 
-                tmpbtn.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(Button_Click);
+                tmpbtn.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(Button_Click);
                 numENGWrapPanel.Children.Add(tmpbtn);
             }
             // Cleared so repeated InitUI calls do not leave old letter buttons in the toggle list.
@@ -194,7 +194,7 @@ namespace DrabeTia.B2BApp.B2BBase
                     Content = item,
                     FontSize = 14
                 };
-                tmpbtn.Tapped += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(Button_Click);
+                tmpbtn.Click += new EventHandler<Avalonia.Interactivity.RoutedEventArgs>(Button_Click);
                 numENGWrapPanel.Children.Add(tmpbtn);
                 engListBtnList.Add(tmpbtn);
             }

@@ -88,21 +88,30 @@ namespace DrabeTia.Tests
         }
 
         [AvaloniaFact]
-        public void UsernameTextBox_HistoryMenuPutsPickedNameInBox()
+        public void UsernameTextBox_HistoryMenuPutsPickedNameInBoxAndCloses()
         {
             // The application resources App.SetResources merges (the text-box context menu the style names).
             Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri)null)
             {
                 Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Converter/PrivotecB2BConversRes.axaml")
             });
-            var box = new UsernameTextBox { UserNames = new List<string> { "10001", "10002" } };
+            var box = new UsernameTextBox { UserNames = new List<string> { "10001", "10002" }, VerticalAlignment = Avalonia.Layout.VerticalAlignment.Top };
+            // as the login window's binding does, the picked name rebuilds the list (issue 23: the menu stayed open)
+            box.PropertyChanged += (_, e) => { if (e.Property == TextBox.TextProperty) box.UserNames = new List<string> { "10002", "10001" }; };
             var window = new Window { Content = box };
             window.Show();
 
             var menu = (ContextMenu)typeof(UsernameTextBox).GetField("_usernamesDropMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             Assert.Equal(2, menu.ItemCount);
-            menu.Items.OfType<MenuItem>().Last().RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            menu.Open(box);
+            Dispatcher.UIThread.RunJobs();
+            var item = menu.Items.OfType<MenuItem>().Last();
+            var popup = TopLevel.GetTopLevel(item);
+            var at = item.TranslatePoint(new Point(5, 5), popup).Value;
+            popup.MouseDown(at, Avalonia.Input.MouseButton.Left);
+            popup.MouseUp(at, Avalonia.Input.MouseButton.Left);
             Assert.Equal("10002", box.Text);
+            Assert.False(menu.IsOpen);
         }
 
         // J2: the soft keyboard lays out each digit, then each letter, once, in a new order each time it

@@ -53,7 +53,8 @@ public class UsernameTextBox : TextBox
     }
 
     /// <summary>
-    /// The drop-down lists the remembered user names; picking one puts it in the box.
+    /// The drop-down lists the remembered user names; picking one closes it and puts the name in the box
+    /// (closed first: the name's history rebuilds the list, which leaves the menu no item of its own to close it).
     /// </summary>
     protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
     {
@@ -64,7 +65,7 @@ public class UsernameTextBox : TextBox
             foreach (var name in UserNames ?? new List<string>())
             {
                 var item = new MenuItem { Header = name };
-                item.Click += (sender, e) => Text = name;
+                item.Click += (sender, e) => { _usernamesDropMenu.Close(); Text = name; };
                 items.Add(item);
             }
             _usernamesDropMenu.ItemsSource = items;

@@ -67,6 +67,18 @@ namespace DrabeTia.Tests
             await Pick(1, 0);
         }
 
+        // The time axis labels its bars with their dates, not their numbers.
+        [AvaloniaFact]
+        public void KLineTimeAxisShowsDates()
+        {
+            var chart = new SecurityKLineChart { Periods = new[] { new DateTime(2026, 1, 5), new DateTime(2026, 1, 6) } };
+            var window = new Window { Width = 600, Height = 500, Content = chart };
+            window.Show();
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.Equal("2026-01", chart.FindControl<OxyPlot.Avalonia.Plot>("CandleMain").Axes[1].CreateModel().FormatValue(1));
+            window.Close();
+        }
+
         // Nine-turn: the 九转 switch turns the average lines off and marks the counts on the candles;
         // each mark stands on its bar (a rise count at the bar's high, a fall count, negative, at its
         // low) and counts 1 to 9. The switch back brings the averages again.

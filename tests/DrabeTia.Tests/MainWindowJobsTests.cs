@@ -141,8 +141,15 @@ namespace DrabeTia.Tests
             Opens<PromptBox>(() => favourites.FindControl<PrivotecIcon>("add_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent))).Close();
             added.ForEach(b => BlockManager.Instance.RemoveBlock(b));
 
+            // J18: it lists the first group's stocks (its list had no template)
+            var first = BlockManager.Instance.AllBlocks()[0].Block;
+            var stock = new List<Security> { new Security("USHA600000") };
+            BlockManager.Instance.AddSecurityToBlock(first, stock);
             var manager = Opens<BlockOperater>(() => favourites.FindControl<PrivotecIcon>("manager_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
+            var list = manager.GetLogicalDescendants().OfType<NoneKeyListBox>().Single();
+            await Until(() => list.GetRealizedContainers().Any(), 10);
             manager.Close();
+            BlockManager.Instance.RemoveSecurityFromBlock(first, stock);
         }
 
         // J9: a group picked from the drop-down of groups whose tabs do not fit becomes the

@@ -10,6 +10,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 {
     public class NoneKeyListBox : ListBox
     {
+        protected override Type StyleKeyOverride => typeof(ListBox);
+
         public event Action UpPageHandler;
 
         public event Action DownPageHandler;

@@ -73,6 +73,18 @@ namespace DrabeTia.Tests
             board.Hide();
         }
 
+        // J19: a mini-board row draws its security's name in the theme's font (a fallback line taller
+        // than the row was cut away).
+        [AvaloniaFact]
+        public void MiniBoardRowShowsTheName()
+        {
+            B2CAppTests.AppResources();
+            var row = new Window { Width = 251, Height = 20, Background = Brushes.Black, Content = new WatchAssistItemWidget { SecurityName = "平安银行", SecurityNameForeground = new SolidColorBrush(Colors.White) } };
+            row.Show();
+            Assert.True(OxyPlotRendererTests.CountPixels(row, 0, 0, 0) < 251 * 20);
+            row.Close();
+        }
+
         // A text series with no text yet draws nothing instead of throwing.
         [AvaloniaFact]
         public void TextWithoutTextRenders()

@@ -174,7 +174,7 @@ namespace DrabeTia.UI.Avalonia.Series
                 _parent.Text ?? string.Empty,
                 System.Globalization.CultureInfo.InvariantCulture,
                 global::Avalonia.Media.FlowDirection.LeftToRight,
-                new Typeface(FontKeys.DefaultFamily, _parent.FontStyle, _parent.FontWeight, FontStretch.Normal),
+                new Typeface(_parent.FindResource(FontKeys.DefaultFamily) as FontFamily ?? FontFamily.Default, _parent.FontStyle, _parent.FontWeight, FontStretch.Normal),
                 _parent.FontSize,
                 _parent.Foreground)
             {

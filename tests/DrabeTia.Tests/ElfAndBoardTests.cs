@@ -73,16 +73,20 @@ namespace DrabeTia.Tests
             board.Hide();
         }
 
-        // J19: a mini-board row draws its security's name in the theme's font (a fallback line taller
-        // than the row was cut away).
+        // J19: a mini-board row draws its security's name and its time in the theme's font (a line
+        // taller than the 20-px row is cut away).
         [AvaloniaFact]
-        public void MiniBoardRowShowsTheName()
+        public void MiniBoardRowShowsTheNameAndTime()
         {
             B2CAppTests.AppResources();
-            var row = new Window { Width = 251, Height = 20, Background = Brushes.Black, Content = new WatchAssistItemWidget { SecurityName = "平安银行", SecurityNameForeground = new SolidColorBrush(Colors.White) } };
-            row.Show();
-            Assert.True(OxyPlotRendererTests.CountPixels(row, 0, 0, 0) < 251 * 20);
-            row.Close();
+            var white = new SolidColorBrush(Colors.White);
+            foreach (var item in new[] { new WatchAssistItemWidget { SecurityName = "平安银行", SecurityNameForeground = white }, new WatchAssistItemWidget { TimeStamp = "14:56:58", ValueForeground = white } })
+            {
+                var row = new Window { Width = 251, Height = 20, Background = Brushes.Black, Content = item };
+                row.Show();
+                Assert.True(OxyPlotRendererTests.CountPixels(row, 0, 0, 0) < 251 * 20);
+                row.Close();
+            }
         }
 
         // A text series with no text yet draws nothing instead of throwing.

@@ -182,6 +182,9 @@ namespace DrabeTia.UI.Avalonia.Series
                 MaxTextWidth = (printW > 0 ? printW : 0),
                 MaxTextHeight = printH > 0 ? printH : 0
             };
+            // Avalonia 11 drops a line taller than the height limit (a 14-px CJK line, 20.3 px, in a
+            // 20-px row showed nothing), so a text whose first line does not fit keeps that line.
+            if (formattedText.Height == 0) { formattedText.MaxTextHeight = double.PositiveInfinity; formattedText.MaxLineCount = 1; }
 
             // y is the top edge of the drawn text, measured from the top of the control.
             double y = 0;

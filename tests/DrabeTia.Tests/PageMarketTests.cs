@@ -88,6 +88,19 @@ namespace DrabeTia.Tests
                 && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
         }
 
+        // J11: the panorama's index grid gets the year-to-date rise (NCZJ) from the stand-in, and it
+        // and the 5-minute speed rank head those columns with names, not field codes.
+        [AvaloniaFact]
+        public async Task HsPanoramaIndexGridShowsNamedYearToDateRise()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.ChinesePageViewModel.HsPanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            await Until(() => Filled(page.BlockDataGridViewModel, Privotec.Core.QuoteFields.NCZJ));
+            Assert.DoesNotContain(page.BlockDataGridViewModel.DisplayQuoteFields.Concat(page.RankGridViewModelByMinuteIncrease.DisplayQuoteFields), f => f.BindDisplayName is "NCZJ" or "BLOCK_ACCER");
+        }
+
         // J11: the panorama's 涨停个股 grid lists the shares the statistics service (V3, which the
         // passport of ./run.sh names) selects at their board's limit, with their limit-up state:
         // live trades keep the stand-in's sealed share (中原证券) there.

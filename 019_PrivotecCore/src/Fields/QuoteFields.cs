@@ -15,7 +15,7 @@ namespace Privotec.Core
         public static readonly QuoteField BIGSELLMONEY3 = QuoteField.Register(9, "BIGSELLMONEY3", FieldDataType.Double);
         public static readonly QuoteField BIGSELLMONEY4 = QuoteField.Register(10, "BIGSELLMONEY4", FieldDataType.Double);
         public static readonly QuoteField BLDKL = QuoteField.Register(11, "不良贷款率", FieldDataType.Double);
-        public static readonly QuoteField BLOCK_ACCER = QuoteField.Register(12, "BLOCK_ACCER", FieldDataType.Double);
+        public static readonly QuoteField BLOCK_ACCER = QuoteField.Register(12, "涨速", FieldDataType.Double);
         public static readonly QuoteField BLOCK_DDE = QuoteField.Register(13, "BLOCK_DDE", FieldDataType.Double);
         public static readonly QuoteField BUYMONEY5 = QuoteField.Register(14, "委买额", FieldDataType.Double);
         public static readonly QuoteField CDKBL = QuoteField.Register(15, "存贷款比例", FieldDataType.Double);
@@ -98,7 +98,7 @@ namespace Privotec.Core
         public static readonly QuoteField MGXJL = QuoteField.Register(92, "MGXJL", FieldDataType.Double);
         public static readonly QuoteField MGYL = QuoteField.Register(93, "MGYL", FieldDataType.Double);
         public static readonly QuoteField MLL = QuoteField.Register(94, "毛利率", FieldDataType.Double);
-        public static readonly QuoteField NCZJ = QuoteField.Register(95, "NCZJ", FieldDataType.Double);
+        public static readonly QuoteField NCZJ = QuoteField.Register(95, "年初至今", FieldDataType.Double);
         public static readonly QuoteField NotYepEarning = QuoteField.Register(96, "未盈利", FieldDataType.String);
         public static readonly QuoteField PMGXL = QuoteField.Register(97, "PMGXL", FieldDataType.Double);
         public static readonly QuoteField PPJ = QuoteField.Register(98, "PPJ", FieldDataType.Double);

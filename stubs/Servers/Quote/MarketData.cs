@@ -230,6 +230,8 @@ namespace StandIn.Servers.Quote
                 "year_high" => s.Bars.Max(b => b[2]),
                 "year_low" => s.Bars.Min(b => b[3]),
                 "FXJ" => s.Bars[0][1],
+                // the rise this year: today's price against the last close of the year before (the first open when the bars start this year)
+                "NCZJ" => N((s.Latest / (s.Bars.LastOrDefault(b => (int)b[0] / 10000 < s.Day / 10000)?[4] ?? s.Bars[0][1]) - 1) * 100),
                 // the trading phase by the clock: closed (E), Shanghai's (C1) or Shenzhen's (O0) call auction, trading (T)
                 "stop_brand" => DateTime.Now.TimeOfDay is var t && (t < new TimeSpan(9, 15, 0) || t >= new TimeSpan(15, 0, 0)) ? "E0"
                     : t < new TimeSpan(9, 25, 0) ? (s.Market.StartsWith("USH") ? "C1" : "O0") : "T0",

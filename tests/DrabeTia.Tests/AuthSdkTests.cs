@@ -78,6 +78,14 @@ namespace DrabeTia.Tests
             var token = await AuthCenter.AuthB2CAsync(ok["account"].ToString(), ok["passwd"].ToString());
             Assert.False(token.Info.IsBad || token.AuthPassport.IsBad);
             Assert.Equal("demo", token.Info.Account);
+
+            // The watch list takes what the auth centre issued for the account: a list put with its
+            // password is read with the token the SMS login holds as its password.
+            var selfStock = new StandIn.Servers.SelfStock.SelfStockServer { Port = 0 };
+            selfStock.Start();
+            var protocol = new Privotec.SelfStock.Protocol.SelfStockProtocol($"http://127.0.0.1:{selfStock.Port}/my_stock.php?");
+            await protocol.UploadSelfStocksAsync("demo", "demo1234", new[] { new Security("USHA600519") });
+            Assert.Equal("USHA600519", (await protocol.QuerySelfStockStampAsync("demo", token.Info.InputPassword)).ToString());
         }
 
         [Fact]

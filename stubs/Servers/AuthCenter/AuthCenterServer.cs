@@ -82,8 +82,16 @@ namespace StandIn.Servers.AuthCenter
             throw new FileNotFoundException("AuthCenter.json not found");
         }
 
+        /// <summary>The auth centres started in this process, whose accounts the watch-list stand-in checks.</summary>
+        public static readonly ConcurrentBag<AuthCenterServer> Started = new();
+
+        /// <summary>Whether the password is what this centre issued for the account (its password or an unexpired SMS login's token); null for an account it doesn't know.</summary>
+        public bool? Accepts(string account, string password) => Users().FirstOrDefault(u => u.Account == account) is not { } user ? null
+            : user.Password == password || _loginTokens.TryGetValue(password, out var token) && token.User == user && token.Expires > DateTime.Now;
+
         public void Start()
         {
+            Started.Add(this);
             _listener = new HttpListener();
             _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
             _listener.Start();

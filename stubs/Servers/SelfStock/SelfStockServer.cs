@@ -2,14 +2,16 @@
 // 127.0.0.1; port from the setting STANDIN_SELFSTOCK_PORT (default 18620, the SelfStockServer URL of
 // the stand-in passport). It answers plain requests and, as a proxy target, absolute ones.
 // A request is a form post "param=" + Base64 ('-', '_' alphabet) of GBK "do=get|put&account=..&passwd=..
-// [&selfstock=code|code,market|market]". Each account keeps what it last uploaded; the first request
-// of an account sets its password, a later one with another password is refused. "put" stores the
+// [&selfstock=code|code,market|market]". Each account keeps what it last uploaded; an account of an auth
+// centre stand-in takes what that centre issued for it (its password or an SMS login's token), for any
+// other the first request sets its password; another password is refused. "put" stores the
 // list and raises the account's version; "get" answers "errorcode=0&errormsg=&version=N&updatetime=
 // yyyyMMddHHmmss&count=N&selfstock=..." (version 0 and no list before the first upload).
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using StandIn.Servers.AuthCenter;
 
 namespace StandIn.Servers.SelfStock
 {
@@ -72,9 +74,10 @@ namespace StandIn.Servers.SelfStock
             if (string.IsNullOrWhiteSpace(request.GetValueOrDefault("account")))
                 return "errorcode=-1&errormsg=缺少账号";
             var account = _accounts.GetOrAdd(request["account"], _ => new Account { Password = request.GetValueOrDefault("passwd") ?? string.Empty });
+            var issued = AuthCenterServer.Started.Select(c => c.Accepts(request["account"], request.GetValueOrDefault("passwd") ?? string.Empty)).Where(v => v != null).ToList();
             lock (account)
             {
-                if (account.Password != (request.GetValueOrDefault("passwd") ?? string.Empty))
+                if (issued.Count > 0 ? !issued.Contains(true) : account.Password != (request.GetValueOrDefault("passwd") ?? string.Empty))
                     return "errorcode=-2&errormsg=密码错误";
                 switch (request.GetValueOrDefault("do"))
                 {

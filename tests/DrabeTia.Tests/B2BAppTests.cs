@@ -448,6 +448,9 @@ namespace DrabeTia.Tests
             Dispatcher.UIThread.RunJobs();
             Assert.Equal(new DrabeTia.B2BApp.CalroVia.ProductSpecial().DefaultSelfStock.Select(s => s.ToString()), DrabeTia.Page.Controller.MainController.Instance.SelfStock.CurrentSecuities.Select(s => s.ToString()));
             var main = ((IClassicDesktopStyleApplicationLifetime)Application.Current.ApplicationLifetime).MainWindow;
+            // the main window's watch-list grid shows each of them, its own share (USZA000686) by name too
+            var grid = ((DrabeTia.Page.ViewModels.FavouritePageViewModel)main.FindControl<DrabeTia.Page.Pages.FavouritesPage>("FavouritesPage").DataContext).FavouriteSecurityGridViewModel;
+            await TestSupport.Until(() => grid.VirtualTable.Any(r => r?.Identity?.ToString() == "USZA000686" && r.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == Privotec.Core.QuoteFields.security_name.FieldID && c.FieldValue is string v && v != "--")), 20);
             var announcement = main.OwnedWindows.OfType<DrabeTia.UI.Avalonia.PrivotecWindow>().Single();
             Assert.Equal("http://notice.example:4567/tzgg/welcome.html", announcement.GetVisualDescendants().OfType<CefNet.Avalonia.PrivotecCef.HxCefBrowser>().Single().Url);
 

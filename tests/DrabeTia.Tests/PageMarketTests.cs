@@ -72,6 +72,18 @@ namespace DrabeTia.Tests
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
         }
 
+        // J13: the 期货 tag, then its 上能源 tab, lists the energy exchange's (UCTF) contracts by kind.
+        [AvaloniaFact]
+        public async Task ShangNengFuturesPageFillsItsGrid()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = main.FuturesPageViewModel.FuturesSecondPageNameKeys.IndexOf(SecondPageNamekeys.ShangNengFuturesPage);
+            await Until(() => main.FuturesPageViewModel.ShangNengFuturesPageViewModel?.SecurityGridWidgetViewModel is { } grid && Rows(grid) > 0);
+            Assert.All(main.FuturesPageViewModel.ShangNengFuturesPageViewModel.SecurityGridWidgetViewModel.VirtualTable.Where(r => r?.Identity is { } s && s.IsGood()), r => Assert.StartsWith("UCTF", r.Identity.ToString()));
+        }
+
         static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
             => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
 

@@ -242,7 +242,8 @@ namespace StandIn.Servers.Quote
             else if (args["markets"] is JArray specs)
                 set = OfSpecs(specs);
             else if (args["market"] is { Type: JTokenType.String } market)
-                set = Data.Stocks.Where(s => s.Market == (string)market);
+                // the Shanghai futures list carries its energy exchange's (UCTF) contracts too, which 上能源 picks out
+                set = Data.Stocks.Where(s => s.Market == (string)market || (string)market == "USFF" && s.Market == "UCTF");
             else
                 set = Data.BlockMembers(Data.Blocks.FirstOrDefault(b => (string)b["link"] == (string)args["link"]));
             var exclude = (int?)args["exclude"] ?? 0;

@@ -84,6 +84,20 @@ namespace DrabeTia.Tests
             Assert.All(main.FuturesPageViewModel.ShangNengFuturesPageViewModel.SecurityGridWidgetViewModel.VirtualTable.Where(r => r?.Identity is { } s && s.IsGood()), r => Assert.StartsWith("UCTF", r.Identity.ToString()));
         }
 
+        // J13: the 期货 tag, then its 行业分类 tab: the plates its view model loads (from an https service
+        // this test process doesn't reach) become the page's tags, the first one selected for the grid.
+        [AvaloniaFact]
+        public async Task HangYeFuturesPageShowsThePlatesAsTags()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = main.FuturesPageViewModel.FuturesSecondPageNameKeys.IndexOf(SecondPageNamekeys.HangYeFuturesPage);
+            await Until(() => main.FuturesPageViewModel.HangYeFuturesPageViewModel?.InitHangYeBarHandle != null);
+            main.FuturesPageViewModel.HangYeFuturesPageViewModel.InitHangYeBarHandle(new List<string> { "贵金属", "农产品" });
+            Assert.Equal("贵金属", main.FuturesPageViewModel.HangYeFuturesPageViewModel.SecurityGridWidgetViewModel.CurrentTitle);
+        }
+
         static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
             => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
 

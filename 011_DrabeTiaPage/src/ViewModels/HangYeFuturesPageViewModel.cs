@@ -190,8 +190,8 @@ namespace DrabeTia.Page.ViewModels
             }
 
             // Passes the names fetched before the network requests, so the view builds its
-            // industry bar only after all groups exist.
-            InitHangYeBarHandle?.Invoke(mainkindInfo);
+            // industry bar only after all groups exist; on the UI thread, which the awaits above left.
+            Avalonia.Threading.Dispatcher.UIThread.Post(() => InitHangYeBarHandle?.Invoke(mainkindInfo));
         }
     }
 }

@@ -13,6 +13,7 @@
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
 //   /futgwapi/api/market/v1/contract/getMainContractList    011 MainContractClass (https): each domestic futures variety's main contract
+//   /futgwapi/api/data/quote_tab/v1/config?type=domestic    011 MainContractClass (https): the domestic futures varieties in tabs by plate
 //   /custom/?reqtype=1|2&userid=&indexid=                   013 BlockStockItem: a user group's index (its codes kept; sums of prices)
 // Anything else is unknown (404).
 using System.Collections.Concurrent;
@@ -64,6 +65,7 @@ namespace StandIn.Servers.Web
                 "/q" when query["ts"] != null => Interlocked.Increment(ref _statHits),
                 "/operationapi/systemtime" => SystemTime(method, headers),
                 "/futgwapi/api/market/v1/contract/getMainContractList" => MainContracts(),
+                "/futgwapi/api/data/quote_tab/v1/config" when query["type"] == "domestic" => IndustryTabs(),
                 "/custom" => CustomIndex(query),
                 _ when path.StartsWith("/api/stockph/simple/f10/") => SimpleF10(Find(path.Substring(path.LastIndexOf('/') + 1))),
                 _ when path.StartsWith("/app/fixed/v1/operation/") => News(null),
@@ -289,6 +291,25 @@ namespace StandIn.Servers.Web
                 result = _data.Stocks.Where(s => s.Market is "UIFF" or "USFF" or "UDFF" or "UZFF" or "UGFF" && !s.Code.EndsWith("9999"))
                     .GroupBy(s => (s.Market, s.Code.TrimEnd("0123456789".ToCharArray())))
                     .Select(g => g.MaxBy(s => s.Bars[^1][5])).Select(s => new { contractCode = s.Code, market = s.Market }),
+            },
+        };
+
+        /// <summary>The varieties (the code's letters) of the domestic futures exchanges in one tab per plate,
+        /// the industry the data gives their contracts; tabs and varieties in the order of the data.</summary>
+        object IndustryTabs() => new
+        {
+            code = 0,
+            msg = "",
+            data = new
+            {
+                tab_list = _data.Stocks.Where(s => s.Market is "UIFF" or "USFF" or "UDFF" or "UZFF" or "UGFF" or "UCTF" && s.Industry != "").GroupBy(s => s.Industry)
+                    .Select((plate, i) => new
+                    {
+                        sorts = i + 1,
+                        tab_name = plate.Key,
+                        group_dimension = "plate",
+                        contract_map = new { variety = plate.GroupBy(s => s.Code.TrimEnd("0123456789".ToCharArray())).Select((v, j) => new { market = v.First().Market, contract = v.Key, sorts = j + 1 }) },
+                    }),
             },
         };
 

@@ -1,5 +1,5 @@
 /*
- * Builds a row of industry tags from a dictionary supplied by the view model and forwards the
+ * Builds a row of industry tags from the list of names the view model supplies and forwards the
  * chosen tag to a bound command. As on the exchange page, the constructor pushes the InitHangYeBar
  * delegate to the view model's InitHangYeBarHandle and pulls in the selection command. Clicks
  * bubbling through the bar reach one handler, which also logs an analytics action. Unlike the
@@ -28,7 +28,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
             this.HangYeBar.AddHandler(Button.ClickEvent, TagClickHandler);
 
-            SetValue(InitHangYeBarProperty, (Action<Dictionary<string, Security>>)InitHangYeBar);
+            SetValue(InitHangYeBarProperty, (Action<List<string>>)InitHangYeBar);
             this.Bind(InitHangYeBarProperty, new Binding("InitHangYeBarHandle", BindingMode.OneWayToSource));
             this.Bind(HangYeSelectionChangedProperty, new Binding("HangYeSelectionChangedCommand", BindingMode.OneWay));
         }
@@ -40,8 +40,8 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
             set => SetValue(HangYeSelectionChangedProperty, value);
         }
 
-        public static readonly StyledProperty<Action<Dictionary<string, Security>>> InitHangYeBarProperty =
-            AvaloniaProperty.Register<HangYeFuturesPage, Action<Dictionary<string, Security>>>(nameof(InitHangYeBar));//初始化菜单栏数据
+        public static readonly StyledProperty<Action<List<string>>> InitHangYeBarProperty =
+            AvaloniaProperty.Register<HangYeFuturesPage, Action<List<string>>>(nameof(InitHangYeBar));//初始化菜单栏数据
 
         public static readonly StyledProperty<ICommand> HangYeSelectionChangedProperty =
             AvaloniaProperty.Register<HangYeFuturesPage, ICommand>(nameof(HangYeSelectionChanged));//菜单点击回调
@@ -50,10 +50,10 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         /// <summary>
         /// 初始化菜单条
         /// </summary>
-        public void InitHangYeBar(Dictionary<string, Security> mainkindInfo)
+        public void InitHangYeBar(List<string> mainkindInfo)
         {
-            // Each tag's Tag is its position in the dictionary's enumeration order, starting at 0:
-            // keys A, B, C get 0, 1, 2. Labels come from the keys.
+            // Each tag's Tag is its position in the list, starting at 0: names A, B, C get 0, 1, 2.
+            // Labels are the names.
             int index = 0;
             // Existing tags are not removed first, so a second call appends another full set after
             // the first.
@@ -61,7 +61,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
             {
                 PrivotecTag privotecTag = new PrivotecTag
                 {
-                    Content = item.Key,
+                    Content = item,
                     Margin = new Thickness(5, 3, 5, 3),
                     Tag = index
                 };

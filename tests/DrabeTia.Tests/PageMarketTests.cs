@@ -72,6 +72,32 @@ namespace DrabeTia.Tests
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
         }
 
+        // J13: the 期货 tag, then its 上能源 tab, lists the energy exchange's (UCTF) contracts by kind.
+        [AvaloniaFact]
+        public async Task ShangNengFuturesPageFillsItsGrid()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = main.FuturesPageViewModel.FuturesSecondPageNameKeys.IndexOf(SecondPageNamekeys.ShangNengFuturesPage);
+            await Until(() => main.FuturesPageViewModel.ShangNengFuturesPageViewModel?.SecurityGridWidgetViewModel is { } grid && Rows(grid) > 0);
+            Assert.All(main.FuturesPageViewModel.ShangNengFuturesPageViewModel.SecurityGridWidgetViewModel.VirtualTable.Where(r => r?.Identity is { } s && s.IsGood()), r => Assert.StartsWith("UCTF", r.Identity.ToString()));
+        }
+
+        // J13: the 期货 tag, then its 行业分类 tab: the plates its view model loads (from an https service
+        // this test process doesn't reach) become the page's tags, the first one selected for the grid.
+        [AvaloniaFact]
+        public async Task HangYeFuturesPageShowsThePlatesAsTags()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.Futures;
+            main.FuturesPageViewModel.FuturesPageSelectedIndex = main.FuturesPageViewModel.FuturesSecondPageNameKeys.IndexOf(SecondPageNamekeys.HangYeFuturesPage);
+            await Until(() => main.FuturesPageViewModel.HangYeFuturesPageViewModel?.InitHangYeBarHandle != null);
+            main.FuturesPageViewModel.HangYeFuturesPageViewModel.InitHangYeBarHandle(new List<string> { "贵金属", "农产品" });
+            Assert.Equal("贵金属", main.FuturesPageViewModel.HangYeFuturesPageViewModel.SecurityGridWidgetViewModel.CurrentTitle);
+        }
+
         static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
             => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
 
@@ -86,6 +112,19 @@ namespace DrabeTia.Tests
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
             await Until(() => Filled(page.RankGridViewModelByDDE, Privotec.Core.QuoteFields.DDE_MONEY)
                 && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
+        }
+
+        // J11: the panorama's index grid gets the year-to-date rise (NCZJ) from the stand-in, and it
+        // and the 5-minute speed rank head those columns with names, not field codes.
+        [AvaloniaFact]
+        public async Task HsPanoramaIndexGridShowsNamedYearToDateRise()
+        {
+            await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.ChinesePageViewModel.HsPanoramaPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            await Until(() => Filled(page.BlockDataGridViewModel, Privotec.Core.QuoteFields.NCZJ));
+            Assert.DoesNotContain(page.BlockDataGridViewModel.DisplayQuoteFields.Concat(page.RankGridViewModelByMinuteIncrease.DisplayQuoteFields), f => f.BindDisplayName is "NCZJ" or "BLOCK_ACCER");
         }
 
         // J11: the panorama's 涨停个股 grid lists the shares the statistics service (V3, which the

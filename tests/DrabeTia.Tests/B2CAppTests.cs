@@ -81,6 +81,22 @@ namespace DrabeTia.Tests
         }
 
         [AvaloniaFact]
+        public async Task AutoLogin_TickedAtALogin_IsRestoredAtTheNextStart_AndLogsInAtOnce()
+        {
+            var lifetime = Lifetime();
+            AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2c-users-{Guid.NewGuid():N}.dat");
+            var before = lifetime.MainWindow;
+            new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "demo1234", IsAutoLogin = true }.LoginCommand.Execute().Subscribe();
+            await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true } main && main != before);
+            // the program is closed and started again
+            TestSupport.CloseWindows();
+            lifetime = Lifetime();
+            Assert.True(new LoginViewModel().IsAutoLogin);
+            await Until(() => lifetime.MainWindow is DrabeTia.Page.Views.MainWindow { IsVisible: true });
+        }
+
+        [AvaloniaFact]
         public async Task SmsLogin_SliderSendsTheCode_CountdownHoldsTheButton_ARefusedCodeShowsTheError_ThenOpensTheMainWindow()
         {
             var lifetime = Lifetime();

@@ -134,6 +134,11 @@ namespace DrabeTia.B2CApp.ViewModels
             {
                 WeiBoLogin();
             });
+
+            if (IsAutoLogin)
+            {
+                LoginCommand.Execute().Subscribe();
+            }
         }
 
         private void NotSupportEvent()
@@ -1032,6 +1037,7 @@ namespace DrabeTia.B2CApp.ViewModels
                     isTimeout = IsPasswordExpired(timestamp); //判断账号是否过期、
 
                     IsRememberPassword = (!isTimeout && userRecord.IsPasswordSaved);
+                    IsAutoLogin = IsRememberPassword && userRecord.IsOAuthLogin;
                     Password = IsRememberPassword ? userRecord.SavedPassword : string.Empty;
                     expireTime = timestamp;
                 }

@@ -130,6 +130,30 @@ namespace DrabeTia.Tests
             }
         }
 
+        // The press that picks a row closes the elf's popup (as the main window holds it), whose release the platform then drops; the window's next click still arrives.
+        [AvaloniaFact]
+        public async Task ElfPick_LeavesTheWindowsNextClick()
+        {
+            await LogIn();
+            var elf = MainController.Instance.MainViewModel.ElfKeyBoardViewModel;
+            var (clicks, button) = (0, new Button { Content = "加自选" });
+            button.Click += (_, _) => clicks++;
+            var popup = new Avalonia.Controls.Primitives.Popup { Child = new ElfKeyBoard { DataContext = elf } };
+            popup.Bind(Avalonia.Controls.Primitives.Popup.IsOpenProperty, new Avalonia.Data.Binding(nameof(elf.IsOpen)) { Source = elf });
+            var window = new Window { Content = new StackPanel { Children = { button, popup } } };
+            window.Show();
+            elf.TextInputCommand.Execute(new TextInputEventArgs { Text = "600036" }).Subscribe();
+            ListBoxItem item = null;
+            await Until(() => (item = popup.Child.GetVisualDescendants().OfType<ListBoxItem>().FirstOrDefault(i => i.DataContext is WatchSecurity { Code: "600036" })) != null);
+            var root = (TopLevel)item.GetVisualRoot();
+            var row = item.TranslatePoint(new Point(5, 5), root).Value;
+            root.MouseDown(row, MouseButton.Left); root.MouseUp(row, MouseButton.Left); root.MouseDown(row, MouseButton.Left);
+            Assert.False(popup.IsOpen);
+            window.MouseDown(new Point(5, 5), MouseButton.Left); window.MouseUp(new Point(5, 5), MouseButton.Left);
+            Assert.Equal(1, clicks);
+            window.Close();
+        }
+
         [AvaloniaFact]
         public async Task ElfSearch_SwitchesTheQuoteTab_WhoseWidgetsFetchTheSecurity_AndLogoutUploadsTheWatchList()
         {

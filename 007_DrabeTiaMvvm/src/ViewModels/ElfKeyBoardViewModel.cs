@@ -83,6 +83,9 @@ namespace DrabeTia.Mvvm.ViewModels
                 Security = SwitchSecurity
             };
 
+            // The press that picks closes the popup, so it lets go of the pointer its row took: its release goes to the
+            // closed popup and would leave the next press of the window to that row.
+            (args as TappedEventArgs)?.Pointer.Capture(null);
             IsOpen = false;
             SearchText = string.Empty;
             // The switch is awaited before navigating, so the view opens with the new security

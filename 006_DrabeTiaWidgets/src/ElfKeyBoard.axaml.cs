@@ -43,6 +43,11 @@ namespace DrabeTia.Widgets
 
             var list = this.FindControl<ListBox>("list");
             list.PropertyChanged += List_PropertyChanged;
+            // A press focuses the first focusable control up from the pointer's capture (the elf and the window are, for
+            // their hot keys), so a press on a row holds the pointer in the text box until the focus is settled, then
+            // gives it back to the row, whose release and double-click follow.
+            list.AddHandler(PointerPressedEvent, (_, e) => e.Pointer.Capture(tb), RoutingStrategies.Tunnel);
+            list.AddHandler(PointerPressedEvent, (_, e) => e.Pointer.Capture(e.Source as IInputElement), RoutingStrategies.Bubble, true);
         }
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
@@ -72,8 +77,8 @@ namespace DrabeTia.Widgets
 
         private void List_PropertyChanged(object? sender, AvaloniaPropertyChangedEventArgs e)
         {
-            // Each time the items source changes, the current item containers are made unfocusable
-            // so a click on a row leaves focus in the text box.
+            // Each time the items source changes, the current item containers (none yet; the rows come
+            // later) are made unfocusable; the press handlers above keep a click's focus in the text box.
             if(sender is ListBox lb && e.Property.Name.Equals(nameof(ItemsControl.ItemsSource)))
             {
                 var children = lb.GetLogicalChildren();

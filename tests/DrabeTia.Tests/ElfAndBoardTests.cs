@@ -4,11 +4,13 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using DrabeTia.Glue;
 using DrabeTia.Page.Controller;
 using DrabeTia.UI;
@@ -45,6 +47,22 @@ namespace DrabeTia.Tests
             await Task.Delay(1000);
             Dispatcher.UIThread.RunJobs();
             Assert.DoesNotContain(elf.Result, r => r.Code == "600000");
+        }
+
+        // J15: a click on a result row leaves the focus in the elf's text box, so the elf stays open and a double-click switches the security.
+        [AvaloniaFact]
+        public async Task ClickOnAResultRowKeepsTheElfOpen()
+        {
+            var window = await PageJobsTests.Open(servers);
+            // from a page whose list takes the focus once with its first rows, which would race the elf's text box
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
+            var elf = MainController.Instance.MainViewModel.ElfKeyBoardViewModel;
+            elf.SearchText = "payh";
+            var view = window.FindControl<DrabeTia.Widgets.ElfKeyBoard>("elfKeyBoard");
+            await Until(() => view.FindControl<TextBox>("ElfInputBox").IsFocused && view.GetVisualDescendants().OfType<ListBoxItem>().Any());
+            var point = view.GetVisualDescendants().OfType<ListBoxItem>().First().TranslatePoint(new Point(5, 5), window).Value;
+            for (int i = 0; i < 2; i++) { Assert.True(elf.IsOpen); window.MouseDown(point, MouseButton.Left); window.MouseUp(point, MouseButton.Left); }
+            await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == "USZA000001");
         }
 
         // J19: a mini-board row at the board's least width shows its time whole, and the board's

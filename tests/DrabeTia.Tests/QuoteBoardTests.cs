@@ -46,8 +46,8 @@ namespace DrabeTia.Tests
         }
 
         // The left watch list (the page's SecurityListWidget) lists the securities the quote page was
-        // opened from, priced by the quote stand-in; the news list under the chart shows the
-        // security's news from the stand-in.
+        // opened from, priced by the quote stand-in (also when shown again after another page, where
+        // PageDown moves along it); the news list under the chart shows the security's news.
         [AvaloniaFact]
         public async Task LeftWatchListAndNewsShowTheirData()
         {
@@ -57,6 +57,12 @@ namespace DrabeTia.Tests
             {
                 var window = await PageJobsTests.Open(servers);
                 await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
+                // shown again after another page
+                bool Listed() => window.GetVisualDescendants().OfType<SecurityListWidget>().Any();
+                await Until(Listed);
+                MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.HK);
+                await Until(() => !Listed());
+                await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
                 var lists = MainController.Instance.MainViewModel.QuoteViewModel.SecurityListViewModel;
                 lists.SetWatchList(new SortedCollectionReplyData(new List<Security> { new("USHA600000"), new("USHA600519") }, 2), Blocks.iWencai, new Security("USHA600000"));
                 lists.SelectedIndex = 0;
@@ -65,6 +71,9 @@ namespace DrabeTia.Tests
 
                 var news = MainController.Instance.MainViewModel.QuoteViewModel.InfomationViewModel;
                 await Until(() => news.StockInfoList?.Any(n => n.Title == "浦发银行召开股东大会") == true);
+                // PageDown shows the list's next security
+                window.KeyPressQwerty(PhysicalKey.PageDown, RawInputModifiers.None);
+                Assert.Equal("USHA600519", MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString());
             }
             finally
             {

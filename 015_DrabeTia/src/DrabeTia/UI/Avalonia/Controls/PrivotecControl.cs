@@ -6,7 +6,8 @@
  * which mark the control shown or hidden (ControlIsVisible) and start or stop its data refresh.
  * As an IWindowStateChanged it is hidden and stopped while the main window is minimised. As an
  * IReactiveObject it tells bindings about its plain CLR properties (RaiseAndSetIfChanged,
- * RaisePropertyChanged). Bound AttachedToVisualTree/DetachedFromVisualTree commands run on those events.
+ * RaisePropertyChanged). Bound AttachedToVisualTree/DetachedFromVisualTree commands run on those events (the attach
+ * one once the bindings are in place: a DataContext bound through $parent arrives after the attach event).
  */
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -63,7 +64,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public PrivotecControl()
         {
-            AttachedToVisualTree += (s, e) => { PrivotecControlAttachedToVisualTree(s, e); AttachedToVisualTreeCommand?.Execute(null); };
+            AttachedToVisualTree += (s, e) => { PrivotecControlAttachedToVisualTree(s, e); global::Avalonia.Threading.Dispatcher.UIThread.Post(() => { if (VisualRoot != null) AttachedToVisualTreeCommand?.Execute(null); }); };
             DetachedFromVisualTree += (s, e) => { PrivotecControlDetachedFromVisualTree(s, e); DetachedFromVisualTreeCommand?.Execute(null); };
             // ReactiveUI hands RaiseAndSetIfChanged's change on to RaisePropertyChanged only once subscribed.
             this.SubscribePropertyChangedEvents();

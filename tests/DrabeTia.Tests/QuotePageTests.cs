@@ -1,11 +1,17 @@
 using Avalonia;
 using Avalonia.Controls;
 using DrabeTia.UI.Avalonia;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml.Styling;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
 using DrabeTia.Page;
 using DrabeTia.Page.Controller;
+using DrabeTia.Page.Pages;
+using DrabeTia.Page.ViewModels;
+using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
 using DrabeTia.Widgets;
 using Privotec.Core;
@@ -91,6 +97,38 @@ namespace DrabeTia.Tests
             var chart = ((NewHistoryTrendViewModel)window.GetLogicalDescendants().OfType<PrivotecControl>().First().DataContext).historyTrendDataViewModel;
             await Until(() => chart.TradingTrendDatas?.PointDatas.Count > 0);
             TrendCallBackHelper.Instance.DoHideHistoryTrendWindow();
+        }
+
+        // J10: a favourites row jumped to (double-click, Enter) opens that stock on the quote page,
+        // not the one picked in the page's left list before.
+        [AvaloniaFact]
+        public async Task FavouriteJumpedToOpensThatStock_NotTheOnePickedOnTheLeftBefore()
+        {
+            var tabs = new StyleInclude(new Uri("avares://DrabeTia.UI.Avalonia/")) { Source = new Uri("avares://DrabeTia.UI.Avalonia/Theme/StylesEx/PrivotecTabControl.xaml") };
+            Application.Current.Styles.Add(tabs);
+            var window = await page.Open();
+            var added = new[] { "USZA000001", "USZA300750", "USHA601375" }.Select(c => new Security(c)).ToList();
+            added.ForEach(MainController.Instance.AddStock);
+            try
+            {
+                var quote = MainController.Instance.MainViewModel.QuoteViewModel;
+                await ShowQuotePage(new Security("USZA000001"));
+                await Until(() => quote.SecurityListViewModel.SelfWatchListBoxViewModel.WatchList.Count == 3);
+                // 宁德时代 picked in the left list, then F6 and 平安银行 jumped to
+                window.GetVisualDescendants().OfType<NoneKeyListBox>().Single(b => b.ItemCount == 3).SelectedIndex = 1;
+                window.KeyPressQwerty(PhysicalKey.F6, RawInputModifiers.None);
+                var grid = ((FavouritePageViewModel)window.FindControl<FavouritesPage>("FavouritesPage").DataContext).FavouriteSecurityGridViewModel;
+                await Until(() => grid.VirtualTable.Any(r => r.Identity?.ToString() == "USZA000001"));
+                grid.SelectionSecurityCommand.Execute(new SetSelectionSecurityEventArgs { Security = new Security("USZA000001") }).Subscribe();
+                await grid.JumpToSelectionSecurity();
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                Assert.Equal("USZA000001", quote.Security?.ToString());
+            }
+            finally
+            {
+                added.ForEach(s => MainController.Instance.SelfStock.Remove(s));
+                Application.Current.Styles.Remove(tabs);
+            }
         }
 
         // J20: the main window's timer asks for the index's tape-reading news, and the latest one

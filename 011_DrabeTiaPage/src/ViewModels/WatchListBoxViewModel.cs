@@ -347,8 +347,9 @@ namespace DrabeTia.Page.ViewModels
         public async Task InitWatchList(FetchSecurityListBySecurityOrBlock args, Security selectedSecurity, bool isResetScrollValue = true)
         {
             // The request is stored first so RefreshStockList can repeat it later; the selection
-            // is set before the fetch, so listeners hear of it even when the fetch fails.
-            requestArgs = args; Block = args.Block; SelectedSecurity = selectedSecurity;
+            // is set before the fetch, so listeners hear of it even when the fetch fails, and its
+            // row index with it, so a hidden list shown again does not select its old row.
+            requestArgs = args; Block = args.Block; SelectedSecurity = selectedSecurity; RefreshSelectedIndex();
             SortedCollectionReplyData data = await FetchSecurityList?.FetchSecurityList(args);
 
             // On a failed or empty reply only the favourites view drops its rows, so favourites

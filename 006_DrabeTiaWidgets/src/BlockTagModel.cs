@@ -3,10 +3,11 @@
  * the checked one.
  */
 using Privotec.Core;
+using ReactiveUI;
 
 namespace DrabeTia.Widgets;
 
-public class BlockTagModel
+public class BlockTagModel : ReactiveObject
 {
     public BlockTagModel(string name, Block block, bool isChecked = false)
     {
@@ -19,5 +20,8 @@ public class BlockTagModel
 
     public Block Block { get; set; }
 
-    public bool IsChecked { get; set; }
+    private bool isChecked;
+
+    /// <summary>Told to the tag's binding, so a block chosen elsewhere (the elf) moves the highlight.</summary>
+    public bool IsChecked { get => isChecked; set => this.RaiseAndSetIfChanged(ref isChecked, value); }
 }

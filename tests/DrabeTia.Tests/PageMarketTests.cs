@@ -1,6 +1,12 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.VisualTree;
 using DrabeTia.Page;
 using DrabeTia.Page.Controller;
+using DrabeTia.UI.Avalonia.Controls;
+using DrabeTia.Widgets;
+using Privotec.Core;
 using Xunit;
 
 using static DrabeTia.Tests.TestSupport;
@@ -117,6 +123,24 @@ namespace DrabeTia.Tests
             main.ChinesePageViewModel.ChineseMarketPageSelectedIndex = 2;
             await Until(() => plate.SecuritiesCount > 0 && Rows(plate.DetailedViewModel) == plate.SecuritiesCount);
             Assert.Contains(plate.DetailedViewModel.VirtualTable, r => r?.Identity?.ToString() is "USHA600519" or "USZA000858" or "USHA688981" or "USZA300750");
+        }
+
+        // J11: a tag of 全部A股 clicked filters the grid to its block; a block the elf chose (61)
+        // takes the tags' highlight.
+        [AvaloniaFact]
+        public async Task AllASharesTagFiltersTheGrid_AndTheElfsBlockIsHighlighted()
+        {
+            var window = await Open();
+            var main = MainController.Instance.MainViewModel;
+            var page = main.ChinesePageViewModel.AllAStockPageViewModel;
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.AShares;
+            main.ChinesePageViewModel.ChineseMarketPageSelectedIndex = 1;
+            List<PrivotecTag> tags = null;
+            await Until(() => (tags = window.GetVisualDescendants().OfType<ThridBlockWidget>().SingleOrDefault(w => w.IsEffectivelyVisible)?.GetVisualDescendants().OfType<PrivotecTag>().ToList())?.Count > 0);
+            tags.Single(t => (string)t.Content == "深市A股").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(Blocks.sz_a, page.ChineseSecurityGridViewModel.RequestBlock);
+            page.SelectedThridBlock(Blocks.sh_a);
+            Assert.Equal(new[] { "沪市A股" }, tags.Where(t => t.IsChecked == true).Select(t => (string)t.Content));
         }
 
         // J13: the futures panorama's 原油 panel fills from its local contract list (sc9999 and the

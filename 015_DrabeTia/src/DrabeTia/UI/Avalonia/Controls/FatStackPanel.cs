@@ -12,7 +12,8 @@ namespace DrabeTia.UI.Avalonia.Controls
     public class FatStackPanel : StackPanel
     {
         protected override Type StyleKeyOverride => typeof(StackPanel);
-        public static readonly RoutedEvent<RoutedEventArgs> ButtonClickEvent = RoutedEvent.Register<Button, RoutedEventArgs>("ButtonClick", RoutingStrategies.Tunnel);
+        // XAML hooks a ButtonClick="..." handler through this field, so it is the buttons' Click event itself
+        public static readonly RoutedEvent<RoutedEventArgs> ButtonClickEvent = Button.ClickEvent;
         public event EventHandler<RoutedEventArgs> ButtonClick
         {
             add { AddHandler(Button.ClickEvent, value); }

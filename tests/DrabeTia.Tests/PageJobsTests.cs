@@ -162,7 +162,9 @@ namespace DrabeTia.Tests
             Assert.Equal(System.Net.IPAddress.Loopback, group.CurrentServerAddress);
         }
 
-        // J18: a note typed in the tag window for the shown security is saved to the account's folder.
+        // J18: a note typed in the tag window for the shown security is saved to the account's folder;
+        // the window is for the security the elf switched to, also when the lists held it already
+        // and a focused grid (F6) had made another one current.
         [AvaloniaFact]
         public async Task SecurityTagWindowSavesTheNote()
         {
@@ -170,6 +172,8 @@ namespace DrabeTia.Tests
             var main = MainController.Instance.MainViewModel;
             await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
             await Until(() => main.CurrentSecrity?.ToString() == "USHA600519");
+            main.CurrentSecrity = new Security("USHA601375");
+            await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
             var vm = new SecurityTagViewModel();
             vm.StartRefreshDataCommand.Execute().Subscribe();
             await Until(() => vm.DisplayTags?.Count > 0);

@@ -697,8 +697,9 @@ namespace DrabeTia.Page.ViewModels
             {
                 selectedSecurity = security;
                 SecurityChangedNotifyEvent?.Invoke(sender, security);
-                MainController.Instance.MainViewModel.CurrentSecrity = security;
             }
+            // also when the list held it already: a focused grid may have made another one current
+            MainController.Instance.MainViewModel.CurrentSecrity = security;
 
 
             if (SecurityList == null)

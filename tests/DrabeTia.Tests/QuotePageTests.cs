@@ -99,8 +99,8 @@ namespace DrabeTia.Tests
             TrendCallBackHelper.Instance.DoHideHistoryTrendWindow();
         }
 
-        // J10: a favourites row jumped to (double-click, Enter) opens that stock on the quote page,
-        // not the one picked in the page's left list before.
+        // J10: a favourites row jumped to (double-click, Enter), or a security the elf switched to,
+        // opens that stock on the quote page, not the one picked in the page's left list before.
         [AvaloniaFact]
         public async Task FavouriteJumpedToOpensThatStock_NotTheOnePickedOnTheLeftBefore()
         {
@@ -123,6 +123,12 @@ namespace DrabeTia.Tests
                 await grid.JumpToSelectionSecurity();
                 Avalonia.Threading.Dispatcher.UIThread.RunJobs();
                 Assert.Equal("USZA000001", quote.Security?.ToString());
+                // so does the elf's 600519 after F6 again
+                window.KeyPressQwerty(PhysicalKey.F6, RawInputModifiers.None);
+                await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
+                MainController.Instance.NavigateTo((int)PageConstant.NavigateInX.Quote);
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                Assert.Equal("USHA600519", quote.Security?.ToString());
             }
             finally
             {

@@ -347,9 +347,8 @@ namespace DrabeTia.Page.ViewModels
         public async Task InitWatchList(FetchSecurityListBySecurityOrBlock args, Security selectedSecurity, bool isResetScrollValue = true)
         {
             // The request is stored first so RefreshStockList can repeat it later; the selection
-            // is set before the fetch, so listeners hear of it even when the fetch fails, and its
-            // row index with it, so a hidden list shown again does not select its old row.
-            requestArgs = args; Block = args.Block; SelectedSecurity = selectedSecurity; RefreshSelectedIndex();
+            // is set before the fetch, so listeners hear of it even when the fetch fails.
+            requestArgs = args; Block = args.Block; SelectedSecurity = selectedSecurity;
             SortedCollectionReplyData data = await FetchSecurityList?.FetchSecurityList(args);
 
             // On a failed or empty reply only the favourites view drops its rows, so favourites
@@ -570,11 +569,12 @@ namespace DrabeTia.Page.ViewModels
         }
         /// <summary>
         /// Handles a row click: index counts rows of the visible slice, not of SecurityList, and a
-        /// negative index means no row and is ignored.
+        /// negative index means no row and is ignored, as is the view model's own index, which a
+        /// list box shown again sends back although the selection may have moved while it was hidden.
         /// </summary>
         public void WatchListSelectionChangedHandle(int index)
         {
-            if (index < 0 || displaySecurityList == null || displaySecurityList.Count == 0)
+            if (index < 0 || index == SelectedIndex || displaySecurityList == null || displaySecurityList.Count == 0)
             {
                 return;
             }

@@ -569,11 +569,12 @@ namespace DrabeTia.Page.ViewModels
         }
         /// <summary>
         /// Handles a row click: index counts rows of the visible slice, not of SecurityList, and a
-        /// negative index means no row and is ignored.
+        /// negative index means no row and is ignored, as is the view model's own index, which a
+        /// list box shown again sends back although the selection may have moved while it was hidden.
         /// </summary>
         public void WatchListSelectionChangedHandle(int index)
         {
-            if (index < 0 || displaySecurityList == null || displaySecurityList.Count == 0)
+            if (index < 0 || index == SelectedIndex || displaySecurityList == null || displaySecurityList.Count == 0)
             {
                 return;
             }
@@ -696,8 +697,9 @@ namespace DrabeTia.Page.ViewModels
             {
                 selectedSecurity = security;
                 SecurityChangedNotifyEvent?.Invoke(sender, security);
-                MainController.Instance.MainViewModel.CurrentSecrity = security;
             }
+            // also when the list held it already: a focused grid may have made another one current
+            MainController.Instance.MainViewModel.CurrentSecrity = security;
 
 
             if (SecurityList == null)

@@ -162,24 +162,28 @@ namespace DrabeTia.Tests
             Assert.Equal(System.Net.IPAddress.Loopback, group.CurrentServerAddress);
         }
 
-        // J18: a note typed in the tag window for the shown security is saved to the account's folder.
+        // J18: a note typed in the tag window for the shown security is saved to the account's folder;
+        // a text mark typed without a picked colour is saved in the default colour the grids draw it in.
         [AvaloniaFact]
-        public async Task SecurityTagWindowSavesTheNote()
+        public async Task SecurityTagWindowSavesTheNoteAndTheMark()
         {
             await Open();
             var main = MainController.Instance.MainViewModel;
             await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
             await Until(() => main.CurrentSecrity?.ToString() == "USHA600519");
+            SecurityTagService.Instance.AddOrUpdateColor(new Security("USHA600519"), null);
             var vm = new SecurityTagViewModel();
             vm.StartRefreshDataCommand.Execute().Subscribe();
             await Until(() => vm.DisplayTags?.Count > 0);
             var note = "note-" + Guid.NewGuid().ToString("N");
             vm.DisplayTags[0].Content = note;
+            vm.DisplayMark = "HOT";
             vm.StopRefreshDataCommand.Execute().Subscribe();
 
             var saved = new SecurityTagService();
             saved.LoadData(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "demo"));
             Assert.Contains(saved.GetTags(new Security("USHA600519")), t => t.Content == note);
+            Assert.Equal(("HOT", "Brush.Cyan7"), (saved.GetMark(new Security("USHA600519")), saved.GetColor(new Security("USHA600519"))));
         }
 
         // J24: a user action in the main window reaches the quote server through DataCenter.PushCbas.

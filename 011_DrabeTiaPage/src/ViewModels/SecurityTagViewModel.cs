@@ -69,7 +69,7 @@ namespace DrabeTia.Page.ViewModels
         }
 
         /// <summary>
-        /// Used until RefreshQuoteMark reads a stored colour for a valid security.
+        /// Used until RefreshQuoteMark reads a stored colour for a valid security, and where none is stored.
         /// </summary>
         private string _displayMarkColor = "Brush.Cyan7";
         public string DisplayMarkColor
@@ -203,7 +203,7 @@ namespace DrabeTia.Page.ViewModels
                 var mark = _securityTagService.GetMark(CurrentSecurity);
                 this.RaiseAndSetIfChanged(ref _displayMark, mark, nameof(DisplayMark));
 
-                var color = _securityTagService.GetColor(CurrentSecurity);
+                var color = _securityTagService.GetColor(CurrentSecurity) ?? "Brush.Cyan7";
                 this.RaiseAndSetIfChanged(ref _displayMarkColor, color, nameof(DisplayMarkColor));
             }
         }

@@ -145,6 +145,21 @@ namespace DrabeTia.Tests
                 Assert.Equal(10.5, item.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue);
             }
         }
+
+        // J19: the settings as the window's 确定 saves them (their export) and a restart reads them
+        // back (merged with the defaults) keep an unticked item unticked.
+        [Fact]
+        public void WatchAssistSettings_SavedAndReadBackOverTheDefaults()
+        {
+            var config = WatchAssistsConfig.Instance;
+            config.LoadDefaultConfig();
+            config.WatchAssistItems[0].ItemParent[0].WatchAssistItems[1].IsChecked = false;
+            var saved = config.ExportConfig();
+            config.LoadDefaultConfig();
+            config.ImportMergedConfig(config.ExportConfig(), saved);
+            Assert.False(config.WatchAssistItems[0].ItemParent[0].WatchAssistItems[1].IsChecked);
+            config.LoadDefaultConfig();
+        }
     }
 
     // J26: the user configuration is saved under the logged-in account and reloaded for it only.

@@ -1,6 +1,9 @@
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using DrabeTia.Page;
 using DrabeTia.Page.Controller;
+using DrabeTia.Page.ViewModels;
 using Xunit;
 
 using static DrabeTia.Tests.TestSupport;
@@ -26,6 +29,18 @@ namespace DrabeTia.Tests
             if (!styles.OfType<Avalonia.Markup.Xaml.Styling.StyleInclude>().Any(i => i.Source == DataGridStyle))
                 styles.Add(new Avalonia.Markup.Xaml.Styling.StyleInclude(DataGridStyle) { Source = DataGridStyle });
             return await jobs.Open();
+        }
+
+        // J9: the 新用户福利 dialog's table shows a row for each recommendation.
+        [AvaloniaFact]
+        public async Task NewUserRecommendationsShowInTheTable()
+        {
+            await Open();
+            var view = new DrabeTia.Page.Views.NewUserRecommendView();
+            await ((NewUserRecommendViewModel)view.DataContext).GetDataResult();
+            view.Show();
+            view.UpdateLayout();
+            Assert.Equal(3, view.GetVisualDescendants().OfType<DataGridRow>().Count(r => r.Bounds.Height > 0));
         }
 
 

@@ -145,6 +145,20 @@ namespace DrabeTia.Tests
             manager.Close();
         }
 
+        // J9: the favourites page's add placeholder follows favourites changed through the self-stock
+        // service (as the 新用户福利 dialog's 加入自选 adds them).
+        [AvaloniaFact]
+        public async Task AddPlaceholderFollowsTheFavouritesOfTheService()
+        {
+            var window = await page.Open();
+            var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
+            var self = MainController.Instance.SelfStock;
+            self.RemoveRange(self.SelfSecuities.ToList());
+            await Until(() => favourites.VisibleAddButton, 5);
+            self.Add(new Security("USZA000001"), true);
+            await Until(() => !favourites.VisibleAddButton, 5);
+        }
+
         // J9: a group picked from the drop-down of groups whose tabs do not fit becomes the
         // selection, and the combo's face (the rise it shows, the group a press selects) follows it.
         [AvaloniaFact]

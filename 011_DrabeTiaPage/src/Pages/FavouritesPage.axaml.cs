@@ -283,6 +283,9 @@ namespace DrabeTia.Page.Pages
             _addButton.Click += _addButton_Click;
             _managerButton.Click += _managerButton_Click;
             _addSecurityButton.Click += _addSecurityButton_Click;
+            // Favourites changed through the self-stock service (e.g. the new-user dialog's 加入自选)
+            // raise no manager event; posted, so the view model has passed them to the manager first.
+            MainController.Instance.SelfStock.SelfStockChanged += (_, _) => Dispatcher.UIThread.Post(UpdateAddSecurityButton);
 
             // my_favourite can never be deleted. Any other group is removed together with its
             // securities, and only after the user answers OK or YES to the confirm box.

@@ -145,6 +145,23 @@ namespace DrabeTia.Tests
             manager.Close();
         }
 
+        // J20: the realtime-analysis popup of a fresh comment opens in the main window's bottom right.
+        [AvaloniaFact]
+        public async Task RealtimeAnalysisPopupOpensAtTheMainWindowsBottomRight()
+        {
+            var window = await page.Open();
+            var news = new InfoReplyData($"{{\"rows\":[{{\"title\":\"t\",\"summary\":\"s\",\"time\":\"{DateTime.Now:yyyy-MM-dd HH:mm:ss}\"}}]}}");
+            DrabeTia.UI.Avalonia.PrivotecWindow popup = null;
+            using (Window.WindowOpenedEvent.AddClassHandler<DrabeTia.UI.Avalonia.PrivotecWindow>((w, _) => popup = w))
+            {
+                typeof(MainViewModel).GetMethod("AnalysisRealtimeNews", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(MainController.Instance.MainViewModel, new object[] { news });
+                await Until(() => popup != null);
+            }
+            Assert.InRange(popup.Position.X, window.Position.X + window.Bounds.Width / 2, window.Position.X + window.Bounds.Width);
+            Assert.InRange(popup.Position.Y, window.Position.Y + window.Bounds.Height / 2, window.Position.Y + window.Bounds.Height);
+            popup.Close();
+        }
+
         // J9: the favourites page's add placeholder follows favourites changed through the self-stock
         // service (as the 新用户福利 dialog's 加入自选 adds them).
         [AvaloniaFact]

@@ -164,9 +164,10 @@ namespace DrabeTia.Tests
 
         // J18: a note typed in the tag window for the shown security is saved to the account's folder;
         // the window is for the security the elf switched to, also when the lists held it already
-        // and a focused grid (F6) had made another one current.
+        // and a focused grid (F6) had made another one current; a text mark typed without a picked colour
+        // is saved in the default colour the grids draw it in.
         [AvaloniaFact]
-        public async Task SecurityTagWindowSavesTheNote()
+        public async Task SecurityTagWindowSavesTheNoteAndTheMark()
         {
             await Open();
             var main = MainController.Instance.MainViewModel;
@@ -174,16 +175,19 @@ namespace DrabeTia.Tests
             await Until(() => main.CurrentSecrity?.ToString() == "USHA600519");
             main.CurrentSecrity = new Security("USHA601375");
             await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
+            SecurityTagService.Instance.AddOrUpdateColor(new Security("USHA600519"), null);
             var vm = new SecurityTagViewModel();
             vm.StartRefreshDataCommand.Execute().Subscribe();
             await Until(() => vm.DisplayTags?.Count > 0);
             var note = "note-" + Guid.NewGuid().ToString("N");
             vm.DisplayTags[0].Content = note;
+            vm.DisplayMark = "HOT";
             vm.StopRefreshDataCommand.Execute().Subscribe();
 
             var saved = new SecurityTagService();
             saved.LoadData(Path.Combine(DrabeTia.Util.AppPath.UserFolder, "demo"));
             Assert.Contains(saved.GetTags(new Security("USHA600519")), t => t.Content == note);
+            Assert.Equal(("HOT", "Brush.Cyan7"), (saved.GetMark(new Security("USHA600519")), saved.GetColor(new Security("USHA600519"))));
         }
 
         // J24: a user action in the main window reaches the quote server through DataCenter.PushCbas.

@@ -142,11 +142,13 @@ namespace DrabeTia.Tests
             popup.Bind(Avalonia.Controls.Primitives.Popup.IsOpenProperty, new Avalonia.Data.Binding(nameof(elf.IsOpen)) { Source = elf });
             var window = new Window { Content = new StackPanel { Children = { button, popup } } };
             window.Show();
-            elf.TextInputCommand.Execute(new TextInputEventArgs { Text = "600036" }).Subscribe();
+            elf.SearchText = "600036"; // one search: typing reaches every elf box of earlier tests, whose late answers refill the rows between the clicks
             ListBoxItem item = null;
             await Until(() => (item = popup.Child.GetVisualDescendants().OfType<ListBoxItem>().FirstOrDefault(i => i.DataContext is WatchSecurity { Code: "600036" })) != null);
             var root = (TopLevel)item.GetVisualRoot();
-            var row = item.TranslatePoint(new Point(5, 5), root).Value;
+            var row = new Point();
+            // the renderer hit-tests what it has drawn, which a loaded run draws late
+            await Until(() => root.InputHitTest(row = item.TranslatePoint(new Point(5, 5), root).Value) is Visual v && v.FindAncestorOfType<ListBoxItem>(true) == item);
             root.MouseDown(row, MouseButton.Left); root.MouseUp(row, MouseButton.Left); root.MouseDown(row, MouseButton.Left);
             Assert.False(popup.IsOpen);
             window.MouseDown(new Point(5, 5), MouseButton.Left); window.MouseUp(new Point(5, 5), MouseButton.Left);

@@ -697,6 +697,7 @@ public class SecurityGridViewModel : ViewModelBase
         cancellationTokenSource?.Cancel();
         cancellationTokenSource?.Dispose();
         cancellationTokenSource = new CancellationTokenSource();
+        var token = cancellationTokenSource.Token;
 
         SortedCollectionReplyData sortedReplyData;
         try
@@ -720,11 +721,11 @@ public class SecurityGridViewModel : ViewModelBase
                 }
                 AfterDataReplyNotify?.Invoke();
             }
-            else
+            else if (!token.IsCancellationRequested)
             {
-                // A null reply happens when a guard failed, the fetch was bad (a retry is then
-                // scheduled) or the request was cancelled. The list is emptied in place, not
-                // replaced.
+                // A null reply happens when a guard failed or the fetch was bad (a retry is then
+                // scheduled); the list is emptied in place, not replaced. A cancelled request
+                // leaves it to the newer one, whose reply it would otherwise empty.
                 ReplySecurityList?.Clear();
             }
         }

@@ -38,6 +38,8 @@ namespace DrabeTia.Tests
         public async Task AnswerToALeftSearchIsDropped()
         {
             await PageJobsTests.Open(servers);
+            // from the quote page, as the next test: the first page's list takes the focus with its first rows, and the elf box's lost focus clears the search
+            await QuotePageTests.ShowQuotePage(new Security("USHA600000"));
             var elf = MainController.Instance.MainViewModel.ElfKeyBoardViewModel;
             elf.SearchText = "600036";
             await Until(() => elf.Result.Any(r => r.Code == "600036"));

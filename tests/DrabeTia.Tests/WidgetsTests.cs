@@ -195,6 +195,8 @@ namespace DrabeTia.Tests
             var data = new TradingKLineData { Security = security, KLineDatas = bars, MaxPrice = bars.Max(b => b.TradingHigh), MinPrice = bars.Min(b => b.TradingLow), MaxVolume = bars.Max(b => b.TradingVolume) };
 
             var chart = new SecurityKLineChart { Indicators = Indicators(), Period = Periods.day.name, Periods = new DateTime[bars.Count + 1] };
+            List<ExRightStatus> Modes() => new() { new() { Name = "不复权" }, new() { Name = "前复权", Selected = true } };
+            chart.KLineExRight = Modes();
             var window = new Window { Width = 600, Height = 500, Content = chart };
             window.Show();
             chart.TradingKLineDatas = data;
@@ -205,6 +207,11 @@ namespace DrabeTia.Tests
             // Rising candles red, falling ones green, in the price pane above the volume bars.
             Assert.True(OxyPlotRendererTests.CountPixels(window, 255, 0, 0) > 50);
             Assert.True(OxyPlotRendererTests.CountPixels(window, 0, 128, 0) > 50);
+            // The title's ex-rights box shows the selected mode, the text that opens its list, also
+            // after the modes come again (each security the page shows).
+            chart.KLineExRight = Modes();
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal("前复权", chart.GetLogicalDescendants().OfType<TextBlock>().Single(t => t.Name == "txtSelected").Text);
             window.Close();
         }
             [AvaloniaFact]

@@ -86,8 +86,11 @@ namespace StandIn.Servers.AuthCenter
         public static readonly ConcurrentBag<AuthCenterServer> Started = new();
 
         /// <summary>Whether the password is what this centre issued for the account (its password or an unexpired SMS login's token); null for an account it doesn't know.</summary>
-        public bool? Accepts(string account, string password) => Users().FirstOrDefault(u => u.Account == account) is not { } user ? null
-            : user.Password == password || _loginTokens.TryGetValue(password, out var token) && token.User == user && token.Expires > DateTime.Now;
+        public bool? Accepts(string account, string password) => Users().FirstOrDefault(u => u.Account == account) is { } user ? Issued(user, password) : null;
+
+        /// <summary>The user's password, or an unexpired token an SMS login issued to the user.</summary>
+        bool Issued(User user, string password)
+            => user.Password == password || _loginTokens.TryGetValue(password, out var token) && token.User == user && token.Expires > DateTime.Now;
 
         public void Start()
         {
@@ -185,8 +188,7 @@ namespace StandIn.Servers.AuthCenter
             if (rsaVersion != _rsaVersion)
                 return Xml("verify", -5, "公钥版本已过期");
             var user = Users().FirstOrDefault(u => u.Account == account);
-            bool tokenOk = _loginTokens.TryGetValue(password, out var token) && token.User == user && token.Expires > DateTime.Now;
-            if (user == null || (user.Password != password && !tokenOk))
+            if (user == null || !Issued(user, password))
                 return Xml("verify", -2, "账号或密码错误");
             var sessionId = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
             _sessions[sessionId] = user;

@@ -289,12 +289,15 @@ namespace StandIn.Servers.Web
             data = new
             {
                 result = _data.Stocks.Where(s => s.Market is "UIFF" or "USFF" or "UDFF" or "UZFF" or "UGFF" && !s.Code.EndsWith("9999"))
-                    .GroupBy(s => (s.Market, s.Code.TrimEnd("0123456789".ToCharArray())))
+                    .GroupBy(s => (s.Market, Variety(s)))
                     .Select(g => g.MaxBy(s => s.Bars[^1][5])).Select(s => new { contractCode = s.Code, market = s.Market }),
             },
         };
 
-        /// <summary>The varieties (the code's letters) of the domestic futures exchanges in one tab per plate,
+        /// <summary>A futures contract's variety: the letters of its code.</summary>
+        static string Variety(Stock s) => s.Code.TrimEnd("0123456789".ToCharArray());
+
+        /// <summary>The varieties of the domestic futures exchanges in one tab per plate,
         /// the industry the data gives their contracts; tabs and varieties in the order of the data.</summary>
         object IndustryTabs() => new
         {
@@ -308,7 +311,7 @@ namespace StandIn.Servers.Web
                         sorts = i + 1,
                         tab_name = plate.Key,
                         group_dimension = "plate",
-                        contract_map = new { variety = plate.GroupBy(s => s.Code.TrimEnd("0123456789".ToCharArray())).Select((v, j) => new { market = v.First().Market, contract = v.Key, sorts = j + 1 }) },
+                        contract_map = new { variety = plate.GroupBy(Variety).Select((v, j) => new { market = v.First().Market, contract = v.Key, sorts = j + 1 }) },
                     }),
             },
         };

@@ -81,6 +81,20 @@ namespace DrabeTia.Tests
             }
         }
 
+        // PageDown and PageUp with empty favourites in the left list leave the quote page on its
+        // security.
+        [AvaloniaFact]
+        public async Task PageKeysOnAnEmptyLeftListKeepTheSecurity()
+        {
+            var window = await PageJobsTests.Open(servers);
+            MainController.Instance.SelfStock.RemoveRange(MainController.Instance.SelfStock.SelfSecuities.ToList());
+            await QuotePageTests.ShowQuotePage(new Security("USHA600519"));
+            await Until(() => window.GetVisualDescendants().OfType<SecurityListWidget>().Any());
+            window.KeyPressQwerty(PhysicalKey.PageDown, RawInputModifiers.None);
+            window.KeyPressQwerty(PhysicalKey.PageUp, RawInputModifiers.None);
+            Assert.Equal("USHA600519", MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString());
+        }
+
         // Cross line: a pointer over the trend chart's price pane labels the line with a price
         // inside the pane's range and its change against the previous close.
         [AvaloniaFact]

@@ -485,11 +485,16 @@ namespace DrabeTia.Page.ViewModels
         /// Up key. If the selection is not in the list, the first visible row is chosen; if it has
         /// scrolled off screen, the previous security (or the same one at index 0) is brought to
         /// the top row; if it is on the top row, the view scrolls up one row and the previous
-        /// security is selected; otherwise the highlight just moves up one row.
+        /// security is selected; otherwise the highlight just moves up one row. With no rows shown
+        /// nothing moves.
         /// </summary>
         public void SelectPreviousSecurity()
         {
      
+            if (displaySecurityList == null || displaySecurityList.Count == 0)
+            {
+                return;
+            }
             int srcIndex = SecurityList.IndexOf(SelectedSecurity);
             int displayIndex = displaySecurityList.IndexOf(SelectedSecurity);
             if (srcIndex == -1)
@@ -533,6 +538,10 @@ namespace DrabeTia.Page.ViewModels
         public void SelectNextSecurity()
         {
 
+            if (displaySecurityList == null || displaySecurityList.Count == 0)
+            {
+                return;
+            }
             int srcIndex = SecurityList.IndexOf(SelectedSecurity);
             int displayIndex = displaySecurityList.IndexOf(SelectedSecurity);
             if (srcIndex == -1)

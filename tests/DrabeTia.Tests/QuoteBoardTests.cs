@@ -87,12 +87,22 @@ namespace DrabeTia.Tests
         public async Task PageKeysOnAnEmptyLeftListKeepTheSecurity()
         {
             var window = await PageJobsTests.Open(servers);
-            MainController.Instance.SelfStock.RemoveRange(MainController.Instance.SelfStock.SelfSecuities.ToList());
-            await QuotePageTests.ShowQuotePage(new Security("USHA600519"));
-            await Until(() => window.GetVisualDescendants().OfType<SecurityListWidget>().Any());
-            window.KeyPressQwerty(PhysicalKey.PageDown, RawInputModifiers.None);
-            window.KeyPressQwerty(PhysicalKey.PageUp, RawInputModifiers.None);
-            Assert.Equal("USHA600519", MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString());
+            // the account's favourites come back afterwards, for the tests after this one
+            var self = MainController.Instance.SelfStock;
+            var kept = self.SelfSecuities.ToList();
+            self.RemoveRange(kept);
+            try
+            {
+                await QuotePageTests.ShowQuotePage(new Security("USHA600519"));
+                await Until(() => window.GetVisualDescendants().OfType<SecurityListWidget>().Any());
+                window.KeyPressQwerty(PhysicalKey.PageDown, RawInputModifiers.None);
+                window.KeyPressQwerty(PhysicalKey.PageUp, RawInputModifiers.None);
+                Assert.Equal("USHA600519", MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString());
+            }
+            finally
+            {
+                self.AddRange(kept, false);
+            }
         }
 
         // Cross line: a pointer over the trend chart's price pane labels the line with a price

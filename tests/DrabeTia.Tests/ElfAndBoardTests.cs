@@ -63,7 +63,15 @@ namespace DrabeTia.Tests
             var view = window.FindControl<DrabeTia.Widgets.ElfKeyBoard>("elfKeyBoard");
             await Until(() => view.FindControl<TextBox>("ElfInputBox").IsFocused && view.GetVisualDescendants().OfType<ListBoxItem>().Any());
             var point = view.GetVisualDescendants().OfType<ListBoxItem>().First().TranslatePoint(new Point(5, 5), window).Value;
-            for (int i = 0; i < 2; i++) { Assert.True(elf.IsOpen); window.MouseDown(point, MouseButton.Left); window.MouseUp(point, MouseButton.Left); }
+            window.MouseDown(point, MouseButton.Left);
+            window.MouseUp(point, MouseButton.Left);
+            Assert.True(elf.IsOpen);
+            // The headless window draws a frame before and after each press it is sent, and stamps the press in between;
+            // where a frame of this window is slow, two presses so sent lie further apart than the double-click time. So
+            // the double-click goes to the window straight, as a quick hand sends it.
+            var straight = typeof(AvaloniaHeadlessPlatform).Assembly.GetType("Avalonia.Headless.IHeadlessWindow");
+            foreach (var press in new[] { "MouseDown", "MouseUp", "MouseDown", "MouseUp" })
+                straight.GetMethod(press).Invoke(window.PlatformImpl, new object[] { point, MouseButton.Left, RawInputModifiers.None });
             await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == "USZA000001");
         }
 

@@ -171,8 +171,8 @@ namespace DrabeTia.Tests
         {
             await Open();
             var main = MainController.Instance.MainViewModel;
-            await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
-            await Until(() => main.CurrentSecrity?.ToString() == "USHA600519");
+            // onto the quote page, as the elf goes: on the first page the focused favourites grid makes its first row current as its rows come
+            await QuotePageTests.ShowQuotePage(new Security("USHA600519"));
             main.CurrentSecrity = new Security("USHA601375");
             await MainController.Instance.SwitchSecurity(new Security("USHA600519"));
             SecurityTagService.Instance.AddOrUpdateColor(new Security("USHA600519"), null);

@@ -189,6 +189,8 @@ namespace DrabeTia.Tests
         public async Task GroupPickedFromTheDropDownIsTheComboFace()
         {
             var window = await page.Open();
+            // narrower than the tabs of the most groups, whatever width the machine's fonts give them
+            window.Width = 800;
             var favourites = window.FindControl<FavouritesPage>("FavouritesPage");
             var added = new List<Block>();
             for (Block next; (next = BlockManager.Instance.GetNextBlock()) != null; added.Add(next))

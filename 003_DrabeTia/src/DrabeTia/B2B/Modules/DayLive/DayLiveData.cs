@@ -118,7 +118,7 @@ namespace DrabeTia.B2B.Modules.DayLive
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return base.Equals(obj) && obj is TradeUserHistory && HashAccount == ((TradeUserHistory)obj).HashAccount;
         }
 
         public override int GetHashCode()

@@ -67,7 +67,7 @@ namespace DrabeTia.B2B.Modules.LocalWatchList
         public List<SecurityItem> SecuritiesCacheMedium { get; set; } = new List<SecurityItem>();
 
         [XmlElement("OrgVersion")]
-        public long Version { get; set; } = Constants.DEFAULT_STOCKS_VERSION + 5;
+        public long Version { get; set; } = Constants.DEFAULT_STOCKS_VERSION;
 
         [XmlIgnore]
         public List<Security> Securities { get; set; } = new List<Security>();

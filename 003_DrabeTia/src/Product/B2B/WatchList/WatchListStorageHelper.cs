@@ -43,6 +43,7 @@ namespace Product.B2B.WatchList
         {
             if (WatchlistData.OrgVersion != WatchlistData.Version)
             {
+                WatchlistData.Securities = WatchlistData.OrgSecurities.Select(item => new Security(item.Market, item.Code)).ToList();
                 WatchlistData.Version = WatchlistData.OrgVersion;
             }
 

@@ -124,9 +124,9 @@ namespace DrabeTia.B2BApp
             }
             else
             {
-                // Elsewhere the current process is excluded by Id, and the result is true only
-                // when more than one other process shares the name.
-                if (Process.GetProcessesByName(currentProcess.ProcessName).Where(item => item.Id != currentProcess.Id).Count() > 1)
+                // Elsewhere the current process is excluded by Id, and the result is true when
+                // any other process shares the name.
+                if (Process.GetProcessesByName(currentProcess.ProcessName).Where(item => item.Id != currentProcess.Id).Count() > 0)
                 {
                     return true;
                 }

@@ -403,7 +403,10 @@ namespace DrabeTia.B2BApp.B2BBase
             this.ProgressReset();
             if (Interlocked.Exchange(ref loginLocker, 1) != 0) { return; }
 
-            var userRecordB2B = CreateUserRecord(false, string.Empty, loginType);
+            UserRecordB2B userRecordB2B;
+            try
+            {
+            userRecordB2B = CreateUserRecord(false, string.Empty, loginType);
             if (userRecordB2B == null)
             {
                 Interlocked.Exchange(ref loginLocker, 0);
@@ -425,7 +428,8 @@ namespace DrabeTia.B2BApp.B2BBase
                 //游客登录不需要通行证
                 if (loginType == LoginTypes.GuestUser)
                 {
-                    bre = this.SetBlazerTradeInfo();
+                    // 游客不登录交易：交易初始化或站点失败只提示
+                    bre = this.SetBlazerTradeInfo() || DataCenter.Current.UserToken.AuthPassport is AuthPassportB2B;
                 }
                 else
                 {
@@ -443,6 +447,8 @@ namespace DrabeTia.B2BApp.B2BBase
             {
                 // 登录行情失败
                 this.ProgressReset();
+                Interlocked.Exchange(ref loginLocker, 0);
+                return;
             }
 
             // WD微创暂时不需要端内下单
@@ -455,6 +461,12 @@ namespace DrabeTia.B2BApp.B2BBase
 
             // 释放锁
             Interlocked.Exchange(ref loginLocker, 0);
+            }
+            catch
+            {
+                Interlocked.Exchange(ref loginLocker, 0);
+                throw;
+            }
 
             //港交所登陆不保存密码
             if (loginType != LoginTypes.ChostCzd)
@@ -998,7 +1010,10 @@ namespace DrabeTia.B2BApp.B2BBase
 		}
 		private bool SetBlazerTradeInfo()
 		{
-			this.CheckBlazerTradeInitialize();
+			if (!this.CheckBlazerTradeInitialize())
+			{
+				return false;
+			}
 			var authPassportB2B = DataCenter.Current.UserToken.AuthPassport as AuthPassportB2B;
 			// 注册交易站点
 			if (authPassportB2B != null)
@@ -1006,12 +1021,14 @@ namespace DrabeTia.B2BApp.B2BBase
 				if (string.IsNullOrEmpty(authPassportB2B.BlazerTradeInfoStr))
 				{
 					this.ShowMessageWindow("交易站点解析失败：通行证中解析交易站点信息失败！");
+					return false;
 				}
 				var br = BlazerService.Instance.RegisteTradeInfo(authPassportB2B.BlazerTradeInfoStr);
 				if (!br)
 				{
 					var msg = TradeShowMessageFilter(BlazerService.Instance.ErrorDetail.ErrorCode, BlazerService.Instance.ErrorDetail.ErrorMessage, BlazerService.Instance.ErrorDetail.ErrorDetail_);
 					this.ShowMessageWindow("交易站点解析失败：" + msg);
+					return false;
 				}
 			}
 			else

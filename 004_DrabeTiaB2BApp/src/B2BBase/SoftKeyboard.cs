@@ -323,8 +323,9 @@ namespace DrabeTia.B2BApp.B2BBase
                     if (this.startSelectedIndex == this.endSelectedIndex)
                     {
                         // With no selection the character before the caret is removed.
-                        textbox.Text = textbox.Text.Remove(textbox.CaretIndex - 1, 1);
-                        textbox.CaretIndex = textbox.Text.Length > textbox.CaretIndex ? --textbox.CaretIndex : textbox.Text.Length;
+                        var caretIndex = textbox.CaretIndex;
+                        textbox.Text = textbox.Text.Remove(caretIndex - 1, 1);
+                        textbox.CaretIndex = caretIndex - 1;
                     }
                     else if (this.startSelectedIndex < this.endSelectedIndex)
                     {

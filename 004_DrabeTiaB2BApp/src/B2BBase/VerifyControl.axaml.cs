@@ -31,6 +31,7 @@ public class VerifyControl : UserControl
 
     private readonly TextBlock _numberTextBlock;
     private readonly CheckBox _defaultCheckBox;
+    private IDisposable? _textChangedSubscription;
 
     public readonly TextBox InputTextBox, SllInputTextBox;
 
@@ -43,12 +44,18 @@ public class VerifyControl : UserControl
         _defaultCheckBox = this.Get<CheckBox>("DefaultCheckBox");
         AttachedToVisualTree += (sender, e) =>
         {
+            _textChangedSubscription ??= TextBox.TextProperty.Changed.Subscribe(VerifyTextPropertyChanged);
             RefershTargetVerifyText();
+        };
+        DetachedFromVisualTree += (sender, e) =>
+        {
+            _textChangedSubscription?.Dispose();
+            _textChangedSubscription = null;
         };
 
         // This subscribes to the class-wide Text property change stream, which reports changes
         // from every TextBox, so the handler must filter by sender.
-        TextBox.TextProperty.Changed.Subscribe(VerifyTextPropertyChanged);
+        _textChangedSubscription = TextBox.TextProperty.Changed.Subscribe(VerifyTextPropertyChanged);
     }
 
     private void InitializeComponent()

@@ -187,7 +187,9 @@ namespace DrabeTia.B2BApp.B2BCore
             string errorMessage = "请求成功";
             string authPassport = PassportParser.ParseRspContent(HcryptBentchSession.OnSessionNotify(response, ref errorCode, ref errorMessage));
             Logger.Debug("通行证内容 AuthPassport Msg : " + authPassport, true);
-            string xmlString = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UserToken>  <AuthPublicKeyV1>    <do_rsa>" + $"      <ret code=\"{errorCode}\" msg=\"{errorMessage}\" />" + "      <item pubkey=\"\" />    </do_rsa> </AuthPublicKeyV1> <AuthSessionV1>    <verify>" + $"      <ret code=\"{errorCode}\" msg=\"{errorMessage}\" />" + "      <item passport=\"" + authPassport + "\" signature=\"\" />    </verify>  </AuthSessionV1>  <AuthPassportV1>    <verify>" + $"      <ret code=\"{errorCode}\" msg=\"{errorMessage}\" />" + "      <item passport=\"" + authPassport + "\" signature=\"\" />    </verify>  </AuthPassportV1></UserToken>";
+            string xmlMsg = System.Security.SecurityElement.Escape(errorMessage);
+            string xmlPassport = System.Security.SecurityElement.Escape(authPassport);
+            string xmlString = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UserToken>  <AuthPublicKeyV1>    <do_rsa>" + $"      <ret code=\"{errorCode}\" msg=\"{xmlMsg}\" />" + "      <item pubkey=\"\" />    </do_rsa> </AuthPublicKeyV1> <AuthSessionV1>    <verify>" + $"      <ret code=\"{errorCode}\" msg=\"{xmlMsg}\" />" + "      <item passport=\"" + xmlPassport + "\" signature=\"\" />    </verify>  </AuthSessionV1>  <AuthPassportV1>    <verify>" + $"      <ret code=\"{errorCode}\" msg=\"{xmlMsg}\" />" + "      <item passport=\"" + xmlPassport + "\" signature=\"\" />    </verify>  </AuthPassportV1></UserToken>";
             Privotec.Core.Auth.V1.AuthPublicKeyV1 authPublicKey = Privotec.Core.Auth.V1.AuthPublicKeyV1.LoadFromAuthCenterResponse(XElement.Parse(xmlString).Element("AuthPublicKeyV1").FirstNode.ToString());
             AuthSessionB2B authSession = new AuthSessionB2B(XElement.Parse(xmlString).Element("AuthSessionV1").FirstNode.ToString());
             AuthPassportB2B authPassportB2B = new AuthPassportB2B(XElement.Parse(xmlString).Element("AuthPassportV1").FirstNode.ToString());
@@ -277,7 +279,7 @@ namespace DrabeTia.B2BApp.B2BCore
 
         private async Task PingSingleIPEndPoint(B2BAuthIpEndWithPing ipEnd)
         {
-            Ping p = new Ping();
+            using Ping p = new Ping();
             long time;
             try
             {

@@ -243,6 +243,8 @@ namespace DrabeTia.B2BApp.B2BCore
             string passportValue = PassportParser.ParseRspContent(HcryptBentchSession.OnSessionNotify(bBuffer, ref iv, ref md));
 
             Logger.Debug("通行证内容 AuthPassport Msg : " + passportValue);
+            string xmlMsg = System.Security.SecurityElement.Escape(md);
+            string xmlPassport = System.Security.SecurityElement.Escape(passportValue);
 
             // The reply is wrapped in a UserToken XML layout that repeats the code and message in
             // three sections, with an empty public key and empty signatures, so the existing
@@ -251,20 +253,20 @@ namespace DrabeTia.B2BApp.B2BCore
                 "<UserToken>" +
                 "  <AuthPublicKeyV1>" +
                 "    <do_rsa>" +
-                $"      <ret code=\"{iv}\" msg=\"{md}\" />" +
+                $"      <ret code=\"{iv}\" msg=\"{xmlMsg}\" />" +
                 "      <item pubkey=\"\" />" +
                 "    </do_rsa> " +
                 "</AuthPublicKeyV1> " +
                 "<AuthSessionV1>" +
                 "    <verify>" +
-                $"      <ret code=\"{iv}\" msg=\"{md}\" />" +
-                "      <item passport=\"" + passportValue + "\" signature=\"\" />" +
+                $"      <ret code=\"{iv}\" msg=\"{xmlMsg}\" />" +
+                "      <item passport=\"" + xmlPassport + "\" signature=\"\" />" +
                 "    </verify>" +
                 "  </AuthSessionV1>" +
                 "  <AuthPassportV1>" +
                 "    <verify>" +
-                $"      <ret code=\"{iv}\" msg=\"{md}\" />" +
-                "      <item passport=\"" + passportValue + "\" signature=\"\" />" +
+                $"      <ret code=\"{iv}\" msg=\"{xmlMsg}\" />" +
+                "      <item passport=\"" + xmlPassport + "\" signature=\"\" />" +
                 "    </verify>" +
                 "  </AuthPassportV1>" +
                 "</UserToken>";
@@ -398,7 +400,7 @@ namespace DrabeTia.B2BApp.B2BCore
 
         async Task PingSingleIPEndPoint(B2BAuthIpEndWithPing ipEnd)
         {
-            var pingSender = new Ping();
+            using var pingSender = new Ping();
 
             long nTime;
             try

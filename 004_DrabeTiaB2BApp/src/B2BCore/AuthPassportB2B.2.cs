@@ -231,7 +231,15 @@ namespace DrabeTia.B2BApp.B2BCore
             List<DataServerGroup> group_list = new List<DataServerGroup>();
             foreach (var primary_group in all_groups)
             {
-                primary_group.FixAddressList = Dns.GetHostAddresses(primary_group.HostOrIp).ToList<IPAddress>();
+                try
+                {
+                    primary_group.FixAddressList = Dns.GetHostAddresses(primary_group.HostOrIp).ToList<IPAddress>();
+                }
+                catch (System.Net.Sockets.SocketException e)
+                {
+                    Logger.Error("MergeSameTagWithPortServerGroups 解析地址失败，" + e.ToString(), true);
+                    continue;
+                }
                 var same_group = group_list.FirstOrDefault(a => { return a.TagString == primary_group.TagString && a.Port == primary_group.Port; });
                 if (same_group == null)
                 {

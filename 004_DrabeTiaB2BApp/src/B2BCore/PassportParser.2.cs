@@ -145,6 +145,7 @@ namespace DrabeTia.B2BApp.B2BCore
                         if(string.IsNullOrEmpty(jsonStr))
                         {
                             Logger.Error("Passport Parse Result: M_ServerInfoJson.Length = 0");
+                            return BadConfig.Value;
                         }
                         // 解码
                         var unEscapeDataStr = Uri.UnescapeDataString(jsonStr);

@@ -43,7 +43,10 @@ namespace DrabeTia.B2BApp.B2BCore
                         // shared fallback config.
                         var passportStr = DataCenter.Current.UserToken.AuthPassport.PassportValueDictionary[Passport_Key];
                         if (string.IsNullOrEmpty(passportStr))
+                        {
                             Logger.Error($"Passport Parse Result: M_ServerInfoJson.Length = 0");
+                            return BadConfig.Value;
+                        }
                         var strBase64 = Convert.FromBase64String(Uri.UnescapeDataString(passportStr));
                         var strJson = Encoding.UTF8.GetString(strBase64);
                         _passportConfig = JsonConvert.DeserializeObject<PassportConfig>(strJson);

@@ -77,6 +77,10 @@ namespace DrabeTia.B2BApp.B2BCore
             {
                 this.RemoveAll(it => (it.InputedUserName.Equals(InputedUserName) && (it as UserRecordB2B)?.YWLBTypes == ywlb));
             }
+            else
+            {
+                return base.DeleteUser(InputedUserName, parameter);
+            }
 
             return true;
         }

@@ -80,6 +80,7 @@ namespace DrabeTia.B2BApp.B2BCore
                 _tradeHevoWindow.Closed += (sender, e) =>
                 {
                     _tradeHevoWindow = null;
+                    _hxCefBrowser = null;
                     BrowserClosed?.Invoke();
                 };
 

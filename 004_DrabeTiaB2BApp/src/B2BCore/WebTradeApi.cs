@@ -195,8 +195,8 @@ namespace DrabeTia.B2BApp.B2BCore
             string pValue = objParams[0].ToString();
             try
             {
-                // An empty array or malformed JSON throws here; the error is logged and true is
-                // still returned.
+                // An empty array or malformed JSON throws here; the error is logged and false is
+                // returned.
                 var model = BlazerJsonModeBase<TransferData>.DeserializeArrayFromJson(pValue)[0];
                 // The key is matched against the enum without regard to case, and only to detect
                 // EventClosed; every key, recognised or not, is still stored below.
@@ -216,6 +216,7 @@ namespace DrabeTia.B2BApp.B2BCore
             catch (Exception e)
             {
                 Logger.Error("Blazer.set 异常：" + e.Message);
+                return false;
             }
             return true;
         }

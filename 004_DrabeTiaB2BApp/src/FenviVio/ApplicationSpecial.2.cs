@@ -43,15 +43,28 @@ namespace DrabeTia.B2BApp.FenviVio
 
         private bool CheckedIsRunning()
         {
-            Process me = Process.GetCurrentProcess();
-            string atPath = me.MainModule.FileName;
-
-            foreach (Process process in Process.GetProcessesByName(me.ProcessName))
+            using (Process me = Process.GetCurrentProcess())
             {
-                string processpath = process.MainModule.FileName;
-                if (me.Id != process.Id && atPath.Equals(processpath))
+                string atPath = me.MainModule.FileName;
+                Process[] processes = Process.GetProcessesByName(me.ProcessName);
+
+                try
                 {
-                    return true;
+                    foreach (Process process in processes)
+                    {
+                        string processpath = process.MainModule.FileName;
+                        if (me.Id != process.Id && atPath.Equals(processpath))
+                        {
+                            return true;
+                        }
+                    }
+                }
+                finally
+                {
+                    foreach (Process process in processes)
+                    {
+                        process.Dispose();
+                    }
                 }
             }
 

@@ -47,20 +47,42 @@ namespace DrabeTia.B2BApp.MelleTor
         /// </summary>
         bool CheckedIsRunning()
         {
-            Process current = Process.GetCurrentProcess();
+            using Process current = Process.GetCurrentProcess();
             //当前进程文件（exe）的绝对路径
 
             string currentfullname = current.MainModule.FileName;
             var process_list = Process.GetProcessesByName(current.ProcessName);
-            foreach (var selfProcess in process_list)
+            try
             {
-                string selffullname = selfProcess.MainModule.FileName;
-                if (current.Id != selfProcess.Id)
+                foreach (var selfProcess in process_list)
                 {
-                    if (currentfullname.Equals(selffullname))
+                    string selffullname;
+                    try
                     {
-                        return true;
+                        selffullname = selfProcess.MainModule.FileName;
                     }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                        continue;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        continue;
+                    }
+                    if (current.Id != selfProcess.Id)
+                    {
+                        if (currentfullname.Equals(selffullname))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                foreach (var p in process_list)
+                {
+                    p.Dispose();
                 }
             }
             return false;

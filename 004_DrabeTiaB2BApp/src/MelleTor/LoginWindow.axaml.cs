@@ -25,7 +25,7 @@ namespace DrabeTia.B2BApp.MelleTor
         private readonly List<AccountItem> _accountItems;
         private readonly List<VerifyItem> _verifyItems;
 
-        public readonly StyledProperty<ICommand> ClosedProperty =
+        public static readonly StyledProperty<ICommand> ClosedProperty =
             AvaloniaProperty.Register<LoginWindow, ICommand>(nameof(ClosedHandle));
 
         public ICommand ClosedHandle

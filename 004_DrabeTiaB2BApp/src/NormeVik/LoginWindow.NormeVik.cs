@@ -20,7 +20,7 @@ namespace DrabeTia.B2BApp.NormeVik
         private readonly List<B2BBase.AccountItem> _accountItems;
         private readonly List<VerifyItem> _verifyItems;
 
-        public readonly StyledProperty<ICommand> ClosedProperty = AvaloniaProperty.Register<LoginWindow, ICommand>("ClosedHandle");
+        public static readonly StyledProperty<ICommand> ClosedProperty = AvaloniaProperty.Register<LoginWindow, ICommand>("ClosedHandle");
 
         LoginWindowViewModel ViewModel
         {

@@ -66,7 +66,8 @@ namespace DrabeTia.Widgets
                     val.StopRefreshData();
                     lstNeedRemove.Add(key);
                     var border = this.FindControl<Border>("slot" + key.Slot);
-                    border.Child = null;
+                    if (border != null)
+                        border.Child = null;
                 }
             }
             lstNeedRemove.ForEach(c => this.DicPrivotecComponents.Remove(c));

@@ -31,7 +31,7 @@ public abstract  class BaseSeries : Visual
     }
 
     protected void BeginInvoke(Action action) {
-        if (Dispatcher.UIThread.CheckAccess()) {
+        if (!Dispatcher.UIThread.CheckAccess()) {
             Dispatcher.UIThread.InvokeAsync(action, DispatcherPriority.Loaded);
         } else { 
             action?.Invoke();    

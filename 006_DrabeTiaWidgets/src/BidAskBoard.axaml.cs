@@ -230,7 +230,7 @@ namespace DrabeTia.Widgets
         {
             // The cast gives null if the new value is not a Security.
             var security = args.NewValue as Privotec.Core.Security;
-            if(!this.GetValue<bool>(IsShowInHongKongProperty))
+            if(security != null && !this.GetValue<bool>(IsShowInHongKongProperty))
             {
                 var market = security.Market;
                 // afterMarket is true when the market is none of the five listed US and UZ
@@ -242,13 +242,13 @@ namespace DrabeTia.Widgets
                 if (market.IsOneOfHongkong() && afterMarket) IsVisible = false;
                 else IsVisible = true;
             }
-            // ShouldHiddenFiveQuotation decides the final visibility: true hides the board, false
-            // shows it.
-            if (security.Market.ShouldHiddenFiveQuotation())
+            // ShouldHiddenFiveQuotation true hides the board; otherwise the Hong Kong decision
+            // above stands, and the board is shown when it is shown in Hong Kong.
+            if (security != null && security.Market.ShouldHiddenFiveQuotation())
             {
                 IsVisible = false;
             }
-            else
+            else if (this.GetValue<bool>(IsShowInHongKongProperty))
             {
                 IsVisible = true;
             }

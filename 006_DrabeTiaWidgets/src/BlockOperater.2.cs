@@ -30,7 +30,7 @@ namespace DrabeTia.Widgets
         /// null value is stored as given.
         /// </summary>
         public static readonly DirectProperty<BlockOperater, Glue.BlockStockItem> SelectedBlockProperty = AvaloniaProperty.RegisterDirect<BlockOperater, Glue.BlockStockItem>(
-            "SelectedBlockProperty", window => window._selectedBlock, (window, data) => window._selectedBlock = data!);
+            nameof(SelectedBlock), window => window._selectedBlock, (window, data) => window.SelectedBlock = data!);
 
         internal static readonly StyledProperty<PrivotecObservableCollection<CodeListItem>> SecurityListProperty = AvaloniaProperty.Register<BlockOperater, PrivotecObservableCollection<CodeListItem>>("SecurityList");
 

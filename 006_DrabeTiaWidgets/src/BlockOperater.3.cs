@@ -46,6 +46,7 @@ namespace DrabeTia.Widgets
         private readonly NoneKeyListBox _securityListBox;
 
         private string _searchText;
+        private int _securityListVersion;
         private IEnumerable<BlockStockItem> _cacheStrategy;
         private readonly Lazy<EditBlock> _editBlockView;
 
@@ -227,6 +228,7 @@ namespace DrabeTia.Widgets
 
         private async Task UpdateSecurityList(List<Security> securities, double start = 0)
         {
+            var version = ++_securityListVersion;
             if (securities.Count > ScrollViewportSize)
             {
                 MaxScrollValue = securities.Count - ScrollViewportSize;
@@ -248,9 +250,24 @@ namespace DrabeTia.Widgets
                 subList = securities;
             }
 
-            var response =
-                new RealtimeReplyData(
-                    await DataCenter.Current.RequestRealtimeV2(subList, new[] { QuoteFields.security_name }), null);
+            RealtimeReplyData response;
+            try
+            {
+                response =
+                    new RealtimeReplyData(
+                        await DataCenter.Current.RequestRealtimeV2(subList, new[] { QuoteFields.security_name }), null);
+            }
+            catch (Exception ex)
+            {
+                Logger.Warning(ex.Message + ex.StackTrace);
+                return;
+            }
+
+            if (version != _securityListVersion)
+            {
+                return;
+            }
+
             var codes = new ObservableCollection<CodeListItem>();
             foreach (var item in subList)
             {
@@ -294,6 +311,7 @@ namespace DrabeTia.Widgets
             var result = await SlidingController.KeywordWindowLimiter.CallAsync(query);
             if (result == null)
             {
+                _searchText = null;
                 return;
             }
 
@@ -504,6 +522,7 @@ namespace DrabeTia.Widgets
         private void AddSecurity(object sender, RoutedEventArgs e)
         {
             SelectorItems?.Clear();
+            _searchText = null;
             _input.Text = string.Empty;
             _popup.IsOpen = true;
             _input.Focus();
@@ -642,8 +661,8 @@ namespace DrabeTia.Widgets
 
         private bool CheckChanged()
         {
-            if ((_settingTop.IsChecked == _inputSetting.AddNewItemToTop) &&
-                _settingRise.IsChecked == _inputSetting.DisplayRiseRate &&
+            if ((_settingTop.IsChecked == _inputSetting?.AddNewItemToTop) &&
+                _settingRise.IsChecked == _inputSetting?.DisplayRiseRate &&
                 JsonConvert.SerializeObject(BlockList).Equals(_cacheBlocks))
             {
                 return false;

@@ -69,6 +69,11 @@ namespace DrabeTia.Widgets
         private string _searchText;
 
         /// <summary>
+        /// Counts UpdateSecurityList calls so only the latest reply replaces the rows.
+        /// </summary>
+        private int _securityListVersion;
+
+        /// <summary>
         /// The manager's groups whose IsSelfBlock is false. This is a deferred Where over the
         /// loaded list, so it is evaluated each time it is enumerated.
         /// </summary>
@@ -107,8 +112,7 @@ namespace DrabeTia.Widgets
                     UpdateSecurityList(securities);
                 }
 
-                _selectedBlock = value;
-                SetValue(SelectedBlockProperty, value);
+                SetAndRaise(SelectedBlockProperty, ref _selectedBlock, value);
             }
         }
 
@@ -306,7 +310,12 @@ namespace DrabeTia.Widgets
             }
 
             // Only the visible slice is requested, and only the name field.
+            var version = ++_securityListVersion;
             var rsp = await DataCenter.Current.RequestRealtimeV2(subList, new[] {QuoteFields.security_name});
+            if (version != _securityListVersion)
+            {
+                return;
+            }
             var reply = new RealtimeReplyData(rsp);
 
             PrivotecObservableCollection<CodeListItem> displays = new PrivotecObservableCollection<CodeListItem>();
@@ -361,6 +370,7 @@ namespace DrabeTia.Widgets
             _searchText = keys;
 
             var rsp = await DataCenter.Current.RequestQuerySecuritiesV2(keys);
+            if (keys != _searchText) return;
             var replyData = new CodeListReplyData(rsp);
 
             var securities = new PrivotecObservableCollection<SelectorDisplaySecurity>();
@@ -618,6 +628,7 @@ namespace DrabeTia.Widgets
             // Resets the search popup by clearing old results and text, then opens it and focuses
             // the input.
             SelectorItems?.Clear();
+            _searchText = null;
             _input.Text = string.Empty;
             _popup.IsOpen = true;
             _input.Focus();
@@ -679,15 +690,15 @@ namespace DrabeTia.Widgets
                 SelectedBlock.AddSecurity(security, _settingTop.IsChecked == true);
 
                 // With add-to-top on, the list reloads at 0 to show the new first row. Otherwise
-                // it asks for the old maximum, which UpdateSecurityList clamps against the new
-                // one.
+                // it asks for the end of the list, which UpdateSecurityList clamps to the new
+                // maximum.
                 if (_settingTop.IsChecked == true)
                 {
                     UpdateSecurityList(SelectedBlock.GetSecurityList());
                 }
                 else
                 {
-                    UpdateSecurityList(SelectedBlock.GetSecurityList(), MaxScrollValue);
+                    UpdateSecurityList(SelectedBlock.GetSecurityList(), double.MaxValue);
                 }
 
                 target.IsAdded = true;

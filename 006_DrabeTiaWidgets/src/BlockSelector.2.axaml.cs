@@ -48,6 +48,7 @@ namespace DrabeTia.Widgets
         private BlockManager _manager;
         private readonly ListBox _list;
         private string _cacheText;
+        private int _requestVersion;
         internal static readonly StyledProperty<ObservableCollection<SelectorDisplaySecurity>> ItemsProperty =
             AvaloniaProperty.Register<BlockSelector, ObservableCollection<SelectorDisplaySecurity>>(nameof(Items));
         internal ObservableCollection<SelectorDisplaySecurity> Items
@@ -131,13 +132,14 @@ namespace DrabeTia.Widgets
         }
         private async Task UpdateItems(string keys = "")
         {
+            var version = ++_requestVersion;
             if (string.IsNullOrEmpty(keys))
             {
                 Items?.Clear();
                 return;
             }
             var response = await SlidingController.KeywordWindowLimiter.CallAsync(() => DataCenter.Current.RequestQuerySecuritiesV2(keys));
-            if (response == null)
+            if (response == null || version != _requestVersion)
             {
                 return;
             }

@@ -54,6 +54,7 @@ namespace DrabeTia.Widgets
         /// runs a query.
         /// </summary>
         private string _cacheText;                      // 用于判断输入是否正确
+        private int _queryVersion;                      // 最近一次查询的序号
 
         public BlockSelector() 
         {
@@ -170,6 +171,7 @@ namespace DrabeTia.Widgets
         // 属性更新
         private async Task UpdateItems(string keys = "")
         {
+            int version = ++_queryVersion;
             if (string.IsNullOrEmpty(keys))
             {
                 // Null or empty input clears the current collection in place instead of replacing
@@ -179,6 +181,7 @@ namespace DrabeTia.Widgets
             }
 
             var rsp = await DataCenter.Current.RequestQuerySecuritiesV2(keys);
+            if (version != _queryVersion) return;
             CodeListReplyData replyData = new CodeListReplyData(rsp);
 
             var securities = new PrivotecObservableCollection<SelectorDisplaySecurity>();

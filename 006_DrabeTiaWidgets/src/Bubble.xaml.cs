@@ -20,6 +20,22 @@ namespace DrabeTia.Widgets
             AvaloniaProperty.Register<Bubble, Dock>(nameof(ArrowDirectionProperty), Dock.Bottom, false,
                 BindingMode.OneWay);
 
+        static Bubble()
+        {
+            ArrowDirectionProperty.Changed.AddClassHandler<Bubble>((x, _) => x.UpdatePlacementMode());
+        }
+
+        private void UpdatePlacementMode()
+        {
+            PlacementMode = ArrowDirection switch
+            {
+                Dock.Left => PlacementMode.Right,
+                Dock.Top => PlacementMode.Bottom,
+                Dock.Right => PlacementMode.Left,
+                _ => PlacementMode.Top
+            };
+        }
+
         public Dock ArrowDirection
         {
             get => GetValue(ArrowDirectionProperty);
@@ -70,7 +86,7 @@ namespace DrabeTia.Widgets
         #region HorizontalOffsetProperty
 
         public static readonly StyledProperty<int> HorizontalOffsetProperty =
-            AvaloniaProperty.Register<Bubble, int>(nameof(HorizontalAlignmentProperty), 0,
+            AvaloniaProperty.Register<Bubble, int>(nameof(HorizontalOffset), 0,
                 false,
                 BindingMode.OneWay);
 

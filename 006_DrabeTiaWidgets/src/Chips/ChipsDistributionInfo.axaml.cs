@@ -44,16 +44,16 @@ namespace DrabeTia.Widgets.Chips
         public ChipsDistributionInfo()
         {
             this.InitializeComponent();
-            // `Changed` is static and fires for every instance, so the sender check keeps each
-            // panel reacting only to its own property.
-            DataProperty.Changed.Subscribe(arg =>
+            // The observables belong to this instance; the sender check keeps each panel
+            // reacting only to its own property.
+            this.GetPropertyChangedObservable(DataProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this && IsVisible)
                 {
                     UpdateDisplay();
                 }
             });
-            IsVisibleProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsVisibleProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this && IsVisible)
                 {

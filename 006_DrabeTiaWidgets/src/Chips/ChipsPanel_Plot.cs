@@ -25,11 +25,11 @@ namespace DrabeTia.Widgets.Chips
             UpdateChipLayerSetting(_columnChip);
             //计算筹码数据
             _columnChip.ChipsCollection = CaculateChipsData();
-            // A null or invalid result returns false without drawing. When the collection is null,
+            // A null or invalid result returns false without drawing. In either case,
             // UpdateCycleCostInfo sets every cost to 0.
             if (_columnChip.ChipsCollection is null || !_columnChip.ChipsCollection.IsValid)
             {
-                UpdateCycleCostInfo(type, false);
+                UpdateCycleCostInfo(type, true);
                 return false;
             }
             //对筹码数据绘制柱状图
@@ -204,6 +204,11 @@ namespace DrabeTia.Widgets.Chips
                     // Each visible setting gets its own calculation for its period count, using
                     // the same security, time and source data as the columns.
                     item.ChipsCollection = CaculateChipsData(type, set.CycleCount);
+                    if (item.ChipsCollection is null)
+                    {
+                        item.Clear();
+                        continue;
+                    }
                     //看谁是累计筹码高
                     item.ChipsCollection.MaxJeton = _columnChip.ChipsCollection.MaxJeton;
                     item.Plot(rect);

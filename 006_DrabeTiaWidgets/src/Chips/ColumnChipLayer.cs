@@ -67,6 +67,7 @@ namespace DrabeTia.Widgets.Chips
                 return;
             };
 
+            _isDrawnAverage = false;
             double ySpan = _rect.Height;
             double xSpan = _rect.Width;
             double allJeton = 0;

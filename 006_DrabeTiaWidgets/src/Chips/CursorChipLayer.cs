@@ -38,7 +38,7 @@ namespace DrabeTia.Widgets.Chips
                 var y = PositionY + PlotAreaOffsetY - 8;
 
                 // Hides the cursor whenever the line would fall outside the plot area.
-                if (y > PlotAreaHeight || y < PlotAreaOffsetY) return;
+                if (y > PlotAreaOffsetY + PlotAreaHeight || y < PlotAreaOffsetY) return;
 
                 var brush = Application.Current.FindResource(BrushKeys.DataUnchanged) as IBrush;
 

@@ -34,7 +34,7 @@ namespace DrabeTia.Widgets
 
 
         public static readonly StyledProperty<Period> PeriodProperty =
-       AvaloniaProperty.Register<DrawLayerMask, Period>(nameof(Period));
+       AvaloniaProperty.Register<ChipsControl, Period>(nameof(Period));
         public Period Period
         {
             get => GetValue(PeriodProperty);
@@ -116,7 +116,7 @@ namespace DrabeTia.Widgets
             {
                 if (!_isPressed)
                 {
-                    ResetDsitributionLocation(_distribution.Margin.Top);
+                    ResetDsitributionLocation(DistributionInfo.Item2);
                 }
 
                 base.Render(context);
@@ -181,12 +181,12 @@ namespace DrabeTia.Widgets
             });
             IsVisibleCursorProperty.Changed.Subscribe((arg) =>
             {
-                if (arg.NewValue.Value)
+                if (arg.Sender == this && arg.NewValue.Value)
                 {
                     _chipsPanel.IsVisibleCursor = true;
                     _chipsPanel.UpdateCursor(this.Bounds, this.CursorY);
                 }
-                else
+                else if (arg.Sender == this)
                 {
                     _chipsPanel.IsVisibleCursor = false;
                 }

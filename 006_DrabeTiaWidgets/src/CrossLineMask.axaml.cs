@@ -278,9 +278,9 @@ namespace DrabeTia.Widgets
 
                 var stackPanel = chart.FindControl<StackPanel>("UI_FloatWindow");
 
-                // Concatenating the ids gives an order signature; for example, ids 3 and 12 give
-                // "312", which is compared with the row tags below.
-                var compareStr = string.Join("", FloatWindow.Select(it => it.Item1).ToArray()); // 最新的 Float Window 的排列顺序
+                // Concatenating the ids, each followed by a comma, gives an order signature; for
+                // example, ids 3 and 12 give "3,12,", which is compared with the row tags below.
+                var compareStr = string.Join("", FloatWindow.Select(it => it.Item1 + ",").ToArray()); // 最新的 Float Window 的排列顺序
 
                 var sb = new StringBuilder();
                 // Each row's Tag holds its field id, so this rebuilds the current order in the
@@ -288,7 +288,7 @@ namespace DrabeTia.Widgets
                 // only this callback adds children.
                 for (int i = 0; i < stackPanel.Children.Count; i++)
                 {
-                    sb.Append((stackPanel.Children[i] as DockPanel).Tag);
+                    sb.Append((stackPanel.Children[i] as DockPanel).Tag).Append(',');
                 }
 
                 var tagStr = sb.ToString(); // 现在的 Float Window 的排列顺序

@@ -128,7 +128,7 @@ namespace DrabeTia.Widgets
             {
                 //绘制默认标志
                 var drawingImage = Application.Current.FindResource("DrawingGroup.MarkerT") as DrawingImage;
-                var spDefaultMark = new Avalonia.Point(this._parent.Bounds.Right - 13 - markRightPadding, (this._parent.Bounds.Height - 16) / 2);
+                var spDefaultMark = new Avalonia.Point(this._parent.Bounds.Width - 13 - markRightPadding, (this._parent.Bounds.Height - 16) / 2);
                 MarkRect = new Avalonia.Rect(spDefaultMark, new Avalonia.Size(16, 16));
                 context.DrawImage(drawingImage, MarkRect);
                 return;
@@ -150,13 +150,13 @@ namespace DrabeTia.Widgets
                 textColor = result as SolidColorBrush;
             }
             double finalWidth = constraintWidth - minEllipsisWidth;
-            int ivtMarkIndex = GetVisibleLength(finalWidth, securityNameGridCell.Mark);
+            int ivtMarkIndex = GetVisibleLength(finalWidth, securityNameGridCell.Mark, markFontSize);
             if (ivtMarkIndex < securityNameGridCell.Mark.Length)
             {
                 markText.Text = securityNameGridCell.Mark.Substring(0, ivtMarkIndex) + "...";
             }
 
-            double x = _parent.Bounds.Right - markText.Bounds.Width - markRightPadding;
+            double x = _parent.Bounds.Width - markText.Bounds.Width - markRightPadding;
             double y = (_parent.Bounds.Height - markText.Bounds.Height) / 2;
 
             Avalonia.Point sp = new Avalonia.Point(x, y);
@@ -178,10 +178,15 @@ namespace DrabeTia.Widgets
 
         private int GetVisibleLength(double allowMaxWidth, string text)
         {
+            return GetVisibleLength(allowMaxWidth, text, FontSize);
+        }
+
+        private int GetVisibleLength(double allowMaxWidth, string text, double fontSize)
+        {
             if (allowMaxWidth <= 0) return 0;
             FormattedText formattedText = new FormattedText();
             formattedText.Text = text;
-            formattedText.FontSize = FontSize;
+            formattedText.FontSize = fontSize;
             formattedText.Typeface = new Typeface(FontKeys.DefaultFamily);
             var textWidth = formattedText.HitTestTextRange(0, text.Length).FirstOrDefault().Width;
             if (allowMaxWidth < textWidth)
@@ -258,7 +263,7 @@ namespace DrabeTia.Widgets
 
         private static void BeginInvoke(Action action)
         {
-            if (Dispatcher.UIThread.CheckAccess())
+            if (!Dispatcher.UIThread.CheckAccess())
             {
                 Dispatcher.UIThread.InvokeAsync(action, DispatcherPriority.Loaded);
             }

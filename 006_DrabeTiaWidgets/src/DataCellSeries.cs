@@ -157,7 +157,7 @@ namespace DrabeTia.Widgets
             {
                 //如果不存在活动贴，那么Market图标需要在最右边
                 var imageChange = Application.Current.FindResource("DrawingGroup.MarkerT") as DrawingImage;
-                double offsetMarkX = this._parent.Bounds.Right - 13 - markMargin;
+                double offsetMarkX = this._parent.Bounds.Width - 13 - markMargin;
                 double offsetMarkY = (this._parent.Bounds.Height - 16) / 2;
                 var recttangle = new Rect(new Point(offsetMarkX, offsetMarkY), new Size(16, 16));
                 MarkRect = recttangle;
@@ -189,7 +189,7 @@ namespace DrabeTia.Widgets
                 };
 
                 var formatText1 = formatText;
-                double offsetX = _parent.Bounds.Right - formatText1.Width - markMargin;
+                double offsetX = _parent.Bounds.Width - formatText1.Width - markMargin;
                 double offsetY = (_parent.Bounds.Height - formatText1.Height) / 2;
 
                 // The hover box is the label's measured size, placed against the parent's right
@@ -263,7 +263,7 @@ namespace DrabeTia.Widgets
 
         private static void BeginInvoke(Action action)
         {
-            if (Avalonia.Threading.Dispatcher.UIThread.CheckAccess())
+            if (!Avalonia.Threading.Dispatcher.UIThread.CheckAccess())
             {
                 Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(action, Avalonia.Threading.DispatcherPriority.Loaded);
             }

@@ -77,7 +77,7 @@ namespace DrabeTia.Widgets
             }
         }
 
-        public static readonly StyledProperty<List<bool>> EnabledListProperty = AvaloniaProperty.Register<DataWrapPanelItem, List<bool>>(nameof(EnabledList));
+        public static readonly StyledProperty<List<bool>> EnabledListProperty = AvaloniaProperty.Register<DataStackPanel, List<bool>>(nameof(EnabledList));
 
         /// <summary>
         /// 获取当前横向控件列表最大宽度

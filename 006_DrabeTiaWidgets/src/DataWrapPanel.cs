@@ -227,12 +227,16 @@ namespace DrabeTia.Widgets
                 minWidthList.Add(itemMin);
                 minWidth += itemMin;
 
-                // An item that does not fit is skipped, but smaller items after it can still be
+                // Counting stops at the first item that does not fit, so no later item is
                 // counted.
                 if (remainWidth - itemMin >= 0)
                 {
                     remainWidth -= itemMin;
                     visibleItemCount++;
+                }
+                else
+                {
+                    break;
                 }
             }
 

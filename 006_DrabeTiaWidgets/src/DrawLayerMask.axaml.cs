@@ -334,7 +334,7 @@ namespace DrabeTia.Widgets
             // SimpleSet_PropertyChanged.
             f10Board.Closing += (_) =>
             {
-                simpleSet.IsSelected = false;
+                if (simpleSet != null) simpleSet.IsSelected = false;
             };
 
             f10Board.SizeChanged += (size) =>
@@ -420,11 +420,13 @@ namespace DrabeTia.Widgets
         {
             IntervalStatisticsDataProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 ShowPopWindow();
             });
 
             IsVisbleMenuProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value == true && isWaitingMenu)
                 {
                     menu.IsOpen = true;
@@ -445,6 +447,7 @@ namespace DrabeTia.Widgets
             // height, not rect.Height.
             RealIntervalRectProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 var rect = arg.NewValue.Value;
 
                 if (rect.Width != 0 || rect.Height != 0)
@@ -461,6 +464,7 @@ namespace DrabeTia.Widgets
             // gives the overlay; any move or resize also clears the drawn spans, popup and menu.
             CanvasBoundsProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 Margin = new Avalonia.Thickness(arg.NewValue.Value.X, arg.NewValue.Value.Y, 0, 0);
                 Height = arg.NewValue.Value.Height;
                 Width = arg.NewValue.Value.Width;
@@ -474,11 +478,13 @@ namespace DrabeTia.Widgets
 
             IsClearCanvasProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value) ClearCanvas();
             });
 
             SimpleF10DataProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value == null)
                 {
                     f10Board.Close();
@@ -487,12 +493,14 @@ namespace DrabeTia.Widgets
 
             TradingTrendDatasProperty.Changed.Subscribe(arg =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value != null) SetSimpleF10Position();
             });
 
             // A null period counts as not trend and closes the board.
             PeriodProperty.Changed.Subscribe((arg) =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value?.IsTrendPeriod() ?? false)
                 {
                     SetSimpleF10Position();
@@ -507,6 +515,7 @@ namespace DrabeTia.Widgets
             // current content.
             SimpleF10DataProperty.Changed.Subscribe(arg =>
             {
+                if (arg != null && arg.Sender != this) return;
                 if (arg == null)
                 {
                     f10Board.Close();

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Avalonia.Controls.Primitives;
@@ -180,6 +181,7 @@ namespace DrabeTia.Widgets
         private ContextMenu _contextMenu;
         private MenuItem _coordinateSelectedItem;
         private MenuItem _securityTagItem;
+        private CompositeDisposable _subscriptions;
         public DrawLayerMask()
         {
             AvaloniaXamlLoader.Load(this);
@@ -192,7 +194,10 @@ namespace DrabeTia.Widgets
             f10Board = this.FindControl<F10Board>("f10_board");
             f10Board.Closing += (_) =>
             {
-                simpleSet.IsSelected = false;
+                if (simpleSet != null)
+                {
+                    simpleSet.IsSelected = false;
+                }
             };
             f10Board.SizeChanged += (size) =>
             {
@@ -211,6 +216,10 @@ namespace DrabeTia.Widgets
         }
         protected override void PrivotecControlAttachedToVisualTree(object? sender, VisualTreeAttachmentEventArgs e)
         {
+            if (_subscriptions == null)
+            {
+                PropertyChangedSubscribe();
+            }
             var chartRoot = this.GetParent<IChartRoot>();
             if (chartRoot != null)
             {
@@ -229,16 +238,19 @@ namespace DrabeTia.Widgets
             chartEventNotify?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerLeave), new ChartEventAndPriority(EnumPriorityLevel.Level2, PointerLeave));
             chartEventNotify?.RemoveEvent(new ChartEventIdentity(chartRootHashCode, EnumChartEventType.PointerRelease), new ChartEventAndPriority(EnumPriorityLevel.Level4, PointerReleased));
             ClearCanvas();
+            _subscriptions?.Dispose();
+            _subscriptions = null;
             base.PrivotecControlDetachedFromVisualTree(sender, e);
         }
 
         void PropertyChangedSubscribe()
         {
-            IntervalStatisticsDataProperty.Changed.Subscribe((arg) =>
+            _subscriptions = new CompositeDisposable();
+            _subscriptions.Add(IntervalStatisticsDataProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 ShowPopWindow();
-            });
-            IsVisbleMenuProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(IsVisbleMenuProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg.NewValue.Value == true && isWaitingMenu)
                 {
@@ -252,8 +264,8 @@ namespace DrabeTia.Widgets
                 {
                     CloseMenu();
                 }
-            });
-            RealIntervalRectProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(RealIntervalRectProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 var value = arg.NewValue.Value;
                 if (value != Rect.Empty)
@@ -264,8 +276,8 @@ namespace DrabeTia.Widgets
                     realRectangle.Height = Bounds.Height;
                 }
 
-            });
-            CanvasBoundsProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(CanvasBoundsProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 Margin = new Thickness(arg.NewValue.Value.X, arg.NewValue.Value.Y, 0, 0);
                 Height = arg.NewValue.Value.Height;
@@ -276,26 +288,26 @@ namespace DrabeTia.Widgets
                 }
                 SetSimpleF10Position();
                 ClearCanvas();
-            });
-            IsClearCanvasProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(IsClearCanvasProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg.NewValue.Value) ClearCanvas();
-            });
-            SimpleF10DataProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(SimpleF10DataProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg.NewValue.Value == null)
                 {
                     f10Board.Close();
                 }
-            });
-            TradingTrendDatasProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(TradingTrendDatasProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg.NewValue.Value != null)
                 {
                     SetSimpleF10Position();
                 }
-            });
-            PeriodProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(PeriodProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg.NewValue.Value?.IsTrendPeriod() == true)
                 {
@@ -305,8 +317,8 @@ namespace DrabeTia.Widgets
                 {
                     f10Board.Close();
                 }
-            });
-            SimpleF10DataProperty.Changed.Subscribe((arg) =>
+            }));
+            _subscriptions.Add(SimpleF10DataProperty.Changed.Where(a => a.Sender == this).Subscribe((arg) =>
             {
                 if (arg == null)
                 {
@@ -324,7 +336,7 @@ namespace DrabeTia.Widgets
                         SetSimpleF10Position();
                     }
                 }
-            });
+            }));
         }
         private void IntervalMenu_PointerPressed(object sender, PointerPressedEventArgs e)
         {

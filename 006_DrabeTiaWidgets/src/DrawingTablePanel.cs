@@ -101,9 +101,9 @@ namespace DrabeTia.Widgets
 
         private void SubscribePropertyChange()
         {
-            // The Changed observables are static and fire for every instance, so each handler
-            // first checks that the sender is this panel.
-            BoundsProperty.Changed.Subscribe(arg =>
+            // The observables belong to this panel, so they do not keep it alive; each handler
+            // still checks that the sender is this panel.
+            this.GetPropertyChangedObservable(BoundsProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Rect>)a).Subscribe(arg =>
             {
                 if (arg.Sender == this && arg.NewValue.Value.Height > 0)
                 {
@@ -124,7 +124,7 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            ItemsProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(ItemsProperty).Select(a => (AvaloniaPropertyChangedEventArgs<IList<T>?>)a).Subscribe(arg =>
             {
                 if (arg.Sender == this && Bounds.Height > 0)
                 {
@@ -142,7 +142,7 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            ItemHeightProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(ItemHeightProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double?>)a).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
@@ -195,6 +195,7 @@ namespace DrabeTia.Widgets
         protected override void OnPointerExited(PointerEventArgs e)
         {
             _hoverSeries.Clear();
+            _pointerIndex = -1;
             base.OnPointerExited(e);
         }
 

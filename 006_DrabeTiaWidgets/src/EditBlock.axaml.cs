@@ -71,6 +71,7 @@ namespace DrabeTia.Widgets
 
             _input.Text = name;
             _inputLength.Text = "(" + (name?.Length ?? 0) + "/20)";
+            _input_KeyUp(null, null);
             _input.Focus();
             _input.CaretIndex = _input.Text?.Length ?? 0;
             InvalidateVisual();

@@ -44,8 +44,8 @@ public partial class EditBlock : WindowImplBase, IHotKey
         _error = this.FindControl<TextBlock>("error_text");
         _input = this.FindControl<TextBox>("input_text");
         _inputLength = this.FindControl<TextBlock>("inputLength");
-        // Validation runs only on KeyUp, so text set in code, as in ShowDialog, leaves the hint
-        // and the OK state as they were.
+        // Validation runs on KeyUp; ShowDialog runs the same check after setting the text in code,
+        // so the hint and the OK state match the seeded name.
         _input.KeyUp += _input_KeyUp;
 
         //快捷键
@@ -70,6 +70,7 @@ public partial class EditBlock : WindowImplBase, IHotKey
         _hideAction = hideOperation;
         ShowDialog(parent);
         _input.Text = name;
+        _input_KeyUp(null, null);
         // The counter reflects the seeded name, e.g. "abc" gives "(3/20)"; null gives "(0/20)".
         _inputLength.Text = "(" + (name?.Length ?? 0) + "/20)";
         _input.Focus();

@@ -67,6 +67,9 @@ namespace DrabeTia.Widgets
         public F10Board()
         {
             InitializeComponent();
+            back_border = this.FindControl<Border>("back_border");
+            text_panel = this.FindControl<StackPanel>("text_panel");
+            tip_border = this.FindControl<Border>("tip_border");
         }
 
         public async Task Open()

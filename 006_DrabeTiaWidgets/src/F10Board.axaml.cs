@@ -3,7 +3,8 @@
  * Entering shows the frame and full-opacity text and cancels any fade. Leaving starts a two-second
  * background fade of the text, or, while isFirstDisplay is set, resumes the paused GlobalTimers
  * countdown whose callback starts that fade. Clicking close detaches the pointer handlers, shows
- * the reopen tip and hides the control ten seconds later if IsClosing is still set.
+ * the reopen tip and hides the control ten seconds later if IsClosing is still set; Close clears
+ * IsClosing and reattaches the handlers.
  */
 namespace DrabeTia.Widgets
 {
@@ -31,6 +32,10 @@ namespace DrabeTia.Widgets
         /// new one; both the background fade task and the UI thread read it.
         /// </summary>
         private bool stopHide;
+        /// <summary>
+        /// Incremented by StartHide so that a fade started earlier stops once a newer one begins.
+        /// </summary>
+        private int hideGeneration;
         /// <summary>
         /// Chooses between the shared timer and an immediate fade on pointer events; it is cleared
         /// once the timer callback runs.
@@ -85,8 +90,8 @@ namespace DrabeTia.Widgets
             AvaloniaProperty.Register<F10Board, IEnumerable<F10Data>>(nameof(Dividends));
 
         /// <summary>
-        /// Set on close click; the delayed hide only proceeds if this is still true after ten
-        /// seconds.
+        /// Set on close click and cleared by Close; the delayed hide only proceeds if this is still
+        /// true after ten seconds.
         /// </summary>
         public bool IsClosing { get; private set; }
 
@@ -119,12 +124,22 @@ namespace DrabeTia.Widgets
             await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
             {
                 IsVisible = false;
+                // Ends a close click, so the tools menu can open the board again with its text and
+                // pointer handlers back.
+                if (IsClosing)
+                {
+                    IsClosing = false;
+                    PointerEntered += F10Board_PointerEnter;
+                    PointerExited += F10Board_PointerLeave;
+                    text_panel.Opacity = 1;
+                }
             });
         }
 
         public void StartHide()
         {
             stopHide = false;
+            int generation = Interlocked.Increment(ref hideGeneration);
             // Runs 101 steps of 20 ms each, about two seconds, as the opacity falls from 1.00
             // through 0.99 to 0.00 while kAlpha goes from 100 to 0.
             _ = Task.Run(() =>
@@ -132,7 +147,7 @@ namespace DrabeTia.Widgets
                 for (int kAlpha = 100; kAlpha >= 0; --kAlpha)
                 {
                     Thread.Sleep(20);
-                    if (stopHide)
+                    if (stopHide || generation != Volatile.Read(ref hideGeneration))
                     {
                         return;
                     }
@@ -140,14 +155,14 @@ namespace DrabeTia.Widgets
                     {
                         // Checked again on the UI thread so that a Display call made after a step
                         // was queued still wins.
-                        if (!stopHide)
+                        if (!stopHide && generation == Volatile.Read(ref hideGeneration))
                         {
                             this.text_panel.Opacity = kAlpha / 100.0;
-                        }
-                        // Clears the frame once per step in case pointer entry had shown it.
-                        if (this.back_border.Opacity > 0)
-                        {
-                            this.back_border.Opacity = 0;
+                            // Clears the frame once per step in case pointer entry had shown it.
+                            if (this.back_border.Opacity > 0)
+                            {
+                                this.back_border.Opacity = 0;
+                            }
                         }
                     });
                 }

@@ -40,7 +40,7 @@ namespace DrabeTia.Widgets
         /// Registered under the name StockSorted, so the wrapper property below and bindings use
         /// that name while code reads and writes the value through this field.
         /// </summary>
-        public readonly StyledProperty<ICommand> SelfStockSortedProperty =
+        public static readonly StyledProperty<ICommand> SelfStockSortedProperty =
             AvaloniaProperty.Register<FavouriteSecurityGridWidget, ICommand>(nameof(StockSorted));
 
         /// <summary>

@@ -46,9 +46,9 @@ namespace DrabeTia.Widgets
 
         public FavouriteSecurityGridWidget()
         {
-            SelfStockSortedProperty = AvaloniaProperty.Register<FavouriteSecurityGridWidget, ICommand>(nameof(StockSorted), defaultBindingMode: Avalonia.Data.BindingMode.OneWayToSource);
+            SelfStockSortedProperty = AvaloniaProperty.Register<FavouriteSecurityGridWidget, ICommand>(nameof(StockSorted), defaultBindingMode: Avalonia.Data.BindingMode.OneWay);
 
-            this.Bind(SelfStockSortedProperty, new Binding("SelfStockSortedCommand", Avalonia.Data.BindingMode.OneWayToSource));
+            this.Bind(SelfStockSortedProperty, new Binding("SelfStockSortedCommand", Avalonia.Data.BindingMode.OneWay));
 
             dropBehavior = new RowDragDropBehavior(this);
             dropBehavior.Attach(securityDataGrid);

@@ -14,7 +14,7 @@ using DrabeTia.UI.Avalonia.Controls;
 
 namespace DrabeTia.Widgets
 {
-    public class FilterBoxContent : UserControl
+    public partial class FilterBoxContent : UserControl
     {
         public static readonly StyledProperty<FilterBlockMode> FilterBlockModeProperty =
             AvaloniaProperty.Register<FilterBoxContent, FilterBlockMode>(nameof(FilterBlockMode));

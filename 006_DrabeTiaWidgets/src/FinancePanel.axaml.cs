@@ -153,7 +153,17 @@ namespace DrabeTia.Widgets
                 ));
 
             _standardInfoCommand = new Lazy<ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit>>(
-               () => ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>((args) => { ViewStandardInfo(args); }));
+               () => ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(async (args) =>
+               {
+                   try
+                   {
+                       await ViewStandardInfo(args);
+                   }
+                   catch (Exception e)
+                   {
+                       Logger.Error("StandardInfoCommand" + e.Message, true);
+                   }
+               }));
 
             _mouseCommand = new Lazy<ReactiveCommand<string, Unit>>(
                () => ReactiveCommand.Create<string>((arg) =>

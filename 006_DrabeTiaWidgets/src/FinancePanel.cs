@@ -28,7 +28,7 @@ namespace DrabeTia.Widgets
     {
 
         public static readonly DirectProperty<FinancePanel, FinanceData?> FinanceDatasProperty =
-            AvaloniaProperty.RegisterDirect<FinancePanel, FinanceData?>(nameof(FinanceDatasProperty),
+            AvaloniaProperty.RegisterDirect<FinancePanel, FinanceData?>(nameof(FinanceDatas),
                 component => component.FinanceDatas,
                 (component, data) =>
                 {
@@ -314,7 +314,15 @@ namespace DrabeTia.Widgets
             }, new string[] { "盘口", "财务", "主要指标", "指标说明" });
             var isSuccess = false;
             var result = new StringBuilder();
-            var json = await FinanceHelper.RequestFinanceNewestStandardInfo($"{FinanceDatas.Security.Code}");
+            string? json = null;
+            try
+            {
+                json = await FinanceHelper.RequestFinanceNewestStandardInfo($"{FinanceDatas.Security.Code}");
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("StandardInfoCommand" + ex.Message, true);
+            }
             if (!string.IsNullOrEmpty(json))
             {
                 try

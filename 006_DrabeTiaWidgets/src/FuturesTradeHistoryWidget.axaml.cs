@@ -186,10 +186,9 @@ public partial class FuturesTradeHistoryWidget : PrivotecControl, IHotKey
         // Initialize UI
         InitUI();
 
-        // These Changed observables belong to the property, so they fire for changes on any
-        // instance.
-        FrozenColumnCountProperty.Changed.Subscribe(FrozenColumnCountChanged);
-        IsNeedHorizontalScrollBarProperty.Changed.Subscribe(IsNeedHorizontalScrollBarChanged);
+        // These observables belong to this instance, so they fire only for its own changes.
+        this.GetPropertyChangedObservable(FrozenColumnCountProperty).Subscribe(FrozenColumnCountChanged);
+        this.GetPropertyChangedObservable(IsNeedHorizontalScrollBarProperty).Subscribe(IsNeedHorizontalScrollBarChanged);
 
         // Prop Bind
         this.Bind(ViewStepLengthProperty, new Binding(nameof(this.ViewStepLength), BindingMode.OneWayToSource));
@@ -215,7 +214,7 @@ public partial class FuturesTradeHistoryWidget : PrivotecControl, IHotKey
         this.Bind(StartRefreshDataCommandProperty, new Binding(nameof(StartRefreshDataCommand)), BindingMode.OneWay);
         this.Bind(StopRefreshDataCommandProperty, new Binding(nameof(StopRefreshDataCommand)), BindingMode.OneWay);
 
-        IsShowTipProperty.Changed.Subscribe(IsShowTipChanged);
+        this.GetPropertyChangedObservable(IsShowTipProperty).Subscribe(IsShowTipChanged);
     }
 
     #endregion
@@ -355,12 +354,12 @@ public partial class FuturesTradeHistoryWidget : PrivotecControl, IHotKey
 
     private void DoSecurityDataGridPointerWheelChanged(object? sender, PointerWheelEventArgs e)
     {
-        // Positive Y is an upward wheel turn; zero or negative counts as downward.
+        // Positive Y is an upward wheel turn, negative is downward, and zero moves nothing.
         if (e.Delta.Y > 0)
         {
             DoPrevious(1);
         }
-        else
+        else if (e.Delta.Y < 0)
         {
             DoNext(1);
         }

@@ -16,10 +16,12 @@ namespace DrabeTia.Widgets
             set => SetValue(ShowBidAskBoardProperty, value);
         }
 
+        private IDisposable _showBidAskBoardSubscription;
+
         public HsgtBidAskBoard()
         {
             this.InitializeComponent();
-            ShowBidAskBoardProperty.Changed.Subscribe(ShowBidAskBoardPropertyChanged);
+            _showBidAskBoardSubscription = ShowBidAskBoardProperty.Changed.Subscribe(ShowBidAskBoardPropertyChanged);
             this.Bind(DataContextProperty, new Avalonia.Data.Binding("$parent.DataContext.HsgtBidAskBoard", Avalonia.Data.BindingMode.OneWay));
             this.Bind(ShowBidAskBoardProperty, new Avalonia.Data.Binding(nameof(ShowBidAskBoard), Avalonia.Data.BindingMode.OneWay));
         }
@@ -28,6 +30,23 @@ namespace DrabeTia.Widgets
         {
             AvaloniaXamlLoader.Load(this);
             CreateBoard();
+        }
+
+        protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
+        {
+            base.OnAttachedToVisualTree(e);
+            if (_showBidAskBoardSubscription == null)
+            {
+                _showBidAskBoardSubscription = ShowBidAskBoardProperty.Changed.Subscribe(ShowBidAskBoardPropertyChanged);
+                CreateBoard();
+            }
+        }
+
+        protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
+        {
+            base.OnDetachedFromVisualTree(e);
+            _showBidAskBoardSubscription?.Dispose();
+            _showBidAskBoardSubscription = null;
         }
 
         private void ShowBidAskBoardPropertyChanged(AvaloniaPropertyChangedEventArgs<bool> args)

@@ -177,19 +177,21 @@ namespace DrabeTia.Widgets
         {
             object? value = null;
             var list = pValues.Children.ToList();
+            var editable = Indicator.Parameters.Where(p => p.ValueType is "string" or "int" or "uint" or "bool").ToList();
             for (var i = 0; i < list.Count; i++)
             {
                 var control = list[i];
-                var indicatorPara = Indicator.Parameters[i];
+                var indicatorPara = editable[i];
                 var parameter = indicatorPara;
                 value = control switch
                 {
                     TextBox tb => tb.Text,
+                    TextBlock tbk => tbk.Text,
                     NumericTextBox ntb => indicatorPara.ValueType == "int" ? (object)Convert.ToInt32(ntb.Value) : ntb.Value,
                     PrivotecCheckBox cb => cb.IsChecked
                 };
                 // parameter and indicatorPara refer to the same object, so this sets the value on
-                // Indicator.Parameters[i].
+                // the matching entry of Indicator.Parameters.
                 parameter.Value = value;
             }
 
@@ -324,7 +326,7 @@ namespace DrabeTia.Widgets
             }
             // Each row is 22 high plus 4 above and 4 below, so 30 per row. For 3 parameters, 2
             // styles and a visible description: 3 * 30 + 150 + 100 = 340.
-            var maxcount = Math.Max(Indicator.Parameters.Count, Indicator.Styles.Count);
+            var maxcount = Math.Max(pValues.Children.Count, sNames.Children.Count);
             var height = maxcount * 30 + 150 + (IndicatorStatus.IsShowDescription ? 100 : 0);
             Height = height;
         }

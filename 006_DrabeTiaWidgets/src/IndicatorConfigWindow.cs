@@ -93,11 +93,13 @@ namespace DrabeTia.Widgets {
         private Indicator SaveConfig() {
             object value = null;
             var pValues = this.pValues.Children.ToList();
+            var shownParas = this.Indicator.Parameters.Where(p => new[] { "string", "int", "uint", "bool" }.Contains(p.ValueType)).ToList();
             for (int i = 0; i < pValues.Count; i++) {
                 var control = pValues[i];
-                var para = this.Indicator.Parameters[i];
+                var para = shownParas[i];
                 value = control switch {
                     TextBox tb => tb.Text,
+                    TextBlock tbk => tbk.Text,
                     NumericTextBox ntb => para.ValueType == "int" ? (object)Convert.ToInt32(ntb.Value) : (object)ntb.Value,
                     PrivotecCheckBox cb => cb.IsChecked,
                 };

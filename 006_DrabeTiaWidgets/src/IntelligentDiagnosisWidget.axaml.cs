@@ -55,17 +55,24 @@ namespace DrabeTia.Widgets
             string umUrl = "https://erup.10jqka.com.cn/platform/stockdiagnosefront/html/index2.html#/?platform=yhb&pos=diagnose&iswin=1";
 
             var securityNameQuoteField = new List<QuoteField>() { QuoteFields.security_name };
-            // Requests only the security name field.
-            var response = await DataCenter.Current.RequestRealtimeV2(this.Security, securityNameQuoteField, "", null);
-            var reply = new RealtimeReplyData(response, securityNameQuoteField, null);
             var securityName = string.Empty;
+            try
+            {
+                // Requests only the security name field.
+                var response = await DataCenter.Current.RequestRealtimeV2(this.Security, securityNameQuoteField, "", null);
+                var reply = new RealtimeReplyData(response, securityNameQuoteField, null);
 
-            // With no reply data the name stays empty, and the page still loads with the code and
-            // market.
-            if (reply.data != null && reply.data.Any())
-                securityName = reply.data.FirstOrDefault().Value[QuoteFields.security_name] as string;
+                // With no reply data the name stays empty, and the page still loads with the code and
+                // market.
+                if (reply.data != null && reply.data.Any())
+                    securityName = reply.data.FirstOrDefault().Value[QuoteFields.security_name] as string;
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
 
-            var url = $"{umUrl}&code={Security.Code}&market={Security.Market.OldIdOrNewMarket}&name={securityName}&theme={GetTheme()}";
+            var url = $"{umUrl}&code={Security.Code}&market={Security.Market.OldIdOrNewMarket}&name={string.Concat((securityName ?? string.Empty).Select(c => "%&#+=".Contains(c) ? Uri.EscapeDataString(c.ToString()) : c.ToString()))}&theme={GetTheme()}";
 
             // Leaves the browser untouched when a refresh produces the same address.
             if(_browser.Url != url)

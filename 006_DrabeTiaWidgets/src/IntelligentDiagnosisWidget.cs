@@ -35,6 +35,8 @@ namespace DrabeTia.Widgets
 
         private async Task SetBrowserUrl()
         {
+            if (Security == null)
+                return;
             string baseUrl = "https://diagnosis.example/platform/stockdiagnosefront/html/index2.html#/?platform=yhb&pos=diagnose&iswin=1";
             List<QuoteField> securityNameQuoteFields = new() { QuoteFields.security_name };
             RealtimeReplyData securityNameData = new(await DataCenter.Current.RequestRealtimeV2(Security, securityNameQuoteFields, "", null), securityNameQuoteFields, null);

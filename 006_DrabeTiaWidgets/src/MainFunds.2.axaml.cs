@@ -233,7 +233,7 @@ namespace DrabeTia.Widgets
 				LstInOutflows[i].OutflowColor = (SolidColorBrush)_brushs[$"MainFundBrush.Chart.{FlowDirectory.Out.ToString()}{i + 1}"];
 				// The row with the largest absolute net gets 80; with MaxNetFlow 250, a net of -90
 				// gives 28.8, which this rounding mode raises to 29.
-				LstInOutflows[i].BarLength = Math.Round((80 * Math.Abs(LstInOutflows[i].Netflow) / MaxNetFlow), MidpointRounding.ToPositiveInfinity);
+				LstInOutflows[i].BarLength = MaxNetFlow > 0 ? Math.Round((80 * Math.Abs(LstInOutflows[i].Netflow) / MaxNetFlow), MidpointRounding.ToPositiveInfinity) : 0;
 
 				lstPieItems.Add(pieItem);
 

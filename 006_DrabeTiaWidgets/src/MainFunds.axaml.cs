@@ -41,7 +41,7 @@ namespace DrabeTia.Widgets
         /// previous data. The final true turns on data validation for the binding.
         /// </summary>
         public static readonly DirectProperty<MainFunds, MainFundData> MainFundDatasProperty = AvaloniaProperty.RegisterDirect<MainFunds, MainFundData>(
-            nameof(MainFundDatasProperty),
+            nameof(MainFundDatas),
             (component) => component.MainFundDatas,
             (component, maindata) =>
             {
@@ -331,7 +331,7 @@ namespace DrabeTia.Widgets
                 // Bars scale to 80 pixels for the row with the largest absolute net flow. With
                 // nets 40 and -20, the second bar is 80*20/40 = 40, and a value such as 12.5
                 // rounds up to 13.
-                LstInOutflows[i].BarLength = Math.Round(80 * Math.Abs(LstInOutflows[i].Netflow) / MaxNetFlow, MidpointRounding.ToPositiveInfinity);
+                LstInOutflows[i].BarLength = MaxNetFlow > 0 ? Math.Round(80 * Math.Abs(LstInOutflows[i].Netflow) / MaxNetFlow, MidpointRounding.ToPositiveInfinity) : 0;
                 pieItems.Add(pieItem);
                 if(CurrentPiece != null && pieItem.Name == CurrentPiece.Name) {
                     CurrentPiece = pieItem;

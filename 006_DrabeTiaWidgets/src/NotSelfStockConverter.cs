@@ -23,13 +23,13 @@ namespace DrabeTia.Widgets
         public object Convert(IList<object> values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
         
-            // This cast throws if the first value is null or not a bool.
-            var IsLeave = (bool) values[0];
+            // A first value that is null or not a bool counts as false.
+            var IsLeave = values[0] is bool flag && flag;
             if (IsLeave)
             {
                 // A null item gives a null block, which differs from my_favourite, so a set flag
                 // with no item yields true.
-                var block = ((BlockStockItem)values[1])?.Block;
+                var block = (values[1] as BlockStockItem)?.Block;
                 if (block != Blocks.my_favourite)
                     return true;
             }

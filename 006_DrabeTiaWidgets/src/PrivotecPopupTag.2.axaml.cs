@@ -60,7 +60,7 @@ namespace DrabeTia.Widgets
         /// <param name="args"></param>
         private static void ItemsPropertyChanged(AvaloniaPropertyChangedEventArgs args)
         {
-            if (args.NewValue is List<Glue.PrivotecPopupTagMode> list && args.Sender is PrivotecPopupTag tag)
+            if (args.NewValue is IEnumerable<Glue.PrivotecPopupTagMode> list && args.Sender is PrivotecPopupTag tag)
             {
                 //如果没有默认选项，那么给定第一个选项作为默认选项
                 tag.SelectedItem = tag.SelectedItem == null ? list.FirstOrDefault() : tag.SelectedItem;

@@ -87,7 +87,7 @@ namespace DrabeTia.Widgets
             #endregion
 
             //ServerAddressesModeProperty的更新事件
-            ServerAddressesModeProperty.Changed.Subscribe(ServerAddressesModePropertyChanged);
+            this.GetPropertyChangedObservable(ServerAddressesModeProperty).Subscribe(ServerAddressesModePropertyChanged);
         }
 
         /// <summary>

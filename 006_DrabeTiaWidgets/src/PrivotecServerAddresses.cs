@@ -32,7 +32,7 @@ public class PrivotecServerAddresses : ContextMenu
     /// the stock context menu theme.
     /// </summary>
     protected override Type StyleKeyOverride => typeof(ContextMenu);
-    public readonly StyledProperty<IEnumerable<ServerAddressesMode>> ServerAddressesModeProperty = AvaloniaProperty.Register<PrivotecServerAddresses, IEnumerable<ServerAddressesMode>>(
+    public static readonly StyledProperty<IEnumerable<ServerAddressesMode>> ServerAddressesModeProperty = AvaloniaProperty.Register<PrivotecServerAddresses, IEnumerable<ServerAddressesMode>>(
         nameof(ServerAddressesMode));
     public IEnumerable<ServerAddressesMode> ServerAddressesMode
     {
@@ -41,7 +41,7 @@ public class PrivotecServerAddresses : ContextMenu
     }
 
     //点击分组项
-    public readonly StyledProperty<ReactiveCommandBase<ServerAddressClickArgs, Unit>?> ClickItemProperty = AvaloniaProperty.Register<PrivotecServerAddresses, ReactiveCommandBase<ServerAddressClickArgs, Unit>?>(
+    public static readonly StyledProperty<ReactiveCommandBase<ServerAddressClickArgs, Unit>?> ClickItemProperty = AvaloniaProperty.Register<PrivotecServerAddresses, ReactiveCommandBase<ServerAddressClickArgs, Unit>?>(
         nameof(ClickItemCommand));
     public ReactiveCommandBase<ServerAddressClickArgs, Unit>? ClickItemCommand
     {
@@ -49,7 +49,7 @@ public class PrivotecServerAddresses : ContextMenu
         set => SetValue(ClickItemProperty, value);
     }
     //获取地址网速
-    public readonly StyledProperty<ReactiveCommandBase<IPEndPoint,Task<ServerAddressSpeedMode>>?> GetAddressSpeedProperty = AvaloniaProperty.Register<PrivotecServerAddresses, ReactiveCommandBase<IPEndPoint,Task<ServerAddressSpeedMode>>?>(
+    public static readonly StyledProperty<ReactiveCommandBase<IPEndPoint,Task<ServerAddressSpeedMode>>?> GetAddressSpeedProperty = AvaloniaProperty.Register<PrivotecServerAddresses, ReactiveCommandBase<IPEndPoint,Task<ServerAddressSpeedMode>>?>(
       nameof(GetAddressSpeedCommand));
     public ReactiveCommandBase<IPEndPoint,Task<ServerAddressSpeedMode>>? GetAddressSpeedCommand
     {
@@ -67,7 +67,7 @@ public class PrivotecServerAddresses : ContextMenu
         this.Bind(ClickItemProperty, new Binding("ClickServerCommand", BindingMode.OneWay));
         this.Bind(GetAddressSpeedProperty, new Binding(nameof(GetAddressSpeedCommand), BindingMode.OneWay));
         // Any change of the group list rebuilds the menu items.
-        ServerAddressesModeProperty.Changed.Subscribe(ServerAddressesModePropertyChanged!);
+        this.GetPropertyChangedObservable(ServerAddressesModeProperty).Subscribe(ServerAddressesModePropertyChanged!);
     }
 
     /// <summary>

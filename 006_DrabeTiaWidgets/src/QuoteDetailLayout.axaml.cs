@@ -60,6 +60,7 @@ namespace DrabeTia.Widgets
 
         public void HideTip()
         {
+            isShowTip = false;
             tipBorder.IsVisible = false;
         }
 

@@ -422,7 +422,7 @@ namespace DrabeTia.Widgets
             set
             {
                 this.RaiseAndSetIfChanged(ref _isShowZhuan9, value);
-                this.RaisePropertyChanged(nameof(zhuan9Datas));
+                this.RaisePropertyChanged(nameof(Zhuan9Datas));
             }
         }
 

@@ -182,7 +182,7 @@ namespace DrabeTia.Widgets
                                 }
                                 activeFieldList.Add(field);
                             }
-                            currentWidthAccumulate += fieldCloneWidth;
+                            currentWidthAccumulate += field.Width;
                             // 如果大于，说明跳出循环
                             if (currentWidthAccumulate > dataGridViewportSize + offset)
                             {
@@ -288,6 +288,7 @@ namespace DrabeTia.Widgets
         public void RaiseHorizontalScrollEnd()
         {
             int lastColumnIndex = Columns.Count - 1;
+            if (lastColumnIndex < 0) return;
             this.ScrollIntoView(null, Columns[lastColumnIndex]);
         }
         #endregion

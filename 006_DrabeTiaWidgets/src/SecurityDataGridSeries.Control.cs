@@ -66,7 +66,7 @@ namespace DrabeTia.Widgets
                     headerBtn.SetPathDirection(StringUtils.UpDownPath);
                 }
 
-                field.Width = field.Width == 0 ? AppConfig.DataCellWidth + padding - secondHeaderPadding : field.Width;
+                field.Width = field.Width == 0 ? AppConfig.DataCellWidth + padding + secondHeaderPadding : field.Width;
                 //  设置可以拖拽允许宽度
                 column.MaxWidth = field.Width;
 

@@ -79,7 +79,7 @@ namespace DrabeTia.Widgets
 		/// Bound one-way to Bounds in the constructor, so every size change reaches
 		/// DataGrid_SizeChanged through this property's Changed observable.
 		/// </summary>
-		private readonly StyledProperty<Rect> SizeChangedProperty = AvaloniaProperty.Register<SecurityDataGridSeries, Rect>("DataGridBounds");
+		private static readonly StyledProperty<Rect> SizeChangedProperty = AvaloniaProperty.Register<SecurityDataGridSeries, Rect>("DataGridBounds");
 
 		/// <summary>
 		/// Setting this rebuilds every column through DisplayQuoteFields_Changed; a null value is
@@ -166,19 +166,19 @@ namespace DrabeTia.Widgets
 							{
 								if (itemBeginOffSet < offSetter)
 								{
-									// A column cut by the left edge adds only its visible part to
-									// the offset. Example with widths of 100, Value 150 and
-									// viewport 100: the first column is skipped (offset 100), the
-									// second counts as 50 (offset 150), the third is kept (offset
-									// 250), and a fourth is kept (offset 350) before the walk
-									// stops.
+									// For a column cut by the left edge, width holds its visible
+									// part; the offset still advances by the full column width.
+									// Example with widths of 100, Value 150 and viewport 100: the
+									// first column is skipped (offset 100), the second is kept
+									// (offset 200), and the third is kept (offset 300) before the
+									// walk stops.
 									width = itemBeginOffSet + item.Width - offSetter;
 								}
 
 								activeFields.Add(item);
 							}
 
-							itemBeginOffSet += width;
+							itemBeginOffSet += item.Width;
 							if (itemBeginOffSet > viewportSize + offSetter)
 							{
 								break;
@@ -345,8 +345,8 @@ namespace DrabeTia.Widgets
 
 			// These subscriptions route size and field changes into the handlers;
 			// DataGrid_SizeChanged still checks the sender type and visibility itself.
-			SizeChangedProperty.Changed.Subscribe(DataGrid_SizeChanged);
-			DisplayQuoteFieldsProperty.Changed.Subscribe(DisplayQuoteFields_Changed);
+			this.GetPropertyChangedObservable(SizeChangedProperty).Subscribe(DataGrid_SizeChanged);
+			this.GetPropertyChangedObservable(DisplayQuoteFieldsProperty).Subscribe(DisplayQuoteFields_Changed);
 		}
 
 		public void SetSelectedItem(int index)
@@ -781,7 +781,7 @@ namespace DrabeTia.Widgets
 			var extraRows = (rowActiveHeight * dpiScale - Math.Round(dpiScale * rowHeight) * dataGridContentLines)
 					/ (Math.Round(dpiScale * (rowHeight + 1)) - Math.Round(dpiScale * rowHeight));
 			var count = (int)extraRows;
-			if (count > dataGridContentLines)
+			if (dataGridContentLines > 0 && count > dataGridContentLines)
 			{
 				rowHeight = rowHeight + 1;
 				count = CalcExtraPixelRowCount(ref rowHeight, rowActiveHeight, dataGridContentLines);

@@ -141,15 +141,19 @@ namespace DrabeTia.Widgets
 
         #endregion
 
-        public SecurityInfo()
+        static SecurityInfo()
         {
-            InitializeComponent();
             // Changed is a static, class-wide stream. Each subscription receives changes from
             // every SecurityInfo, and MarkChanged uses the sender to find the right control.
             MarkProperty.Changed.Subscribe(MarkChanged);
             MarkColorProperty.Changed.Subscribe(MarkChanged);
             LastestTagDateProperty.Changed.Subscribe(MarkChanged);
             LastestTagContentProperty.Changed.Subscribe(MarkChanged);
+        }
+
+        public SecurityInfo()
+        {
+            InitializeComponent();
             // The paths resolve against the DataContext, so the marker data comes from the view
             // model rather than from the markup.
             this.Bind(MarkProperty, new Binding("Mark", BindingMode.OneWay));

@@ -15,7 +15,7 @@ using System.Reactive;
 
 namespace DrabeTia.Widgets
 {
-    public class SecurityInfo : PrivotecControl
+    public partial class SecurityInfo : PrivotecControl
     {
         Border _securityInfoMarkBorder;
 

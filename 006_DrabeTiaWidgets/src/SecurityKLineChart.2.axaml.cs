@@ -196,7 +196,7 @@ namespace DrabeTia.Widgets
                     // While the popup is open, the window's Deactivated event is hooked so that
                     // switching away from the window closes it.
                     _zhuan9Popup.IsOpen = true;
-                    (this.VisualRoot as Window).Deactivated += SecurityTrendChart_Deactivated;
+                    (this.VisualRoot as Window).Deactivated -= SecurityTrendChart_Deactivated;
                     (this.VisualRoot as Window).Deactivated += SecurityTrendChart_Deactivated;
                 }
             });

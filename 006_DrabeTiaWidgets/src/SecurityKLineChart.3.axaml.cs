@@ -324,8 +324,8 @@ namespace DrabeTia.Widgets
                             {
                                 barCount += 1;
                                 // An index must be at or past offset, and barCount must also reach
-                                // offset, before a marker is kept.
-                                if (i - offset >= 0 && barCount - offset >= 0 && turnRise[i] != 0)
+                                // the merged offset, before a marker is kept.
+                                if (i - offset >= 0 && barCount - offset / kLineStep >= 0 && turnRise[i] != 0)
                                 {
                                     // With kLineStep 2 and offset 0, indexes 0, 1, 2 and 3 get X
                                     // 1, 2, 2 and 3 through these two formulas.
@@ -334,7 +334,7 @@ namespace DrabeTia.Widgets
                             }
                             else
                             {
-                                if (i - offset >= 0 && barCount - offset >= 0 && turnRise[i] != 0)
+                                if (i - offset >= 0 && barCount - offset / kLineStep >= 0 && turnRise[i] != 0)
                                 {
                                     m9.Points.Add(new TrendItem { X = barCount - (offset / kLineStep) + 1, Value = highValues[i], Average = turnRise[i] });
                                 }
@@ -360,14 +360,14 @@ namespace DrabeTia.Widgets
                         if (i % kLineStep == 0)
                         {
                             barCount += 1;
-                            if (i - offset >= 0 && barCount - offset >= 0 && turnFall[i] != 0)
+                            if (i - offset >= 0 && barCount - offset / kLineStep >= 0 && turnFall[i] != 0)
                             {
                                 m9.Points.Add(new TrendItem { X = barCount - 1 - (offset / kLineStep) + 1, Value = lowValues[i], Average = -turnFall[i] });
                             }
                         }
                         else
                         {
-                            if (i - offset >= 0 && barCount - offset >= 0 && turnFall[i] != 0)
+                            if (i - offset >= 0 && barCount - offset / kLineStep >= 0 && turnFall[i] != 0)
                             {
                                 m9.Points.Add(new TrendItem { X = barCount - (offset / kLineStep) + 1, Value = lowValues[i], Average = -turnFall[i] });
                             }
@@ -432,7 +432,7 @@ namespace DrabeTia.Widgets
                     if (offset < (int)parameter.Value)
                         start = 0;
                     else
-                        start = (int)parameter.Value - offset;
+                        start = Math.Max(0, (int)parameter.Value - offset);
                     for (var i = offset; i < seriesValues.Count; i++)
                     {
                         if (double.IsNaN(seriesValues[i]))
@@ -474,7 +474,8 @@ namespace DrabeTia.Widgets
                     // A midpoint rounds toward positive infinity, so 2.5 at precision 0 gives 3
                     // and -2.5 gives -2. Only the displayed text uses the rounded value, and the
                     // arrow compares the unrounded val.
-                    double cval = Math.Round(val, precision, MidpointRounding.ToPositiveInfinity);
+                    double scale = Math.Pow(10, precision);
+                    double cval = Math.Floor(val * scale + 0.5) / scale;
                     item.Content = QuoteFieldConvers.GetMaValueText(cval, precision);
                     double pre;
                     if (cur >= 1 && cur < seriesValues.Count + 1)

@@ -201,11 +201,11 @@ namespace DrabeTia.Widgets
             }
             if (isFill) volume.Arrow = endValue > prevValue ? ArrowUp : ArrowDown;
             // The colour follows the current bar's close against its open. On a flat bar, when a
-            // previous point was found, close is compared with prevValue instead.
+            // previous point was found, close is compared with the previous bar's close instead.
             var col = close > open ? candleRiseBrushKey : candleFallBrushKey;
             if (close == open && p != null)
             {
-                col = close > prevValue ? candleRiseBrushKey : candleFallBrushKey;
+                col = close > p.Close ? candleRiseBrushKey : candleFallBrushKey;
             }
             volume.Brush = col;
 

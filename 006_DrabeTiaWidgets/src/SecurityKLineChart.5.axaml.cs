@@ -93,7 +93,7 @@ namespace DrabeTia.Widgets
 
                     // Both lists are built before the context's period changes, so styles holds
                     // the old period's entries and newStyles the new one's. Entries are paired by
-                    // position, so newStyles needs at least as many entries as styles.
+                    // position, and only positions present in both lists are compared.
                     var styles = chart.Indicators.Where(i => i.Period == (chart.Context as SecurityChartKLineDataContext).Period).ToArray();
                     var newStyles = chart.Indicators.Where(i => i.Period == Period).ToArray();
                     (chart.Context as SecurityChartKLineDataContext).Period = Period;
@@ -101,7 +101,7 @@ namespace DrabeTia.Widgets
                     // Only indicators whose Style part differs are redrawn. If Day and Week both
                     // hold MA and MACD and only MACD's style differs, one RefreshIndicatorStyle
                     // call is made, for Week's MACD.
-                    for (var index = 0; index < styles.Count(); index++)
+                    for (var index = 0; index < styles.Count() && index < newStyles.Length; index++)
                         if (!styles[index].EqualWith(newStyles[index], IndicatorPart.Style))
                             chart.RefreshIndicatorStyle(newStyles[index]);
                 },
@@ -147,13 +147,13 @@ namespace DrabeTia.Widgets
                 defaultBindingMode: BindingMode.OneWay, enableDataValidation: true);
 
         /// <summary>
-        /// The getter reads the DecimalDigit CLR property while the setter writes only to the
-        /// context, and no redraw is triggered here.
+        /// The getter reads and the setter writes the context's DecimalDigit, and no redraw is
+        /// triggered here.
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, int> DecimalDigitProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(
                 nameof(DecimalDigit),
-                chart => chart.DecimalDigit,
+                chart => (chart.Context as SecurityChartKLineDataContext).DecimalDigit,
                 (chart, decimalDigit) =>
                 {
                     (chart.Context as SecurityChartKLineDataContext).DecimalDigit = decimalDigit;
@@ -163,7 +163,7 @@ namespace DrabeTia.Widgets
         public static readonly DirectProperty<SecurityKLineChart, int> PointerIndexProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(
                 nameof(PointerIndex),
-                chart => chart.PointerIndex,
+                chart => chart._pointerIndex,
                 (chart, index) =>
                 {
                     // The index is stored before CaculateTitleValues runs, so the title values are
@@ -182,13 +182,13 @@ namespace DrabeTia.Widgets
                 nameof(MainChartBottomMargin), 15.0);
 
         public static readonly StyledProperty<Period> CurrentPeriodProperty =
-            AvaloniaProperty.Register<DrawLayerMask, Period>(
+            AvaloniaProperty.Register<SecurityKLineChart, Period>(
                 nameof(CurrentPeriod));
 
         public static readonly DirectProperty<SecurityKLineChart, int> GapCountProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(
                 nameof(GapCount),
-                chart => chart.GapCount,
+                chart => (chart.Context as SecurityChartKLineDataContext).GapCount,
                 (chart, count) =>
                 {
                     (chart.Context as SecurityChartKLineDataContext).GapCount = count;
@@ -216,7 +216,7 @@ namespace DrabeTia.Widgets
         public static readonly DirectProperty<SecurityKLineChart, String> PriceFormatProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, String>(
                 nameof(PriceFormat),
-                chart => chart.PriceFormat,
+                chart => (chart.Context as SecurityChartKLineDataContext).PriceFormat,
                 (chart, PriceFormat) =>
                 {
                     // A null format is ignored and the context's previous format stays in effect.

@@ -165,7 +165,7 @@ namespace DrabeTia.Widgets
 			PlotModel.Axes[0].EndPosition = 1;
 			// The visible fraction is KLineRequerySize over the loaded bar count: with 200 bars
 			// StartPosition becomes 1 - 20/200 = 0.9, and EndPosition stays 1.
-			PlotModel.Axes[0].StartPosition = 1 - KLineRequerySize / (double)_kLine.Count;
+			PlotModel.Axes[0].StartPosition = Math.Max(0, 1 - KLineRequerySize / (double)_kLine.Count);
 			InvalidatePlot(false);
 
 			// RefreshBoxie posts its scan to the UI thread, so the box is computed after this
@@ -194,7 +194,7 @@ namespace DrabeTia.Widgets
 			AxisIndex.FormatValue += AxisIndexFormatValue;
 			// The pager button requests another pt 2 page from the latest loaded date; Default
 			// then sets the initial window.
-			ButtonPanel.PreviewToRight += () => KLineRequery(2, _kLine.Max(m => m.Date), false);
+			ButtonPanel.PreviewToRight += () => { if (_kLine.Count > 0) KLineRequery(2, _kLine.Max(m => m.Date), false); };
 			Default();
 		}
 		/// <summary>
@@ -272,7 +272,7 @@ namespace DrabeTia.Widgets
 				// while a step of 0.5 gives about 0.3 and is raised to 2.
 				var precision = -Math.Log10(transform - start);
 				precision = Math.Max(precision, 2);
-				e.Text = e.Value.ToString("n" + precision);
+				e.Text = e.Value.ToString("n" + (int)Math.Ceiling(precision));
 			}
 			else
 			{
@@ -360,7 +360,10 @@ namespace DrabeTia.Widgets
 			String? market = SecurityPair.Item1?.MarketAlias;
 			// Without both a security code and a market alias nothing is sent.
 			if (securityCode == null || market == null)
+			{
+				_querying.Remove(pt);
 				return;
+			}
 
 			String securityId = securityCode + "." + market;
 			// A full load (pt 1) asks for 200 bars; paging requests ask for KLineRequerySize,
@@ -379,7 +382,7 @@ namespace DrabeTia.Widgets
 			// messageId is built from pt and requestCount; the reply filter below rebuilds a value
 			// from the reply's MessageId and KLineCount and compares it, to pick out replies to
 			// this request.
-			Int32 bzdate = pt; bzdate <<= 32;
+			Int32 bzdate = pt; bzdate <<= 16;
 			var messageId = (Int32)bzdate | requestCount;
 			// The boolean argument is true for pt 1 and 2 and false only for pt 3.
 			_viewContext.Services.Resolve<IPrivotecMarket>().AskSessionKLine(
@@ -400,7 +403,7 @@ namespace DrabeTia.Widgets
 			_viewContext.Events().Single<ResponsePrivotecMarketAskSessionKLine>().Subscribe(
 				m =>
 				{
-					if (((Int32)m.MessageId >> 32 == pt) & ((Int32)m.MessageId | m.KLineCount) == messageId)
+					if (((Int32)m.MessageId >> 16 == pt) & ((Int32)m.MessageId | m.KLineCount) == messageId)
 					{
 						// Merging runs on whatever thread delivers the reply; only the flag, pager
 						// and callback bookkeeping is posted to the UI thread.
@@ -468,9 +471,9 @@ namespace DrabeTia.Widgets
 
 			if (pt == 1) //全量
 			{
-				// A full load appends and then re-sorts by date, because the new bars may overlap
-				// or precede the loaded ones.
-				_kLine.AddRange(sourceKLine);
+				// A full load puts the new bars in front and then re-sorts by date, because the new
+				// bars may overlap or precede the loaded ones; the stable sort keeps them first.
+				_kLine.InsertRange(0, sourceKLine);
 				_kLine = _kLine.OrderBy(m => m.Date).ToList();
 			}
 			// Deduplication relies on _kLine being sorted so that equal dates sit next to each
@@ -669,7 +672,7 @@ namespace DrabeTia.Widgets
 		/// <param name="show"></param>
 		protected override void refreshLine(Boolean show)
 		{
-			int index = showDatas.Count;
+			int index = showDatas.Count - 1;
 			if (!show)
 			{
 				if (XMoveAXis.Position == XMoveAXis.Position)
@@ -938,6 +941,10 @@ namespace DrabeTia.Widgets
 							quote_V);
 						_entrustLines.Add(crossLine, quoteLine);
 					}
+					quote_V.Security = data.Security;
+					quote_V.Amount = (double)_quoteClient!.GetQuote(data.Security).LastPx;
+					double.TryParse(data.QuotePrice, out double price);
+					quote_V.Price = _securities!.First().TickPriceString(price);
 					PointAnnotation annotation = _entrustLines.First(m => m.Value.OrderID == data.OrderID).Key;
 					annotation.Text = quote_V.RenderAsString();
 					RefreshTag(PlotModel);

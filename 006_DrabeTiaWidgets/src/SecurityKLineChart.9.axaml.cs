@@ -134,7 +134,11 @@ namespace DrabeTia.Widgets
         public static readonly DirectProperty<SecurityKLineChart, string> SecurityNameProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, string>(nameof(SecurityName),
                 chart => chart.securityName,
-                (chart, name) => (chart.DataContext as SecurityChartKLineDataContext).SecurityName = name);
+                (chart, name) =>
+                {
+                    chart.SecurityName = name;
+                    (chart.DataContext as SecurityChartKLineDataContext).SecurityName = name;
+                });
 
 
 
@@ -161,11 +165,11 @@ namespace DrabeTia.Widgets
                 {
                     if (Period != null)
                     {
-                        DrabeTia.Glue.Indicator[] beforeIndicators = chart.Indicators.Where(i => i.Period == (chart.Context as SecurityChartKLineDataContext).Period).ToArray();
-                        DrabeTia.Glue.Indicator[] currentIndicators = chart.Indicators.Where(i => i.Period == Period).ToArray();
+                        DrabeTia.Glue.Indicator[] beforeIndicators = chart.Indicators?.Where(i => i.Period == (chart.Context as SecurityChartKLineDataContext).Period).ToArray() ?? Array.Empty<DrabeTia.Glue.Indicator>();
+                        DrabeTia.Glue.Indicator[] currentIndicators = chart.Indicators?.Where(i => i.Period == Period).ToArray() ?? Array.Empty<DrabeTia.Glue.Indicator>();
 
                         (chart.Context as SecurityChartKLineDataContext).Period = Period;
-                        for (int i = 0; i < beforeIndicators.Count(); i++)
+                        for (int i = 0; i < Math.Min(beforeIndicators.Length, currentIndicators.Length); i++)
                         {
                             if (!beforeIndicators[i].EqualWith(currentIndicators[i]))
                             {
@@ -209,7 +213,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, int> DecimalDigitProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(nameof(DecimalDigit),
-                chart => chart.DecimalDigit,
+                chart => (chart.Context as SecurityChartKLineDataContext).DecimalDigit,
                 (chart, decimalDigit) => (chart.Context as SecurityChartKLineDataContext).DecimalDigit = decimalDigit, defaultBindingMode: BindingMode.OneWay, enableDataValidation: true);
 
         /// <summary>
@@ -217,7 +221,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, int> PointerIndexProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(nameof(PointerIndex),
-                chart => chart.PointerIndex,
+                chart => chart._pointerIndex,
                 (chart, index) =>
                 {
                     chart._pointerIndex = index;
@@ -237,14 +241,14 @@ namespace DrabeTia.Widgets
             AvaloniaProperty.Register<SecurityKLineChart, double>(nameof(MainChartBottomMargin), 15);
 
         public static readonly StyledProperty<Period> CurrentPeriodProperty =
-       AvaloniaProperty.Register<DrawLayerMask, Period>(nameof(CurrentPeriod));
+       AvaloniaProperty.Register<SecurityKLineChart, Period>(nameof(CurrentPeriod));
 
         /// <summary>
         /// 要查看几个星期的分时图
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, int> GapCountProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, int>(nameof(GapCount),
-                chart => chart.GapCount,
+                chart => (chart.Context as SecurityChartKLineDataContext).GapCount,
                 (chart, count) =>
                 {
                     (chart.Context as SecurityChartKLineDataContext).GapCount = count;
@@ -270,7 +274,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, string> PriceFormatProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, string>(nameof(PriceFormat),
-                chart => chart.PriceFormat,
+                chart => (chart.Context as SecurityChartKLineDataContext).PriceFormat,
                 (chart, PriceFormat) =>
                 {
                     if (PriceFormat != null)
@@ -315,7 +319,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityKLineChart, DateTime[]> PeriodsProperty =
             AvaloniaProperty.RegisterDirect<SecurityKLineChart, DateTime[]>(nameof(Periods),
-                chart => chart.Periods,
+                chart => (chart.Context as SecurityChartKLineDataContext).Periods,
                 (chart, periods) =>
                 {
                     if (periods != null)
@@ -336,7 +340,7 @@ namespace DrabeTia.Widgets
         public double DirectZoomIndex
         {
             get { return GetValue(DirectZoomIndexProperty); }
-            set { SetValue(DirectZoomIndexProperty, value); }
+            set { SetValue(DirectZoomIndexProperty, (int)value); }
         }
 
         public string Period
@@ -1906,7 +1910,7 @@ namespace DrabeTia.Widgets
 
         private void BeginInvoke(Action action)
         {
-            if (Dispatcher.UIThread.CheckAccess())
+            if (!Dispatcher.UIThread.CheckAccess())
             {
                 Dispatcher.UIThread.InvokeAsync(action, DispatcherPriority.Send);
                 return;

@@ -249,9 +249,9 @@ public partial class SecurityKLineChart : PrivotecControl
         //在PlotArea双击时会报错，所以改用下面的，直接监视绑定，通过属性的变化来处理
         this.Bind(KLineChartBoundsProperty,
             new Binding("Bounds", BindingMode.OneWay) {Source = candleMainPlot});
-        // Changed is a class-level observable that fires for every instance, so
-        // KLineChartSizeChanged works on args.Sender instead of this.
-        KLineChartBoundsProperty.Changed.Subscribe(KLineChartSizeChanged);
+        // Only this instance's changes are observed; KLineChartSizeChanged still works on
+        // args.Sender instead of this.
+        this.GetPropertyChangedObservable(KLineChartBoundsProperty).Subscribe(KLineChartSizeChanged);
         
         //小九专按钮
         _zhuan9Button = this.FindControl<PopupShieldButton>("ButtonZhuan9");
@@ -263,9 +263,9 @@ public partial class SecurityKLineChart : PrivotecControl
             _zhuan9Button.PointerExited += PointerStartTimer;
         }
 
-        // Also class-level, hence the sender check; a guest user always sees the mark, and any
+        // Only this instance's changes are observed; a guest user always sees the mark, and any
         // other user sees it only while Is9ZhuanUsed is false.
-        Is9ZhuanUsedProperty.Changed.Subscribe(arg =>
+        this.GetPropertyChangedObservable(Is9ZhuanUsedProperty).Subscribe(arg =>
         {
             if (arg.Sender == this)
             {
@@ -275,7 +275,7 @@ public partial class SecurityKLineChart : PrivotecControl
                     return;
                 }
 
-                _zhuan9Button.IsMark = !arg.NewValue.Value;
+                _zhuan9Button.IsMark = !(bool)arg.NewValue;
             }
         });
     }

@@ -80,10 +80,10 @@ namespace DrabeTia.Widgets
                         continue;
                     }
                     drawingMacd.CachePoints.Add(new VolumeItem() { X = i + 1 - offset, BeginValue = 0, EndValue = macds[i], Close = macds[i], Open = 0, PreClose = 0 });
-                    // With step > 1, the last bar of each group of step bars goes to Points. With
-                    // step 3 and offset 0, i = 2, 5 and 8 become X = 1, 2 and 3. The DIFF and DEA
-                    // lines below take the first bar of each group instead.
-                    if (step > 1 && (i - offset) % step == step - 1)
+                    // With step > 1, the first bar of each group of step bars goes to Points. With
+                    // step 3 and offset 0, i = 0, 3 and 6 become X = 1, 2 and 3. The DIFF and DEA
+                    // lines below take the same bar of each group.
+                    if (step > 1 && (i - offset) % step == 0)
                     {
                         drawingMacd.Points.Add(new VolumeItem() { X = drawingMacd.Points.Count + 1, BeginValue = 0, EndValue = macds[i], Close = macds[i], Open = 0, PreClose = 0 });
                     }
@@ -426,16 +426,16 @@ namespace DrabeTia.Widgets
                 // it too.
                 context.kdjRangeMax = minkdjclosevalues;
                 // With no valid values, the smallest value is still NaN and falls back to 0. The
-                // next statement compares only the first three decimals of the axis maximum and of
-                // the smallest value. When these match, the minimum is pinned to 0; otherwise it
-                // is the smallest value. If all values are 50, both sides give 50000 % 1000 = 0,
-                // so the minimum is 0. With 85.2 against 12.7 the sides give 200 against 700, so
-                // the minimum is 12.7. With 80.5 against 20.5 the sides match, and the minimum is
-                // 0.
+                // next statement compares the axis maximum and the smallest value to three
+                // decimals. When these match, the minimum is pinned to 0; otherwise it
+                // is the smallest value. If all values are 50, both sides give 50000,
+                // so the minimum is 0. With 85.2 against 12.7 the sides give 85200 against 12700,
+                // so the minimum is 12.7. With 80.5 against 20.5 the sides differ, and the minimum
+                // is 20.5.
                 if(double.IsNaN(maxkdjclosevalues))
                     maxkdjclosevalues = 0;
                 //kdj相同的时候不让波动坐标
-                context.KdjRangeMin = (int)(minkdjclosevalues * 1000 % 1000) == (int)(maxkdjclosevalues * 1000 % 1000) ? 0 : maxkdjclosevalues;
+                context.KdjRangeMin = (int)(minkdjclosevalues * 1000) == (int)(maxkdjclosevalues * 1000) ? 0 : maxkdjclosevalues;
               
                 // Styles map by position onto K, D and J starting at list[0], so at most three
                 // styles fit. The KDJ lines get their visibility from nowhere else.

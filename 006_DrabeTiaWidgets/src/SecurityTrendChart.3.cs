@@ -224,7 +224,7 @@ namespace DrabeTia.Widgets
                 foreach (var item in list)
                 {
                     var sty = indicator.Styles[j];
-                    if (item != null) item.StrokeThickness = sty.StrokeThickness;
+                    if (item != null && sty != null) item.StrokeThickness = sty.StrokeThickness;
                     j++;
                 }
             }

@@ -68,9 +68,10 @@ namespace DrabeTia.Widgets
         /// </summary>
         public static readonly DirectProperty<SecurityTrendChart, bool> IsMiniChartProperty
             = AvaloniaProperty.RegisterDirect<SecurityTrendChart, bool>(nameof(IsMiniChart),
-                (chart) => chart.IsMiniChart,
+                (chart) => chart._isMiniChart,
                 (chart, IsMiniChart) =>
                 {
+                    chart._isMiniChart = IsMiniChart;
                     ((chart.DataContext as SecurityChartTrendDataContext)).IsMiniChart = IsMiniChart;
                     if (IsMiniChart)
                     {
@@ -86,9 +87,10 @@ namespace DrabeTia.Widgets
 
         public static readonly DirectProperty<SecurityTrendChart, TradingTrendData> TradingTrendDatasProperty
            = AvaloniaProperty.RegisterDirect<SecurityTrendChart, TradingTrendData>(nameof(TradingTrendDatas),
-               (chart) => chart.TradingTrendDatas,
+               (chart) => chart._tradingTrendDatas,
                (chart, tradingTrendDatas) =>
                {
+                   chart._tradingTrendDatas = tradingTrendDatas;
                    if (tradingTrendDatas != null)
                    {
                        chart.cacheTradingTrendData = tradingTrendDatas;
@@ -104,9 +106,10 @@ namespace DrabeTia.Widgets
 
         public static readonly DirectProperty<SecurityTrendChart, DateTime[]> PeriodsProperty
             = AvaloniaProperty.RegisterDirect<SecurityTrendChart, DateTime[]>(nameof(Periods),
-                (chart) => chart.Periods,
+                (chart) => chart._periods,
                 (chart, periods) =>
                 {
+                    chart._periods = periods;
                     if (periods != null)
                     {
                         ((chart.Context as SecurityChartTrendDataContext)).Periods = periods;
@@ -122,9 +125,10 @@ namespace DrabeTia.Widgets
 
         public static readonly DirectProperty<SecurityTrendChart, int> DecimalDigitProperty
             = AvaloniaProperty.RegisterDirect<SecurityTrendChart, int>(nameof(DecimalDigit),
-                (chart) => chart.DecimalDigit,
+                (chart) => chart._decimalDigit,
                 (chart, decimalDigit) =>
                 {
+                    chart._decimalDigit = decimalDigit;
                     (chart.Context as SecurityChartTrendDataContext).DecimalDigit = decimalDigit;
                 },
                0, BindingMode.OneWay, true);
@@ -136,7 +140,7 @@ namespace DrabeTia.Widgets
 
         public static readonly DirectProperty<SecurityTrendChart, int> PointerIndexProperty
            = AvaloniaProperty.RegisterDirect<SecurityTrendChart, int>(nameof(PointerIndex),
-               (chart) => chart.PointerIndex,
+               (chart) => chart._pointerIndex,
                (chart, index) =>
                {
                    chart._pointerIndex = index;
@@ -222,6 +226,10 @@ namespace DrabeTia.Widgets
         private static Avalonia.Media.Brush candleFallBrushKey = Theme.Brushes[BrushKeys.CandleFall] as Avalonia.Media.Brush;
         private readonly Plot trendMainPlot;
         private int _pointerIndex;
+        private bool _isMiniChart;
+        private TradingTrendData _tradingTrendDatas;
+        private DateTime[] _periods;
+        private int _decimalDigit;
         private readonly Plot trendVolumePlot;
         private readonly StackPanel switchPanel;
         private readonly IChartEventNotify chartEventNotify;
@@ -808,8 +816,9 @@ namespace DrabeTia.Widgets
                 }
                 CalculateTitleValues(_pointerIndex);
             }
-            catch
+            catch (Exception ex)
             {
+                Privotec.Core.Protocols.Logger.Error("RefreshData Error:" + ex.Message + ", " + ex.StackTrace, true);
             }
         }
 
@@ -1451,8 +1460,9 @@ namespace DrabeTia.Widgets
                 }
                 return datas;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Privotec.Core.Protocols.Logger.Error("CalculateMACD Error:" + ex.Message + ", " + ex.StackTrace, true);
                 return datas;
             }
         }

@@ -66,8 +66,8 @@ namespace DrabeTia.Widgets
                 // K 值线
                 var maxValue = 0.0;
                 // minValue starts as NaN so the first plotted value of any of the three lines
-                // seeds it. maxValue starts at 0 and grows by absolute value, so it is never
-                // negative. Both carry over from K to D to J to give one shared scale.
+                // seeds it. maxValue starts at 0 and grows to the largest plotted value, so it is
+                // never negative. Both carry over from K to D to J to give one shared scale.
                 var minValue = double.NaN;
                 var kIndicatorVisible = true;
                 ChartDrawingData ltK = new ChartDrawingData();
@@ -86,11 +86,10 @@ namespace DrabeTia.Widgets
                         continue;
                     
                     ltK.Points.Add(new TrendItem(){ X = i - offset, Value = kValues[i] });
-                    // Example: if J dips to -120 while K peaks at 90, maxValue becomes 120 because
-                    // this comparison uses Math.Abs. minValue becomes -120 because it compares raw
-                    // values.
-                    if (maxValue < Math.Abs(kValues[i]))
-                        maxValue = Math.Abs(kValues[i]);
+                    // Example: if J dips to -120 while K peaks at 90, maxValue becomes 90 and
+                    // minValue becomes -120, because both compare raw values.
+                    if (maxValue < kValues[i])
+                        maxValue = kValues[i];
                     if (double.IsNaN(minValue))
                     {
                         minValue = kValues[i];
@@ -155,8 +154,8 @@ namespace DrabeTia.Widgets
                         continue;
                     
                     ltD.Points.Add(new TrendItem(){ X = i - offset, Value = dValues[i] });
-                    if (maxValue < Math.Abs(dValues[i]))
-                        maxValue = Math.Abs(dValues[i]);
+                    if (maxValue < dValues[i])
+                        maxValue = dValues[i];
                     if (double.IsNaN(minValue))
                     {
                         minValue = dValues[i];
@@ -213,8 +212,8 @@ namespace DrabeTia.Widgets
                         continue;
                     
                     ltJ.Points.Add(new TrendItem(){ X = i - offset, Value = jValues[i] });
-                    if (maxValue < Math.Abs(jValues[i]))
-                        maxValue = Math.Abs(jValues[i]);
+                    if (maxValue < jValues[i])
+                        maxValue = jValues[i];
                     if (double.IsNaN(minValue))
                     {
                         minValue = jValues[i];

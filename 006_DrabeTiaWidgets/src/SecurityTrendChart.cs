@@ -168,10 +168,10 @@ namespace DrabeTia.Widgets
             }
 
             #region 9转逻辑
-            // The static Changed observable fires for all instances, so the Sender check limits
-            // each chart to its own property. Guests always get the mark. Other users get it when
+            // The instance change observable reports only this chart's property, and the Sender
+            // check keeps that guarantee. Guests always get the mark. Other users get it when
             // Is9ZhuanUsed becomes false, e.g. NewValue true gives IsMark false.
-            Is9ZhuanUsedProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(Is9ZhuanUsedProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
@@ -181,7 +181,7 @@ namespace DrabeTia.Widgets
                     }
                     else
                     {
-                        _zhuan9Button.IsMark = !arg.NewValue.Value;
+                        _zhuan9Button.IsMark = !(bool)arg.NewValue;
                     }
 
                 }

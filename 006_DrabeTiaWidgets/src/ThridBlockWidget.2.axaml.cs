@@ -68,6 +68,11 @@ namespace DrabeTia.Widgets
 
         public event EventHandler<Privotec.Core.Block> BlockChanged;
 
+        static ThridBlockWidget()
+        {
+            ThridBlockListProperty.Changed.AddClassHandler<ThridBlockWidget>((o, e) => o.ThridBlockListPropertyChanged(e));
+        }
+
         /// <summary>
         /// 初始化
         /// </summary>
@@ -79,7 +84,6 @@ namespace DrabeTia.Widgets
             _thridStockPagePanel = this.FindControl<ItemsControl>("StockPagePanel");
             _thridStockPopupTag = this.FindControl<PrivotecPopupTag>("StockPopupTag");
 
-            ThridBlockListProperty.Changed.Subscribe(ThridBlockListPropertyChanged);
             _thridStockPopupTag.SelectedChanged += StockPopupTag_SelectedChanged;
             _thridBlockContainer.PropertyChanged += ThridBlockContainer_PropertyChanged;
         }
@@ -225,7 +229,7 @@ namespace DrabeTia.Widgets
                 }
             }
 
-            IsShowSimple = ThridBlockSimpleList.Count > 1;
+            IsShowSimple = ThridBlockSimpleList.Count > 0;
             if (!IsShowSimple)
             {
                 SimpleSelectedItem = null;

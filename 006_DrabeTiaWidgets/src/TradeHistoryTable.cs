@@ -51,21 +51,20 @@ namespace DrabeTia.Widgets
             _dataSeries = new TradeItemSeries(this);
             SetSeriesToTree(_dataSeries);
 
-            // Changed fires for every instance of this class, so each handler filters on Sender to
-            // react only to this table. A new font size takes effect at the next render; nothing
-            // is replotted here.
-            FontSizeProperty.Changed.Subscribe(arg =>
+            // Each handler observes only this table's own values; the font size handler also
+            // receives the current value at once. A new font size takes effect at the next render;
+            // nothing is replotted here.
+            this.GetObservable(FontSizeProperty).Subscribe(value =>
             {
-                if (arg.Sender != this) return;
-                ((TradeItemSeries)_dataSeries).FontSize = arg.NewValue.Value;
+                ((TradeItemSeries)_dataSeries).FontSize = value;
             });
 
             // Replots with the current Items and ActualItemHeight so the volume column switches
             // between amount and volume right away.
-            IsDisplayAmountProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsDisplayAmountProperty).Subscribe(arg =>
             {
                 if (arg.Sender != this) return;
-                ((TradeItemSeries)_dataSeries).IsDisplayAmount = arg.NewValue.Value;
+                ((TradeItemSeries)_dataSeries).IsDisplayAmount = (bool)arg.NewValue;
                 ((TradeItemSeries)_dataSeries).Plot(Items, ActualItemHeight);
             });
         }

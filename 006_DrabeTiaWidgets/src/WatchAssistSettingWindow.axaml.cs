@@ -750,7 +750,7 @@ namespace DrabeTia.Widgets
         private void CheckedAllTreeViewCheckItem(TreeViewCheckItem treeViewCheckItem, bool isChecked)
         {
             treeViewCheckItem.IsChecked = isChecked;
-            foreach (var o in treeViewCheckItem.ItemsSource)
+            foreach (var o in treeViewCheckItem.ItemsSource ?? Array.Empty<object>())
             {
                 if (o is not TreeViewCheckItem item)
                 {
@@ -852,14 +852,16 @@ namespace DrabeTia.Widgets
 
         /// <summary>
         /// LoadDefaultConfig acts on the singleton itself, and the reload clones it again, so the
-        /// trees show what it left there. Cancel afterwards only hides the window and does not undo
-        /// what LoadDefaultConfig changed in the singleton.
+        /// trees show what it left there. The singleton then gets its previous settings back, so
+        /// the defaults reach it only through OK.
         /// </summary>
         private void BackToDefaultButton_Click(object sender, RoutedEventArgs e)
         {
+            var currentConfig = WatchAssistsConfig.Instance.Clone();
             WatchAssistsConfig.Instance.LoadDefaultConfig();
 
-            LoadWatchAssistContent();
+            WatchAssistSettingWindow_Opened(this, EventArgs.Empty);
+            WatchAssistsConfig.Instance.WatchAssistItems = currentConfig;
         }
 
         /// <summary>

@@ -263,8 +263,10 @@ namespace DrabeTia.Widgets
 
         private void BackToDefaultButton_Click(object sender, RoutedEventArgs e)
         {
+            var currentConfig = WatchAssistsConfig.Instance.Clone();
             WatchAssistsConfig.Instance.LoadDefaultConfig();
             this.LoadWatchAssistContent();
+            WatchAssistsConfig.Instance.WatchAssistItems = currentConfig;
         }
 
         private void NumericTextBox_ValueChanged1(NumericTextBox sender, double value)

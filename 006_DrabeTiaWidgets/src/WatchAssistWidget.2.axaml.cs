@@ -486,7 +486,7 @@ namespace DrabeTia.Widgets
         }
         /// <summary>
         /// Moves the check mark, remembers the choice for the next menu opening, retitles the panel
-        /// and sets DisplayFilter. It then executes PlayedCommand directly. The three filter
+        /// and sets DisplayFilter. It then puts the feed into the playing state. The three filter
         /// handlers follow this same order.
         /// </summary>
         private void AllMarketItem_Click(object sender, RoutedEventArgs e)
@@ -499,7 +499,7 @@ namespace DrabeTia.Widgets
 
             _watchAssistTitle.Text = "短线精灵（全市场）";
             DisplayFilter = WatchAssistDisplayFilter.AllMarket;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
         private void FavoriteStockItem_Click(object sender, RoutedEventArgs e)
         {
@@ -510,7 +510,7 @@ namespace DrabeTia.Widgets
             }
             _watchAssistTitle.Text = "短线精灵（自选股）";
             DisplayFilter = WatchAssistDisplayFilter.FavoriteStock;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
         private void CurrentStockItem_Click(object sender, RoutedEventArgs e)
         {
@@ -521,7 +521,7 @@ namespace DrabeTia.Widgets
             }
             _watchAssistTitle.Text = "短线精灵（当前个股）";
             DisplayFilter = WatchAssistDisplayFilter.CurrentStock;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
         /// <summary>
         /// Each click shows the same window again as a modal dialog over this widget's parent

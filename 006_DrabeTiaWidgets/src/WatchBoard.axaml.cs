@@ -197,8 +197,8 @@ namespace DrabeTia.Widgets
 
         #region Method
         /// <summary>
-        /// Mirrors an added or replaced source item into the display list that holds its position,
-        /// keyed by the same page names used when splitting.
+        /// Mirrors a replaced source item into the display list that holds its position, keyed by
+        /// the same page names used when splitting. An added item splits the source again.
         /// </summary>
         private void SourceItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -206,6 +206,13 @@ namespace DrabeTia.Widgets
             var index = e.NewStartingIndex;
             if (index < 0)
                 return;
+
+            // An added or inserted item shifts later positions, so the lists are split again.
+            if (e.Action == NotifyCollectionChangedAction.Add)
+            {
+                SetValue(SecurityDataListProperty, sourceItems);
+                return;
+            }
 
             // The item is read back from the sender rather than from the event arguments, so the
             // current value at that position is used.

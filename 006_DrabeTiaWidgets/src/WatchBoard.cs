@@ -108,6 +108,10 @@ namespace DrabeTia.Widgets
         private void SourceItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             int newStartingIndex = e.NewStartingIndex;
+            if (newStartingIndex < 0)
+            {
+                return;
+            }
             var collection = (ObservableCollection<SecurityWatchData>)sender;
             var item = collection[newStartingIndex];
             var pageName = PageInfo.Name;

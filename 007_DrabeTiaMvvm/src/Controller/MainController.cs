@@ -51,14 +51,22 @@ namespace DrabeTia.Mvvm.Controller
 
         public MainViewModel MainViewModel { get; set; }
 
-        internal async void Close()
+        internal void Close()
         {
             // Without a signed-in token there is no account to save under, so nothing is uploaded.
             if (DataCenter.Current.UserToken != null)
             {
                 var uid = DataCenter.Current.UserToken.Info.Account;
                 var inputPassword = DataCenter.Current.UserToken.Info.InputPassword;
-                await UserCenter.UploadSelfStockAsyncB2C(uid, inputPassword, WatchSecurityList);
+                var list = WatchSecurityList;
+                try
+                {
+                    Task.Run(() => UserCenter.UploadSelfStockAsyncB2C(uid, inputPassword, list)).GetAwaiter().GetResult();
+                }
+                catch (Exception ex)
+                {
+                    PrivotecLog.Error(ex.ToString());
+                }
             }
         }
 

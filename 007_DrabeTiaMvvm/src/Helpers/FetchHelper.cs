@@ -402,8 +402,8 @@ namespace DrabeTia.Mvvm.Helpers
                 // returned collections.
                 if (security.Market.IsOneOfHongkong())
                 {
-                    askDataList.ToList().ForEach(item => item.Count *= 100);
-                    bidDataList.ToList().ForEach(item => item.Count *= 100);
+                    askDataList.ToList().ForEach(item => { item.Count *= 100; item.Amount *= 100; });
+                    bidDataList.ToList().ForEach(item => { item.Count *= 100; item.Amount *= 100; });
                 }
             }
             catch (Exception exp)

@@ -197,9 +197,9 @@ namespace DrabeTia.Mvvm.ViewModels
             }
             set
             {
-                // Result.Count itself is accepted here, which is one past the last row; -2 is
+                // Only indexes of existing rows are accepted; -2 is
                 // allowed only as the reset value used to force a notification.
-                if ((value < 0 || value > Result.Count) && value != -2)
+                if ((value < 0 || value >= Result.Count) && value != -2)
                     return;
 
                 this.RaiseAndSetIfChanged(ref selectedindex, value);
@@ -208,8 +208,8 @@ namespace DrabeTia.Mvvm.ViewModels
         }
 
         /// <summary>
-        /// Fetches are not cancelled, so if an earlier search finishes after a later one, its
-        /// results replace the newer ones.
+        /// Fetches are not cancelled; results of a search whose text is no longer the current
+        /// SearchText are discarded.
         /// </summary>
         private async void ShowElfKeyBoard(string SearchContent)
         {
@@ -217,7 +217,10 @@ namespace DrabeTia.Mvvm.ViewModels
             var security_list = await FetchHelper.FetchElfKeyboardData(SearchContent);
 
             // 3. prepare data for view binding
-            Result = await FetchHelper.FetchWatchListData(security_list.ToList());
+            var watch_list = await FetchHelper.FetchWatchListData(security_list.ToList());
+            if (SearchContent != SearchText)
+                return;
+            Result = watch_list;
         }
 
         public ObservableCollection<WatchSecurity> Result

@@ -88,6 +88,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
         }
 
+        private int _refreshVersion;
         private ObservableCollection<WatchListData> _watchList;
         public ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit> RefreshWatchListDataCommand { get; private set; }
         public ReactiveCommand<System.EventArgs, Unit> RequestSecurityListCommad { get; private set; }
@@ -146,6 +147,7 @@ namespace DrabeTia.Mvvm.ViewModels
             var securityList = (List<Privotec.Core.Security>)args.NewValue;
             // An empty list keeps the current rows and subscriptions.
             if (securityList.Count == 0) return;
+            var version = ++_refreshVersion;
             // Old push jobs are stopped and cleared before subscribing again, so pushes for the
             // previous list stop reaching this view.
             DrabeTia.Mvvm.Helpers.FetchHelper.WatchListPanelPushjobs?.Stop();
@@ -153,6 +155,7 @@ namespace DrabeTia.Mvvm.ViewModels
             // The snapshot is awaited and assigned before subscribing, so pushed rows find a
             // matching entry in _watchList.
             var data = await DrabeTia.Mvvm.Helpers.FetchHelper.FetchWatchListPanelData(securityList, _displayQuoteFields);
+            if (version != _refreshVersion) return;
             WatchListPanelData = data;
             //推送自选表文字数据更新列表
             var jobs = DataCenter.Current.SubscribeRealtimeV2(securityList, _displayQuoteFields.Select(f => (QuoteField)f.Field));
@@ -171,6 +174,11 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private void WatchListPane_Pushed(DataPushJob pushJob, DataResponse rsp_v2)
         {
+            if (!Dispatcher.UIThread.CheckAccess())
+            {
+                Dispatcher.UIThread.Post(() => WatchListPane_Pushed(pushJob, rsp_v2));
+                return;
+            }
             bool isDataChanged = false;
             try
             {
@@ -195,7 +203,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     {
                                         // Unchanged values are skipped so equal cells keep their
                                         // current value.
-                                        if (cell.FieldValue.Equals(item.Value))
+                                        if (Equals(cell.FieldValue, item.Value))
                                         {
                                             continue;
                                         }

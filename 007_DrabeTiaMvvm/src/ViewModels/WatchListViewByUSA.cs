@@ -39,6 +39,7 @@ namespace DrabeTia.Mvvm.ViewModels
         public QuoteField SortQuoteField = QuoteFields.rise_percentage;
         public SortOrder SortOrder = SortOrder.desc;
         private ObservableCollection<WatchListData>? _watchList;
+        private int _refreshVersion;
         private ObservableCollection<DataField> _displayQuoteFields = new ObservableCollection<DataField>
         {
         new DataField { Field = QuoteFields.full_code,TextAlignment="Left"},
@@ -127,19 +128,25 @@ namespace DrabeTia.Mvvm.ViewModels
         private async void RefreshWatchListPanelData(AvaloniaPropertyChangedEventArgs args)
         {
             // A hard cast: any NewValue that is not a List<Security> throws here. An empty list
-            // returns before the old push jobs are stopped, so those keep running.
+            // clears the rows after the old push jobs are stopped.
             var securityList = (List<Security>)args.NewValue;
-            if (securityList.Count == 0) return;
+            var version = ++_refreshVersion;
 
             // Stopping and clearing the previous jobs before subscribing keeps pushes for the old
             // list from reaching the new rows.
             FetchHelper.WatchListPanelPushjobs?.Stop();
             FetchHelper.WatchListPanelPushjobs?.Clear();
+            if (securityList.Count == 0)
+            {
+                WatchListPanelData = new ObservableCollection<WatchListData>();
+                return;
+            }
 
 
             // The rows are set before subscribing, so a push handled by WatchListPane_Pushed finds
             // a non-null _watchList to match against.
             var result = await FetchHelper.FetchWatchListPanelData(securityList, _displayQuoteFields);
+            if (version != _refreshVersion) return;
             WatchListPanelData = result;
             // Subscribes to every displayed column, one push job per returned entry. Each job is
             // tracked in WatchListPanelPushjobs so the next refresh can stop it.
@@ -162,6 +169,11 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private void WatchListPane_Pushed(DataPushJob pushJob, DataResponse rsp_v2)
         {
+            if (!Dispatcher.UIThread.CheckAccess())
+            {
+                Dispatcher.UIThread.Post(() => WatchListPane_Pushed(pushJob, rsp_v2));
+                return;
+            }
             var isRefreshUI = false;
             try
             {
@@ -188,7 +200,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     {
                                         // An unchanged value is not written again, so no change
                                         // notification fires for it.
-                                        if (item.FieldValue.Equals(field.Value))
+                                        if (Equals(item.FieldValue, field.Value))
                                             continue;
 
                                         item.FieldValue = field.Value;

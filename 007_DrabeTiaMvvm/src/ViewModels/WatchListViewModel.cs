@@ -49,6 +49,7 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         public SortOrder SortOrder = SortOrder.none;
         private ObservableCollection<WatchListData>? _watchList;
+        private int _refreshVersion;
         private ObservableCollection<DataField> _displayQuoteFields = new ObservableCollection<DataField>
         {
         new DataField { Field = QuoteFields.full_code,TextAlignment="Left"},
@@ -122,18 +123,24 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private async void RefreshWatchListPanelData(AvaloniaPropertyChangedEventArgs args)
         {
-            // A hard cast: NewValue must be a List<Security>. An empty list returns early, and the
-            // earlier push jobs keep running.
+            // A hard cast: NewValue must be a List<Security>. An empty list clears the table and
+            // returns early.
             var securityList = (List<Security>)args.NewValue;
-            if (securityList.Count == 0) return;
+            var version = ++_refreshVersion;
 
             // Old push jobs are stopped and cleared first, so pushes for the previous list cannot
             // land on the new rows.
             FetchHelper.WatchListPanelPushjobs?.Stop();
             FetchHelper.WatchListPanelPushjobs?.Clear();
+            if (securityList.Count == 0)
+            {
+                WatchListPanelData = new ObservableCollection<WatchListData>();
+                return;
+            }
 
 
             var result = await FetchHelper.FetchWatchListPanelData(securityList, _displayQuoteFields);
+            if (version != _refreshVersion) return;
             // The rows are assigned before subscribing, so the first push already has rows to
             // match.
             WatchListPanelData = result;
@@ -156,6 +163,11 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private void WatchListPane_Pushed(DataPushJob pushJob, DataResponse rsp_v2)
         {
+            if (!Dispatcher.UIThread.CheckAccess())
+            {
+                Dispatcher.UIThread.Post(() => WatchListPane_Pushed(pushJob, rsp_v2));
+                return;
+            }
             var isRefreshUI = false;
             try
             {
@@ -180,7 +192,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     {
                                         // Equal values are skipped so that no change notification
                                         // fires for them.
-                                        if (item.FieldValue.Equals(field.Value))
+                                        if (object.Equals(item.FieldValue, field.Value))
                                             continue;
 
                                         item.FieldValue = field.Value;

@@ -51,8 +51,9 @@ namespace Privotec.SelfStock.Protocol
                 var result = await PostSelfStockRequestAsync(_baseUrl, parameters);
                 return await result.ParseSecurities(current_version);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error("QuerySelfStockStampAsync error, errorMessage:" + e.Message);
                 return new SelfStockStamp();
             }
         }

@@ -29,6 +29,8 @@ namespace Privotec.SelfStock
 
         private bool isNeedUpdate;
 
+        private readonly SemaphoreSlim _uploadLock = new SemaphoreSlim(1, 1);
+
         public SelfStockService(SelfStockAuthDto authInfo,SelfStockProtocol protocol = null)
         {
             _protocol = protocol ?? new SelfStockProtocol("http://watchlist.example/my_stock.php?");
@@ -71,7 +73,7 @@ namespace Privotec.SelfStock
                 {
                     if (this.isNeedUpdate && this.currentSelfStockStemp != null)
                     {
-                        this._latestSecurity = this._latestSecurity.Union(this.currentSelfStockStemp.Securities).ToList();
+                        this._latestSecurity = this.currentSelfStockStemp.Securities.ToList();
                         this.isNeedUpdate = false;
                         if (this._behavors.Count>0)
                         {
@@ -128,7 +130,7 @@ namespace Privotec.SelfStock
                 {
                     return;
                 }
-                if (serverStemp.VersionNumber > this.currentSelfStockStemp.VersionNumber)
+                if (this.currentSelfStockStemp == null || serverStemp.VersionNumber > this.currentSelfStockStemp.VersionNumber)
                 {
                     lock (_behavors)
                     {
@@ -154,6 +156,7 @@ namespace Privotec.SelfStock
 
         public async Task UploadSelfStockToCloudAsync()
         {
+            await _uploadLock.WaitAsync();
             if (CurrentTask != null)
             {
                 await CurrentTask;
@@ -175,7 +178,7 @@ namespace Privotec.SelfStock
                     {
                         return;
                     }
-                    if (serverStemp.VersionNumber > this.currentSelfStockStemp.VersionNumber)
+                    if (this.currentSelfStockStemp == null || serverStemp.VersionNumber > this.currentSelfStockStemp.VersionNumber)
                     {
                         lock (_behavors)
                         {
@@ -253,6 +256,14 @@ namespace Privotec.SelfStock
                     }
                 }
             });
+            try
+            {
+                await CurrentTask;
+            }
+            finally
+            {
+                _uploadLock.Release();
+            }
         }
 
         public void Add(Security security, bool addToBegin = true)

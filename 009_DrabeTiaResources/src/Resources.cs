@@ -13,10 +13,9 @@ namespace DrabeTia.Resources
     public static class Resources
     {
         /// <summary>
-        /// Looks up files in the assembly that GetCallingAssembly returns when this static field is
-        /// initialized.
+        /// Looks up files in the assembly that defines this class.
         /// </summary>
-        private static readonly EmbeddedFileProvider _embeddedFileProvider = new EmbeddedFileProvider(Assembly.GetCallingAssembly());
+        private static readonly EmbeddedFileProvider _embeddedFileProvider = new EmbeddedFileProvider(typeof(Resources).Assembly);
 
         public static Stream GetFileStream(string name)
         {

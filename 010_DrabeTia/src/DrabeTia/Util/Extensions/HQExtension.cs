@@ -149,7 +149,7 @@ public static class MarketUtilExtension
             new[]
             {
                 new InfoConfigItem(InfoType.tdx_text_block_bit, "资讯"),
-                new InfoConfigItem(InfoType.ann_bit, "资讯")
+                new InfoConfigItem(InfoType.ann_bit, "公告")
             };
 
         // For example, IndexFuture matches this one-element key and yields a single

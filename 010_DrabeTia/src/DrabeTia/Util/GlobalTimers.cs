@@ -45,12 +45,14 @@ namespace DrabeTia.Util
         /// original registration rather than to the resume moment.
         /// </summary>
         private Dictionary<int, OperationStruct> keyValuePairsCache = new Dictionary<int, OperationStruct>();
+        private readonly object syncRoot = new object();
 
         public GlobalTimers()
         {
             timer.Start();
             timer.Elapsed += (sender, e) =>
             {
+                lock (syncRoot)
                 foreach (var item in keyValuePairs)
                 {
                     if (!keyValuePairsCache.ContainsKey(item.Key))
@@ -76,14 +78,17 @@ namespace DrabeTia.Util
         public void UnRegistry(ITimerCallBackSettable obj)
         {
             var key = obj.GetHashCode();
-            if(keyValuePairs.ContainsKey(key))
+            lock (syncRoot)
             {
-                keyValuePairs.Remove(key);
-            }
+                if(keyValuePairs.ContainsKey(key))
+                {
+                    keyValuePairs.Remove(key);
+                }
 
-            if(keyValuePairsCache.ContainsKey(key))
-            {
-                keyValuePairsCache.Remove(key);
+                if(keyValuePairsCache.ContainsKey(key))
+                {
+                    keyValuePairsCache.Remove(key);
+                }
             }
         }
 
@@ -92,6 +97,7 @@ namespace DrabeTia.Util
             var key = obj.GetHashCode();
             // Registering a key that is already known, active or paused, changes nothing and keeps
             // the first interval, but the key is still returned.
+            lock (syncRoot)
             if (!keyValuePairs.ContainsKey(key) && !keyValuePairsCache.ContainsKey(key))
             {
                 var structobject = new OperationStruct() { RegistryTime = CurrentTime, CallableObject = obj.TimerElapedCallBack, InstanceID = key, timeSpan=Interval };
@@ -107,6 +113,7 @@ namespace DrabeTia.Util
         public void PauseTimer(ITimerCallBackSettable obj)
         {
             var key = obj.GetHashCode();
+            lock (syncRoot)
             if (keyValuePairs.ContainsKey(key))
             {
                 var val = keyValuePairs[key];
@@ -121,6 +128,7 @@ namespace DrabeTia.Util
         public void ContinueTimer(ITimerCallBackSettable obj)
         {
             var key = obj.GetHashCode();
+            lock (syncRoot)
             if (keyValuePairsCache.ContainsKey(key))
             {
                 var val = keyValuePairsCache[key];

@@ -32,12 +32,12 @@ public class PrivotecObservableCollection<T> : ObservableCollection<T>
     {
         try
         {
-            // Off the UI thread, the event is posted at Send priority and raised after this method
-            // returns. An exception inside the posted call is not caught by this try.
+            // Off the UI thread, the event is raised on the UI thread at Send priority and this method
+            // waits until it has been handled. An exception inside that call reaches this try.
             if (Dispatcher.UIThread.CheckAccess())
                 base.OnCollectionChanged(e);
             else
-                Dispatcher.UIThread.Post(() => { base.OnCollectionChanged(e); },DispatcherPriority.Send);
+                Dispatcher.UIThread.InvokeAsync(() => { base.OnCollectionChanged(e); },DispatcherPriority.Send).Wait();
         }
         catch (Exception Msg)
         {

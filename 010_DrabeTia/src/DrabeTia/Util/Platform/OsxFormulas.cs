@@ -58,9 +58,8 @@ public class OsxFormulas : IFormulas
             int Dpi = 96;
             var display = XOpenDisplay(IntPtr.Zero);
             var xResourceString = XResourceManagerString(display);
-            // A null resource string makes the Replace below throw, so the method then returns 1.0
-            // from the catch.
-            string xrms = Marshal.PtrToStringUTF8(xResourceString)!;
+            // A null resource string is read as empty, so no entry matches and the scale is 1.0.
+            string xrms = Marshal.PtrToStringUTF8(xResourceString) ?? "";
             // With newlines and tabs removed, a key and value separated by a tab read as
             // Xft.dpi:120 and match the pattern.
             xrms = xrms.Replace("\n", "").Replace("\t", "");
@@ -98,7 +97,8 @@ public class OsxFormulas : IFormulas
                 if (flag)
                     break;
 
-                ProcessStartInfo currentProcess = new ProcessStartInfo(command, argument);
+                var parts = command.Split(' ', 2);
+                ProcessStartInfo currentProcess = new ProcessStartInfo(parts[0], parts.Length > 1 ? parts[1] + " " + argument : argument);
                 currentProcess.CreateNoWindow = true;
                 Process.Start(currentProcess);
                 flag = true;
@@ -156,7 +156,10 @@ public class OsxFormulas : IFormulas
         try
         {
             // 使用chmod函数设置文件权限
-            chmod(path, mode);
+            if (chmod(path, mode) != 0)
+            {
+                Logger.Error("chmod 失败: " + path, true);
+            }
         }
         catch (RuntimeWrappedException ex)
         {

@@ -55,11 +55,12 @@ public class X11Formulas : IFormulas
 
     public double GetDpiScale()
     {
+        IntPtr display = IntPtr.Zero;
         try
         {
             int Dpi = 96;
             // IntPtr.Zero makes Xlib open the display named by the DISPLAY environment variable.
-            var display = XOpenDisplay(IntPtr.Zero);
+            display = XOpenDisplay(IntPtr.Zero);
             // Without a display Xlib would crash the process instead of throwing.
             if (display == IntPtr.Zero)
                 return 1.0;
@@ -80,6 +81,7 @@ public class X11Formulas : IFormulas
             Logger.Info($"Dpi:{Dpi}", true);
             //close self
             XCloseDisplay(display);
+            display = IntPtr.Zero;
 
             // With no match Dpi stays 96 and the scale is 1.0, while an entry of 144 gives 144 /
             // 96.0 = 1.5.
@@ -89,6 +91,8 @@ public class X11Formulas : IFormulas
         {
             Logger.Error("X11 Dpi 转换出错:", true);
             Logger.Error(ExceptionExtension.GetMessageAndStackTrace(ex, "GetDpiScale"), true);
+            if (display != IntPtr.Zero)
+                XCloseDisplay(display);
             return 1.0;
         }
     }
@@ -104,7 +108,8 @@ public class X11Formulas : IFormulas
                 if (flag)
                     break;
 
-                ProcessStartInfo currentProcess = new ProcessStartInfo(command, argument);
+                var parts = command.Split(' ', 2);
+                ProcessStartInfo currentProcess = new ProcessStartInfo(parts[0], parts.Length > 1 ? parts[1] + " " + argument : argument);
                 currentProcess.CreateNoWindow = true;
                 // Process.Start only shows that the launcher could be spawned, not that it opened
                 // the page, so a launcher that starts and then fails still ends the loop.
@@ -161,7 +166,10 @@ public class X11Formulas : IFormulas
         try
         {
             // 使用chmod函数设置文件权限
-            chmod(path, mode);
+            if (chmod(path, mode) != 0)
+            {
+                Logger.Error("chmod 失败: " + path, true);
+            }
         }
         catch (RuntimeWrappedException ex)
         {

@@ -34,14 +34,14 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                 if (sortArgs.begin == 0 && sortArgs.count == 0)
                     securities = MainController.Instance.SelfStock.CurrentSecuities;
                 else
-                    securities = MainController.Instance.SelfStock.CurrentSecuities.GetRange(sortArgs.begin, Math.Min(sortArgs.count, MainController.Instance.SelfStock.CurrentSecuities.Count - sortArgs.begin));
+                    securities = MainController.Instance.SelfStock.CurrentSecuities.GetRange(Math.Min(sortArgs.begin, MainController.Instance.SelfStock.CurrentSecuities.Count), Math.Max(0, Math.Min(sortArgs.count, MainController.Instance.SelfStock.CurrentSecuities.Count - sortArgs.begin)));
             }
             else
             {
                 // On this path the reply is built from the responses and sortArgs alone. A null
                 // response, or a first response marked bad, logs an error and gives null.
                 var response = await DataCenter.Current.RequestSortedSecuritiesV2(MainController.Instance.SelfStock.CurrentSecuities, sortArgs,"",null);
-                if (response == null || response.FirstOrDefault().IsBad)
+                if (response == null || !response.Any() || response.First().IsBad)
                 {
                     Logger.Error("板块成分股排名请求空包", true);
                     return null;

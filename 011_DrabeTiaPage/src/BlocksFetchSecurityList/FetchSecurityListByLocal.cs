@@ -48,11 +48,11 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                 {
                     LocalSecurities = OtherEffectivePoolData.OrderBy(q => q.Value[QuoteFields.exerciseprice].ValueAsDouble()).ToDictionary(q => q.Key, q => q.Value).Keys.ToList();
                 }
-                // Slices only when the whole window fits. For example, 7 priced entries with begin
-                // 5 and count 5 need 10, so all 7 are returned instead.
-                if (LocalSecurities != null && args.SortArgs.begin >= 0 && args.SortArgs.count > 0 && LocalSecurities.Count >= args.SortArgs.begin + args.SortArgs.count)
+                // Slices when begin lies within the list, clamping the count. For example, 7 priced
+                // entries with begin 5 and count 5 give the last 2.
+                if (LocalSecurities != null && args.SortArgs.begin >= 0 && args.SortArgs.count > 0 && LocalSecurities.Count > args.SortArgs.begin)
                 {
-                    var securities = LocalSecurities.GetRange(args.SortArgs.begin, args.SortArgs.count);
+                    var securities = LocalSecurities.GetRange(args.SortArgs.begin, Math.Min(args.SortArgs.count, LocalSecurities.Count - args.SortArgs.begin));
                     sortedCollectionReplyData = new SortedCollectionReplyData(securities, TotalCount);
                 }
                 else
@@ -71,18 +71,18 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                 }
                 else
                 {
-                    var securities = LocalSecurities.GetRange(args.SortArgs.begin, Math.Min(args.SortArgs.count, total - args.SortArgs.begin));
+                    var securities = LocalSecurities.GetRange(Math.Min(args.SortArgs.begin, total), Math.Max(0, Math.Min(args.SortArgs.count, total - args.SortArgs.begin)));
                     sortedCollectionReplyData = new SortedCollectionReplyData(securities, total);
                 }
             }
             else if (LocalSecurities != null)
             {
                 var response = await DataCenter.Current.RequestSortedSecuritiesV2(LocalSecurities as IEnumerable<Security>, args.SortArgs);
-                // The fallback is built before the reply is checked. A list shorter than count is
-                // returned whole rather than sliced.
-                var defautSecurities = TotalCount < args.SortArgs.count ? LocalSecurities.ToList() : LocalSecurities.GetRange(args.SortArgs.begin, Math.Min(args.SortArgs.count, TotalCount - args.SortArgs.begin));
-                if (response == null || response.FirstOrDefault().IsBad)
+                // The fallback is built only when the reply is empty or bad, as a clamped local slice.
+                if (response == null || !response.Any() || response.First().IsBad)
                 {
+                    var start = Math.Min(Math.Max(args.SortArgs.begin, 0), TotalCount);
+                    var defautSecurities = LocalSecurities.GetRange(start, Math.Max(0, Math.Min(args.SortArgs.count, TotalCount - start)));
                     Privotec.Core.Protocols.Logger.Error("FetchSecurityListByLocal 板块成分股排名请求空包", true);
                     sortedCollectionReplyData = new SortedCollectionReplyData(defautSecurities, TotalCount);
                 }

@@ -59,7 +59,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
             else
             {
                 var response = await DataCenter.Current.RequestSortedSecuritiesV2(allSecurities, sortArgs,"",null);
-                if (response == null || response.FirstOrDefault().IsBad)
+                if (response == null || !response.Any() || response.First().IsBad)
                 {
                     Logger.Error("板块成分股排名请求空包", true);
                     return null;

@@ -65,7 +65,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                 }
                 else
                 {
-                    selfStockList = model.CurrentSecuities.GetRange(sortargs.begin, Math.Min(sortargs.count, model.CurrentSecuities.Count - sortargs.begin));
+                    selfStockList = model.CurrentSecuities.GetRange(Math.Min(sortargs.begin, model.CurrentSecuities.Count), Math.Max(0, Math.Min(sortargs.count, model.CurrentSecuities.Count - sortargs.begin)));
                 }
             }
             else
@@ -108,7 +108,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                     }
                     else
                     {
-                        pageTruncated = blockItem.Securities.GetRange(sortargs.begin, Math.Min(sortargs.count, total - sortargs.begin));
+                        pageTruncated = blockItem.Securities.GetRange(Math.Min(sortargs.begin, total), Math.Max(0, Math.Min(sortargs.count, total - sortargs.begin)));
                     }
                     return new SortedCollectionReplyData(pageTruncated, total);
                 }

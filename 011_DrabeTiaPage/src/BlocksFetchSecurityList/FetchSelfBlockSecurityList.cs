@@ -27,7 +27,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                     // A begin and count of 0 and 0 return the block's own list. Otherwise up to
                     // count items are taken from begin and cut at total: a total of 8 with begin 6
                     // and count 5 gives 2 items.
-                    var securities = sortArgs.begin == 0 && sortArgs.count == 0 ? self.Securities : self.Securities.GetRange(sortArgs.begin, System.Math.Min(sortArgs.count, total - sortArgs.begin));
+                    var securities = sortArgs.begin == 0 && sortArgs.count == 0 ? self.Securities : self.Securities.GetRange(System.Math.Min(sortArgs.begin, total), System.Math.Max(0, System.Math.Min(sortArgs.count, total - sortArgs.begin)));
                     return new SortedCollectionReplyData(securities, total);
                 }
                 else
@@ -35,7 +35,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
                     var tempResponse = await DataCenter.Current.RequestSortedSecuritiesV2(self.Securities, sortArgs, "",null);
                     // A null response, or a first response marked bad, logs an error and returns
                     // null.
-                    if (tempResponse == null || tempResponse.FirstOrDefault().IsBad)
+                    if (tempResponse == null || !tempResponse.Any() || tempResponse.First().IsBad)
                     {
                         Logger.Error("板块成分股排名请求空包", true);
                         return null;

@@ -211,7 +211,7 @@ namespace DrabeTia.Page.BrowserAPI.PageAPI
                 s += "',";
             }
             s += "])";
-            return Task.FromResult((object)"");
+            return Task.FromResult((object)s);
         }
 
 

@@ -377,7 +377,7 @@ namespace DrabeTia.Page.BrowserAPI
                     }
                     else
                     {
-                        var ids = marketsJToken.Value<List<object>>().ConvertAll(item => item.ToString());
+                        var ids = marketsJToken.ToObject<List<object>>().ConvertAll(item => item.ToString());
                         marketIds.AddRange(ids);
                     }
                 }

@@ -234,7 +234,7 @@ namespace DrabeTia.Page.BrowserAPI
                     }
                     else
                     {
-                        var marketStrList = marketStrJToken.Value<List<object>>().ConvertAll(item => item.ToString());
+                        var marketStrList = marketStrJToken.ToObject<List<object>>().ConvertAll(item => item.ToString());
                         marketList.AddRange(marketStrList);
                     }                   
                 }
@@ -286,7 +286,7 @@ namespace DrabeTia.Page.BrowserAPI
                     wrapper = from item in wrapper where invoker(item) select item;
                 }
 
-                wrapper = wrapper.Take(10);
+                wrapper = wrapper.Take(count > 0 ? count : 10);
 
                 if (retmarket)
                 {                   

@@ -1,5 +1,5 @@
 /*
- * Emails a crash report for an exception through one shared SMTP client. TrySend forms the subject
+ * Emails a crash report for an exception through an SMTP client per send. TrySend forms the subject
  * from a report ID, takes its body from MakeBody, and sends the message. The report ID is the MD5
  * hex digest, from CaculateMD5, of the stack trace followed by "Time:" and the server time.
  * MakeBody writes fixed "Key:value" lines joined by CRLF. Every failure is absorbed, by a log
@@ -48,8 +48,8 @@ namespace DrabeTia.Page
             }
         }
         /// <summary>
-        /// A single client is shared by all sends, and TrySend sets its options again before each
-        /// one.
+        /// Holds the server host. TrySend builds a separate client on this host for each send and
+        /// sets its options before sending.
         /// </summary>
         private static SmtpClient smtp_client { get; } = new SmtpClient("mail.bugreport.example");
         /// <summary>
@@ -70,27 +70,29 @@ namespace DrabeTia.Page
                 var currentTime = DataCenter.Current.ServerTimeV2;
                 string realTime = $"Time:{currentTime}";
                 //报错id，用栈跟踪和时间转MD5
-                string reportId = "ReportId:" + CaculateMD5(exception.StackTrace + realTime);                
+                var body = MakeBody(exception, "");
+                // The body's second line is its ReportId line, so the subject carries the same ID.
+                string reportId = body.Split(new[] { "\r\n" }, StringSplitOptions.None)[1];
                 MailAddress from = new MailAddress("bugreport@bugreport.example", "bugreport");
                 MailAddress to = new MailAddress("bugreport@bugreport.example");
                 MailMessage message = new MailMessage(from, to);
                 // Gives, for example, "[ReportId:<32 hex>][hevo][1.0.0]".
                 message.Subject = "[" + reportId + "]" + "[hevo]" + "[1.0.0]";
                 message.BodyEncoding = System.Text.Encoding.UTF8;
-                var body = MakeBody(exception, "");
                 message.Body = body;
                 // These 3000 ms also bound the wait further down.
-                smtp_client.Timeout = 3000;                
-                smtp_client.EnableSsl = true;
-                smtp_client.Port = 25;
-                smtp_client.UseDefaultCredentials = false;
-                smtp_client.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp_client.Credentials = new NetworkCredential("bugreport", "<SMTP_PASSWORD>");
-                var task = smtp_client.SendMailAsync(message);
+                var client = new SmtpClient(smtp_client.Host);
+                client.Timeout = 3000;                
+                client.EnableSsl = true;
+                client.Port = 25;
+                client.UseDefaultCredentials = false;
+                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.Credentials = new NetworkCredential("bugreport", "<SMTP_PASSWORD>");
+                var task = client.SendMailAsync(message);
                 // Blocks for at most about 3 seconds. If the delay finishes first, the send goes
                 // on unobserved. WaitAny does not rethrow a faulted send, so SMTP errors never
                 // reach the catch below.
-                Task.WaitAny(task, Task.Delay(smtp_client.Timeout));
+                Task.WaitAny(task, Task.Delay(client.Timeout));
             }
             catch (Exception)
             {

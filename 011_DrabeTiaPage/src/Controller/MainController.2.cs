@@ -92,6 +92,10 @@ namespace DrabeTia.Page.Controller {
                 (Application.Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)!.Shutdown(0);
             } catch (Exception ex) {
                 Logger.Warning(ex.Message + ex.StackTrace, true);
+                if (IsForce) {
+                    //在用户退出时直接结束进程
+                    System.Environment.Exit(0);
+                }
             }
         }
 

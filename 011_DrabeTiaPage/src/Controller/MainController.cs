@@ -148,11 +148,18 @@ namespace DrabeTia.Page.Controller
                     return;
                 }
                 Logger.Info("Start Push Cbas Status Datas.");
-                PrivotecCbas.Current.PushStatusData();
+                try
+                {
+                    PrivotecCbas.Current.PushStatusData();
 
-                Logger.Info("Start Push Cbas All Datas.");
+                    Logger.Info("Start Push Cbas All Datas.");
 
-                PrivotecCbas.Current.PushAll();
+                    PrivotecCbas.Current.PushAll();
+                }
+                catch (Exception pushEx)
+                {
+                    Logger.Warning(pushEx.Message + pushEx.StackTrace);
+                }
                 Logger.Info("Start saving UserConfig.");
 
                 UserConfig.Save();
@@ -169,9 +176,13 @@ namespace DrabeTia.Page.Controller
             }
             catch (Exception ex)
             {
-                // Any failure in pushing, saving or shutting down is only logged, so the app can
-                // keep running when a step above throws.
+                // Any failure in saving or shutting down is logged; a forced close still ends the
+                // process, otherwise the app can keep running when a step above throws.
                 Logger.Warning(ex.Message + ex.StackTrace);
+                if (IsForce)
+                {
+                    Environment.Exit(0);
+                }
             }
 
         }

@@ -49,6 +49,7 @@ namespace DrabeTia.Page.Controls
         private Timer _requestTimer;
         private Timer _bkTimer;
         private CancellationTokenSource cancellationTokenSource;
+        private readonly object _requestLock = new object();
         private readonly Timer _horizontalbarTimer = new Timer(100);
         private DataGrid _dataGrid;
         private Dictionary<Field, int> _fieldIndexDic;
@@ -226,6 +227,10 @@ namespace DrabeTia.Page.Controls
             _requestTimer = null;
 
             _horizontalbarTimer?.Stop();
+            lock (_requestLock)
+            {
+                cancellationTokenSource?.Cancel();
+            }
             ClearPushJobs();
         }
 
@@ -359,10 +364,14 @@ namespace DrabeTia.Page.Controls
         {
             _horizontalbarTimer?.Stop();
 
-            cancellationTokenSource?.Cancel();
-            cancellationTokenSource?.Dispose();
-            cancellationTokenSource = new CancellationTokenSource();
-            var token = cancellationTokenSource.Token;
+            CancellationToken token;
+            lock (_requestLock)
+            {
+                cancellationTokenSource?.Cancel();
+                cancellationTokenSource?.Dispose();
+                cancellationTokenSource = new CancellationTokenSource();
+                token = cancellationTokenSource.Token;
+            }
 
             var getSecuritylistTask = new Task(async () =>
             {
@@ -380,6 +389,10 @@ namespace DrabeTia.Page.Controls
                   
                     token.ThrowIfCancellationRequested();
                     await RefreshWatchListPanelData(securities, fields, !isNeedRequestSecurities);
+                    lock (_requestLock)
+                    {
+                        if (token.IsCancellationRequested && cancellationTokenSource?.Token == token) ClearPushJobs();
+                    }
                 }
                 catch (OperationCanceledException e)
                 {

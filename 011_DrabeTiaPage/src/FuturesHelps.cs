@@ -61,9 +61,9 @@ namespace DrabeTia.Page
                 if (string.IsNullOrEmpty(nameStr)) continue;
                 string key = string.Empty;
                 // Continuous, index and main-continuous names end in a two-character marker, and
-                // the last two characters are always cut off. The marker is detected anywhere in
-                // the name, not only at its end.
-                if (nameStr.Contains("连续") || nameStr.Contains("指数") || nameStr.Contains("主连")) // 按品种名称归类
+                // the last two characters are always cut off. The marker is detected only at the
+                // end of the name.
+                if (nameStr.EndsWith("连续") || nameStr.EndsWith("指数") || nameStr.EndsWith("主连")) // 按品种名称归类
                 {
                     key = nameStr[..(nameStr.Length - 2)];
                 }

@@ -244,9 +244,9 @@ namespace DrabeTia.Page
                 // and the list lacks it.
                 _fields.Add(QuoteFields.pre_settlement);
             }
-            else if (_fields.Contains(QuoteFields.pre_settlement))
+            else if (!(Security.Market.IsFutureOrSpot() || Security.Market.IsOption()) && _fields.Contains(QuoteFields.pre_settlement))
             {
-                // In every other case the field is removed if the list already has it.
+                // For other markets the field is removed if the list already has it.
                 _fields.Remove(QuoteFields.pre_settlement);
             } 
             
@@ -391,6 +391,7 @@ namespace DrabeTia.Page
                     // than two items get here, so at least one trade remains.
                     replyData.data.RemoveAt(0);
                     replyData.data.RemoveAt(replyData.data.Count - 1);
+                    var countBefore = _dataCaches.Count;
                     DoHistoryData(replyData);
                     // Maximum is refreshed first so that the BeginIndex clamp below uses the
                     // larger cache.
@@ -398,7 +399,7 @@ namespace DrabeTia.Page
                     // The re-sort moves the fetched trades to the front. Continuing the example
                     // with all 17 kept: 3 + 17 - 5 = 15, which is five rows above where the view
                     // was.
-                    BeginIndex = BeginIndex + reqCount - stepLength;
+                    BeginIndex = BeginIndex + (_dataCaches.Count - countBefore) - stepLength;
                 }
                 else if (BeginIndex > 0)
                 {

@@ -35,9 +35,9 @@ namespace DrabeTia.Page.Helpers
         public static void MarketChanged(string market)
         {
             securityPreCloseDic = new ConcurrentDictionary<Security, double>(
-                   securityPreCloseDic.Where(it => it.Key.Market.ToString().IndexOf(market) != 1).ToList());
+                   securityPreCloseDic.Where(it => it.Key.Market.ToString().IndexOf(market) == -1).ToList());
             securityNameDic = new ConcurrentDictionary<Security, string>(
-                 securityNameDic.Where(it => it.Key.Market.ToString().IndexOf(market) != 1).ToList());
+                 securityNameDic.Where(it => it.Key.Market.ToString().IndexOf(market) == -1).ToList());
         }
         /// <summary>
         /// 清除缓存的所有数据
@@ -160,7 +160,7 @@ namespace DrabeTia.Page.Helpers
                 var rsp = await DataCenter.Current.RequestBelongIndustryNameV2(securityList);
                 results.Add(rsp);
             }
-            var response = await DataCenter.Current.RequestRealtimeV2(securityList, fields);
+            var response = await DataCenter.Current.RequestRealtimeV2(securityList, keyList);
             results.AddRange(response);
             return results;
         }

@@ -77,10 +77,10 @@ namespace DrabeTia.Page.Helpers
             // keeps, rather than cleared in place, so code already iterating an old instance keeps
             // reading that instance.
             securityPreCloseDic = new ConcurrentDictionary<Security, double>(
-                       securityPreCloseDic.Where(it => it.Key.Market.ToString().IndexOf(market) != 1).ToList());
+                       securityPreCloseDic.Where(it => it.Key.Market.ToString().IndexOf(market) == -1).ToList());
 
             securityNameDic = new ConcurrentDictionary<Security, string>(
-                       securityNameDic.Where(it => it.Key.Market.ToString().IndexOf(market) != 1).ToList());
+                       securityNameDic.Where(it => it.Key.Market.ToString().IndexOf(market) == -1).ToList());
         }
 
         /// <summary>
@@ -907,7 +907,7 @@ namespace DrabeTia.Page.Helpers
                 var industryNameRsp = await DataCenter.Current.RequestBelongIndustryNameV2(securityList);
                 result.Add(industryNameRsp);
             }
-            rsps = await DataCenter.Current.RequestRealtimeV2(securityList, fields);
+            rsps = await DataCenter.Current.RequestRealtimeV2(securityList, quoteFileds);
             result.AddRange(rsps);
 
             return result;

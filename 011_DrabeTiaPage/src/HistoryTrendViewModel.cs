@@ -356,6 +356,11 @@ namespace DrabeTia.Page
             }
             // 更新快开超级交易配置
             UpdateMenuConfig(security);
+            if (RightGridVisibility && curHistoryData == null)
+            {
+                // 回显数据
+                await RequestDataAsync();
+            }
         }
 
         private void UpdateMenuConfig(Security security)
@@ -390,18 +395,19 @@ namespace DrabeTia.Page
 				int n = 0;
                 foreach (DateTime tick in dataSource.Keys)
                 {
-                    if (pre != DateTime.MinValue)
+                    if (pre == DateTime.MinValue)
                     {
                         pre = tick;
                         continue;
                     }
-                    if (DateTime.Compare(pre.AddMinutes(10), tick) <= 0)
+                    if (DateTime.Compare(pre.AddMinutes(10), tick) >= 0)
                     {
                         n++;
                     }
                 }
                 // Capped at one percent of the bar.
                 PlaySkipTime = Math.Min(0.01, n * step);
+                IsEnableCtrl = true;
 
                 // 进度加载完成，更新左下角当前进度时间
                 if (GetProgressTime(1, out DateTime tm))
@@ -422,6 +428,10 @@ namespace DrabeTia.Page
             IsEnableCtrl = false;
             PlayProgress = 1;
             IsPlayBacking = false;
+            // With both lists empty, GetProgressTime falls back to cached trade times and then to
+            // chart point times until GetReplayTime runs again.
+            TimeSpanList.Clear();
+            ProgressTimes.Clear();
             if (RightGridVisibility)
 			{
                 if (curHistoryData == null)
@@ -431,10 +441,6 @@ namespace DrabeTia.Page
                 }
                 // else 显示当前数据
             }
-            // With both lists empty, GetProgressTime falls back to cached trade times and then to
-            // chart point times until GetReplayTime runs again.
-            TimeSpanList.Clear();
-            ProgressTimes.Clear();
             RefreshProgressBarData();
             // DateTime.MinValue is passed to every panel to clear its current time.
             CurTime = DateTime.MinValue;
@@ -822,6 +828,7 @@ namespace DrabeTia.Page
                         ns.Add("", "");
                         seralizer.Serialize(stream, state, ns);
                     }
+                    res = true;
                 }
                 catch (Exception e)
                 {

@@ -63,11 +63,14 @@ namespace DrabeTia.Page
         {
             // Clears every cache and resets both flags before fetching. The same list object is
             // reused, so callers holding the previous list see it emptied too.
-            _mainContractSecutiry.Clear();
-            _mainindustryInfo.Clear();
-            _maincontractNameDic.Clear();
-            _isLoadedMaincontract = false;
-            _isLoadedKind = false;
+            lock (_loadMaincontractLock)
+            {
+                _mainContractSecutiry.Clear();
+                _mainindustryInfo.Clear();
+                _maincontractNameDic.Clear();
+                _isLoadedMaincontract = false;
+                _isLoadedKind = false;
+            }
             // A failed fetch is caught inside, so this returns an empty list rather than throwing.
             await GetMainContractInfo();
             return _mainContractSecutiry;
@@ -112,9 +115,14 @@ namespace DrabeTia.Page
                 Logger.Info("加载主力合约:" + kindStr);
                 _maincontractInfoCache = _jsonParser.getObjectClass<MaincontractInfo>(kindStr);
 
-                // Parsing appends to the existing collections, so fresh data needs them cleared
-                // first, as GetLastestMainContractSecutiry does.
-                ParseInfoObjToSecurities(_maincontractInfoCache);
+                // Parsing appends to the existing collections, so they are cleared first under the
+                // lock, as GetLastestMainContractSecutiry does.
+                lock (_loadMaincontractLock)
+                {
+                    _mainContractSecutiry.Clear();
+                    _mainindustryInfo.Clear();
+                    ParseInfoObjToSecurities(_maincontractInfoCache);
+                }
             }
             catch (Exception ex)
             {
@@ -330,7 +338,7 @@ namespace DrabeTia.Page
         public string GetTypeStr(string str)
         {
             string typeStr = Regex.Replace(str.Replace(":", "").Replace("-", ""), "[0-9]", "", RegexOptions.IgnoreCase).ToLower().Trim();
-            if (typeStr.Length > 2)
+            if (typeStr.Length > 2 && typeStr.IndexOf("l") >= 0)
             {
                 return typeStr.Substring(0, typeStr.IndexOf("l"));
             }
@@ -368,7 +376,7 @@ namespace DrabeTia.Page
                 }
                 else
                 {
-                    return Num.CompareTo(other.Num);
+                    return string.Compare(Num, other.Num);
                 }
             }
         }

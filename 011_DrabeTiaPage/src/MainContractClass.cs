@@ -50,11 +50,15 @@ namespace DrabeTia.Page
         /// <returns></returns>
         public async Task<List<Privotec.Core.Security>> GetLastestMainContractSecutiry()
         {
-            // Clears both the contract list and the industry tab names, then resets the flag so
-            // GetMainContractInfo fetches again instead of returning early. Only
+            // Clears both the contract list and the industry tab names, then resets both flags so
+            // each loader fetches again instead of returning early. Only
             // GetIndustryVarietyInfo refills the tab names, and this reload does not call it.
             _mainContractSecutiry.Clear();
             _mainindustryInfo.Clear();
+            lock (_loadIndustryVarietyLock)
+            {
+                _isLoadedIndustryVariety = false;
+            }
             _isLoadedMaincontract = false;
 
             await GetMainContractInfo();
@@ -190,7 +194,7 @@ namespace DrabeTia.Page
                             // in ascending order, while contracts sharing a number keep response
                             // order; for example, sorts 2:a, 1:b, 2:c give b, a, c.
                             SortedDictionary<int, List<string>> dicOrderToContract = new SortedDictionary<int, List<string>>();
-                            foreach (var contractItem in item.ContractMap.VarietyContracts)
+                            foreach (var contractItem in item.ContractMap?.VarietyContracts ?? new List<Contract>())
                             {
                                 var contract = contractItem.ContractCode;
                                 var orderNo = contractItem.Sorts;
@@ -230,12 +234,16 @@ namespace DrabeTia.Page
         private void ParseInfoObjToSecurities(MaincontractInfo mainContractInfo)
         {
             // Entries are added only when the response code is 0 and a result list is present. New
-            // entries are appended after existing ones, so a reload must clear the list first.
+            // entries replace existing ones, so overlapping loads do not duplicate them.
             if (mainContractInfo != null && mainContractInfo.code == 0 && mainContractInfo?.data?.result != null)
             {
-                foreach (var item in mainContractInfo.data.result)
+                lock (_loadMaincontractLock)
                 {
-                    _mainContractSecutiry.Add(new(item.market, item.contractCode));
+                    _mainContractSecutiry.Clear();
+                    foreach (var item in mainContractInfo.data.result)
+                    {
+                        _mainContractSecutiry.Add(new(item.market, item.contractCode));
+                    }
                 }
             }
         }

@@ -229,13 +229,13 @@ public class FavouritesPage : PrivotecControl
             }
         };
 
-        BoundsProperty.Changed.Subscribe((arg) =>
+        PropertyChanged += (sender, arg) =>
         {
-            if (arg.Sender == this)
+            if (arg.Property == BoundsProperty)
             {
                 RefreshUI();
             }
-        });
+        };
     }
 
     private void RefreshUI()

@@ -402,15 +402,14 @@ namespace DrabeTia.Page.Pages
                  }
              };
 
-            // BoundsProperty.Changed reports changes for every control in the application, so only
-            // notifications whose sender is this page are acted on.
-            BoundsProperty.Changed.Subscribe(arg =>
+            // Only Bounds changes of this page itself are acted on.
+            PropertyChanged += (sender, e) =>
             {
-                if (arg.Sender == this)
+                if (e.Property.Name.Equals(BoundsProperty.Name))
                 {
                     RefreshUI();
                 }
-            });
+            };
         }
 
         /// <summary>
@@ -553,7 +552,10 @@ namespace DrabeTia.Page.Pages
             }
             else
             {
-                Dispatcher.UIThread.InvokeAsync(() => VisibleAddButton = SelectedBlock.Count <= 0);
+                Dispatcher.UIThread.InvokeAsync(() =>
+                {
+                    if (SelectedBlock != null) VisibleAddButton = SelectedBlock.Count <= 0;
+                });
             }
         }
 

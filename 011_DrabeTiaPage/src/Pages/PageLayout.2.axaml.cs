@@ -28,7 +28,7 @@ namespace DrabeTia.Page.Pages
     public class PageLayout : BaseLayout, IPrivotecLayout, IHotKey
     {
         public static readonly StyledProperty<ICommand> ChartMouseMovedProperty = AvaloniaProperty.Register<PageLayout, ICommand>(
-            nameof(ChartMouseMovedProperty));
+            nameof(ChartMouseMoved));
 
         private readonly Grid chartPanel;
         private readonly PrivotecPeriodsPanel pnlPeriods;

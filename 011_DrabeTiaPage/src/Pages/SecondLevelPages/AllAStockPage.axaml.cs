@@ -21,7 +21,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public static readonly StyledProperty<ICommand> BlockChangedProperty = AvaloniaProperty.Register<AllAStockPage, ICommand>(nameof(BlockChanged));
 
-        private readonly StyledProperty<Action<Block>> SetBlockProperty;
+        private static readonly StyledProperty<Action<Block>> SetBlockProperty = AvaloniaProperty.Register<AllAStockPage, Action<Block>>("SetBlock", null);
 
         public ICommand BlockChanged
         {
@@ -30,7 +30,6 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         }
         public AllAStockPage()
         {
-            SetBlockProperty = AvaloniaProperty.Register<SecurityGridWidget, Action<Block>>("SetBlock", null);
             InitializeComponent();
             _thridBlockWidget = this.FindControl<ThridBlockWidget>("AllAThridBlockWidget");
             _filterBox = this.FindControl<FilterBoxContent>("FilterBox");

@@ -19,7 +19,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         private readonly SecurityGridWidget _jalsavanFundSecurityDataGrid;
 
         public static readonly StyledProperty<ICommand?> BlockChangedProperty =
-            AvaloniaProperty.Register<AllAStockPage, ICommand?>(nameof(BlockChanged));
+            AvaloniaProperty.Register<ETFFundPage, ICommand?>(nameof(BlockChanged));
 
         public ICommand? BlockChanged
         {

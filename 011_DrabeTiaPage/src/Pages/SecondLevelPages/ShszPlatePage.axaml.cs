@@ -137,16 +137,16 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         public static readonly StyledProperty<Security> DetailedSecurityProperty =
             AvaloniaProperty.Register<ShszPlatePage, Security>(nameof(DetailedSecurity));
 
-        public readonly StyledProperty<ICommand> ClearPushJobsProperty =
+        public static readonly StyledProperty<ICommand> ClearPushJobsProperty =
             AvaloniaProperty.Register<ShszPlatePage, ICommand>(nameof(ClearPushJobs));
 
-        public readonly StyledProperty<ICommand> BlockDataGridSecurityChangedProperty =
+        public static readonly StyledProperty<ICommand> BlockDataGridSecurityChangedProperty =
             AvaloniaProperty.Register<ShszPlatePage, ICommand>(nameof(BlockDataGridSecurityChanged));
 
-        public readonly StyledProperty<ICommand> BlockRequestBlockChangedProperty =
+        public static readonly StyledProperty<ICommand> BlockRequestBlockChangedProperty =
             AvaloniaProperty.Register<ShszPlatePage, ICommand>(nameof(BlockRequestBlockChanged));
 
-        public readonly StyledProperty<ICommand> DetailedRequestLinkSecurityChangedProperty =
+        public static readonly StyledProperty<ICommand> DetailedRequestLinkSecurityChangedProperty =
             AvaloniaProperty.Register<ShszPlatePage, ICommand>(nameof(DetailedRequestLinkSecurityChanged));
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace DrabeTia.Page.Pages
                 tabItems.Add(item);
             }
 
-            _webPageTabControl.Items = tabItems;
+            _webPageTabControl.ItemsSource = tabItems;
         }
 
         private void WebPageTabControl_SelectionChanged(object? sender, SelectionChangedEventArgs e)

@@ -139,7 +139,8 @@ namespace DrabeTia.Page.Strategy
                     Title = "涨跌值",
                     Value = tmpData.RiseAmount,
                     ValueFormat = ValueFormat.Price2,
-                    ValueColor = ValueColor.SolidRise
+                    ValueColor = ValueColor.SolidRise,
+                    Digits = digit
                 },
                 new BaseStyleItemData
                 {

@@ -49,6 +49,17 @@ namespace DrabeTia.Page.Strategy
             double futures = fieldValues.ContainsKey(QuoteFields.index_futures_average) ? fieldValues[QuoteFields.index_futures_average].ValueAsDouble() : double.NaN;
             _ = fieldValues.TryGetValue(QuoteFields.latest, out var latest);
             double close = latest.ValueAsDouble();
+            _ = fieldValues.TryGetValue(QuoteFields.transaction_volume, out var tVolume); //现成交量
+            double preVolume = tVolume?.ValueAsDouble() ?? double.NaN;
+            // Example: volume 100 at price 10 gives sum 1000 and average 10. Volume 150 at
+            // price 12 then adds 50 × 12, giving 1600 / 150 ≈ 10.67. As in the request path, the
+            // sum advances also on pushes that use the supplied average; a push without a valid
+            // volume or price leaves it unchanged.
+            if (!double.IsNaN(preVolume) && !double.IsNaN(close))
+            {
+                sumAmount += (preVolume - preAmount) * close;
+                preAmount = preVolume;
+            }
             // double.MinValue is treated like NaN, meaning no supplied average.
             if (!double.IsNaN(futures) && futures != double.MinValue)
             {
@@ -56,15 +67,7 @@ namespace DrabeTia.Page.Strategy
             }
             else
             {
-                _ = fieldValues.TryGetValue(QuoteFields.transaction_volume, out var tVolume); //现成交量
-                double preVolume = tVolume.ValueAsDouble();
-                // Example: volume 100 at price 10 gives sum 1000 and average 10. Volume 150 at
-                // price 12 then adds 50 × 12, giving 1600 / 150 ≈ 10.67.
-                sumAmount += (preVolume - preAmount) * close;
-                av = sumAmount / preVolume;
-                // Unlike the request path, the push path updates preAmount only here, so pushes
-                // that use the supplied average do not advance it.
-                preAmount = preVolume;
+                av = sumAmount / preAmount;
             }
 
             // 异常值检测：只在异常时记录日志便于事后排查

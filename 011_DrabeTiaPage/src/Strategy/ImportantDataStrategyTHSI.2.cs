@@ -199,7 +199,10 @@ namespace DrabeTia.Page.Strategy
 
             try
             {
-                var datas = await FetchHelper.FetchWatchSecurityData(_security, _calculateFields);
+                var security = _security;
+                var datas = await FetchHelper.FetchWatchSecurityData(security, _calculateFields);
+                if (!ReferenceEquals(security, _security))
+                    return;
 
                 foreach (var data in datas)
                 {

@@ -204,9 +204,11 @@ namespace DrabeTia.Page.Strategy
 		public async void TimerElapedCallBack()
 		{
 			if (_security == null) return;
+			var security = _security;
 			try
 			{
-				var tmp = await FetchHelper.FetchWatchSecurityData(_security, _calculateFields);
+				var tmp = await FetchHelper.FetchWatchSecurityData(security, _calculateFields);
+				if (!ReferenceEquals(security, _security)) return;
 				foreach (var sft in tmp)
 				{
 					if (_calculateValues.ContainsKey(sft.FieldInfo))

@@ -237,7 +237,7 @@ namespace DrabeTia.Page.Strategy
                 }
             }
             double diff = double.NaN;
-            if (!double.IsNaN(mainStartPrice) && !double.IsNaN(mainEndPrice) && mainEndPrice > 0)
+            if (!double.IsNaN(mainStartPrice) && !double.IsNaN(mainEndPrice) && mainStartPrice > 0)
             {
                 // Example: 3000 at start and 3030 at end give 1. Either timestamp missing leaves
                 // the result NaN.

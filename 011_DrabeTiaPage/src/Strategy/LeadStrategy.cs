@@ -59,9 +59,10 @@ namespace DrabeTia.Page.Strategy
         {
             var preClose = this.PreClose;
             var result = double.NaN;
-            // Unlike push, only the field's presence is checked, so NaN or sentinel values go
-            // straight into the formula.
-            if (fieldValues.TryGetValue(QuoteFields.lead_index, out var leadIndexStr))
+            // As in push, NaN or sentinel values are skipped, but no cached value is used, so
+            // they yield NaN.
+            if (fieldValues.TryGetValue(QuoteFields.lead_index, out var leadIndexStr) &&
+                !double.IsNaN(leadIndexStr.ValueAsDouble()) && Double.MinValue != leadIndexStr.ValueAsDouble())
             {
                 result = (leadIndexStr.ValueAsDouble() / 10000.0 + 1) * preClose;
             }

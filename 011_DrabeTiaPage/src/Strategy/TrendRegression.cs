@@ -44,17 +44,19 @@ namespace DrabeTia.Page.Strategy
                         fieldValues[QuoteFields.index_futures_average].ValueAsDouble() : Double.NaN;
             fieldValues.TryGetValue(QuoteFields.latest, out FieldValue fvLatst);
             double latest = fvLatst.ValueAsDouble();
+            double tempV = fieldValues.TryGetValue(QuoteFields.transaction_volume, out FieldValue preFv) ? preFv.ValueAsDouble() : double.NaN;
+            if (!double.IsNaN(tempV) && !double.IsNaN(latest))
+            {
+                sumAmount += (tempV - preAmount) * latest;
+                preAmount = tempV;
+            }
             if (!double.IsNaN(indexAverage) && indexAverage != Double.MinValue)
             {
                 average = indexAverage;
             }
             else
             {
-                fieldValues.TryGetValue(QuoteFields.transaction_volume, out FieldValue preFv);
-                double tempV = preFv.ValueAsDouble();
-                sumAmount += (tempV - preAmount) * latest;
                 average = sumAmount / tempV;
-                preAmount = tempV;
             }
             return average;
         }
@@ -401,7 +403,8 @@ namespace DrabeTia.Page.Strategy
         public double CalculateRequestAverage(Dictionary<QuoteField, FieldValue> fieldValues)
         {
             double lead = double.NaN;
-            if (fieldValues.TryGetValue(QuoteFields.lead_index, out FieldValue fv_lead))
+            if (fieldValues.TryGetValue(QuoteFields.lead_index, out FieldValue fv_lead)
+                && !double.IsNaN(fv_lead.ValueAsDouble()) && Double.MinValue != fv_lead.ValueAsDouble())
             {
                 lead = (fv_lead.ValueAsDouble() / 10000 + 1) * PreClose;
             }

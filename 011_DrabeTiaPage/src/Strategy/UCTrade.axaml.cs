@@ -234,6 +234,11 @@ public class ImportantDataStrategyFuture : IImportantDataStrategy
 
         var actualData = datas.FirstOrDefault(t => t.FieldInfo.Equals(data.FieldInfo));
         int index = datas.IndexOf(actualData);
+        if (index == -1 && !data.FieldInfo.Equals(QuoteFields.TASBuyCount)
+            && !data.FieldInfo.Equals(QuoteFields.TASSellCount))
+        {
+            return;
+        }
 
         // TAS volume is re-wrapped rather than stored as is, so the row shows the TAS label
         // through a UserConfigField while value, colour key and tag come from the update.
@@ -259,6 +264,10 @@ public class ImportantDataStrategyFuture : IImportantDataStrategy
             var item1 = datas.FirstOrDefault(item => item.FieldInfo.Equals(QuoteFields.TASBuyCount)
                 || item.FieldInfo.Equals(QuoteFields.TASSellCount));
             int index1 = datas.IndexOf(item1);
+            if (index1 == -1)
+            {
+                return;
+            }
             var obj = new SecurityWatchData()
             {
                 Security = data.Security,
@@ -474,7 +483,7 @@ public class ImportantDataStrategyFuture : IImportantDataStrategy
         }
         else
         {
-            return data.FieldValue!.ToString()!;
+            return data.FieldValue?.ToString()!;
         }
     }
 
@@ -640,13 +649,13 @@ internal class ImportantDataStrategyHK : IImportantDataStrategy
             {
                 if (int.TryParse(mFlag, out var counter))
                 {
-                    // Otherwise the last binary digit sets CYSSJJJY, one matching digit is removed
+                    // Otherwise the last binary digit sets CYSSJJJY, the last digit is removed
                     // from the list, and the new last digit sets CYSCBDTJJZ. For example, 2 is 10,
                     // giving no then yes, and 3 is 11, giving yes and yes. Text that does not
                     // parse as an int leaves both values unset.
                     var d = Convert.ToString(counter, 2).ToList();
                     cysssjjjyData.FieldValue = d.Last().Equals('0') ? "否" : "是";
-                    d.Remove(d.Last());
+                    d.RemoveAt(d.Count - 1);
                     cyscbdtjjzData.FieldValue = d.Last().Equals('0') ? "否" : "是";
                 }
             }

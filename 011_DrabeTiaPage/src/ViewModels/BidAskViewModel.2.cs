@@ -39,7 +39,7 @@ namespace DrabeTia.Page.ViewModels
             {
                 return ReactiveCommand.Create<string>((market) =>
                 {
-                    if (Security is not null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                    if (Security is not null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                         RequestAskBidData(Security);
                 });
             });

@@ -222,14 +222,14 @@ public class BidAskViewModel : ViewModelBase
     public BidAskViewModel()
     {
         // Reloads only when the market text is non-empty, a security is set, the view is showing,
-        // and the text is found starting at character index 1 of the security's Market string.
+        // and the security's Market string contains the text.
         _marketChangeCommand = new(() => ReactiveCommand.Create<string>(market =>
         {
             if (string.IsNullOrEmpty(market))
             {
                 return;
             }
-            if (null != Security && Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+            if (null != Security && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
             {
                 // The task is discarded; errors are logged inside RequestAskBidData and never
                 // reach the command.
@@ -515,11 +515,13 @@ public class BidAskViewModel : ViewModelBase
             foreach (var item in askDataList)
             {
                 item.Count /= (volumeUnit);
+                this.calc_bid_sak_diff(item, true);
             }
 
             foreach (var item in bidDataList)
             {
                 item.Count /= (volumeUnit);
+                this.calc_bid_sak_diff(item, false);
             }
         }
         catch (Exception ex)
@@ -728,14 +730,21 @@ public class BidAskViewModel : ViewModelBase
     {
         // When no rows exist yet, a full load builds the ten levels; in history mode it uses the
         // previous close for CurTime's date.
-        if(null == AskBidData)
+        try
         {
-            var result = await FetchSecurityAskBidData(security, _fieldList);
-            AskBidData = new SecurityAskBidData
+            if(null == AskBidData)
             {
-                AskDatas = result.Item1,
-                BidDatas = result.Item2
-            };
+                var result = await FetchSecurityAskBidData(security, _fieldList);
+                AskBidData = new SecurityAskBidData
+                {
+                    AskDatas = result.Item1,
+                    BidDatas = result.Item2
+                };
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.Error($"{nameof(UpdateHistoryData)} {ex.Message} {ex.StackTrace}", true);
         }
         // The cached snapshot at CurTime is then merged; outside history mode this call does
         // nothing.

@@ -232,6 +232,11 @@ namespace DrabeTia.Page.ViewModels
                 tempPushJobs[index] =
                     DataCenter.Current.SubscribeRealtimeV2(sec, fields.Except(new List<QuoteField> { QuoteFields.security_name }).ToList());
                 tempPushJobs[index].Pushed += BottomIndexColumnViewModel_Pushed;
+                dataPushJobs.Clear();
+                for (var i = tempPushJobs.Count - 1; i >= 0; i--)
+                {
+                    dataPushJobs.Add(tempPushJobs[i]);
+                }
             }
         }
 

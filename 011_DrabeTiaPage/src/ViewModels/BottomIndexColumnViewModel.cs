@@ -58,7 +58,7 @@ namespace DrabeTia.Page.ViewModels
         /// Push jobs matched to rows by position; a refresh stops and replaces the job at the row's
         /// index.
         /// </summary>
-        private readonly ConcurrentBag<DataPushJob> dataPushJobs = new(){ new(), new(), new(), new()};
+        private readonly DataPushJob[] dataPushJobs = { new(), new(), new(), new()};
         /// <summary>
         /// One inner collection per security, indexed by that security's position in securities.
         /// </summary>
@@ -125,16 +125,15 @@ namespace DrabeTia.Page.ViewModels
         public ReactiveCommand<string, Unit> MarketChangedHandleCommand { get; private set; }
 
         /// <summary>
-        /// A security is refreshed only when market first occurs at index 1 of its Market text,
-        /// e.g. "XAB" matches "AB" but "AB" itself (index 0) does not; the refresh tasks are
-        /// started without being awaited.
+        /// A security is refreshed only when market occurs in its Market text, e.g. "USHA" for
+        /// the market "USHA"; the refresh tasks are started without being awaited.
         /// </summary>
         private void MarketChangedHandle(string market)
         {
             if (string.IsNullOrEmpty(market)) return;
             foreach (Security sec in securities)
             {
-                if (sec.Market.ToString().IndexOf(market) == 1)
+                if (sec.Market.ToString().IndexOf(market) >= 0)
                 {
                     HandleRefreshBottomIndexColumn(sec);
                 }
@@ -242,14 +241,11 @@ namespace DrabeTia.Page.ViewModels
                 }
 
                 bottomIndexColumnWatchDatas[index] = result;
-                // ToList takes a snapshot so the job at the row's index can be stopped and
-                // replaced by position.
-                var localDataPushJobs = dataPushJobs.ToList();
                 // The old job is stopped before the new subscription is made and wired to the push
                 // handler.
-                localDataPushJobs[index].Stop();
-                localDataPushJobs[index] = DataCenter.Current.SubscribeRealtimeV2(sec, fields.Except(new List<QuoteField>() { QuoteFields.security_name }));
-                localDataPushJobs[index].Pushed += BottomIndexColumnViewModelPushed;
+                dataPushJobs[index].Stop();
+                dataPushJobs[index] = DataCenter.Current.SubscribeRealtimeV2(sec, fields.Except(new List<QuoteField>() { QuoteFields.security_name }));
+                dataPushJobs[index].Pushed += BottomIndexColumnViewModelPushed;
             }
         }
 

@@ -915,7 +915,7 @@ namespace DrabeTia.Page.ViewModels
 
         public void SetKLineSiteByDate(DateTime dateTime)
         {
-            var index = tradingKLineDatas?.KLineDatas?.FirstOrDefault(t => t.TradingDateTime == dateTime)?.Index - tradingKLineDatas.OffSet - 1;
+            var index = tradingKLineDatas?.KLineDatas?.FirstOrDefault(t => t.TradingDateTime == dateTime)?.Index - tradingKLineDatas?.OffSet - 1;
             if (index != null && index >= 0)
             {
                 FloatWindowVisible = true;
@@ -1358,11 +1358,15 @@ namespace DrabeTia.Page.ViewModels
 
         private void TradeTrendPushed(DataPushJob pushJob, Privotec.Core.Protocols.DataResponse data_response)
         {
+            if (Interlocked.Exchange(ref trendUsingSource, 1) != 0)
+            {
+                return;
+            }
             try
             {
                 var trendReply = new TrendReplyData(data_response as Privotec.Core.Protocols.DataResponseV2);
                 //只读取当前代码的推送
-                if (Interlocked.Exchange(ref trendUsingSource, 1) == 0 && trendReply.data_ex.Values.Any(it =>
+                if (trendReply.data_ex.Values.Any(it =>
                 {
                     return new Security(it.value.ValueAsString()) != security;
                 }))
@@ -1468,11 +1472,11 @@ namespace DrabeTia.Page.ViewModels
                             }
                             if (trendDic.TryGetValue(QuoteFields.date_time, out var time_value) == false || time_value.Equals(dateTime.ToString("HH:mm")) == false)
                             {
-                                break;
+                                continue;
                             }
                             CrossLineMaskStrategy.CalTrendFloatWindowItemsOnPush(trendDic, TradingTrendDatas, dateTime, last_key, decimalDigit, Security.Market.IsOneOfHongkong());
                             FloatWindowData = ToTuples(trendDic);
-                            break;
+                            continue;
                         }
                         else
                         {
@@ -1497,7 +1501,7 @@ namespace DrabeTia.Page.ViewModels
                                 Index = index,
                                 TradingTime = dateTime,
                                 TradingLatest = item.field_values[QuoteFields.latest].ValueAsDouble(),
-                                TradingPreLatest = TradingTrendDatas.PointDatas[last_key].TradingLatest,
+                                TradingPreLatest = TradingTrendDatas.PointDatas.ContainsKey(last_key) ? TradingTrendDatas.PointDatas[last_key].TradingLatest : item.field_values[QuoteFields.latest].ValueAsDouble(),
                                 TradingVolume = tradingVolumeoffset,
                                 TradingAmount = tradingAmount - transaction_amount,
                                 TradingSumAmount = tradingAmount,
@@ -1835,8 +1839,12 @@ namespace DrabeTia.Page.ViewModels
             var start = Convert.ToInt32(firstKLineInCache + pointerIndex - value);
             if (start < 0 && !isKLineLeftEnd)
             {
+                var firstBefore = firstKLineInCache;
                 await GetMoreKLineData(firstKLineInCache - start - 1 + indicatorOffset);
-                return await ZoomIn(pointerIndex, width, interval, widthAndInterval);
+                if (firstKLineInCache > firstBefore || isKLineLeftEnd)
+                {
+                    return await ZoomIn(pointerIndex, width, interval, widthAndInterval);
+                }
             }
 
             return start;

@@ -24,8 +24,9 @@ namespace DrabeTia.Page.ViewModels
     {
         private readonly ConfigManager<ChipsSetting> _chipsSetting = new ConfigManager<ChipsSetting>("ChipsConfig.json", DefaultConfigs.Chips);
         /// <summary>
-        /// False after a data push with no candles. While it is false, the Security, SelectTime,
-        /// DrawAreaHeight, CursorY and CrossLineRightValue setters drop their values.
+        /// False after a data push with no candles. While it is false, the SelectTime,
+        /// DrawAreaHeight, CursorY and CrossLineRightValue setters drop their values, and the
+        /// Security setter drops only a repeat of the current security.
         /// </summary>
         private bool _isValidStock = true;
         /// <summary>
@@ -73,7 +74,7 @@ namespace DrabeTia.Page.ViewModels
             get => _security;
             set
             {
-                if(!_isValidStock)
+                if(!_isValidStock && Equals(value, _security))
                     return;
                 
                 this.RaiseAndSetIfChanged(ref _security, value);

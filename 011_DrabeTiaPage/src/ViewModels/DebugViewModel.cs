@@ -136,13 +136,20 @@ namespace DrabeTia.Page.ViewModels
         
         //requestCommand
         readonly Lazy<ReactiveCommand<string, System.Reactive.Unit>> _v3RequestCommand
-            = new Lazy<ReactiveCommand<string, System.Reactive.Unit>>(() => ReactiveCommand.Create<string>(async (text) =>
+            = new Lazy<ReactiveCommand<string, System.Reactive.Unit>>(() => ReactiveCommand.CreateFromTask<string>(async (text) =>
             {
                 // Carriage returns are removed, so text from multi-line input is sent with line
                 // feeds only.
                 if (string.IsNullOrEmpty(text)) return;
                 text = text.Replace("\r", "");
-                await DataCenter.Current.RequestV3(text);
+                try
+                {
+                    await DataCenter.Current.RequestV3(text);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error($"Monitor V3Request, err:{ex.Message}, {ex.StackTrace}", true);
+                }
             }));
         /// <summary>
         /// The Lazy creates the command on first access.
@@ -150,10 +157,17 @@ namespace DrabeTia.Page.ViewModels
         public ReactiveCommand<string, System.Reactive.Unit> V3RequestCommand => _v3RequestCommand.Value;
 
         readonly Lazy<ReactiveCommand<string, System.Reactive.Unit>> _v2RequestCommand
-            = new Lazy<ReactiveCommand<string, System.Reactive.Unit>>(() => ReactiveCommand.Create<string>(async (text) =>
+            = new Lazy<ReactiveCommand<string, System.Reactive.Unit>>(() => ReactiveCommand.CreateFromTask<string>(async (text) =>
             {
                 if (string.IsNullOrEmpty(text)) return;
-                await DataCenter.Current.RequestV2(text);
+                try
+                {
+                    await DataCenter.Current.RequestV2(text);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error($"Monitor V2Request, err:{ex.Message}, {ex.StackTrace}", true);
+                }
             }));
         public ReactiveCommand<string, System.Reactive.Unit> V2RequestCommand => _v2RequestCommand.Value;
 
@@ -388,12 +402,15 @@ namespace DrabeTia.Page.ViewModels
 
             // The ID index is cleared along with the rows, so re-filtered packages are added fresh
             // rather than treated as replacements of rows that no longer exist.
-            showInstanceIDs.Clear();
-            MonitorDatas.Clear();
-            foreach (var package in allPackages)
+            Dispatcher.UIThread.InvokeAsync(() =>
             {
-                FilterData(package);
-            }
+                showInstanceIDs.Clear();
+                MonitorDatas.Clear();
+                foreach (var package in allPackages)
+                {
+                    FilterData(package);
+                }
+            });
             
         }
 

@@ -285,11 +285,19 @@ namespace DrabeTia.B2BApp.B2BCore
             List<DataServerGroup> groups = new List<DataServerGroup>();
             foreach (DataServerGroup primary_group in all_groups)
             {
-                // Each group resolves its host through synchronous DNS, and lookup errors
-                // propagate out of ImportConfig. Groups with the same TagString and Port merge
-                // into the first one: for example, h1:9000 and h2:9000, both tagged "q", become
-                // one group with HostOrIp h1 and both hosts' addresses.
-                primary_group.FixAddressList = Dns.GetHostAddresses(primary_group.HostOrIp).ToList();
+                // Each group resolves its host through synchronous DNS; a lookup error is logged
+                // and leaves the list empty, so the host is resolved again when the group is used.
+                // Groups with the same TagString and Port merge into the first one: for example,
+                // h1:9000 and h2:9000, both tagged "q", become one group with HostOrIp h1 and
+                // both hosts' addresses.
+                try
+                {
+                    primary_group.FixAddressList = Dns.GetHostAddresses(primary_group.HostOrIp).ToList();
+                }
+                catch (System.Net.Sockets.SocketException ex)
+                {
+                    Logger.Error($"MergeSameTagWithPortServerGroups 解析地址失败，{ex}");
+                }
                 DataServerGroup group = groups.FirstOrDefault(a => a.TagString == primary_group.TagString && a.Port == primary_group.Port);
                 if (group == null)
                 {

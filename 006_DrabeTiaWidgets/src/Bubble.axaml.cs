@@ -46,7 +46,7 @@ namespace DrabeTia.Widgets;
         /// Passed to the popup's HorizontalOffset to shift the tip sideways from its placement.
         /// </summary>
         public static readonly StyledProperty<int> HorizontalOffsetProperty =
-            AvaloniaProperty.Register<Bubble, int>("HorizontalAlignmentProperty", 0);
+            AvaloniaProperty.Register<Bubble, int>(nameof(HorizontalOffset), 0);
         public static readonly StyledProperty<string> UrlProperty =
             AvaloniaProperty.Register<Bubble, string>(nameof(UrlProperty));
         public static readonly StyledProperty<bool> IsOpenedProperty =

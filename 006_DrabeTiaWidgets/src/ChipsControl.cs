@@ -234,7 +234,7 @@ namespace DrabeTia.Widgets
             try
             {
                 //没有在按下时修改为原位置
-                if (!_isPressed) ResetDsitributionLocation(_distribution.Margin.Top);
+                if (!_isPressed) ResetDsitributionLocation(DistributionInfo.Item2);
 
                 base.Render(context);
             }
@@ -299,6 +299,7 @@ namespace DrabeTia.Widgets
             });
             IsVisibleCursorProperty.Changed.Subscribe(arg =>
             {
+                if (arg.Sender != this) return;
                 if (arg.NewValue.Value)
                 {
                     _chipsPanel.IsVisibleCursor = true;

@@ -405,11 +405,11 @@ namespace DrabeTia.Widgets
 
             // These subscriptions forward later changes of the widget-level properties into the
             // grid or scroll bar. Each handler checks that its target control exists.
-            SelectionIndexProperty.Changed.Subscribe(SelectionIndexChanged);
-            FrozenColumnCountProperty.Changed.Subscribe(FrozenColumnCountChanged);
-            IsNeedHorizontalScrollBarProperty.Changed.Subscribe(IsNeedHorizontalScrollBarChanged);
-            VerticalScrollVisibilityProperty.Changed.Subscribe(VerticalScrollVisibilityChanged);
-            HorizontalScrollVisibilityProperty.Changed.Subscribe(HorizontalScrollVisibilityChanged);
+            this.GetPropertyChangedObservable(SelectionIndexProperty).Subscribe(SelectionIndexChanged);
+            this.GetPropertyChangedObservable(FrozenColumnCountProperty).Subscribe(FrozenColumnCountChanged);
+            this.GetPropertyChangedObservable(IsNeedHorizontalScrollBarProperty).Subscribe(IsNeedHorizontalScrollBarChanged);
+            this.GetPropertyChangedObservable(VerticalScrollVisibilityProperty).Subscribe(VerticalScrollVisibilityChanged);
+            this.GetPropertyChangedObservable(HorizontalScrollVisibilityProperty).Subscribe(HorizontalScrollVisibilityChanged);
 
             // Command bindings are one way from the data context. Every call site invokes them
             // with ?. so a missing command is a silent no-op.

@@ -126,9 +126,9 @@ public partial class ThridBlockWidget : PrivotecControl
         _thridBlockContainer = this.FindControl<DockPanel>("ThridBlockContainer")!;
         _thridStockPagePanel = this.FindControl<ItemsControl>("StockPagePanel")!;
         _thridStockPopupTag = this.FindControl<PrivotecPopupTag>("StockPopupTag")!;
-        // Changed is shared by every instance of the class, so the handler picks its target from
+        // Only this instance's changes are observed; the handler still picks its target from
         // the event's Sender.
-        ThridBlockListProperty.Changed.Subscribe(ThridBlockListPropertyChanged);
+        this.GetPropertyChangedObservable(ThridBlockListProperty).Subscribe(ThridBlockListPropertyChanged);
         _thridStockPopupTag.SelectedChanged += StockPopupTag_SelectedChanged;
         // Container size changes are what trigger folding and unfolding.
         _thridBlockContainer.PropertyChanged += ThridBlockContainer_PropertyChanged;
@@ -279,7 +279,7 @@ public partial class ThridBlockWidget : PrivotecControl
             }
         }
 
-        IsShowSimple = ThridBlockSimpleList.Count > 1;
+        IsShowSimple = ThridBlockSimpleList.Count > 0;
         if (!IsShowSimple)
         {
             SimpleSelectedItem = null;

@@ -106,11 +106,10 @@ public partial class PrivotecPopupTag : UserControl
     private static void ItemsPropertyChanged(AvaloniaPropertyChangedEventArgs args)
     {
         //执行条件：属性值是列表 并且sender是HevoPopupTag
-        if (args.NewValue is List<PrivotecPopupTagMode> data && args.Sender is PrivotecPopupTag privotecPopupTag)
+        if (args.NewValue is IEnumerable<PrivotecPopupTagMode> data && args.Sender is PrivotecPopupTag privotecPopupTag)
         {
-            // Runs only when the new value is a List, so other IEnumerable values never seed a
-            // selection. An existing selection is kept; otherwise the first mode is taken, or null
-            // for an empty list.
+            // Any sequence of modes, list or array, seeds the selection. An existing selection is
+            // kept; otherwise the first mode is taken, or null for an empty sequence.
             privotecPopupTag.SelectedItem = privotecPopupTag.SelectedItem == null ? data.FirstOrDefault() : privotecPopupTag.SelectedItem;
         }
     }

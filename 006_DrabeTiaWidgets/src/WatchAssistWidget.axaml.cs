@@ -535,8 +535,8 @@ namespace DrabeTia.Widgets
 
         /// <summary>
         /// Marks and remembers the item, retitles the panel, writes the filter back through the
-        /// TwoWay binding and then executes PlayedCommand directly, which leaves _isPaused and the
-        /// status icon as they were.
+        /// TwoWay binding and then puts the feed into the playing state, so _isPaused and the status
+        /// icon follow.
         /// </summary>
         private void AllMarketItem_Click(object? sender, RoutedEventArgs e)
         {
@@ -547,7 +547,7 @@ namespace DrabeTia.Widgets
             }
             _watchAssistTitle!.Text = "短线精灵（全市场）";
             DisplayFilter = WatchAssistDisplayFilter.AllMarket;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace DrabeTia.Widgets
             }
             _watchAssistTitle!.Text = "短线精灵（自选股）";
             DisplayFilter = WatchAssistDisplayFilter.FavoriteStock;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
 
         /// <summary>
@@ -577,7 +577,7 @@ namespace DrabeTia.Widgets
             }
             _watchAssistTitle!.Text = "短线精灵（当前个股）";
             DisplayFilter = WatchAssistDisplayFilter.CurrentStock;
-            PlayedCommand?.Execute(null);
+            WatchAssistStatusPlayed();
         }
 
         /// <summary>

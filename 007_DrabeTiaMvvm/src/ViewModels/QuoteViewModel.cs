@@ -663,7 +663,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
                 // register push service
                 var job = DataCenterExtension.SubscribeRealtimeV2(DataCenter.Current, security, actualDisplayFields);
-                job.Pushed += (pushJob, rsp_v2) => {
+                job.Pushed += (pushJob, rsp_v2) => Dispatcher.UIThread.Post(() => {
                     try
                     {
                         GenericSubscribePushData push_data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, actualDisplayFields);
@@ -706,7 +706,7 @@ namespace DrabeTia.Mvvm.ViewModels
                         Logger.Info(exp.StackTrace);
                     }
                      
-                };
+                });
                 // The board job joins its own group, separate from the price and order-book jobs,
                 // so each refresh stops only its own kind.
                 FetchHelper.BriefBoardPushjobs.Add(job);
@@ -764,7 +764,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
                 // register push service
                 var job = DataCenterExtension.SubscribeRealtimeV2(DataCenter.Current, security, fieldList);
-                job.Pushed += (pushJob, rsp_v2) => {
+                job.Pushed += (pushJob, rsp_v2) => Dispatcher.UIThread.Post(() => {
 
                     try
                     {
@@ -838,7 +838,7 @@ namespace DrabeTia.Mvvm.ViewModels
                     {
                         Logger.Info(exp.StackTrace);
                     }
-                };
+                });
                 FetchHelper.AskBidPushjobs.Add(job);
             }
             catch (Exception exp)
@@ -904,6 +904,11 @@ namespace DrabeTia.Mvvm.ViewModels
         /// </summary>
         private void TradeHistory_Pushed(DataPushJob pushJob, DataResponse data_response)
         {
+            if (!Dispatcher.UIThread.CheckAccess())
+            {
+                Dispatcher.UIThread.Post(() => TradeHistory_Pushed(pushJob, data_response));
+                return;
+            }
             try
             {
                 TradeHistoryReplyData push_data = new TradeHistoryReplyData(data_response as DataResponseV2, false);

@@ -29,12 +29,14 @@ namespace DrabeTia.Util
 
         Dictionary<int, OperationStruct> keyValuePairs = new Dictionary<int, OperationStruct>();
         Dictionary<int, OperationStruct> keyValuePairsCache = new Dictionary<int, OperationStruct>();
+        readonly object syncRoot = new object();
 
         public GlobalTimers()
         {
             this.timer.Start();
             this.timer.Elapsed += new ElapsedEventHandler((s, e) =>
             {
+                lock (syncRoot)
                 foreach(KeyValuePair<int, OperationStruct> item in keyValuePairs)
                 {
                     if (keyValuePairsCache.ContainsKey(item.Key))
@@ -52,19 +54,23 @@ namespace DrabeTia.Util
         public void UnRegistry(ITimerCallBackSettable obj)
         {
             int instanceID = obj.GetHashCode();
-            if (keyValuePairs.ContainsKey(instanceID))
+            lock (syncRoot)
             {
-                keyValuePairs.Remove(instanceID);
-            }
-            if (keyValuePairsCache.ContainsKey(instanceID))
-            {
-                keyValuePairsCache.Remove(instanceID);
+                if (keyValuePairs.ContainsKey(instanceID))
+                {
+                    keyValuePairs.Remove(instanceID);
+                }
+                if (keyValuePairsCache.ContainsKey(instanceID))
+                {
+                    keyValuePairsCache.Remove(instanceID);
+                }
             }
         }
 
         public int Registry(ITimerCallBackSettable obj, double Interval)
         {
             int instanceID = obj.GetHashCode();
+            lock (syncRoot)
             if (!keyValuePairs.ContainsKey(instanceID) && !keyValuePairsCache.ContainsKey(instanceID))
             {
                 OperationStruct operation = new OperationStruct()
@@ -82,6 +88,7 @@ namespace DrabeTia.Util
         public void PauseTimer(ITimerCallBackSettable obj)
         {
             int instanceID = obj.GetHashCode();
+            lock (syncRoot)
             if (keyValuePairs.ContainsKey(instanceID))
             {
                 OperationStruct operation = keyValuePairs[instanceID];
@@ -93,6 +100,7 @@ namespace DrabeTia.Util
         public void ContinueTimer(ITimerCallBackSettable obj)
         {
             int instanceID = obj.GetHashCode();
+            lock (syncRoot)
             if (keyValuePairsCache.ContainsKey(instanceID))
             {
                 OperationStruct operation = keyValuePairsCache[instanceID];

@@ -1,7 +1,7 @@
 /*
  * Turns an exception into a crash-report email and sends it over SMTP. TrySend builds the subject
- * from a report ID, asks MakeBody for the text, and sends through one shared static client. Both
- * methods build the ID by hashing the stack trace plus the current server time with CaculateMD5.
+ * from the report ID of the body MakeBody builds, and sends through a client built for each send.
+ * MakeBody builds the ID by hashing the stack trace plus the current server time with CaculateMD5.
  * Failures while building the message or starting the send are caught and logged, so calling
  * TrySend from an error path does not throw.
  */
@@ -23,8 +23,8 @@ namespace DrabeTia.Page
     public class BugReport
     {
         /// <summary>
-        /// One client is shared by every call, and TrySend sets all of its settings again before
-        /// each send.
+        /// Holds the server host. TrySend builds a separate client on this host for each send and
+        /// sets its settings before sending.
         /// </summary>
         private static SmtpClient smtp_client { get; } = new SmtpClient(Smtp("Host") ?? "mail.bugreport.example");
 
@@ -64,10 +64,9 @@ namespace DrabeTia.Page
                     message = exception.Message;
                 }
                 message += exception.StackTrace;
-                string timeStr = $"Time:{DataCenter.Current.ServerTimeV2}";
-                // Built the same way as in MakeBody, so the ID in the subject can be matched to
-                // the one in the body.
-                string reportId = "ReportId:" + BugReport.CaculateMD5(exception.StackTrace + timeStr);
+                string bodyStr = BugReport.MakeBody(exception, "");
+                // The body's second line is its ReportId line, so the subject carries the same ID.
+                string reportId = bodyStr.Split(new[] { "\r\n" }, StringSplitOptions.None)[1];
 
                 MailAddress fromAddress = new MailAddress("bugreport@bugreport.example", "bugreport");
                 MailAddress toAddress = new MailAddress("bugreport@bugreport.example");
@@ -75,21 +74,21 @@ namespace DrabeTia.Page
                 MailMessage mailSourceMessage = new MailMessage(fromAddress, toAddress);
                 mailSourceMessage.Subject = $"[{reportId}][{"hevo"}][{"1.0.0"}]";
                 mailSourceMessage.BodyEncoding = Encoding.UTF8;
-                string bodyStr = BugReport.MakeBody(exception, "");
                 mailSourceMessage.Body = bodyStr;
 
                 // The Timeout set here also bounds the wait after the send is started.
-                smtp_client.Timeout = 3000;
-                smtp_client.EnableSsl = !bool.TryParse(Smtp("EnableSsl"), out var ssl) || ssl;
-                smtp_client.Port = int.TryParse(Smtp("Port"), out var port) ? port : 25;
-                smtp_client.UseDefaultCredentials = false;
-                smtp_client.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp_client.Credentials = new NetworkCredential("bugreport", "<SMTP_PASSWORD>");
-                var ret = smtp_client.SendMailAsync(mailSourceMessage);
+                var client = new SmtpClient(smtp_client.Host);
+                client.Timeout = 3000;
+                client.EnableSsl = !bool.TryParse(Smtp("EnableSsl"), out var ssl) || ssl;
+                client.Port = int.TryParse(Smtp("Port"), out var port) ? port : 25;
+                client.UseDefaultCredentials = false;
+                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.Credentials = new NetworkCredential("bugreport", "<SMTP_PASSWORD>");
+                var ret = client.SendMailAsync(mailSourceMessage);
                 // WaitAny returns when the send finishes or 3000 ms pass, whichever comes first.
                 // It does not rethrow the send's exception, so the catch covers only building the
                 // message and starting the send.
-                Task.WaitAny(ret, Task.Delay(smtp_client.Timeout));
+                Task.WaitAny(ret, Task.Delay(client.Timeout));
             }
             catch (Exception)
             {

@@ -430,15 +430,14 @@ namespace DrabeTia.Page.Pages
                     this.RefreshUI();
                 }
             };
-            // BoundsProperty.Changed fires for every control in the application, so only changes
-            // whose sender is this page trigger a refresh.
-            BoundsProperty.Changed.Subscribe(arg =>
+            // Only Bounds changes of this page itself trigger a refresh.
+            this.PropertyChanged += (sender, e) =>
             {
-                if (arg.Sender==this)
+                if (e.Property.Name.Equals(BoundsProperty.Name))
                 {
                     this.RefreshUI();
                 }
-            });
+            };
         }
 
         /// <summary>
@@ -593,7 +592,10 @@ namespace DrabeTia.Page.Pages
             }
             else
             {
-                Dispatcher.UIThread.InvokeAsync(() => VisibleAddButton = SelectedBlock.Count <= 0);
+                Dispatcher.UIThread.InvokeAsync(() =>
+                {
+                    if (SelectedBlock != null) VisibleAddButton = SelectedBlock.Count <= 0;
+                });
             }
         }
 

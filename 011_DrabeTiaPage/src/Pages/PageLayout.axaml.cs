@@ -46,7 +46,7 @@ namespace DrabeTia.Page.Pages
     
 
         public static readonly StyledProperty<System.Windows.Input.ICommand> ChartMouseMovedProperty =
-            AvaloniaProperty.Register<PageLayout, System.Windows.Input.ICommand>(nameof(ChartMouseMovedProperty));
+            AvaloniaProperty.Register<PageLayout, System.Windows.Input.ICommand>(nameof(ChartMouseMoved));
         public System.Windows.Input.ICommand ChartMouseMoved
         {
             get { return GetValue(ChartMouseMovedProperty); }

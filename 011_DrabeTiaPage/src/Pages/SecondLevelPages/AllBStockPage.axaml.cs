@@ -14,7 +14,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         private readonly ThridBlockWidget _allBThridBlockWidget;
         private readonly SecurityGridWidget _allBSecurityDataGrid;
 
-        public static readonly StyledProperty<ICommand> BlockChangedProperty = AvaloniaProperty.Register<AllAStockPage, ICommand>(nameof(BlockChanged));
+        public static readonly StyledProperty<ICommand> BlockChangedProperty = AvaloniaProperty.Register<AllBStockPage, ICommand>(nameof(BlockChanged));
         public ICommand BlockChanged
         {
             get { return GetValue(BlockChangedProperty); }

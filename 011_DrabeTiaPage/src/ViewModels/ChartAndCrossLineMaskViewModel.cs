@@ -2309,19 +2309,17 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private void TradeTrendPushed(DataPushJob pushJob, DataResponse data_response)
         {
+            // A push waits until no other push holds trendUsingSource (changes it from 0 to 1),
+            // so pushes run one at a time; the flag is cleared in finally.
+            SpinWait.SpinUntil(() => Interlocked.Exchange(ref trendUsingSource, 1) == 0);
             try
             {
                 Privotec.Core.TrendReplyData curr_replied = new Privotec.Core.TrendReplyData(data_response as DataResponseV2, null);
-                // Only the push that changes trendUsingSource from 0 to 1 checks that every
-                // data_ex value names this security; a push arriving while the flag is set skips
-                // the check, and every call clears the flag in finally.
-                if (Interlocked.Exchange(ref trendUsingSource, 1) == 0)
+                // Every push checks that every data_ex value names this security.
+                if (curr_replied.data_ex.Values.Any(it => new Security(it.value.ValueAsString()) != this.security))
                 {
-                    if (curr_replied.data_ex.Values.Any(it => new Security(it.value.ValueAsString()) != this.security))
-                    {
-                        Privotec.Core.Protocols.Logger.Error($"{"TradeTrendPushed"}推送错误 {curr_replied.data_ex.FirstOrDefault().Value}->{this.security}");
-                        return;
-                    }
+                    Privotec.Core.Protocols.Logger.Error($"{"TradeTrendPushed"}推送错误 {curr_replied.data_ex.FirstOrDefault().Value}->{this.security}");
+                    return;
                 }
                 // j is the Index that the next appended point receives.
                 int j = TradingTrendDatas.PointDatas.Count;
@@ -2431,9 +2429,8 @@ namespace DrabeTia.Page.ViewModels
                             CrossLineMaskStrategy.CalTrendFloatWindowItemsOnPush(trendDic, TradingTrendDatas, currTime, preTime, decimalDigit, MarketTypeExtension.IsOneOfHongkong(Security.Market));
                             FloatWindowData = ToTuples(trendDic);
                         }
-                        // After an existing minute is updated the loop ends, so later items in the
-                        // same push are not applied.
-                        break;
+                        // The loop goes on with the later items of the same push.
+                        continue;
                     }
                     else
                     {
@@ -2464,7 +2461,7 @@ namespace DrabeTia.Page.ViewModels
                             Index = j,
                             TradingTime = currTime,
                             TradingLatest = item.field_values[QuoteFields.latest].ValueAsDouble(),
-                            TradingPreLatest = TradingTrendDatas.PointDatas[preTime].TradingLatest,
+                            TradingPreLatest = TradingTrendDatas.PointDatas.ContainsKey(preTime) ? TradingTrendDatas.PointDatas[preTime].TradingLatest : item.field_values[QuoteFields.latest].ValueAsDouble(),
                             TradingVolume = volume,
                             TradingAmount = (transAmount - sumAmount),
                             TradingSumAmount = transAmount,
@@ -2588,13 +2585,13 @@ namespace DrabeTia.Page.ViewModels
         }
 
         /// <summary>
-        /// Reloads name and data only when the market text appears starting at character 1 of the
-        /// current security's market string.
+        /// Reloads name and data only when the market text appears in the current security's
+        /// market string.
         /// </summary>
         private void MarketChangedHandler(string market)
         {
             if (string.IsNullOrEmpty(market)) return;
-            if (Security != null && Security.Market.ToString().IndexOf(market) == 1)
+            if (Security != null && Security.Market.ToString().IndexOf(market) >= 0)
             {
                 RefreshSecurityName();
                 if (PeriodExtension.IsTrendPeriod(this.period)) RefreshTradingTrendDataHandler(Security);
@@ -2917,8 +2914,12 @@ namespace DrabeTia.Page.ViewModels
 
             if (start < 0 && !isKLineLeftEnd)
             {
+                var firstBefore = firstKLineInCache;
                 await GetMoreKLineData(firstKLineInCache - start - 1 + indicatorOffset);
-                return await ZoomIn(pointerIndex, width, interval, widthAndInterval);
+                if (firstKLineInCache > firstBefore || isKLineLeftEnd)
+                {
+                    return await ZoomIn(pointerIndex, width, interval, widthAndInterval);
+                }
             }
             return start;
         }

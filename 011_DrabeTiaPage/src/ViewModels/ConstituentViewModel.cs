@@ -100,10 +100,9 @@ namespace DrabeTia.Page.ViewModels
             _marketChangeCommand = new Lazy<ReactiveCommand<string, Unit>>(() => ReactiveCommand.Create<string>(market =>
             {
                 if (string.IsNullOrEmpty(market)) return;
-                // Re-links only when the market text is found starting at index 1 of
-                // Security.Market's string form; a match anywhere else or no match (-1) leaves the
-                // grid alone.
-                if (Security != null && Security.Market.ToString().IndexOf(market) == 1)
+                // Re-links only when Security.Market's string form contains the market text; no
+                // match (-1) leaves the grid alone.
+                if (Security != null && Security.Market.ToString().IndexOf(market) >= 0)
                 {
                     Constituent.RequestLinkSecurity = Security;
                 }

@@ -94,9 +94,9 @@ namespace DrabeTia.Page.ViewModels
             _marketChangeCommand = new Lazy<ReactiveCommand<string, Unit>>(() => ReactiveCommand.Create<string>(market =>
             {
                 if (string.IsNullOrEmpty(market)) return;
-                // Uses the same index-1 market match as the constituent grid and also requires the
+                // Uses the same market match as the constituent grid and also requires the
                 // panel to be showing.
-                if (Security != null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                if (Security != null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                 {
                     RefreshFinanceData(Security);
                 }

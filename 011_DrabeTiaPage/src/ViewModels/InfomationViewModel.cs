@@ -259,10 +259,9 @@ public class InfomationViewModel : ViewModelBase
     private void MarketChangedHandler(string market)
     {
         if (string.IsNullOrEmpty(market)) return;
-        // Refreshes only when the market text is found starting at index 1 of the security's
-        // market string; a match at index 0 or further along is ignored, as is any call while the
-        // content is hidden.
-        if (IsPrivotecTabControlContentVisible && Security != null && Security.Market.ToString().IndexOf(market) == 1)
+        // Refreshes only when the security's market string contains the market text; any call
+        // while the content is hidden is ignored.
+        if (IsPrivotecTabControlContentVisible && Security != null && Security.Market.ToString().IndexOf(market) >= 0)
         {
             RefreshNewsHandler(Security);
         }

@@ -65,8 +65,8 @@ namespace DrabeTia.Page.ViewModels
             {
                 if (string.IsNullOrEmpty(market)) return;
                 // Refreshes only while showing and only when the market text contains the given
-                // string starting at its second character. A null or empty market is ignored.
-                if (Security != null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                // string. A null or empty market is ignored.
+                if (Security != null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                 {
                     RefreshMarketChange(Security);
 

@@ -77,10 +77,9 @@ namespace DrabeTia.Page.ViewModels
                         if (string.IsNullOrEmpty(market))
                             return;
 
-                        // Refetches only when the market text is found starting at the second
-                        // character of the Security's market text (IndexOf returns 1); a match at
-                        // position 0, or no match, does nothing.
-                        if (Security != null && Security.Market.ToString().IndexOf(market) == 1)
+                        // Refetches only when the Security's market text contains the market
+                        // text; no match does nothing.
+                        if (Security != null && Security.Market.ToString().IndexOf(market) >= 0)
                         {
                             GetTurnoverData();
                         }

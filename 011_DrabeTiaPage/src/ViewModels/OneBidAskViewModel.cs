@@ -159,10 +159,10 @@ public class OneBidAskViewModel : ViewModelBase
     /// <param name="market"></param>
     public void MarketChanged(string market)
     {
-        // Same rule as for the request: the market text must be found starting at the second
-        // character, and the widget must be visible.
+        // The security's market text must contain the market text, and the widget must be
+        // visible.
         if (Security != null &&
-            Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+            Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
         {
             RequestOneAskBidData();
         }

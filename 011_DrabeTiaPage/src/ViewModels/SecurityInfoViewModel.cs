@@ -364,7 +364,7 @@ namespace DrabeTia.Page.ViewModels
             if (string.IsNullOrEmpty(market))
                 return;
 
-            if (Security != null && Security.Market.ToString().IndexOf(market) == 1)
+            if (Security != null && Security.Market.ToString().IndexOf(market) >= 0)
             {
                 await RefreshWatchSecurity();
                 RefreshMark();

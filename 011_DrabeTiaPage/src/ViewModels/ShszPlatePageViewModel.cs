@@ -372,13 +372,13 @@ namespace DrabeTia.Page.ViewModels
             _fetchSecurityList = FetchSecurityListFactory.Instance.GetIFetchSecurityList(Blocks.industry_type);
         }
         /// <summary>
-        /// Reloads the current sector when the given market text is found starting at index 1 of
-        /// its market name. An empty or null market, or any other position, is ignored.
+        /// Reloads the current sector when its market name contains the given market text. An
+        /// empty or null market, or no match, is ignored.
         /// </summary>
         public void MarketChanged(string market)
         {
             if (string.IsNullOrEmpty(market)) return;
-            if (CurrentSecurity.Market.ToString().IndexOf(market) == 1)
+            if (CurrentSecurity.Market.ToString().IndexOf(market) >= 0)
             {
                 BlockDataGridSecurityChanged(CurrentSecurity);
             }

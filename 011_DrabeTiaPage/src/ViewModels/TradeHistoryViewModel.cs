@@ -124,9 +124,9 @@ namespace DrabeTia.Page.ViewModels
             ReactiveCommand.Create<string>(market =>
             {
                 if (string.IsNullOrEmpty(market)) return;
-                // Refreshes only while showing, and only when the market text is found at exactly
-                // index 1 of the current security's market string.
-                if (Security != null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                // Refreshes only while showing, and only when the market text is found in the
+                // current security's market string.
+                if (Security != null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                 {
                     RequestTradingData(this.Security);
                 }

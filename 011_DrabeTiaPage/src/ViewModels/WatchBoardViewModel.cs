@@ -127,10 +127,10 @@ public class WatchBoardViewModel : ViewModelBase
                 market =>
                 {
                     if (string.IsNullOrEmpty(market)) return;
-                    // Refreshes only when market first occurs in the security's market text at
-                    // index 1. For example, an IndexOf result of 0 or -1 leaves the list
-                    // untouched. A security must be set and the panel must be showing.
-                    if (security != null && security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                    // Refreshes only when market occurs in the security's market text; an IndexOf
+                    // result of -1 leaves the list untouched. A security must be set and the panel
+                    // must be showing.
+                    if (security != null && security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                     {
                         RefreshWatchData(Security);
                     }

@@ -937,7 +937,7 @@ namespace DrabeTia.Page.ViewModels
 
         /// <summary>
         /// Reloads the visible rows when at least one visible security's market text contains the
-        /// given text starting at its second character. Nothing happens for an empty name or an
+        /// given text. Nothing happens for an empty name or an
         /// empty slice, and the reload is not awaited.
         /// </summary>
         private void MarketChangedHandler(String market)
@@ -949,7 +949,7 @@ namespace DrabeTia.Page.ViewModels
             if (string.IsNullOrEmpty(market))
             { return; }
 
-            Security _first = displaySecurityList.FirstOrDefault(it => it.Market.ToString().IndexOf(market) == 1);
+            Security _first = displaySecurityList.FirstOrDefault(it => it.Market.ToString().IndexOf(market) >= 0);
             if (!_first.IsBad() && !_first.IsBadSecurity())
             {
                 RefreshWatchList(displaySecurityList);

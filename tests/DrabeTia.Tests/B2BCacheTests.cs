@@ -84,6 +84,9 @@ namespace DrabeTia.Tests
                 await restarted.UpdateDayLiveAsync(LoginTypes.Guest, null);
                 await restarted.UpdateDayLiveAsync(LoginTypes.HQAndWeituo, "demo");
                 Assert.Equal(3, agents.Count);
+                // a trade-only login of another account the same day is recorded on its own
+                await restarted.UpdateDayLiveAsync(LoginTypes.OnlyWeituo, "other");
+                Assert.Equal($"hxid/{EncodingOrEncryptionUtility.CalculateMD5("other")} hxat/xcf xcbuild/1.2.3 innerversion/Debian qsid/007", agents[3]);
                 await Assert.ThrowsAsync<NotSupportedException>(() => restarted.UpdateDayLiveAsync((LoginTypes)0, "demo"));
             }
             finally

@@ -75,6 +75,20 @@ namespace DrabeTia.Tests
             await Until(() => MainController.Instance.MainViewModel.QuoteViewModel.Security?.ToString() == "USZA000001");
         }
 
+        // Restoring the defaults in the settings dialog changes only what it shows; the settings
+        // in use stay until OK.
+        [AvaloniaFact]
+        public void RestoringDefaultsLeavesTheSettingsUntilOk()
+        {
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+            var parent = WatchAssistsConfig.Instance.WatchAssistItems[0].ItemParent[0];
+            parent.IsChecked = !parent.IsChecked;
+            typeof(WatchAssistSettingWindow).GetMethod("BackToDefaultButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new WatchAssistSettingWindow(), new object[] { null, null });
+            Assert.Equal(parent.IsChecked, WatchAssistsConfig.Instance.WatchAssistItems[0].ItemParent[0].IsChecked);
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+        }
+
         // J19: a mini-board row at the board's least width shows its time whole, and the board's
         // settings show the speed band of the first alert.
         [AvaloniaFact]

@@ -156,6 +156,19 @@ namespace DrabeTia.Tests
             window.Close();
         }
 
+        // An answer that comes after its search was left does not reopen the elf.
+        [AvaloniaFact]
+        public async Task ElfLeftBeforeItsAnswer_StaysClosed()
+        {
+            await LogIn();
+            var elf = MainController.Instance.MainViewModel.ElfKeyBoardViewModel;
+            elf.SearchText = "600519";
+            elf.SearchText = string.Empty;
+            await Task.Delay(1000);
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.False(elf.IsOpen);
+        }
+
         [AvaloniaFact]
         public async Task ElfSearch_SwitchesTheQuoteTab_WhoseWidgetsFetchTheSecurity_AndLogoutUploadsTheWatchList()
         {

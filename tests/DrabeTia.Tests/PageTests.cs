@@ -60,6 +60,21 @@ namespace DrabeTia.Tests
             Assert.Equal(3000.0, rows["金额"]);
         }
 
+        // A pushed point without a volume keeps the average; the next valid push goes on from it.
+        [Fact]
+        public void FuturesAverageSurvivesAPushWithoutVolume()
+        {
+            var avg = new AverageStrategyChinaFutures();
+            Dictionary<QuoteField, FieldValue> Push(double volume, double latest) => new()
+            {
+                [QuoteFields.transaction_volume] = new FieldValue(volume),
+                [QuoteFields.latest] = new FieldValue(latest),
+            };
+            Assert.Equal(10, avg.CalculatePushAverage(Push(100, 10)));
+            Assert.Equal(10, avg.CalculatePushAverage(Push(double.NaN, 11)));
+            Assert.Equal(1600.0 / 150, avg.CalculatePushAverage(Push(150, 12)), 6);
+        }
+
         // J10 chips (cost distribution): the panel shows for candle periods only, follows the
         // newest candle until the chart selects another, and ignores the chart while a pushed
         // series has no candles.
@@ -91,5 +106,21 @@ namespace DrabeTia.Tests
         // layout loads by name is built; its views' ancestor bindings resolve at run time.
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void ChartDragMaskIsBuilt() => Assert.NotNull(new DrabeTia.Widgets.DrawLayerMask());
+
+        // J10: the simple F10 board closed by its close button opens again from the tools menu (which
+        // closes the board, then opens it unless it is still closing) with its text shown.
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public async Task ClosedF10BoardOpensAgain()
+        {
+            // the close click reports to telemetry, which a started program sets up
+            Privotec.Cbas.CbasData.OpTime ??= () => 0;
+            Privotec.Cbas.CbasData.ThemeType ??= () => "dark";
+            var board = new DrabeTia.Widgets.F10Board();
+            typeof(DrabeTia.Widgets.F10Board).GetMethod("Close_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(board, new object[] { null, null });
+            await board.Close();
+            Assert.False(board.IsClosing);
+            await board.Open();
+            Assert.Equal(1, Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.StackPanel>(board, "text_panel").Opacity);
+        }
     }
 }

@@ -113,5 +113,22 @@ namespace DrabeTia.Tests
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"users\\{user}\\SelfStockV3.txt"));
             Assert.Equal(new[] { "USZA000001", "USHA600000" }, Codes(await fresh.QueryAsync()));
         }
+
+        [Fact]
+        public async Task ARemovalOnAnotherClientReachesThisOne()
+        {
+            var user = "u" + Guid.NewGuid().ToString("N");
+            var first = Service(user);
+            await first.QueryAsync();
+            first.AddRange(new[] { S("USHA600000"), S("USZA000001") });
+            await Until(() => !first.IsSelfStockChanged);
+            var second = Service(user);
+            await second.QueryAsync();
+            second.Remove(S("USHA600000"));
+            await Until(() => !second.IsSelfStockChanged);
+
+            await first.NotifyUpdate(int.MaxValue);
+            Assert.Equal(new[] { "USZA000001" }, Codes(first.CurrentSecuities));
+        }
     }
 }

@@ -96,6 +96,7 @@ namespace DrabeTia.Tests
             Assert.Equal(moutai.Latest, (double)data["600519"]["latest"], 2);
             Assert.True((bool)await browser.RunPageScript("Quote.setSelfStock({\"stocklist\":\"600519\",\"marketlist\":\"USHA\"})"));
             Assert.Contains(MainController.Instance.SelfStock.SelfSecuities, s => s.ToString() == "USHA600519");
+            Assert.Contains("'600519',", (string)await browser.RunPageScript("Passport.selfStocks()"));
             MainController.Instance.SelfStock.Remove(new Security("USHA600519"));   // the account's favourites stay as later tests expect them
             Assert.Equal(DataCenter.Current.UserToken.AuthPassport.PassportValueDictionary["userid"], await browser.RunPageScript("Passport.get(\"userid\")"));
             Assert.Equal(Market.Parse("USHA").Info.OldID.ToString(), await browser.RunPageScript("Passport.getMarketStock(\"600519\")"));

@@ -62,6 +62,24 @@ namespace DrabeTia.Tests
             // A quote that is not an A/B share leaves the panel as it was.
             funds.SetValue(MainFunds.MainFundDatasProperty, new MainFundData { IsHSAB = false, MainFundDatas = new() });
             Assert.Equal(40, funds.MainInflow);
+
+            // A snapshot with no flows yet (all zero) draws no bars.
+            funds.SetValue(MainFunds.MainFundDatasProperty, new MainFundData { IsHSAB = true, MainFundDatas = fields.ToDictionary(f => f.Key, f => 0.0) });
+            Assert.Equal(new[] { 0.0, 0, 0, 0 }, funds.LstInOutflows.Select(r => r.BarLength));
+        }
+
+        // With the Hong Kong board switched off, a Hong Kong stock hides the bid/ask board; a
+        // cleared security (data context gone) leaves it as it is.
+        [AvaloniaFact]
+        public void BidAskBoard_HiddenForHongKongWhenSwitchedOff_ClearedSecurityKeepsIt()
+        {
+            using var _ = ColourScheme();
+            var board = new BidAskBoard();
+            board.SetValue(BidAskBoard.IsShowInHongKongProperty, false);
+            board.Security = new Security("UHKM00700");
+            Assert.False(board.IsVisible);
+            board.Security = null;
+            Assert.False(board.IsVisible);
         }
 
         [AvaloniaFact]

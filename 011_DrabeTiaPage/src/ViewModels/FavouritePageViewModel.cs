@@ -310,14 +310,20 @@ namespace DrabeTia.Page.ViewModels
             {
                 // 保证持久化间收到自选股时保证自选股数据的一致性
                 _holdFavoritesChange = true;
-                MainController.Instance.SelfStock.RemoveRange(MainController.Instance.SelfStock.SelfSecuities);
-                MainController.Instance.SelfStock.AddRange(args.Securites, true);
-                var favoriteBlock = BlockList.FirstOrDefault(item => item.Block == Blocks.my_favourite);
-                // Switching off and then back to the setting makes the favourites block re-apply
-                // its rise-rate display for the new list.
-                favoriteBlock?.SwitchRiseRate(false);
-                favoriteBlock?.SwitchRiseRate(_selfBlockSetting.DisplayRiseRate);
-                _holdFavoritesChange = false;
+                try
+                {
+                    MainController.Instance.SelfStock.RemoveRange(MainController.Instance.SelfStock.SelfSecuities);
+                    MainController.Instance.SelfStock.AddRange(args.Securites, true);
+                    var favoriteBlock = BlockList.FirstOrDefault(item => item.Block == Blocks.my_favourite);
+                    // Switching off and then back to the setting makes the favourites block re-apply
+                    // its rise-rate display for the new list.
+                    favoriteBlock?.SwitchRiseRate(false);
+                    favoriteBlock?.SwitchRiseRate(_selfBlockSetting.DisplayRiseRate);
+                }
+                finally
+                {
+                    _holdFavoritesChange = false;
+                }
             });
         }
 

@@ -108,7 +108,7 @@ namespace DrabeTia.Page.ViewModels
                     return;
                 }
 
-                var newRequestBeginValue = 0.0;
+                var newRequestBeginValue = RequestBeginValue;
                 if ((MainController.Instance.SelfStock.CurrentSecuities.Count - RequestBeginValue) < RequestStepLength)
                     newRequestBeginValue = MainController.Instance.SelfStock.CurrentSecuities.Count - RequestStepLength;
                 if (MainController.Instance.SelfStock.CurrentSecuities.Count < RequestStepLength)

@@ -83,7 +83,8 @@ namespace DrabeTia.Page.ViewModels
                     if (d != null)
                     {
                         FinanceDatas = d;
-                        FinanceStrategy?.StartPush();
+                        if (_isShowing)
+                            FinanceStrategy?.StartPush();
                     }
                 }
                 catch (Exception ex)

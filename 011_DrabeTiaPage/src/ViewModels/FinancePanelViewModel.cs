@@ -125,7 +125,7 @@ namespace DrabeTia.Page.ViewModels
             _stopRefreshDataCommand = new Lazy<ReactiveCommand<Unit, Unit>>(() => ReactiveCommand.Create(() =>
              {
                  // Stops the push before the flag is cleared; a refresh that is already running
-                 // can still restart it.
+                 // does not restart it once the flag is cleared.
                  StopFianceDataRequest();
                  _isShowing = false;
              }));
@@ -147,7 +147,7 @@ namespace DrabeTia.Page.ViewModels
                     if (list != null)
                     {
                         FinanceDatas = list;
-                        FinanceStrategy?.StartPush();
+                        if (_isShowing) FinanceStrategy?.StartPush();
                     }
                 }
                 catch (Exception ex)

@@ -125,7 +125,7 @@ namespace DrabeTia.Page.ViewModels
             return ReactiveCommand.Create<Window>(window =>
             {
                 PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, "游客", "邀请函", "一键注册");
-                var url = "http://account.example/wechatlogin/wxscanyk?act=enter_client&guid=&qsid={0}&autoreg=0&version={1}&product=S01&ruserid=&source=&guname={2}&guserid={3}";
+                var url = "https://account.example/wechatlogin/wxscanyk?act=enter_client&guid=&qsid={0}&autoreg=0&version={1}&product=S01&ruserid=&source=&guname={2}&guserid={3}";
                 var cb = "";
                 var id = "";
                 if (DataCenter.Current.UserToken != null && DataCenter.Current.UserToken.Info != null)

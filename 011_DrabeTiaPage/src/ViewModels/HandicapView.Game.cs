@@ -187,7 +187,7 @@ namespace DrabeTia.Page.ViewModels {
         }
 
         void UpdateMenuConfig() {
-            if (_askMenu != null) {
+            if (_askMenu != null && _askMenu.MenuItems.Count > 0) {
                 _askMenu.MenuItems[0].PropertyChanged -= HandicapViewModel_PropertyChanged;
             }
             var amount = new HandiCapAmountSet();

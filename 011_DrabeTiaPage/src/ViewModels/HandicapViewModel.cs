@@ -223,11 +223,14 @@ namespace DrabeTia.Page.ViewModels {   //盘口
                 // property; a value that is not a Security throws and ends in the catch below.
                 var security = (Security)arg.NewValue;
                 string supportedTabs = "";
-                // A market listed in DicMarktMap uses its own AvailableTabs parameter; any other
-                // market uses the global default string.
+                // A market listed in DicMarktMap uses its own AvailableTabs parameter when its set
+                // has one; any other market uses the global default string.
                 if (QuoteDetailHandicapStatus.DicMarktMap.ContainsKey(security.Market.ToString())) {
                     var handicapStatusKey = QuoteDetailHandicapStatus.DicMarktMap[security.Market.ToString()];
-                    supportedTabs = QuoteDetailHandicapStatus[handicapStatusKey]["AvailableTabs"].Value as string;
+                    supportedTabs = QuoteDetailHandicapStatus.ContainsKey(handicapStatusKey) &&
+                                    QuoteDetailHandicapStatus[handicapStatusKey].ContainsKey("AvailableTabs")
+                        ? QuoteDetailHandicapStatus[handicapStatusKey]["AvailableTabs"].Value as string
+                        : QuoteDetailHandicapStatus.AvailableTabs;
                 } else {
                     supportedTabs = QuoteDetailHandicapStatus.AvailableTabs;
                 }
@@ -265,7 +268,7 @@ namespace DrabeTia.Page.ViewModels {   //盘口
         /// </summary>
         private void UpdateMenuConfig() {
             // 取消原有的菜单监听
-            if (_askMenu != null) {
+            if (_askMenu != null && _askMenu.MenuItems.Count > 0) {
                 // Detaching first stops a previous market's menu from still driving the amount
                 // display after the switch.
                 _askMenu.MenuItems[0].PropertyChanged -= HandicapViewModel_PropertyChanged;

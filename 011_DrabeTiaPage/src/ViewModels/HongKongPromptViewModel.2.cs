@@ -39,7 +39,7 @@ namespace DrabeTia.Page.ViewModels
         private void Register()
         {
             PrivotecCbas.Current.SendAction(CbasKeyInput.NoneKey, CbasMouseInput.LeftButtonDown, new string[] { "游客", "港股盘口", "注册" });
-            string url = "http://upass.example/wechatlogin/wxscanyk?act=enter_client&guid=&qsid={0}&autoreg=0&version={1}&product=S01&ruserid=&source=&guname={2}&guserid={3}";
+            string url = "https://upass.example/wechatlogin/wxscanyk?act=enter_client&guid=&qsid={0}&autoreg=0&version={1}&product=S01&ruserid=&source=&guname={2}&guserid={3}";
             string account = "", userid = "";
             if(DataCenter.Current.UserToken != null && DataCenter.Current.UserToken.Info != null)
             {

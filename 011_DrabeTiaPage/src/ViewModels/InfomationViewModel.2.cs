@@ -87,7 +87,7 @@ namespace DrabeTia.Page.ViewModels
             set
             {
                 this.RaiseAndSetIfChanged(ref security, value);
-                if (security.Market.IsOneofBonds())
+                if (security != null && security.Market.IsOneofBonds())
                 {
                     //不支持可转债
                     this.MessageChannel?.Invoke(EnumShowOrHide.Hide);
@@ -184,6 +184,8 @@ namespace DrabeTia.Page.ViewModels
         }
 
         private readonly DispatcherTimer newsTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 3, 0) };
+
+        private int newsRequestVersion;
         
 
         private async Task RefreshNewsHandler(Security security)
@@ -274,6 +276,7 @@ namespace DrabeTia.Page.ViewModels
         }
         private async Task UpdateNews(Security security)
         {
+            var version = ++newsRequestVersion;
             try
             {
                 if (security.IsBadSecurity())
@@ -310,6 +313,10 @@ namespace DrabeTia.Page.ViewModels
                 }
 
                 var results = await Task.WhenAll(taskList.ToArray());
+                if (version != newsRequestVersion)
+                {
+                    return;
+                }
                 if (results.Count() > 1)
                 {
                     StockInfoList = results[0];
@@ -325,6 +332,10 @@ namespace DrabeTia.Page.ViewModels
             }
             catch (Exception exp)
             {
+                if (version != newsRequestVersion)
+                {
+                    return;
+                }
                 StockInfoList = null;
                 AnnouncementList = null;
                 Logger.Error("RefreshNewsHandler: " + exp.StackTrace, true);

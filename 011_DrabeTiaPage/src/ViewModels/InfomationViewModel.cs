@@ -121,6 +121,12 @@ public class InfomationViewModel : ViewModelBase
     readonly DispatcherTimer newsTimer = new DispatcherTimer() { Interval = new System.TimeSpan(0, 3, 0) };
 
     /// <summary>
+    /// Incremented by each UpdateNews call; an older call that finishes after a newer one began
+    /// leaves the lists alone.
+    /// </summary>
+    int newsRequestVersion;
+
+    /// <summary>
     /// A bond security always raises Hide and ignores the saved state; any other security replays
     /// the saved NewsInfoListBox state to listeners without changing visibility here.
     /// </summary>
@@ -134,7 +140,7 @@ public class InfomationViewModel : ViewModelBase
         {
             RaiseAndSetIfChanged(ref security, value);
 
-            if (security.Market.IsOneofBonds())
+            if (security != null && security.Market.IsOneofBonds())
             {
                 MessageChannel?.Invoke(EnumShowOrHide.Hide);
                 return;
@@ -277,6 +283,8 @@ public class InfomationViewModel : ViewModelBase
 
         await UpdateNews(security);
 
+        if (!IsPrivotecTabControlContentVisible || !isShowing) return;
+
         // Detaching before attaching keeps exactly one tick subscription however often this runs.
         newsTimer.Tick -= NewsTimerTickHandler;
         newsTimer.Tick += NewsTimerTickHandler;
@@ -372,6 +380,7 @@ public class InfomationViewModel : ViewModelBase
     /// </summary>
     async Task UpdateNews(Security security)
     {
+        var version = ++newsRequestVersion;
         try
         {
             if (security.IsBadSecurity())
@@ -393,11 +402,13 @@ public class InfomationViewModel : ViewModelBase
             }
 
             var configs = items.First().Value;
+            var shownSecurity = security;
 
             foreach (var config in configs)
             {
-                // The industry security replaces the local security, so every later config in this
-                // loop also uses it; a bad industry market skips only this config.
+                security = shownSecurity;
+                // The industry security replaces the local security for this config only; a bad
+                // industry market skips only this config.
                 if (config.type == InfoType.NewsListGeGuNoticeMajor || config.type == InfoType.NewsListGeGuZhuLiZiJin)
                 {
                     var request_security = await RequestIndustrySecurity(security);
@@ -426,6 +437,7 @@ public class InfomationViewModel : ViewModelBase
             }
 
             var result = await Task.WhenAll(taskList.ToArray());
+            if (version != newsRequestVersion) return;
 
             // Results follow task order, which is config order minus skipped configs. The first
             // feeds StockInfoList, the second AnnouncementList, and later ones are dropped; with
@@ -446,6 +458,7 @@ public class InfomationViewModel : ViewModelBase
         }
         catch (Exception exp)
         {
+            if (version != newsRequestVersion) return;
             StockInfoList = null;
             AnnouncementList = null;
             Logger.Error("RefreshNewsHandler: " + exp.StackTrace, true);

@@ -63,7 +63,7 @@ namespace DrabeTia.Page.ViewModels
             _marketChangeCommand = new Lazy<ReactiveCommand<String, Unit>>(() => {
                 return ReactiveCommand.Create<String>((market) =>
                 {
-                    if (Security != null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing == true)
+                    if (Security != null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing == true)
                     {
                         RefreshMainFundData(Security);
                     }
@@ -104,10 +104,21 @@ namespace DrabeTia.Page.ViewModels
 
             MainFundData_StopRequest();
 
-            var mainFundData = await FetchHelper.FetchMainFundFlowData(security);
-            if (mainFundData.MainFundDatas != null)
+            try
             {
-                MainFundDatas = mainFundData;
+                var mainFundData = await FetchHelper.FetchMainFundFlowData(security);
+                if (mainFundData.MainFundDatas != null)
+                {
+                    MainFundDatas = mainFundData;
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            if (!_isShowing)
+            {
+                return;
             }
 
             mainfundTimer.Tick -= mainfundHandler;

@@ -69,6 +69,7 @@ namespace DrabeTia.Page.ViewModels
         readonly Lazy<ReactiveCommand<Unit, Unit>> _startRefreshDataCommand;
         readonly Lazy<ReactiveCommand<Unit, Unit>> _stopRefreshDataCommand;
         private bool _isShowing;
+        private int _refreshVersion;
         private MainFundData _mainFundDatas;
         public MainFundData MainFundDatas { get => _mainFundDatas; set => this.RaiseAndSetIfChanged(ref _mainFundDatas, value); }
 
@@ -88,10 +89,12 @@ namespace DrabeTia.Page.ViewModels
         {
             // Securities outside IsOneOfHuShenAB markets are skipped without touching the timer or
             // the shown data.
-            if (!security.Market.IsOneOfHuShenAB()) return;
+            if (security == null || !security.Market.IsOneOfHuShenAB()) return;
             // The timer is stopped during the fetch so ticks cannot start overlapping requests.
             MainFundData_StopRequest();
+            int version = ++_refreshVersion;
             MainFundData result = await FetchHelper.FetchMainFundFlowData(security);
+            if (version != _refreshVersion || !_isShowing) return;
             // A reply without MainFundDatas leaves the previous figures on screen.
             if (result.MainFundDatas != null)
             {

@@ -76,7 +76,7 @@ namespace DrabeTia.Page.ViewModels
             _marketChangedCommand = new Lazy<ReactiveCommand<String, Unit>>(() => {
                 return ReactiveCommand.Create<String>((market) =>
                 {
-                    if (Security != null && Security.Market.ToString().IndexOf(market) == 1 && _isShowing == true)
+                    if (Security != null && Security.Market.ToString().IndexOf(market) >= 0 && _isShowing == true)
                     {
                         RefreshMarketChange(Security);
                     }
@@ -210,6 +210,10 @@ namespace DrabeTia.Page.ViewModels
                     }
                 }
 
+                if (!_isShowing)
+                {
+                    return false;
+                }
                 MarketChangeDatas = datas;
                 MarketChangeData_StopPush();
                 foreach (var kv in list)
@@ -288,7 +292,7 @@ namespace DrabeTia.Page.ViewModels
                         }
                         if (flag)
                         {
-                            break;
+                            continue;
                         }
                     }
                 }

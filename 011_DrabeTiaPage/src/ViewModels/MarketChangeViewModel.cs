@@ -46,6 +46,7 @@ namespace DrabeTia.Page.ViewModels
         readonly Dictionary<string, Security> dictionary = new Dictionary<string, Security>();
         readonly DispatcherTimer marketChangeTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 0, 0, 30, 0) };
         private bool _isShowing;
+        private int _stopGeneration;
 
         public PrivotecObservableCollection<MarketChangeData> MarketChangeDatas { get => _marketChangeDatas; set => this.RaiseAndSetIfChanged(ref _marketChangeDatas, value); }
 
@@ -94,6 +95,7 @@ namespace DrabeTia.Page.ViewModels
             {
 
                 marketChangeTimer.Stop();
+                _stopGeneration++;
                 MarketChangeDatas?.Clear();
                 MarketChangeData_StopPush();
                 _isShowing = false;
@@ -115,7 +117,9 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         internal async Task RefreshMarketChange(Security security)
         {
+            int generation = _stopGeneration;
             await UpdateMarketChangeData();
+            if (generation != _stopGeneration) return;
             marketChangeTimer.Tick -= marketChangeHandler;
             marketChangeHandler = async (object obj, EventArgs args) => 
             {
@@ -133,6 +137,7 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private async Task<bool> UpdateMarketChangeData()
         {
+            int generation = _stopGeneration;
             try
             {
                 PrivotecObservableCollection<MarketChangeData> datas = new PrivotecObservableCollection<MarketChangeData>();
@@ -217,6 +222,7 @@ namespace DrabeTia.Page.ViewModels
                 }
                 // The list is replaced as a whole rather than edited, so bindings see a new
                 // collection.
+                if (generation != _stopGeneration) return false;
                 MarketChangeDatas = datas;
                 // Old subscriptions are dropped before each resolved security is subscribed with
                 // the same four fields used for the snapshot.
@@ -231,6 +237,7 @@ namespace DrabeTia.Page.ViewModels
             }
             catch (Exception ex)
             {
+                Logger.Error(ex.Message + " " + ex.StackTrace, true);
                 return false;
             }
         }
@@ -262,11 +269,10 @@ namespace DrabeTia.Page.ViewModels
                     if (double.IsNaN(percentValue)) continue;
                     var percentStr = percentValue.ToString("P2");
                     string percent = percentValue > 0 ? "+" + percentStr : percentStr;
-                    // Entries are searched in order, and only the first item holding the pushed
-                    // security is updated. The same stock in a later entry keeps its old percent.
+                    // Every entry is searched, and in each the first item holding the pushed
+                    // security is updated, so the same stock shows one percent in all entries.
                     foreach (var item in MarketChangeDatas)
                     {
-                        bool flag = false;
                         for (int i=0;i< item.Items.Count;i++)
                         {
                             MarketChangeItem tmp = item.Items[i];
@@ -284,11 +290,9 @@ namespace DrabeTia.Page.ViewModels
                                     Percent = percent,
                                     Foreground = brush
                                 };
-                                flag = true;
                                 break;
                             }
                         }
-                        if (flag) break;
                     }
                 }
             }

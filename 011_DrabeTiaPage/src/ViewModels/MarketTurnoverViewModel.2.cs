@@ -41,19 +41,19 @@ namespace DrabeTia.Page.ViewModels
         public MarketTurnoverViewModel()
         {
             _marketChangeCommand = new Lazy<ReactiveCommand<string, Unit>>(
-                () => ReactiveCommand.Create<string>(market =>
+                () => ReactiveCommand.CreateFromTask<string>(async market =>
                 {
                     if (Security != null && Security.Market.ToString().IndexOf(market) == 1)
                     {
-                        GetTurnoverData();
+                        await GetTurnoverData();
                     }
                 }));
 
 
             _startRefreshDataCommand = new Lazy<ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit>>(
-                () => ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>(args =>
+                () => ReactiveCommand.CreateFromTask<AvaloniaPropertyChangedEventArgs>(async args =>
                 {
-                    GetTurnoverData();
+                    await GetTurnoverData();
                 }));
 
             _stopRefreshDataCommand = new Lazy<ReactiveCommand<Unit, Unit>>(() => ReactiveCommand.Create(StopTurnover));
@@ -70,13 +70,20 @@ namespace DrabeTia.Page.ViewModels
                 QuoteFields.security_name,
                 QuoteFields.transaction_amount
             };
-            var _skHeadShareholders = await FetchHelper.FetchWatchSecurityData(hz, fields);
-            hz_turnover = _skHeadShareholders.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount)).FieldValue
-                .ValueAsDouble();
-            _skHeadShareholders = await FetchHelper.FetchWatchSecurityData(sz, fields);
-            sz_turnover = _skHeadShareholders.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount)).FieldValue
-                .ValueAsDouble();
-            TurnoverData = (hz_turnover + sz_turnover).GetVolumeValueText();
+            try
+            {
+                var _skHeadShareholders = await FetchHelper.FetchWatchSecurityData(hz, fields);
+                hz_turnover = _skHeadShareholders.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount)).FieldValue
+                    .ValueAsDouble();
+                _skHeadShareholders = await FetchHelper.FetchWatchSecurityData(sz, fields);
+                sz_turnover = _skHeadShareholders.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount)).FieldValue
+                    .ValueAsDouble();
+                TurnoverData = (hz_turnover + sz_turnover).GetVolumeValueText();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.Message + " " + ex.StackTrace, true);
+            }
             StopTurnover();
             hz_turnoverPushJob = DataCenter.Current.SubscribeRealtimeV2(hz, fields);
             sz_turnoverPushJob = DataCenter.Current.SubscribeRealtimeV2(sz, fields);
@@ -99,7 +106,7 @@ namespace DrabeTia.Page.ViewModels
                 {
                     var fieldValue = fieldValues
                         .FirstOrDefault(kv => kv.Key.Equals(QuoteFields.transaction_amount));
-                    if (fieldValue.Key == null) return;
+                    if (fieldValue.Key == null) continue;
                     if (security.ToString().Equals("USHI1A0001"))
                     {
                         hz_turnover = fieldValue.Value.ValueAsDouble();

@@ -87,9 +87,9 @@ namespace DrabeTia.Page.ViewModels
                 );
 
             _startRefreshDataCommand = new Lazy<ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit>>(
-                () => ReactiveCommand.Create<AvaloniaPropertyChangedEventArgs>((args =>
+                () => ReactiveCommand.CreateFromTask<AvaloniaPropertyChangedEventArgs>((args =>
                     {
-                        GetTurnoverData();
+                        return GetTurnoverData();
                     }))
                 );
 
@@ -98,8 +98,8 @@ namespace DrabeTia.Page.ViewModels
         }
 
         /// <summary>
-        /// Not awaited by its callers; the two fetches run one after the other, and First throws if
-        /// a reply holds no transaction_amount, ending the method before anything is subscribed.
+        /// Awaited only by the start command; the two fetches run one after the other, and First throws if
+        /// a reply holds no transaction_amount; that failure is logged and the pushes are still subscribed.
         /// </summary>
         private async Task GetTurnoverData()
         {
@@ -110,16 +110,23 @@ namespace DrabeTia.Page.ViewModels
                 QuoteFields.security_name,
                 QuoteFields.transaction_amount
             };
-            var value1 = await FetchHelper.FetchWatchSecurityData(hz, fields);
-            hz_turnover = value1.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount))
-                .FieldValue.ValueAsDouble();
-            var value2 = await FetchHelper.FetchWatchSecurityData(sz, fields);
-            sz_turnover = value2.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount))
-                .FieldValue.ValueAsDouble();
+            try
+            {
+                var value1 = await FetchHelper.FetchWatchSecurityData(hz, fields);
+                hz_turnover = value1.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount))
+                    .FieldValue.ValueAsDouble();
+                var value2 = await FetchHelper.FetchWatchSecurityData(sz, fields);
+                sz_turnover = value2.First(t => t.FieldInfo.Equals(QuoteFields.transaction_amount))
+                    .FieldValue.ValueAsDouble();
 
-            // For example, totals of 3.0 and 4.5 give 7.5, which is formatted with argument 0 and
-            // shown before any push arrives.
-            TurnoverData = QuoteFieldConvers.GetVolumeValueText(hz_turnover + sz_turnover, 0);
+                // For example, totals of 3.0 and 4.5 give 7.5, which is formatted with argument 0 and
+                // shown before any push arrives.
+                TurnoverData = QuoteFieldConvers.GetVolumeValueText(hz_turnover + sz_turnover, 0);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.Message + " " + ex.StackTrace, true);
+            }
             //停止推送
             StopTurnover();
             //再请求一次推送
@@ -149,10 +156,10 @@ namespace DrabeTia.Page.ViewModels
                 { continue; }
 
                 var field_val = dic.FirstOrDefault(t => t.Key.Equals(QuoteFields.transaction_amount));
-                // A default entry with a null Key means the field is absent; the whole handler
-                // then returns, so TurnoverData keeps its previous text.
+                // A default entry with a null Key means the field is absent; that security is
+                // then skipped and its cached total kept.
                 if (field_val.Key == null)
-                    return;
+                    continue;
 
                 // Only the two codes used when subscribing are recognised; any other security is
                 // skipped.

@@ -103,8 +103,16 @@ namespace DrabeTia.Page.ViewModels
                 var item = Recommends[i];
                 // Each code is resolved one at a time. Only the first returned entry is used, and
                 // a code with no match is skipped without a message.
-                var rspV2 = await DataCenter.Current.RequestQuerySecuritiesV2(item.Code);
-                var reply = new CodeListReplyData(rspV2);
+                CodeListReplyData reply;
+                try
+                {
+                    var rspV2 = await DataCenter.Current.RequestQuerySecuritiesV2(item.Code);
+                    reply = new CodeListReplyData(rspV2);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 if (reply.data.Count == 0)
                 {
                     continue;
@@ -144,8 +152,15 @@ namespace DrabeTia.Page.ViewModels
             var replyStr = await Globals.HttpGetStringAsync(RecommendUrl);
             if (!string.IsNullOrEmpty(replyStr))
             {
-                var recommendData = JsonConvert.DeserializeObject<RecommendResponse>(replyStr);
-                if (recommendData.IsSuccess)
+                RecommendResponse recommendData = null;
+                try
+                {
+                    recommendData = JsonConvert.DeserializeObject<RecommendResponse>(replyStr);
+                }
+                catch (JsonException)
+                {
+                }
+                if (recommendData != null && recommendData.IsSuccess && recommendData.Data != null)
                 {
                     // 添加策略推荐的股票，不够要继续添加
                     foreach (var item in recommendData.Data)

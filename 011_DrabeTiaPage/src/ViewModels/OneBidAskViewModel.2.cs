@@ -22,6 +22,8 @@ namespace DrabeTia.Page.ViewModels
 
         private Security _security;
         private bool _isShowing;
+        private int _requestVersion;
+        private readonly object _pushLock = new object();
 
         public Security Security
         {
@@ -67,6 +69,11 @@ namespace DrabeTia.Page.ViewModels
         {
             if (Security == null || Security.IsBad() || !_isShowing)
                 return;
+            int version;
+            lock (_pushLock)
+            {
+                version = ++_requestVersion;
+            }
             await Task.Run(async () =>
             {
                 try
@@ -106,9 +113,14 @@ namespace DrabeTia.Page.ViewModels
                         Security = Security
                     };
 
-                    var pushJob = DataCenter.Current.SubscribeRealtimeV2(Security, _bidAskQuoteFields);
-                    pushJob.Pushed += OneAskBidData_Pushed;
-                    _pushJobs.Add(pushJob);
+                    lock (_pushLock)
+                    {
+                        if (version != _requestVersion || !_isShowing)
+                            return;
+                        var pushJob = DataCenter.Current.SubscribeRealtimeV2(Security, _bidAskQuoteFields);
+                        pushJob.Pushed += OneAskBidData_Pushed;
+                        _pushJobs.Add(pushJob);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -136,8 +148,12 @@ namespace DrabeTia.Page.ViewModels
 
         public void StopRefreshDataHandle()
         {
-            _isShowing = false;
-            OneAskBidDataStopPush();
+            lock (_pushLock)
+            {
+                _isShowing = false;
+                _requestVersion++;
+                OneAskBidDataStopPush();
+            }
         }
 
         private void OneAskBidDataStopPush()

@@ -40,6 +40,10 @@ public class OneBidAskViewModel : ViewModelBase
     };
     //推送Job
     private readonly ConcurrentBag<DataPushJob> _pushJobs = new ConcurrentBag<DataPushJob>();
+    // Guards stopping and adding push jobs together with the request number
+    private readonly object _pushLock = new object();
+    // Number of the latest request; an older request does not subscribe
+    private int _requestId;
     /// <summary>
     /// While false, requests return at once, so a Security set while hidden is only stored until
     /// the start command runs.
@@ -104,7 +108,12 @@ public class OneBidAskViewModel : ViewModelBase
             try
             {
                 //先停止之前的推送
-                OneAskBidDataStopPush();
+                int requestId;
+                lock (_pushLock)
+                {
+                    requestId = ++_requestId;
+                    OneAskBidDataStopPush();
+                }
                 //获取昨收
                 double prevclose = await FetchHelper.RefreshPrevClose(Security);
                 //请求一次数据
@@ -144,9 +153,16 @@ public class OneBidAskViewModel : ViewModelBase
 
                 // Subscribing only after the snapshot is set makes the first push diff against the
                 // snapshot counts.
-                var job = DataCenter.Current.SubscribeRealtimeV2(Security, _bidAskQuoteFields);
-                job.Pushed += OneAskBidData_Pushed;
-                _pushJobs.Add(job);
+                lock (_pushLock)
+                {
+                    if (requestId != _requestId || !_isShowing)
+                    {
+                        return;
+                    }
+                    var job = DataCenter.Current.SubscribeRealtimeV2(Security, _bidAskQuoteFields);
+                    job.Pushed += OneAskBidData_Pushed;
+                    _pushJobs.Add(job);
+                }
             }catch(Exception exp)
             {
                 Logger.Error("RequestOneAskBidData;StackTrace:" + exp.StackTrace);
@@ -181,8 +197,11 @@ public class OneBidAskViewModel : ViewModelBase
 
     public void StopRefreshDataHandle()
     {
-        _isShowing = false;
-        OneAskBidDataStopPush();
+        lock (_pushLock)
+        {
+            _isShowing = false;
+            OneAskBidDataStopPush();
+        }
     }
     /// <summary>
     /// 停止推送

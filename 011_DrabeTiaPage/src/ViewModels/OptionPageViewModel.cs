@@ -514,7 +514,7 @@ namespace DrabeTia.Page.ViewModels
             {
                 return;
             }
-            var callPutreply = new RealtimeReplyDataWithCache(callPutV2, _optionFieldsList);
+            var callPutreply = new RealtimeReplyDataWithCache(callPutV2, _subScribeFields);
             if (callPutreply.Data.ContainsKey(selectSecurity))
             {
                 // The reply is read only when it holds the underlying; otherwise the name stays

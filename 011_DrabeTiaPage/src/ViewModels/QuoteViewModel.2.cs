@@ -207,7 +207,7 @@ namespace DrabeTia.Page.ViewModels
                 }
 
                 this.RaiseAndSetIfChanged(ref security, value);
-                UpdateMenuConfig(value);
+                _ = UpdateMenuConfig(value).ContinueWith(t => Logger.Warning(t.Exception?.ToString(), true), TaskContinuationOptions.OnlyOnFaulted);
 
                 if (FunctionSwitchHelper.GetInstance().IsDisplayChips)
                 {
@@ -357,9 +357,12 @@ namespace DrabeTia.Page.ViewModels
                     //如果简易F10需要自动选中则加载数据回显
                     if (simpleF10MenuItem.IsSelected == true)
                     {
-                        var simpleF10Data = await FetchHelper.FetchSimpleF10Data(Security);
+                        var simpleF10Data = await FetchHelper.FetchSimpleF10Data(security);
                         //2、行情简易F10数据
-                        ChartAndCrossLineMaskViewModel.SimpleF10Data = simpleF10Data;
+                        if (security == Security)
+                        {
+                            ChartAndCrossLineMaskViewModel.SimpleF10Data = simpleF10Data;
+                        }
                     }
                     else
                     {
@@ -479,6 +482,10 @@ namespace DrabeTia.Page.ViewModels
                         var simpleF10Data = await FetchHelper.FetchSimpleF10Data(Security);
                         //2、行情简易F10数据
                         ChartAndCrossLineMaskViewModel.SimpleF10Data = simpleF10Data;
+                    }
+                    else
+                    {
+                        ChartAndCrossLineMaskViewModel.SimpleF10Data = null;
                     }
                 }
             }

@@ -416,6 +416,12 @@ namespace DrabeTia.Page.ViewModels
         private MenuItemData simpleF10MenuItem;
 
         /// <summary>
+        /// Incremented by each UpdateMenuConfig call; an older call that resumes after a newer one
+        /// began stops without writing its results.
+        /// </summary>
+        private int menuConfigVersion;
+
+        /// <summary>
         /// async void because it is an event handler, so fetch errors are caught and logged here,
         /// since no caller could observe them. Only a change of IsSelected to true fetches data;
         /// deselecting leaves the last SimpleF10Data in place.
@@ -1098,6 +1104,7 @@ namespace DrabeTia.Page.ViewModels
         /// <returns></returns>
         private async Task UpdateMenuConfig(Security security)
         {
+            var version = ++this.menuConfigVersion;
             // 走势菜单
             this.TrendMenuStatus = null;
             var trendMenuConfig = this.ChartAndCrossLineMaskViewModel.TrendMenuConfig;
@@ -1161,8 +1168,23 @@ namespace DrabeTia.Page.ViewModels
                     // away; otherwise the chart's previous data is cleared.
                     if (this.simpleF10MenuItem.IsSelected)
                     {
-                        var data = await FetchHelper.FetchSimpleF10Data(security);
-                        this.ChartAndCrossLineMaskViewModel.SimpleF10Data = data;
+                        try
+                        {
+                            var data = await FetchHelper.FetchSimpleF10Data(security);
+                            if (version == this.menuConfigVersion)
+                            {
+                                this.ChartAndCrossLineMaskViewModel.SimpleF10Data = data;
+                            }
+                        }
+                        catch (Exception e0)
+                        {
+                            Privotec.Core.Protocols.Logger.Warning(e0.Message + e0.StackTrace);
+                        }
+
+                        if (version != this.menuConfigVersion)
+                        {
+                            return;
+                        }
                     }
                     else
                     {

@@ -50,6 +50,8 @@ namespace DrabeTia.Page.ViewModels
 
         private System.Timers.Timer _requestAgainTimer;
 
+        private readonly object _requestAgainLock = new object();
+
         private CancellationTokenSource cancellationTokenSource;
 
         #region Property
@@ -447,7 +449,7 @@ namespace DrabeTia.Page.ViewModels
                 || ReplySecurityList == null
                 || !ReplySecurityList.Any())
                 return;
-            if ((!ReplySecurityList.FirstOrDefault(item => item.Market.ToString().IndexOf(args) == 1).IsBad()))
+            if ((!ReplySecurityList.FirstOrDefault(item => item.Market.ToString().IndexOf(args) >= 0).IsBad()))
             {
                 RequestSecurityData(true);
             }
@@ -578,16 +580,16 @@ namespace DrabeTia.Page.ViewModels
                 await GetQuoteFieldWatchListPanelData(quoteFields);
                 token?.ThrowIfCancellationRequested();
                 var iwencaiFields = this.RequestSecurityField.Where(item => item.Field is IwencaiField).Select(item => item.Field as IwencaiField);
-                GetIwencaiFieldsData(iwencaiFields);
+                await GetIwencaiFieldsData(iwencaiFields);
                 token?.ThrowIfCancellationRequested();
                 if (this.RequestSecurityField.Any(item => item.Field.Equals(QuoteFields.RiseLimitState)))
                 {
-                    GetQuoteColumnData(QuoteFields.RiseLimitState, FieldValueFormat.F8);
+                    await GetQuoteColumnData(QuoteFields.RiseLimitState, FieldValueFormat.F8);
                     token?.ThrowIfCancellationRequested();
                 }
                 if (this.RequestSecurityField.Any(item => item.Field.Equals(QuoteFields.RiseLimitType)))
                 {
-                    GetQuoteColumnData(QuoteFields.RiseLimitType, FieldValueFormat.F9);
+                    await GetQuoteColumnData(QuoteFields.RiseLimitType, FieldValueFormat.F9);
                     token?.ThrowIfCancellationRequested();
                 }
             }
@@ -607,8 +609,11 @@ namespace DrabeTia.Page.ViewModels
 
         public void StopRequestAgainTimer()
         {
-            _requestAgainTimer?.Stop();
-            _requestAgainTimer = null;
+            lock (_requestAgainLock)
+            {
+                _requestAgainTimer?.Stop();
+                _requestAgainTimer = null;
+            }
         }
 
         public void ClearPushJobs()
@@ -811,6 +816,12 @@ namespace DrabeTia.Page.ViewModels
         private void StartRefreshDataHandle()
         {
             _isShow = true;
+            _securityTagService.MarkChangedEvent -= SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent -= SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent -= SecurityTagService_TagChangedEvent;
+            _securityTagService.MarkChangedEvent += SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent += SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent += SecurityTagService_TagChangedEvent;
             MainController.Instance.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
             RequestSecurityData(true);
         }
@@ -821,6 +832,9 @@ namespace DrabeTia.Page.ViewModels
             ClearPushJobs();
             StopRequestAgainTimer();
             MainController.Instance.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+            _securityTagService.MarkChangedEvent -= SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent -= SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent -= SecurityTagService_TagChangedEvent;
         }
 
         /// <summary>
@@ -980,17 +994,17 @@ namespace DrabeTia.Page.ViewModels
                 return;
             }
             List<QuoteField> QuoteFields = new List<QuoteField> { quoteField, };
-            var data_versions = await DataCenter.Current.RequestStatscalcRealtimeV3
-                (
-                ReplySecurityList,
-                QuoteFields,
-                "",
-                null
-                );
-            //结果中不含有的数据，补bad 用于成序
-            var result = new List<WatchListData>();
             try
             {
+                var data_versions = await DataCenter.Current.RequestStatscalcRealtimeV3
+                    (
+                    ReplySecurityList,
+                    QuoteFields,
+                    "",
+                    null
+                    );
+                //结果中不含有的数据，补bad 用于成序
+                var result = new List<WatchListData>();
                 var replyData = new RealtimeReplyDataV3(data_versions);
                 foreach (var item in ReplySecurityList)
                 {
@@ -1124,20 +1138,28 @@ namespace DrabeTia.Page.ViewModels
                 return;
             }
                 
-            if (isStartNew)
+            lock (_requestAgainLock)
             {
-                StopRequestAgainTimer();
-            }
-            if (_requestAgainTimer == null)
-            {
-                _requestAgainTimer = new System.Timers.Timer();
-                _requestAgainTimer.Elapsed += new System.Timers.ElapsedEventHandler((object sender, ElapsedEventArgs e) =>
+                if (isStartNew)
                 {
                     StopRequestAgainTimer();
-                    Dispatcher.UIThread.InvokeAsync(() => RequestSecurityData(null), DispatcherPriority.Normal);
-                });
-                _requestAgainTimer.Interval = 8000;
-                _requestAgainTimer?.Start();
+                }
+                if (_requestAgainTimer == null)
+                {
+                    _requestAgainTimer = new System.Timers.Timer();
+                    _requestAgainTimer.Elapsed += new System.Timers.ElapsedEventHandler((object sender, ElapsedEventArgs e) =>
+                    {
+                        StopRequestAgainTimer();
+                        Dispatcher.UIThread.InvokeAsync(() => RequestSecurityData(null), DispatcherPriority.Normal);
+                    });
+                    _requestAgainTimer.Interval = 8000;
+                    _requestAgainTimer?.Start();
+                }
+                else
+                {
+                    _requestAgainTimer.Stop();
+                    _requestAgainTimer.Start();
+                }
             }
         }
 

@@ -624,11 +624,11 @@ public class SecurityGridViewModel : ViewModelBase
     public void MarketChanged(string args)
     {
         // Needs a non-empty current page. The argument must occur in some listed security's market
-        // string starting at character index 1. If one matches, the page is reloaded and the
-        // selection refreshed; if none matches, nothing changes.
+        // string. If one matches, the page is reloaded and the selection refreshed; if none
+        // matches, nothing changes.
         if (string.IsNullOrEmpty(args) || ReplySecurityList == null || !ReplySecurityList.Any()) return;
         //判断是否是存在的板块，如果不存在则不修改任何请求数据，正常来说外部应该保证不提交不存在的板块。
-        Security security = ReplySecurityList.FirstOrDefault(item => item.Market.ToString().IndexOf(args) == 1);
+        Security security = ReplySecurityList.FirstOrDefault(item => item.Market.ToString().IndexOf(args) >= 0);
         if (!security.IsBad())
         {
             RequestSecurityData(true);
@@ -1114,6 +1114,7 @@ public class SecurityGridViewModel : ViewModelBase
         _isShow = false;
         ClearPushJobs();
         StopRequestAgainTimer();
+        _requestOptionArgTimer?.Stop();
         MainController.Instance.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
     }
 
@@ -1296,11 +1297,11 @@ public class SecurityGridViewModel : ViewModelBase
 
         // One field per request, so each limit column can be formatted on its own.
         List<QuoteField> requestFields = new List<QuoteField>() { { quoteField } };
-        var resp = await DataCenter.Current.RequestStatscalcRealtimeV3(ReplySecurityList, requestFields, "");
         List<WatchListData> result = new List<WatchListData>();
 
         try
         {
+            var resp = await DataCenter.Current.RequestStatscalcRealtimeV3(ReplySecurityList, requestFields, "");
             RealtimeReplyDataV3 replyData = new RealtimeReplyDataV3(resp);
 
             //确保所有证券能获得对应的data即使不允许空数据也初始化一个null

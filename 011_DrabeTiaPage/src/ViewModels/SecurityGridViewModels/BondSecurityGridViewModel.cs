@@ -95,7 +95,7 @@ namespace DrabeTia.Page.ViewModels.SecurityGridViewModels
 
             if (hasZGIndustryField)
             {
-                GetZhIndustryData();
+                await GetZhIndustryData();
                 token?.ThrowIfCancellationRequested();
             }
         }
@@ -147,14 +147,15 @@ namespace DrabeTia.Page.ViewModels.SecurityGridViewModels
         private async Task GetZhIndustryData()
         {
             List<WatchListData> result = new List<WatchListData>();
-            var zgIndustrySecurities = NewUndirectedGraph.Instance.Query(ReplySecurityList);
+            var securityList = ReplySecurityList;
+            var zgIndustrySecurities = NewUndirectedGraph.Instance.Query(securityList);
 
             var zgIndustryNameRsp = await DataCenter.Current.RequestBelongIndustryNameV2(zgIndustrySecurities, tier: "");
             try
             {
                 var zgIndustryResult = new RealtimeReplyData(zgIndustryNameRsp);
 
-                foreach (var security in ReplySecurityList)
+                foreach (var security in securityList)
                 {
                     var undenilySecurity = NewUndirectedGraph.Instance.BondsQuery(security);
                     var row = new WatchListData();
@@ -343,10 +344,11 @@ namespace DrabeTia.Page.ViewModels.SecurityGridViewModels
                     xValue = BadValueConvert(xValue);
                     yValue = BadValueConvert(yValue);
 
-                    if (xValue is string && yValue is string)
+                    if (xValue is string || yValue is string)
                     {
                         // These returns skip the descending flip at the end, so "--" sorts last in
                         // either order.
+                        if (xValue.ToString() == "--" && yValue.ToString() == "--") return 0;
                         if (xValue.ToString() == "--") return 1; //no null
                         if (yValue.ToString() == "--") return -1; //no null
                     }

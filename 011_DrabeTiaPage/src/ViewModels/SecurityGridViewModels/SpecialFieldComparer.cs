@@ -44,14 +44,14 @@ namespace DrabeTia.Page.ViewModels.SecurityGridViewModels
                         xValue = BadValueConvert(xValue);
                         yValue = BadValueConvert(yValue);
 
-                        if (xValue is string && yValue is string)
+                        if (xValue is string || yValue is string)
                         {
-                            if (xValue.ToString() == "--")
+                            if ("--".Equals(xValue))
                             {
-                                return 1;
+                                return "--".Equals(yValue) ? 0 : 1;
                             }
 
-                            if (yValue.ToString() == "--")
+                            if ("--".Equals(yValue))
                             {
                                 return -1;
                             }

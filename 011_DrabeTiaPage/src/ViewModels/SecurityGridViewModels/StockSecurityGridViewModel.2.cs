@@ -38,7 +38,7 @@ namespace DrabeTia.Page.ViewModels.SecurityGridViewModels
         {
             // 自选模型，初始化
             _blockManager = manager;
-            BlockStockSortedCommand = ReactiveCommand.Create<SelfStockSortedEventArgs, Task>(SelfStockSorted);
+            BlockStockSortedCommand = ReactiveCommand.CreateFromTask<SelfStockSortedEventArgs, Task>(async args => { await SelfStockSorted(args); return Task.CompletedTask; });
             DeleteBlockCommand = ReactiveCommand.Create(DeleteBlockCommandExecute);
             CanAddSecurity = true;
         }

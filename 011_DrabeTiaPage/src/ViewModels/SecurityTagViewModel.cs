@@ -127,7 +127,9 @@ namespace DrabeTia.Page.ViewModels
             CurrentSecurity = currentSecurity;
             // The name is awaited first because RefreshQuoteDisplayTags copies it into every note
             // entry it builds.
-            CurrentSecurityName = await RequestSecurityName(CurrentSecurity);
+            var securityName = await RequestSecurityName(currentSecurity);
+            if (!_isShow || CurrentSecurity != currentSecurity) return;
+            CurrentSecurityName = securityName;
             RefreshQuoteMark();
             RefreshQuoteDisplayTags();
         }
@@ -139,12 +141,19 @@ namespace DrabeTia.Page.ViewModels
             // Reads the current security directly, since no change event fires for the security
             // already shown when the panel opens.
             CurrentSecurity = MainController.Instance.MainViewModel.CurrentSecrity;
-            CurrentSecurityName = await RequestSecurityName(CurrentSecurity);
-            RefreshQuoteMark();
-            RefreshQuoteDisplayTags();
+            var security = CurrentSecurity;
+            var securityName = await RequestSecurityName(security);
+            if (!_isShow) return;
+            if (CurrentSecurity == security)
+            {
+                CurrentSecurityName = securityName;
+                RefreshQuoteMark();
+                RefreshQuoteDisplayTags();
+            }
 
-            // Subscribed after the first load and removed in StopRefreshDataHandle; every Start
-            // needs a matching Stop, or the handler runs more than once per change.
+            // Subscribed after the first load and removed in StopRefreshDataHandle; any earlier
+            // subscription is removed first so the handler runs once per change.
+            MainController.Instance.MainViewModel.CurrentSecurityChangedEvent -= MainViewModel_CurrentSecurityChangedEvent;
             MainController.Instance.MainViewModel.CurrentSecurityChangedEvent += MainViewModel_CurrentSecurityChangedEvent;
         }
 

@@ -154,12 +154,29 @@ namespace DrabeTia.Tests
             var speed = await vm.GetAddressSpeedHandle(new System.Net.IPEndPoint(group.CurrentServerAddress, group.ServerPort));
             Assert.NotEqual(ServerAddressSpeedMode.ServerAddressState.Unknown, speed.State);
 
+            // the address already connected needs no switch, so a second loopback address relays to the stand-in
+            var other = System.Net.IPAddress.Parse("127.0.0.2");
+            var relay = new System.Net.Sockets.TcpListener(other, group.ServerPort);
+            relay.Start();
+            _ = Task.Run(async () =>
+            {
+                var inbound = await relay.AcceptTcpClientAsync();
+                var outbound = new System.Net.Sockets.TcpClient();
+                await outbound.ConnectAsync(System.Net.IPAddress.Loopback, group.ServerPort);
+                _ = inbound.GetStream().CopyToAsync(outbound.GetStream());
+                await outbound.GetStream().CopyToAsync(inbound.GetStream());
+            });
             var session = (Privotec.Core.Protocols.DataSession)DataCenter.Current.FindSessionByTags(group.GroupName);
             var reconnected = false;
             session.Onlined += _ => reconnected = true;
-            vm.ClickServerCommand.Execute(new ServerAddressClickArgs { GroupName = group.GroupName, ServerAddress = System.Net.IPAddress.Loopback }).Subscribe();
-            await Until(() => reconnected);
-            Assert.Equal(System.Net.IPAddress.Loopback, group.CurrentServerAddress);
+            foreach (var address in new[] { other, System.Net.IPAddress.Loopback })
+            {
+                reconnected = false;
+                vm.ClickServerCommand.Execute(new ServerAddressClickArgs { GroupName = group.GroupName, ServerAddress = address }).Subscribe();
+                await Until(() => reconnected);
+                Assert.Equal(address, session.ConnectedEndPoint.Address);
+            }
+            relay.Stop();
         }
 
         // J18: a note typed in the tag window for the shown security is saved to the account's folder;

@@ -118,7 +118,7 @@ namespace DrabeTia.Page.ViewModels
 
         /// <summary>
         /// Returns false and logs when the group has no session or no connected endpoint, when the
-        /// connected address text equals the group name, or when the switch result is missing or
+        /// connected address equals the chosen address, or when the switch result is missing or
         /// unsuccessful.
         /// </summary>
         public async Task<bool> SwitchServer(string groupName,IPAddress ipAddress, ushort port)
@@ -130,7 +130,7 @@ namespace DrabeTia.Page.ViewModels
 
             var session = Privotec.Core.DataCenter.Current.FindSessionByTags(groupName);
 
-            if (session?.ConnectedEndPoint == null || session?.ConnectedEndPoint.Address.ToString() == groupName)
+            if (session?.ConnectedEndPoint == null || session.ConnectedEndPoint.Address.Equals(ipAddress))
             {
                 Logger.Error($"站点：{ipAddress.ToString()}:{port.ToString()} 切换失败");
                 return false;

@@ -354,7 +354,7 @@ namespace DrabeTia.Page.ViewModels
 
         public void MarketChanged(string market)
         {
-            if(CurrentSecurity.Market.ToString().IndexOf( market) == 1)
+            if(CurrentSecurity.Market.ToString().IndexOf( market) >= 0)
             {
                 BlockDataGridSecurityChanged(CurrentSecurity);
             }
@@ -409,7 +409,14 @@ namespace DrabeTia.Page.ViewModels
         {
             DetailedViewModel = new SecurityGridViewModel();
 
-            await SetFilterCondition(true);
+            try
+            {
+                await SetFilterCondition(true);
+            }
+            catch (Exception e)
+            {
+                Logger.Warning(e.Message + e.StackTrace);
+            }
 
             DetailedViewModel.InitData(_displayQuoteFieldsForDetailed, Blocks.industry_type, QuoteFields.rise_percentage, GRID_TYPE.ID_ShszPlatePageViewDetailedData, SortOrder.Descending);
             DetailedViewModel.AfterRequestSecurityNotify += DetailedSecurityDataGridAfterRequestSecurityListEveHandle;
@@ -557,23 +564,23 @@ namespace DrabeTia.Page.ViewModels
         {
             cancellationTokenSource?.Cancel();
             cancellationTokenSource = new();
+            var token = cancellationTokenSource.Token;
 
             var task = new Task(async () =>
             {
-                var securityList = await GetDetailSecurityList(security);
-                securityList.Insert(0, security);
-                await RefreshDetailsIndustryData(securityList, new List<QuoteField>() { QuoteFields.security_name, QuoteFields.rise_percentage });
-
                 try
                 {
-                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    var securityList = await GetDetailSecurityList(security);
+                    token.ThrowIfCancellationRequested();
+                    securityList.Insert(0, security);
+                    await RefreshDetailsIndustryData(securityList, new List<QuoteField>() { QuoteFields.security_name, QuoteFields.rise_percentage });
                 }
                 catch (Exception e)
                 {
                     Logger.Error(e.Message);
                 }
 
-            }, cancellationTokenSource.Token);
+            }, token);
 
             task.Start();
         }
@@ -651,11 +658,14 @@ namespace DrabeTia.Page.ViewModels
                 // 数据获取成功后，开启订阅
                 IEnumerable<DataPushJob> jobs = DataCenter.Current.SubscribeRealtimeV2(securityList.Where(item => !item.IsBadSecurity() && !item.IsNull()), fields);
                 
-                foreach (var job in jobs)
+                lock (pushJobs)
                 {
-                    job.Pushed += DetailIndustryDataPushed;
+                    foreach (var job in jobs)
+                    {
+                        job.Pushed += DetailIndustryDataPushed;
 
-                    pushJobs.Add(job);
+                        pushJobs.Add(job);
+                    }
                 }
             }
             catch (Exception e)
@@ -717,17 +727,25 @@ namespace DrabeTia.Page.ViewModels
         {
             var fields = new List<QuoteField>() { QuoteFields.security_name };
 
-            var replyData = new RealtimeReplyData(await DataCenter.Current.RequestRealtimeV2(security, fields), fields);
-
-            foreach (KeyValuePair<Security, Dictionary<Field, object>> kv in replyData.data)
+            try
             {
-                if (security == kv.Key && kv.Value.TryGetValue(QuoteFields.security_name, out var secName))
-                {
-                    BlockName = secName.ToString();
+                var replyData = new RealtimeReplyData(await DataCenter.Current.RequestRealtimeV2(security, fields), fields);
 
-                    IsIndustryDataReply = false;
-                    break;
+                foreach (KeyValuePair<Security, Dictionary<Field, object>> kv in replyData.data)
+                {
+                    if (security == kv.Key && kv.Value.TryGetValue(QuoteFields.security_name, out var secName))
+                    {
+                        BlockName = secName.ToString();
+
+                        IsIndustryDataReply = false;
+                        break;
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Logger.Error($"message:{e.Message}\nstacktrance:{e.StackTrace}");
+                BlockName = null;
             }
         }
 
@@ -775,9 +793,12 @@ namespace DrabeTia.Page.ViewModels
 
         private void ClearPushJob()
         {
-            pushJobs?.Stop();
+            lock (pushJobs)
+            {
+                pushJobs?.Stop();
 
-            pushJobs?.Clear();
+                pushJobs?.Clear();
+            }
         }
         #endregion
     }

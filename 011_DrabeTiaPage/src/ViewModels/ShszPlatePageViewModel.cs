@@ -432,7 +432,14 @@ namespace DrabeTia.Page.ViewModels
         private async Task InitDetaildViewModel()
         {
             DetailedViewModel = new SecurityGridViewModel();
-            await SetFilterCondition(true);
+            try
+            {
+                await SetFilterCondition(true);
+            }
+            catch (Exception e)
+            {
+                Logger.Warning(e.Message + e.StackTrace);
+            }
             DetailedViewModel.InitData(_displayQuoteFieldsForDetailed, Blocks.industry_type, QuoteFields.rise_percentage, Privotec.Sdk.GRID_TYPE.SHSZ_DETAILED_BLOCK, SortOrder.Descending);
             DetailedViewModel.AfterRequestSecurityNotify += DetailedSecurityDataGridAfterRequestSecurityListEveHandle;
         }
@@ -566,6 +573,10 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private CancellationTokenSource cancellationTokenSource;
         /// <summary>
+        /// Token of the tag load running in the current async flow.
+        /// </summary>
+        private readonly AsyncLocal<CancellationToken> requestToken = new AsyncLocal<CancellationToken>();
+        /// <summary>
         /// Starts a background load of the tags for one sector, cancelling the source of the
         /// previous load first.
         /// </summary>
@@ -575,20 +586,23 @@ namespace DrabeTia.Page.ViewModels
             cancellationTokenSource = new CancellationTokenSource();
             // Because the Task wraps an async lambda, it counts as finished at the lambda's first
             // await; nothing here waits for the tag load to complete.
+            CancellationToken token = cancellationTokenSource.Token;
             Task task = new Task(async () =>
             {
-                List<Security> securities = null;
-                securities = await GetDetailSecurityList(security);
-                // The sector itself is placed first. For a sector S with detailed industries A, B
-                // and C, the list becomes [S, A, B, C]: S gets a tag and a quote, and it becomes
-                // the default DetailedSecurity.
-                securities.Insert(0, security);
-                await RefreshDetailsIndustryData(securities, new List<QuoteField>() { QuoteFields.security_name, QuoteFields.rise_percentage });
                 try
                 {
-                    // Cancellation is checked only after all the work is done; the resulting
-                    // exception is logged and nothing is undone.
-                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    requestToken.Value = token;
+                    List<Security> securities = null;
+                    securities = await GetDetailSecurityList(security);
+                    token.ThrowIfCancellationRequested();
+                    // The sector itself is placed first. For a sector S with detailed industries A, B
+                    // and C, the list becomes [S, A, B, C]: S gets a tag and a quote, and it becomes
+                    // the default DetailedSecurity.
+                    securities.Insert(0, security);
+                    await RefreshDetailsIndustryData(securities, new List<QuoteField>() { QuoteFields.security_name, QuoteFields.rise_percentage });
+                    // Cancellation of this load is checked between its steps; the resulting
+                    // exception is logged.
+                    token.ThrowIfCancellationRequested();
                 }
                 catch (Exception e)
                 {
@@ -613,6 +627,7 @@ namespace DrabeTia.Page.ViewModels
             }
             // Previous subscriptions are stopped before new ones are added, so pushes from the
             // last sector do not keep updating tags.
+            CancellationToken token = requestToken.Value;
             ClearPushJob();
             IEnumerable<Security> filterSecurities = securityList.Where(it => !it.IsBadSecurity());
             IEnumerable<DataResponseV2> rspV2 = await DataCenter.Current.RequestRealtimeV2(filterSecurities, fields, "", null, "");
@@ -625,9 +640,11 @@ namespace DrabeTia.Page.ViewModels
             }
             // Tags are created before values are copied. Securities with no entry in
             // TeriaryIndustryTagDatas are skipped in the loop below.
+            if (token.IsCancellationRequested) return;
             await CreateTeriaryIndustryTags(filterSecurities);
             try
             {
+                if (token.IsCancellationRequested) return;
                 RealtimeReplyData reply = new RealtimeReplyData(rspV2, securityList, fields);
                 foreach (KeyValuePair<Security, Dictionary<Field, object>> data in reply.data)
                 {
@@ -668,11 +685,15 @@ namespace DrabeTia.Page.ViewModels
                 });
                 // Subscribes to the same fields for the valid, non-null securities. Each job goes
                 // into the bag so that the next ClearPushJob reaches it.
+                if (token.IsCancellationRequested) return;
                 var tempPushJobs = DataCenter.Current.SubscribeRealtimeV2(securityList.Where(item => !item.IsBadSecurity() && !item.IsNull()), fields);
-                foreach (DataPushJob pushjob in tempPushJobs)
+                lock (pushJobs)
                 {
-                    pushjob.Pushed += DetailIndustryDataPushed;
-                    pushJobs.Add(pushjob);
+                    foreach (DataPushJob pushjob in tempPushJobs)
+                    {
+                        pushjob.Pushed += DetailIndustryDataPushed;
+                        pushJobs.Add(pushjob);
+                    }
                 }
             }
             catch (Exception exception)
@@ -690,6 +711,7 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private async Task CreateTeriaryIndustryTags(IEnumerable<Security> securities)
         {
+            CancellationToken token = requestToken.Value;
             SortArgs sortArgs = new SortArgs(0, 1, SortOrder.Descending, QuoteFields.rise_percentage, DetailedViewModel.RequestExcludeOption, DetailedViewModel.RequestExcludeCodes, DetailedViewModel.RequestExcludeBlockIds);
             List<int> blockCountList = new List<int>();
             foreach (Security security in securities)
@@ -704,6 +726,7 @@ namespace DrabeTia.Page.ViewModels
 
             await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
             {
+                if (token.IsCancellationRequested) return;
                 // The selected tag survives if it is still in the list; otherwise the first entry,
                 // which is the sector itself, is selected.
                 if ((Security.IsNullOrBad(DetailedSecurity) || !securities.Contains(DetailedSecurity)))
@@ -727,21 +750,30 @@ namespace DrabeTia.Page.ViewModels
         private async Task RequestSelectedBlockName(Security security)
         {
             List<QuoteField> fields = new List<QuoteField> { QuoteFields.security_name };
-            IEnumerable<DataResponseV2> rspV2 = await DataCenter.Current.RequestRealtimeV2(security, fields, "", null);
-            RealtimeReplyData reply = new RealtimeReplyData(rspV2, fields);
-            foreach (KeyValuePair<Security, Dictionary<Field, object>> data in reply.data)
+            try
             {
-                // Entries for other securities in the reply are ignored.
-                if (security != data.Key)
+                IEnumerable<DataResponseV2> rspV2 = await DataCenter.Current.RequestRealtimeV2(security, fields, "", null);
+                RealtimeReplyData reply = new RealtimeReplyData(rspV2, fields);
+                foreach (KeyValuePair<Security, Dictionary<Field, object>> data in reply.data)
                 {
-                    continue;
+                    // Entries for other securities in the reply are ignored.
+                    if (security != data.Key)
+                    {
+                        continue;
+                    }
+                    if (data.Value.TryGetValue(QuoteFields.security_name, out object name))
+                    {
+                        BlockName = name.ToString();
+                        IsIndustryDataReply = false;
+                        break;
+                    }
                 }
-                if (data.Value.TryGetValue(QuoteFields.security_name, out object name))
-                {
-                    BlockName = name.ToString();
-                    IsIndustryDataReply = false;
-                    break;
-                }
+            }
+            catch (Exception exception)
+            {
+                // A failed request clears the name, so the previous sector's name is not shown.
+                Logger.Error("message:" + exception.Message + "\nstacktrance:" + exception.StackTrace);
+                BlockName = null;
             }
         }
 
@@ -799,8 +831,11 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private void ClearPushJob()
         {
-            pushJobs?.Stop();
-            pushJobs?.Clear();
+            lock (pushJobs)
+            {
+                pushJobs?.Stop();
+                pushJobs?.Clear();
+            }
         }
         #endregion
     }

@@ -165,6 +165,7 @@ public class StockGeneViewModel : ViewModelBase
 
     private async Task RequestGeneData(Security security)
     {
+        var version = ++_requestVersion;
         var gene = new StockGeneData();
         // The date range is fetched before the statistics, so it is still published when the
         // statistics request fails.
@@ -215,7 +216,10 @@ public class StockGeneViewModel : ViewModelBase
             Logger.Warning("获取股性数据失败：" + e.Message, true);
         }
 
-        StockGeneData = gene;
+        if (version == _requestVersion)
+        {
+            StockGeneData = gene;
+        }
     }
 
     private async Task<string> GetDateLimits()
@@ -264,6 +268,7 @@ public class StockGeneViewModel : ViewModelBase
     
     private Security security = default;
     private StockGeneData stockGeneData = default;
+    private int _requestVersion;
     private readonly Lazy<ReactiveCommand<AvaloniaPropertyChangedEventArgs, Unit>> _refreshStockGeneDataCommand;
     private readonly Lazy<ReactiveCommand<Unit, Unit>> _startRefreshDataCommand;
     private readonly Lazy<ReactiveUI.ReactiveCommand<Unit, Unit>> _stopRefreshDataCommand;

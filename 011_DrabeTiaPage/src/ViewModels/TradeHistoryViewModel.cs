@@ -98,10 +98,10 @@ namespace DrabeTia.Page.ViewModels
         /// </summary>
         private static SemaphoreSlim refreshTradeSemp = new SemaphoreSlim(1);
         /// <summary>
-        /// Static. ReloadHistoryDatas returns early whenever its WaitCount is above zero, so a
+        /// Per instance. ReloadHistoryDatas returns early whenever its WaitCount is above zero, so a
         /// reload gives way to one queued behind it.
         /// </summary>
-        private static CountSemaphoreSlim tradeSemp = new CountSemaphoreSlim();
+        private CountSemaphoreSlim tradeSemp = new CountSemaphoreSlim();
         public DateTime _CurTime; //当前成交时间
         public bool IsDataFromSuperTradeCache { get; set; } = false;
 
@@ -145,9 +145,9 @@ namespace DrabeTia.Page.ViewModels
             _stopRefreshDataCommand = new Lazy<ReactiveCommand<Unit, Unit>>(() =>
                 ReactiveCommand.Create(() =>
                 {
-                    // Pushes are stopped before _isShowing is cleared.
-                    TradeHistory_StopPush();
+                    // _isShowing is cleared before pushes are stopped.
                     _isShowing = false;
+                    TradeHistory_StopPush();
                 }));
             _reloadItemsCommand = new Lazy<ReactiveCommand<ItemsReloadEventArgs<QuoteTradingHistoryData>, Unit>>(() =>
                 ReactiveCommand.Create<ItemsReloadEventArgs<QuoteTradingHistoryData>>(arg =>
@@ -289,6 +289,7 @@ namespace DrabeTia.Page.ViewModels
                           var job = DataCenter.Current.SubscribeTradeHistoryV2(security, _fields);
                           job.Pushed += TradeHistory_Pushed;
                           pushJobs.Add(job);
+                          if (!_isShowing) TradeHistory_StopPush();
                       }
                   }
                   catch (Exception exp)
@@ -313,10 +314,9 @@ namespace DrabeTia.Page.ViewModels
             {
                 TradeHistoryReplyData reply_data = new TradeHistoryReplyData(data_response as DataResponseV2);
 
-                // Only a push that flips usingSource from 0 to 1 runs the security check. A push
-                // arriving while the flag is 1 skips the check and goes on. Both branches reset
-                // the flag to 0.
-                if (Interlocked.Exchange(ref usingSource, 1) == 0)
+                // Each push waits until it flips usingSource from 0 to 1 and then runs the
+                // security check. Both branches reset the flag to 0.
+                SpinWait.SpinUntil(() => Interlocked.Exchange(ref usingSource, 1) == 0);
                 {
                     if (reply_data.security != Security)
                     {
@@ -340,7 +340,7 @@ namespace DrabeTia.Page.ViewModels
                     {
                         // While frozen, the row is held back and IsHaveNewest tells the view that
                         // new data is waiting.
-                        _cachePush.Enqueue(toAdd);
+                        lock (_cachePush) _cachePush.Enqueue(toAdd);
                         IsHaveNewest = true;
                     }
                     else
@@ -545,6 +545,8 @@ namespace DrabeTia.Page.ViewModels
                             // Each step moves the window one row forward. The next stacked row
                             // comes first, then queued pushes; when both are empty, it unfreezes
                             // and stops.
+                            lock (_cachePush)
+                            {
                             for (int i = args.Step; i > 0; i--)
                             {
                                 if (_cacheItems.Count > 0)
@@ -566,9 +568,9 @@ namespace DrabeTia.Page.ViewModels
                                     }
                                 }
                             }
-                            // The view stays frozen only while stacked rows remain; queued pushes
-                            // alone do not keep it frozen.
-                            IsDataFrozen = _cacheItems.Count != 0;
+                            // The view stays frozen while stacked rows or queued pushes remain.
+                            IsDataFrozen = _cacheItems.Count != 0 || _cachePush.Count != 0;
+                            }
                             QuoteTradingHistoryDatas = tmpDatas;
                         }
                         else if (tmpDatas.Count > args.Count)
@@ -602,6 +604,8 @@ namespace DrabeTia.Page.ViewModels
         private void RefreshBottomData(int count)
         {
             var tmpDatas = QuoteTradingHistoryDatas == null ? new PrivotecObservableCollection<QuoteTradingHistoryData>() : new PrivotecObservableCollection<QuoteTradingHistoryData>(QuoteTradingHistoryDatas);
+            lock (_cachePush)
+            {
             //当积累的历史数据过多时直接显示显存数据
             if (_cachePush.Count > count)
             {
@@ -659,6 +663,7 @@ namespace DrabeTia.Page.ViewModels
             }
             QuoteTradingHistoryDatas = tmpDatas;
             IsDataFrozen = false;
+            }
         }
 
         /// <summary>

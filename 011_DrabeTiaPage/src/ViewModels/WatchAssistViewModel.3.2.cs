@@ -58,7 +58,7 @@ namespace DrabeTia.Page.ViewModels
                                             {
                                                 if (item.Number >= (dynamic)i.ControlsTitle[1].WatchAssistControls[0].Value || (item.Price >= 10000 ?
                                                     item.Price >= (dynamic)i.ControlsTitle[1].WatchAssistControls[1].Value * 10000
-                                                    : item.Price >= (dynamic)i.ControlsTitle[0].WatchAssistControls[1].Value))
+                                                    : item.Price >= (dynamic)i.ControlsTitle[1].WatchAssistControls[1].Value))
                                                 {
                                                     return true;
                                                 }

@@ -57,6 +57,11 @@ namespace DrabeTia.Page.ViewModels
                 case 1074269408:
                 case 1074269411:
                 case 1074269412:
+                case 1074269423:
+                case 1074269424:
+                case 1074269425:
+                case 1074269426:
+                case 1074269427:
                 case 1074269433:
                 case 1074269435:
                     // Every case label stacked above shares this rise brush.
@@ -90,8 +95,7 @@ namespace DrabeTia.Page.ViewModels
                 case 1074269436:
                     return PrivotecTheme.Brushes[BrushKeys.DataFall] as Avalonia.Media.Brush;
             }
-            // Ids not listed in any case end up here, including some that have labels in the table
-            // below, such as 1074269423.
+            // Ids not listed in any case end up here.
             return PrivotecTheme.Brushes[BrushKeys.SecurityName] as Avalonia.Media.Brush;
         }
 
@@ -163,6 +167,16 @@ namespace DrabeTia.Page.ViewModels
                 case 1074269397:
                 case 1074269404:
                 case 1074269405:
+                case 1074269423:
+                case 1074269424:
+                case 1074269425:
+                case 1074269426:
+                case 1074269427:
+                case 1074269428:
+                case 1074269429:
+                case 1074269430:
+                case 1074269431:
+                case 1074269432:
                 case 1074269435:
                 case 1074269436:
                     // Percent ids ignore price and ChangeAmoutOrHand, so 1.5 shows as 1.50%.

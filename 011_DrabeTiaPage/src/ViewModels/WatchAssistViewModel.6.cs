@@ -169,7 +169,7 @@ namespace DrabeTia.Page.ViewModels
             _viewportWidth = bounds.Width;
 
             var row = (int)Math.Floor(_viewportHeight / LINE_MIN_HEIGHT);
-            var column = (int)Math.Floor(_viewportWidth / LINE_MIN_WIDTH);
+            var column = Math.Max(1, (int)Math.Floor(_viewportWidth / LINE_MIN_WIDTH));
             LineActualHeight = LINE_MIN_HEIGHT;
             LineActualWidth = _viewportWidth / column;
             _displayCount = row * column;

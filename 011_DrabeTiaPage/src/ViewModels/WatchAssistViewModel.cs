@@ -330,7 +330,7 @@ namespace DrabeTia.Page.ViewModels
             // Example: bounds 600 wide and 230 high give row = floor(230 / 20) = 11 and column =
             // floor(600 / 253) = 2. Each column is then 300 wide and 22 items fit on a page.
             int row = (int)Math.Floor(_viewportHeight / LINE_MIN_HEIGHT);
-            int column = (int)Math.Floor(_viewportWidth / LINE_MIN_WIDTH);
+            int column = Math.Max(1, (int)Math.Floor(_viewportWidth / LINE_MIN_WIDTH));
             LineActualHeight = LINE_MIN_HEIGHT;
             LineActualWidth = _viewportWidth / column;
             _displayCount = row * column;
@@ -665,7 +665,7 @@ namespace DrabeTia.Page.ViewModels
             if (watchAssistItemDataList.Count > 0)
             {
                 //更改并更新变化数据到显示
-                UpdateCacheData(watchAssistItemDataList);
+                Avalonia.Threading.Dispatcher.UIThread.Post(() => UpdateCacheData(watchAssistItemDataList));
             }
         }
 

@@ -62,12 +62,14 @@ namespace DrabeTia.Page.ViewModels
         public ReactiveCommand<Unit, Unit> StopRefreshDataCommand => _stopRefreshDataCommand.Value;
 
         readonly ConcurrentBag<DataPushJob> _pushJobs = new ConcurrentBag<DataPushJob>();
+        private readonly object _pushLock = new object();
+        private int _pushVersion;
 
         public WatchBoardViewModel()
         {
             _marketChangedCommand = new Lazy<ReactiveCommand<string, Unit>>(() => ReactiveCommand.Create<string>(market =>
             {
-                if (this.Security != null && this.Security.Market.ToString().IndexOf(market) == 1 && _isShowing)
+                if (this.Security != null && this.Security.Market.ToString().IndexOf(market) >= 0 && _isShowing)
                 {
                     RefreshWatchData(this.Security);
                 }
@@ -116,7 +118,12 @@ namespace DrabeTia.Page.ViewModels
 
                     this.ImportantDataStrategy.StartUpdate(security);
 
-                    WatchData_StopPush();
+                    int version;
+                    lock (_pushLock)
+                    {
+                        WatchData_StopPush();
+                        version = _pushVersion;
+                    }
 
                     var actualDisplayFields = this.ImportantDataStrategy.GetQueryFields();
                     var securityWatchDatas = await Helpers.FetchHelper.FetchWatchSecurityData(security, actualDisplayFields);
@@ -128,10 +135,18 @@ namespace DrabeTia.Page.ViewModels
 
                     this.SecurityDataList = targetSecurityWatchDatas;
                     var pushJobs = DataCenter.Current.SubscribeRealtimeV2(new[] { security }, actualDisplayFields);
-                    foreach (var pushJob in pushJobs)
+                    lock (_pushLock)
                     {
-                        pushJob.Pushed += WatchData_Pushed;
-                        _pushJobs.Add(pushJob);
+                        if (version != _pushVersion)
+                        {
+                            new ConcurrentBag<DataPushJob>(pushJobs).Stop();
+                            return;
+                        }
+                        foreach (var pushJob in pushJobs)
+                        {
+                            pushJob.Pushed += WatchData_Pushed;
+                            _pushJobs.Add(pushJob);
+                        }
                     }
                 }
                 catch (Exception e)
@@ -187,8 +202,12 @@ namespace DrabeTia.Page.ViewModels
 
         private void WatchData_StopPush()
         {
-            _pushJobs.Stop();
-            _pushJobs.Clear();
+            lock (_pushLock)
+            {
+                _pushVersion++;
+                _pushJobs.Stop();
+                _pushJobs.Clear();
+            }
         }
 
         #region KLineMinuteSecurityExtention

@@ -185,6 +185,10 @@ namespace DrabeTia.Page.ViewModels
 		/// </summary>
 		public void SelectPreviousSecurity()
 		{
+			if (this.displaySecurityList == null)
+			{
+				return;
+			}
 			var used = this.SecurityList.IndexOf(SelectedSecurity);
 			var display = this.displaySecurityList.IndexOf(SelectedSecurity);
 
@@ -227,6 +231,10 @@ namespace DrabeTia.Page.ViewModels
 		/// </summary>
 		public void SelectNextSecurity()
 		{
+			if (this.displaySecurityList == null)
+			{
+				return;
+			}
 			var used = this.SecurityList.IndexOf(SelectedSecurity);
 			var display = this.displaySecurityList.IndexOf(SelectedSecurity);
 
@@ -459,7 +467,7 @@ namespace DrabeTia.Page.ViewModels
 			{
 				if (value >= 0)
 				{
-					this.ScrollMaximum = ScrollMaximum != 0 ? ScrollMaximum + ScrollViewportSize - value : 0;
+					this.ScrollMaximum = this.SecurityList == null ? 0 : this.SecurityList.Count - value;
 					scrollViewportSize = value;
 					this.RaisePropertyChanged(nameof(ScrollViewportSize));
 				}
@@ -596,15 +604,18 @@ namespace DrabeTia.Page.ViewModels
 							return;
 						}
 
-						var pushJobs = DataCenter.Current.SubscribeRealtimeV2(list, this.quoteFields);
-						foreach (var pushJob in pushJobs)
-						{
-							pushJob.Pushed += this.WatchListPushed;
-							this.pushJobs.Add(pushJob);
-						}
-
 						await Dispatcher.UIThread.InvokeAsync(() =>
 						{
+							if (token.IsCancellationRequested)
+							{
+								return;
+							}
+							var pushJobs = DataCenter.Current.SubscribeRealtimeV2(list, this.quoteFields);
+							foreach (var pushJob in pushJobs)
+							{
+								pushJob.Pushed += this.WatchListPushed;
+								this.pushJobs.Add(pushJob);
+							}
 							foreach (var item in result)
 							{
 								if (result.IndexOf(item) < offset)
@@ -699,7 +710,7 @@ namespace DrabeTia.Page.ViewModels
 		private void MarketChangedHandler(string market)
 		{
 			if (this.displaySecurityList == null || this.displaySecurityList.Count == 0) return;
-			var first = this.displaySecurityList.FirstOrDefault(it => it.Market.ToString().IndexOf(market) == 1);
+			var first = this.displaySecurityList.FirstOrDefault(it => it.Market.ToString().IndexOf(market) >= 0);
 			if (!first.IsBad() && !first.IsBadSecurity())
 			{
 				this.RefreshWatchList(this.displaySecurityList);

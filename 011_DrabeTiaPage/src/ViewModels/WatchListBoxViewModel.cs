@@ -226,11 +226,9 @@ namespace DrabeTia.Page.ViewModels
                 {
                     return;
                 }
-                // Keeps ScrollMaximum equal to list count minus visible rows without reading the
-                // count: with 30 securities, 10 rows and maximum 20, a change to 12 rows gives 20
-                // + 10 − 12 = 18. This reads the old viewport, so it must run before the field is
-                // overwritten. A maximum of 0 stays 0 until InitWatchList recomputes it.
-                ScrollMaximum = ScrollMaximum != 0 ? ScrollMaximum + ScrollViewportSize - value : 0;
+                // Keeps ScrollMaximum equal to list count minus visible rows: with 30 securities,
+                // a change to 12 rows gives 30 − 12 = 18.
+                ScrollMaximum = (SecurityList?.Count ?? 0) - value;
                 scrollViewportSize = value;
                 RaisePropertyChanged("ScrollViewportSize");
             }
@@ -673,6 +671,7 @@ namespace DrabeTia.Page.ViewModels
         public void StopRefreshDataHandler()
         {
             isShow = false;
+            cancellationTokenSource?.Cancel();
             ClearDataCachae();
         }
         /// <summary>
@@ -767,8 +766,11 @@ namespace DrabeTia.Page.ViewModels
         {
             // Jobs are stopped, then the bag is emptied; this runs before every new subscription
             // and when the panel is hidden.
-            pushJobs.Stop();
-            pushJobs.Clear();
+            lock (pushJobs)
+            {
+                pushJobs.Stop();
+                pushJobs.Clear();
+            }
         }
 
         /// <summary>
@@ -828,17 +830,25 @@ namespace DrabeTia.Page.ViewModels
                         if (securities == null) { return; }
                         // Subscribes the slice itself, with the five quote fields above; each
                         // job's pushes go to WatchListPushed.
-                        IEnumerable<DataPushJob> jobs = DataCenter.Current.SubscribeRealtimeV2(list, this.quoteFields);
-                        foreach (DataPushJob job in jobs)
+                        lock (pushJobs)
                         {
-                            job.Pushed += WatchListPushed;
-                            pushJobs.Add(job);
+                            token.ThrowIfCancellationRequested();
+                            IEnumerable<DataPushJob> jobs = DataCenter.Current.SubscribeRealtimeV2(list, this.quoteFields);
+                            foreach (DataPushJob job in jobs)
+                            {
+                                job.Pushed += WatchListPushed;
+                                pushJobs.Add(job);
+                            }
                         }
                         // Row heights are set and the collection replaced on the UI thread.
                         // Example: offset 3 and rowHeight 54 give rows 0 to 2 a height of 55 and
                         // the rest 54.
                         await Dispatcher.UIThread.InvokeAsync(() =>
                         {
+                            if (token.IsCancellationRequested)
+                            {
+                                return;
+                            }
                             foreach (var item in result)
                             {
                                 int index = result.IndexOf(item);

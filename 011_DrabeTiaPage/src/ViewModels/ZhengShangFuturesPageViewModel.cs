@@ -89,10 +89,9 @@ namespace DrabeTia.Page.ViewModels
         {
             Dictionary<string, List<Security>> dicLinkCache = await FuturesHelps.RequestKindBarData(_currentBlock);
 
-            // The cache is swapped only when the kind count differs, such as 0 against 4 on the
-            // first load. A reply with an equal count leaves the cache and the handle untouched,
-            // whatever its contents.
-            if (_kindLinkSecuritiesCache.Keys.Count != dicLinkCache.Count)
+            // The cache is swapped for every freshly fetched map, and the handle receives its
+            // kind names each time.
+            if (!ReferenceEquals(_kindLinkSecuritiesCache, dicLinkCache))
             {
                 _kindLinkSecuritiesCache = dicLinkCache;
                 InitKindBarHandle?.Invoke(_kindLinkSecuritiesCache.Keys.ToList(), _currentBlock);

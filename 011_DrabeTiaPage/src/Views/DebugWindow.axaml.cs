@@ -57,10 +57,20 @@ public partial class DebugWindow : UI.ViewBase.WindowImplBase
         if (!isLogin && DataCenter.Current.UserToken != null)
         {
             isLogin = true;
-            // V2 entries come first and V3 entries are appended. ItemsSource is assigned only
-            // after both lists have been awaited.
-            var items = await GetStateMenuList("v2 默认服务", DataCenter.Current.ServerGroupsV2);
-            stateMenu.ItemsSource = items.Concat(await GetStateMenuList("v3 默认服务", DataCenter.Current.ServerGroupsV3));
+            try
+            {
+                // V2 entries come first and V3 entries are appended. ItemsSource is assigned only
+                // after both lists have been awaited.
+                var items = await GetStateMenuList("v2 默认服务", DataCenter.Current.ServerGroupsV2);
+                stateMenu.ItemsSource = items.Concat(await GetStateMenuList("v3 默认服务", DataCenter.Current.ServerGroupsV3));
+                if (stateMenu.IsOpen)
+                    StateMenu_MenuOpened(stateMenu, new RoutedEventArgs());
+            }
+            catch (Exception ex)
+            {
+                isLogin = false;
+                Logger.Warning($"{ex.Message + ex.StackTrace}", true);
+            }
         }
     }
 
@@ -124,7 +134,7 @@ public partial class DebugWindow : UI.ViewBase.WindowImplBase
 
                     var ipStr = point.ToString();
                     radioBtn.Content = $"{ipStr} 测速中";
-                    var ping = new System.Net.NetworkInformation.Ping();
+                    using var ping = new System.Net.NetworkInformation.Ping();
 
                     try
                     {

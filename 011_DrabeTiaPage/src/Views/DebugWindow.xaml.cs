@@ -65,11 +65,16 @@ namespace DrabeTia.Page.Views
 
         protected override void OnClosed(EventArgs e)
         {
-            (DataContext as DebugViewModel).StopMonitor();
+            (DataContext as DebugViewModel)?.StopMonitor();
             base.OnClosed(e);
         }
 
         private async void UpdateStateList()
+        {
+            await UpdateStateListAsync();
+        }
+
+        private async Task UpdateStateListAsync()
         {
             // Runs only once, after login has produced a user token; v2 groups are listed before
             // v3 groups, each with its own default heading.
@@ -125,7 +130,7 @@ namespace DrabeTia.Page.Views
         {
             try
             {
-                UpdateStateList();
+                await UpdateStateListAsync();
                 if (stateMenu?.ItemsSource == null)
                 {
                     return;
@@ -151,7 +156,7 @@ namespace DrabeTia.Page.Views
                         radioButton.Content = $"{ip} 测速中";
                         try
                         {
-                            Ping pingSender = new Ping();
+                            using Ping pingSender = new Ping();
                             var reply = await pingSender.SendPingAsync(ipEndPoint);
                             if (reply.Status == IPStatus.Success)
                             {

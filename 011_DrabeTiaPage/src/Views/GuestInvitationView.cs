@@ -13,7 +13,7 @@ using DrabeTia.Util;
 
 namespace DrabeTia.Page.Views
 {
-    public class GuestInvitationView : Window
+    public partial class GuestInvitationView
     {
         public GuestInvitationView()
         {

@@ -67,8 +67,8 @@ public partial class MainWindow : IconicStateWindow, IHotKey
                     Path = "ObjTopMostProperty.Caption",
                     Source = Context,
                 });
-                // One per box; it holds the Background subscription made in SetToolTip and is
-                // disposed in the finally block.
+                // One per box; it holds the Background subscription made in SetToolTip for the
+                // life of the box.
                 CompositeDisposable cds = new CompositeDisposable();
                 it.Loaded -= SetToolTip;
                it.Loaded += SetToolTip;
@@ -82,6 +82,8 @@ public partial class MainWindow : IconicStateWindow, IHotKey
                                 {
                                     var tt = new ToolTip();
                                     ToolTip.SetTip(it, tt);
+                                    tt.TemplateApplied += (ts, te) =>
+                                    {
                                     var border = tt.FindDescendantOfType<Border>();
                                     border!.CornerRadius = new Avalonia.CornerRadius(0);
                                     // GetObservable emits the current value on subscribe, so the
@@ -89,6 +91,7 @@ public partial class MainWindow : IconicStateWindow, IHotKey
                                     var cbs = border!.GetObservable(Border.BackgroundProperty)
                                     .Subscribe(_ => border.Background = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Colors.Transparent));
                                     cbs.DisposeWith(cds);
+                                    };
                                 }
                             }
                             catch (Exception)
@@ -97,7 +100,6 @@ public partial class MainWindow : IconicStateWindow, IHotKey
                             }
                             finally
                             {
-                                cds.Dispose();
                                 
                             }
                             return;

@@ -45,7 +45,7 @@ using Control = Avalonia.Controls.Control;
 
 namespace DrabeTia.Page.Views
 {
-    public class MainWindow : IconicStateWindow, IHotKey
+    public partial class MainWindow : IconicStateWindow, IHotKey
     {
         private readonly PrivotecServerAddresses _privotecServerAddresses;
 

@@ -53,6 +53,7 @@ namespace DrabeTia.Page.Views
         private TextBox _markTextBox;
         private ContextMenu _colorPickerContextMenu;
         private ScrollViewer _contentScrollViewer;
+        private readonly CompositeDisposable _propertySubscriptions = new CompositeDisposable();
 
         /// <summary>
         /// 股票标记集合
@@ -171,9 +172,9 @@ namespace DrabeTia.Page.Views
 
             // These Changed observables are static and fire for every SecurityTagWindow instance,
             // so each handler first checks that the sender is this window.
-            SecurityTagsProperty.Changed.Subscribe(this.SecurityTagsPropertyChanged);
-            CurrentSecurityNameProperty.Changed.Subscribe(this.CurrentSecurityNamePropertyChanged);
-            DisplayMarkColorProperty.Changed.Subscribe(this.DisplayMarkColorPropertyChanged);
+            _propertySubscriptions.Add(SecurityTagsProperty.Changed.Subscribe(this.SecurityTagsPropertyChanged));
+            _propertySubscriptions.Add(CurrentSecurityNameProperty.Changed.Subscribe(this.CurrentSecurityNamePropertyChanged));
+            _propertySubscriptions.Add(DisplayMarkColorProperty.Changed.Subscribe(this.DisplayMarkColorPropertyChanged));
 
 
             // The binding paths resolve against the DataContext, which is set after all the Bind
@@ -533,6 +534,7 @@ namespace DrabeTia.Page.Views
         private void SecurityTagWindow_Closed(object sender, EventArgs e)
         {
             this.StopRefreshDataCommand?.Execute(Unit.Default);
+            _propertySubscriptions.Dispose();
         }
 
         /// <summary>

@@ -41,6 +41,7 @@ namespace DrabeTia.Page.Views
         private TextBox _markTextBox;
         private ContextMenu _colorPickerContextMenu;
         private ScrollViewer _contentScrollViewer;
+        private readonly List<IDisposable> _propertySubscriptions = new List<IDisposable>();
 
         #region 便签属性
 
@@ -140,9 +141,9 @@ namespace DrabeTia.Page.Views
             this.Opened += SecurityTagWindow_Opened;
             this.Closed += SecurityTagWindow_Closed;
 
-            SecurityTagsProperty.Changed.Subscribe(SecurityTagsPropertyChanged);
-            CurrentSecurityNameProperty.Changed.Subscribe(CurrentSecurityNamePropertyChanged);
-            DisplayMarkColorProperty.Changed.Subscribe(DisplayMarkColorPropertyChanged);
+            _propertySubscriptions.Add(SecurityTagsProperty.Changed.Subscribe(SecurityTagsPropertyChanged));
+            _propertySubscriptions.Add(CurrentSecurityNameProperty.Changed.Subscribe(CurrentSecurityNamePropertyChanged));
+            _propertySubscriptions.Add(DisplayMarkColorProperty.Changed.Subscribe(DisplayMarkColorPropertyChanged));
             this.Bind(StartRefreshDataCommandProperty, new Binding(nameof(StartRefreshDataCommand), BindingMode.Default), BindingMode.OneWay);
             this.Bind(StopRefreshDataCommandProperty, new Binding(nameof(StopRefreshDataCommand), BindingMode.Default), BindingMode.OneWay);
             this.Bind(AddEmptyTagCommandProperty, new Binding(nameof(AddEmptyTagCommand), BindingMode.OneWay));
@@ -359,6 +360,11 @@ namespace DrabeTia.Page.Views
         private void SecurityTagWindow_Closed(object sender, EventArgs e)
         {
           StopRefreshDataCommand?.Execute(Unit.Default);
+            foreach (var subscription in _propertySubscriptions)
+            {
+                subscription.Dispose();
+            }
+            _propertySubscriptions.Clear();
         }
 
         #endregion 属性变更

@@ -75,7 +75,7 @@ namespace DrabeTia.Page.Views
             var ri = new Uri(sb.ToString());
             // The scheme file is wrapped in a ResourceInclude merged into a fresh dictionary,
             // which ApplyColorScheme applies to the application resources.
-            ResourceInclude resInclude = new ResourceInclude(ri);
+            ResourceInclude resInclude = new ResourceInclude(ri) { Source = ri };
             var resDic = new ResourceDictionary();
             resDic.MergedDictionaries.Add(resInclude);
             PrivotecTheme.ApplyColorScheme(Avalonia.Application.Current.Resources, resDic);

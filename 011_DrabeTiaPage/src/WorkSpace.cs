@@ -553,15 +553,19 @@ namespace DrabeTia.Page
                         indicator = "成交量";
                         break;
                     case "MACD":
+                    case "MACDFS":
                         indicator = "MACD";
                         break;
                     case "KDJ":
+                    case "KDJFS":
                         indicator = "KDJ";
                         break;
                     case "BOLL":
+                    case "BOLLFS":
                         indicator = "BOLL";
                         break;
                     case "Zhuan9":
+                    case "Zhuan9Fs":
                         indicator = "分时九转";
                         break;
                     default:

@@ -115,9 +115,9 @@ namespace DrabeTia.Glue
             {
                 // WatchAssistItems reaches this branch when the user file contains this identity;
                 // when the identity appears only in the user file, xe_default is null.
-                this._identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;
-                this._name = xe_user.Attribute("Name").Value ?? xe_default.Attribute("Name").Value;
-                this._isChecked = (xe_user.Attribute("IsChecked").Value.ToLower() ?? xe_default.Attribute("IsChecked").Value.ToLower()) == "true";
+                this._identity = xe_user.Attribute("Identity")?.Value ?? xe_default.Attribute("Identity").Value;
+                this._name = xe_user.Attribute("Name")?.Value ?? xe_default.Attribute("Name").Value;
+                this._isChecked = (xe_user.Attribute("IsChecked")?.Value ?? xe_default.Attribute("IsChecked").Value).ToLower() == "true";
             }
         }
 

@@ -60,7 +60,8 @@ namespace DrabeTia.Glue
 
         public XElement ExportConfig()
         {
-            var xmlNode = new XElement(nameof(HandicapStatus), new XAttribute(nameof(Identity), Identity));
+            var xmlNode = new XElement(nameof(HandicapStatus), new XAttribute(nameof(Identity), Identity),
+                Markets == null ? null : new XAttribute(nameof(Markets), Markets));
             foreach (var item in Values)
             {
                 XElement xe = item.ExportConfig();
@@ -72,7 +73,7 @@ namespace DrabeTia.Glue
         public void ImportConfig(XElement xe)
         {
             _identity = xe.Attribute(nameof(Identity)).Value;
-            _markets = xe.Attribute(nameof(Markets)).Value;
+            _markets = xe.Attribute(nameof(Markets))?.Value;
             // Every child element is read as a parameter whatever its element name. When two
             // children share a Name, the first one is kept.
             foreach (var item in xe.Elements())

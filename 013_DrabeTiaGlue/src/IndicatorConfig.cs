@@ -182,7 +182,7 @@ namespace DrabeTia.Glue
             {
                 if (int.TryParse(ide, out int id))
                 {
-                    XElement ip = list.FirstOrDefault(e => e.Attribute("Identity").Value == ide);
+                    XElement ip = list.LastOrDefault(e => e.Attribute("Identity").Value == ide);
                     Privotec.Core.Period p = new Privotec.Core.Period(id, ip.Attribute("Name").Value);
                     bool show = ip.Attribute("Show")?.Value.ToLower() == true.ToString().ToLower();
                     IndicatorPeriod period = new IndicatorPeriod(p, show);

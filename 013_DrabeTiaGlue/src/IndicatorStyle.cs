@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace DrabeTia.Glue
@@ -105,7 +106,7 @@ namespace DrabeTia.Glue
            Identity = xe.Attribute("Identity").Value;
            Name = xe.Attribute("Name").Value;
            IsVisible = xe.Attribute("IsVisible").Value =="true" ;
-           StrokeThickness = Convert.ToDouble(xe.Attribute("StrokeThickness").Value);
+           StrokeThickness = Convert.ToDouble(xe.Attribute("StrokeThickness").Value, CultureInfo.InvariantCulture);
            StrokeColor = xe.Attribute("StrokeColor").Value;
         }
 
@@ -116,7 +117,7 @@ namespace DrabeTia.Glue
             _identity = (xe_user.Attribute("Identity") ?? xe_default.Attribute("Identity")).Value;
             _name = (xe_user.Attribute("Name") ?? xe_default.Attribute("Name")).Value;
             _isVisible = (xe_user.Attribute("IsVisible") ?? xe_default.Attribute("IsVisible")).Value == "true";
-            _strokeThickness = Convert.ToDouble((xe_user.Attribute("StrokeThickness") ?? xe_default.Attribute("StrokeThickness")).Value);
+            _strokeThickness = Convert.ToDouble((xe_user.Attribute("StrokeThickness") ?? xe_default.Attribute("StrokeThickness")).Value, CultureInfo.InvariantCulture);
             _strokeColor = (xe_user.Attribute("StrokeColor") ?? xe_default.Attribute("StrokeColor")).Value;
         }
 

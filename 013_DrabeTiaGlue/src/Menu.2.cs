@@ -140,9 +140,8 @@ namespace DrabeTia.Glue
                     return;
                 }
                 isSelected = value;
-                // IsUpdated mirrors the new selection, so selecting sets it true and deselecting
-                // clears it.
-                IsUpdated = value;
+                // Any change of selection, selecting or deselecting, marks the item updated.
+                IsUpdated = true;
                 this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected)));
             }
         }

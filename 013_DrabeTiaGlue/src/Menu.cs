@@ -28,8 +28,8 @@ namespace DrabeTia.Glue
         {
             get
             {
-                // An item turns IsUpdated on when it becomes selected, so a new selection makes
-                // the whole menu read as updated.
+                // An item turns IsUpdated on when its selection changes, so a new selection or
+                // deselection makes the whole menu read as updated.
                 if (isUpdated == false)
                 {
                     return MenuItems.Exists(t => { return t.IsUpdated; });
@@ -64,7 +64,7 @@ namespace DrabeTia.Glue
             set
             {
                 menuIsVisible = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(menuIsVisible)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MenuIsVisible)));
             }
         }
 

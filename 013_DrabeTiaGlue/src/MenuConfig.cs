@@ -112,10 +112,10 @@ namespace DrabeTia.Glue
         {
             // Markets is tested as a substring and the first entry in list order wins; without a
             // match, the first entry whose Markets is empty is used, else null.
-            var res = MenuSettings.FirstOrDefault(t => t.Markets.Contains(market));
+            var res = MenuSettings.FirstOrDefault(t => (t.Markets ?? "").Contains(market));
             if (res == null)
             {
-                res = MenuSettings.FirstOrDefault(t => t.Markets.Equals(""));
+                res = MenuSettings.FirstOrDefault(t => (t.Markets ?? "").Equals(""));
             }
             return res;
         }

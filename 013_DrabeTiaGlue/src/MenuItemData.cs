@@ -2,7 +2,7 @@
  * One menu entry with a display name, an Identity, a selection state and optional nested entries,
  * read from and written to a MenuItemData element. Loading writes the selection field directly, so
  * no PropertyChanged fires and IsUpdated stays false. Later clicks go through IsSelected, which
- * raises the event and sets IsUpdated to the new value. GetChildren builds nested entries
+ * raises the event and sets IsUpdated on any change. GetChildren builds nested entries
  * recursively.
  */
 using DrabeTia.Util;
@@ -42,11 +42,11 @@ namespace DrabeTia.Glue
             set
             {
                 // The guard stops repeated sets of the same value from raising PropertyChanged or
-                // touching IsUpdated; deselecting sets IsUpdated back to false.
+                // touching IsUpdated; selecting and deselecting both mark the item updated.
                 if (isSelected != value)
                 {
                     isSelected = value;
-                    IsUpdated = value;
+                    IsUpdated = true;
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected)));
                 }
             }
@@ -75,7 +75,7 @@ namespace DrabeTia.Glue
             set
             {
                 menuItemIsVisible = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(menuItemIsVisible)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MenuItemIsVisible)));
             }
         }
 

@@ -55,7 +55,7 @@ namespace DrabeTia.Glue
         {
             XElement xe = new XElement("MenuStatus",
                 new XAttribute("Identity", this.Identity),
-                new XAttribute("Markets", this.Markets));
+                this.Markets == null ? null : new XAttribute("Markets", this.Markets));
             foreach (var item in Menus)
                 xe.Add(item.ExportConfig());
             return xe;
@@ -100,9 +100,9 @@ namespace DrabeTia.Glue
             }
 
             Identity = (xe_user.Attribute("Identity") ?? xe_default.Attribute("Identity")).Value;
-            // Unlike ImportConfig, this requires Markets in the user or the default element; the
-            // user value wins.
-            Markets = (xe_user.Attribute("Markets") ?? xe_default.Attribute("Markets")).Value;
+            // As in ImportConfig, Markets is optional and stays null when neither element has it;
+            // the user value wins.
+            Markets = (xe_user.Attribute("Markets") ?? xe_default.Attribute("Markets"))?.Value;
         }
 
         public void UpdatedMarkAs(bool updated, UpdateMethod method = UpdateMethod.Direct)

@@ -297,9 +297,9 @@ namespace DrabeTia.Glue
                 if (int.TryParse(identity, out var period))
                 {
                     // Default periods are listed before user ones, so for an Identity present in
-                    // both, this lookup returns the default element and its Name and Show are
+                    // both, this lookup returns the user element and its Name and Show are
                     // used. Periods found only in the user XML come after the defaults.
-                    var element = periodsElements.FirstOrDefault(e => e.Attribute("Identity").Value == identity);
+                    var element = periodsElements.LastOrDefault(e => e.Attribute("Identity").Value == identity);
                     var periodInfo = new Privotec.Core.Period(period, element.Attribute("Name").Value);
                     // A missing Show attribute yields null, which never equals "true", so that
                     // period is hidden.
@@ -370,8 +370,8 @@ namespace DrabeTia.Glue
             }
         }
         /// <summary>
-        /// Direct sets only the list's own flag; Recursion also passes the value to every indicator
-        /// and every K-line status.
+        /// Direct sets only the list's own flag; Recursion also passes the value to every indicator,
+        /// every K-line status and every trend status.
         /// </summary>
         public void UpdatedMarkAs(bool isUpdated, UpdateMethod method = UpdateMethod.Direct)
         {
@@ -386,6 +386,10 @@ namespace DrabeTia.Glue
                 foreach (var klineIndicatorStatus in this.KlineIndicatorStatus)
                 {
                     klineIndicatorStatus.Value.UpdatedMarkAs(isUpdated, method);
+                }
+                foreach (var trendIndicatorStatus in this.TrendIndicatorStatus)
+                {
+                    trendIndicatorStatus.Value.UpdatedMarkAs(isUpdated, method);
                 }
         }
         }

@@ -164,7 +164,7 @@ namespace DrabeTia.Glue
         public bool IsUpdated { get; set; }
 
         /// <summary>
-        /// Slot, Key, Name, NameSpace and Assembly must all be non-null for XAttribute.
+        /// Slot, Key and Name must be non-null for XAttribute; NameSpace and Assembly are written only when set.
         /// HideCondition is written only when it differs from None.
         /// </summary>
         public XElement ExportConfig()
@@ -174,8 +174,8 @@ namespace DrabeTia.Glue
                 new XAttribute("Slot", this.Slot),
                 new XAttribute("Key", this.Key),
                 new XAttribute("Name", this.Name),
-                new XAttribute("NameSpace", this.NameSpace),
-                new XAttribute("Assembly", this.Assembly)
+                this.NameSpace == null ? null : new XAttribute("NameSpace", this.NameSpace),
+                this.Assembly == null ? null : new XAttribute("Assembly", this.Assembly)
             };
             if (this.HideCondition != HideStatus.None)
             {

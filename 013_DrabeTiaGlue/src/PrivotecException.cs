@@ -16,6 +16,7 @@ namespace DrabeTia.Glue
         }
 
         protected PrivotecException(SerializationInfo serializationInfo, StreamingContext streamingContext)
+            : base(serializationInfo, streamingContext)
         {
 
         }

@@ -238,8 +238,8 @@ namespace DrabeTia.Glue
                 new XAttribute("Slot", Slot),
                 new XAttribute("Key", Key),
                 new XAttribute("Name", Name),
-                new XAttribute("NameSpace", NameSpace),
-                new XAttribute("Assembly", Assembly)
+                NameSpace == null ? null : new XAttribute("NameSpace", NameSpace),
+                Assembly == null ? null : new XAttribute("Assembly", Assembly)
             };
 
             if (HideCondition != HideStatus.None)

@@ -179,7 +179,7 @@ namespace DrabeTia.Glue
         }
 
         /// <summary>
-        /// NaN means no value: no securities, no reply, an unknown index, or a negative total.
+        /// NaN means no value: no securities, no reply, an unknown index, or a total that is not positive.
         /// </summary>
         private double _averageRise = double.NaN;
 
@@ -469,7 +469,7 @@ namespace DrabeTia.Glue
                     // Pairs each header column except the last with the value at the same
                     // position. The values under "6" and "10" become totalRise and totalPrice, and
                     // text that cannot be parsed counts as 0.
-                    for (int i = 0; i < (names.Length - 1); i++)
+                    for (int i = 0; i < (names.Length - 1) && i < vals.Length; i++)
                     {
                         var name = names[i];
                         var val = vals[i];
@@ -483,7 +483,7 @@ namespace DrabeTia.Glue
                         }
                     }
 
-                    if (double.IsNaN(totalRise) || double.IsNaN(totalPrice) || totalRise < 0)
+                    if (double.IsNaN(totalRise) || double.IsNaN(totalPrice) || totalRise <= 0)
                     {
                         this.AverageRise = double.NaN;
                     }

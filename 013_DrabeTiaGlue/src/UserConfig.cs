@@ -287,7 +287,7 @@ namespace DrabeTia.Glue
         public WebPageConfig WebPageConfig
         {
             get { return _WebPageConfig; }
-            set { _WebPageConfig = value; }
+            set { _WebPageConfig = value; _isUpdated = true; }
         }
 
         /// <summary>

@@ -72,18 +72,23 @@ namespace DrabeTia.Glue
                 && Security.Equals(this.Security, o.Security));
         }
 
+        public override int GetHashCode()
+        {
+            return TimeStamp.GetHashCode() ^ (Security is null ? 0 : Security.GetHashCode());
+        }
+
         public static bool operator ==(WatchAssistItemData one, WatchAssistItemData two)
         {
-            // Any null operand makes == false, so Equals is reached only with two instances.
-            if (one is null || two is null) return false;
+            // Two null operands are equal and a single null operand is unequal, so Equals is reached only with two instances.
+            if (one is null || two is null) return one is null && two is null;
 
             return one.Equals(two);
         }
 
         public static bool operator !=(WatchAssistItemData one, WatchAssistItemData two)
         {
-            // Mirrors ==: any null operand gives true.
-            if (one is null || two is null) return true;
+            // Mirrors ==: exactly one null operand gives true.
+            if (one is null || two is null) return !(one is null && two is null);
 
             return !one.Equals(two);
         }

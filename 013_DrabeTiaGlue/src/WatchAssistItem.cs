@@ -198,10 +198,10 @@ namespace DrabeTia.Glue
             }
             else
             {
-                this._identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;
-                this._name = xe_user.Attribute("Name").Value ?? xe_default.Attribute("Name").Value;
-                this._id = xe_user.Attribute("Id").Value ?? xe_default.Attribute("Id").Value;
-                this._isChecked = (xe_user.Attribute("IsChecked").Value.ToLower() ?? xe_default.Attribute("IsChecked").Value.ToLower()) == "true";
+                this._identity = (string)xe_user.Attribute("Identity") ?? xe_default.Attribute("Identity").Value;
+                this._name = (string)xe_user.Attribute("Name") ?? xe_default.Attribute("Name").Value;
+                this._id = (string)xe_user.Attribute("Id") ?? xe_default.Attribute("Id").Value;
+                this._isChecked = ((string)xe_user.Attribute("IsChecked") ?? xe_default.Attribute("IsChecked").Value).ToLower() == "true";
                 
 
                 // Both children are reset before merging, so nothing from an earlier import

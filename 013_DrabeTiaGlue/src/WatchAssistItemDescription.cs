@@ -115,9 +115,9 @@ namespace DrabeTia.Glue
             {
                 // WatchAssistItem calls this for each description identity; for an identity found
                 // only in the user file, xe_default is null.
-                this._identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;
-                this._description = xe_user.Attribute("Description").Value ?? xe_default.Attribute("Description").Value;
-                this._name = xe_user.Attribute("Name").Value ?? xe_default.Attribute("Name").Value;
+                this._identity = (string)xe_user.Attribute("Identity") ?? xe_default.Attribute("Identity").Value;
+                this._description = (string)xe_user.Attribute("Description") ?? xe_default.Attribute("Description").Value;
+                this._name = (string)xe_user.Attribute("Name") ?? xe_default.Attribute("Name").Value;
             }
         }
 

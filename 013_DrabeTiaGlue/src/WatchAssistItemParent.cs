@@ -120,7 +120,7 @@ namespace DrabeTia.Glue
         {
             get
             {
-                return _isUpdated;
+                return _isUpdated || (_watchAssistItems != null && _watchAssistItems.Exists(i => i.IsUpdated));
             }
             set
             {
@@ -192,10 +192,10 @@ namespace DrabeTia.Glue
             else
             {
                 this._watchAssistItems = new List<WatchAssistItem>();
-                this._identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;
-                this._name = xe_user.Attribute("Name").Value ?? xe_default.Attribute("Name").Value;
-                this._isChecked = (xe_user.Attribute("IsChecked").Value.ToLower() ?? xe_default.Attribute("IsChecked").Value.ToLower()) == "true";
-                this._isHalf = (xe_user.Attribute("IsHalf").Value.ToLower() ?? xe_default.Attribute("IsHalf").Value.ToLower()) == "true";
+                this._identity = xe_user.Attribute("Identity")?.Value ?? xe_default.Attribute("Identity").Value;
+                this._name = xe_user.Attribute("Name")?.Value ?? xe_default.Attribute("Name").Value;
+                this._isChecked = (xe_user.Attribute("IsChecked")?.Value ?? xe_default.Attribute("IsChecked").Value).ToLower() == "true";
+                this._isHalf = (xe_user.Attribute("IsHalf")?.Value ?? xe_default.Attribute("IsHalf").Value).ToLower() == "true";
 
                 // Default item elements lead and Distinct keeps the first occurrence of each
                 // identity, so the merged order follows the default file and then adds identities

@@ -26,7 +26,7 @@ namespace ZenveFen.NET.SDK
             Security security;
             IEnumerable<QuoteField> fields;
             ParseByteString.ParseTrendDataRequest(byteString, out security, out fields);
-            Logger.Info($"交易日志：Trend请求数据: securities:{security.ToString()}, fields:{fields.Select(item => item.ToString())}", true);
+            Logger.Info($"交易日志：Trend请求数据: securities:{security.ToString()}, fields:{string.Join(",", fields.Select(item => item.ToString()))}", true);
             Quotation.TrendDataResponse response = new Quotation.TrendDataResponse();
             Privotec.Core.TrendReplyData trendReplyData = new Privotec.Core.TrendReplyData(await DataCenter.Current.RequestTrendV2(security, "0", fields), GetTimeConvertArg(security));
             Quotation.QuotationList list = ParseTrendReplyData(security, fields, trendReplyData);

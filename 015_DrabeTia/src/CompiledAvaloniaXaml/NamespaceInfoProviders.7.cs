@@ -134,10 +134,9 @@ internal partial class NamespaceInfoProviders
             // Registered in the same name scope as the header part, so the two names must stay
             // different.
             context.AvaloniaNameScope.Register("PART_SelectedContentHost", contentPresenter);
-            // The panel's own Margin is copied onto the content host as well. The selected content
-            // is therefore inset by that amount inside the content row, on top of where the margin
-            // places the panel itself.
-            contentPresenter.Bind(Layoutable.MarginProperty, new TemplateBinding(Layoutable.MarginProperty).ProvideValue(), null);
+            // The panel's Padding becomes the content host's margin, so the selected content is
+            // inset by that amount inside the content row.
+            contentPresenter.Bind(Layoutable.MarginProperty, new TemplateBinding(TemplatedControl.PaddingProperty).ProvideValue(), null);
             // The content host reads the panel's HorizontalContentAlignment, not its
             // HorizontalAlignment, so content can be placed inside the row apart from where the
             // whole panel sits.

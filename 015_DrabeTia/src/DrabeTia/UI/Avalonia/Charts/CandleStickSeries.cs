@@ -39,6 +39,7 @@ namespace  DrabeTia.UI.Avalonia.Charts
         {
             int n = Items.Count;
             var itemsSource = Items;
+            this.UpdateMinDx();
             // Nothing is drawn for an empty list, a stroke of zero or below, or LineStyle None.
             if (n == 0 || this.StrokeThickness <= 0 || this.LineStyle == LineStyle.None)
             {
@@ -94,7 +95,7 @@ namespace  DrabeTia.UI.Avalonia.Charts
                 {
                     continue;
                 }
-               if (double.IsNaN(ci.Open)) return;
+               if (double.IsNaN(ci.Open)) continue;
                 // Open equal to close is resolved rather than drawn neutral. With X above 1, the
                 // candle counts as rising when the previous item's close is below this open; for
                 // example, a previous close of 9.5 with open = close = 10 is rising. With X equal
@@ -165,6 +166,7 @@ namespace  DrabeTia.UI.Avalonia.Charts
             var n = this.Items.Count;
             if (n == 0)
                 return null;
+            this.UpdateMinDx();
             
             var p = this.InverseTransform(point);
 
@@ -210,6 +212,18 @@ namespace  DrabeTia.UI.Avalonia.Charts
 
             return res;
 
+        }
+
+        private void UpdateMinDx()
+        {
+            double m = double.MaxValue;
+            for (int i = 1; i < Items.Count; i++)
+            {
+                var d = Items[i].X - Items[i - 1].X;
+                if (d > 0 && d < m)
+                    m = d;
+            }
+            this.minDx = m == double.MaxValue ? 0 : m;
         }
     }
     /// <summary>
@@ -320,8 +334,8 @@ namespace  DrabeTia.UI.Avalonia.Charts
         /// </summary>
         public string ToCode()
         {
-            return CodeGenerator.FormatConstructor(this.GetType(), "{0},{1},{2},{3},{4},{5},{6}",
-                                                    this.X,this.DateTime, this.PreClose, this.Close, this.Open, this.High, this.Low);
+            return CodeGenerator.FormatConstructor(this.GetType(), "{0},new DateTime(" + this.DateTime.Ticks + "),{1},{2},{3},{4},{5}",
+                                                    this.X, this.PreClose, this.Close, this.Open, this.High, this.Low);
         }
     }
     

@@ -59,7 +59,7 @@ namespace DrabeTia.UI.Avalonia.Charts
             if (!this.CanTrackerInterpolatePoints)
                 return null;
 
-            if (!(XAxis != null && YAxis != null) || Points == null)
+            if (!(XAxis != null && YAxis != null) || Points == null || data == null)
                 return null;
 
             var n = data.Count;
@@ -196,7 +196,7 @@ namespace DrabeTia.UI.Avalonia.Charts
 
         public string ToCode()
         {
-            return CodeGenerator.FormatConstructor(this.GetType(), "{0},{1},{2},{3}",
+            return CodeGenerator.FormatConstructor(this.GetType(), "{0},new DateTime(" + this.DateTime.Ticks + "),{1},{2},{3}",
                 this.X, this.Latest,  this.Average,this.PrevClose);
         }
     }

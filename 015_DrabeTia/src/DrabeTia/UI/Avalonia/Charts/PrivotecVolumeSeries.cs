@@ -67,6 +67,19 @@ namespace DrabeTia.UI.Avalonia.Charts
 
         protected override void UpdateData()
         {
+            this.minDx = 0;
+            if (this.data != null)
+            {
+                for (int i = 1; i < this.data.Count; i++)
+                {
+                    var dx = this.data[i].X - this.data[i - 1].X;
+                    if (dx > 0 && (this.minDx == 0 || dx < this.minDx))
+                    {
+                        this.minDx = dx;
+                    }
+                }
+            }
+
             // Any exception from the base update ends this method silently instead of reaching the
             // plot.
             try
@@ -190,7 +203,7 @@ namespace DrabeTia.UI.Avalonia.Charts
         public override TrackerHitResult GetNearestPoint(ScreenPoint point, bool interpolate)
         {
             // Returns no hit without axes or bars.
-            if (this.XAxis == null || this.YAxis == null || this.data.Count == 0)
+            if (this.XAxis == null || this.YAxis == null || this.data == null || this.data.Count == 0)
             {
                 return null;
             }

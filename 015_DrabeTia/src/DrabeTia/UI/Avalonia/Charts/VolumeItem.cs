@@ -185,11 +185,10 @@ namespace DrabeTia.UI.Avalonia.Charts
         /// <returns>A string which generates this point.</returns>
         public string ToCode()
         {
-            // Builds the code string from the numeric fields only; DateTime and Amount are not
-            // part of it.
+            // Builds the code string from the constructor arguments; Amount is not part of it.
             return CodeGenerator.FormatConstructor(
-                this.GetType(), "{0},{1},{2},{3},{4},{5}",
-                this.X, this.PreClose, this.Open, this.Close, this.BeginValue, this.EndValue);
+                this.GetType(), "{0},new DateTime(" + this.DateTime.Ticks + "),{1},{2},{3},{4},{5}",
+                this.X, this.PreClose, this.Close, this.Open, this.BeginValue, this.EndValue);
         }
     }
 }

@@ -21,7 +21,9 @@ namespace DrabeTia.UI.Avalonia.CommonControls
                 pars = url;
                 foreach (var command in _linuxCommands)
                 {
-                    cmdLine = command;
+                    var parts = command.Split(new[] { ' ' }, 2);
+                    cmdLine = parts[0];
+                    pars = parts.Length > 1 ? parts[1] + " " + url : url;
                     try
                     {
                         if (started)

@@ -52,9 +52,9 @@ namespace DrabeTia.UI.Avalonia.Controls
                 nameof(SelectedItemProperty), radio => radio.SelectedItem, (radio, select) =>
                 {
                     radio._selectedItem = select;
-                    // Command runs here only when the button is already checked; an unchecked
-                    // button gets its Command run through the IsDropDownOpen setter instead.
-                    if (radio.IsChecked==true)
+                    // Command runs here only when the button is already checked and no list pick is
+                    // pending; a pick in the list gets its Command run through the IsDropDownOpen setter instead.
+                    if (radio.IsChecked==true && !radio._isReadyToChange)
                         radio.Command?.Execute(select);
                     radio.Title = select?.Name;
                     // Closing here synchronously enters the IsDropDownOpen setter, which finishes

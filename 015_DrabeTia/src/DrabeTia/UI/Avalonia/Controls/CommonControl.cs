@@ -59,7 +59,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             // Marking the bubbling routed event handled keeps ancestors from seeing this control's
             // tab changes as their own selection changes.
-            e.Handled = true;
+            if (ReferenceEquals(e.Source, this))
+                e.Handled = true;
         }
 
         /// <summary>

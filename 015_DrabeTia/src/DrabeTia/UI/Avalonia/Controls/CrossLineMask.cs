@@ -17,8 +17,9 @@ namespace DrabeTia.UI.Avalonia.Controls
     {
         public static readonly DirectProperty<CrossLineMask, double> HorizontalLineYProperty =
           AvaloniaProperty.RegisterDirect<CrossLineMask, double>(nameof(HorizontalLineY),
-              chart => chart.HorizontalLineY, (chart, HorizontalLineY) =>
+              chart => chart.horizontalLineY, (chart, HorizontalLineY) =>
               {
+                  chart.horizontalLineY = HorizontalLineY;
                   (chart.Context as CrossLineMaskDataContext).HorizontalLineStartPoint = new Point(58, HorizontalLineY);
                   var width = chart.Parent == null ? 0 : chart.Parent.Bounds.Width;
                   (chart.Context as CrossLineMaskDataContext).HorizontalLineEndPoint = new Point(width - 58, HorizontalLineY);
@@ -47,6 +48,7 @@ namespace DrabeTia.UI.Avalonia.Controls
           AvaloniaProperty.RegisterDirect<CrossLineMask, string>(nameof(BottomSliderText),
               chart => chart.bottomSliderText, (chart, BottomSliderText) =>
               {
+                  chart.bottomSliderText = BottomSliderText;
                   if (BottomSliderText != null) { (chart.Context as CrossLineMaskDataContext).PointerTime = "  " + BottomSliderText + "  "; }
               }, enableDataValidation: true);
         public static readonly DirectProperty<CrossLineMask, string> LeftSliderTextProperty =
@@ -80,11 +82,11 @@ namespace DrabeTia.UI.Avalonia.Controls
                   if (FloatWindow != null)
                   {
                       var parent = chart.FindControl<StackPanel>("FloatWindow");
-                      var fieldIds = string.Join("", FloatWindow.Select(it => it.Item1).ToArray());
+                      var fieldIds = string.Join(",", FloatWindow.Select(it => it.Item1).ToArray());
                       var existIds = new StringBuilder();
                       for (var i = 0; i < parent.Children.Count; i++)
                       {
-                          existIds.Append(((parent.Children[i]) as DockPanel).Tag);
+                          existIds.Append(i == 0 ? "" : ",").Append(((parent.Children[i]) as DockPanel).Tag);
                       }
                       if (fieldIds == existIds.ToString())
                       {
@@ -115,6 +117,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                   }
               }, defaultBindingMode: BindingMode.OneWay, enableDataValidation: true);
         private string bottomSliderText;
+        private double horizontalLineY;
         public CrossLineMask()
         {
             this.InitializeComponent();

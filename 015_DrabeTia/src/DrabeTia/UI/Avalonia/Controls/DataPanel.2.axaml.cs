@@ -47,7 +47,7 @@ namespace DrabeTia.UI.Avalonia.Controls {
         }
 
         public static readonly StyledProperty<bool> IsVisibleItemTitleProperty =
-            AvaloniaProperty.Register<DataPanel, bool>(nameof(IsVisibleItemTitleProperty), true);
+            AvaloniaProperty.Register<DataPanel, bool>(nameof(IsVisibleItemTitle), true);
 
         public bool IsVisibleItemTitle {
             get { return GetValue(IsVisibleItemTitleProperty); }

@@ -127,7 +127,7 @@ namespace DrabeTia.UI.Avalonia.Controls
             {
                 targetSize = targetSize.WithHeight(double.PositiveInfinity);
             }
-            for (int i = 0; i < EnabledList.Count; i++)
+            for (int i = 0; EnabledList != null && i < EnabledList.Count; i++)
             {
                 if (IsMax || EnabledList[i])
                 {
@@ -178,7 +178,7 @@ namespace DrabeTia.UI.Avalonia.Controls
             double num = 0.0;
             double spacing = Spacing;
             double num2 = 0.0;
-            for (int i = 0; i < EnabledList.Count; i++)
+            for (int i = 0; EnabledList != null && i < EnabledList.Count; i++)
             {
                 if (IsMax || EnabledList[i])
                 {

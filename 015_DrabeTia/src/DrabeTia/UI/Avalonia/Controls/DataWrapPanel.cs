@@ -207,7 +207,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 commonMins.Add(gmin);
                 maxWidth += gmin;
 
-                if (remaining - gmin >= 0)
+                if (enabledCount == commonMins.Count - 1 && remaining - gmin >= 0)
                 {
                     remaining -= gmin;
                     enabledCount++;

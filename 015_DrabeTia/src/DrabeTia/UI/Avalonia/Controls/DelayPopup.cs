@@ -1,3 +1,4 @@
+using System;
 using System.Timers;
 using Avalonia;
 using Avalonia.Controls.Primitives;
@@ -21,6 +22,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                    Dispatcher.UIThread.InvokeAsync(() =>
                    {
                        control.PointerMoved -= PointerMovedHandler;
+                       if (control._pointerMovedHandler != (EventHandler<PointerEventArgs>)PointerMovedHandler) return;
                        control.IsOpen = false;
                    });
                }
@@ -30,6 +32,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                    Dispatcher.UIThread.InvokeAsync(() =>
                    {
                        control._localTimer.Elapsed -= ElapsedHandler;
+                       if (control._elapsedHandler != (ElapsedEventHandler)ElapsedHandler) return;
                        control._localTimer.Stop();
                        if (control.IsPointerOver)
                        {
@@ -42,6 +45,17 @@ namespace DrabeTia.UI.Avalonia.Controls
                        }
                    });
                }
+
+               if (control._localTimer != null && control._elapsedHandler != null)
+               {
+                   control._localTimer.Elapsed -= control._elapsedHandler;
+               }
+               if (control._pointerMovedHandler != null)
+               {
+                   control.PointerMoved -= control._pointerMovedHandler;
+               }
+               control._elapsedHandler = ElapsedHandler;
+               control._pointerMovedHandler = PointerMovedHandler;
 
                if (isOpen)
                {
@@ -77,6 +91,10 @@ namespace DrabeTia.UI.Avalonia.Controls
            }, enableDataValidation: true);
 
         private bool _isDelayOpen;
+
+        private ElapsedEventHandler _elapsedHandler;
+
+        private EventHandler<PointerEventArgs> _pointerMovedHandler;
 
         /// <summary>
         /// 延迟关闭的定时器

@@ -29,7 +29,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 (nameof(CheckColor));
 
         public static readonly StyledProperty<StreamGeometry> IconGeometryProperty =
-            AvaloniaProperty.Register<PrivotecIcon, StreamGeometry>
+            AvaloniaProperty.Register<IconRadioButton, StreamGeometry>
                 (nameof(IconGeometry));
 
         public IBrush NormalColor

@@ -44,7 +44,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
         public static readonly StyledProperty<StreamGeometry> IconGeometryProperty =
-            AvaloniaProperty.Register<PrivotecIcon, StreamGeometry>(nameof(IconGeometry));
+            AvaloniaProperty.Register<IconRadioButton, StreamGeometry>(nameof(IconGeometry));
 
         /// <summary>
         /// The geometry the template draws as the icon, typically a path resource assigned from

@@ -73,10 +73,9 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         private void SubscribePropertiesChange()
         {
-            // PagesProperty.Changed reports changes from every ImageCarousel instance, so the
-            // Sender check keeps this control from reacting to other carousels; a null Pages
-            // builds zero bars.
-            PagesProperty.Changed.Subscribe(arg =>
+            // This observable reports changes of Pages on this control only, and the Sender check
+            // confirms it; a null Pages builds zero bars.
+            this.GetPropertyChangedObservable(PagesProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
@@ -117,18 +116,21 @@ namespace DrabeTia.UI.Avalonia.Controls
             }
             if (count > 0)
             {
+                _selectedIndex = -1;
                 SetSelectImage(0);
             }
         }
 
         private void SetSelectImage(int index)
         {
-            if (_selectedIndex == index && _image.Source == Pages[index])
+            if (_selectedIndex == index && _image.Source == Pages[index].Image)
             {
                 return;
             }
             _selectedIndex = index;
-            // Checks the bar whose Tag equals the new index and stops at the first match.
+            _image.Source = Pages[_selectedIndex].Image;
+            // Checks the bar whose Tag equals the new index and stops at the first match; the
+            // handler of that bar re-enters here and stops at the check above.
             foreach (var item in _indexButtons.Children.OfType<IndexSelectBar>())
             {
                 if ((int)item.Tag == index)
@@ -137,7 +139,6 @@ namespace DrabeTia.UI.Avalonia.Controls
                     break;
                 }
             }
-            _image.Source = Pages[_selectedIndex].Image;
             // Listeners receive the whole page object, not just its image.
             ImageChanged?.Invoke(this, new ImageChangedEventArgs
             {

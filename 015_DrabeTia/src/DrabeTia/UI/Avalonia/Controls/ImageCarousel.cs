@@ -9,7 +9,7 @@ using Privotec.Sdk;
 using DrabeTia.Glue;
 namespace DrabeTia.UI.Avalonia.Controls;
 
-public class ImageCarousel : UserControl
+public partial class ImageCarousel : UserControl
 {
     public static readonly StyledProperty<IList<InvitationCardPage>?> PagesProperty =
         AvaloniaProperty.Register<ImageCarousel, IList<InvitationCardPage>?>(nameof(Pages));

@@ -121,7 +121,7 @@ namespace DrabeTia.UI.Avalonia.Controls
             for (int i = 0; i < parameters.Count; i++)
             {
                 var item = parameters[i];
-                var pm = Indicator.Parameters[i];
+                var pm = Indicator.Parameters[(int)item.Tag];
                 pm.Value = item switch
                 {
                     TextBox textbox => textbox.Text,
@@ -176,13 +176,15 @@ namespace DrabeTia.UI.Avalonia.Controls
             sNames.Children.Clear();
             sThicks.Children.Clear();
             sColors.Children.Clear();
+            int index = -1;
             foreach (var item in defaultIndicator.Parameters)
             {
-                IControl values = null;
+                index++;
+                Control values = null;
                 switch (item.ValueType)
                 {
                     case "string":
-                        var textblock = new TextBlock
+                        var textblock = new TextBox
                         {
                             Text = item.Value,
                             Height = 22,
@@ -220,6 +222,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                         continue;
                 }
                 this.pNames.Children.Add(new TextBlock { Text = item.Name, Height = 22, Margin = global::Avalonia.Thickness.Parse("0,4,0,4") });
+                values.Tag = index;
                 this.pValues.Children.Add(values);
             }
             global::Avalonia.Media.IBrush border = (Application.Current.FindResource("PalleteBrush.BorderLine.L4") as global::Avalonia.Media.IBrush);

@@ -81,7 +81,10 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public override void StopRefreshData()
         {
-            this.StopRefreshDataCommand?.Execute(this.Security.Security);
+            if (this.Security != null)
+            {
+                this.StopRefreshDataCommand?.Execute(this.Security.Security);
+            }
         }
 
         private Border borderCanvas;

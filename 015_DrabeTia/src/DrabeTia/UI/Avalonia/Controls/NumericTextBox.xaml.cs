@@ -33,6 +33,10 @@ public class NumericTextBox : Border
             {
                 SetAndRaise(ValueProperty, ref _value, _minValue);
             }
+            else if (value > _maxValue)
+            {
+                SetAndRaise(ValueProperty, ref _value, _maxValue);
+            }
             textBox.Text = _value.ToString();
             //seletion在改变textbox的text的时候不会刷新，所以必须赋值text后赋值
             textBox.SelectionStart = textBox.Text.Length;
@@ -97,7 +101,11 @@ public class NumericTextBox : Border
         this.grid.AddHandler(Button.ClickEvent, btnChangeValue);
         this.textBox.AddHandler(InputElement.TextInputEvent, txtChangeValue, RoutingStrategies.Bubble, true);
         this.textBox.AddHandler(KeyUpEvent, txtKeyUp);
-        WidthProperty.Changed.Subscribe(WidthProperty_Changed);
+        this.PropertyChanged += (s, args) =>
+        {
+            if (args.Property == WidthProperty)
+                WidthProperty_Changed(args);
+        };
     }
 
     private void InitializeComponent()

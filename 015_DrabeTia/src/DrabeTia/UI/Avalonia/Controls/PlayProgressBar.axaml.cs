@@ -159,8 +159,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 if (value == _CurProgress)
                     return;
 
-                // SetProgress assigns CurProgress again with the same value. The equality check
-                // above ends that re-entry, so SetProgress runs once more at most.
+                // SetProgress stores the value directly, so it does not re-enter this setter.
                 if (SetAndRaise(CurProgressProperty, ref _CurProgress, value))
                 {
                     SetProgress(_CurProgress);
@@ -329,9 +328,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             Slider.CurrentProgress = progress;
             UpdateTimeDisplay();
-            // When the value differs, this re-enters SetProgress once through the CurProgress
-            // setter.
-            CurProgress = progress;
+            // This stores the value without going through the CurProgress setter.
+            SetAndRaise(CurProgressProperty, ref _CurProgress, progress);
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(progress));
         }
 
@@ -429,9 +427,9 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             UpdateTimeDisplay();
 
-            // SetValue goes through the CurProgress setter. If the value differs from the stored
-            // one, SetProgress writes the same value back into the slider.
-            SetValue(CurProgressProperty, e.Progress);
+            // The slider already holds the value, so it is stored without going through the
+            // CurProgress setter.
+            SetAndRaise(CurProgressProperty, ref _CurProgress, e.Progress);
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(e.Progress));
         }
 
@@ -451,7 +449,7 @@ namespace DrabeTia.UI.Avalonia.Controls
             var progress = Slider.CurrentProgress;
             // The host is told to seek only once, at release, with the final position.
             SeekRequested?.Invoke(progress);
-            SetValue(CurProgressProperty, progress);
+            SetAndRaise(CurProgressProperty, ref _CurProgress, progress);
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(progress));
 
             if (IsPlaying)
@@ -472,6 +470,9 @@ namespace DrabeTia.UI.Avalonia.Controls
             {
                 nextProgress = 1.0;
                 StopPlay();
+                PlayPauseToggle.IsCheckedChanged -= PlayPauseToggle_IsCheckedChanged;
+                IsPlaying = false;
+                PlayPauseToggle.IsCheckedChanged += PlayPauseToggle_IsCheckedChanged;
             }
 
             SetProgress(nextProgress);

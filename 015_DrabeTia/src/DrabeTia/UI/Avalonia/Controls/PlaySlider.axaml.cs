@@ -170,11 +170,12 @@ namespace DrabeTia.UI.Avalonia.Controls
         /// </summary>
         private void OnSliderThumbPointerCaptureLost(object? sender, PointerCaptureLostEventArgs e)
         {
-            // Losing capture without a release ends the drag and reports the position, but
-            // DragCompleted is not raised on this path.
+            // Losing capture without a release ends the drag, raises DragCompleted and reports
+            // the position.
             if (_isDragging)
             {
                 _isDragging = false;
+                DragCompleted?.Invoke();
                 RaiseProgressChanged();
             }
         }

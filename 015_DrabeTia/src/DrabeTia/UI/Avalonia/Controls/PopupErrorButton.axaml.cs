@@ -28,6 +28,10 @@ namespace DrabeTia.UI.Avalonia.Controls
 					{
 						control._localTimer.Elapsed -= OnElapsed;
 						control._localTimer.Stop();
+						if(control._isDelayOpen)
+						{
+							return;
+						}
 						if(control.IsPointerOver)
 						{
 							control.PointerMoved -= OnPointerMoved;
@@ -44,7 +48,10 @@ namespace DrabeTia.UI.Avalonia.Controls
 					Dispatcher.UIThread.InvokeAsync(() =>
 					{
 						control.PointerMoved -= OnPointerMoved;
-						control.IsOpen = false;
+						if(!control._isDelayOpen)
+						{
+							control.IsOpen = false;
+						}
 					});
 				}
 				control._isDelayOpen = isOpen;

@@ -44,7 +44,7 @@ public class PopupWindow : Window
         Content = _mainBorder;
     }
 
-    public void Open(Avalonia.VisualTree.IVisual visual, PlacementMode placementMode = PlacementMode.Bottom,
+    public void Open(global::Avalonia.VisualTree.IVisual visual, PlacementMode placementMode = PlacementMode.Bottom,
         int horizontalOffset = 0, int verticalOffset = 0)
     {
         if (!IsVisible)
@@ -55,7 +55,7 @@ public class PopupWindow : Window
         }
     }
 
-    private PixelPoint GetPosition(Avalonia.VisualTree.IVisual visual, PlacementMode placementMode,
+    private PixelPoint GetPosition(global::Avalonia.VisualTree.IVisual visual, PlacementMode placementMode,
         int horizontalOffset, int verticalOffset)
     {
         var position = visual.PointToScreen(new Point());
@@ -67,7 +67,7 @@ public class PopupWindow : Window
                 position = new PixelPoint(position.X + horizontalOffset, Convert.ToInt32(position.Y + height + verticalOffset));
                 break;
             case PlacementMode.Top:
-                var yp = Convert.ToInt32(position.Y - Bounds.Height - height + verticalOffset);
+                var yp = Convert.ToInt32(position.Y - Bounds.Height + verticalOffset);
                 yp = Math.Max(yp, 0);
                 position = new PixelPoint(position.X + horizontalOffset, yp);
                 break;
@@ -75,7 +75,7 @@ public class PopupWindow : Window
                 position = new PixelPoint(Convert.ToInt32(position.X + width + horizontalOffset), position.Y + verticalOffset);
                 break;
             case PlacementMode.Left:
-                position = new PixelPoint(Convert.ToInt32(position.X - width + horizontalOffset), position.Y + verticalOffset);
+                position = new PixelPoint(Convert.ToInt32(position.X - Bounds.Width + horizontalOffset), position.Y + verticalOffset);
                 break;
         }
         return position;

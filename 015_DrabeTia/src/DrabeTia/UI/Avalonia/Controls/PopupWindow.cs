@@ -70,8 +70,8 @@ namespace DrabeTia.UI.Avalonia.Controls
                 // A call while the window is already visible does nothing, so the window is not
                 // moved to a new reference.
                 _isOpened = true;
-                // Show comes before the position is computed, because the Top case reads this
-                // window's own Bounds.Height.
+                // Show comes before the position is computed, because the Top and Left cases read
+                // this window's own Bounds.
                 Show();
                 Position = GetPosition(visual, placementMode, horizontalOffset, verticalOffset);
             }
@@ -92,34 +92,26 @@ namespace DrabeTia.UI.Avalonia.Controls
                     {
                         // Example: a reference at screen (100, 200) that is 30 high, with offsets
                         // (5, 4), gives (105, 234), just below it.
-                        var x = position.X + horizontalOffset;
-                        var y = Convert.ToInt32(position.Y + width + verticalOffset);
-                        position = new PixelPoint(x, y);
+                        position = visual.PointToScreen(new Point(horizontalOffset, width + verticalOffset));
                         break;
                     }
                 case PlacementMode.Top:
                     {
-                        var x = position.X + horizontalOffset;
-                        // Subtracts both this window's height and the reference's height from the
-                        // reference's top; a result below 0 is clamped to 0.
-                        var y = Convert.ToInt32(position.Y - Bounds.Height - width + verticalOffset);
+                        // Subtracts this window's height from the reference's top; a result below
+                        // 0 is clamped to 0.
+                        position = visual.PointToScreen(new Point(horizontalOffset, verticalOffset - Bounds.Height));
                         //确定不超过底线
-                        y = Math.Max(y, 0);
-                        position = new PixelPoint(x, y);
+                        position = new PixelPoint(position.X, Math.Max(position.Y, 0));
                         break;
                     }
                 case PlacementMode.Right:
                     {
-                        var x = Convert.ToInt32(position.X + height + horizontalOffset);
-                        var y = position.Y + verticalOffset;
-                        position = new PixelPoint(x, y);
+                        position = visual.PointToScreen(new Point(height + horizontalOffset, verticalOffset));
                         break;
                     }
                 case PlacementMode.Left:
                     {
-                        var x = Convert.ToInt32(position.X - height + horizontalOffset);
-                        var y = position.Y + verticalOffset;
-                        position = new PixelPoint(x, y);
+                        position = visual.PointToScreen(new Point(horizontalOffset - Bounds.Width, verticalOffset));
                         break;
                     }
             }

@@ -36,7 +36,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         public string IconGeometryKey { get; set; }
 
         public static readonly DirectProperty<PrivotecIcon, String> IconGeometryKeyProperty =
-            AvaloniaProperty.RegisterDirect<PrivotecIcon, string>(nameof(IconGeometryKeyProperty), IconGeometryKeyGetter, IconGeometryKeySetter);
+            AvaloniaProperty.RegisterDirect<PrivotecIcon, string>(nameof(IconGeometryKey), IconGeometryKeyGetter, IconGeometryKeySetter);
 
         private static void IconGeometryKeySetter(PrivotecIcon privotecIcon, string value)
         {

@@ -187,7 +187,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
         public static readonly StyledProperty<IDataTemplate> ItemTemplateProperty =
-            AvaloniaProperty.Register<PrivotecMenu, IDataTemplate>(nameof(ItemTemplate));
+            AvaloniaProperty.Register<PrivotecMenuItem, IDataTemplate>(nameof(ItemTemplate));
         public IDataTemplate ItemTemplate
         {
             get { return GetValue(ItemTemplateProperty); }
@@ -205,21 +205,20 @@ namespace DrabeTia.UI.Avalonia.Controls
             // IsHaveChildren.
             _headIcon.IsVisible = false;
             _tailIcon.IsVisible = false;
-            // Changed is shared by every instance of the property, so each handler filters on
-            // Sender == this. The head icon follows IsSelected only for entries without children.
-            IsSelectedProperty.Changed.Subscribe(arg =>
+            // Each handler observes only this instance's values. The head icon follows IsSelected
+            // only for entries without children.
+            this.GetObservable(IsSelectedProperty).Subscribe(value =>
            {
-               if (arg.Sender == this && IsHaveChildren == false)
-                   _headIcon.IsVisible = arg.NewValue.Value;
+               if (IsHaveChildren == false)
+                   _headIcon.IsVisible = value;
            });
             // Gaining children hides the icon and clears IsSelected. Losing them restores the icon
             // from IsSelected. So a selected leaf that gains and then loses children comes back
             // unselected, with the icon hidden.
-            IsHaveChildrenProperty.Changed.Subscribe(arg =>
+            this.GetObservable(IsHaveChildrenProperty).Subscribe(value =>
             {
-                if (arg.Sender == this)
                 {
-                    if (arg.NewValue.Value)
+                    if (value)
                     {
                         _headIcon.IsVisible = false;
                         IsSelected = false;

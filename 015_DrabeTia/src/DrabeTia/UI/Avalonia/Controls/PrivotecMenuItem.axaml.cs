@@ -2,7 +2,7 @@
  * Shows a header with a check icon and an arrow; a click toggles selection on entries without
  * children, and hovering an entry with children opens a popup list of nested entries. The
  * constructor loads the XAML, looks up the named parts, hides both icons, and then subscribes to
- * the shared change streams of IsSelected and IsHaveChildren. In XAML the popup's list is bound to
+ * this control's change streams of IsSelected and IsHaveChildren. In XAML the popup's list is bound to
  * Children and ItemTemplate. The default template builds one PrivotecMenuItem per MenuItemData, so
  * nesting repeats at every level.
  */
@@ -31,7 +31,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         public static readonly StyledProperty<bool> IsSelectedProperty = AvaloniaProperty.Register<PrivotecMenuItem, bool>(nameof(IsSelected));
         public static readonly StyledProperty<bool> IsHaveChildrenProperty = AvaloniaProperty.Register<PrivotecMenuItem, bool>(nameof(IsHaveChildren));
         public static readonly StyledProperty<IList<MenuItemData>> ChildrenProperty = AvaloniaProperty.Register<PrivotecMenuItem, IList<MenuItemData>>(nameof(Children));
-        public static readonly StyledProperty<IDataTemplate> ItemTemplateProperty = AvaloniaProperty.Register<PrivotecMenu, IDataTemplate>(nameof(ItemTemplate));
+        public static readonly StyledProperty<IDataTemplate> ItemTemplateProperty = AvaloniaProperty.Register<PrivotecMenuItem, IDataTemplate>(nameof(ItemTemplate));
         public string Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
         public bool IsSelected { get => GetValue(IsSelectedProperty); set => SetValue(IsSelectedProperty, value); }
         public bool IsHaveChildren { get => GetValue(IsHaveChildrenProperty); set => SetValue(IsHaveChildrenProperty, value); }
@@ -51,22 +51,22 @@ namespace DrabeTia.UI.Avalonia.Controls
             _headIcon.IsVisible = false;
             _tailIcon.IsVisible = false;
 
-            // Changed is static and fires for every instance, so each handler checks that Sender
+            // These streams belong to this control; each handler also checks that Sender
             // is this control.
-            IsSelectedProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsSelectedProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this && IsHaveChildren == false)
                 {
-                    _headIcon.IsVisible = arg.NewValue.Value;
+                    _headIcon.IsVisible = (bool)arg.NewValue;
                 }
             });
             // Gaining children clears IsSelected, but the IsSelected handler then sees
             // IsHaveChildren already true and skips, so the head icon is hidden here explicitly.
-            IsHaveChildrenProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsHaveChildrenProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
-                    if (arg.NewValue.Value)
+                    if ((bool)arg.NewValue)
                     {
                         _headIcon.IsVisible = false;
                         IsSelected = false;

@@ -76,18 +76,18 @@ public class PrivotecMenuItem : UserControl
         _tailIcon.IsVisible=false;
 
 
-        IsSelectedProperty.Changed.Subscribe(arg =>
+        this.GetPropertyChangedObservable(IsSelectedProperty).Subscribe(arg =>
         {
             if (arg.Sender == this && !IsHaveChildren)
             {
-                _headIcon.IsVisible = arg.NewValue.Value;
+                _headIcon.IsVisible = (bool)arg.NewValue;
             }
         });
-        IsHaveChildrenProperty.Changed.Subscribe(arg =>
+        this.GetPropertyChangedObservable(IsHaveChildrenProperty).Subscribe(arg =>
         {
             if (arg.Sender ==this)
             {
-                if (arg.NewValue.Value)
+                if ((bool)arg.NewValue)
                 {
                     _headIcon.IsVisible = false;
                     this.IsSelected = false;

@@ -46,15 +46,17 @@ namespace DrabeTia.UI.Avalonia.Controls
         public double Value
         {
             get => _value;
-            // Example with min 0 and max 10: 7 is stored, -3 becomes 0, and 12 keeps the old
-            // value. In all three cases the text is rewritten and ValueChanged is raised, even
-            // when nothing changed.
+            // Example with min 0 and max 10: 7 is stored, -3 becomes 0, and 12 becomes 10. In
+            // all three cases the text is rewritten and ValueChanged is raised, even when nothing
+            // changed.
             set
             {
                 if (value >= _minValue && value <= _maxValue)
                     SetAndRaise(ValueProperty, ref _value, value);
                 else if (value < _minValue)
                     SetAndRaise(ValueProperty, ref _value, _minValue);
+                else if (value > _maxValue)
+                    SetAndRaise(ValueProperty, ref _value, _maxValue);
 
                 textBox.Text = _value.ToString();
                 textBox.SelectionStart = textBox.Text.Length;
@@ -104,14 +106,14 @@ namespace DrabeTia.UI.Avalonia.Controls
             // One handler on the grid catches Click routed from either arrow, and the icon name
             // decides the direction.
             grid.AddHandler(Button.ClickEvent, this.btnChangeValue);
-            // Tunnel with handledEventsToo runs this handler before the TextBox handles the input,
-            // even if the input was already marked handled.
-            textBox.AddHandler(InputElement.TextInputEvent, this.txtChangeValue, RoutingStrategies.Tunnel, true);
+            // Bubble with handledEventsToo runs this handler after the TextBox has inserted the input,
+            // even though the input was already marked handled.
+            textBox.AddHandler(InputElement.TextInputEvent, this.txtChangeValue, RoutingStrategies.Bubble, true);
             textBox.AddHandler(InputElement.KeyUpEvent, this.txtKeyUp);
 
-            // Width.Changed fires for every object whose Width changes, so the handler keeps only
-            // NumericTextBox senders.
-            WidthProperty.Changed.Subscribe(WidthProperty_Changed);
+            // PropertyChanged fires for every property of this control, so only Width changes are
+            // passed on.
+            PropertyChanged += (s, a) => { if (a.Property == WidthProperty) WidthProperty_Changed(a); };
 
         }
 

@@ -127,7 +127,8 @@ namespace DrabeTia.UI.Avalonia.Controls
                 // clicks on the list do not close it before the selection is made.
                 _subscritpionOnOpen = tl.AddDisposableHandler(InputElement.PointerPressedEvent, (s, i) =>
                 {
-                    if (IsDropDownOpen && i.Source is Visual v && v.GetVisualRoot() == tl)
+                    if (IsDropDownOpen && i.Source is Visual v && v.GetVisualRoot() == tl
+                        && !(v.FindAncestorOfType<Button>(true) is Button b && this.IsVisualAncestorOf(b)))
                     {
                         IsDropDownOpen = false;
                     }

@@ -140,9 +140,10 @@ namespace DrabeTia.UI.Avalonia.Controls
                 _subscritpionOnOpen = r.AddDisposableHandler(PointerPressedEvent, (s, n) =>
                 {
                     // Popup content sits under its own visual root, so presses inside the list do
-                    // not match r and leave it open, while a press elsewhere in the window closes
-                    // it.
-                    if (popup.IsOpen && (((RoutedEventArgs)n).Source as IVisual)?.GetVisualRoot() == r)
+                    // not match r and leave it open. Presses inside this control are left to the
+                    // toggle click, while a press elsewhere in the window closes it.
+                    var src = ((RoutedEventArgs)n).Source as IVisual;
+                    if (popup.IsOpen && src?.GetVisualRoot() == r && !this.IsVisualAncestorOf(src))
                         popup.IsOpen = false;
                 }, RoutingStrategies.Tunnel, false);
             }

@@ -93,7 +93,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     /// </summary>
     public static readonly DirectProperty<PrivotecSimpleComboBox, ICommand> SelectionChangedEventProperty =
         AvaloniaProperty.RegisterDirect<PrivotecSimpleComboBox, ICommand>(
-            nameof(SelectionChangedEventProperty),
+            nameof(SelectionChangedEvent),
             (control) => control.SelectionChangedEvent,
             (control, command) => control.SelectionChangedEvent = command,
             enableDataValidation: true
@@ -157,7 +157,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         // Because handledEventsToo is false, presses already marked handled are skipped.
         _subscritpionOnOpen = toplevel.AddDisposableHandler(PointerPressedEvent, (s, i) =>
         {
-          if (PART_Popup.IsOpen && i.Source is Visual visual && visual.GetVisualRoot() == toplevel)
+          if (PART_Popup.IsOpen && i.Source is Visual visual && visual.GetVisualRoot() == toplevel
+              && visual != txtSelected && !txtSelected.IsVisualAncestorOf(visual))
           {
             PART_Popup.IsOpen = false;
           }
@@ -170,7 +171,7 @@ namespace DrabeTia.UI.Avalonia.Controls
     {
       PART_Popup.IsOpen = false;
       // The command's parameter is the string form of this control's Tag, not the picked item.
-      SelectionChangedEvent?.Execute(this.Tag.ToString());
+      SelectionChangedEvent?.Execute(this.Tag?.ToString());
     }
   }
 }

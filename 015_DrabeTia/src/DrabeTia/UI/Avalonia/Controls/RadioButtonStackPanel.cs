@@ -26,7 +26,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         /// Two-way by default, so a binding on this property pushes each click back to its source.
         /// </summary>
         public static readonly StyledProperty<int> SelectedIndexProperty =
-            AvaloniaProperty.Register<RadioButtonStackPanel, int>(nameof(SelectedIndexProperty), 0, default, global::Avalonia.Data.BindingMode.TwoWay);
+            AvaloniaProperty.Register<RadioButtonStackPanel, int>(nameof(SelectedIndex), 0, default, global::Avalonia.Data.BindingMode.TwoWay);
 
         public static readonly RoutedEvent<RoutedEventArgs> ButtonClickEvent =
             RoutedEvent.Register<Button, RoutedEventArgs>(nameof(ButtonClick), RoutingStrategies.Tunnel);
@@ -46,12 +46,12 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return selectedIndex;
+                return GetValue(SelectedIndexProperty);
             }
             set
             {
-                // Updates the field read by the getter and also the styled property that bindings
-                // observe.
+                // Updates the field and also the styled property that bindings observe and the
+                // getter reads.
                 selectedIndex = value;
                 SetValue(SelectedIndexProperty, value);
             }

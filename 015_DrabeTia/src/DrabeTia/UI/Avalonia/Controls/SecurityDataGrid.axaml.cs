@@ -17,8 +17,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 {
     public partial class SecurityDataGrid : PrivotecControl
     {
-        public readonly StyledProperty<Rect> ListBoxSizeChangedProperty = AvaloniaProperty.Register<SecurityDataGrid, Rect>("ListBoxBounds");
-        public readonly StyledProperty<WatchListData> SelectedItemProperty =
+        public static readonly StyledProperty<Rect> ListBoxSizeChangedProperty = AvaloniaProperty.Register<SecurityDataGrid, Rect>("ListBoxBounds");
+        public static readonly StyledProperty<WatchListData> SelectedItemProperty =
             AvaloniaProperty.Register<SecurityDataGrid, WatchListData>("SelectedItem");
 
         private ICommand _requestSecurityList;
@@ -36,11 +36,15 @@ namespace DrabeTia.UI.Avalonia.Controls
         private ICommand _selectedItemChanged;
         private ICommand _itemDoubleClick;
 
+        static SecurityDataGrid()
+        {
+            SelectedItemProperty.Changed.AddClassHandler<SecurityDataGrid>((grid, args) => grid.SelectedItemChange(args));
+            ListBoxSizeChangedProperty.Changed.AddClassHandler<SecurityDataGrid>((grid, args) => grid.ListBoxSizeChanged(args));
+        }
+
         public SecurityDataGrid()
         {
             InitializeComponent();
-            this.SelectedItemProperty.Changed.Subscribe(this.SelectedItemChange);
-            this.ListBoxSizeChangedProperty.Changed.Subscribe(this.ListBoxSizeChanged);
             ScrollReactiveCommand = ReactiveCommand.Create<ScrollEventArgs>(
                     args => ScrollEvent(args)
                 );
@@ -85,7 +89,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public bool IsCanResume
         {
-            get => GetValue(IsCanResumeProperty);
+            get => _isCanResume;
             set => SetValue(IsCanResumeProperty, value);
         }
 
@@ -165,7 +169,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         private void PointerWheelChangedEvent(object sender, PointerWheelEventArgs args)
         {
             if (_bindScrollMaximum == 0d || (_bindScrollValue >= _bindScrollMaximum && args.Delta.Y <= 0d) || (_bindScrollValue <= 0d && args.Delta.Y >= 0d)) return;
-            double d = System.Math.Min(System.Convert.ToInt32(-args.Delta.Y) * _bindScrollViewportSize, _bindScrollMaximum - _bindScrollValue);
+            double d = System.Math.Max(System.Math.Min(System.Convert.ToInt32(-args.Delta.Y) * _bindScrollViewportSize, _bindScrollMaximum - _bindScrollValue), -_bindScrollValue);
             BindScrollValue += d;
             RequestSecurityList?.Execute(new RequestListEventArgs(_bindScrollValue, _bindScrollViewportSize) { SortOrder = sortOrder, SortQuoteField = sortQuoteField });
         }
@@ -182,7 +186,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
         public static readonly DirectProperty<SecurityDataGrid, ICommand> RequestSecurityListProperty =
-            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("RequestSecurityListProperty",
+            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("RequestSecurityList",
                 control => control.RequestSecurityList,
                 (control, command) => control.RequestSecurityList = command);
 
@@ -217,7 +221,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         // Avalonia 绑定Mode为TwoWay或OneWayToSource的动态属性，须使用SetValue修改动态属性的值
         public double ScrollValue
         {
-            get => GetValue(ScrollValueProperty);
+            get => _bindScrollValue;
             set => SetValue(ScrollValueProperty, value);
         }
 
@@ -244,7 +248,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public double ScrollMaximum
         {
-            get => GetValue(ScrollMaximumProperty);
+            get => _bindScrollMaximum + _bindScrollViewportSize;
             set => SetValue(ScrollMaximumProperty, value);
         }
 
@@ -271,7 +275,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public double ScrollViewportSize
         {
-            get => GetValue(ScrollViewportSizeProperty);
+            get => _bindScrollViewportSize;
             set => SetValue(ScrollViewportSizeProperty, value);
         }
 
@@ -302,7 +306,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public ObservableCollection<WatchListData> DataList
         {
-            get => GetValue(DataListProperty);
+            get => _bindDataList;
             set => SetValue(DataListProperty, value);
         }
 
@@ -333,7 +337,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         public ObservableCollection<DataField> DisplayQuoteFields
         {
-            get => GetValue(DisplayQuoteFieldsProperty);
+            get => _bindDisplayQuoteFields;
             set => SetValue(DisplayQuoteFieldsProperty, value);
         }
 
@@ -405,7 +409,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
         public static readonly DirectProperty<SecurityDataGrid, ICommand> SelectedItemChangedProperty =
-            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("SelectedItemChangedProperty",
+            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("SelectedItemChanged",
                 control => control.SelectedItemChanged,
                 (control, command) => control.SelectedItemChanged = command);
 
@@ -419,7 +423,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         }
 
         public static readonly DirectProperty<SecurityDataGrid, ICommand> ItemDoubleClickProperty =
-            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("ItemDoubleClickProperty",
+            AvaloniaProperty.RegisterDirect<SecurityDataGrid, ICommand>("ItemDoubleClick",
                 control => control.ItemDoubleClick,
                 (control, command) => control.ItemDoubleClick = command);
 

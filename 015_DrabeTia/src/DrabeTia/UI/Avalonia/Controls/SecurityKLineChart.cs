@@ -43,7 +43,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(PriceFormatProperty);
+                return (Context as SecurityChartKLineDataContext)!.PriceFormat;
             }
             set
             {
@@ -71,7 +71,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(HorizontalLineYProperty);
+                return (Context as SecurityChartKLineDataContext)!.HorizontalLineStartPoint.Y;
             }
             set
             {
@@ -112,7 +112,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(VerticalLineXProperty);
+                return (Context as SecurityChartKLineDataContext)!.VerticalLineStartPoint.X;
             }
             set
             {
@@ -139,7 +139,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(BottomSliderTextProperty);
+                return (Context as SecurityChartKLineDataContext)!.PointerTime;
             }
             set
             {
@@ -175,7 +175,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(LeftSliderTextProperty);
+                return (Context as SecurityChartKLineDataContext)!.LeftText;
             }
             set
             {
@@ -186,7 +186,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(RightSliderTextProperty);
+                return (Context as SecurityChartKLineDataContext)!.RightText;
             }
             set
             {
@@ -209,7 +209,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(FloatWindowVisibleProperty);
+                return (Context as SecurityChartKLineDataContext)!.FloatWindowVisible;
             }
             set
             {
@@ -231,7 +231,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(CrossLineVisibleProperty);
+                return (Context as SecurityChartKLineDataContext)!.CrossLineVisible;
             }
             set
             {
@@ -252,7 +252,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(CrossLineAndFloatWindowVisibleProperty);
+                return (Context as SecurityChartKLineDataContext)!.CrossLineAndFloatWindowVisible;
             }
             set
             {
@@ -266,6 +266,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 chart => chart.FloatWindow,
                 (chart, FloatWindow) =>
                 {
+                    chart._floatWindow = FloatWindow;
                     if (FloatWindow != null)
                     {
                         var obs = new ObservableCollection<SecurityWatchData>();
@@ -288,11 +289,12 @@ namespace DrabeTia.UI.Avalonia.Controls
                 }, enableDataValidation: true
             );
 
+        private Dictionary<QuoteField, object> _floatWindow;
         public Dictionary<QuoteField, object> FloatWindow
         {
             get
             {
-                return GetValue(FloatWindowProperty);
+                return _floatWindow;
             }
             set
             {
@@ -306,6 +308,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 chart => chart.TradingKLineDatas,
                 (chart, tradingKLineDatas) =>
                 {
+                    chart._tradingKLineDatas = tradingKLineDatas;
                     if (tradingKLineDatas != null)
                     {
                         ((chart.Context as SecurityChartKLineDataContext)!).TradingKLineDatas =
@@ -343,11 +346,12 @@ namespace DrabeTia.UI.Avalonia.Controls
                 }, enableDataValidation: true
             );
 
+        private TradingKLineData _tradingKLineDatas;
         public TradingKLineData TradingKLineDatas
         {
             get
             {
-                return GetValue(TradingKLineDatasProperty);
+                return _tradingKLineDatas;
             }
             set
             {
@@ -373,7 +377,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             get
             {
-                return GetValue(PeriodsProperty);
+                return (Context as SecurityChartKLineDataContext)!.Periods;
             }
             set
             {

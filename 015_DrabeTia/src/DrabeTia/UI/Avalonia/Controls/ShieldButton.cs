@@ -20,6 +20,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         {
             // Loads the paired XAML, which supplies the margin, brushes and the bordered template.
             InitializeComponent();
+            this.AttachedToVisualTree += ShieldButtonAttachedToVisualTree;
+            this.DetachedFromVisualTree += ShieldButtonDetachedFromVisualTree;
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 		public TertiaryIndustryTag()
 		{
 			this.InitializeComponent();
-			// Built once and reused by GetWidth; it keeps the default font family, normal weight
-			// and the FontSize value the control has when the constructor runs.
+			// Built once and reused by GetWidth; it keeps the default font family and normal weight,
+			// and GetWidth refreshes its FontSize from the control's current value.
 			this.formattedText = new FormattedText
 			{
 				Typeface = new Typeface(FontKeys.DefaultFamily, new FontStyle(), FontWeight.Normal),
@@ -41,6 +41,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 		{
 			// Both texts are measured as one run, so the space between the two columns is counted
 			// only through PercentMargin; a null part adds nothing to the joined text.
+			this.formattedText.FontSize = this.FontSize;
 			this.formattedText.Text = this.NameAndCount + this.RisePercentage;
 			return Math.Ceiling(this.formattedText.Bounds.Width + this.Padding.Left + this.Padding.Right + this.PercentMargin.Left + this.PercentMargin.Right + this.BorderThickness.Left + this.BorderThickness.Right);
 		}

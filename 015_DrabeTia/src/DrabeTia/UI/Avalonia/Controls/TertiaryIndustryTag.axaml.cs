@@ -72,7 +72,7 @@ public partial class TertiaryIndustryTag : RadioButton
     }
 
     public static readonly StyledProperty<HorizontalAlignment> PercentHorizontalAlignmentProperty =
-        AvaloniaProperty.Register<TertiaryIndustryTag, HorizontalAlignment>(nameof(HorizontalAlignment));
+        AvaloniaProperty.Register<TertiaryIndustryTag, HorizontalAlignment>(nameof(PercentHorizontalAlignment));
 
     public HorizontalAlignment PercentHorizontalAlignment
     {
@@ -84,7 +84,7 @@ public partial class TertiaryIndustryTag : RadioButton
     /// GetWidth counts PercentMargin, so changing it changes the width reported for layout.
     /// </summary>
     public static readonly StyledProperty<Thickness> PercentMarginProperty =
-        AvaloniaProperty.Register<TertiaryIndustryTag, Thickness>(nameof(PercentMarginProperty));
+        AvaloniaProperty.Register<TertiaryIndustryTag, Thickness>(nameof(PercentMargin));
 
     public Thickness PercentMargin
     {

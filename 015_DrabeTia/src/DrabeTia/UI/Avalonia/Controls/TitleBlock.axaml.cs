@@ -121,7 +121,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 		/// Registered as a direct property with a getter and setter so the command can be bound one
 		/// way; its default is null.
 		/// </summary>
-		public static readonly DirectProperty<TitleBlock, ICommand> MouseEnterCommandProperty = global::Avalonia.AvaloniaProperty.RegisterDirect<TitleBlock, ICommand>(nameof(MouseEnterCommandProperty), (TitleBlock control) => control.MouseEnterCommand, delegate (TitleBlock control, ICommand command)
+		public static readonly DirectProperty<TitleBlock, ICommand> MouseEnterCommandProperty = global::Avalonia.AvaloniaProperty.RegisterDirect<TitleBlock, ICommand>(nameof(MouseEnterCommand), (TitleBlock control) => control.MouseEnterCommand, delegate (TitleBlock control, ICommand command)
 		{
 			control.MouseEnterCommand = command;
 		}, default(ICommand), global::Avalonia.Data.BindingMode.OneWay, true);

@@ -56,7 +56,11 @@ namespace DrabeTia.UI.Avalonia.Controls
             // the Content property below, not through the base content.
             Header = samePane;
             //对选项改变进行监听
-            IsSelectedProperty.Changed.Subscribe(SelectionIndexChanged);
+            PropertyChanged += (sender, args) =>
+            {
+                if (args.Property == IsSelectedProperty)
+                    SelectionIndexChanged(args);
+            };
         }
 
         #endregion

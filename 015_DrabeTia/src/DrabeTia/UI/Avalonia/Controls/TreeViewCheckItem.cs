@@ -18,6 +18,7 @@ public class TreeViewCheckItem : TreeViewItem
 {
 	private readonly PrivotecCheckBox _checkBox;
 	private readonly Label _contentLabel;
+	private IDisposable? _selectionSubscription;
 
 
 	public event EventHandler<RoutedEventArgs>? Checked;
@@ -74,7 +75,20 @@ public class TreeViewCheckItem : TreeViewItem
 		panel.Children.Add(_contentLabel);
 		this.Header=panel;
 		// This stream fires for every TreeViewItem instance, so the handler must check the sender.
-		IsSelectedProperty.Changed.Subscribe(SelectionIndexChanged);
+		_selectionSubscription = IsSelectedProperty.Changed.Subscribe(SelectionIndexChanged);
+	}
+
+	protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
+	{
+		base.OnAttachedToVisualTree(e);
+		_selectionSubscription ??= IsSelectedProperty.Changed.Subscribe(SelectionIndexChanged);
+	}
+
+	protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
+	{
+		base.OnDetachedFromVisualTree(e);
+		_selectionSubscription?.Dispose();
+		_selectionSubscription = null;
 	}
 
 	private void CheckBox_IsCheckedChanged(object? sender, RoutedEventArgs e)

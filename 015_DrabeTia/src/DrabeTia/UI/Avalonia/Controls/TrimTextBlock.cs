@@ -70,8 +70,7 @@ public class TrimTextBlock : TextBlock
     {
         PropertyChanged += PrivotecTextBlock_PropertyChanged;
 
-        // The font size and family are read once here, so every measurement uses the values the
-        // control had at construction.
+        // The font size and family are copied from the control again before every measurement.
         measureTextBlock = new TextBlock()
         {
             FontSize = this.FontSize,
@@ -98,6 +97,7 @@ public class TrimTextBlock : TextBlock
     /// </summary>
     protected override Size MeasureOverride(Size availableSize)
     {
+        maxWidth = MeasureText(OriginalText);
         double ellipsisWidth = MeasureText("...");
         if (maxWidth > availableSize.Width)
         {
@@ -130,6 +130,8 @@ public class TrimTextBlock : TextBlock
     private double MeasureText(string text)
     {
         double width = 0;
+        measureTextBlock.FontSize = this.FontSize;
+        measureTextBlock.FontFamily = this.FontFamily;
         measureTextBlock.Text = text;
         measureTextBlock.Measure(new Size(double.MaxValue, double.MaxValue));
         width = measureTextBlock.DesiredSize.Width;

@@ -216,6 +216,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 
             if (imgBackStream == null || imgFrontStream == null)
             {
+                imgBackStream?.Dispose();
+                imgFrontStream?.Dispose();
                 OnError?.Invoke(EnumErrorMsg.图片请求失败.ToString() + ", 请重试。");
                 Refresh();
                 return;
@@ -223,6 +225,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 
             imgBack.Source = new Bitmap(imgBackStream);
             imgFront.Source = new Bitmap(imgFrontStream);
+            imgBackStream.Dispose();
+            imgFrontStream.Dispose();
             imgSlider.Source = LoadBitmap(sliderBmpNormal);
 
             Canvas.SetLeft(imgFront, RelativeX);
@@ -271,6 +275,7 @@ namespace DrabeTia.UI.Avalonia.Controls
                 try
                 {
                     this.isCanDrag = false;
+                    this.isMoved = false;
                     double left = Canvas.GetLeft(imgFront);
                     double top = Canvas.GetTop(imgFront);
 

@@ -8,6 +8,7 @@
  * until its third call closes the window.
  */
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -160,10 +161,14 @@ namespace DrabeTia.UI.Avalonia.Controls
                 if (code.ToString() == "0")
                 {
                     ticket = (json["ticket"]).ToString();
-                    // The window closes after the send whatever its outcome; the caller learns the
-                    // result only through OnSuccess or OnError.
+                    // The window closes after the send unless the send started a reload; the caller
+                    // learns the result only through OnSuccess or OnError.
+                    var refreshCountBefore = refreshCount;
                     await SendSMSVerifyCode();
-                    this.Close();
+                    if (refreshCount == refreshCountBefore)
+                    {
+                        this.Close();
+                    }
                 }
                 else
                 {
@@ -285,8 +290,10 @@ namespace DrabeTia.UI.Avalonia.Controls
         private void ReleasedHandler(object sender, PointerReleasedEventArgs e)
         {
 
+            isCanDrag = false;
             if (isMoved)
             {
+                isMoved = false;
                 try
                 {
                     isCanDrag = false;
@@ -295,8 +302,8 @@ namespace DrabeTia.UI.Avalonia.Controls
                     this.Cursor = cursorArrow;
                     // Phrase is x;y;background width;background height. For example, a piece at
                     // 120.5, 40 on a 300x150 image gives "120.5;40;300;150". The numbers are
-                    // formatted with the current culture's ToString.
-                    phrase = x.ToString() + ";" + y.ToString() + ";" + imgBack.Source.Size.Width.ToString() + ";" + imgBack.Source.Size.Height.ToString();
+                    // formatted with the invariant culture's ToString.
+                    phrase = x.ToString(CultureInfo.InvariantCulture) + ";" + y.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Width.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Height.ToString(CultureInfo.InvariantCulture);
                     // Not awaited, so the slider image and track reset below run before the server
                     // replies.
                     GetTicket(phrase);

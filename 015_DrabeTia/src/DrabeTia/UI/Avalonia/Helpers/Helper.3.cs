@@ -2,7 +2,7 @@ using Avalonia.Controls;
 
 namespace DrabeTia.UI.Avalonia.Helpers
 {
-    public static class Helper
+    public static partial class Helper
     {
         public static Window GetParentWindow(UserControl userControl)
         {

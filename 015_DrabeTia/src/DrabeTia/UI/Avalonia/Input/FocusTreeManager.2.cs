@@ -68,7 +68,7 @@ namespace DrabeTia.UI.Avalonia.Input
             switch (type)
             {
                 case HotKeyType.Window:
-                    _windowTree.FirstOrDefault(t => t.Value.WindowHotKeyList?.ContainsKey(new Tuple<Key, KeyModifiers>(key, keyModifiers)) == true).Value?.WindowHotKeyList.Remove(new Tuple<Key, KeyModifiers>(key, keyModifiers));
+                    _windowTree.FirstOrDefault(t => t.Key == control && t.Value.WindowHotKeyList?.ContainsKey(new Tuple<Key, KeyModifiers>(key, keyModifiers)) == true).Value?.WindowHotKeyList.Remove(new Tuple<Key, KeyModifiers>(key, keyModifiers));
                     break;
                 case HotKeyType.Control:
                     _windowTree.FirstOrDefault(t => t.Value.ControlNode?.RemoveContainerByKey(control, key, keyModifiers) == true);
@@ -81,6 +81,12 @@ namespace DrabeTia.UI.Avalonia.Input
             TryAddPenddingNode();
 
             var controls = new List<IControl>();
+
+            if (_penddingNode != null && _penddingNode.ChildrenNodes.TryGetValue(control, out var penddingControlNode))
+            {
+                RemoveNodeTree(penddingControlNode);
+                _penddingNode.RemoveNode(control);
+            }
 
             foreach (var windowHotKey in _windowTree)
             {
@@ -104,7 +110,8 @@ namespace DrabeTia.UI.Avalonia.Input
 
             bool RemoveNode(HotKeyNode controlNode, IControl control)
             {
-                if (controlNode == null || controlNode.Control == control) { return true; }
+                if (controlNode == null) { return false; }
+                if (controlNode.Control == control) { return true; }
 
                 var controlPair = controlNode?.ChildrenNodes?.FirstOrDefault(t => RemoveNode(t.Value, control));
 
@@ -246,14 +253,17 @@ namespace DrabeTia.UI.Avalonia.Input
                 var root = GetControlRoot(node.Value.Control);
                 if (root is Window)
                 {
-                    node.Value.Containers.ToList().ForEach(t =>
-                    {
-                        AddControl(t.Value);
-                    });
+                    AddNodeTree(node.Value);
 
                     _penddingNode.RemoveNode(node.Key);
                 }
             }
+        }
+
+        private void AddNodeTree(HotKeyNode node)
+        {
+            node.Containers.ToList().ForEach(t => AddControl(t.Value));
+            node.ChildrenNodes.ToList().ForEach(t => AddNodeTree(t.Value));
         }
 
         /// <summary>
@@ -311,10 +321,7 @@ namespace DrabeTia.UI.Avalonia.Input
                         }else if(newNode.IsParent(node.Value.Control))//当前参数是树中的节点的父节点
                         {
                             //1.将树中的节点的内容加入到当前对象节点中
-                            node.Value.Containers.ToList().ForEach(t =>
-                            {
-                                newNode.Add(t.Value);
-                            });
+                            newNode.ChildrenNodes.Add(node.Key, node.Value);
 
                             //2.将树中的节点删除
                             ChildrenNodes.Remove(node.Key);

@@ -111,10 +111,10 @@ namespace DrabeTia.UI.Avalonia.Input
             switch (type)
             {
                 case HotKeyType.Window:
-                    // Only the key and modifiers decide which window list is searched; the first
-                    // window holding that pair loses it, whatever control is passed in.
+                    // Only the passed control's own window list is searched, and it loses the key
+                    // and modifiers pair.
                     var win = _windowTree.FirstOrDefault(t =>
-                        t.Value.WindowHotKeyList?.ContainsKey(new Tuple<Key, KeyModifiers>(key, keyModifiers)) == true);
+                        t.Key == control && t.Value.WindowHotKeyList?.ContainsKey(new Tuple<Key, KeyModifiers>(key, keyModifiers)) == true);
                     win.Value?.WindowHotKeyList.Remove(new Tuple<Key, KeyModifiers>(key, keyModifiers));
                     break;
                 // FirstOrDefault is used for its side effect: it stops at the first window whose
@@ -143,6 +143,13 @@ namespace DrabeTia.UI.Avalonia.Input
             // Collects the matched window or control plus every control below it in the removed
             // subtree, each once; it stays empty if nothing matched.
             List<Control> controls = new List<Control>();
+            // A control still parked (no window above it yet) leaves the pending node with its
+            // subtree, so a later attachment does not register its shortcuts again.
+            if (_penddingNode != null && _penddingNode.ChildrenNodes.TryGetValue(control, out var penddingNode))
+            {
+                ClearNode(penddingNode);
+                _penddingNode.RemoveNode(control);
+            }
             foreach (KeyValuePair<Control, WindowHotKeyNode> node in _windowTree)
             {
                 if (node.Key == control)
@@ -165,9 +172,11 @@ namespace DrabeTia.UI.Avalonia.Input
             //遍历节点清理
             bool RemoveControl(HotKeyNode controlNode, Control control)
             {
-                // A missing tree, or a root holding the sought control itself, both report true
-                // without removing anything, and either ends the outer loop.
-                if (controlNode == null || controlNode.Control == control)
+                // A missing tree reports false so the search goes on; a root holding the sought
+                // control itself reports true without removing anything, which ends the outer loop.
+                if (controlNode == null)
+                    return false;
+                if (controlNode.Control == control)
                     return true;
                 // Children are searched depth-first; the first child whose subtree reports true is
                 // returned, and a default pair with a null Key means none did.
@@ -336,15 +345,21 @@ namespace DrabeTia.UI.Avalonia.Input
             foreach (var kv in _penddingNode.ChildrenNodes)
             {
                 // Only top-level parked nodes are checked; one that now has a window root has each
-                // container held on that node re-registered through AddControl, which now takes
+                // container held on that node and its descendants re-registered through AddControl, which now takes
                 // the window branch, and is then dropped along with its event subscription.
                 if (GetControlRoot(kv.Value.Control) is Window window)
                 {
                     //挂到窗口上
-                    kv.Value.Containers.ToList().ForEach(t => AddControl(t.Value));
+                    AddNodeContainers(kv.Value);
                     _penddingNode.RemoveNode(kv.Key);
                 }
             }
+        }
+
+        private void AddNodeContainers(HotKeyNode node)
+        {
+            node.Containers.ToList().ForEach(t => AddControl(t.Value));
+            node.ChildrenNodes.ToList().ForEach(n => AddNodeContainers(n.Value));
         }
 
         /// <summary>
@@ -454,12 +469,12 @@ namespace DrabeTia.UI.Avalonia.Input
                         }
 
                         // If the new control instead contains an existing child, that child's
-                        // containers are re-added under the new node, which takes the child's
+                        // node is moved under the new node, which takes the child's
                         // place; for example, adding a grid above an already registered button
                         // moves the button's shortcuts into a child of the grid's node.
                         if (newNode.IsParent(c.Value.Control))
                         {
-                            c.Value.Containers.ToList().ForEach(t => newNode.Add(t.Value));
+                            newNode.ChildrenNodes.Add(c.Key, c.Value);
                             ChildrenNodes.Remove(c.Key);
                             ChildrenNodes.Add(container.Control, newNode);
                             // Returning straight after changing ChildrenNodes keeps the foreach
@@ -574,7 +589,7 @@ namespace DrabeTia.UI.Avalonia.Input
 
                     if (newNode.IsParent(c.Value.Control))
                     {
-                        c.Value.Containers.ToList().ForEach(t => newNode.Add(t.Value));
+                        newNode.ChildrenNodes.Add(c.Key, c.Value);
                         // The subscription moves from the replaced child to the new top control,
                         // so each top-level parked control keeps exactly one handler.
                         c.Key.AttachedToVisualTree -= Control_AttachedToVisualTree;

@@ -223,7 +223,7 @@ namespace DrabeTia.UI.Avalonia.Input
       else
       {
         _handlers[handler] = callbackHotKey;
-        FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, HotKeyType.Window);
+        FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, hotKeyType);
       }
       // Runs on both paths, so every register call adds a focus-tree container that records the
       // hotkey type.
@@ -233,8 +233,10 @@ namespace DrabeTia.UI.Avalonia.Input
     {
       (IControl control, Key key, KeyModifiers keyModifiers) handler = (control, key, keyModifiers);
       FocusTreeManager.Instance.RemoveControl(control, key, keyModifiers, hotKeyType);
-      _handlers.Remove(handler);
-      _registerKeys.Remove((key, keyModifiers));
+      if (_handlers.Remove(handler))
+      {
+        _registerKeys.Remove((key, keyModifiers));
+      }
     }
 
     /// <summary>

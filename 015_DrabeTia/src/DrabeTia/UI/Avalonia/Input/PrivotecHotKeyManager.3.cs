@@ -230,7 +230,7 @@ namespace DrabeTia.UI.Avalonia.Input
             else
             {
                 _handlers[handler] = callbackHotKey;
-                FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, HotKeyType.Window);
+                FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, hotKeyType);
             }
             //添加控件绑定快捷
             FocusTreeManager.Instance.AddControl(new HotKeyContainer
@@ -254,8 +254,10 @@ namespace DrabeTia.UI.Avalonia.Input
             var handler = (control, key, keyModifiers);
 
             FocusTreeManager.Instance.RemoveControl(control, key, keyModifiers, hotKeyType);
-            _handlers.Remove(handler);
-            _registerKeys.Remove((key, keyModifiers));
+            if (_handlers.Remove(handler))
+            {
+                _registerKeys.Remove((key, keyModifiers));
+            }
         }
 
         /// <summary>

@@ -172,7 +172,7 @@ public class PrivotecHotKeyManager
             // A repeat registration replaces the callback without adding a second _registerKeys
             // entry.
             _handlers[hotKey] = callbackHotKey;
-            FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, HotKeyType.Window);        // 先进行删除，多添加会有异常的        
+            FocusTreeManager.Instance.RemoveControl(focusControl, key, keyModifiers, hotKeyType);        // 先进行删除，多添加会有异常的        
         }
 
         var container = new HotKeyContainer
@@ -197,11 +197,13 @@ public class PrivotecHotKeyManager
     private void UnRegister(Control control, Key key, HotKeyType hotKeyType, KeyModifiers keyModifiers = KeyModifiers.None)
     {
         var hotKey = (control, key, keyModifiers);
-        // All three removals run whether or not the pair was registered; each does nothing when
-        // its entry is absent.
+        // The focus-tree and handler removals run whether or not the pair was registered; each
+        // does nothing when its entry is absent. _registerKeys is trimmed only when a handler was removed.
         FocusTreeManager.Instance.RemoveControl(control, key, keyModifiers, hotKeyType);        // 先进行删除，多添加会有异常的        
-        _handlers.Remove(hotKey);
-        _registerKeys.Remove((key, keyModifiers));
+        if (_handlers.Remove(hotKey))
+        {
+            _registerKeys.Remove((key, keyModifiers));
+        }
     }
 
     /// <summary>

@@ -546,10 +546,10 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
 
                         if (DirtyIsZero(dValue, digits))
                         {
-                            value = 0d;
+                            dValue = 0d;
                         }
                         // Only rise_percentage gets a "+" for positive values.
-                        if (QuoteFields.rise_percentage.Equals(fieldInfo) && dValue > 0)
+                        if (QuoteFields.rise_percentage.Equals(fieldInfo) && isRise && dValue > 0)
                         {
                             var result = security.Market.Equals(Markets.ShanghaiStockB) ? dValue.ToString("F3") : dValue.ToString("F2");
                             text = "+" +result;
@@ -557,6 +557,10 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         else
                         {
                             text = security.Market.Equals(Markets.ShanghaiStockB) ? dValue.ToString("F3") : dValue.ToString("F2");
+                            if (isRise == false && dValue > 0)
+                            {
+                                text = "-" + text;
+                            }
                         }
 
                         // These percentage-like fields get a "%" suffix; for example,

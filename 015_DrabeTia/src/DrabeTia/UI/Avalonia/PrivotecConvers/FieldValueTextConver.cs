@@ -374,7 +374,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             if (!(!Security.IsNullOrBad(security) && QuoteFields.amplitude.Equals(field)) || !(security.Market.IsOneOfFund() || SecurityToBlock.Instance.IsREITs(security)))
                             {
                                 result += "%";
-                                if (SecurityToBlock.Instance.IsKZZSecurity(security) && isUp == false)
+                                if (SecurityToBlock.Instance.IsKZZSecurity(security) && isUp == true)
                                 {
                                     result = "+" + result;
                                 }
@@ -524,7 +524,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     if (!double.IsNaN(value1))
                     {
                         string temp = value1.ToString("F2") + "元";
-                        result = (isUp == true ? "" : "-") + temp;
+                        result = (isUp == false ? "-" : "") + temp;
                     }
                     break;
 
@@ -533,7 +533,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     if (!double.IsNaN(value1))
                     {
                         string temp = value1.ToString("F3") + "元";
-                        result = (isUp == true ? "" : "-") + temp;
+                        result = (isUp == false ? "-" : "") + temp;
                     }
                     break;
 
@@ -553,13 +553,14 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     }
                     break;
 
-                // Without a valid security it prints two decimals of the magnitude. Otherwise it
-                // uses 3 digits on ShanghaiStockB and 2 elsewhere, and snaps a magnitude below one
-                // unit of the last digit to 0. This keeps rise_percentage from getting a '+':
-                // 0.004 with 2 digits prints "0.00", not "+0.00".
+                // The value gets its sign back first. Without a valid security it prints two
+                // decimals. Otherwise it uses 3 digits on ShanghaiStockB and 2 elsewhere, and snaps
+                // a value within one unit of the last digit to 0. This keeps rise_percentage from
+                // getting a sign: 0.004 with 2 digits prints "0.00", not "+0.00".
                 case FieldValueFormat.Precise:
                     if (!double.IsNaN(value1))
                     {
+                        if (isUp == false) value1 = -value1;
                         if (Security.IsNullOrBad(security))
                         {
                             result = value1.ToString("F2");
@@ -627,7 +628,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 case FieldValueFormat.plus_int:
                     if (!double.IsNaN(value1))
                     {
-                        result = isUp == true ? "+" + value1.ToString() : "-" + value1.ToString();
+                        result = isUp == true ? "+" + value1.ToString() : isUp == false ? "-" + value1.ToString() : value1.ToString();
                     }
                     break;
 

@@ -400,8 +400,8 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         /// Shortens an amount to 亿 by dividing by 100000000, or to 万 by dividing by 10000, with
         /// decim digits after the point from the "F" format. Both checks use a strict greater-than,
         /// so a value exactly at a unit boundary drops to the smaller unit. With decim 2, 100000000
-        /// gives "10000.00万" and 250000000 gives "2.50亿". Negative values fail both checks and
-        /// print in full. The digits follow the current culture, because no format provider is
+        /// gives "10000.00万" and 250000000 gives "2.50亿". Negative values are checked by their
+        /// magnitude. The digits follow the current culture, because no format provider is
         /// passed.
         /// </summary>
         public static string GetDoubleValueText(double value, int decim)
@@ -409,7 +409,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             var d = value / 100000000;
             // The largest unit is checked first so it wins: with decim 2, 5000000000 shows as
             // "50.00亿" and never reaches the 万 branch.
-            if (d > 1)
+            if (Math.Abs(d) > 1)
             {
                 // "F" is joined with decim to build a fixed-point format such as "F2", which
                 // rounds the scaled value to that many decimals.
@@ -418,7 +418,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             d = value / 10000;
             // This check is also strict, so exactly 10000 is not shortened and prints as
             // "10000.00" with decim 2.
-            if (d > 1)
+            if (Math.Abs(d) > 1)
             {
                 return d.ToString(string.Format("F{0}", decim)) + "万";
             }

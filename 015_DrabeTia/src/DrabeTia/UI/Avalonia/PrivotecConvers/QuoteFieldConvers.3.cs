@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Avalonia;
 using Avalonia.Controls;
@@ -125,14 +126,14 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         {
             string str = "--";
             double d = value / 100000000;
-            if (d>1)
+            if (Math.Abs(d)>1)
             {
                 str = d.ToString($"F{decim}") + "亿";
                 return  str;
             }
 
             d = value / 10000;
-            if (d>1)
+            if (Math.Abs(d)>1)
             {
                 str = d.ToString($"F{decim}") + "万";
                 return  str;

@@ -44,14 +44,14 @@ namespace DrabeTia.UI.Avalonia.Series
         /// The default is null, so a fresh control holds no text until Text is set; Render draws
         /// null as an empty string.
         /// </summary>
-        public static readonly StyledProperty<string> TextProperty = AvaloniaProperty.Register<TextSeries, string>(nameof(Text), defaultValue: null, inherits: false, coerce: null);
+        public static readonly StyledProperty<string> TextProperty = AvaloniaProperty.Register<PrivotecText, string>(nameof(Text), defaultValue: null, inherits: false, coerce: null);
         public string Text
         {
             get { return GetValue(TextProperty); }
             set { SetValue(TextProperty, value); }
         }
 
-        public static readonly StyledProperty<IBrush> ForegroundProperty = AvaloniaProperty.Register<TextSeries, IBrush>(nameof(Foreground), Brushes.White);
+        public static readonly StyledProperty<IBrush> ForegroundProperty = AvaloniaProperty.Register<PrivotecText, IBrush>(nameof(Foreground), Brushes.White);
         public IBrush Foreground
         {
             get { return GetValue(ForegroundProperty); }
@@ -62,7 +62,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// The default Thickness is zero on every side, so without padding the printable area
         /// equals the full bounds.
         /// </summary>
-        public static readonly StyledProperty<Thickness> PaddingProperty = AvaloniaProperty.Register<TextSeries, Thickness>(nameof(Padding), default, inherits: false, coerce: null);
+        public static readonly StyledProperty<Thickness> PaddingProperty = AvaloniaProperty.Register<PrivotecText, Thickness>(nameof(Padding), default, inherits: false, coerce: null);
         public Thickness Padding
         {
             get { return GetValue(PaddingProperty); }
@@ -72,35 +72,35 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// The font size defaults to 14 device-independent units.
         /// </summary>
-        public static readonly StyledProperty<double> FontSizeProperty = AvaloniaProperty.Register<TextSeries, double>(nameof(FontSize), 14, inherits: false, coerce: null);
+        public static readonly StyledProperty<double> FontSizeProperty = AvaloniaProperty.Register<PrivotecText, double>(nameof(FontSize), 14, inherits: false, coerce: null);
         public double FontSize
         {
             get { return GetValue(FontSizeProperty); }
             set { SetValue(FontSizeProperty, value); }
         }
 
-        public static readonly StyledProperty<HorizontalAlignment> HorizontalContentAlignmentProperty = AvaloniaProperty.Register<TextSeries, HorizontalAlignment>(nameof(HorizontalContentAlignment), HorizontalAlignment.Left);
+        public static readonly StyledProperty<HorizontalAlignment> HorizontalContentAlignmentProperty = AvaloniaProperty.Register<PrivotecText, HorizontalAlignment>(nameof(HorizontalContentAlignment), HorizontalAlignment.Left);
         public HorizontalAlignment HorizontalContentAlignment
         {
             get { return GetValue(HorizontalContentAlignmentProperty); }
             set { SetValue(HorizontalContentAlignmentProperty, value); }
         }
 
-        public static readonly StyledProperty<VerticalAlignment> VerticalContentAlignmentProperty = AvaloniaProperty.Register<TextSeries, VerticalAlignment>(nameof(VerticalContentAlignment), VerticalAlignment.Top);
+        public static readonly StyledProperty<VerticalAlignment> VerticalContentAlignmentProperty = AvaloniaProperty.Register<PrivotecText, VerticalAlignment>(nameof(VerticalContentAlignment), VerticalAlignment.Top);
         public VerticalAlignment VerticalContentAlignment
         {
             get { return GetValue(VerticalContentAlignmentProperty); }
             set { SetValue(VerticalContentAlignmentProperty, value); }
         }
 
-        public static readonly StyledProperty<FontStyle> FontStyleProperty = AvaloniaProperty.Register<TextSeries, FontStyle>(nameof(FontStyle), FontStyle.Normal);
+        public static readonly StyledProperty<FontStyle> FontStyleProperty = AvaloniaProperty.Register<PrivotecText, FontStyle>(nameof(FontStyle), FontStyle.Normal);
         public FontStyle FontStyle
         {
             get { return GetValue(FontStyleProperty); }
             set { SetValue(FontStyleProperty, value); }
         }
 
-        public static readonly StyledProperty<FontWeight> FontWeightProperty = AvaloniaProperty.Register<TextSeries, FontWeight>(nameof(FontWeight), FontWeight.Normal);
+        public static readonly StyledProperty<FontWeight> FontWeightProperty = AvaloniaProperty.Register<PrivotecText, FontWeight>(nameof(FontWeight), FontWeight.Normal);
         public FontWeight FontWeight
         {
             get { return GetValue(FontWeightProperty); }
@@ -192,13 +192,13 @@ namespace DrabeTia.UI.Avalonia.Series
             switch (_parent.VerticalContentAlignment)
             {
                 case global::Avalonia.Layout.VerticalAlignment.Center:
-                    // With printH 100 and a text height of 20, this gives y = 40.
-                    y = (printH - formattedText.Height) / 2;
+                    // With printH 100 and a text height of 20, this gives y = 40 plus the top padding.
+                    y = _parent.Padding.Top + (printH - formattedText.Height) / 2;
                     break;
                 case global::Avalonia.Layout.VerticalAlignment.Bottom:
                     // y is still 0 at this point, so with printH 100 and a text height of 20, y
-                    // becomes 80.
-                    y += printH - formattedText.Height;
+                    // becomes 80 plus the top padding.
+                    y += _parent.Padding.Top + printH - formattedText.Height;
                     break;
                 case global::Avalonia.Layout.VerticalAlignment.Top:
                 case global::Avalonia.Layout.VerticalAlignment.Stretch:
@@ -228,8 +228,8 @@ namespace DrabeTia.UI.Avalonia.Series
 
         private void BeginInvoke(Action action)
         {
-            // On the UI thread, the action is queued at Loaded priority rather than run at once.
-            if (Dispatcher.UIThread.CheckAccess())
+            // Off the UI thread, the action is queued at Loaded priority rather than run at once.
+            if (!Dispatcher.UIThread.CheckAccess())
             {
                 Dispatcher.UIThread.InvokeAsync(action, DispatcherPriority.Loaded);
             }

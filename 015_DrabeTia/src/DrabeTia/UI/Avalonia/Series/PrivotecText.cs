@@ -18,7 +18,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ??????
         /// </summary>
-        public static readonly StyledProperty<string> TextProperty = AvaloniaProperty.Register<TextSeries, string>("Text");
+        public static readonly StyledProperty<string> TextProperty = AvaloniaProperty.Register<PrivotecText, string>("Text");
 
         /// <summary>
         /// ?????
@@ -32,7 +32,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ????????
         /// </summary>
-        public static readonly StyledProperty<IBrush> ForegroundProperty = AvaloniaProperty.Register<TextSeries, IBrush>("Foreground", Brushes.White);
+        public static readonly StyledProperty<IBrush> ForegroundProperty = AvaloniaProperty.Register<PrivotecText, IBrush>("Foreground", Brushes.White);
 
         /// <summary>
         /// ?????
@@ -46,7 +46,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ???????
         /// </summary>
-        public static readonly StyledProperty<Thickness> PaddingProperty = AvaloniaProperty.Register<TextSeries, Thickness>("Padding");
+        public static readonly StyledProperty<Thickness> PaddingProperty = AvaloniaProperty.Register<PrivotecText, Thickness>("Padding");
 
         /// <summary>
         /// ????????
@@ -60,7 +60,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ????????????
         /// </summary>
-        public static readonly StyledProperty<double> FontSizeProperty = AvaloniaProperty.Register<TextSeries, double>("FontSize", 14.0);
+        public static readonly StyledProperty<double> FontSizeProperty = AvaloniaProperty.Register<PrivotecText, double>("FontSize", 14.0);
 
         /// <summary>
         /// ???????д??С
@@ -74,7 +74,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ???????????
         /// </summary>
-        public static readonly StyledProperty<HorizontalAlignment> HorizontalContentAlignmentProperty = AvaloniaProperty.Register<TextSeries, HorizontalAlignment>("HorizontalContentAlignment", HorizontalAlignment.Left);
+        public static readonly StyledProperty<HorizontalAlignment> HorizontalContentAlignmentProperty = AvaloniaProperty.Register<PrivotecText, HorizontalAlignment>("HorizontalContentAlignment", HorizontalAlignment.Left);
 
         /// <summary>
         /// ?????????
@@ -88,7 +88,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ???????????
         /// </summary>
-        public static readonly StyledProperty<VerticalAlignment> VerticalContentAlignmentProperty = AvaloniaProperty.Register<TextSeries, VerticalAlignment>("VerticalContentAlignment", VerticalAlignment.Top);
+        public static readonly StyledProperty<VerticalAlignment> VerticalContentAlignmentProperty = AvaloniaProperty.Register<PrivotecText, VerticalAlignment>("VerticalContentAlignment", VerticalAlignment.Top);
 
         /// <summary>
         /// ?????????
@@ -102,7 +102,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ???????
         /// </summary>
-        public static readonly StyledProperty<FontStyle> FontStyleProperty = AvaloniaProperty.Register<TextSeries, FontStyle>("FontStyle");
+        public static readonly StyledProperty<FontStyle> FontStyleProperty = AvaloniaProperty.Register<PrivotecText, FontStyle>("FontStyle");
 
         /// <summary>
         /// ???????
@@ -116,7 +116,7 @@ namespace DrabeTia.UI.Avalonia.Series
         /// <summary>
         /// ???????
         /// </summary>
-        public static readonly StyledProperty<FontWeight> FontWeightProperty = AvaloniaProperty.Register<TextSeries, FontWeight>("FontWeight", FontWeight.Normal);
+        public static readonly StyledProperty<FontWeight> FontWeightProperty = AvaloniaProperty.Register<PrivotecText, FontWeight>("FontWeight", FontWeight.Normal);
 
         /// <summary>
         /// ???????

@@ -66,7 +66,7 @@ namespace DrabeTia.UI.Avalonia.Series
 
         void BeginInvoke(Action action)
         {
-            if (Dispatcher.UIThread.CheckAccess())
+            if (!Dispatcher.UIThread.CheckAccess())
                 Dispatcher.UIThread.InvokeAsync(action, DispatcherPriority.Loaded);
             else
                 action?.Invoke();

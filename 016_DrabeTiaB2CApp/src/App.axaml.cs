@@ -130,7 +130,7 @@ namespace DrabeTia.B2CApp
             if (PlatformInfo.IsMacOS)
             {
                 externalMessagePump = true;
-                projectPath = System.IO.Path.Combine(GetProjectPath(), "Contents", "Frameworks", "Chromium EmbeddedFramework.framework");
+                projectPath = System.IO.Path.Combine(GetProjectPath(), "Contents", "Frameworks", "Chromium Embedded Framework.framework");
             }
             else
             {

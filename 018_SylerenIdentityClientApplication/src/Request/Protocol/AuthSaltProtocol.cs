@@ -172,7 +172,7 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol
                     };
                     return await SaltAuthSecondLoginAsync(service, request, encryptAccount, dsvData, publicKey);
                 }
-                return null;
+                return res;
             }
             catch (Exception ex)
             {

@@ -215,9 +215,9 @@ namespace DrabeTia.Page
         /// <param name="market"></param>
         public void MarketChanged(string market)
         {
-            // Data is reloaded only when a valid contract is set, the market text contains the
-            // given string starting at character 1, and the widget is showing.
-            if (!Security.IsNullOrBad(_security) && Security.Market.ToString().IndexOf(market) == 1 && _isShow)
+            // Data is reloaded only when a valid contract is set, its market text contains the
+            // given market, and the widget is showing.
+            if (!Security.IsNullOrBad(_security) && Security.Market.ToString().IndexOf(market) >= 0 && _isShow)
             {
                 RequestData();
             }

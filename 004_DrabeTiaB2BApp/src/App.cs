@@ -350,7 +350,7 @@ namespace DrabeTia.B2BApp
                 externalMessagePump = true;
                 // GetProjectPath runs before the try block, so its exception escapes InitCef and
                 // Initialize.
-                packageCefPath = Path.Combine(GetProjectPath(), "Contents", "Frameworks", "Chromium EmbeddedFramework.framework");
+                packageCefPath = Path.Combine(GetProjectPath(), "Contents", "Frameworks", "Chromium Embedded Framework.framework");
             }
             else
             {

@@ -72,8 +72,8 @@ namespace DrabeTia.Page.ViewModels
             set => this.RaiseAndSetIfChanged(ref _deleteOrAddWatchText, value);
         }
         /// <summary>
-        /// Closure reason from the last matching status code; when non-empty, the US and Hong Kong
-        /// status text shows the market-closed label whatever the code says.
+        /// Closure reason for the current status code when it matches; when non-empty, the US and
+        /// Hong Kong status text shows the market-closed label whatever the code says.
         /// </summary>
         private string _reason;
         private Security security;
@@ -269,9 +269,9 @@ namespace DrabeTia.Page.ViewModels
         });
 
         /// <summary>
-        /// Subscribes to the shared tag service so mark, color and tag edits made elsewhere refresh
-        /// this panel. Mark and color changes refresh for any security, while tag changes refresh
-        /// only when they concern the displayed one.
+        /// While shown, the panel is subscribed to the shared tag service so mark, color and tag
+        /// edits made elsewhere refresh it. Mark and color changes refresh for any security, while
+        /// tag changes refresh only when they concern the displayed one.
         /// </summary>
         public SecurityInfoViewModel()
         {
@@ -280,9 +280,6 @@ namespace DrabeTia.Page.ViewModels
             MarketChangedCommand = ReactiveCommand.Create<string, Task>(MarketChangedHanlder);
             _securityTagService = SecurityTagService.Instance;
 
-            _securityTagService.MarkChangedEvent += SecurityTagService_MarkChangedEvent;
-            _securityTagService.MarkColorChangedEvent += SecurityTagService_MarkColorChangedEvent;
-            _securityTagService.TagChangedEvent += SecurityTagService_TagChangedEvent;
             _deleteorAddSecurityCommand = new Lazy<ReactiveCommand<Security, Unit>>(() => ReactiveCommand.Create<Security>(arg => _quote?.DeleteOrAddWatchSecurity(arg)));
         }
 
@@ -300,6 +297,12 @@ namespace DrabeTia.Page.ViewModels
             // isShowing is set before the null check, so a Security assigned later still passes
             // the isShowing gate and loads its data.
             isShowing = true;
+            _securityTagService.MarkChangedEvent -= SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent -= SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent -= SecurityTagService_TagChangedEvent;
+            _securityTagService.MarkChangedEvent += SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent += SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent += SecurityTagService_TagChangedEvent;
             if (Security == null) return;
             // 监听自选池的变化
             MainController.Instance.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
@@ -354,6 +357,9 @@ namespace DrabeTia.Page.ViewModels
         {
             isShowing = false;
             MainController.Instance.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+            _securityTagService.MarkChangedEvent -= SecurityTagService_MarkChangedEvent;
+            _securityTagService.MarkColorChangedEvent -= SecurityTagService_MarkColorChangedEvent;
+            _securityTagService.TagChangedEvent -= SecurityTagService_TagChangedEvent;
             ClearDataCache();
         }
 
@@ -420,6 +426,7 @@ namespace DrabeTia.Page.ViewModels
             // starts with C2, a Hong Kong code starts with B2, or, in any market, the third
             // character is 2. For example "T02" matches by its third character, while "T01"
             // matches none of the rules.
+            _reason = null;
             if (!string.IsNullOrEmpty(stopBrand)
                 && stopBrand.Length >= 3
                 && (
@@ -544,6 +551,7 @@ namespace DrabeTia.Page.ViewModels
 
                     // Same closure-pattern test as in RefreshWatchSecurity, so a status change
                     // that arrives by push fetches the reason before the text is rebuilt.
+                    _reason = null;
                     if (!string.IsNullOrEmpty(stopBrandStr)
                         && stopBrandStr.Length >= 3
                         && (
@@ -610,7 +618,12 @@ namespace DrabeTia.Page.ViewModels
                 Markets.UsaUnyc)
         )
                 {
-                    HighLight = await FetchHelper.RequestHighLight(Security);
+                    var requested = Security;
+                    var highLightText = await FetchHelper.RequestHighLight(requested);
+                    if (requested == Security)
+                    {
+                        HighLight = highLightText;
+                    }
                 }
                 else
                 {

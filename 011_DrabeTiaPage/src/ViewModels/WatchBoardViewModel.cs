@@ -62,6 +62,7 @@ public class WatchBoardViewModel : ViewModelBase
     /// them before each new subscription and when the panel stops.
     /// </summary>
     private readonly ConcurrentBag<DataPushJob> _pushJobs = new();
+    private int _pushVersion;
     private Security security;
 
     public Security Security
@@ -190,7 +191,7 @@ public class WatchBoardViewModel : ViewModelBase
                 ImportantDataStrategy.StartUpdate(security);
                 // Old push jobs are stopped and cleared after the strategy starts for the new
                 // security and before the list is rebuilt and new jobs are added.
-                WatchData_StopPush();
+                int pushVersion = WatchData_StopPush();
                 List<QuoteField> actualDisplayFields =
                     ImportantDataStrategy.GetQueryFields();
                 await InitSecurityDataList(actualDisplayFields, security);
@@ -205,12 +206,17 @@ public class WatchBoardViewModel : ViewModelBase
                 var jobs =
                     DataCenter.Current.SubscribeRealtimeV2(new List<Security> {security},
                         actualDisplayFields);
-                foreach (var job in jobs)
+                lock (_pushJobs)
                 {
-                    // Every job gets the same handler. The handler reads the fields from the
-                    // strategy again rather than using actualDisplayFields.
-                    job.Pushed +=  WatchData_Pushed;
-                    _pushJobs.Add(job);
+                    // A stop or a newer refresh since this one began ends these jobs at once.
+                    if (pushVersion != _pushVersion) { jobs.Stop(); return; }
+                    foreach (var job in jobs)
+                    {
+                        // Every job gets the same handler. The handler reads the fields from the
+                        // strategy again rather than using actualDisplayFields.
+                        job.Pushed +=  WatchData_Pushed;
+                        _pushJobs.Add(job);
+                    }
                 }
             }
             catch (Exception exp)
@@ -300,12 +306,16 @@ public class WatchBoardViewModel : ViewModelBase
         }
     }
 
-    private void WatchData_StopPush()
+    private int WatchData_StopPush()
     {
         // The jobs are stopped before the bag is cleared, so they are ended before their
         // references are dropped.
-        _pushJobs.Stop();
-        _pushJobs.Clear();
+        lock (_pushJobs)
+        {
+            _pushJobs.Stop();
+            _pushJobs.Clear();
+            return ++_pushVersion;
+        }
     }
 
     /// <summary>

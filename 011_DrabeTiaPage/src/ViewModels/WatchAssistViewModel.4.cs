@@ -67,7 +67,7 @@ namespace DrabeTia.Page.ViewModels
                                             ((dynamic)watchAssistItem.ControlsTitle[1].WatchAssistControls[0].Value) ||
                                             (item.Price >= 10000
                                                 ? item.Price >= ((dynamic)watchAssistItem.ControlsTitle[1].WatchAssistControls[1].Value) * 10000
-                                                : item.Price >= ((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistControls[1].Value)))
+                                                : item.Price >= ((dynamic)watchAssistItem.ControlsTitle[1].WatchAssistControls[1].Value)))
                                         {
                                             return true;
                                         }

@@ -153,5 +153,19 @@ namespace DrabeTia.Tests
                 layout.SwitchPeriodCommand.Execute(Periods.trend).Subscribe();
             }
         }
+
+        // A left list grown until all its rows fit and then shrunk again scrolls over the rows that
+        // no longer fit (30 securities in 10 rows: 20).
+        [AvaloniaFact]
+        public async Task LeftListScrollsAgainAfterGrowingAndShrinking()
+        {
+            await PageJobsTests.Open(servers);
+            var list = new WatchListBoxViewModel();
+            list.InitWatchList(Enumerable.Range(0, 30).Select(i => new Security("USHA6000" + i.ToString("00"))).ToList(), Blocks.iWencai, null);
+            list.BoundsChangedHandler(new Rect(0, 0, 200, 57 * 40));
+            Assert.Equal(0, list.ScrollMaximum);
+            list.BoundsChangedHandler(new Rect(0, 0, 200, 57 * 10));
+            Assert.Equal(20, list.ScrollMaximum);
+        }
     }
 }

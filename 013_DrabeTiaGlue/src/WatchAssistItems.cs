@@ -101,7 +101,7 @@ namespace DrabeTia.Glue
         {
             get
             {
-                return _isUpdated;
+                return _isUpdated || (_watchAssistItemsParent != null && _watchAssistItemsParent.Exists(i => i.IsUpdated));
             }
             set
             {
@@ -185,8 +185,8 @@ namespace DrabeTia.Glue
             {
                 this._watchAssistItemsParent = new List<WatchAssistItemParent>();
                 _Checkboxes = new List<Checkbox>();
-                this._identity = xe_user.Attribute("Identity").Value ?? xe_default.Attribute("Identity").Value;
-                this._name = xe_user.Attribute("Name").Value ?? xe_default.Attribute("Name").Value;
+                this._identity = xe_user.Attribute("Identity")?.Value ?? xe_default.Attribute("Identity").Value;
+                this._name = xe_user.Attribute("Name")?.Value ?? xe_default.Attribute("Name").Value;
 
                 // Default elements come first and Distinct keeps first occurrences, so merged
                 // groups follow the default file's order, then identities found only in the user

@@ -160,6 +160,19 @@ namespace DrabeTia.Tests
             Assert.False(config.WatchAssistItems[0].ItemParent[0].WatchAssistItems[1].IsChecked);
             config.LoadDefaultConfig();
         }
+
+        // J10: a K-line period the user hid in the period bar stays hidden after the merge over
+        // the shipped defaults, which show it.
+        [Fact]
+        public void IndicatorPeriodHiddenByTheUser_StaysHiddenAfterReload()
+        {
+            var indicators = new IndicatorConfig();
+            indicators.ImportConfig(Shipped("IndicatorConfig"));
+            indicators.IndicatorPeriods.Single(p => p.Period.name == "5分钟").Show = false;
+            var periods = Reload("IndicatorConfig", indicators).IndicatorPeriods;
+            Assert.False(periods.Single(p => p.Period.name == "5分钟").Show);
+            Assert.True(periods.Single(p => p.Period.name == "日线").Show);
+        }
     }
 
     // J26: the user configuration is saved under the logged-in account and reloaded for it only.

@@ -261,5 +261,20 @@ namespace DrabeTia.Tests
                 config["Smtp:Port"] = port;
             }
         }
+
+        // J19: an event record the board cannot read (CreateWatchAssistItem gives null) is left
+        // out of the alert cache, which then sorts by time.
+        [AvaloniaFact]
+        public async Task WatchAssistUnreadableRecordIsLeftOutOfTheCache()
+        {
+            await page.Open();
+            var vm = new WatchAssistViewModel();
+            MethodInfo Method(string name, params Type[] types) => typeof(WatchAssistViewModel).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, types);
+            var cache = Method("CacheWatchAssistData", typeof(WatchAssistItemData));
+            foreach (var record in new[] { new WatchAssistItemData { TimeStamp = 2, Security = new Security("sh", "600000") }, null, new WatchAssistItemData { TimeStamp = 1, Security = new Security("sh", "600000") } })
+                cache.Invoke(vm, new object[] { record });
+            Method("Sort", Type.EmptyTypes).Invoke(vm, null);
+            Assert.Equal(new long[] { 1, 2 }, ((List<WatchAssistItemData>)Method("GetCurrentDataList", Type.EmptyTypes).Invoke(vm, null)).Select(d => d.TimeStamp));
+        }
     }
 }

@@ -91,7 +91,7 @@ namespace ZenveFen.NET.SDK
                     rightStatus = Privotec.Core.RightStatus.post_right;
                     break;
             }
-            Logger.Info($"交易日志：KLine请求数据: security:{security}, period:{period}, requestCount:{requestCount}, endTime:{endTime}, fields:{fields.Select(item => item.ToString())}", true);
+            Logger.Info($"交易日志：KLine请求数据: security:{security}, period:{period}, requestCount:{requestCount}, endTime:{endTime}, fields:{string.Join(",", fields.Select(item => item.ToString()))}", true);
             Quotation.KlineDataResponse response = new Quotation.KlineDataResponse();
             Privotec.Core.RightArgs rights = new Privotec.Core.RightArgs { Status = rightStatus, IsVolumeExclude = false };
             IEnumerable<DataResponseV2> responsesV2 = await DataCenter.Current.RequestCandleV2(security, period, requestCount, endTime, fields, rights);

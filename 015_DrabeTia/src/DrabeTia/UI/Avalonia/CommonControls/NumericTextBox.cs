@@ -25,6 +25,10 @@ namespace DrabeTia.UI.Avalonia.CommonControls
                 {
                     _value = _minValue;
                 }
+                else if (value > _maxValue)
+                {
+                    _value = _maxValue;
+                }
                 textBox.Text = _value.ToString();
                 textBox.SelectionStart = textBox.Text.Length;
                 textBox.SelectionEnd = textBox.Text.Length;

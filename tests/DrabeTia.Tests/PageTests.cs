@@ -122,5 +122,24 @@ namespace DrabeTia.Tests
             await board.Open();
             Assert.Equal(1, Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.StackPanel>(board, "text_panel").Opacity);
         }
+
+        // J10 guest invitation: the first card shows its tips, and the right arrow shows the next
+        // card once (one telemetry record).
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public void GuestInvitationArrowShowsTheNextCardOnce()
+        {
+            Privotec.Cbas.CbasData.OpTime ??= () => 0;
+            Privotec.Cbas.CbasData.ThemeType ??= () => "dark";
+            B2CAppTests.AppResources();
+            var view = new DrabeTia.Page.Views.GuestInvitationView();
+            var carousel = Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(view).OfType<DrabeTia.UI.Avalonia.Controls.ImageCarousel>().Single();
+            var tips = Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.TextBlock>(carousel, "tips_message");
+            Assert.Equal("马上掌握核心战法！", tips.Text);
+            var shown = new List<string>();
+            carousel.ImageChanged += (_, e) => shown.Add(e.NewImage.Name);
+            Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.Button>(carousel, "right_button")
+                .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+            Assert.Equal(new[] { "新用户福利" }, shown);
+        }
     }
 }

@@ -350,5 +350,39 @@ namespace DrabeTia.Tests
                 QuoteFieldConvers.m_funConvertString = null;
             }
         }
+
+        [AvaloniaFact]
+        public void NumericBox_TypedDigitsBecomeItsValue()
+        {
+            // J10 indicator settings, J19 watch-assist settings: a digit typed after the number is taken.
+            var window = new Window();
+            AddTheme(window);
+            var box = new NumericTextBox { Value = 5, MinValue = 1, MaxValue = 250, Width = 50 };
+            window.Content = box;
+            window.Show();
+            var text = box.GetVisualDescendants().OfType<TextBox>().Single();
+            text.Focus();
+            window.KeyTextInput("2");
+            Assert.Equal(52, box.Value);
+            Assert.Equal("52", text.Text);
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public async System.Threading.Tasks.Task PlaybackBar_PlayedToTheEnd_StandsStoppedWithItsToggleOff()
+        {
+            // J10 history-trend playback: at the end the timer stops and the play toggle turns off.
+            var window = new Window();
+            AddTheme(window);
+            var bar = new PlayProgressBar { PlaySpeed = 120 };
+            window.Content = bar;
+            window.Show();
+            bar.SetStepProgress(0.5);
+            bar.IsPlaying = true;
+            await TestSupport.Until(() => !bar.IsPlaying, 10);
+            Assert.Equal(1.0, bar.CurProgress);
+            Assert.False(bar.GetVisualDescendants().OfType<Avalonia.Controls.Primitives.ToggleButton>().Single(t => t.Name == "PlayPauseToggle").IsChecked);
+            window.Close();
+        }
     }
 }

@@ -149,10 +149,10 @@ namespace DrabeTia.Page.ViewModels
                 if (MainController.Instance.SelfStock.CurrentSecuities.Count != 0)
                 {
                     // 删除后表格会滚动定位
-                    double begin = 0;
+                    double begin = RequestBeginValue;
                     // For example, with 25 items, start 20 and length 20, 25 − 20 = 5 < 20, so the
                     // start becomes 5. If neither condition holds, for example 50 items at start
-                    // 10, the start resets to 0.
+                    // 10, the start stays 10.
                     if (MainController.Instance.SelfStock.CurrentSecuities.Count - RequestBeginValue < RequestStepLength)
                     {
                         begin = MainController.Instance.SelfStock.CurrentSecuities.Count - RequestStepLength;

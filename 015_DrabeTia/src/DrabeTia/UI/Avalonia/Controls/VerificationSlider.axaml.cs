@@ -24,6 +24,7 @@ using Privotec.Core.Auth.V1;
 using Newtonsoft.Json.Linq;
 using DrabeTia.UI.ViewBase;
 using System;
+using System.Globalization;
 
 namespace DrabeTia.UI.Avalonia.Controls
 {
@@ -47,8 +48,8 @@ namespace DrabeTia.UI.Avalonia.Controls
         private double offsetY;
 
         /// <summary>
-        /// PressedHandler sets isCanDrag and ReleasedHandler clears it. MovedHandler sets isMoved,
-        /// so a press and release with no move sends no check.
+        /// PressedHandler sets isCanDrag and ReleasedHandler clears it. MovedHandler sets isMoved and
+        /// each release clears it, so a press and release with no move sends no check.
         /// </summary>
         private bool isCanDrag = false;
         private bool isMoved = false;
@@ -189,10 +190,14 @@ namespace DrabeTia.UI.Avalonia.Controls
                     // from the field.
                     ticket = jObjCheckCodeImg["ticket"].ToString();
                     // 验证成功后发送验证码， 在回调中打开输入验证码页面
+                    var refreshCountBefore = refreshCount;
                     await SendSMSVerifyCode();
-                    // Closes whatever the SMS result was; the caller learns the result only
-                    // through the callbacks.
-                    this.Close();
+                    // Closes whatever the SMS result was, unless the send started a reload; the
+                    // caller learns the result only through the callbacks.
+                    if (refreshCount == refreshCountBefore)
+                    {
+                        this.Close();
+                    }
                 }
             }
             catch (Exception)
@@ -257,8 +262,8 @@ namespace DrabeTia.UI.Avalonia.Controls
 
             // Fetches the two images one after the other with the same urlParams. If either is
             // null, the window reloads instead of showing half a puzzle.
-            Stream imgBackStream = await AuthCenter.GetVerifyCodeImg(imgBackUID, urlParams);
-            Stream imgFrontStream = await AuthCenter.GetVerifyCodeImg(imgFrontUID, urlParams);
+            using Stream imgBackStream = await AuthCenter.GetVerifyCodeImg(imgBackUID, urlParams);
+            using Stream imgFrontStream = await AuthCenter.GetVerifyCodeImg(imgFrontUID, urlParams);
             if (imgBackStream == null || imgFrontStream == null)
             {
                 OnError?.Invoke(EnumErrorMsg.图片请求失败.ToString() + ", 请重试。");
@@ -324,21 +329,21 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         void ReleasedHandler(object sender, PointerReleasedEventArgs e)
         {
+            isCanDrag = false;
             if (!isMoved)
             {
                 return;
             }
+            isMoved = false;
             try
             {
-                isCanDrag = false;
-
                 double left = Canvas.GetLeft(imgFront);
                 double top = Canvas.GetTop(imgFront);
 
                 this.Cursor = cursorArrow;
                 // Example: the piece at left 120.5 and top 40 on a 320×160 background gives
                 // "120.5;40;320;160".
-                phrase = left.ToString() + ";" + top.ToString() + ";" + imgBack.Source.Size.Width.ToString() + ";" + imgBack.Source.Size.Height.ToString();
+                phrase = left.ToString(CultureInfo.InvariantCulture) + ";" + top.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Width.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Height.ToString(CultureInfo.InvariantCulture);
 
                 // Not awaited, so the handle and track reset below happen at once while the check
                 // is still pending.

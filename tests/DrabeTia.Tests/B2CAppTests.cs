@@ -170,5 +170,60 @@ namespace DrabeTia.Tests
             Assert.False(page.ParentWindow?.IsVisible ?? false);
             Assert.Equal("demo", Privotec.Sdk.UserDataService.UserRecordHistory.GetActiveUser().InputedUserName);
         }
+
+        // After a missed drop the slider shows a new puzzle, which a click without a move leaves
+        // unchecked; a drop between two pixels passes also where the user's digits use a decimal comma.
+        [AvaloniaFact]
+        public async Task SmsSlider_AClickAfterAMissChecksNothing_AndADropPassesWithADecimalComma()
+        {
+            var lifetime = Lifetime();
+            AppResources();
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2c-users-{Guid.NewGuid():N}.dat");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+            try
+            {
+                var window = new LoginWindow();
+                window.Show();
+                var login = (LoginViewModel)window.DataContext;
+                login.IsLoginForPassword = false;
+                login.PhoneNumber = "13800000001";
+                login.FetchSMSCodeCommand.Execute().Subscribe();
+
+                VerificationSlider slider = null;
+                await Until(() => (slider = lifetime.Windows.OfType<VerificationSlider>().FirstOrDefault())?.FindControl<Image>("imgBack").Source != null);
+                var image = slider.FindControl<Image>("imgBack");
+                var start = slider.FindControl<Image>("imgSlider").TranslatePoint(new Point(5, 5), slider).Value;
+                void Drop(double by)
+                {
+                    slider.MouseDown(start, MouseButton.Left);
+                    slider.MouseMove(start + new Point(1, 0));
+                    slider.MouseMove(start + new Point(by, 0));
+                    slider.MouseUp(start + new Point(by, 0), MouseButton.Left);
+                }
+                var missed = image.Source;
+                Drop(5);
+                await Until(() => image.Source != missed);
+                var shown = image.Source;
+                slider.MouseDown(start, MouseButton.Left);
+                slider.MouseUp(start, MouseButton.Left);
+                await Task.Delay(1000);
+                Assert.Same(shown, image.Source);
+
+                var back = (Bitmap)shown;
+                var pixels = new byte[back.PixelSize.Width * back.PixelSize.Height * 4];
+                var pinned = System.Runtime.InteropServices.GCHandle.Alloc(pixels, System.Runtime.InteropServices.GCHandleType.Pinned);
+                back.CopyPixels(new PixelRect(back.PixelSize), pinned.AddrOfPinnedObject(), pixels.Length, back.PixelSize.Width * 4);
+                pinned.Free();
+                int row = (int)slider.RelativeY + 25, hole = Enumerable.Range(0, back.PixelSize.Width).First(x => pixels.Skip((row * back.PixelSize.Width + x) * 4).Take(3).All(b => b == 255));
+                Drop(hole - slider.RelativeX + 0.5);
+                await Until(() => !slider.IsVisible);
+                Assert.Equal("60s", login.VerificationButtonContent);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }

@@ -384,5 +384,42 @@ namespace DrabeTia.Tests
             Assert.False(bar.GetVisualDescendants().OfType<Avalonia.Controls.Primitives.ToggleButton>().Single(t => t.Name == "PlayPauseToggle").IsChecked);
             window.Close();
         }
+
+        [AvaloniaFact]
+        public void HotKeys_RegisteringAKeyAgainOrRemovingItTwice_LeavesTheSameKeyOfOtherOwnersRunning()
+        {
+            var window = new HotKeyWindow();
+            var other = new HotKeyWindow();
+            var textBox = new TextBox();
+            var panel = new StackPanel();
+            window.Content = new StackPanel { Children = { textBox, panel } };
+            other.Show();
+            window.Show();
+            textBox.Focus();
+
+            var ran = new List<string>();
+            IHotKey hotKey = window, otherHotKey = other;
+            hotKey.RegisterWindowHotKey(Key.F9, (s, e) => ran.Add("window F9"));
+            otherHotKey.RegisterWindowHotKey(Key.F9, (s, e) => ran.Add("other F9"));
+            // A control registers its key again, is removed once too often, and the other window drops its own.
+            hotKey.WindowRegisterControlHotKey(panel, Key.F9, (s, e) => ran.Add("panel F9"));
+            hotKey.WindowRegisterControlHotKey(panel, Key.F9, (s, e) => ran.Add("panel F9"));
+            hotKey.WindowUnRegisterControlHotKey(panel, Key.F9);
+            hotKey.WindowUnRegisterControlHotKey(panel, Key.F9);
+            otherHotKey.UnRegisterWindowHotKey(Key.F9);
+            window.KeyPressQwerty(PhysicalKey.F9, RawInputModifiers.None);
+            window.Close();
+            other.Close();
+
+            Assert.Equal(new[] { "window F9" }, ran);
+        }
+
+        [Fact]
+        public void FieldValueText_AFallingPreciseValueKeepsItsMinus_AZeroAmountHasNone()
+        {
+            var text = new FieldValueTextConver();
+            Assert.Equal("-0.35", text.Convert(-0.35, typeof(string), Privotec.Core.FieldValueFormat.Precise, null));
+            Assert.Equal("0.00元", text.Convert(0d, typeof(string), Privotec.Core.FieldValueFormat.UnitYuan, null));
+        }
     }
 }

@@ -110,6 +110,8 @@ namespace DrabeTia.Tests
             var main = MainController.Instance.MainViewModel;
             var elf = main.ElfKeyBoardViewModel;
             main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
+            // a user types once the page has its rows: its grid takes the focus with the first of them
+            await Until(() => main.HKPageViewModel.HkSecurityGridViewModel.ReplyTotalCount > 0);
             elf.SearchText = "60003";
             await Until(() => elf.Result.Any());
             // Enter right after the last key takes this search's first row, not the earlier one's
@@ -118,6 +120,14 @@ namespace DrabeTia.Tests
             await Until(() => main.SelectedTabIndex == (int)PageConstant.NavigateInX.Quote);
             Assert.Equal("USHA600519", main.CurrentSecrity?.ToString());
             Assert.False(elf.IsOpen);
+
+            // a search that loses the focus while Enter waits for its rows takes no row of the one before
+            main.SelectedTabIndex = (int)PageConstant.NavigateInX.HK;
+            elf.SearchText = "000001";
+            elf.ElfKeyBoardHotKey(window, new DrabeTia.UI.Avalonia.Input.HotKeyEventArgs { Key = Key.Enter });
+            elf.LostFocusCommand.Execute(null).Subscribe();
+            await Task.Delay(1000);
+            Assert.Equal((int)PageConstant.NavigateInX.HK, main.SelectedTabIndex);
 
             DebugWindow debug = null;
             using var opened = Window.WindowOpenedEvent.AddClassHandler<DebugWindow>((w, _) => debug = w);

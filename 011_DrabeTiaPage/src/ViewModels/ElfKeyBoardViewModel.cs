@@ -131,7 +131,11 @@ namespace DrabeTia.Page.ViewModels
                        
                         if (SearchText.ToLower() == DebugWindowCode.ToLower())
                             MainController.Instance.OpenDebugWindow();
+                        var typed = SearchText;
                         await searching;
+                        // A search cleared or changed while Enter waited (the elf lost the focus)
+                        // left the rows of an earlier one, so none is taken.
+                        if (SearchText != typed) break;
                         // A shortcut code in the selected row's security opens the market page on
                         // a fixed tab, and block where one is set, instead of switching security.
                         if (Result != null && Result.Count != 0 && SelectedIndex < Result.Count)

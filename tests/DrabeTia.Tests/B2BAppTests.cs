@@ -481,7 +481,8 @@ namespace DrabeTia.Tests
                 level2.Get<UsernameTextBox>("UserName").Text = "level2";
                 level2.Get<PasswordTextBox>("Password").Text = "level2pwd";
                 level2.Get<Button>("SaveButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-                for (int i = 0; i < 100 && level2.IsVisible; i++)
+                // the login window takes the account once the dialog's close has ended its ShowDialog
+                for (int i = 0; i < 100 && (level2.IsVisible || vm.Level2AccountText != "level2"); i++)
                     await Task.Delay(50);
                 Assert.Equal("level2", vm.Level2AccountText);
 

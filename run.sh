@@ -9,16 +9,16 @@
 set -e
 cd "$(dirname "$0")"
 case "${1:-b2b}" in
-  b2b) project=004_DrabeTiaB2BApp/DrabeTia.B2BApp.csproj ;;
-  b2c) project=016_DrabeTiaB2CApp/DrabeTia.B2CApp.csproj ;;
-  mvvm) project=007_DrabeTiaMvvm/DrabeTia.Mvvm.csproj ;;
+  b2b) project=DrabeTia.B2BApp/DrabeTia.B2BApp.csproj ;;
+  b2c) project=DrabeTia.B2CApp/DrabeTia.B2CApp.csproj ;;
+  mvvm) project=DrabeTia.Mvvm/DrabeTia.Mvvm.csproj ;;
   *) echo "usage: $0 b2b [Edition] | b2c | mvvm" >&2; exit 2 ;;
 esac
 dotnet build stubs/Servers/Servers.csproj
 dotnet build "$project"
 if [ "${1:-b2b}" = b2b ]; then
-  out=004_DrabeTiaB2BApp/bin/Debug/net10.0/Properties
-  cp 004_DrabeTiaB2BApp/Properties/Resources.xml "$out/Resources.xml"
+  out=DrabeTia.B2BApp/bin/Debug/net10.0/Properties
+  cp DrabeTia.B2BApp/Properties/Resources.xml "$out/Resources.xml"
   edition=${2#web}
   [ -z "$edition" ] || sed -i "s|<ProductTypeName>.*</ProductTypeName>|<ProductTypeName>$edition</ProductTypeName>|" "$out/Resources.xml"
   rm -f "$out/../transaction/index.html"

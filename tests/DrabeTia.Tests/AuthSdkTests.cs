@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J30/J31: the SDK's AuthCenter (B2C and Mvvm login) against the HTTP auth centre stand-in.
+    // The SDK's AuthCenter (B2C and Mvvm login) against the HTTP auth centre stand-in.
     [Collection("DataCenter")]
     public class AuthSdkTests
     {

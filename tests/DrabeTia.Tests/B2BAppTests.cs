@@ -24,7 +24,7 @@ using StandIn.Servers.Quote;
 
 namespace DrabeTia.Tests
 {
-    // 004's login window parts (J2). The login check compares the typed code with the drawn one,
+    // 004's login window parts. The login check compares the typed code with the drawn one,
     // both handed to the login view model through VerifyControl's bindings. Some set the product
     // (B2BProduct.Current), which the logins read, so they run in the logins' collection.
     [Collection("DataCenter")]
@@ -96,7 +96,7 @@ namespace DrabeTia.Tests
                 Source = new Uri("avares://DrabeTia.B2BApp/B2BBase/Converter/PrivotecB2BConversRes.axaml")
             });
             var box = new UsernameTextBox { UserNames = new List<string> { "10001", "10002" }, VerticalAlignment = Avalonia.Layout.VerticalAlignment.Top };
-            // as the login window's binding does, the picked name rebuilds the list (issue 23: the menu stayed open)
+            // as the login window's binding does, the picked name rebuilds the list (the menu stayed open)
             box.PropertyChanged += (_, e) => { if (e.Property == TextBox.TextProperty) box.UserNames = new List<string> { "10002", "10001" }; };
             var window = new Window { Content = box };
             window.Show();
@@ -114,7 +114,7 @@ namespace DrabeTia.Tests
             Assert.False(menu.IsOpen);
         }
 
-        // J2: the soft keyboard lays out each digit, then each letter, once, in a new order each time it
+        // The soft keyboard lays out each digit, then each letter, once, in a new order each time it
         // opens, and stands with its bottom left corner on the offset from its window.
         [AvaloniaFact]
         public void SoftKeyboard_KeysShuffledOnEachOpening()
@@ -137,7 +137,7 @@ namespace DrabeTia.Tests
             Assert.Equal(owner.Position + new PixelPoint(400, 400 - (int)keyboard.Bounds.Height), keyboard.Position);
         }
 
-        // J2 (issue 23): four quick clicks on a key type it four times (the second click of a pair is a double tap).
+        // Four quick clicks on a key type it four times (the second click of a pair is a double tap).
         [AvaloniaFact]
         public void SoftKeyboard_QuickClicksEachTypeTheKey()
         {
@@ -158,7 +158,7 @@ namespace DrabeTia.Tests
             Assert.Equal("1111", box.Text);
         }
 
-        // J3: the Level-2 check window refuses empty fields with its message and gives no result.
+        // The Level-2 check window refuses empty fields with its message and gives no result.
         [AvaloniaFact]
         public void Level2Window_EmptyFieldsRefusedWithMessage()
         {
@@ -182,7 +182,7 @@ namespace DrabeTia.Tests
             Assert.True(window.IsVisible);
         }
 
-        // J3/J34: the shipped res/Product.xml points the TCP login at the auth centre stand-in and the daily-active
+        // The shipped res/Product.xml points the TCP login at the auth centre stand-in and the daily-active
         // record at the web stand-in on this machine.
         [Fact]
         public void ProductXml_GivesTcpAuthCentreEndpoints()
@@ -202,7 +202,7 @@ namespace DrabeTia.Tests
             Assert.Equal($"http://127.0.0.1:{StandIn.Servers.Web.WebServer.DefaultPort}/operationapi/systemtime", configType.GetMethod("GetProductXmlValue").Invoke(config, new object[] { "DayLiveUrl" }));
         }
 
-        // J3: the TCP auth centre's passport is parsed (quote servers, trade login code) and cached for
+        // The TCP auth centre's passport is parsed (quote servers, trade login code) and cached for
         // the account, and reused while valid; a wrong password is refused with the centre's message.
         [Fact]
         public async Task TcpAuth_PassportParsedCachedAndReused_WrongPasswordRefused()
@@ -237,7 +237,7 @@ namespace DrabeTia.Tests
 
     public class B2BStartTests
     {
-        // J1: Program's factory makes the edition that Properties/Resources.xml names; an unknown key is refused.
+        // Program's factory makes the edition that Properties/Resources.xml names; an unknown key is refused.
         [AvaloniaFact]
         public void Factory_CreatesEachEditionAndRefusesUnknownOne()
         {
@@ -260,7 +260,7 @@ namespace DrabeTia.Tests
             MyAppBuilderDesktopExtensions.PlatfromFiled = null;
         }
 
-        // J1: a second copy of the running executable is found (here the dotnet host: a test host that
+        // A second copy of the running executable is found (here the dotnet host: a test host that
         // waits for its runner is started beside this one).
         [AvaloniaFact]
         public void SecondInstance_FoundWhileAnotherCopyRuns()
@@ -283,7 +283,7 @@ namespace DrabeTia.Tests
         }
     }
 
-    // J2/J3: the login window's view model against the TCP auth centre stand-in, whose passport points
+    // The login window's view model against the TCP auth centre stand-in, whose passport points
     // at a stand-in quote server. The login is global (DataCenter.Current), so this runs in that collection.
     [Collection("DataCenter")]
     public class B2BLoginTests : IDisposable
@@ -377,7 +377,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J2 (issue 23): a press on a closed drop-down moves no window (the drop-down opens on the release,
+        // A press on a closed drop-down moves no window (the drop-down opens on the release,
         // which a window manager moving the window takes); a press beside it moves the window.
         [AvaloniaFact]
         public void PressOnClosedDropDownMovesNoWindow()
@@ -459,7 +459,7 @@ namespace DrabeTia.Tests
             Assert.StartsWith("FFFFFFFF ", File.ReadAllText(tradeLog).Split("args=[")[1]);
         }
 
-        // J3: a ticked Level2 box checks the Level-2 account in its window; the login then takes that
+        // A ticked Level2 box checks the Level-2 account in its window; the login then takes that
         // account's passport from the HTTP auth centre.
         [AvaloniaFact]
         public async Task Level2LoginTakesPassportOfCheckedLevel2Account()
@@ -499,7 +499,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J6/J4: CalroVia's watch list starts from its default list and its announcement opens over
+        // CalroVia's watch list starts from its default list and its announcement opens over
         // the main window after login; quitting asks through QuitWindow, and cancelling keeps the main window.
         [AvaloniaFact]
         public async Task CalroViaAnnouncementAfterLogin_QuitAsksFirst()

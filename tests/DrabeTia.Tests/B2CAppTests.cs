@@ -17,7 +17,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // J30: the B2C terminal's login view model against the stand-in auth centre and quote server
+    // The B2C terminal's login view model against the stand-in auth centre and quote server
     // (started in-process by MvvmAppTests.Servers); a login opens 011's main window through
     // MainController the way the program does.
     [Collection("DataCenter")]

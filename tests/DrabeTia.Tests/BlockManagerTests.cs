@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J9: the user groups of the watch-list page through BlockManager, as the page, its group
+    // The user groups of the watch-list page through BlockManager, as the page, its group
     // manager dialog and the add-to menus call it.
     public class BlockManagerTests
     {

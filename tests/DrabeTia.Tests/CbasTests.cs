@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J37: a user action becomes one tab-separated telemetry record handed to OnPushCbas.
+    // A user action becomes one tab-separated telemetry record handed to OnPushCbas.
     public class CbasTests
     {
         [Fact]

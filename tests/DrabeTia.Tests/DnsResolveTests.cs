@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J33: the resolver and its cache file (workspace/DNSCache.json), as 004's InitDnsResolve sets it up.
+    // The resolver and its cache file (workspace/DNSCache.json), as 004's InitDnsResolve sets it up.
     public class DnsResolveTests
     {
         static PrivotecDnsConfig Config(string path) => new PrivotecDnsConfig
@@ -30,7 +30,7 @@ namespace DrabeTia.Tests
             File.WriteAllText(path, "{\"quote.invalid\":{\"IPCache\":{\"IPv4\":{\"ExpirationDate\":\"2999-01-01T00:00:00\",\"IPAddresses\":[\"127.0.0.2\"]}}}}");
             provider.DnsInit(Config(path));
             Assert.Equal(new[] { IPAddress.Parse("127.0.0.2") }, await provider.GetIPAddressesAsync("quote.invalid"));
-            // The SDK's quote-server groups resolve their host names through it (J3).
+            // The SDK's quote-server groups resolve their host names through it.
             Assert.Equal(new[] { IPAddress.Parse("127.0.0.2") }, await new Privotec.Core.Protocols.DataServerGroup { HostOrIp = "quote.invalid" }.GetAddressList());
         }
     }

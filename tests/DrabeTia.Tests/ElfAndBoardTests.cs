@@ -24,7 +24,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The keyboard elf (J15) and the mini board (J19) in the main window that a B2C login opens
+    // The keyboard elf and the mini board in the main window that a B2C login opens
     // (PageJobsTests' window).
     [Collection("DataCenter")]
     public class ElfAndBoardTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
@@ -33,7 +33,7 @@ namespace DrabeTia.Tests
         public ElfAndBoardTests(MvvmAppTests.Servers servers) => this.servers = servers;
         public void Dispose() => TestSupport.CloseWindows();
 
-        // J15: an answer that comes after its search was left (Esc) does not fill the elf.
+        // An answer that comes after its search was left (Esc) does not fill the elf.
         [AvaloniaFact]
         public async Task AnswerToALeftSearchIsDropped()
         {
@@ -51,7 +51,7 @@ namespace DrabeTia.Tests
             Assert.DoesNotContain(elf.Result, r => r.Code == "600000");
         }
 
-        // J15: a click on a result row leaves the focus in the elf's text box, so the elf stays open and a double-click switches the security.
+        // A click on a result row leaves the focus in the elf's text box, so the elf stays open and a double-click switches the security.
         [AvaloniaFact]
         public async Task ClickOnAResultRowKeepsTheElfOpen()
         {
@@ -89,7 +89,7 @@ namespace DrabeTia.Tests
             WatchAssistsConfig.Instance.LoadDefaultConfig();
         }
 
-        // J19: a mini-board row at the board's least width shows its time whole, and the board's
+        // A mini-board row at the board's least width shows its time whole, and the board's
         // settings show the speed band of the first alert.
         [AvaloniaFact]
         public async Task MiniBoardShowsWholeTimesAndTheBandSetting()
@@ -115,7 +115,7 @@ namespace DrabeTia.Tests
             board.Hide();
         }
 
-        // J19: a mini-board row draws its security's name and its time in the theme's font (a line
+        // A mini-board row draws its security's name and its time in the theme's font (a line
         // taller than the 20-px row is cut away).
         [AvaloniaFact]
         public void MiniBoardRowShowsTheNameAndTime()
@@ -144,7 +144,7 @@ namespace DrabeTia.Tests
             Assert.NotNull(frame);
         }
 
-        // J10: the trend chart's time axis labels its minutes as clock times.
+        // The trend chart's time axis labels its minutes as clock times.
         [AvaloniaFact]
         public void TrendTimeAxisShowsTimes()
         {
@@ -158,7 +158,7 @@ namespace DrabeTia.Tests
             window.Close();
         }
 
-        // J10: the quote page's trade ticks carry their volume (the column showed "--").
+        // The quote page's trade ticks carry their volume (the column showed "--").
         [AvaloniaFact]
         public async Task TradeTicksShowTheirVolume()
         {

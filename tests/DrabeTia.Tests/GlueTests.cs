@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The user configuration (J26): each section of the shipped UserConfig.xml loads, a user's
+    // The user configuration: each section of the shipped UserConfig.xml loads, a user's
     // change is written and survives the merge over the defaults on the next load.
     public class GlueTests
     {
@@ -130,7 +130,7 @@ namespace DrabeTia.Tests
             Assert.Equal(3, merged.Decimal);
         }
 
-        // The watch-assist settings (J19) load from the shipped default file, which holds one
+        // The watch-assist settings load from the shipped default file, which holds one
         // group for each display filter under the name the settings window looks it up by.
         [Fact]
         public void WatchAssistDefaults_HoldAGroupPerDisplayFilter()
@@ -146,7 +146,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J19: the settings as the window's 确定 saves them (their export) and a restart reads them
+        // The settings as the window's 确定 saves them (their export) and a restart reads them
         // back (merged with the defaults) keep an unticked item unticked.
         [Fact]
         public void WatchAssistSettings_SavedAndReadBackOverTheDefaults()
@@ -161,7 +161,7 @@ namespace DrabeTia.Tests
             config.LoadDefaultConfig();
         }
 
-        // J10: a K-line period the user hid in the period bar stays hidden after the merge over
+        // A K-line period the user hid in the period bar stays hidden after the merge over
         // the shipped defaults, which show it.
         [Fact]
         public void IndicatorPeriodHiddenByTheUser_StaysHiddenAfterReload()
@@ -175,7 +175,7 @@ namespace DrabeTia.Tests
         }
     }
 
-    // J26: the user configuration is saved under the logged-in account and reloaded for it only.
+    // The user configuration is saved under the logged-in account and reloaded for it only.
     [Collection("DataCenter")]
     public class UserConfigAccountTests
     {
@@ -221,7 +221,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J18: notes, marker and colour per security are written to the user's folder and read
+        // Notes, marker and colour per security are written to the user's folder and read
         // back; the latest note is the newest by date, a deleted note is gone, listeners hear of each change.
         [Fact]
         public void SecurityTags_SavedPerSecurityAndReloaded()

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J32: 001 CSharpGMS initialises, opens a session to the GMS peer, sends a request and a push message,
+    // 001 CSharpGMS initialises, opens a session to the GMS peer, sends a request and a push message,
     // and hands on the response and the server push.
     public class GmsTests
     {

@@ -18,7 +18,7 @@ using SecurityKLineChart = DrabeTia.Widgets.SecurityKLineChart;
 
 namespace DrabeTia.Tests
 {
-    // The K-line part of the security quote page (J10) in the main window a B2C login opens:
+    // The K-line part of the security quote page in the main window a B2C login opens:
     // ex-rights, nine-turn signals, the indicator and period settings windows, interval statistics.
     [Collection("DataCenter")]
     public class KLineTests : IClassFixture<MvvmAppTests.Servers>, IDisposable

@@ -23,8 +23,8 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The main window's settings, alert, favourites, help and crash-report jobs (J17, J19, J21, J23,
-    // J25), opened the way the program opens them after a B2C login (PageJobsTests' window).
+    // The main window's settings, alert, favourites, help and crash-report jobs,
+    // opened the way the program opens them after a B2C login (PageJobsTests' window).
     [Collection("DataCenter")]
     public class MainWindowJobsTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
@@ -42,7 +42,7 @@ namespace DrabeTia.Tests
             return opened;
         }
 
-        // J17: the title bar's settings icon opens the settings window with its option boxes drawn
+        // The title bar's settings icon opens the settings window with its option boxes drawn
         // and the hot-key help; while it is open a second one is refused, and closing frees it.
         [AvaloniaFact]
         public async Task SettingsWindowShowsOptionsAndHotKeys_OneAtATime()
@@ -61,7 +61,7 @@ namespace DrabeTia.Tests
             Opens<SystemSettingWindow>(() => vm.OpenSystemSettingCommand.Execute().Subscribe()).Close();
         }
 
-        // J19: the title bar's mini-board icon opens the watch-assist board on its view model.
+        // The title bar's mini-board icon opens the watch-assist board on its view model.
         [AvaloniaFact]
         public async Task MiniBoardOpensOnTheWatchAssistViewModel()
         {
@@ -75,7 +75,7 @@ namespace DrabeTia.Tests
             board.Hide();
         }
 
-        // J19 alert conditions: a checked speed band asks for the ids of the bands it spans; pushed
+        // Alert conditions: a checked speed band asks for the ids of the bands it spans; pushed
         // rises are kept from its start up (to no limit when it ends at the top), falls mirrored.
         [AvaloniaFact]
         public async Task WatchAssistSpeedBands_ChooseTheRequestedIdsAndFilterPushes()
@@ -107,7 +107,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J21: the favourites page's add icon asks for a new group's name; confirming it adds the
+        // The favourites page's add icon asks for a new group's name; confirming it adds the
         // group to the page's groups and opens the security selector on it; at the group limit a
         // prompt box says so instead; the manager opens too.
         [AvaloniaFact]
@@ -141,7 +141,7 @@ namespace DrabeTia.Tests
             Opens<PromptBox>(() => favourites.FindControl<PrivotecIcon>("add_button").RaiseEvent(new RoutedEventArgs(Button.ClickEvent))).Close();
             added.ForEach(b => BlockManager.Instance.RemoveBlock(b));
 
-            // J18: it lists the first group's stocks (its list had no template)
+            // It lists the first group's stocks (its list had no template)
             var first = BlockManager.Instance.AllBlocks()[0].Block;
             var stock = new List<Security> { new Security("USHA600000") };
             BlockManager.Instance.AddSecurityToBlock(first, stock);
@@ -152,7 +152,7 @@ namespace DrabeTia.Tests
             BlockManager.Instance.RemoveSecurityFromBlock(first, stock);
         }
 
-        // J20: the realtime-analysis popup of a fresh comment opens in the main window's bottom right.
+        // The realtime-analysis popup of a fresh comment opens in the main window's bottom right.
         [AvaloniaFact]
         public async Task RealtimeAnalysisPopupOpensAtTheMainWindowsBottomRight()
         {
@@ -169,7 +169,7 @@ namespace DrabeTia.Tests
             popup.Close();
         }
 
-        // J9: the favourites page's add placeholder follows favourites changed through the self-stock
+        // The favourites page's add placeholder follows favourites changed through the self-stock
         // service (as the 新用户福利 dialog's 加入自选 adds them).
         [AvaloniaFact]
         public async Task AddPlaceholderFollowsTheFavouritesOfTheService()
@@ -183,7 +183,7 @@ namespace DrabeTia.Tests
             await Until(() => !favourites.VisibleAddButton, 5);
         }
 
-        // J9: a group picked from the drop-down of groups whose tabs do not fit becomes the
+        // A group picked from the drop-down of groups whose tabs do not fit becomes the
         // selection, and the combo's face (the rise it shows, the group a press selects) follows it.
         [AvaloniaFact]
         public async Task GroupPickedFromTheDropDownIsTheComboFace()
@@ -211,7 +211,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J23: a left press on the status bar's help-centre link opens the help address in the
+        // A left press on the status bar's help-centre link opens the help address in the
         // browser stand-in, and the new-version mark goes.
         [AvaloniaFact]
         public async Task HelpCentreLinkOpensTheHelpPage()
@@ -232,7 +232,7 @@ namespace DrabeTia.Tests
             browser.Close();
         }
 
-        // J25: a crash report goes to the mail server the Smtp setting names; the stand-in keeps a
+        // A crash report goes to the mail server the Smtp setting names; the stand-in keeps a
         // mail whose subject and body carry the same report id, and the exception's type and stack.
         [Fact]
         public void CrashReportIsMailedToTheConfiguredServer()
@@ -262,7 +262,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J19: an event record the board cannot read (CreateWatchAssistItem gives null) is left
+        // An event record the board cannot read (CreateWatchAssistItem gives null) is left
         // out of the alert cache, which then sorts by time.
         [AvaloniaFact]
         public async Task WatchAssistUnreadableRecordIsLeftOutOfTheCache()

@@ -22,7 +22,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // J31: the Mvvm terminal's view models against the stand-in auth centre, quote server and
+    // The Mvvm terminal's view models against the stand-in auth centre, quote server and
     // watch-list server, all in-process on free ports (the passport's server list is pointed at the
     // quote server, the system proxy of the test run at the web stand-in).
     [Collection("DataCenter")]

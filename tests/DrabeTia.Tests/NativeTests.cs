@@ -9,8 +9,8 @@ using Xunit;
 namespace DrabeTia.Tests
 {
     // 004's Linux platform services over the native libraries (lib/*.so stand-ins): the RSA encryption of
-    // the B2B login request (J3), the machine details the request carries, and the SIGSEGV handler kept
-    // around CEF's start (J1). The classes are internal to DrabeTia.B2BApp, so they are reached by name.
+    // the B2B login request, the machine details the request carries, and the SIGSEGV handler kept
+    // around CEF's start. The classes are internal to DrabeTia.B2BApp, so they are reached by name.
     public class NativeTests
     {
         private static readonly Assembly B2BApp = Assembly.Load("DrabeTia.B2BApp");

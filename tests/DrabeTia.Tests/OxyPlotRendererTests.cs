@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J10: the chart panes are OxyPlot plots drawn by the renderer stand-in; a series bound to the
+    // The chart panes are OxyPlot plots drawn by the renderer stand-in; a series bound to the
     // chart's data shows in its colour, and a style change (as the indicator settings make)
     // repaints it in the new one.
     public class OxyPlotRendererTests

@@ -19,7 +19,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The main window's jobs (J8, J15, J16, J18, J24) once a B2C login against the stand-ins has
+    // The main window's jobs once a B2C login against the stand-ins has
     // opened it through MainController, as the program does.
     [Collection("DataCenter")]
     public class PageJobsTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
@@ -51,7 +51,7 @@ namespace DrabeTia.Tests
             return (MainWindow)lifetime.MainWindow;
         }
 
-        // J8: a title tag switches the page, F3 shows the Shanghai index on the quote page, Esc
+        // A title tag switches the page, F3 shows the Shanghai index on the quote page, Esc
         // goes back to the page before.
         [AvaloniaFact]
         public async Task TitleTagsAndHotKeysSwitchPages()
@@ -70,7 +70,7 @@ namespace DrabeTia.Tests
             Assert.Equal((int)PageConstant.NavigateInX.HK, vm.SelectedTabIndex);
         }
 
-        // J8: the status bar's index strip shows the indexes' quotes under their short names.
+        // The status bar's index strip shows the indexes' quotes under their short names.
         [AvaloniaFact]
         public async Task BottomIndexStripShowsTheIndexes()
         {
@@ -80,8 +80,8 @@ namespace DrabeTia.Tests
             Assert.Equal("沪指", strip.BottomIndexColumnWatchDatas[0][0].FieldValue?.ToString());
         }
 
-        // J8: F10 hides the chart that held the focus; the quote tab takes the focus back, so its
-        // hot keys (F5) still act without a click (J10: and the day period tag is highlighted).
+        // F10 hides the chart that held the focus; the quote tab takes the focus back, so its
+        // hot keys (F5) still act without a click (and the day period tag is highlighted).
         [AvaloniaFact]
         public async Task QuoteTabHotKeysActAfterF10()
         {
@@ -100,7 +100,7 @@ namespace DrabeTia.Tests
             Assert.True(day.IsChecked == true && day.Background != null);
         }
 
-        // J15: Enter in the elf jumps to the typed code's security, and HEVODEBUG1 opens the debug
+        // Enter in the elf jumps to the typed code's security, and HEVODEBUG1 opens the debug
         // window. The handler is called as the window registers it: each main window that earlier
         // tests left open also takes the elf's focus events, so a typed key may land in another.
         [AvaloniaFact]
@@ -137,7 +137,7 @@ namespace DrabeTia.Tests
             debug.Close();
         }
 
-        // J10: a guest sees the HK prompt, bound to its view model, in the handicap of a Hong Kong security.
+        // A guest sees the HK prompt, bound to its view model, in the handicap of a Hong Kong security.
         [AvaloniaFact]
         public async Task GuestSeesTheHkPromptOnAHongKongSecurity()
         {
@@ -151,7 +151,7 @@ namespace DrabeTia.Tests
             await Until(() => lifetime.MainWindow.GetVisualDescendants().OfType<DrabeTia.Widgets.HongKongPrompt>().Any(p => p.IsEffectivelyVisible && p.DataContext is HongKongPromptViewModel));
         }
 
-        // J16: the picker lists the quote server's group from the auth centre, and a manual switch
+        // The picker lists the quote server's group from the auth centre, and a manual switch
         // reconnects the group's session to the chosen address.
         [AvaloniaFact]
         public async Task ServerPickerListsTheGroupAndSwitchesManually()
@@ -189,7 +189,7 @@ namespace DrabeTia.Tests
             relay.Stop();
         }
 
-        // J18: a note typed in the tag window for the shown security is saved to the account's folder;
+        // A note typed in the tag window for the shown security is saved to the account's folder;
         // the window is for the security the elf switched to, also when the lists held it already
         // and a focused grid (F6) had made another one current; a text mark typed without a picked colour
         // is saved in the default colour the grids draw it in.
@@ -217,7 +217,7 @@ namespace DrabeTia.Tests
             Assert.Equal(("HOT", "Brush.Cyan7"), (saved.GetMark(new Security("USHA600519")), saved.GetColor(new Security("USHA600519"))));
         }
 
-        // J24: a user action in the main window reaches the quote server through DataCenter.PushCbas.
+        // A user action in the main window reaches the quote server through DataCenter.PushCbas.
         [AvaloniaFact]
         public async Task TelemetryReachesTheServer()
         {

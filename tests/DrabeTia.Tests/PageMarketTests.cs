@@ -14,7 +14,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The market pages (J11-J13): a title tag shows the page, its controls enter the visual tree,
+    // The market pages: a title tag shows the page, its controls enter the visual tree,
     // which marks them visible and starts their refresh, and the data the quote stand-in computed
     // reaches the page's view models.
     [Collection("DataCenter")]
@@ -35,7 +35,7 @@ namespace DrabeTia.Tests
             return await jobs.Open();
         }
 
-        // J9: the 新用户福利 dialog's table shows a row for each recommendation.
+        // The 新用户福利 dialog's table shows a row for each recommendation.
         [AvaloniaFact]
         public async Task NewUserRecommendationsShowInTheTable()
         {
@@ -48,7 +48,7 @@ namespace DrabeTia.Tests
         }
 
 
-        // J11: showing 沪深京 starts the panorama's refresh (which no longer throws on its unset
+        // Showing 沪深京 starts the panorama's refresh (which no longer throws on its unset
         // charts) and its charts get the stand-in's trend of their default indexes.
         [AvaloniaFact]
         public async Task HsPanoramaShownStartsItsRefresh()
@@ -66,7 +66,7 @@ namespace DrabeTia.Tests
     
         static int Rows(DrabeTia.Page.ViewModels.SecurityGridViewModel grid) => grid.VirtualTable.Count(r => r?.Identity is { } s && s.IsGood());
 
-        // J12: the 港股 tag shows the HK grid, which fills from the stand-in's HK securities.
+        // The 港股 tag shows the HK grid, which fills from the stand-in's HK securities.
         [AvaloniaFact]
         public async Task HkPageFillsItsGrid()
         {
@@ -78,7 +78,7 @@ namespace DrabeTia.Tests
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "UHKM00700");
         }
     
-        // J13: the 期货 tag, then its 上海黄金 tab, shows the gold grid with the stand-in's gold block.
+        // The 期货 tag, then its 上海黄金 tab, shows the gold grid with the stand-in's gold block.
         [AvaloniaFact]
         public async Task GoldFuturesPageFillsItsGrid()
         {
@@ -91,7 +91,7 @@ namespace DrabeTia.Tests
             Assert.Contains(grid.VirtualTable, r => r?.Identity?.ToString() == "USGEAu9999");
         }
 
-        // J13: the 期货 tag, then its 上能源 tab, lists the energy exchange's (UCTF) contracts by kind.
+        // The 期货 tag, then its 上能源 tab, lists the energy exchange's (UCTF) contracts by kind.
         [AvaloniaFact]
         public async Task ShangNengFuturesPageFillsItsGrid()
         {
@@ -103,7 +103,7 @@ namespace DrabeTia.Tests
             Assert.All(main.FuturesPageViewModel.ShangNengFuturesPageViewModel.SecurityGridWidgetViewModel.VirtualTable.Where(r => r?.Identity is { } s && s.IsGood()), r => Assert.StartsWith("UCTF", r.Identity.ToString()));
         }
 
-        // J13: the 期货 tag, then its 行业分类 tab: the plates its view model loads (from an https service
+        // The 期货 tag, then its 行业分类 tab: the plates its view model loads (from an https service
         // this test process doesn't reach) become the page's tags, the first one selected for the grid.
         [AvaloniaFact]
         public async Task HangYeFuturesPageShowsThePlatesAsTags()
@@ -120,7 +120,7 @@ namespace DrabeTia.Tests
         static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
             => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
 
-        // J11: the panorama's rank grids get the large-order (DDE) and 5-minute speed fields the
+        // The panorama's rank grids get the large-order (DDE) and 5-minute speed fields the
         // stand-in computes from the trades.
         [AvaloniaFact]
         public async Task HsPanoramaRanksShowOrderFlowAndSpeedFields()
@@ -133,7 +133,7 @@ namespace DrabeTia.Tests
                 && Filled(page.RankGridViewModelByMinuteIncrease, Privotec.Core.QuoteFields.BLOCK_ACCER));
         }
 
-        // J11: the panorama's index grid gets the year-to-date rise (NCZJ) from the stand-in, and it
+        // The panorama's index grid gets the year-to-date rise (NCZJ) from the stand-in, and it
         // and the 5-minute speed rank head those columns with names, not field codes.
         [AvaloniaFact]
         public async Task HsPanoramaIndexGridShowsNamedYearToDateRise()
@@ -146,7 +146,7 @@ namespace DrabeTia.Tests
             Assert.DoesNotContain(page.BlockDataGridViewModel.DisplayQuoteFields.Concat(page.RankGridViewModelByMinuteIncrease.DisplayQuoteFields), f => f.BindDisplayName is "NCZJ" or "BLOCK_ACCER");
         }
 
-        // J11: the panorama's 涨停个股 grid lists the shares the statistics service (V3, which the
+        // The panorama's 涨停个股 grid lists the shares the statistics service (V3, which the
         // passport of ./run.sh names) selects at their board's limit, with their limit-up state:
         // live trades keep the stand-in's sealed share (中原证券) there.
         [AvaloniaFact]
@@ -164,7 +164,7 @@ namespace DrabeTia.Tests
             Assert.Equal("USHA601375", grid.VirtualTable[0].Identity.ToString());
         }
 
-        // J11: 沪深板块 lists the index sectors; the selected one's members fill the lower grid and its count.
+        // 沪深板块 lists the index sectors; the selected one's members fill the lower grid and its count.
         [AvaloniaFact]
         public async Task ShszPlateShowsTheMembersOfTheSelectedSector()
         {
@@ -177,7 +177,7 @@ namespace DrabeTia.Tests
             Assert.Contains(plate.DetailedViewModel.VirtualTable, r => r?.Identity?.ToString() is "USHA600519" or "USZA000858" or "USHA688981" or "USZA300750");
         }
 
-        // J11: a tag of 全部A股 clicked filters the grid to its block; a block the elf chose (61)
+        // A tag of 全部A股 clicked filters the grid to its block; a block the elf chose (61)
         // takes the tags' highlight.
         [AvaloniaFact]
         public async Task AllASharesTagFiltersTheGrid_AndTheElfsBlockIsHighlighted()
@@ -195,7 +195,7 @@ namespace DrabeTia.Tests
             Assert.Equal(new[] { "沪市A股" }, tags.Where(t => t.IsChecked == true).Select(t => (string)t.Content));
         }
 
-        // J13: the futures panorama's 原油 panel fills from its local contract list (sc9999 and the
+        // The futures panorama's 原油 panel fills from its local contract list (sc9999 and the
         // two foreign crude contracts), and the 境外 panel gets the futures rise the stand-in computes.
         [AvaloniaFact]
         public async Task FuturesPanoramaFillsCrudeAndForeignPanels()
@@ -209,7 +209,7 @@ namespace DrabeTia.Tests
             Assert.Contains(page.OilFutureGridViewMode.VirtualTable, r => r?.Identity?.ToString() == "UYLFBRN0Y");
         }
 
-        // J11: the bonds, fund and REITs pages open on their view models and fill their first
+        // The bonds, fund and REITs pages open on their view models and fill their first
         // grid from the stand-in's convertible bond, ETF and REIT.
         [AvaloniaFact]
         public async Task BondsFundAndReitsPagesFillTheirGrids()

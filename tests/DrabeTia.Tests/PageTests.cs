@@ -11,10 +11,10 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The 011 pages and windows (J8-J26), through their view models.
+    // The 011 pages and windows, through their view models.
     public class PageTests
     {
-        // J17 system settings: a chosen option is written to SystemConfig, and the second name of
+        // System settings: a chosen option is written to SystemConfig, and the second name of
         // the zoom option follows it.
         [Fact]
         public void SystemSettingsWriteTheChosenOptionToSystemConfig()
@@ -32,7 +32,7 @@ namespace DrabeTia.Tests
             Assert.Equal(other, new SystemSettingViewModel().ZoomKlineSelectedIndex);
         }
 
-        // J10 interval statistics (a drag on the intraday chart): prices, range and the amount
+        // Interval statistics (a drag on the intraday chart): prices, range and the amount
         // traded between the two points, the sums before the start taken off.
         [Fact]
         public async Task TrendIntervalStatisticsCoverTheDraggedPoints()
@@ -75,7 +75,7 @@ namespace DrabeTia.Tests
             Assert.Equal(1600.0 / 150, avg.CalculatePushAverage(Push(150, 12)), 6);
         }
 
-        // J10 chips (cost distribution): the panel shows for candle periods only, follows the
+        // Chips (cost distribution): the panel shows for candle periods only, follows the
         // newest candle until the chart selects another, and ignores the chart while a pushed
         // series has no candles.
         [Fact]
@@ -102,12 +102,12 @@ namespace DrabeTia.Tests
             GC.KeepAlive(vm);
         }
 
-        // J10 interval statistics: the chart's drag mask (with its F10 board) that the quote page's
+        // Interval statistics: the chart's drag mask (with its F10 board) that the quote page's
         // layout loads by name is built; its views' ancestor bindings resolve at run time.
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void ChartDragMaskIsBuilt() => Assert.NotNull(new DrabeTia.Widgets.DrawLayerMask());
 
-        // J10: the simple F10 board closed by its close button opens again from the tools menu (which
+        // The simple F10 board closed by its close button opens again from the tools menu (which
         // closes the board, then opens it unless it is still closing) with its text shown.
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public async Task ClosedF10BoardOpensAgain()
@@ -123,7 +123,7 @@ namespace DrabeTia.Tests
             Assert.Equal(1, Avalonia.Controls.ControlExtensions.FindControl<Avalonia.Controls.StackPanel>(board, "text_panel").Opacity);
         }
 
-        // J10 guest invitation: the first card shows its tips, and the right arrow shows the next
+        // Guest invitation: the first card shows its tips, and the right arrow shows the next
         // card once (one telemetry record).
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void GuestInvitationArrowShowsTheNextCardOnce()

@@ -14,7 +14,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The quote page's boards (J10) in the main window a B2C login opens: key data (关键数据) by the
+    // The quote page's boards in the main window a B2C login opens: key data (关键数据) by the
     // page of the security's market, the left watch list, chips, news, the cross-line labels.
     [Collection("DataCenter")]
     public class QuoteBoardTests : IClassFixture<MvvmAppTests.Servers>, IDisposable

@@ -21,7 +21,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The security quote page (J10) and the realtime-analysis popup (J20) in the main window that a
+    // The security quote page and the realtime-analysis popup in the main window that a
     // B2C login opens through MainController.
     [Collection("DataCenter")]
     public class QuotePageTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
@@ -41,7 +41,7 @@ namespace DrabeTia.Tests
             return security;
         }
 
-        // J10: the quote page's widgets, started as the page shows them, fill the intraday trend,
+        // The quote page's widgets, started as the page shows them, fill the intraday trend,
         // the trade ticks and the five-level order book of the security from the quote stand-in.
         [AvaloniaFact]
         public async Task QuotePageShowsTheTrendAndTicksOfTheSecurity()
@@ -62,7 +62,7 @@ namespace DrabeTia.Tests
             Assert.True(book.AskDatas.Last().Price.PriceValue > book.BidDatas.First().Price.PriceValue);
         }
 
-        // J10 history trend: the quote page's request reaches the window through the SDK's callback
+        // History trend: the quote page's request reaches the window through the SDK's callback
         // helper; it reports itself shown, and a switch of the security hides it again.
         [AvaloniaFact]
         public async Task HistoryTrendWindowOpensOnRequest_AndASecuritySwitchHidesIt()
@@ -83,7 +83,7 @@ namespace DrabeTia.Tests
             Assert.False(window.IsVisible);
         }
 
-        // J10 history trend: the window opens on the day asked for and draws that day's minutes.
+        // History trend: the window opens on the day asked for and draws that day's minutes.
         [AvaloniaFact]
         public async Task HistoryTrendWindowDrawsTheTrendOfTheDay()
         {
@@ -99,7 +99,7 @@ namespace DrabeTia.Tests
             TrendCallBackHelper.Instance.DoHideHistoryTrendWindow();
         }
 
-        // J10: a favourites row jumped to (double-click, Enter), or a security the elf switched to,
+        // A favourites row jumped to (double-click, Enter), or a security the elf switched to,
         // opens that stock on the quote page, not the one picked in the page's left list before.
         [AvaloniaFact]
         public async Task FavouriteJumpedToOpensThatStock_NotTheOnePickedOnTheLeftBefore()
@@ -137,7 +137,7 @@ namespace DrabeTia.Tests
             }
         }
 
-        // J20: the main window's timer asks for the index's tape-reading news, and the latest one
+        // The main window's timer asks for the index's tape-reading news, and the latest one
         // pops up as the realtime-analysis box over the main window.
         [AvaloniaFact]
         public async Task RealtimeAnalysisPopsUpTheIndexNews()

@@ -10,7 +10,7 @@ using static DrabeTia.Tests.TestSupport;
 
 namespace DrabeTia.Tests
 {
-    // The handicap panels at the right of the security quote page (J10) in the main window a B2C
+    // The handicap panels at the right of the security quote page in the main window a B2C
     // login opens: fund flow, finance, stock gene, constituents, market change, turnover, HK prompt.
     [Collection("DataCenter")]
     public class QuotePanelTests : IClassFixture<MvvmAppTests.Servers>, IDisposable

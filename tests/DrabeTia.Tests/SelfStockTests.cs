@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J35: the self-stock service of 005/008 (query, add, remove, move, sync with the watch-list
+    // The self-stock service of 005/008 (query, add, remove, move, sync with the watch-list
     // stand-in, local cache) and the rules it rests on (action merge, the server's answer).
     public class SelfStockTests
     {

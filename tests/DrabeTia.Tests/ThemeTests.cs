@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // J1: the theme files the apps include load under Avalonia 11 and give the keys the code looks up.
+    // The theme files the apps include load under Avalonia 11 and give the keys the code looks up.
     public class ThemeTests
     {
         private const string Ui = "avares://DrabeTia.UI.Avalonia/";

@@ -35,7 +35,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void WidgetsAndPrivotecWindow_ShowWithTheirTemplates()
         {
-            // J8 title tags, J11 sector tags, J21 dialog buttons, the tab and title parts of the quote pages.
+            // Title tags, sector tags, dialog buttons, the tab and title parts of the quote pages.
             var window = new Window();
             AddTheme(window);
             var controls = new Control[]
@@ -66,7 +66,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void QuotePanelPartsLoginBoxesAndDialogs_ShowWithTheAppTheme()
         {
-            // J15 keyboard elf, J10/J31 quote panel parts and playback bar, J2/J30/J31 login boxes, J21 confirm box, J30 slider captcha.
+            // Keyboard elf, quote panel parts and playback bar, login boxes, confirm box, slider captcha.
             var converters = new ResourceInclude(new Uri(Ui)) { Source = new Uri(Ui + "PrivotecConvers/PrivotecConversRes.axaml") };
             Avalonia.Application.Current.Resources.MergedDictionaries.Add(converters);
             try
@@ -112,7 +112,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void UserNameHistory_DropDownListsNames_AndPickWritesTheName()
         {
-            // J2/J30 remembered accounts: the drop-down under the user-name box.
+            // Remembered accounts: the drop-down under the user-name box.
             var window = new Window();
             AddTheme(window);
             var box = new UserNameTextBox { UserNames = new List<string> { "13800000001", "guest01" } };
@@ -134,7 +134,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void TrendChart_PriceAxisCentredOnPreviousClose_AndLabelledInPercent()
         {
-            // J10/J31 intraday trend chart: the price axis is symmetric around the previous close.
+            // Intraday trend chart: the price axis is symmetric around the previous close.
             var window = new Window();
             AddTheme(window);
             var chart = new SecurityTrendChart { Security = Privotec.Core.Security.BadSecurity };
@@ -161,7 +161,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void SecurityGrid_HeaderClickTogglesOrder_OtherColumnStartsDescending()
         {
-            // J11/J12 sortable grids: a header click asks for the list again from the top, sorted by that column.
+            // Sortable grids: a header click asks for the list again from the top, sorted by that column.
             var window = new Window();
             AddTheme(window);
             var rise = new DrabeTia.Glue.DataField { Field = Privotec.Core.QuoteFields.rise_percentage, DisplayName = "涨幅" };
@@ -193,7 +193,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void SecurityGrid_AsksForTheRowsThatFit_AndShowsTheBoundRowsUnderTheHeader()
         {
-            // J31 list tabs: the grid reports how many rows fit, then draws the page it is given.
+            // List tabs: the grid reports how many rows fit, then draws the page it is given.
             var window = new Window { Height = 56 + 10 * 28 };
             AddTheme(window);
             // its cells' converters come from the application, as the apps include PrivotecConversRes.axaml
@@ -296,14 +296,14 @@ namespace DrabeTia.Tests
             window.KeyPressQwerty(PhysicalKey.F3, RawInputModifiers.None);
             window.Close();
 
-            // J8 Alt+Q quits only with Alt; a control registration counts only around the focus, and once removed the window's key runs.
+            // Alt+Q quits only with Alt; a control registration counts only around the focus, and once removed the window's key runs.
             Assert.Equal(new[] { "Alt+Q", "window F4", "around F3", "window F3" }, ran);
         }
 
         [AvaloniaFact]
         public void FieldValueColour_TicksAgainstPreviousClose_ChangesAgainstZero_TradeClassByCode()
         {
-            // J10/J12 rise and fall colours, read from the active colour scheme.
+            // Rise and fall colours, read from the active colour scheme.
             var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
             var resources = Avalonia.Application.Current.Resources;
             DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
@@ -354,7 +354,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public void NumericBox_TypedDigitsBecomeItsValue()
         {
-            // J10 indicator settings, J19 watch-assist settings: a digit typed after the number is taken.
+            // Indicator settings, watch-assist settings: a digit typed after the number is taken.
             var window = new Window();
             AddTheme(window);
             var box = new NumericTextBox { Value = 5, MinValue = 1, MaxValue = 250, Width = 50 };
@@ -371,7 +371,7 @@ namespace DrabeTia.Tests
         [AvaloniaFact]
         public async System.Threading.Tasks.Task PlaybackBar_PlayedToTheEnd_StandsStoppedWithItsToggleOff()
         {
-            // J10 history-trend playback: at the end the timer stops and the play toggle turns off.
+            // History-trend playback: at the end the timer stops and the play toggle turns off.
             var window = new Window();
             AddTheme(window);
             var bar = new PlayProgressBar { PlaySpeed = 120 };

@@ -71,8 +71,8 @@ namespace DrabeTia.Tests
         }
     }
 
-    // The embedded web pages of a logged-in main window (J14, J22) and the web trade page's bridge
-    // (J5): a script call through the browser stand-in reaches the project's [BrowserApi] dispatch.
+    // The embedded web pages of a logged-in main window and the web trade page's bridge:
+    // a script call through the browser stand-in reaches the project's [BrowserApi] dispatch.
     [Collection("DataCenter")]
     public class WebPageBridgeTests : IClassFixture<MvvmAppTests.Servers>, IDisposable
     {
@@ -80,7 +80,7 @@ namespace DrabeTia.Tests
         public WebPageBridgeTests(MvvmAppTests.Servers servers) => this.servers = servers;
         public void Dispose() => TestSupport.CloseWindows();
 
-        // J14: the 选股 tag shows the configured page, whose script object answers each bridge family.
+        // The 选股 tag shows the configured page, whose script object answers each bridge family.
         [AvaloniaFact]
         public async Task StockPickingPage_AnswersEachBridgeFamilyFromTheProject()
         {
@@ -106,7 +106,7 @@ namespace DrabeTia.Tests
             Assert.Equal(1, await browser.RunPageScript("Info.CanJumpToNewInfoUrl()"));
         }
 
-        // J22: the F10 panel (F10 key) and the diagnosis panel load the shown security's pages.
+        // The F10 panel (F10 key) and the diagnosis panel load the shown security's pages.
         [AvaloniaFact]
         public async Task F10AndDiagnosisPanels_LoadTheShownSecurity()
         {
@@ -129,7 +129,7 @@ namespace DrabeTia.Tests
             Assert.Contains("&name=贵州茅台&", diagnosis.Url);
         }
 
-        // J5: the web trade page's quote request (Blazer.transfer) reaches 014's worker, and the
+        // The web trade page's quote request (Blazer.transfer) reaches 014's worker, and the
         // page's stored values (Blazer.set) come back through Blazer.get and Blazer.auth.
         [AvaloniaFact]
         public async Task WebTradePage_TransfersQuoteRequestsAndKeepsItsValues()

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 006's handicap panels of the quote page (J10) fed stand-in data: what each one computes from it.
+    // 006's handicap panels of the quote page fed stand-in data: what each one computes from it.
     public class WidgetsPanelsTests
     {
         // The widgets read their colours and field converters from the application's resources.
@@ -196,7 +196,7 @@ namespace DrabeTia.Tests
 
 namespace DrabeTia.Tests
 {
-    // J10: the chips panel fed the stand-in's daily candles draws the cost distribution and fills its detail box.
+    // The chips panel fed the stand-in's daily candles draws the cost distribution and fills its detail box.
     [Collection("DataCenter")]
     public class ChipsWidgetTests : IClassFixture<ChartWidgetsTests.Server>
     {

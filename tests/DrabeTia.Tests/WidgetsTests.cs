@@ -158,7 +158,7 @@ namespace DrabeTia.Tests
             }
         }
     }
-    // J10: the quote page's charts, fed replies of the stand-in quote server, compute their series and draw them.
+    // The quote page's charts, fed replies of the stand-in quote server, compute their series and draw them.
     [Collection("DataCenter")]
     public class ChartWidgetsTests : IClassFixture<ChartWidgetsTests.Server>
     {

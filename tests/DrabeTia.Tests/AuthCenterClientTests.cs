@@ -15,7 +15,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 018's auth-centre client against the HTTP auth centre stand-in.
+    // Syleren.Identity.Client.Application's auth-centre client against the HTTP auth centre stand-in.
     public class AuthCenterClientTests
     {
         class AppInfo : IAppInfo

@@ -24,7 +24,7 @@ using StandIn.Servers.Quote;
 
 namespace DrabeTia.Tests
 {
-    // 004's login window parts. The login check compares the typed code with the drawn one,
+    // DrabeTia.B2BApp's login window parts. The login check compares the typed code with the drawn one,
     // both handed to the login view model through VerifyControl's bindings. Some set the product
     // (B2BProduct.Current), which the logins read, so they run in the logins' collection.
     [Collection("DataCenter")]

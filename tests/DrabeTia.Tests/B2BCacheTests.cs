@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 003's local watch-list cache (what 004's WatchListDataCenter keeps) and the daily-active record.
+    // DrabeTia.B2B's local watch-list cache (what DrabeTia.B2BApp's WatchListDataCenter keeps) and the daily-active record.
     public class B2BCacheTests
     {
         [Fact]

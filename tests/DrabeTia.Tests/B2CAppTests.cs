@@ -18,7 +18,7 @@ using static DrabeTia.Tests.TestSupport;
 namespace DrabeTia.Tests
 {
     // The B2C terminal's login view model against the stand-in auth centre and quote server
-    // (started in-process by MvvmAppTests.Servers); a login opens 011's main window through
+    // (started in-process by MvvmAppTests.Servers); a login opens DrabeTia.Page's main window through
     // MainController the way the program does.
     [Collection("DataCenter")]
     public class B2CAppTests : IClassFixture<MvvmAppTests.Servers>, IDisposable

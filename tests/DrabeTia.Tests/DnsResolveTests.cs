@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The resolver and its cache file (workspace/DNSCache.json), as 004's InitDnsResolve sets it up.
+    // The resolver and its cache file (workspace/DNSCache.json), as DrabeTia.B2BApp's InitDnsResolve sets it up.
     public class DnsResolveTests
     {
         static PrivotecDnsConfig Config(string path) => new PrivotecDnsConfig

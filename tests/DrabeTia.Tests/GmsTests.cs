@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 001 CSharpGMS initialises, opens a session to the GMS peer, sends a request and a push message,
+    // CSharpGMS initialises, opens a session to the GMS peer, sends a request and a push message,
     // and hands on the response and the server push.
     public class GmsTests
     {

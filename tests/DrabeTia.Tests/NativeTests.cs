@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 004's Linux platform services over the native libraries (lib/*.so stand-ins): the RSA encryption of
+    // DrabeTia.B2BApp's Linux platform services over the native libraries (lib/*.so stand-ins): the RSA encryption of
     // the B2B login request, the machine details the request carries, and the SIGSEGV handler kept
     // around CEF's start. The classes are internal to DrabeTia.B2BApp, so they are reached by name.
     public class NativeTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The SDK services the 011 pages rest on, against the stand-ins: the picking service's new-stock
+    // The SDK services the DrabeTia.Page pages rest on, against the stand-ins: the picking service's new-stock
     // list (the A-share filters), the option products and strikes (option page and its grids), and
     // the trade code of an offshore security (security info panel).
     [Collection("DataCenter")]

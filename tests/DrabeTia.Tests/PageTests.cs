@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The 011 pages and windows, through their view models.
+    // The DrabeTia.Page pages and windows, through their view models.
     public class PageTests
     {
         // System settings: a chosen option is written to SystemConfig, and the second name of

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The self-stock service of 005/008 (query, add, remove, move, sync with the watch-list
+    // The self-stock service of Privotec.SelfStock.Common/Privotec.SelfStock (query, add, remove, move, sync with the watch-list
     // stand-in, local cache) and the rules it rests on (action merge, the server's answer).
     public class SelfStockTests
     {

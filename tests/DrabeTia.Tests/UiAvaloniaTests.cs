@@ -16,7 +16,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 015 DrabeTia.UI.Avalonia: the controls and base window the jobs open, hot-key routing, number formats.
+    // DrabeTia.UI.Avalonia: the controls and base window the jobs open, hot-key routing, number formats.
     public class UiAvaloniaTests
     {
         private const string Ui = "avares://DrabeTia.UI.Avalonia/";
@@ -83,7 +83,7 @@ namespace DrabeTia.Tests
                 var panel = new WrapPanel();
                 panel.Children.AddRange(controls);
                 window.Content = panel;
-                // The news and watch lists show the quote view model's lists (007's StockInfoList, WatchList).
+                // The news and watch lists show the quote view model's lists (DrabeTia.Mvvm's StockInfoList, WatchList).
                 window.DataContext = new
                 {
                     StockInfoList = new[] { new DrabeTia.Glue.NewsInfo { Title = "年报", Date = new DateTime(2025, 3, 1), URL = "x" } },

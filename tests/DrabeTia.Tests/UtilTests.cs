@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 010 DrabeTia.Util: the time helpers the charts and requests rest on, and the shared
+    // DrabeTia.Util: the time helpers the charts and requests rest on, and the shared
     // feature switches.
     public class UtilTests
     {

@@ -22,8 +22,8 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // The HTTP requests the code makes through the SDK (010's FinanceHelper, Globals as the pages call
-    // it, 008's watch-list protocol) reach the web stand-in through the system proxy, as in a run with
+    // The HTTP requests the code makes through the SDK (DrabeTia.Util's FinanceHelper, Globals as the pages call
+    // it, Privotec.SelfStock's watch-list protocol) reach the web stand-in through the system proxy, as in a run with
     // http_proxy set; each answer comes from the market data file.
     public class WebStandInTests
     {
@@ -129,7 +129,7 @@ namespace DrabeTia.Tests
             Assert.Contains("&name=贵州茅台&", diagnosis.Url);
         }
 
-        // The web trade page's quote request (Blazer.transfer) reaches 014's worker, and the
+        // The web trade page's quote request (Blazer.transfer) reaches ZenveFen.NET.SDK's worker, and the
         // page's stored values (Blazer.set) come back through Blazer.get and Blazer.auth.
         [AvaloniaFact]
         public async Task WebTradePage_TransfersQuoteRequestsAndKeepsItsValues()

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 006's handicap panels of the quote page fed stand-in data: what each one computes from it.
+    // DrabeTia.Widgets' handicap panels of the quote page fed stand-in data: what each one computes from it.
     public class WidgetsPanelsTests
     {
         // The widgets read their colours and field converters from the application's resources.

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace DrabeTia.Tests
 {
-    // 006's chart indicators (the SDK calculator the K-line and trend charts call), against
+    // DrabeTia.Widgets' chart indicators (the SDK calculator the K-line and trend charts call), against
     // values worked by hand.
     public class WidgetsTests
     {

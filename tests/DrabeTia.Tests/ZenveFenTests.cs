@@ -10,7 +10,7 @@ using ZenveFen.NET.SDK;
 
 namespace DrabeTia.Tests
 {
-    // The web trade page's quote requests reach 014 as protobuf bytes and get a reply back.
+    // The web trade page's quote requests reach ZenveFen.NET.SDK as protobuf bytes and get a reply back.
     [Collection("DataCenter")]
     public class ZenveFenTests
     {

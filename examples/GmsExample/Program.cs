@@ -1,4 +1,4 @@
-// Example of 001 CSharpGMS: opens a session to the GMS peer of stubs/Servers (127.0.0.1, port given as the
+// Example of CSharpGMS: opens a session to the GMS peer of stubs/Servers (127.0.0.1, port given as the
 // first argument, default 18860), sends a request and a push message, prints the reply and the push.
 using System.Text;
 using CSharpGMS;

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the base of the plot controls of OxyPlot's Avalonia renderer (not served by NuGet),
  * written from the project's callers and styles: draws its PlotModel through AvaloniaRenderContext.
- * When a style gives the control a template with a PART_Panel (as 015's Default.xaml does), the
+ * When a style gives the control a template with a PART_Panel (as DrabeTia.UI.Avalonia's Default.xaml does), the
  * model is drawn on a surface placed in that panel, so the template's background lies under the
  * plot instead of over it; without such a template the control draws itself. There is no mouse
  * controller, so the zoom rectangle is never shown; its template is kept for the styles that set it.

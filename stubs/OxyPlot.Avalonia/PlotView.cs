@@ -1,6 +1,6 @@
 /*
  * Stand-in for the PlotView control of OxyPlot's Avalonia renderer (not served by NuGet): draws a
- * PlotModel given in code (Model), through PlotBase. 015's Default.xaml styles it.
+ * PlotModel given in code (Model), through PlotBase. DrabeTia.UI.Avalonia's Default.xaml styles it.
  */
 using Avalonia;
 

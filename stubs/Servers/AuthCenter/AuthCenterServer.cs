@@ -1,4 +1,4 @@
-// Stand-in for the maker's HTTP auth centre that 018's AuthCenterService calls (B2C and Mvvm login):
+// Stand-in for the maker's HTTP auth centre that Syleren.Identity.Client.Application's AuthCenterService calls (B2C and Mvvm login):
 // RSA public key, password login, passport, slider captcha (prehandle, images, ticket), SMS send and
 // check, guest accounts. Listens on 127.0.0.1 only; port, the passport's server lists and the users come from
 // AuthCenter.json beside this file; registered guests are kept in AuthCenter.guests.jsonl beside it, the

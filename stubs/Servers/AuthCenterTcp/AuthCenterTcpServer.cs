@@ -1,4 +1,4 @@
-// Stand-in for the maker's TCP auth centre of the B2B login (004's AuthCenterTcpB2B through
+// Stand-in for the maker's TCP auth centre of the B2B login (DrabeTia.B2BApp's AuthCenterTcpB2B through
 // HcryptEncryptSocket). Listens on 127.0.0.1 only; port, the passport's server lists, the trade
 // servers and the users come from AuthCenterTcp.json beside this file. Per connection: it sends its
 // RSA public key (DER SubjectPublicKeyInfo), reads the request fields (GBK) and the RSA-encrypted

@@ -1,4 +1,4 @@
-// Stand-in for the GMS session server that 001 CSharpGMS reaches through the GmsSessionSdk stand-in
+// Stand-in for the GMS session server that CSharpGMS reaches through the GmsSessionSdk stand-in
 // (stubs/native/GmsSessionSdk), on 127.0.0.1. Frames: u32 length of the rest, u8 type, u32 sequence,
 // u16 word (service type or status), u32 header length, header, body; little-endian.
 // A session is admitted when its auth info names a passport; a request is answered with the length

@@ -1,6 +1,6 @@
 // Stand-in for the maker's quote data servers behind the SDK's DataCenter, on 127.0.0.1: V2 on
 // port PortV2 (default 18610) and V3 on PortV3 (default 18611) of data/market.json. Frames are a
-// 4-byte big-endian length and UTF-8 JSON (see 019's QuoteProtocol). Every answer is computed
+// 4-byte big-endian length and UTF-8 JSON (see Privotec.Core's QuoteProtocol). Every answer is computed
 // from MarketData: realtime fields, sorted and paged lists, search, candles per period with
 // ex-rights, the intraday trend, trade ticks; subscribers get pushes as live trades happen.
 using System.Buffers.Binary;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's watch-list server (my_stock.php) that 008's SelfStockProtocol posts to, on
+// Stand-in for the maker's watch-list server (my_stock.php) that Privotec.SelfStock's SelfStockProtocol posts to, on
 // 127.0.0.1; port from the setting STANDIN_SELFSTOCK_PORT (default 18620, the SelfStockServer URL of
 // the stand-in passport). It answers plain requests and, as a proxy target, absolute ones.
 // A request is a form post "param=" + Base64 ('-', '_' alphabet) of GBK "do=get|put&account=..&passwd=..

@@ -1,5 +1,5 @@
-// Stand-in for the mail server that 011's BugReport sends crash reports to, on 127.0.0.1; port from
-// the setting STANDIN_SMTP_PORT (default 18625, the Smtp setting of 010's Appsettings.xml). It speaks
+// Stand-in for the mail server that DrabeTia.Page's BugReport sends crash reports to, on 127.0.0.1; port from
+// the setting STANDIN_SMTP_PORT (default 18625, the Smtp setting of DrabeTia.Util's Appsettings.xml). It speaks
 // plain SMTP (HELO/EHLO, MAIL, RCPT, DATA, RSET, NOOP, QUIT; no TLS, no AUTH offered) and keeps each
 // mail it accepts: in Mails, and as a numbered .eml file in the folder mails/ beside the program.
 using System.Collections.Concurrent;

@@ -1,7 +1,7 @@
 // Stand-in for the maker's web services behind WebServer: each answer is computed from the market data
 // file (Quote/data/market.json), in the shape its caller parses. Routes (any host):
-//   /proxy/f10/arsenal/finance/stock/index/list/?code=      010 FinanceHelper, newest standard indicators
-//   /proxy/f10/arsenal/finance/stock/index/explain/?code=   010 FinanceHelper, how each indicator is got
+//   /proxy/f10/arsenal/finance/stock/index/list/?code=      DrabeTia.Util FinanceHelper, newest standard indicators
+//   /proxy/f10/arsenal/finance/stock/index/explain/?code=   DrabeTia.Util FinanceHelper, how each indicator is got
 //   /java-extended-api/stockanalysis/get_stock_finance_by_code?stock_code=   core interpretation
 //   /api/tradeday/get/                                      trade days, newest first, from the bars' dates
 //   /transfer/index/index/?app=21&code=                     stock gene (limit-ups in the bars), GBK
@@ -12,9 +12,9 @@
 //   /api/query?question=上市天数<=N                          stock picking: the stocks listed within N days of the bars' last day
 //   /q?ts=                                                  login-error counter; answers the hits counted
 //   /operationapi/systemtime                                daily-active report (User-Agent); answers the time
-//   /futgwapi/api/market/v1/contract/getMainContractList    011 MainContractClass (https): each domestic futures variety's main contract
-//   /futgwapi/api/data/quote_tab/v1/config?type=domestic    011 MainContractClass (https): the domestic futures varieties in tabs by plate
-//   /custom/?reqtype=1|2&userid=&indexid=                   013 BlockStockItem: a user group's index (its codes kept; sums of prices)
+//   /futgwapi/api/market/v1/contract/getMainContractList    DrabeTia.Page MainContractClass (https): each domestic futures variety's main contract
+//   /futgwapi/api/data/quote_tab/v1/config?type=domestic    DrabeTia.Page MainContractClass (https): the domestic futures varieties in tabs by plate
+//   /custom/?reqtype=1|2&userid=&indexid=                   DrabeTia.Glue BlockStockItem: a user group's index (its codes kept; sums of prices)
 // Anything else is unknown (404).
 using System.Collections.Concurrent;
 using System.Text;

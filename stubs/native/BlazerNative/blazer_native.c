@@ -1,4 +1,4 @@
-/* Stand-in for the native library lib/libblazer_native.so that 004's X11HardInfoApiWapper P/Invokes:
+/* Stand-in for the native library lib/libblazer_native.so that DrabeTia.B2BApp's X11HardInfoApiWapper P/Invokes:
  * get_hardware_info, returning by value the 13 text fields of CHardWareInfo (each char[255], NUL-ended),
  * read from this machine; a field this machine does not expose (or does not let this user read) is empty.
  *   MACAddress        hardware address of the first non-loopback interface that is up (else the first),

@@ -1,4 +1,4 @@
-/* Stand-in for the native GMS session SDK (GmsSessionSdk) that 001 CSharpGMS P/Invokes: the exports it
+/* Stand-in for the native GMS session SDK (GmsSessionSdk) that CSharpGMS P/Invokes: the exports it
  * calls, speaking plain frames over TCP to the GMS peer stand-in (stubs/Servers/Gms). One frame is
  * u32 length of the rest, u8 type, u32 sequence, u16 word (service type or status), u32 header length,
  * header, body; integers little-endian. */

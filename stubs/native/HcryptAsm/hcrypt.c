@@ -1,4 +1,4 @@
-/* Stand-in for the native crypto library lib/libhcrypt_asm-2.4.so that 004's X11HcryptApiWrapper
+/* Stand-in for the native crypto library lib/libhcrypt_asm-2.4.so that DrabeTia.B2BApp's X11HcryptApiWrapper
  * P/Invokes: the exports it declares, computed with Debian's OpenSSL libcrypto.
  *
  * Results: 0 = done; -1 = bad argument, unknown algorithm or no key; -2 = output buffer too small

@@ -1,4 +1,4 @@
-/* Stand-in for the native library lib/libsharphandlerfix.so that X11SigsegHandler (004, and 016's App)
+/* Stand-in for the native library lib/libsharphandlerfix.so that X11SigsegHandler (DrabeTia.B2BApp, and DrabeTia.B2CApp's App)
  * P/Invokes around CEF's start-up.
  *   save_c_sharp_default_handler     keeps the SIGSEGV action now installed (the .NET runtime's)
  *   restore_c_sharp_default_handler  puts the kept action back (with sigaction), undoing any handler

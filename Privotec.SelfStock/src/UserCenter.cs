@@ -1,7 +1,7 @@
 /*
  * The account's cloud watch list as the programs reach it at login and logout. The two Func
  * properties are what the B2B terminal points at its local list (WatchListDataCenter); they start
- * on the B2C pair, which passes through to the self-stock protocol (008) and its server.
+ * on the B2C pair, which passes through to the self-stock protocol (Privotec.SelfStock) and its server.
  */
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 /*
  * The maker's SDK event types that the chart and list widgets hand to their view-model commands
  * (TrendChartOperation, KLineChartOperation, WatchListBoxOperation): the kind of event and its
- * argument, the crosshair position data and a named chart action. Only 006 and 011 use them.
+ * argument, the crosshair position data and a named chart action. Only DrabeTia.Widgets and DrabeTia.Page use them.
  */
 using Avalonia;
 

@@ -1,5 +1,5 @@
 /*
- * The SDK's side of the auth centre (B2C and Mvvm login, B2B Level-2 and guest logins) over 018's
+ * The SDK's side of the auth centre (B2C and Mvvm login, B2B Level-2 and guest logins) over Syleren.Identity.Client.Application's
  * AuthCenterService. A login is three requests: the RSA public key, the session (account and
  * password encrypted with that key) and the passport of the session; the answers become an
  * AuthTokenV1 whose three parts carry their own error codes. AuthAsync is the login the programs

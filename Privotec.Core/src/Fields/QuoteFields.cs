@@ -260,7 +260,7 @@ namespace Privotec.Core
         public static readonly QuoteField dynamic_price_earning_ratio = QuoteField.Register(254, "市盈(动)", FieldDataType.Double);
         public static readonly QuoteField exerciseprice = QuoteField.Register(255, "行权价", FieldDataType.Double);
         public static readonly QuoteField fall_count = QuoteField.Register(256, "下跌家数", FieldDataType.Int32);
-        // the code column takes id 5, the one a fund-flow reply leaves out of its numbers (011 FetchHelper)
+        // the code column takes id 5, the one a fund-flow reply leaves out of its numbers (DrabeTia.Page's FetchHelper)
         public static readonly QuoteField full_code = QuoteField.Register(5, "代码", FieldDataType.String);
         public static readonly QuoteField futures_base_diff = QuoteField.Register(258, "基差", FieldDataType.Double);
         public static readonly QuoteField futures_commission_difference = QuoteField.Register(259, "委差", FieldDataType.Double);

@@ -37,7 +37,7 @@ namespace Privotec.Core.Auth.V1
             return new XElement("AuthPublicKeyV1", imported_xe);
         }
 
-        /// <summary>018 的请求所用的公钥信息</summary>
+        /// <summary>Syleren.Identity.Client.Application 的请求所用的公钥信息</summary>
         internal AuthPublicKeyInfo ToKeyInfo()
         {
             return new AuthPublicKeyInfo { IsBad = IsBad, Version = Version, Parameters = Parameters };

@@ -1,5 +1,5 @@
 /*
- * The host's side of the web trade page, implemented by 004's WebBrowserService and handed to
+ * The host's side of the web trade page, implemented by DrabeTia.B2BApp's WebBrowserService and handed to
  * BlazerService.Initialize.
  */
 using System;

@@ -30,12 +30,12 @@ namespace Privotec.Cbas
     {
       get
       {
-        var o1 = Interlocked.Increment(ref m_action_rank);
-        if (o1 >= 1000000)
+        var number = Interlocked.Increment(ref m_action_rank);
+        if (number >= 1000000)
         {
           return Interlocked.Exchange(ref m_action_rank, 0);
         }
-        return o1;
+        return number;
       }
     }
     ///<Summary>状态类型的打点规则</Summary>

@@ -19,10 +19,10 @@ namespace DrabeTia.Resources
 
         public static Stream GetFileStream(string name)
         {
-            var obj = _embeddedFileProvider.GetFileInfo(name);
+            var fileInfo = _embeddedFileProvider.GetFileInfo(name);
             // A missing file yields null rather than an exception.
-            if (obj.Exists)
-                return obj.CreateReadStream();
+            if (fileInfo.Exists)
+                return fileInfo.CreateReadStream();
             else return null;
         }
 

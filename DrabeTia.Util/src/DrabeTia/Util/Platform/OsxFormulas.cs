@@ -89,19 +89,19 @@ public class OsxFormulas : IFormulas
 
     public void OpenUrl(string url)
     {
-        var flag = false;
+        var started = false;
         string argument = url;
         foreach (string command in linuxCommands)
             try
             {
-                if (flag)
+                if (started)
                     break;
 
                 var parts = command.Split(' ', 2);
                 ProcessStartInfo currentProcess = new ProcessStartInfo(parts[0], parts.Length > 1 ? parts[1] + " " + argument : argument);
                 currentProcess.CreateNoWindow = true;
                 Process.Start(currentProcess);
-                flag = true;
+                started = true;
                 break;
             }
             catch

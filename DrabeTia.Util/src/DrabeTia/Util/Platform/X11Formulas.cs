@@ -100,12 +100,12 @@ public class X11Formulas : IFormulas
 
     public void OpenUrl(string url)
     {
-        var flag = false;
+        var started = false;
         string argument = url;
         foreach (string command in linuxCommands)
             try
             {
-                if (flag)
+                if (started)
                     break;
 
                 var parts = command.Split(' ', 2);
@@ -114,7 +114,7 @@ public class X11Formulas : IFormulas
                 // Process.Start only shows that the launcher could be spawned, not that it opened
                 // the page, so a launcher that starts and then fails still ends the loop.
                 Process.Start(currentProcess);
-                flag = true;
+                started = true;
                 break;
             }
             catch

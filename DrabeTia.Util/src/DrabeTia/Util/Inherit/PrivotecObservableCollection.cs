@@ -42,8 +42,7 @@ public class PrivotecObservableCollection<T> : ObservableCollection<T>
         catch (Exception Msg)
         {
             var strace = new StackTrace(true);
-            StackTrace SeatTrace = strace;
-            string Seat = SeatTrace.ToString();
+            string Seat = strace.ToString();
             Logger.Error($"{Msg.Message} {Msg.StackTrace} {Seat}", true);
         }
     }

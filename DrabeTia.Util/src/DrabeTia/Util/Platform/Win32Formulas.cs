@@ -22,12 +22,9 @@ public class Win32Formulas : IFormulas
     public void OpenUrl(string url)
     {
         //https://stackoverflow.com/questions/4580263/how-to-open-in-default-browser-in-c-sharp
-        var url2 = url;
-        url = "rundll32";
         // rundll32 hands the link to url.dll's FileProtocolHandler. A failure to start it
         // propagates to the caller.
-        var url3 = "url.dll,FileProtocolHandler " + url2;
-        ProcessStartInfo startInfo = new ProcessStartInfo(url, url3);
+        ProcessStartInfo startInfo = new ProcessStartInfo("rundll32", "url.dll,FileProtocolHandler " + url);
         startInfo.CreateNoWindow = true;
         Process.Start(startInfo);
     }

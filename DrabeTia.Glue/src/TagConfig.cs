@@ -440,7 +440,7 @@ namespace DrabeTia.Glue
 
             // Needs a user token whose Info is a BaseAuth; otherwise the access or the cast
             // throws.
-            string uid = ((BaseAuth)DataCenter.Current.UserToken!.Info).UserID;
+            string uid = DataCenter.Current.UserToken!.Info.UserID;
             string indexId = this.GetIndexId();
             string ret = await Globals.HttpGetStringAsync(string.Format(_queryUrl, uid, indexId, "1,6,10", ++tempId), false);
             if (string.IsNullOrEmpty(ret))
@@ -503,7 +503,7 @@ namespace DrabeTia.Glue
         /// </summary>
         private async Task ActionSecuritiesToCustomTable(string action)
         {
-            string uid = ((BaseAuth)DataCenter.Current.UserToken!.Info).UserID;
+            string uid = DataCenter.Current.UserToken!.Info.UserID;
             string indexId = this.GetIndexId();
             Dictionary<string, List<string>> dic = new Dictionary<string, List<string>>();
             foreach (Security sct in this.Securities)

@@ -123,7 +123,7 @@ namespace DrabeTia.Glue
         /// </summary>
         private static string ConfDir
         {
-            get { return (System.IO.Path.Combine(AppPath.ConfFolder, ((BaseAuth)DataCenter.Current.UserToken.Info).Account)); }
+            get { return (System.IO.Path.Combine(AppPath.ConfFolder, DataCenter.Current.UserToken.Info.Account)); }
         }
 
         private static string ConfFileFullPath

@@ -1,51 +1,59 @@
 /*
- * Converts parameter values between stored text and typed values, keyed by a type name. GetValue
- * parses and SetValue formats back. Only "string", "double", "int", "uint" and "bool" are handled;
- * any other name, including a different casing, throws NotSupportedException.
+ * Converts parameter values to and from text by a type name ("string", "double", "int", "uint",
+ * "bool"). Any other name throws NotSupportedException in both directions.
  */
 using System;
 
-namespace DrabeTia.Glue
-{
-    public class DynamicParameterBase
-    {
-        public object GetValue(string strValue, string strType)
-        {
-            switch (strType)
-            {
-                case "string":
-                    return strValue;
-                case "double":
-                    // The Convert methods use the current culture; a null strValue yields 0 or
-                    // false, and malformed text throws FormatException.
-                    return Convert.ToDouble(strValue);
-                case "int":
-                    return Convert.ToInt32(strValue);
-                case "uint":
-                    return Convert.ToUInt32(strValue);
-                case "bool":
-                    return Convert.ToBoolean(strValue);
-            }
-            throw new NotSupportedException();
-        }
+namespace DrabeTia.Glue;
 
-        public string SetValue(dynamic value, string strType)
+public class DynamicParameterBase
+{
+    public object GetValue(string strValue, string strType)
+    {
+        switch (strType)
         {
-            switch (strType)
-            {
-                case "string":
-                case "double":
-                case "int":
-                case "uint":
-                    // value is dynamic, so ToString binds at run time and numbers are formatted in
-                    // the current culture, matching GetValue.
-                    return value.ToString();
-                case "bool":
-                    // Writes lowercase text; Convert.ToBoolean ignores case, so GetValue reads it
-                    // back.
-                    return value ? "true" : "false";
-            }
-            throw new NotSupportedException();
+            case "string":
+                return strValue;
+            case "double":
+                // Convert parses with the current culture, so the text must match its number
+                // format; bad text throws FormatException, while null text gives 0 or false
+                // instead of throwing.
+                return Convert.ToDouble(strValue);
+            case "int":
+                return Convert.ToInt32(strValue);
+            case "uint":
+                return Convert.ToUInt32(strValue);
+            case "bool":
+                return Convert.ToBoolean(strValue);
+            default:
+                throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// 用于统一配置的保存方式
+    /// </summary>
+    public string SetValue(Object value, string strType)
+    {
+        switch (strType)
+        {
+            case "string":
+            case "double":
+            case "int":
+            case "uint":
+                return ((dynamic)value).ToString();
+            case "bool":
+                // Writes lowercase true or false, which Convert.ToBoolean in GetValue reads back.
+                if (!(dynamic)value)
+                {
+                    return "false";
+                }
+                else
+                {
+                    return "true";
+                }
+            default:
+                throw new NotSupportedException();
         }
     }
 }

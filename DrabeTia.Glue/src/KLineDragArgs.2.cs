@@ -1,3 +1,7 @@
+/*
+ * Carries one chart drag step: the mouse position, whether the left button is down, and an
+ * IsHandled flag, false by default, for marking the step consumed.
+ */
 using Avalonia;
 
 namespace DrabeTia.Glue
@@ -5,19 +9,16 @@ namespace DrabeTia.Glue
     public class KLineDragArgs
     {
         /// <summary>
-        /// 坐标位置
+        /// 当前鼠标位置
         /// </summary>
         public Point Position { get; set; }
-
         /// <summary>
-        /// 左键是否被按下
+        /// 左键是否点击
         /// </summary>
         public bool IsLeftButtonPressed { get; set; }
-
         /// <summary>
-        /// 事件是否已经被处理
+        /// 操作是否已经执行过
         /// </summary>
-        public bool IsHandled { get; set; }
-
+        public bool IsHandled { get; set; } = false;
     }
 }

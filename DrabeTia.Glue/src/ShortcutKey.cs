@@ -1,29 +1,29 @@
-/*
- * Pairs a function name with its key; the constructor takes the key as text, although Key is typed
- * as object.
- */
 namespace DrabeTia.Glue
 {
-    #region 2.2具体数据结构
-
-    using Newtonsoft.Json.Linq;
-
-    #region 2.2.1配置结构
-
+    /// <summary>
+    /// 快捷键模型
+    /// </summary>
     public class ShortcutKey
     {
+
+        /// <summary>
+        /// 功能名称
+        /// </summary>
         public string Function { get; set; }
 
+        /// <summary>
+        /// 键值
+        /// </summary>
         public object Key { get; set; }
-
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        /// <param name="function"></param>
+        /// <param name="key"></param>
         public ShortcutKey(string function, string key)
         {
-            this.Key = key;
-            this.Function = function;
+            Key = key;
+            Function = function;
         }
     }
-
-    #endregion
-
-    #endregion
 }

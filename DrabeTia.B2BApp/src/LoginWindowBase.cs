@@ -369,16 +369,16 @@ namespace DrabeTia.B2BApp
                 vertify.VerifyTypeMode = verifyItem.Type;
                 // FindControl returns null when the name is missing, unlike Get, so layouts
                 // without the certificate manager button still work.
-                var s = this.FindControl<Button>("SLLManagerButton");
+                var sslManagerButton = this.FindControl<Button>("SLLManagerButton");
                 // The certificate manager button is visible only in SSL encryption mode.
                 if (verifyItem.Type == VerifyType.SSLEncryption)
                 {
-                    if (s is not null) s.IsVisible = true;
+                    if (sslManagerButton is not null) sslManagerButton.IsVisible = true;
                 }
                 else
                 {
                     //非SSL安全证书模式下，隐藏证书管理按钮
-                    if (s is not null) s.IsVisible = false;
+                    if (sslManagerButton is not null) sslManagerButton.IsVisible = false;
                 }
             }
         }

@@ -2,7 +2,7 @@
  * Implements a fixed-size, borderless, always-on-top confirmation dialog centered on its owner,
  * with a header row, a replaceable body and a bottom button row. The constructor creates the
  * panels, then sets window properties and theme brushes before building the layout. The button
- * handlers close the dialog with true for the Quote button and false for Cancel or Close, which
+ * handlers close the dialog with true for the Quit button and false for Cancel or Close, which
  * gives the caller a yes/no answer.
  */
 using Avalonia;
@@ -104,19 +104,19 @@ internal partial class QuitWindow : Window
         DockPanel.SetDock(_productImage, Dock.Left);
         _topDockPanel.Children.AddRange(new Control[] { _closeButton, _productImage, _titleTextBlock });
 
-        var quoteButton = new Button { Content = "退出", Width = 80, Margin = new Thickness(10), HorizontalContentAlignment = HorizontalAlignment.Center };
-        quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
-        quoteButton.Click += QuoteButton_Click;
-        quoteButton.PointerMoved += QuoteButton_PointerMoved;
-        quoteButton.PointerExited += QuoteButton_PointerLeave;
+        var quitButton = new Button { Content = "退出", Width = 80, Margin = new Thickness(10), HorizontalContentAlignment = HorizontalAlignment.Center };
+        quitButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
+        quitButton.Click += QuitButton_Click;
+        quitButton.PointerMoved += QuitButton_PointerMoved;
+        quitButton.PointerExited += QuitButton_PointerLeave;
         var cancelButton = new Button { Content = "取消", Width = 80, Margin = new Thickness(10), HorizontalContentAlignment = HorizontalAlignment.Center };
         cancelButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.F3);
         cancelButton.Click += CancelButton_Click;
         cancelButton.PointerEntered += CancelButton_PointerEnter;
         cancelButton.PointerExited += CancelButton_PointerLeave;
         DockPanel.SetDock(cancelButton, Dock.Right);
-        DockPanel.SetDock(quoteButton, Dock.Right);
-        _bottomDockPanel.Children.AddRange(new Control[] { cancelButton, quoteButton });
+        DockPanel.SetDock(quitButton, Dock.Right);
+        _bottomDockPanel.Children.AddRange(new Control[] { cancelButton, quitButton });
 
         _bodyGrid.Children.Add(_bodyBorder);
         DockPanel.SetDock(_topDockPanel, Dock.Top);
@@ -143,21 +143,21 @@ internal partial class QuitWindow : Window
         }
     }
 
-    private void QuoteButton_PointerLeave(object sender, PointerEventArgs e)
+    private void QuitButton_PointerLeave(object sender, PointerEventArgs e)
     {
-        if (sender is Button quoteButton)
+        if (sender is Button quitButton)
         {
-            quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
+            quitButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue4);
         }
     }
 
-    private void QuoteButton_PointerMoved(object sender, PointerEventArgs e)
+    private void QuitButton_PointerMoved(object sender, PointerEventArgs e)
     {
-        if (sender is Button quoteButton)
+        if (sender is Button quitButton)
         {
             // This runs on every pointer move, so the hover brush Blue5 is reapplied repeatedly
             // until PointerLeave restores Blue4.
-            quoteButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue5);
+            quitButton[!Button.BackgroundProperty] = new DynamicResourceExtension(BrushKeys.Blue5);
         }
     }
 
@@ -173,7 +173,7 @@ internal partial class QuitWindow : Window
         Close(false);
     }
 
-    private void QuoteButton_Click(object sender, RoutedEventArgs e)
+    private void QuitButton_Click(object sender, RoutedEventArgs e)
     {
         // Only this path closes with true; every other exit yields false.
         Close(true);

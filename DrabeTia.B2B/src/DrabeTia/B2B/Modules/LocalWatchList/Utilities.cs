@@ -57,8 +57,7 @@ namespace DrabeTia.B2B.Modules.LocalWatchList
                 {
                     var serializer = new System.Xml.Serialization.XmlSerializer(type);
                     serializer.Serialize(stringwriter, obj);
-                    var temp = stringwriter.ToString();
-                    return temp;
+                    return stringwriter.ToString();
                 }
             }
             catch (Exception ex)

@@ -1631,7 +1631,7 @@ namespace DrabeTia.Mvvm.ViewModels
 
                 // Weekday names are picked by the integer value of DayOfWeek, where Sunday is 0.
                 var week = new[] { "", EnumDayOfWeek.一.ToString(), EnumDayOfWeek.一.ToString(), EnumDayOfWeek.二.ToString(), EnumDayOfWeek.三.ToString(), EnumDayOfWeek.四.ToString(), EnumDayOfWeek.五.ToString(), EnumDayOfWeek.六.ToString(), EnumDayOfWeek.日.ToString() };
-                var dt = TradingKLineDatas.KLineDatas[(int)PointerIndex].TradingDateTime;
+                var dt = TradingKLineDatas.KLineDatas[PointerIndex].TradingDateTime;
                 this.BottomSliderText = dt.ToString("yyyyMMdd") + " 星期" + week[(int)dt.DayOfWeek];
 
                 var it = TradingKLineDatas.KLineDatas[PointerIndex];

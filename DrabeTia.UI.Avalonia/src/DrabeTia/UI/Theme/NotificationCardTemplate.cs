@@ -3,8 +3,6 @@
  * host. Create wraps Build so each templated control gets a fresh tree, and Build ties the border
  * and content to the templated control through template bindings.
  */
-using System.ComponentModel;
-
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -24,14 +22,14 @@ namespace DrabeTia.UI.Theme
         public static Control Build(INameScope scope)
         {
             var layoutTransform = new LayoutTransformControl();
-            ((ISupportInitialize)layoutTransform).BeginInit();
+            layoutTransform.BeginInit();
             layoutTransform.Name = "PART_LayoutTransformControl";
             // The null check lets Build run without a scope; the Name is set either way.
             scope?.Register("PART_LayoutTransformControl", layoutTransform);
             layoutTransform.UseRenderTransform = true;
 
             var border = new Border();
-            ((ISupportInitialize)border).BeginInit();
+            border.BeginInit();
             layoutTransform.Child = border;
             // Background, border brush and thickness follow whatever the templated control sets on
             // itself.
@@ -42,15 +40,15 @@ namespace DrabeTia.UI.Theme
             border.Margin = new Thickness(8, 8, 0, 0);
 
             var content = new ContentControl();
-            ((ISupportInitialize)content).BeginInit();
+            content.BeginInit();
             border.Child = content;
             content.Name = "PART_Content";
             scope?.Register("PART_Content", content);
             BindToTemplate(content, ContentControl.ContentProperty, ContentControl.ContentProperty);
-            ((ISupportInitialize)content).EndInit();
+            content.EndInit();
 
-            ((ISupportInitialize)border).EndInit();
-            ((ISupportInitialize)layoutTransform).EndInit();
+            border.EndInit();
+            layoutTransform.EndInit();
 
             return layoutTransform;
         }

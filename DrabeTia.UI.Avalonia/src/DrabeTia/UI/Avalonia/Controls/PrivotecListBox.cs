@@ -94,7 +94,7 @@ public class PrivotecListBox : ListBox
         // Presenter is available only after the template is applied, so the wheel handler is
         // attached here, after base.
         base.OnApplyTemplate(e);
-        ((InputElement)Presenter).PointerWheelChanged += PrivotecListBoxPointerWheelChanged;
+        Presenter.PointerWheelChanged += PrivotecListBoxPointerWheelChanged;
     }
 
     /// <summary>

@@ -104,7 +104,7 @@ public partial class PrivotecMenu : UserControl
         };
 
         //  This stops 'double tap' from propagating and break things
-        titleStack.DoubleTapped += (obj, arg) => ((RoutedEventArgs)arg).Handled = true;
+        titleStack.DoubleTapped += (obj, arg) => arg.Handled = true;
 
         // Any tap inside the list box closes the popup, so choosing an entry also dismisses the
         // menu.

@@ -42,7 +42,7 @@ namespace DrabeTia.UI.Avalonia.Helpers
         {
             // The search begins with the control's parent, so the control itself is never tested.
             // A parent that is not a Control ends the walk early, because the cast yields null.
-            Control control = userControl as Control;
+            Control control = userControl;
             // 限制迭代最大层数为10
             for (int i = 0; i < 10; i++)
             {

@@ -121,8 +121,7 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         private void btnChangeValue(object sender, RoutedEventArgs e)
         {
-            var obj = e.Source;
-            var btn = (PrivotecIcon)obj;
+            var btn = (PrivotecIcon)e.Source;
 
             if (btn == null) return;
 

@@ -841,8 +841,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             switch (value)
             {
                 case InfoType d:
-                    var c = d;
-                    switch (c)
+                    switch (d)
                     {
                         case InfoType.HY_ZXSJ_XW:
                             str = "[资讯]";

@@ -15,13 +15,13 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string str = DataFall;
+            string brushKey = DataFall;
             // A null value throws on Equals; ↓ or any other text gives the fall brush.
             if (value.Equals(@"↑"))
             {
-                str = DataRise;
+                brushKey = DataRise;
             }
-            return PrivotecTheme.Brushes[str];
+            return PrivotecTheme.Brushes[brushKey];
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -24,32 +24,32 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             string brushKey = null;
             var field = new QuoteField(0u, "", FieldDataType.Double);
             var fieldValueColor = FieldValueColor.Macro;
-            // value2 is the value to colour and value3 the previous close; both start as NaN, so
-            // unsupported inputs skip every comparison.
-            double value2 = double.NaN;
-            double value3 = double.NaN;
+            // currentValue is the value to colour and prevClose the previous close; both start as
+            // NaN, so unsupported inputs skip every comparison.
+            double currentValue = double.NaN;
+            double prevClose = double.NaN;
             if (value is double)
             {
-                value2 = (double)value;
+                currentValue = (double)value;
                 // Unboxing parameter requires it to be a FieldValueColor; any other parameter
                 // throws.
                 fieldValueColor = (FieldValueColor)parameter;
             }
             else if (value is Price price)
             {
-                value2 = price.PriceValue;
+                currentValue = price.PriceValue;
                 fieldValueColor = (FieldValueColor)parameter;
             }
             else if (value is QuoteTradingHistoryData quoteTradingHistoryData)
             {
-                value2 = quoteTradingHistoryData.TradingPrice.PriceValue;
-                value3 = quoteTradingHistoryData.PrevClose;
+                currentValue = quoteTradingHistoryData.TradingPrice.PriceValue;
+                prevClose = quoteTradingHistoryData.PrevClose;
                 fieldValueColor = (FieldValueColor)parameter;
             }
             else if (value is QuoteAskBidData quoteAskBidData)
             {
-                value2 = quoteAskBidData.Price.PriceValue;
-                value3 = quoteAskBidData.PrevClose;
+                currentValue = quoteAskBidData.Price.PriceValue;
+                prevClose = quoteAskBidData.PrevClose;
                 fieldValueColor = (FieldValueColor)parameter;
             }
             else if (value is SecurityWatchData securityWatchData)
@@ -57,16 +57,16 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 // Only this branch replaces field, and it ignores the converter parameter, so
                 // fieldValueColor stays Macro until the map lookup below.
                 field = (QuoteField)securityWatchData.FieldInfo;
-                value2 = securityWatchData.FieldValue.ValueAsDouble();
-                value3 = securityWatchData.PrevClose;
+                currentValue = securityWatchData.FieldValue.ValueAsDouble();
+                prevClose = securityWatchData.PrevClose;
                 
                 //若指定了画笔则跳过其他判断
                 if (!string.IsNullOrEmpty(securityWatchData.ForegroundKey))
                 {
                     brushKey = securityWatchData.ForegroundKey;
-                    // Setting value2 to NaN skips the switch, so the forced key is returned as it
-                    // is.
-                    value2 = double.NaN;
+                    // Setting currentValue to NaN skips the switch, so the forced key is returned as
+                    // it is.
+                    currentValue = double.NaN;
                 }
             }
 
@@ -81,7 +81,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     brushKey = QuoteFieldConvers.GetBrushKey(fieldValueColor);
                 }
             }
-            if (!double.IsNaN(value2))
+            if (!double.IsNaN(currentValue))
             {
                 // Plain rules fall through to the end and take their brush directly from the rule.
                 // Comparison rules return inside their case, and keep the key chosen above when
@@ -105,15 +105,15 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
-                            else if (value2 > value3)
+                            else if (currentValue > prevClose)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Rise);
                             }
-                            else if (value2 < value3)
+                            else if (currentValue < prevClose)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Fall);
                             }
-                            else if (value2 == value3)
+                            else if (currentValue == prevClose)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
@@ -121,11 +121,11 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         }
                     case FieldValueColor.RiseFallByZero:
                         {
-                            if (value2 > 0)
+                            if (currentValue > 0)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Rise);
                             }
-                            else if (value2 < 0)
+                            else if (currentValue < 0)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Fall);
                             }
@@ -139,15 +139,15 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         {
                             // Codes 1 and 17 fall, 5, 16 and 21 rise and 0 is unchanged, matching
                             // ArrowMarkConver; any other code keeps the earlier key.
-                            if (value2 == 1 || value2 == 17)
+                            if (currentValue == 1 || currentValue == 17)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Fall);
                             }
-                            else if (value2 == 5 || value2 == 16 || value2 == 21)
+                            else if (currentValue == 5 || currentValue == 16 || currentValue == 21)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Rise);
                             }
-                            else if (value2 == 0)
+                            else if (currentValue == 0)
                             {
                                 brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                             }
@@ -172,33 +172,33 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         /// </summary>
         public static string Convert(SecurityWatchData securityWatchData, FieldValueColor fieldValueColor)
         {
-            string str = BrushKeys.C2;
+            string brushKey = BrushKeys.C2;
             switch (fieldValueColor)
             {
                 case FieldValueColor.RiseFallByPreClose:
-                    double num = securityWatchData.FieldValue.ValueAsDouble();
+                    double currentValue = securityWatchData.FieldValue.ValueAsDouble();
                     double prevClose = securityWatchData.PrevClose;
-                    if (num > prevClose)
+                    if (currentValue > prevClose)
                     {
-                        str = QuoteFieldConvers.GetBrushKey(FieldValueColor.Rise);
+                        brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Rise);
                         break;
                     }
-                    if (num < prevClose)
+                    if (currentValue < prevClose)
                     {
-                        str = QuoteFieldConvers.GetBrushKey(FieldValueColor.Fall);
+                        brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Fall);
                         break;
                     }
                     // Reached when neither comparison holds, including when either side is NaN, so
                     // a missing previous close counts as unchanged.
-                    str = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
+                    brushKey = QuoteFieldConvers.GetBrushKey(FieldValueColor.Unchanged);
                     break;
                 case FieldValueColor.Macro:
-                    str = QuoteFieldConvers.GetBrushKey(fieldValueColor);
+                    brushKey = QuoteFieldConvers.GetBrushKey(fieldValueColor);
                     break;
                 default:
                     break;
             }
-            return str;
+            return brushKey;
         }
     }
 }

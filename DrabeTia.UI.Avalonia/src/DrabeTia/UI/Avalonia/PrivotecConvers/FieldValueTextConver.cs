@@ -837,17 +837,17 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string str = "--";
+            string result = "--";
             switch (value)
             {
-                case InfoType d:
-                    switch (d)
+                case InfoType infoType:
+                    switch (infoType)
                     {
                         case InfoType.HY_ZXSJ_XW:
-                            str = "[资讯]";
+                            result = "[资讯]";
                             break;
                         case InfoType.HY_ZXSJ_GG:
-                            str = "[公告]";
+                            result = "[公告]";
                             break;
 
                         default:
@@ -859,7 +859,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     break;
             }
 
-            return str;
+            return result;
         }
 
 

@@ -17,17 +17,17 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var temp = "--";
-            var temp0 = (double)value;
-            if (!double.IsNaN(temp0))
+            var result = "--";
+            var fraction = (double)value;
+            if (!double.IsNaN(fraction))
             {
-                temp = temp0.ToString("P2");
-                if (temp0 > 0)
+                result = fraction.ToString("P2");
+                if (fraction > 0)
                 {
-                    temp = "+" + temp;
+                    result = "+" + result;
                 }
             }
-            return temp;
+            return result;
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -61,10 +61,10 @@ namespace DrabeTia.UI.Avalonia.Helpers.StorageProvider
                         Window? window = listWindows?.LastOrDefault();
                         if (window != null)
                         {
-                            ManagedFileChooserViewModel? viewModel1 = window.DataContext as ManagedFileChooserViewModel;
+                            ManagedFileChooserViewModel? viewModel = window.DataContext as ManagedFileChooserViewModel;
                             // A window that already holds the custom view model is skipped, so
                             // later count changes don't rebind it a second time.
-                            if (viewModel1 != null && viewModel1 as MyManagedFileChooserViewModel == null)
+                            if (viewModel != null && viewModel as MyManagedFileChooserViewModel == null)
                             {
                                 // The options type picks the constructor: save, then open, then
                                 // folder. Any other options object leaves the stock dialog in

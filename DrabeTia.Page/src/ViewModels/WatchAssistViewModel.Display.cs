@@ -209,10 +209,10 @@ namespace DrabeTia.Page.ViewModels
         {
             // Caps the start so the last page stays full: with 50 rows, 20 visible and a start of
             // 40, the result is min(40, 30) = 30.
-            int num = Math.Min(value, listCount - displayCount);
+            int cappedStart = Math.Min(value, listCount - displayCount);
             // Floors the result at zero for negative starts and short lists: 5 rows with 20
             // visible gives min(value, -15), which becomes 0.
-            return Math.Max(0, num);
+            return Math.Max(0, cappedStart);
         }
 
         //unsualId对应的描述

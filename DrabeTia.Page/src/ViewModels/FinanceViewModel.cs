@@ -194,14 +194,14 @@ namespace DrabeTia.Page.ViewModels
                 var content = year + reason;
                 string url = string.Format("http://basic.10jqka.com.cn/{0}/finance.html", _security.Code);
                 string pdfUrl = "";
-                int flag = 0;
+                int pdfNotFound = 0;
                 string result = await Globals.HttpGetGbkStringAsync(url);
                 Regex firstReg = new Regex("(http://notice.10jqka.com.cn/api/pdf/).*?" + content);
                 Regex secondReg = new Regex("(http://notice.10jqka.com.cn/api/pdf/).*?(PDF|pdf)");
                 var firstMatch = firstReg.Match(result);
                 if (string.IsNullOrEmpty(content))
                 {
-                    flag = 1;
+                    pdfNotFound = 1;
                 }
                 if (firstMatch is not null && !string.IsNullOrEmpty(firstMatch.Value))
                 {
@@ -212,15 +212,15 @@ namespace DrabeTia.Page.ViewModels
                     }
                     else
                     {
-                        flag = 1;
+                        pdfNotFound = 1;
                     }
                 }
                 else
                 {
-                    flag = 1;
+                    pdfNotFound = 1;
                 }
 
-                if (flag == 1)
+                if (pdfNotFound == 1)
                 {
                     var list = secondReg.Matches(result);
                     var newList = new List<Tuple<string, string>>();
@@ -233,9 +233,9 @@ namespace DrabeTia.Page.ViewModels
                     }
                     var newList2 = newList.OrderByDescending(it => it.Item1);
                     pdfUrl = newList2.FirstOrDefault()?.Item2;
-                    flag = string.IsNullOrEmpty(pdfUrl) ? 1 : 0;
+                    pdfNotFound = string.IsNullOrEmpty(pdfUrl) ? 1 : 0;
                 }
-                if (flag == 0)
+                if (pdfNotFound == 0)
                 {
                     ShowWebDialog(pdfUrl);
                 }

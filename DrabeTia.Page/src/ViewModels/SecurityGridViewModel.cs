@@ -888,7 +888,7 @@ public class SecurityGridViewModel : ViewModelBase
         if (DisplayQuoteFields == null || !DisplayQuoteFields.Any()) return;
         try
         {
-            int num = (int)RequestBeginValue + 1;
+            int rowNumber = (int)RequestBeginValue + 1;
 
             for (int i = 0; i < RequestStepLength; i++)
             {
@@ -898,7 +898,7 @@ public class SecurityGridViewModel : ViewModelBase
 
                     if (key.Field.Equals(QuoteFields.zero))
                     {
-                        securityGrid.FieldValue = num++;
+                        securityGrid.FieldValue = rowNumber++;
                         securityGrid.Foreground = virtualTable[i].SecurityDataGridColumns[0].Foreground;
                         securityGrid.FieldInfo = virtualTable[i].SecurityDataGridColumns[0].FieldInfo;
                         virtualTable[i].SecurityDataGridColumns[0] = securityGrid;
@@ -1526,7 +1526,7 @@ public class SecurityGridViewModel : ViewModelBase
             DrawEmpty();
             return;
         }
-        int num = (int)RequestBeginValue + 1;
+        int rowNumber = (int)RequestBeginValue + 1;
         for (int i = 0; i < RequestStepLength; i++)
         {
             WatchListData row = null;
@@ -1569,7 +1569,7 @@ public class SecurityGridViewModel : ViewModelBase
                     {
                         // The index column gets a running number starting at RequestBeginValue +
                         // 1.
-                        column_.FieldValue = num++;
+                        column_.FieldValue = rowNumber++;
                     }
 
                     //期权，若从Securitywatchdata取到值，就赋值到新值，取不到就用老值（没有覆盖）

@@ -77,7 +77,7 @@ namespace DrabeTia.Page.BlocksFetchSecurityList
             }
             else if (LocalSecurities != null)
             {
-                var response = await DataCenter.Current.RequestSortedSecuritiesV2(LocalSecurities as IEnumerable<Security>, args.SortArgs);
+                var response = await DataCenter.Current.RequestSortedSecuritiesV2(LocalSecurities, args.SortArgs);
                 // The fallback is built only when the reply is empty or bad, as a clamped local slice.
                 if (response == null || !response.Any() || response.First().IsBad)
                 {

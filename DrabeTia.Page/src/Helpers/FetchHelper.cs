@@ -541,7 +541,7 @@ namespace DrabeTia.Page.Helpers
             };
 
             // 获取核心解读
-            string str_reply = await FinanceHelper.RequestFinanceCoreInterpretation(security.Code.ToString()) as string;
+            string str_reply = await FinanceHelper.RequestFinanceCoreInterpretation(security.Code.ToString());
             // The as-string cast turns a non-string reply into null, which skips this whole
             // section.
             if (str_reply != null)

@@ -182,17 +182,17 @@ namespace DrabeTia.Page.Strategy
 				prices.Add(new SecurityWatchData
 				{
 					FieldInfo = QuoteFields.ZLLR,
-					FieldValue = (object)"--"
+					FieldValue = "--"
 				});
 				prices.Add(new SecurityWatchData
 				{
 					FieldInfo = QuoteFields.ZLLC,
-					FieldValue = (object)"--"
+					FieldValue = "--"
 				});
 				prices.Add(new SecurityWatchData
 				{
 					FieldInfo = QuoteFields.ZLJLR,
-					FieldValue = (object)"--"
+					FieldValue = "--"
 				});
 			}
 			return prices;

@@ -212,8 +212,8 @@ public partial class WatchAssistViewModel : ViewModelBase
                                             //屏蔽科创版和创业板，所以这里的设置更改成科创版和创业板的设置；
                                             if (v.ControlsTitle.Count > 1 && item.ID.ToString() != "1074269398" && item.ID.ToString() != "1074269399")
                                             {
-                                                d1 = ((dynamic)v.ControlsTitle[1].WatchAssistControls[0].Value);
-                                                d2 = ((dynamic)v.ControlsTitle[1].WatchAssistControls[1].Value);
+                                                d1 = v.ControlsTitle[1].WatchAssistControls[0].Value;
+                                                d2 = v.ControlsTitle[1].WatchAssistControls[1].Value;
                                             }
                                         }
 

@@ -106,7 +106,7 @@ public partial class WatchAssistViewModel : ViewModelBase
                                         // Adds the first title's special-control range as a second
                                         // term joined with '+', using its raw start and end
                                         // values.
-                                        condition = watchAssistItem.Id + "{" + $"{controlsTitle.WatchAssistControls[0].Id}[{firstThreshold}~-]" + $"+{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].Id}[{((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue)}~{((dynamic)watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue)}]" + "}";
+                                        condition = watchAssistItem.Id + "{" + $"{controlsTitle.WatchAssistControls[0].Id}[{firstThreshold}~-]" + $"+{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].Id}[{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].StartValue}~{watchAssistItem.ControlsTitle[0].WatchAssistSpecialControls[0].EndValue}]" + "}";
                                     }
                                     else if (watchAssistItem.Id == "1074269433" || watchAssistItem.Id == "1074269434")
                                     {

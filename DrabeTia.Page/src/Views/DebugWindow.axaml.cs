@@ -213,7 +213,7 @@ public partial class DebugWindow : UI.ViewBase.WindowImplBase
                         // open handler checks it, so no switch is needed.
                         if (currentSession?.ConnectedEndPoint?.Address.Equals(ipAddress) == true) return;
 
-                        var result = await DataCenter.Current.ManuSwitchSession(tagString, new IPEndPoint(ipAddress, (int)group.Port));
+                        var result = await DataCenter.Current.ManuSwitchSession(tagString, new IPEndPoint(ipAddress, group.Port));
                         // Only a successful switch is logged.
                         if (result is not null && result.IsSuccess)
                         {

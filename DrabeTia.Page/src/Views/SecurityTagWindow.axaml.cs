@@ -467,7 +467,7 @@ namespace DrabeTia.Page.Views
                     // screen. For NewItems [A, B], A goes to the top, then B goes above it, giving
                     // B, A. The last item, B, is the one that gets focus, and it is also the
                     // topmost.
-                    foreach (SecurityTagPM addedTag in (IList)e.NewItems)
+                    foreach (SecurityTagPM addedTag in e.NewItems)
                     {
                         //注意是添加在最开始
                         //将日记倒序添加到界面上
@@ -478,7 +478,7 @@ namespace DrabeTia.Page.Views
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    foreach (SecurityTagPM removedTag in (IList)e.OldItems)
+                    foreach (SecurityTagPM removedTag in e.OldItems)
                     {
                         // Finds the block by matching the Tag note's Date, not by reference, so
                         // two notes with the same Date would remove whichever block comes first.

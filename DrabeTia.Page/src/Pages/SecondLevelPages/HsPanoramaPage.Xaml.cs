@@ -37,7 +37,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
         /// </summary>
         public ICommand ChartGridPointerLeaveHandler
         {
-            get => (ICommand)GetValue(ChartGridPointerLeaveProperty);
+            get => GetValue(ChartGridPointerLeaveProperty);
             set => SetValue(ChartGridPointerLeaveProperty, value);
         }
 
@@ -46,7 +46,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand ChartGridPointerEnterHandler
         {
-            get => (ICommand)GetValue(ChartGridPointerEnterProperty);
+            get => GetValue(ChartGridPointerEnterProperty);
             set => SetValue(ChartGridPointerEnterProperty, value);
         }
 
@@ -55,7 +55,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand ChartGridDoubleTappedHandler
         {
-            get => (ICommand)GetValue(ChartGridDoubleTappedProperty);
+            get => GetValue(ChartGridDoubleTappedProperty);
             set => SetValue(ChartGridDoubleTappedProperty, value);
         }
 
@@ -64,7 +64,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand ChartPrivotecTagButtonClick
         {
-            get => (ICommand)GetValue(ChartPrivotecTagButtonClickProperty);
+            get => GetValue(ChartPrivotecTagButtonClickProperty);
             set => SetValue(ChartPrivotecTagButtonClickProperty, value);
         }
 
@@ -73,7 +73,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand SetZtzbSelectedIndexHandler
         {
-            get => (ICommand)GetValue(SetZtzbSelectedIndexProperty);
+            get => GetValue(SetZtzbSelectedIndexProperty);
             set => SetValue(SetZtzbSelectedIndexProperty, value);
         }
 
@@ -82,7 +82,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand SetZtzbCurrentBlockHandler
         {
-            get => (ICommand)GetValue(SetZtzbCurrentBlockProperty);
+            get => GetValue(SetZtzbCurrentBlockProperty);
             set => SetValue(SetZtzbCurrentBlockProperty, value);
         }
 
@@ -91,7 +91,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand SetShszCurrentBlockHandler
         {
-            get => (ICommand)GetValue(SetShszCurrentBlockProperty);
+            get => GetValue(SetShszCurrentBlockProperty);
             set => SetValue(SetShszCurrentBlockProperty, value);
         }
 
@@ -101,7 +101,7 @@ namespace DrabeTia.Page.Pages.SecondLevelPages
 
         public ICommand StartRefreshDataHandle
         {
-            get => (ICommand)GetValue(StartRefreshDataProperty);
+            get => GetValue(StartRefreshDataProperty);
             set => SetValue(StartRefreshDataProperty, value);
         }
 

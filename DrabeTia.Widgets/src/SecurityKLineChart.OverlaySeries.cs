@@ -65,12 +65,12 @@ namespace DrabeTia.Widgets
                 int kLineStep = context.KLineStep;
 
                 context.BOLLTitle = $"BOLL({day},{numdev})";
-                // The calculator fills a, b and c in place, one slot per close value. They are
+                // The calculator fills the three arrays in place, one slot per close value. They are
                 // read below as the MID, UPPER and LOWER bands.
-                var a = new double[closeValues.Length];
-                var b = new double[closeValues.Length];
-                var c = new double[closeValues.Length];
-                ChartDataCalcuator.CalcKLineBoll(closeValues, a, b, c, day, numdev);
+                var midValues = new double[closeValues.Length];
+                var upperValues = new double[closeValues.Length];
+                var lowerValues = new double[closeValues.Length];
+                ChartDataCalcuator.CalcKLineBoll(closeValues, midValues, upperValues, lowerValues, day, numdev);
                 // maxVal starts at 0 and minVal starts at NaN, so the first usable value seeds the
                 // minimum. Both are shared across all three bands, so the range stored in the
                 // context covers the whole band set.
@@ -86,30 +86,30 @@ namespace DrabeTia.Widgets
                 var cur = 0;
                 // Values before offset are never drawn. Leading NaN values, where the band is not
                 // yet defined, are skipped without taking an X slot number.
-                for (var i = offset; i < a.Length; i++)
+                for (var i = offset; i < midValues.Length; i++)
                 {
-                    if (double.IsNaN(a[i]))
+                    if (double.IsNaN(midValues[i]))
                         continue;
 
 
                     // X is 1-based from offset. For example, with offset 100, index 100 gets X 1
                     // and index 105 gets X 6.
-                    ma.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = a[i] });
+                    ma.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = midValues[i] });
                     // With kLineStep 3 and offset 100, indexes 100, 103 and 106 become Points X 1,
                     // 2 and 3. If one of those indexes is NaN, it was skipped above and adds no
                     // point.
                     if (kLineStep > 1 && (i - offset) % kLineStep == 0)
                     {
-                        ma.Points.Add(new TrendItem { X = ma.Points.Count + 1, Value = a[i] });
+                        ma.Points.Add(new TrendItem { X = ma.Points.Count + 1, Value = midValues[i] });
                     }
 
 
-                    if (maxVal < Math.Abs(a[i]))
-                        maxVal = Math.Abs(a[i]);
+                    if (maxVal < Math.Abs(midValues[i]))
+                        maxVal = Math.Abs(midValues[i]);
                     if (double.IsNaN(minVal))
-                        minVal = a[i];
-                    else if (minVal > Math.Abs(a[i]))
-                        minVal = Math.Abs(a[i]);
+                        minVal = midValues[i];
+                    else if (minVal > Math.Abs(midValues[i]))
+                        minVal = Math.Abs(midValues[i]);
                     // After the loop, cur holds the last non-NaN index. It is the value shown when
                     // no cursor is active.
                     cur = i;
@@ -118,19 +118,19 @@ namespace DrabeTia.Widgets
                 bool isNext = true;
                 // When _pointerIndex is -1, cur stays at the latest value. Otherwise cur becomes
                 // offset + _pointerIndex, so with offset 100 and pointer 5 the legend reads
-                // a[105].
-                if (a.Length >= offset + _pointerIndex)
+                // midValues[105].
+                if (midValues.Length >= offset + _pointerIndex)
                     cur = _pointerIndex == -1 ? cur : offset + _pointerIndex;
-                if (a.Any() && cur >= 0 && cur < a.Count())
+                if (midValues.Any() && cur >= 0 && cur < midValues.Count())
                 {
-                    val = a[cur];
+                    val = midValues[cur];
                 }
                 else
                     isNext = false;
                 double pre;
                 // At cur 0 there is no previous value, so isNext is cleared and no arrow is set.
-                if (cur >= 1 && cur < a.Count() + 1)
-                    pre = a[cur - 1];
+                if (cur >= 1 && cur < midValues.Count() + 1)
+                    pre = midValues[cur - 1];
                 else
                 {
                     pre = 0;
@@ -148,7 +148,7 @@ namespace DrabeTia.Widgets
                 
 
                 after.Add(ma);
-                // The UPPER band repeats the MID steps on array b. It keeps extending maxVal and
+                // The UPPER band repeats the MID steps on upperValues. It keeps extending maxVal and
                 // minVal.
                 var up = new ChartDrawingData();
                 up.Name = "UPPER";
@@ -156,41 +156,41 @@ namespace DrabeTia.Widgets
                 up.CreatePoints(kLineStep);
                 val = 0;
                 cur = 0;
-                for (var i = offset; i < b.Length; i++)
+                for (var i = offset; i < upperValues.Length; i++)
                 {
-                    if (double.IsNaN(b[i]))
+                    if (double.IsNaN(upperValues[i]))
                         continue;
 
 
-                    up.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = b[i] });
+                    up.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = upperValues[i] });
                     if (kLineStep > 1 && (i - offset) % kLineStep == 0)
                     {
-                        up.Points.Add(new TrendItem { X = up.Points.Count + 1, Value = b[i] });
+                        up.Points.Add(new TrendItem { X = up.Points.Count + 1, Value = upperValues[i] });
                     }
 
 
-                    if (maxVal < Math.Abs(b[i]))
-                        maxVal = Math.Abs(b[i]);
+                    if (maxVal < Math.Abs(upperValues[i]))
+                        maxVal = Math.Abs(upperValues[i]);
                     if (double.IsNaN(minVal))
-                        minVal = b[i];
-                    else if (minVal > Math.Abs(b[i]))
-                        minVal = Math.Abs(b[i]);
+                        minVal = upperValues[i];
+                    else if (minVal > Math.Abs(upperValues[i]))
+                        minVal = Math.Abs(upperValues[i]);
                     cur = i;
                 }
 
-                // The cursor and arrow are resolved again against b, the same way as for MID.
+                // The cursor and arrow are resolved again against upperValues, the same way as for MID.
                 isNext = true;
-                if (b.Length >= offset +_pointerIndex)
+                if (upperValues.Length >= offset +_pointerIndex)
                     cur = _pointerIndex == -1 ? cur : offset + _pointerIndex;
-                if (b.Any() && cur >= 0 && cur < b.Count())
+                if (upperValues.Any() && cur >= 0 && cur < upperValues.Count())
                 {
-                    val = b[cur];
+                    val = upperValues[cur];
                 }
                 else
                     isNext = false;
                 double pre2;
-                if (cur >= 1 && cur < b.Count() + 1)
-                    pre2 = b[cur - 1];
+                if (cur >= 1 && cur < upperValues.Count() + 1)
+                    pre2 = upperValues[cur - 1];
                 else
                 {
                     pre2 = 0;
@@ -203,48 +203,48 @@ namespace DrabeTia.Widgets
                     up.Arrow = val > pre2 ? ArrowUp : ArrowDown;
                 
                 after.Add(up);
-                // The LOWER band repeats the same steps on array c.
+                // The LOWER band repeats the same steps on lowerValues.
                 var down = new ChartDrawingData();
                 down.Name = "LOWER";
                 down.CachePoints = new List<ChartDataItem>();
                 down.CreatePoints(kLineStep);
                 val = 0;
                 cur = 0;
-                for (var i = offset; i < b.Length; i++)
+                for (var i = offset; i < upperValues.Length; i++)
                 {
-                    if (double.IsNaN(c[i]))
+                    if (double.IsNaN(lowerValues[i]))
                         continue;
 
 
-                    down.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = c[i] });
+                    down.CachePoints.Add(new TrendItem { X = i + 1 - offset, Value = lowerValues[i] });
                     if (kLineStep > 1 && (i - offset) % kLineStep == 0)
                     {
-                        down.Points.Add(new TrendItem { X = down.Points.Count + 1, Value = c[i] });
+                        down.Points.Add(new TrendItem { X = down.Points.Count + 1, Value = lowerValues[i] });
                     }
 
 
-                    if (maxVal < Math.Abs(c[i]))
-                        maxVal = Math.Abs(c[i]);
+                    if (maxVal < Math.Abs(lowerValues[i]))
+                        maxVal = Math.Abs(lowerValues[i]);
                     if (double.IsNaN(minVal))
-                        minVal = c[i];
-                    else if (minVal > Math.Abs(c[i]))
-                        minVal = Math.Abs(c[i]);
+                        minVal = lowerValues[i];
+                    else if (minVal > Math.Abs(lowerValues[i]))
+                        minVal = Math.Abs(lowerValues[i]);
                     cur = i;
                 }
 
                 isNext = true;
-                if (c.Length >= offset + _pointerIndex)
+                if (lowerValues.Length >= offset + _pointerIndex)
                     cur = _pointerIndex == -1 ? cur : offset + _pointerIndex;
-                if (c.Any() && cur >= 0 && cur < c.Count())
+                if (lowerValues.Any() && cur >= 0 && cur < lowerValues.Count())
                 {
-                    val = c[cur];
+                    val = lowerValues[cur];
                 }
                 else
                     isNext = false;
 
                 double pre3;
-                if (cur >= 1 && cur < c.Count() + 1)
-                    pre3 = c[cur - 1];
+                if (cur >= 1 && cur < lowerValues.Count() + 1)
+                    pre3 = lowerValues[cur - 1];
                 else
                 {
                     pre3 = 0;

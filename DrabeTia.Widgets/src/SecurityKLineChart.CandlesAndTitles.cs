@@ -408,7 +408,7 @@ namespace DrabeTia.Widgets
 
                 if (item is not null)
                 {
-                    context.TradingKLineVolumes.Content = QuoteFieldConvers.GetVolumeValueText(Math.Round((double)(item.EndValue), decimalDigit, MidpointRounding.ToPositiveInfinity), decimalDigit);
+                    context.TradingKLineVolumes.Content = QuoteFieldConvers.GetVolumeValueText(Math.Round(item.EndValue, decimalDigit, MidpointRounding.ToPositiveInfinity), decimalDigit);
                     // CachePoints is indexed by list position, and CalculateVolume numbers points
                     // X = position + 1, so the bar before X sits at position X - 2. Example: X = 5
                     // gives prev = 3, which is the point with X = 4; X = 1 gives -1, which clears

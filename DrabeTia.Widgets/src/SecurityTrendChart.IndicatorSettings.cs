@@ -287,7 +287,7 @@ namespace DrabeTia.Widgets
 		/// </summary>
 		public IndicatorConfig Indicators
 		{
-			get { return (IndicatorConfig)this.GetValue<IndicatorConfig>(IndicatorsProperty);}
+			get { return this.GetValue<IndicatorConfig>(IndicatorsProperty);}
 			set { this.SetValue<IndicatorConfig>(IndicatorsProperty, value); }
 		}
     #region MACD

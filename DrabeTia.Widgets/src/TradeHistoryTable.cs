@@ -248,7 +248,7 @@ namespace DrabeTia.Widgets
                 var item = Items[i];
                 double left = 0;
                 _foreground = PrivotecTheme.Brushes[BrushKeys.C1];
-                double width = (double)0.5 * _parent.Bounds.Width;
+                double width = 0.5 * _parent.Bounds.Width;
                 var text = item.ConvertTradingTime.Year == 1970 ? "" : item.ConvertTradingTime.ToString("HH:mm");
                 FormattedText formattedText = new FormattedText(text, CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
                 new Typeface(FontKeys.DefaultFamily), FontSize, _foreground)

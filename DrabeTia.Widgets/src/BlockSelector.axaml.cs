@@ -91,24 +91,24 @@ namespace DrabeTia.Widgets
                     if (Items == null) return;
 
                     // IndexOf returns -1 when nothing is selected, so Down then picks Items[0].
-                    // With Count 3 and index 2 selected, val is 3, which is greater than 2, so the
+                    // With Count 3 and index 2 selected, the new index is 3, which is greater than 2, so the
                     // selection stays.
-                    int val = Items.IndexOf(_list.SelectedItem as SelectorDisplaySecurity) + 1;
-                    if (val > Items.Count - 1) return;
+                    int index = Items.IndexOf(_list.SelectedItem as SelectorDisplaySecurity) + 1;
+                    if (index > Items.Count - 1) return;
 
-                    _list.SelectedItem = Items[val];
+                    _list.SelectedItem = Items[index];
                     _input.Focus();
                 }
                 else if (e.Key == Key.Up)    // 上键
                 {
                     if (Items == null) return;
 
-                    // With no selection, val is -2, and from index 0 it is -1, so both cases
+                    // With no selection, the new index is -2, and from index 0 it is -1, so both cases
                     // return without moving.
-                    int val = Items.IndexOf(_list.SelectedItem as SelectorDisplaySecurity) - 1;
-                    if (val < 0) return;
+                    int index = Items.IndexOf(_list.SelectedItem as SelectorDisplaySecurity) - 1;
+                    if (index < 0) return;
 
-                    _list.SelectedItem = Items[val];
+                    _list.SelectedItem = Items[index];
                     _input.Focus();
                 }
                 else if (e.Key == Key.Escape) // Esc

@@ -480,15 +480,15 @@ public partial class PrivotecPeriodsPanel : PrivotecControl
                          where pTmp == null && p.Period.IsCustom
                          select p).ToList();
 
-        foreach (var obj in lstRemove)
+        foreach (var removed in lstRemove)
         {
             // If the current chart period is being removed, the chart is switched to day first.
-            if (obj.Period == Period)
+            if (removed.Period == Period)
             {
                 var day = Privotec.Core.Periods.day;
                 OnSelectionsChanged.Execute(day);
             }
-            UserConfig.Instance.IndicatorConfig.RemovePeriod(obj);
+            UserConfig.Instance.IndicatorConfig.RemovePeriod(removed);
         }
 
         Mode = GetFitableMode(availableWidth);   // 全屏时增补和删除了自定义类型后，要测试当前模式是否增大，甚至或需要切换至缩小模式。
@@ -665,8 +665,7 @@ public partial class PrivotecPeriodsPanel : PrivotecControl
             // Only a hover of at least one second over a button is reported. For example, entering
             // at 10:00:00.2 and leaving at 10:00:01.5 gives 1.3 s, so it is sent with the button's
             // label.
-            bool res = (timeExit - timeEnter).TotalSeconds >= 1 && btn != null;
-            if (res)
+            if ((timeExit - timeEnter).TotalSeconds >= 1 && btn != null)
             {
                 if (PrivotecCbas.Current == null) return;
                 var cbas = new CbasMouseInput()

@@ -305,8 +305,7 @@ namespace DrabeTia.Widgets
                     }
                     if (!string.IsNullOrEmpty(formatter))
                     {
-                        var date = data.ToString(formatter);
-                        return date;
+                        return data.ToString(formatter);
                     }
                     return string.Empty;
                 });

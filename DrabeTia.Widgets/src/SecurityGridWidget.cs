@@ -750,8 +750,7 @@ namespace DrabeTia.Widgets
 
             var tempScrollValue = ScrollValue;
             // The value is applied and data requested only when AddScrollValue returns true.
-            bool result = ScrollHelper.AddScrollValue(ref tempScrollValue, ScrollMaximum, dbScrollValue);
-            if (result)
+            if (ScrollHelper.AddScrollValue(ref tempScrollValue, ScrollMaximum, dbScrollValue))
             {
                 ScrollValue = tempScrollValue;
                 RequestData?.Execute(null);

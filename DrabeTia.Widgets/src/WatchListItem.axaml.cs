@@ -221,20 +221,20 @@ public partial class WatchListItem : Border
 
             var oldPrice = (Price)args.OldValue;
 
-            var obj = args.Sender as WatchListItem;
+            var item = args.Sender as WatchListItem;
 
             // The 0.00001 margin ignores tiny moves: from 10.0 to 10.000005 neither branch runs,
             // while 10.0 to 10.01 runs the rise flash.
             if (newPrice.PriceValue > oldPrice.PriceValue + 0.00001)
             {
-                obj.CallRaiseAnimation();
+                item.CallRaiseAnimation();
             }
 
             // This test and the rise test cannot both be true, so at most one flash starts per
             // change.
             if (newPrice.PriceValue < oldPrice.PriceValue - 0.00001)
             {
-                obj.CallFallAnimation();
+                item.CallFallAnimation();
             }
 
         }

@@ -321,27 +321,27 @@ namespace DrabeTia.Widgets
             PrivotecObservableCollection<CodeListItem> displays = new PrivotecObservableCollection<CodeListItem>();
             // Securities missing from the reply fall back to DataPool. Entries with no name, or
             // with a reply lacking the name field, are skipped, so fewer than 12 rows can appear.
-            foreach (var tmp in subList)
+            foreach (var security in subList)
             {
-                if (reply.data.ContainsKey(tmp))
+                if (reply.data.ContainsKey(security))
                 {
-                    var dic = reply.data[tmp];
+                    var dic = reply.data[security];
                     if (dic.TryGetValue(QuoteFields.security_name, out var result))
                     {
-                        displays.Add(new CodeListItem(tmp.Market.ToString(), tmp.Code.ToString(),
-                            result.ToString(), tmp.Code.ToString()));
+                        displays.Add(new CodeListItem(security.Market.ToString(), security.Code.ToString(),
+                            result.ToString(), security.Code.ToString()));
                     }
                 }
                 else
                 {
-                    object name = DataPool.GetValue(tmp, QuoteFields.security_name);
+                    object name = DataPool.GetValue(security, QuoteFields.security_name);
                     if (name == null || name.Equals(System.DBNull.Value))
                     {
                         continue;
                     }
 
-                    displays.Add(new CodeListItem(tmp.Market.ToString(), tmp.Code.ToString(), name.ToString(),
-                        tmp.Code.ToString()));
+                    displays.Add(new CodeListItem(security.Market.ToString(), security.Code.ToString(), name.ToString(),
+                        security.Code.ToString()));
                 }
             }
 

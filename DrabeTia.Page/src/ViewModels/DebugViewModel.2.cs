@@ -35,14 +35,31 @@ namespace DrabeTia.Page.ViewModels
         private string _selectedItem = "全部";
 
         private readonly Lazy<ReactiveCommand<string, Unit>> _v3RequestCommand = new Lazy<ReactiveCommand<string, Unit>>(()
-            => ReactiveCommand.Create<string>(async (string text) =>
+            => ReactiveCommand.CreateFromTask<string>(async (string text) =>
             {
                 text = text.Replace("\r", string.Empty);
-                await DataCenter.Current.RequestV3(text);
+                try
+                {
+                    await DataCenter.Current.RequestV3(text);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error($"Monitor V3Request, err:{ex.Message}, {ex.StackTrace}");
+                }
             }));
 
         private readonly Lazy<ReactiveCommand<string, Unit>> _v2RequestCommand = new Lazy<ReactiveCommand<string, Unit>>(()
-            => ReactiveCommand.Create<string>(async (string text) => await DataCenter.Current.RequestV2(text)));
+            => ReactiveCommand.CreateFromTask<string>(async (string text) =>
+            {
+                try
+                {
+                    await DataCenter.Current.RequestV2(text);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error($"Monitor V2Request, err:{ex.Message}, {ex.StackTrace}");
+                }
+            }));
 
         public DebugViewModel(IPackageService packageService)
         {

@@ -201,6 +201,8 @@ namespace DrabeTia.Page.ViewModels
                     Interlocked.Exchange(ref usingSource, 0);
                 }
 
+                lock (_cachePush)
+                {
                 foreach (TradeHistroyDataItem item in data.data)
                 {
                     if (QuoteTradingHistoryDatas != null)
@@ -221,6 +223,7 @@ namespace DrabeTia.Page.ViewModels
                             }
                         }
                     }
+                }
                 }
                 if (!IsDataFrozen)
                 {
@@ -349,6 +352,8 @@ namespace DrabeTia.Page.ViewModels
                         {
                             if (IsDataFrozen)
                             {
+                                lock (_cachePush)
+                                {
                                 for (int i = args.Step; i > 0; i--)
                                 {
                                     if (_cacheItems.Count > 0)
@@ -369,6 +374,7 @@ namespace DrabeTia.Page.ViewModels
                                 }
                                 IsDataFrozen = _cacheItems.Count == 0 ? false : true;
                                 QuoteTradingHistoryDatas = tmpDatas;
+                                }
                             }
                             else
                             {
@@ -399,6 +405,8 @@ namespace DrabeTia.Page.ViewModels
 
         void RefreshBottomData(int count)
         {
+            lock (_cachePush)
+            {
             ObservableCollection<QuoteTradingHistoryData> tmpDatas = null;
             if (QuoteTradingHistoryDatas == null)
             {
@@ -447,6 +455,7 @@ namespace DrabeTia.Page.ViewModels
             
             QuoteTradingHistoryDatas = tmpDatas;
             IsDataFrozen = false;
+            }
         }
 
         private long GetEndTimeStamp(QuoteTradingHistoryData data, Security security)

@@ -39,7 +39,7 @@ namespace DrabeTia.Page.ViewModels
     {
         private readonly ConcurrentBag<DataPushJob> pushJobs = new ConcurrentBag<DataPushJob>();
         static SemaphoreSlim refreshTradeSemp = new SemaphoreSlim(1);
-        static CountSemaphoreSlim tradeSemp = new CountSemaphoreSlim();
+        CountSemaphoreSlim tradeSemp = new CountSemaphoreSlim();
         private bool _isShowing;
         private bool _isShowVolumnCount;
         private int _cacheItemCount;
@@ -190,7 +190,7 @@ namespace DrabeTia.Page.ViewModels
             try
             {
                 var data = new TradeHistoryReplyData(data_response as DataResponseV2);
-                if (Interlocked.Exchange(ref usingSource, 1) == 0)
+                SpinWait.SpinUntil(() => Interlocked.Exchange(ref usingSource, 1) == 0);
                 {
                     if (data.Code != this.Security)
                     {
@@ -372,7 +372,7 @@ namespace DrabeTia.Page.ViewModels
                                         break;
                                     }
                                 }
-                                IsDataFrozen = _cacheItems.Count == 0 ? false : true;
+                                IsDataFrozen = _cacheItems.Count == 0 && _cachePush.Count == 0 ? false : true;
                                 QuoteTradingHistoryDatas = tmpDatas;
                                 }
                             }

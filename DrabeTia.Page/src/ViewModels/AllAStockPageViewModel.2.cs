@@ -195,11 +195,11 @@ namespace DrabeTia.Page.ViewModels
                 ExcludeBlockIds excludeBlockIds = ExcludeBlockIds.None;
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.StartBlock))
                 {
-                    excludeBlockIds |= ExcludeBlockIds.STAR;
+                    excludeBlockIds |= ExcludeBlockIds.StartBlockIsFiltered;
                 }
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.ScieceAndTechnologyBlock))
                 {
-                    excludeBlockIds |= ExcludeBlockIds.ROLLBACKSTOCK;
+                    excludeBlockIds |= ExcludeBlockIds.STAR;
                 }
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.STBlock))
                 {

@@ -178,6 +178,23 @@ namespace DrabeTia.Tests
             pop.Close();
         }
 
+        // A new bar pushed while the window is scrolled back into older history leaves the window
+        // where it is (the newest bar taken off comes back as the new bar).
+        [AvaloniaFact]
+        public async Task NewBarLeavesAWindowScrolledBackInPlace()
+        {
+            await ShowKLine(Periods.day);
+            var vm = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var first = vm.GetType().GetField("firstKLineInCache", flags);
+            var cache = (List<SecurityKLineData>)vm.GetType().GetField("kLineDatasCache", flags).GetValue(vm);
+            cache.RemoveAt(cache.Count - 1);
+            first.SetValue(vm, 0);
+            Assert.True((int)vm.GetType().GetField("candleCount", flags).GetValue(vm) < cache.Count);
+            await (Task)vm.GetType().GetMethod("TradeKLinePushed", flags, Type.EmptyTypes).Invoke(vm, null);
+            Assert.Equal(0, first.GetValue(vm));
+        }
+
         // The statistics' value formats: prices with their digits, ratios in percent, the change
         // signed, counts as they are, amounts in 万/亿; a NaN or a value of another type gives "--".
         [Fact]

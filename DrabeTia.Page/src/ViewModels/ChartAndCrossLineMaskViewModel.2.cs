@@ -2151,7 +2151,7 @@ namespace DrabeTia.Page.ViewModels
                     if (pushdata.TradingDateTime > time)
                     {
                         pushdata.TradingPrevClose = prevClose;
-                        if (firstKLineInCache + candleCount <= kLineDatasCache.Count)
+                        if (firstKLineInCache + candleCount == kLineDatasCache.Count)
                         {
                             firstKLineInCache++;
                         }

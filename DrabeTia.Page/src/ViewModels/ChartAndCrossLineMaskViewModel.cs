@@ -3280,7 +3280,7 @@ namespace DrabeTia.Page.ViewModels
                         pushdata.TradingPrevClose = prevClose;
                         // A window already at the end moves with the new bar: first 900, 100
                         // candles and 1000 cached bars give first 901 after the append.
-                        if (firstKLineInCache + candleCount <= kLineDatasCache.Count) firstKLineInCache++;
+                        if (firstKLineInCache + candleCount == kLineDatasCache.Count) firstKLineInCache++;
                         kLineDatasCache.Add(pushdata);
                     }
                     else

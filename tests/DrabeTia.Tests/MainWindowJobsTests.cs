@@ -107,6 +107,27 @@ namespace DrabeTia.Tests
             }
         }
 
+        // An amount control (price flag, in 万) is asked for in yuan, as the first control as
+        // well as the second: 5 gives 50000.
+        [AvaloniaFact]
+        public async Task WatchAssistAmountControlIsAskedInYuan()
+        {
+            await page.Open();
+            WatchAssistsConfig.Instance.LoadDefaultConfig();
+            try
+            {
+                var vm = new WatchAssistViewModel();
+                var items = WatchAssistsConfig.Instance.WatchAssistItems.Single(g => g.Identity == vm.DisplayFilter.ToString()).ItemParent[0].WatchAssistItems;
+                items.ForEach(i => i.IsChecked = false);
+                items.Add(new WatchAssistItem { Id = "1074269396", IsChecked = true, ControlsTitle = new() { new() { WatchAssistControls = new() { new() { Id = "7", Flag = "price", Value = 5.0 } } } } });
+                Assert.Equal(new[] { "1074269396{7[50000~-]}" }, (List<string>)typeof(WatchAssistViewModel).GetMethod("GetWatchAssistConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, null));
+            }
+            finally
+            {
+                WatchAssistsConfig.Instance.LoadDefaultConfig();
+            }
+        }
+
         // The favourites page's add icon asks for a new group's name; confirming it adds the
         // group to the page's groups and opens the security selector on it; at the group limit a
         // prompt box says so instead; the manager opens too.

@@ -77,11 +77,11 @@ namespace DrabeTia.Page.ViewModels
                                             {
                                                 if (i_fallT1 == 0)
                                                 {
-                                                    i_fallT1 = Math.Max(it.WatchAssistControls[0].Value * 1000, i_fallT1);
+                                                    i_fallT1 = Math.Max(it.WatchAssistControls[0].Value * 10000, i_fallT1);
                                                 }
                                                 else
                                                 {
-                                                    i_fallT1 = Math.Min(it.WatchAssistControls[0].Value * 1000, i_fallT1);
+                                                    i_fallT1 = Math.Min(it.WatchAssistControls[0].Value * 10000, i_fallT1);
                                                 }
                                             }
 

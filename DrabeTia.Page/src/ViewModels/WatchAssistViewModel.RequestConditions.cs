@@ -84,9 +84,9 @@ public partial class WatchAssistViewModel : ViewModelBase
                                 }
                                 else if (controlsTitle.WatchAssistControls[0].Flag == "price")
                                 {
-                                    // Price values are scaled by 1000 instead of 100 and follow
-                                    // the same first-then-minimum rule.
-                                    firstThreshold = ((firstThreshold != 0.0) ? Math.Min(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 1000, firstThreshold) : Math.Max(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 1000, firstThreshold));
+                                    // Price values are scaled by 10000 instead of 100, as for the
+                                    // second control, and follow the same first-then-minimum rule.
+                                    firstThreshold = ((firstThreshold != 0.0) ? Math.Min(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 10000, firstThreshold) : Math.Max(((dynamic)controlsTitle.WatchAssistControls[0].Value) * 10000, firstThreshold));
                                 }
 
                                 if (controlsTitle.WatchAssistControls.Count == 1)

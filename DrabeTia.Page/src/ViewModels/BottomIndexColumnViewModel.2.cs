@@ -124,7 +124,7 @@ namespace DrabeTia.Page.ViewModels
             }
         }
 
-        private readonly ConcurrentBag<DataPushJob> dataPushJobs = new(){ new(), new(), new(), new()};
+        private readonly DataPushJob[] dataPushJobs = { new(), new(), new(), new()};
         private ObservableCollection<ObservableCollection<SecurityWatchData>> bottomIndexColumnWatchDatas = new(){new(), new(), new(), new()};
 
         private readonly Dictionary<Security,string> secutrityAbbreviationDic = new(){
@@ -227,16 +227,10 @@ namespace DrabeTia.Page.ViewModels
                     result[itemIndex] = newTempResult;
                 }
                 BottomIndexColumnWatchDatas[index] = result;
-                var tempPushJobs = dataPushJobs.ToList();
-                tempPushJobs[index].Stop();
-                tempPushJobs[index] =
+                dataPushJobs[index].Stop();
+                dataPushJobs[index] =
                     DataCenter.Current.SubscribeRealtimeV2(sec, fields.Except(new List<QuoteField> { QuoteFields.security_name }).ToList());
-                tempPushJobs[index].Pushed += BottomIndexColumnViewModel_Pushed;
-                dataPushJobs.Clear();
-                for (var i = tempPushJobs.Count - 1; i >= 0; i--)
-                {
-                    dataPushJobs.Add(tempPushJobs[i]);
-                }
+                dataPushJobs[index].Pushed += BottomIndexColumnViewModel_Pushed;
             }
         }
 

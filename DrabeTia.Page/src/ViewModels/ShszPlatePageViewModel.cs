@@ -445,7 +445,7 @@ namespace DrabeTia.Page.ViewModels
         }
         /// <summary>
         /// Turns the filter flags into exclusions on the stock grid. Every call in this class
-        /// passes true. For example, StartBlock together with STBlock yields STAR | ST as
+        /// passes true. For example, StartBlock together with STBlock yields StartBlockIsFiltered | ST as
         /// ExcludeBlockIds; Index and ETF are always excluded while filtering.
         /// </summary>
         private async Task SetFilterCondition(bool isFilter)
@@ -456,12 +456,12 @@ namespace DrabeTia.Page.ViewModels
                 ExcludeBlockIds excludeBlockIds = ExcludeBlockIds.None;
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.StartBlock))
                 {
-                    excludeBlockIds |= ExcludeBlockIds.STAR;
+                    excludeBlockIds |= ExcludeBlockIds.StartBlockIsFiltered;
                 }
 
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.ScienceAndTechnologyBlock))
                 {
-                    excludeBlockIds |= ExcludeBlockIds.NewThreeBoard;
+                    excludeBlockIds |= ExcludeBlockIds.STAR;
                 }
                 if (FilterBlockMode.FilterBlock.HasFlag(FilterBlockEnum.STBlock))
                 {

@@ -634,15 +634,15 @@ namespace DrabeTia.Widgets
         }
 
         /// <summary>
-        /// Raised on both check and uncheck of any of the three buttons. The new mode is chosen
-        /// from the sender's name, not by looking up which button is checked. No handler watches
-        /// ChipsType itself, so Plot is called here to redraw, and the XAML bindings update the
-        /// buttons from ChipsType.
+        /// Raised on both check and uncheck of any of the three buttons; only the check is acted
+        /// on, as the button being replaced reports its uncheck after the new one is checked. The
+        /// new mode is chosen from the sender's name. No handler watches ChipsType itself, so Plot
+        /// is called here to redraw, and the XAML bindings update the buttons from ChipsType.
         /// </summary>
         private void RadioIsCheckedChanged(object sender, RoutedEventArgs e)
         {
-            //如果有一个选中促发事件，如果全部选中也促发事件，如果全部取消选中，不促发事件
-            if (radioChips?.IsChecked == true || radioFlame?.IsChecked == true || radioActivity?.IsChecked == true)
+            //选中的按钮促发事件，取消选中不促发事件
+            if (((IconRadioButton)sender).IsChecked == true)
             {
                 ChipsType chipsType;
 

@@ -252,5 +252,25 @@ namespace DrabeTia.Tests
                 Avalonia.Application.Current.Resources.MergedDictionaries.Remove(scheme);
             }
         }
+
+        // A click on another mode button takes that button's mode, though the button it replaces reports its uncheck after it.
+        [AvaloniaFact]
+        public void ChipsControl_ClickOnAnotherModeButton_TakesThatMode()
+        {
+            // The flame and activity choices are reported with the time and theme a login sets.
+            Privotec.Cbas.CbasData.OpTime ??= () => 0;
+            Privotec.Cbas.CbasData.ThemeType ??= () => "dark";
+            var chips = new ChipsControl { ChipsType = ChipsType.Chips };
+            var window = new Window { Width = 180, Height = 400, Content = chips };
+            window.Show();
+            foreach (var (name, mode) in new[] { ("radioFlame", ChipsType.Flame), ("radioActivity", ChipsType.Activity), ("radioChips", ChipsType.Chips) })
+            {
+                // Checked as a click checks it.
+                Avalonia.LogicalTree.LogicalExtensions.GetLogicalDescendants(chips).OfType<Avalonia.Controls.Primitives.ToggleButton>().Single(b => b.Name == name)
+                    .SetCurrentValue(Avalonia.Controls.Primitives.ToggleButton.IsCheckedProperty, true);
+                Assert.Equal(mode, chips.ChipsType);
+            }
+            window.Close();
+        }
     }
 }

@@ -5,6 +5,7 @@ using Avalonia.Media;
 using DrabeTia.Glue;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System;
 using DrabeTia.Util.Extensions;
 using DrabeTia.Resources;
@@ -129,7 +130,7 @@ namespace DrabeTia.Widgets
 
         private void SubscribePropertyChange()
         {
-            SelectTimeProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(SelectTimeProperty).Subscribe((arg) =>
             {
                 if (arg.Sender == this)
                 {
@@ -137,7 +138,7 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            DisplayKLineDatasProperty.Changed.Subscribe((async arg) =>
+            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a).Subscribe((async arg) =>
             {
                 if (arg.Sender == this)
                 {
@@ -164,14 +165,14 @@ namespace DrabeTia.Widgets
                     }
                 }
             });
-            DrawAreaHeightProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(DrawAreaHeightProperty).Subscribe((arg) =>
             {
                 if (arg.Sender == this)
                 {
                     Plot();
                 }
             });
-            CursorYProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CursorYProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe((arg) =>
             {
                 if (arg.Sender == this && this.IsVisibleCursor)
                 {
@@ -179,7 +180,7 @@ namespace DrabeTia.Widgets
                     return;
                 }
             });
-            IsVisibleCursorProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe((arg) =>
             {
                 if (arg.Sender == this && arg.NewValue.Value)
                 {
@@ -191,7 +192,7 @@ namespace DrabeTia.Widgets
                     _chipsPanel.IsVisibleCursor = false;
                 }
             });
-            ChipsSettingProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(ChipsSettingProperty).Subscribe((arg) =>
             {
                 if (arg.Sender == this)
                 {
@@ -199,7 +200,7 @@ namespace DrabeTia.Widgets
                     Plot();
                 }
             });
-            DistributionInfoProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(DistributionInfoProperty).Select(a => (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a).Subscribe((arg) =>
             {
                 if (arg.Sender == this)
                 {
@@ -208,7 +209,7 @@ namespace DrabeTia.Widgets
                     UpdateDistributionData();
                 }
             });
-            CrossLineRightValueProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe((arg) =>
             {
                 if (arg.Sender == this && this.IsVisibleCursor)
                 {

@@ -249,16 +249,16 @@ namespace DrabeTia.Widgets
         /// </summary>
         private void SubscribePropertyChange()
         {
-            // Each Changed stream is static and fires for every ChipsControl instance, hence the
-            // Sender checks before reacting.
-            SelectTimeProperty.Changed.Subscribe(arg =>
+            // The observables belong to this instance, so the handlers go with the control; the
+            // Sender checks keep it reacting only to its own properties.
+            this.GetPropertyChangedObservable(SelectTimeProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this) Plot();
             });
             // Async handler: the share counts are awaited before Plot so each bar carries its
             // outstanding shares when the panel calculates; data is ignored when Period is not a
             // K-line period.
-            DisplayKLineDatasProperty.Changed.Subscribe(async arg =>
+            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a).Subscribe(async arg =>
             {
                 if (arg.Sender == this && arg.NewValue.Value != null && Period.IsKLinePeriod())
                 {
@@ -286,18 +286,18 @@ namespace DrabeTia.Widgets
                     _chipsPanel.UpdateCycleCostInfo(ChipsType);
                 }
             });
-            DrawAreaHeightProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(DrawAreaHeightProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this) Plot();
             });
-            CursorYProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(CursorYProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe(arg =>
             {
                 // Cursor moves are applied only while the cursor is shown; showing it again
                 // redraws it at the latest CursorY.
                 if (arg.Sender == this && IsVisibleCursor)
                     _chipsPanel.UpdateCursor(Bounds, arg.NewValue.Value);
             });
-            IsVisibleCursorProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe(arg =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value)
@@ -310,7 +310,7 @@ namespace DrabeTia.Widgets
             });
             // New settings go into the panel's calculation parameters before replotting, so the
             // redraw uses them.
-            ChipsSettingProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(ChipsSettingProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
@@ -321,7 +321,7 @@ namespace DrabeTia.Widgets
             // Moves the box, sets its visibility and refreshes its figures;
             // ResetDsitributionLocation may write DistributionInfo back, which re-enters here once
             // with a height ratio of 1 and an unchanged offset, and so stops.
-            DistributionInfoProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(DistributionInfoProperty).Select(a => (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a).Subscribe(arg =>
             {
                 if (arg.Sender == this)
                 {
@@ -332,7 +332,7 @@ namespace DrabeTia.Widgets
             });
             // The value is stored on the panel and the cursor is redrawn to show it; the value is
             // ignored while the cursor is hidden.
-            CrossLineRightValueProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe(arg =>
             {
                 if (arg.Sender == this && IsVisibleCursor)
                 {

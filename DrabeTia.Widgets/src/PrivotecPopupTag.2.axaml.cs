@@ -119,6 +119,11 @@ namespace DrabeTia.Widgets
         public PrivotecPopupTag()
         {
             InitializeComponent();
+            _radioTag = this.FindControl<PrivotecTag>("RadioTag");
+            _tagText = this.FindControl<TextBlock>("TagText");
+            _btnDown = this.FindControl<PrivotecIcon>("BtnDown");
+            _tagPopup = this.FindControl<Popup>("TagPopup");
+            _tagListBox = this.FindControl<ListBox>("PrivotecPopupTagListBox");
         }
 
         private void InitializeComponent()

@@ -173,7 +173,7 @@ namespace DrabeTia.Widgets
                 window.Deactivated += Root_Deactivated;
             }
 
-            _tagListBox.SelectedIndex = Items.ToList().IndexOf(SelectedItem);
+            _tagListBox.SelectedIndex = Items?.ToList().IndexOf(SelectedItem) ?? -1;
         }
 
         private void TagPopup_Closed(object sender, EventArgs e)

@@ -294,7 +294,7 @@ public partial class FuturesTradeHistoryWidget : PrivotecControl, IHotKey
 
         // Keeps the grid selection and the view model's SelectionIndex in step both ways.
         this.tradeHistoryDataGrid.Bind(DataGrid.SelectedIndexProperty, new Binding($"$parent.DataContext.SelectionIndex", BindingMode.TwoWay));
-        this.tradeHistoryDataGrid.Bind(tradeHistoryDataGrid.DisplayQuoteFieldsProperty,
+        this.tradeHistoryDataGrid.Bind(SecurityDataGridSeries.DisplayQuoteFieldsProperty,
             new Binding($"$parent.DataContext.PrivotecDataGridHeaders", BindingMode.TwoWay));
 
         // Starts without a horizontal scroll bar whatever IsNeedHorizontalScrollBar holds.

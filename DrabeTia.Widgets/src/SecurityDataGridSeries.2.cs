@@ -72,12 +72,12 @@ namespace DrabeTia.Widgets
         /// <summary>
         /// 自定义尺寸变化属性
         /// </summary>
-        private readonly StyledProperty<Avalonia.Rect> SizeChangedProperty = AvaloniaProperty.Register<DataGridSeries, Avalonia.Rect>("SizeChanged", default(Avalonia.Rect), true);
+        private static readonly StyledProperty<Avalonia.Rect> SizeChangedProperty = AvaloniaProperty.Register<DataGridSeries, Avalonia.Rect>("SizeChanged", default(Avalonia.Rect), true);
 
-        public readonly StyledProperty<SortOrder> SortOrderProperty = AvaloniaProperty.Register<SecurityDataGridSeries, SortOrder>("SortOrder", default(SortOrder), true);
+        public static readonly StyledProperty<SortOrder> SortOrderProperty = AvaloniaProperty.Register<SecurityDataGridSeries, SortOrder>("SortOrder", default(SortOrder), true);
 
-        public readonly StyledProperty<Field> SortQuoteFieldProperty = AvaloniaProperty.Register<SecurityDataGridSeries, Field>("SortQuoteField", default(Field), true);
-        public readonly StyledProperty<List<DataField>> DisplayQuoteFieldsProperty = AvaloniaProperty.Register<SecurityDataGridSeries, List<DataField>>("DisplayQuoteFields", default(List<DataField>), true);
+        public static readonly StyledProperty<Field> SortQuoteFieldProperty = AvaloniaProperty.Register<SecurityDataGridSeries, Field>("SortQuoteField", default(Field), true);
+        public static readonly StyledProperty<List<DataField>> DisplayQuoteFieldsProperty = AvaloniaProperty.Register<SecurityDataGridSeries, List<DataField>>("DisplayQuoteFields", default(List<DataField>), true);
 
         #region 水平滚动条往上按钮属性
         private Button horizontalScrollBarUpButton

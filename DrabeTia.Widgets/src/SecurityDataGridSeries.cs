@@ -85,7 +85,7 @@ namespace DrabeTia.Widgets
 		/// Setting this rebuilds every column through DisplayQuoteFields_Changed; a null value is
 		/// ignored and the current columns stay.
 		/// </summary>
-		public readonly StyledProperty<IEnumerable<IPrivotecDataGridHeader>> DisplayQuoteFieldsProperty =
+		public static readonly StyledProperty<IEnumerable<IPrivotecDataGridHeader>> DisplayQuoteFieldsProperty =
 			AvaloniaProperty.Register<SecurityGridWidget, IEnumerable<IPrivotecDataGridHeader>>(nameof(DisplayQuoteFields));
 
 		/// <summary>

@@ -573,7 +573,7 @@ namespace DrabeTia.Widgets
             securityDataGrid.MarkTagPointerLeaveHandler += SecurityDataGrid_MarkTagPointerLeaveHandler;
             // The $parent path takes DisplayQuoteFields from the parent's DataContext, two way, so
             // column choices made in the grid are written back.
-            securityDataGrid.Bind(securityDataGrid.DisplayQuoteFieldsProperty, new Binding("$parent.DataContext.DisplayQuoteFields") { Mode = BindingMode.TwoWay });
+            securityDataGrid.Bind(SecurityDataGridSeries.DisplayQuoteFieldsProperty, new Binding("$parent.DataContext.DisplayQuoteFields") { Mode = BindingMode.TwoWay });
             securityDataGrid.SecurityGridHScrollValueChanged += HorizontalScrollBar_ValueChanged;
 
             _contextMenu = MakeContextMenu();

@@ -157,6 +157,14 @@ namespace DrabeTia.Tests
                 parent.Close();
             }
         }
+        // Every grid shares one field-list property, so a lookup by its name finds the one each grid reads.
+        [AvaloniaFact]
+        public void SecurityDataGridSeries_TwoGrids_RegisterOneFieldListProperty()
+        {
+            _ = new SecurityDataGridSeries();
+            _ = new SecurityDataGridSeries();
+            Assert.Single(Avalonia.AvaloniaPropertyRegistry.Instance.GetRegistered(typeof(SecurityGridWidget)), p => p.Name == nameof(SecurityDataGridSeries.DisplayQuoteFields));
+        }
     }
     // The quote page's charts, fed replies of the stand-in quote server, compute their series and draw them.
     [Collection("DataCenter")]

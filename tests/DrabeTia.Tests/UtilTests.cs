@@ -60,5 +60,25 @@ namespace DrabeTia.Tests
             Assert.Equal(1024, ConfigurationManager.CacheOptions.Caches.SizeLimit);
             Assert.Equal(1000, ConfigurationManager.CacheOptions.RefreshSlice.SelfWatchList);
         }
+
+        [Fact]
+        public void Settings_AMalformedUserFileFallsBackToTheDefaults()
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(folder, "Appsettings.xml"), "<Appsettings><Hosts>");
+            Privotec.Core.Conf.JGBMethodImpl.GetIFinDPathCallBack = t => t == Privotec.Core.Conf.EPathType.PathTypeConf ? folder : null;
+            try
+            {
+                // a second copy of the class reads the settings afresh; the shared one keeps the shipped file
+                var copy = new System.Runtime.Loader.AssemblyLoadContext(null).LoadFromAssemblyPath(typeof(ConfigurationManager).Assembly.Location);
+                var config = (Microsoft.Extensions.Configuration.IConfiguration)copy.GetType(typeof(ConfigurationManager).FullName).GetField("Configuration").GetValue(null);
+                Assert.Equal("http://auth.example", config["Hosts:Auth"]);
+            }
+            finally
+            {
+                Privotec.Core.Conf.JGBMethodImpl.GetIFinDPathCallBack = null;
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

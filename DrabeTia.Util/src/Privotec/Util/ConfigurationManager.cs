@@ -51,6 +51,7 @@ namespace Privotec.Util
             catch (Exception e)
             {
                 Logger.Error($"{nameof(ConfigurationManager)} Message:{e.Message}, stacktrace:{e.StackTrace}");
+                builder.Sources.Clear();
             }
             finally
             {

@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Configuration.Memory;
 using Microsoft.Extensions.Caching.Memory;
 using Privotec.Core.Protocols;
 
@@ -59,7 +60,7 @@ namespace Privotec.Util
                 if (!IsConfigExists())
                 {
                     Logger.Error($"{nameof(ConfigurationManager)} Use Default Config");
-                    builder.AddInMemoryCollection(DefaultConfig);
+                    builder.Sources.Insert(0, new MemoryConfigurationSource { InitialData = DefaultConfig });
                     Configuration = builder.Build();
                 }
                 ConfigurationBinder.Bind(Configuration.GetSection("DataCenter"), CacheOptions);

@@ -321,10 +321,15 @@ namespace DrabeTia.Glue
                     (IndicatorConfig?.IsUpdated ?? false) ||
                     (HandicapStatusConfig?.IsUpdated ?? false) ||
                     (KLineRightConfig?.IsUpdated ?? false) ||
+                    (SecurityPageInfoConfig?.IsUpdated ?? false) ||
                     (TrendMenuConfig?.IsUpdated ?? false) ||
+                    (KLineMenuConfig?.IsUpdated ?? false) ||
+                    (KLineSettings?.IsUpdated ?? false) ||
                     (BidAskMenu?.IsUpdated ?? false) ||
                     (HandicapStateConfig?.IsUpdated ?? false) ||
                     (HelperCenter?.IsUpdated ?? false) ||
+                    (FirstReleaseUsed?.IsUpdated ?? false) ||
+                    (WebPageConfig?.IsUpdated ?? false) ||
                     (StockAFilterBlockConfig?.IsUpdated ?? false) ||
                     (HsBlockFilterBlockConfig?.IsUpdated ?? false);
             }
@@ -470,7 +475,7 @@ namespace DrabeTia.Glue
             }
 
             // Loaded state counts as saved, so the timer does not at once rewrite what was just
-            // read. This needs the five sections cleared recursively to be non-null.
+            // read. This needs the ten sections cleared recursively to be non-null.
             UpdatedMarkAs(false, UpdateMethod.Recursion);
         }
 
@@ -489,14 +494,19 @@ namespace DrabeTia.Glue
             _isUpdated = updated;
 
             // Direct changes only this object's flag; Recursion also passes the state to these
-            // five sections.
+            // ten sections.
             if (method == UpdateMethod.Recursion)
             {
                 this.IndicatorConfig.UpdatedMarkAs(updated, method);
                 this.HandicapStatusConfig.UpdatedMarkAs(updated, method);
                 this.KLineRightConfig.UpdatedMarkAs(updated, method);
+                this.SecurityPageInfoConfig.UpdatedMarkAs(updated, method);
                 this.TrendMenuConfig.UpdatedMarkAs(updated, method);
+                this.KLineMenuConfig.UpdatedMarkAs(updated, method);
+                this.KLineSettings.UpdatedMarkAs(updated, method);
                 this.BidAskMenu.UpdatedMarkAs(updated, method);
+                this.FirstReleaseUsed.UpdatedMarkAs(updated, method);
+                this.WebPageConfig.UpdatedMarkAs(updated, method);
             }
         }
 

@@ -221,6 +221,29 @@ namespace DrabeTia.Tests
             }
         }
 
+        [Fact]
+        public void UserConfig_TheTimerSavesAChangedKLineSettingOnce()
+        {
+            var before = DataCenter.Current.UserToken;
+            var a = "glue-k-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                LogIn(a);
+                var config = new UserConfig();
+                config.Load(typeof(UserConfig).Assembly);
+                config.KLineSettings.CoordinateConfig.State = CoordinateStatus.PercentageCoordinate;
+                config.TimerElapedCallBack();
+                Assert.True(File.Exists(Path.Combine(DrabeTia.Util.AppPath.ConfFolder, a, "UserConfig.xml")));
+                Assert.False(config.IsUpdated);
+            }
+            finally
+            {
+                DataCenter.Current.UserToken = before;
+                var dir = Path.Combine(DrabeTia.Util.AppPath.ConfFolder, a);
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+
         // Notes, marker and colour per security are written to the user's folder and read
         // back; the latest note is the newest by date, a deleted note is gone, listeners hear of each change.
         [Fact]

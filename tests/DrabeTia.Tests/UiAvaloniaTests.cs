@@ -414,6 +414,23 @@ namespace DrabeTia.Tests
             Assert.Equal(new[] { "window F9" }, ran);
         }
 
+        [AvaloniaFact]
+        public void VerificationSlider_AClickWithoutADragGivesTheArrowBack()
+        {
+            var slider = new VerificationSlider();
+            slider.Show();
+            var handle = slider.FindControl<Image>("imgSlider");
+            var pointer = new Pointer(Pointer.GetNextFreeId(), PointerType.Mouse, true);
+            handle.RaiseEvent(new PointerPressedEventArgs(handle, pointer, slider, default, 0,
+                new PointerPointProperties(RawInputModifiers.LeftMouseButton, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None) { RoutedEvent = InputElement.PointerPressedEvent });
+            var hand = slider.Cursor;
+            handle.RaiseEvent(new PointerReleasedEventArgs(handle, pointer, slider, default, 0,
+                new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonReleased), KeyModifiers.None, MouseButton.Left) { RoutedEvent = InputElement.PointerReleasedEvent });
+            Assert.NotNull(hand);
+            Assert.NotSame(hand, slider.Cursor);
+            slider.Close();
+        }
+
         [Fact]
         public void FieldValueText_AFallingPreciseValueKeepsItsMinus_AZeroAmountHasNone()
         {

@@ -330,6 +330,7 @@ namespace DrabeTia.UI.Avalonia.Controls
         void ReleasedHandler(object sender, PointerReleasedEventArgs e)
         {
             isCanDrag = false;
+            this.Cursor = cursorArrow;
             if (!isMoved)
             {
                 return;
@@ -340,7 +341,6 @@ namespace DrabeTia.UI.Avalonia.Controls
                 double left = Canvas.GetLeft(imgFront);
                 double top = Canvas.GetTop(imgFront);
 
-                this.Cursor = cursorArrow;
                 // Example: the piece at left 120.5 and top 40 on a 320×160 background gives
                 // "120.5;40;320;160".
                 phrase = left.ToString(CultureInfo.InvariantCulture) + ";" + top.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Width.ToString(CultureInfo.InvariantCulture) + ";" + imgBack.Source.Size.Height.ToString(CultureInfo.InvariantCulture);

@@ -460,11 +460,14 @@ namespace DrabeTia.Tests
         }
 
         // A ticked Level2 box checks the Level-2 account in its window; the login then takes that
-        // account's passport from the HTTP auth centre.
+        // account's passport from the HTTP auth centre. Remembered, the Level-2 password is kept in
+        // the history file other than in Base64, and the next login window fills it in.
         [AvaloniaFact]
         public async Task Level2LoginTakesPassportOfCheckedLevel2Account()
         {
             var host = AuthCenter.AuthCenterHost;
+            var historyPath = Privotec.Sdk.UserDataService.UserHistoryPath;
+            Privotec.Sdk.UserDataService.UserHistoryPath = Path.Combine(Path.GetTempPath(), $"b2b-users-{Guid.NewGuid():N}.dat");
             int port = TestSupport.FreePort();
             new StandIn.Servers.AuthCenter.AuthCenterServer(port).Start();
             AuthCenter.AuthCenterHost = $"http://127.0.0.1:{port}";
@@ -489,13 +492,18 @@ namespace DrabeTia.Tests
                 window.Get<UsernameTextBox>("username").Text = "10002";
                 window.Get<PasswordTextBox>("password").Text = "222222";
                 window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
-                vm.RememberBoxChecked = false; // later windows restore no Level2 account
+                vm.RememberBoxChecked = true;
                 await vm.LoginHQAndWeituo();
                 Assert.True(((AuthPassportB2B)DataCenter.Current.UserToken.AuthPassport).B2CPassport.IsLevel2);
+                var history = System.Text.Encoding.UTF8.GetString(Privotec.Core.Protocols.PrivotecHelper.SelfStockBase64Decode(File.ReadAllText(Privotec.Sdk.UserDataService.UserHistoryPath)));
+                Assert.Contains("Level2Username=\"level2\"", history);
+                Assert.DoesNotContain(Privotec.Core.Protocols.Utility.EncryByBase64("level2pwd"), history);
+                Assert.Equal("level2pwd", Open().Item2.Level2PasswordText);
             }
             finally
             {
                 AuthCenter.AuthCenterHost = host;
+                Privotec.Sdk.UserDataService.UserHistoryPath = historyPath; // later windows restore no Level2 account
             }
         }
 

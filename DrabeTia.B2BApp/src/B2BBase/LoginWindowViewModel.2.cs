@@ -26,12 +26,14 @@ using DrabeTia.B2BApp.B2BCore;
 using DrabeTia.Page.Controller;
 using DrabeTia.Page.Views;
 using System.Reflection;
+using Microsoft.AspNetCore.DataProtection;
 
 namespace DrabeTia.B2BApp.B2BBase
 {
     public class LoginWindowViewModel : ViewModelBase
     {
         private int loginLocker = 0;
+        private static readonly IDataProtector passwordProtector = DataProtectionProvider.Create("DrabeTia").CreateProtector("UserHistory");
 
         private readonly List<AccountItem> accountItemList;
         private readonly List<VerifyItem> verifyItemList;
@@ -528,7 +530,7 @@ namespace DrabeTia.B2BApp.B2BBase
             }
             else
             {
-                userRecordB2B.Level2Password = Utility.EncryByBase64(userRecordB2B.Level2Password);
+                userRecordB2B.Level2Password = passwordProtector.Protect(userRecordB2B.Level2Password);
             }
 
             if (!userRecordB2B.IsPasswordSaved)
@@ -537,7 +539,7 @@ namespace DrabeTia.B2BApp.B2BBase
             }
             else
             {
-                userRecordB2B.SavedPassword = Utility.EncryByBase64(userRecordB2B.SavedPassword);
+                userRecordB2B.SavedPassword = passwordProtector.Protect(userRecordB2B.SavedPassword);
             }
 
             UserDataService.UserRecordHistory.SetActiveUser(userRecordB2B);
@@ -654,7 +656,9 @@ namespace DrabeTia.B2BApp.B2BBase
 
             RememberBoxChecked = accountRecord.RememberAccout;
             Level2AccountText = accountRecord.Level2Username;
-            Level2PasswordText = Utility.DecryptFromBase64(accountRecord.Level2Password);
+            // 未能解除保护的是旧版历史记录中只经Base64编码的密码
+            try { Level2PasswordText = passwordProtector.Unprotect(accountRecord.Level2Password); }
+            catch (System.Security.Cryptography.CryptographicException) { Level2PasswordText = Utility.DecryptFromBase64(accountRecord.Level2Password); }
             HiddenBoxChecked = accountRecord.HiddenAccout;
             GSHQBoxChecked = accountRecord.EnableLevel2;
 

@@ -35,6 +35,7 @@ using Privotec.Cbas;
 using Privotec.SelfStock;
 using DrabeTia.Page.Views;
 using AppPath = DrabeTia.Util.AppPath;
+using Microsoft.AspNetCore.DataProtection;
 
 namespace DrabeTia.B2BApp.B2BBase
 {
@@ -43,6 +44,8 @@ namespace DrabeTia.B2BApp.B2BBase
         public string AuthCenterConnectedFaild { get; set; } = "认证中心连接失败";
         /// <summary> 登陆 Locker </summary>
         private int loginLocker = 0;
+        /// <summary> 历史记录中交易密码和二级密码的保护 </summary>
+        private static readonly IDataProtector passwordProtector = DataProtectionProvider.Create("DrabeTia").CreateProtector("UserHistory");
 
         private YWLBTypes _ywlbTypesSelectedValue = YWLBTypes.Putong;
 
@@ -752,7 +755,7 @@ namespace DrabeTia.B2BApp.B2BBase
                 }
                 else
                 {
-                    userRecordB2B.Level2Password = Utility.EncryByBase64(userRecordB2B.Level2Password);
+                    userRecordB2B.Level2Password = passwordProtector.Protect(userRecordB2B.Level2Password);
                 }
 
                 //处理用户密码加密
@@ -762,7 +765,7 @@ namespace DrabeTia.B2BApp.B2BBase
                 }
                 else
                 {
-                    userRecordB2B.SavedPassword = Utility.EncryByBase64(userRecordB2B.SavedPassword);
+                    userRecordB2B.SavedPassword = passwordProtector.Protect(userRecordB2B.SavedPassword);
                 }
                 //将登录用户添加到账户历史里面
                 Privotec.Sdk.UserDataService.UserRecordHistory.SetActiveUser(userRecordB2B);
@@ -1108,7 +1111,9 @@ namespace DrabeTia.B2BApp.B2BBase
 
 			this.RememberBoxChecked = accountRecord.RememberAccout;
 			this.Level2AccountText = accountRecord.Level2Username;
-			this.Level2PasswordText = Utility.DecryptFromBase64(accountRecord.Level2Password);
+			// 未能解除保护的是旧版历史记录中只经Base64编码的密码
+			try { this.Level2PasswordText = passwordProtector.Unprotect(accountRecord.Level2Password); }
+			catch (System.Security.Cryptography.CryptographicException) { this.Level2PasswordText = Utility.DecryptFromBase64(accountRecord.Level2Password); }
 			this.HiddenBoxChecked = accountRecord.HiddenAccout;
 			this.GSHQBoxChecked = accountRecord.EnableLevel2;
 			this.YWLBTypesSelectedValue = accountRecord.YWLBTypes;

@@ -418,6 +418,33 @@ namespace DrabeTia.Tests
             Assert.NotEmpty(window.GetVisualDescendants().OfType<LoginProgressBar>().Single().GetVisualChildren());
         }
 
+        // With the quote server down the login stops at its message and starts no trade program;
+        // a later attempt, the server up again, logs in.
+        [AvaloniaFact]
+        public async Task QuoteServerDownStopsLoginAndLaterAttemptLogsIn()
+        {
+            var tradeLog = Path.Combine(AppContext.BaseDirectory, "transaction", "blazer_front_flutter.log");
+            File.Delete(tradeLog);
+            var server = Auth.Settings["ServerInfo"]["QuoteServerV2"][0];
+            server["Port"] = TestSupport.FreePort().ToString();
+            var (window, vm) = Open();
+            window.Get<UsernameTextBox>("username").Text = "10001";
+            window.Get<PasswordTextBox>("password").Text = "111111";
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+            try { await vm.LoginHQAndWeituo(); }
+            finally { server["Port"] = Quotes.Port.ToString(); }
+            Assert.Equal("服务连接失败", Message(window));
+            Assert.Equal(0, vm.ProgressValue);
+            await Task.Delay(500);
+            Assert.False(File.Exists(tradeLog));
+
+            Directory.Delete(DrabeTia.Util.AppPath.CacheFolder, true); // the passport naming the closed port
+            window.Get<VerifyControl>("vertify").InputTextBox.Text = vm.TargetVerifyTextValue;
+            await vm.LoginHQAndWeituo();
+            Assert.True(DataCenter.Current.IsOnline);
+            Assert.Equal(100, vm.ProgressValue);
+        }
+
         [AvaloniaFact]
         public async Task GuestQuotesAndTradeAndTradeOnlyLogins()
         {

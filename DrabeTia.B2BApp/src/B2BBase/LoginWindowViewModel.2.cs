@@ -289,6 +289,8 @@ namespace DrabeTia.B2BApp.B2BBase
                 return;
 
             UserRecordB2B userRecordB2B = null;
+            try
+            {
             bool result = await Task.Run(async () =>
             {
                 userRecordB2B = CreateUserRecord(false, string.Empty, loginType, false);
@@ -324,6 +326,8 @@ namespace DrabeTia.B2BApp.B2BBase
             if (!await LoginQuotes(loginType))
             {
                 ProgressReset();
+                Interlocked.Exchange(ref loginLocker, 0);
+                return;
             }
 
             StartTrade(userRecordB2B);
@@ -331,6 +335,12 @@ namespace DrabeTia.B2BApp.B2BBase
             await LoginComplated();
 
             Interlocked.Exchange(ref loginLocker, 0);
+            }
+            catch
+            {
+                Interlocked.Exchange(ref loginLocker, 0);
+                throw;
+            }
         }
 
         private bool CheckedInformation(LoginTypes loginType)

@@ -96,7 +96,12 @@ namespace DrabeTia.Tests
             guest.GuestCommand.Execute(null).Subscribe();
             await Until(() => DataCenter.Current.UserToken?.IsGuest == true);
 
-            await LogIn();
+            // The password login, remembered: user.dat keeps the password unreadable, and the next start fills it in.
+            var userDat = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), "user.dat");
+            File.Delete(userDat);
+            new LoginViewModel { IsLoginForPassword = true, Account = "demo", Password = "demo1234", IsRememberPassword = true }.LoginCommand.Execute().Subscribe();
+            await Until(() => DataCenter.Current.UserToken?.Info.Account == "demo" && DataCenter.Current.IsOnline && new LoginViewModel().Password == "demo1234");
+            Assert.DoesNotContain("demo1234", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(userDat))));
             Assert.Equal(servers.Quote.Port, DataCenter.Current.ServerGroupsV2.Single().Port);
         }
 

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Microsoft.AspNetCore.DataProtection;
 using Privotec.Core;
 using Privotec.Core.Protocols;
 using DrabeTia.Mvvm.Controller;
@@ -49,6 +50,8 @@ namespace DrabeTia.Mvvm.ViewModels
 
         //用户登录设置文件（记住密码）
         private string userPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "user.dat");
+        //记住的密码加密保存
+        private static readonly IDataProtector passwordProtector = DataProtectionProvider.Create("DrabeTia").CreateProtector("user.dat");
         private bool _isRememberPassword = false;
         public bool IsRememberPassword
         {
@@ -303,6 +306,7 @@ namespace DrabeTia.Mvvm.ViewModels
                     if (isShowPass)
                     {
                         Password = obj["in"].ToString();
+                        try { Password = passwordProtector.Unprotect(Password); } catch { } //旧文件中的密码未加密
                     }
 
                 }
@@ -327,7 +331,7 @@ namespace DrabeTia.Mvvm.ViewModels
                 data["isRemember"] = IsRememberPassword;
                 data["expireTime"] = expireTime;
                 if (IsRememberPassword)
-                    data["in"] = Password;
+                    data["in"] = passwordProtector.Protect(Password);
                 else
                     data["in"] = "";
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(data);

@@ -133,6 +133,15 @@ namespace DrabeTia.Tests
                 var name = first.WatchDataList.First(c => c.FieldInfo.FieldID == QuoteFields.security_name.FieldID);
                 Assert.Equal(servers.Quote.Data.ById[main.SecurityList[0].ToString()].Name, name.FieldValue?.ToString());
             }
+
+            // A reply that comes after the user has left its tab does not replace the list of the tab now shown.
+            main.SecurityList = new List<Security>();
+            main.SelectedTabIndex = 2;
+            main.ChangePage(new RequestListEventArgs(0, 3) { SortOrder = SortOrder.Desc, SortQuoteField = QuoteFields.rise_percentage });
+            main.SelectedTabIndex = 4;
+            await Task.Delay(1000);
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.All(main.SecurityList, s => Assert.True(s.Market.IsOneOfUsa(), s.ToString()));
         }
 
         // The press that picks a row closes the elf's popup (as the main window holds it), whose release the platform then drops; the window's next click still arrives.

@@ -247,10 +247,11 @@ namespace DrabeTia.Mvvm.ViewModels
                                         // list of securities held by MainController.
                                         var response = await Privotec.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
                                         // First() throws on an empty reply, and the catch below
-                                        // logs it.
+                                        // logs it. A reply that comes after the user has left the
+                                        // tab is dropped, here and on the other tabs.
                                         if (response.First().IsBad)
                                             Logger.Error("板块成分股排名请求空包");
-                                        else
+                                        else if (_selectedTabIndex == 0)
                                         {
                                             // The watch list reply is built with args, while the
                                             // block replies below are built from the response
@@ -273,7 +274,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.sh_sz_a.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
-                                    else
+                                    else if (_selectedTabIndex == 2)
                                     {
                                         var data = new SortedCollectionReplyData(response);
                                         SecurityList = data.securities;
@@ -288,7 +289,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.hk_all.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
-                                    else
+                                    else if (_selectedTabIndex == 3)
                                     {
                                         var data = new SortedCollectionReplyData(response);
                                         SecurityList = data.securities;
@@ -303,7 +304,7 @@ namespace DrabeTia.Mvvm.ViewModels
                                     var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.all_usa.id, args);
                                     if (response.IsBad)
                                         Logger.Error("板块成分股排名请求空包");
-                                    else
+                                    else if (_selectedTabIndex == 4)
                                     {
                                         var data = new SortedCollectionReplyData(response);
                                         SecurityList = data.securities;
@@ -357,13 +358,14 @@ namespace DrabeTia.Mvvm.ViewModels
                                 var response = await Privotec.Core.DataCenter.Current.RequestSortedSecuritiesV2(Controller.MainController.Instance.WatchSecurityList, args);
                                 if (response.First().IsBad)
                                     Logger.Error("板块成分股排名请求空包");
-                                else
+                                else if (_selectedTabIndex == value)
                                 {
                                     var data = new SortedCollectionReplyData(response, args);
                                     SecurityList = data.securities;
                                     this.WatchListViewModel.ScrollMaximum = data.total;
-                                    // Scrolling is reset only after a good reply. A bad reply
-                                    // leaves the old scroll position.
+                                    // Scrolling is reset only after a good reply for the tab
+                                    // still shown. A bad or late reply leaves the old scroll
+                                    // position.
                                     this.WatchListViewModel.ScrollValue = 0;
                                 }
                             }
@@ -381,7 +383,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.sh_sz_a.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
-                            else
+                            else if (_selectedTabIndex == value)
                             {
                                 var data = new SortedCollectionReplyData(response);
                                 SecurityList = data.securities;
@@ -400,7 +402,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.hk_all.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
-                            else
+                            else if (_selectedTabIndex == value)
                             {
                                 var data = new SortedCollectionReplyData(response);
                                 SecurityList = data.securities;
@@ -419,7 +421,7 @@ namespace DrabeTia.Mvvm.ViewModels
                             var response = await Privotec.Core.DataCenter.Current.RequestSortedCollectionV2(Privotec.Core.Blocks.all_usa.id, args);
                             if (response.IsBad)
                                 Logger.Error("板块成分股排名请求空包");
-                            else
+                            else if (_selectedTabIndex == value)
                             {
                                 var data = new SortedCollectionReplyData(response);
                                 SecurityList = data.securities;

@@ -33,7 +33,7 @@ namespace Privotec.SelfStock
 
         public SelfStockService(SelfStockAuthDto authInfo,SelfStockProtocol protocol = null)
         {
-            _protocol = protocol ?? new SelfStockProtocol("http://watchlist.example/my_stock.php?");
+            _protocol = protocol ?? new SelfStockProtocol("https://watchlist.example/my_stock.php?");
             _authInfo = authInfo;
             _timer.Interval = _updateInterval;
             _timer.Elapsed += UploadSelfStockEventHandler;

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -24,14 +25,22 @@ namespace DrabeTia.Tests
 {
     // The HTTP requests the code makes through the SDK (DrabeTia.Util's FinanceHelper, Globals as the pages call
     // it, Privotec.SelfStock's watch-list protocol) reach the web stand-in through the system proxy, as in a run with
-    // http_proxy set; each answer comes from the market data file.
+    // http_proxy, https_proxy and SSL_CERT_FILE set; each answer comes from the market data file.
     public class WebStandInTests
     {
         // The system proxy of every HttpClient of the test run; local addresses go direct.
         static readonly WebProxy SystemProxy = new() { BypassProxyOnLocal = true };
 
         [ModuleInitializer]
-        internal static void UseSystemProxy() => HttpClient.DefaultProxy = SystemProxy;
+        internal static void UseSystemProxy()
+        {
+            HttpClient.DefaultProxy = SystemProxy;
+            // https is trusted as in a run with SSL_CERT_FILE set: the root the web stand-in writes at its start
+            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "web-root.pem"), 1);
+        }
+
+        [DllImport("libc")]
+        static extern int setenv(string name, string value, int overwrite);
 
         [Fact]
         public async Task SdkRequestsAreAnsweredThroughTheProxy()
@@ -59,13 +68,12 @@ namespace DrabeTia.Tests
             var f10 = JObject.Parse(await Globals.HttpGetStringAsync("http://basic.f10source.example/api/stockph/simple/f10/600519"));
             Assert.Contains("食品饮料", (string)f10["data"]["blocks"]["info"]);
 
-            // my_stock.php goes on to the watch-list stand-in.
+            // my_stock.php (https, by CONNECT) goes on to the watch-list stand-in.
             var protocol = new SelfStockProtocol();
             Assert.True(await protocol.UploadSelfStocksAsync("web", "pw", new[] { new Security("USHA600519") }));
             Assert.Equal("USHA600519", (await protocol.QuerySelfStockStampAsync("web", "pw")).Securities.Single().ToString());
 
-            // Unknown paths are 404; https (CONNECT) meets the stand-in's own root, which only a run trusts
-            // (SSL_CERT_FILE), not this test process: either way the SDK gives an empty string.
+            // Unknown paths are 404, over http and over https (CONNECT): the SDK gives an empty string.
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("http://sp.stockdata.example/api/unknown", false));
             Assert.Equal(string.Empty, await Globals.HttpGetStringAsync("https://zx.quotes.example/offshoretrade/status/reason?code=AAPL&market=usk"));
         }

@@ -21,7 +21,7 @@ namespace DrabeTia.B2BApp.B2BBase
     {
         const string WatchListFileName = "watchlist.xml";
         public WatchListDataCenter(string account)
-            :base("http://selfstock.example/my_stock.php?")
+            :base("https://selfstock.example/my_stock.php?")
         {
             if (string.IsNullOrWhiteSpace(account))
             {

@@ -17,7 +17,7 @@ namespace Privotec.SelfStock.Protocol
     {
         private readonly string _baseUrl;
 
-        public SelfStockProtocol(string baseUrl = "http://watchlist.example/my_stock.php?")
+        public SelfStockProtocol(string baseUrl = "https://watchlist.example/my_stock.php?")
         {
             _baseUrl = baseUrl;
         }

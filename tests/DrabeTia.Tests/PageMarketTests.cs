@@ -103,8 +103,8 @@ namespace DrabeTia.Tests
             Assert.All(main.FuturesPageViewModel.ShangNengFuturesPageViewModel.SecurityGridWidgetViewModel.VirtualTable.Where(r => r?.Identity is { } s && s.IsGood()), r => Assert.StartsWith("UCTF", r.Identity.ToString()));
         }
 
-        // The 期货 tag, then its 行业分类 tab: the plates its view model loads (from an https service
-        // this test process doesn't reach) become the page's tags, the first one selected for the grid.
+        // The 期货 tag, then its 行业分类 tab: the plates its view model loads become the page's tags,
+        // the first one selected for the grid.
         [AvaloniaFact]
         public async Task HangYeFuturesPageShowsThePlatesAsTags()
         {

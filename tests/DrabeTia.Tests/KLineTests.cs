@@ -187,11 +187,19 @@ namespace DrabeTia.Tests
             var vm = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
             const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
             var first = vm.GetType().GetField("firstKLineInCache", flags);
-            var cache = (List<SecurityKLineData>)vm.GetType().GetField("kLineDatasCache", flags).GetValue(vm);
-            cache.RemoveAt(cache.Count - 1);
-            first.SetValue(vm, 0);
-            Assert.True((int)vm.GetType().GetField("candleCount", flags).GetValue(vm) < cache.Count);
-            await (Task)vm.GetType().GetMethod("TradeKLinePushed", flags, Type.EmptyTypes).Invoke(vm, null);
+            var cacheField = vm.GetType().GetField("kLineDatasCache", flags);
+            var candles = vm.GetType().GetField("candleCount", flags);
+            // the chart settling its size reloads the candles into a new list; the step is taken
+            // again until no reload came between its start and its end
+            List<SecurityKLineData> cache;
+            do
+            {
+                await Until(() => ((List<SecurityKLineData>)cacheField.GetValue(vm)).Count > (int)candles.GetValue(vm) + 1);
+                cache = (List<SecurityKLineData>)cacheField.GetValue(vm);
+                cache.RemoveAt(cache.Count - 1);
+                first.SetValue(vm, 0);
+                await (Task)vm.GetType().GetMethod("TradeKLinePushed", flags, Type.EmptyTypes).Invoke(vm, null);
+            } while (cache != cacheField.GetValue(vm));
             Assert.Equal(0, first.GetValue(vm));
         }
 

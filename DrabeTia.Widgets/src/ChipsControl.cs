@@ -250,7 +250,7 @@ namespace DrabeTia.Widgets
         private void SubscribePropertyChange()
         {
             // The observables belong to this instance, so the handlers go with the control; the
-            // Sender checks keep it reacting only to its own properties.
+            // Sender checks, kept from the class-wide streams these replaced, always hold.
             this.GetPropertyChangedObservable(SelectTimeProperty).Subscribe(arg =>
             {
                 if (arg.Sender == this) Plot();

@@ -21,6 +21,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml;
 using System.Linq;
+using System.Reactive.Linq;
 using Privotec.Core;
 using DrabeTia.Util;
 using System.Collections.Generic;
@@ -413,18 +414,18 @@ namespace DrabeTia.Widgets
         }
 
         /// <summary>
-        /// Wires reactions to styled property changes; called once from the constructor, after the
-        /// named parts exist.
+        /// Wires reactions to this control's own styled property changes, so the handlers go with
+        /// the control; called once from the constructor, after the named parts exist.
         /// </summary>
         private void PropertyChangedSubscribe()
         {
-            IntervalStatisticsDataProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IntervalStatisticsDataProperty).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 ShowPopWindow();
             });
 
-            IsVisbleMenuProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsVisbleMenuProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool?>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value == true && isWaitingMenu)
@@ -445,7 +446,7 @@ namespace DrabeTia.Widgets
             // Only a non-empty rect moves the span, which makes the empty Rect usable as a reset.
             // The span takes rect X, Y and width, but its height is always the control's full
             // height, not rect.Height.
-            RealIntervalRectProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(RealIntervalRectProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Rect>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 var rect = arg.NewValue.Value;
@@ -462,7 +463,7 @@ namespace DrabeTia.Widgets
 
             // Position comes from the margin, which relies on the top-left alignment the markup
             // gives the overlay; any move or resize also clears the drawn spans, popup and menu.
-            CanvasBoundsProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CanvasBoundsProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Rect>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 Margin = new Avalonia.Thickness(arg.NewValue.Value.X, arg.NewValue.Value.Y, 0, 0);
@@ -476,13 +477,13 @@ namespace DrabeTia.Widgets
                 ClearCanvas();
             });
 
-            IsClearCanvasProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsClearCanvasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value) ClearCanvas();
             });
 
-            SimpleF10DataProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(SimpleF10DataProperty).Select(a => (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value == null)
@@ -491,14 +492,14 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            TradingTrendDatasProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(TradingTrendDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<DrabeTia.Glue.TradingTrendData?>)a).Subscribe(arg =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value != null) SetSimpleF10Position();
             });
 
             // A null period counts as not trend and closes the board.
-            PeriodProperty.Changed.Subscribe((arg) =>
+            this.GetPropertyChangedObservable(PeriodProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Privotec.Core.Period?>)a).Subscribe((arg) =>
             {
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value?.IsTrendPeriod() ?? false)
@@ -513,7 +514,7 @@ namespace DrabeTia.Widgets
 
             // Copies the four fields onto the board before positioning it, so the board opens with
             // current content.
-            SimpleF10DataProperty.Changed.Subscribe(arg =>
+            this.GetPropertyChangedObservable(SimpleF10DataProperty).Select(a => (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a).Subscribe(arg =>
             {
                 if (arg != null && arg.Sender != this) return;
                 if (arg == null)

@@ -107,6 +107,31 @@ namespace DrabeTia.Tests
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void ChartDragMaskIsBuilt() => Assert.NotNull(new DrabeTia.Widgets.DrawLayerMask());
 
+        // A drag mask taken off its window (its chart closed) is not kept alive by its own
+        // property handlers.
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public void ChartDragMaskTakenOffItsWindowIsCollected()
+        {
+            var window = new Avalonia.Controls.Window { Width = 600, Height = 400 };
+            window.Show();
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            WeakReference Shown()
+            {
+                var mask = new DrabeTia.Widgets.DrawLayerMask();
+                window.Content = mask;
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                return new WeakReference(mask);
+            }
+            var shown = Shown();
+            window.Content = null;
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            window.Close();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(shown.IsAlive);
+        }
+
         // The simple F10 board closed by its close button opens again from the tools menu (which
         // closes the board, then opens it unless it is still closing) with its text shown.
         [Avalonia.Headless.XUnit.AvaloniaFact]

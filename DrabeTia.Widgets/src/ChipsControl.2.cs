@@ -281,13 +281,14 @@ namespace DrabeTia.Widgets
             catch (Exception ex)
             {
                 Privotec.Core.Protocols.Logger.Warning("流通股获取失败：" + ex.GetMessageAndStackTrace(), true);
+                _outstandingSharesCache = null;
             }
         }
 
 
         private void PutInOutStandingShagres()
         {
-            var tmpData = _outstandingSharesCache.Data;
+            var tmpData = _outstandingSharesCache?.Data;
             if (tmpData is not null && tmpData.data is not null && tmpData.data.Count > 0 && _chipMaterialDatas is not null && _chipMaterialDatas.Count > 0)
             {
                 var last = _chipMaterialDatas.Last();

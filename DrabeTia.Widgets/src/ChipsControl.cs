@@ -412,6 +412,7 @@ namespace DrabeTia.Widgets
             catch (Exception e)
             {
                 Logger.Warning($"流通股获取失败：" + e.GetMessageAndStackTrace(), true);
+                _outstandingSharesCache = null;
             }
         }
 
@@ -421,7 +422,7 @@ namespace DrabeTia.Widgets
         /// </summary>
         private void PutInOutStandingShagres()
         {
-            var tmpData = _outstandingSharesCache.Data;
+            var tmpData = _outstandingSharesCache?.Data;
             if (tmpData is { data: not null } && tmpData.data.Count > 0 &&
                 _chipMaterialDatas != null && _chipMaterialDatas.Count > 0)
             {

@@ -97,7 +97,7 @@ namespace DrabeTia.Page.ViewModels.PageViewModels
         /// </summary>
         private void InitAllBStockPageViewModel()
         {
-            StockBSecurityGridViewModel.InitData(_displayQuoteFieldsForSHSZB, Blocks.sh_sz_b, QuoteFields.rise_percentage, Privotec.Sdk.GRID_TYPE.bond, SortOrder.descending);
+            StockBSecurityGridViewModel.InitData(_displayQuoteFieldsForSHSZB, Blocks.sh_sz_b, QuoteFields.rise_percentage, Privotec.Sdk.GRID_TYPE.NO_NUMER, SortOrder.descending);
         }
     }
 }

@@ -17,9 +17,10 @@ namespace DrabeTia.Util.Platform;
 public class OsxFormulas : IFormulas
 {
     /// <summary>
-    /// The order matters, because the loop stops at the first launcher whose process starts.
+    /// macOS's open hands the link to the default browser; the loop stops at the first launcher
+    /// whose process starts.
     /// </summary>
-    private static string[] linuxCommands = { "gio open", "firefox", "xdg-open", "gnome-open" };
+    private static string[] osxCommands = { "open" };
     [DllImport("libX11.so.6", EntryPoint = "XOpenDisplay")]
     private static extern IntPtr XOpenDisplay(IntPtr display);
 
@@ -91,7 +92,7 @@ public class OsxFormulas : IFormulas
     {
         var started = false;
         string argument = url;
-        foreach (string command in linuxCommands)
+        foreach (string command in osxCommands)
             try
             {
                 if (started)

@@ -18,8 +18,8 @@ namespace DrabeTia.Util.Platform
             CurrentOSScalingFields = new List<string>() { "_scalingOverride", "_scaling" };
             // Assembly.Load throws when the named assembly cannot be loaded. If no type has that
             // name, CurrntOSType is left null.
-            var asms = Assembly.Load("Avalonia.X11");
-            CurrntOSType = asms.GetTypes().FirstOrDefault(it => it.Name.Equals("X11Window"));
+            var asms = Assembly.Load("Avalonia.Native");
+            CurrntOSType = asms.GetTypes().FirstOrDefault(it => it.Name.Equals("WindowImpl"));
         }
 
         public Type CurrntOSType { get; private set; }

@@ -110,7 +110,8 @@ namespace DrabeTia.Page
         private readonly Dictionary<string, List<string>> _mainIndustryVariety = new();
         /// <summary>
         /// Set before the fetch starts, so concurrent callers skip the fetch rather than wait for
-        /// it. Only a failure or GetLastestMainContractSecutiry resets it.
+        /// it. Only a failure, an answer with nothing to load, or GetLastestMainContractSecutiry
+        /// resets it.
         /// </summary>
         private bool _isLoadedMaincontract = false;
         private readonly object _loadMaincontractLock = new();
@@ -173,7 +174,7 @@ namespace DrabeTia.Page
                 // contract without sorts gets order 0.
                 var industryClassInfo = JsonConvert.DeserializeObject<IndustryClass>(rspStr, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, DefaultValueHandling = DefaultValueHandling.Populate }) ;
                 // Only a response code of 0 that carries a tab list is used; otherwise the cache
-                // stays as it was and the flag stays set.
+                // stays as it was and the flag is cleared, so that a later call retries.
                 if (industryClassInfo?.code == 0 && industryClassInfo?.data?.TabList != null)
                 {
                     _mainIndustryVariety.Clear();
@@ -219,6 +220,13 @@ namespace DrabeTia.Page
                     }
 
                 }
+                else
+                {
+                    lock (_loadIndustryVarietyLock)
+                    {
+                        _isLoadedIndustryVariety = false;
+                    }
+                }
 
             }
             catch (Exception e)
@@ -234,7 +242,8 @@ namespace DrabeTia.Page
         private void ParseInfoObjToSecurities(MaincontractInfo mainContractInfo)
         {
             // Entries are added only when the response code is 0 and a result list is present. New
-            // entries replace existing ones, so overlapping loads do not duplicate them.
+            // entries replace existing ones, so overlapping loads do not duplicate them. Any other
+            // answer clears the flag, so that a later call retries.
             if (mainContractInfo != null && mainContractInfo.code == 0 && mainContractInfo?.data?.result != null)
             {
                 lock (_loadMaincontractLock)
@@ -244,6 +253,13 @@ namespace DrabeTia.Page
                     {
                         _mainContractSecutiry.Add(new(item.market, item.contractCode));
                     }
+                }
+            }
+            else
+            {
+                lock (_loadMaincontractLock)
+                {
+                    _isLoadedMaincontract = false;
                 }
             }
         }

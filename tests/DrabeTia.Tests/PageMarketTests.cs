@@ -117,6 +117,29 @@ namespace DrabeTia.Tests
             Assert.Equal("贵金属", main.FuturesPageViewModel.HangYeFuturesPageViewModel.SecurityGridWidgetViewModel.CurrentTitle);
         }
 
+        // The main contracts and the plates load on a later call after the service first gave an
+        // empty answer (its host reached without the proxy, where it doesn't resolve).
+        [Fact]
+        public async Task MainContractsAndPlatesLoadAfterAnEmptyAnswer()
+        {
+            TestSupport.StartWebProxy();
+            var proxy = (System.Net.WebProxy)HttpClient.DefaultProxy;
+            var bypass = proxy.BypassList;
+            var contracts = new MainContractClass();
+            proxy.BypassList = new[] { @"ftapi\.futures\.example" };
+            try
+            {
+                Assert.Empty(await contracts.GetCacheMainContractSecutiry());
+                Assert.Empty(await contracts.GetMainIndustryToVarietyAsync());
+            }
+            finally
+            {
+                proxy.BypassList = bypass;
+            }
+            Assert.NotEmpty(await contracts.GetCacheMainContractSecutiry());
+            Assert.NotEmpty(await contracts.GetMainIndustryToVarietyAsync());
+        }
+
         static bool Filled(DrabeTia.Page.ViewModels.SecurityGridViewModel grid, Privotec.Core.Field field)
             => grid.VirtualTable.Any(r => r?.SecurityDataGridColumns.Any(c => c.FieldInfo?.FieldID == field.FieldID && c.FieldValue is string v && v != "--") == true);
 

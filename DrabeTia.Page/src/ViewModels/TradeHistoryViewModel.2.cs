@@ -294,6 +294,10 @@ namespace DrabeTia.Page.ViewModels
                         while (result.Count > count) { result.RemoveAt(0); }
                         QuoteTradingHistoryDatas = result;
                         _cacheItems.Clear();
+                        lock (_cachePush)
+                        {
+                            _cachePush.Clear();
+                        }
                         IsDataFrozen = false;
                     }
                     else

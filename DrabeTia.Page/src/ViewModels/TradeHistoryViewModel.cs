@@ -450,9 +450,11 @@ namespace DrabeTia.Page.ViewModels
                             tmpDatas1.RemoveAt(0);
                         }
                         QuoteTradingHistoryDatas = tmpDatas1;
-                        // A fresh window discards the stacked older rows and unfreezes; rows
-                        // queued in _cachePush are left as they are.
+                        // A fresh window discards the stacked older rows and the queued pushes
+                        // (which it holds already, or which belong to the security shown before)
+                        // and unfreezes.
                         _cacheItems.Clear();
+                        lock (_cachePush) _cachePush.Clear();
                         IsDataFrozen = false;
                     }
                     else

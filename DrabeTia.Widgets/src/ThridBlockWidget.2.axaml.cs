@@ -112,6 +112,11 @@ namespace DrabeTia.Widgets
             {
                 sender._selectedBlock = source.FirstOrDefault()?.Block;
             }
+
+            //清掉旧的简易标签并标记选中；新标签布局后按容器宽度折叠
+            sender.DisplayHandle(sender.ThridBlockMainList.Count);
+            Avalonia.Threading.Dispatcher.UIThread.Post(() => sender.ThridBlockContainer_PropertyChanged(sender._thridBlockContainer,
+                new AvaloniaPropertyChangedEventArgs<Rect>(sender._thridBlockContainer, BoundsProperty, default, sender._thridBlockContainer.Bounds, Avalonia.Data.BindingPriority.LocalValue)), Avalonia.Threading.DispatcherPriority.Loaded);
         }
 
         /// <summary>

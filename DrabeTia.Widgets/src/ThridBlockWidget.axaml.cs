@@ -1,10 +1,11 @@
 /*
  * Splits a bound list of sector tags between a horizontal strip of buttons and a drop-down tag,
- * depending on how wide the dock panel is. A new list puts every tag in the strip and keeps the
- * current sector if it is still present. Each Bounds change of the container works out how many
- * buttons fit and calls DisplayHandle. DisplayHandle moves tags from the end of the strip to the
- * front of the drop-down, or back again, then re-marks the sector through SetSelectedItem. A click
- * in either place stores the sector and raises BlockChanged.
+ * depending on how wide the dock panel is. A new list puts every tag in the strip, keeps the
+ * current sector if it is still present, and folds as a resize would once it is laid out. Each
+ * Bounds change of the container works out how many buttons fit and calls DisplayHandle.
+ * DisplayHandle moves tags from the end of the strip to the front of the drop-down, or back again,
+ * then re-marks the sector through SetSelectedItem. A click in either place stores the sector and
+ * raises BlockChanged.
  */
 namespace DrabeTia.Widgets;
 
@@ -13,9 +14,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Data;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
 using DynamicData;
 using DrabeTia.Glue;
 using DrabeTia.UI.Avalonia.Controls;
@@ -152,12 +155,18 @@ public partial class ThridBlockWidget : PrivotecControl
         }
 
         // Keeps the current sector if the new list contains it, otherwise takes the first, or null
-        // for an empty list; a null list leaves it unchanged. Only the field is written, so
-        // marking waits for the next DisplayHandle.
+        // for an empty list; a null list leaves it unchanged. Only the field is written; the
+        // DisplayHandle below marks it.
         if (blockTagModels != null && !blockTagModels.Any(item => item.Block == widget._selectedBlock))
         {
             widget._selectedBlock = blockTagModels.FirstOrDefault()?.Block;
         }
+
+        // The old drop-down state goes and the sector is marked at once; the new buttons fold to the
+        // container's width once they are laid out, as a resize would fold them.
+        widget.DisplayHandle(widget.ThridBlockMainList.Count);
+        Dispatcher.UIThread.Post(() => widget.ThridBlockContainer_PropertyChanged(widget._thridBlockContainer,
+            new AvaloniaPropertyChangedEventArgs<Rect>(widget._thridBlockContainer, BoundsProperty, default, widget._thridBlockContainer.Bounds, BindingPriority.LocalValue)), DispatcherPriority.Loaded);
     }
 
     /// <summary>

@@ -165,6 +165,33 @@ namespace DrabeTia.Tests
             _ = new SecurityDataGridSeries();
             Assert.Single(Avalonia.AvaloniaPropertyRegistry.Instance.GetRegistered(typeof(SecurityGridWidget)), p => p.Name == nameof(SecurityDataGridSeries.DisplayQuoteFields));
         }
+
+        // A new tag list bound while the drop-down holds the selected sector folds to the same width
+        // and marks its own first sector, with no resize; the drop-down keeps nothing of the old list.
+        [AvaloniaFact]
+        public void ThridBlockWidget_NewListWhileFolded_FoldsAndMarksWithoutResize()
+        {
+            BlockTagModel[] Tags(int from) => Enumerable.Range(from, 10).Select(i => new BlockTagModel("板块" + i, new Block(9000 + i, "板块" + i))).ToArray();
+            var widget = new ThridBlockWidget { ThridBlockList = Tags(0) };
+            var window = new Window { Content = widget, Width = 300 };
+            window.Show();
+            try
+            {
+                Dispatcher.UIThread.RunJobs();
+                widget.SelectedBlock = (Block)widget.ThridBlockSimpleList.Last().Tag;
+                Assert.True(widget.IsSimpleTagChecked);
+                widget.ThridBlockList = Tags(20);
+                Dispatcher.UIThread.RunJobs();
+                Assert.NotEmpty(widget.ThridBlockSimpleList);
+                Assert.Contains(widget.SimpleSelectedItem, widget.ThridBlockSimpleList);
+                Assert.Equal(Tags(20).Select(t => t.Name), widget.ThridBlockMainList.Select(t => t.Name).Concat(widget.ThridBlockSimpleList.Select(t => t.Name)));
+                Assert.True(widget.ThridBlockMainList[0].IsChecked);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
     // The quote page's charts, fed replies of the stand-in quote server, compute their series and draw them.
     [Collection("DataCenter")]

@@ -398,13 +398,15 @@ namespace DrabeTia.Widgets
 			);
 			Debug.WriteLine("KLineRequery 发送请求:" + pt);
 
-			// Every call adds its own subscription, and each one checks the message id before it
-			// acts.
-			_viewContext.Events().Single<ResponsePrivotecMarketAskSessionKLine>().Subscribe(
+			// Every call adds its own subscription, which checks the message id before it acts and
+			// ends itself on the reply it takes, so no later reply is merged by it again.
+			IDisposable? subscription = null;
+			subscription = _viewContext.Events().Single<ResponsePrivotecMarketAskSessionKLine>().Subscribe(
 				m =>
 				{
 					if (((Int32)m.MessageId >> 16 == pt) & ((Int32)m.MessageId | m.KLineCount) == messageId)
 					{
+						subscription?.Dispose();
 						// Merging runs on whatever thread delivers the reply; only the flag, pager
 						// and callback bookkeeping is posted to the UI thread.
 						RestructureData((Privotec.Api.Quotes.Dtos.Quote.QKLine)m.KLine!, pt, date, moveToEnd);

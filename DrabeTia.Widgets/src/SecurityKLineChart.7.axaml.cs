@@ -96,7 +96,7 @@ namespace DrabeTia.Widgets
 		/// <summary>
 		/// 持仓线条
 		/// </summary>
-		private Dictionary<double, QuoteLine> _holdLines = new Dictionary<double, QuoteLine>();
+		private Dictionary<(Int64, Int64), QuoteLine> _holdLines = new Dictionary<(Int64, Int64), QuoteLine>();
 		/// <summary>
 		/// 承载标签视图
 		/// </summary>
@@ -964,7 +964,7 @@ namespace DrabeTia.Widgets
 					if (_holdLines.Values.Any(m => m.AccountID == data.StockHolderID && m.SecurityID == data.SecurityID) == false)
 					{
 						// A new position line starts at the last traded price of the first
-						// security in _securities, and that price is also its key in _holdLines.
+						// security in _securities; its key in _holdLines is its security and account.
 						quote_V.Security = _securities!.First();
 						quote_V.Amount = (double)_quoteClient!.GetQuote(_securities!.First()).LastPx;
 						double current = (double)_quoteClient.GetQuote(_securities!.First()).LastPx;
@@ -973,7 +973,7 @@ namespace DrabeTia.Widgets
 
 						QuoteLine quoteLine = quoteLineHandler.AddQuoteLine((Int64)data.SecurityID!, (Int64)data.StockHolderID!, 2,
 							quote_V);
-						_holdLines.Add(current, quoteLine);
+						_holdLines.Add(((Int64)data.SecurityID!, (Int64)data.StockHolderID!), quoteLine);
 					}
 					// Every feed, new or repeated, sets the line's price to the reported Amount,
 					// or 0 when it is absent, and refreshes the line.

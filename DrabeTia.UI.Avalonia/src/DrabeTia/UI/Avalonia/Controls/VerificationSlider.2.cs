@@ -270,16 +270,15 @@ namespace DrabeTia.UI.Avalonia.Controls
 
         private void ReleasedHandler(object sender, PointerReleasedEventArgs e)
         {
+            this.isCanDrag = false;
+            Cursor = cursorArrow;
             if (this.isMoved)
             {
                 try
                 {
-                    this.isCanDrag = false;
                     this.isMoved = false;
                     double left = Canvas.GetLeft(imgFront);
                     double top = Canvas.GetTop(imgFront);
-
-                    Cursor = cursorArrow;
 
                     phrase = left.ToString()
                         + ";"

@@ -11,6 +11,7 @@ using Privotec.Core.Auth.V1;
 using Privotec.Core.Protocols;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using Avalonia.Markup.Xaml;
@@ -280,13 +281,13 @@ namespace DrabeTia.UI.Avalonia.Controls
                     double left = Canvas.GetLeft(imgFront);
                     double top = Canvas.GetTop(imgFront);
 
-                    phrase = left.ToString()
+                    phrase = left.ToString(CultureInfo.InvariantCulture)
                         + ";"
-                        + top.ToString()
+                        + top.ToString(CultureInfo.InvariantCulture)
                         + ";"
-                        + imgBack.Source.Size.Width.ToString()
+                        + imgBack.Source.Size.Width.ToString(CultureInfo.InvariantCulture)
                         + ";"
-                        + imgBack.Source.Size.Height.ToString();
+                        + imgBack.Source.Size.Height.ToString(CultureInfo.InvariantCulture);
 
                     GetTicket(phrase);
 

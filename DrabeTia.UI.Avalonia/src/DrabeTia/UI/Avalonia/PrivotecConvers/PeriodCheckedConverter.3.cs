@@ -22,7 +22,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                 var p3 = values[2];
                 var p4 = values[3];
 
-                if (p1 == null || p2 == null || !((p3 is bool && (flg = (bool)p3)) || (p4 is bool && (out1 = (bool)p4))))
+                if (p1 == null || p2 == null || (p3 is bool && (flg = (bool)p3)) || (p4 is bool && (out1 = (bool)p4)))
                 {
                     return false;
                 }

@@ -15,7 +15,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
         {
             bool flg;
             bool out1;
-            if (values != null && values.Count >= 2)
+            if (values != null && values.Count >= 4)
             {
                 var p1 = values[0];
                 var p2 = values[1];

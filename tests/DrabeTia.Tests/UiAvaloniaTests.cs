@@ -431,6 +431,24 @@ namespace DrabeTia.Tests
             slider.Close();
         }
 
+        [AvaloniaFact]
+        public void ValueForeground_ASignColouredItemWithoutADoubleTakesTheDefaultBrush()
+        {
+            var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
+            var resources = Avalonia.Application.Current.Resources;
+            DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
+            try
+            {
+                var colour = new ValueForegroundConverter();
+                object Convert(object value) => colour.Convert(new DrabeTia.Glue.BaseStyleItemData { Value = value, ValueColor = DrabeTia.Glue.ValueColor.SolidRise }, typeof(Avalonia.Media.IBrush), null, null);
+                Assert.Equal(new[] { scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.DataFall"] }, new object[] { null, 5, "5", -0.5 }.Select(Convert));
+            }
+            finally
+            {
+                resources.MergedDictionaries.Remove(scheme);
+            }
+        }
+
         [Fact]
         public void FieldValueText_AFallingPreciseValueKeepsItsMinus_AZeroAmountHasNone()
         {

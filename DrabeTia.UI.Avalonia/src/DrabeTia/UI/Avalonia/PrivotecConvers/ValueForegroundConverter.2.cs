@@ -60,10 +60,13 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         }
                         break;
                     case ValueColor.MarketUpAndDown:
-                        // MarketUpAndDown requires Value to be a boxed double, because the cast
-                        // throws on anything else. The sign decides the key: zero is unchanged,
-                        // positive is rise, negative is fall.
-                        double value1 = (double)styleDate.Value;
+                        // MarketUpAndDown compares only a Value that is a boxed double, otherwise
+                        // C1 stays. The sign decides the key: zero is unchanged, positive is rise,
+                        // negative is fall.
+                        if (styleDate.Value is not double value1)
+                        {
+                            break;
+                        }
                         if (value1 == 0)
                         {
                             colorKey = BrushKeys.DataUnchanged;

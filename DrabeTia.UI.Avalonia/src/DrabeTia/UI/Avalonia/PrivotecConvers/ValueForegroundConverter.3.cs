@@ -68,7 +68,10 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                         break;
                     case ValueColor.PreZero:
                         {
-                            var v = (Double)entity.Value;
+                            if (entity.Value is not double v)
+                            {
+                                break;
+                            }
                             if (v == 0)
                             {
                                 theme = BrushKeys.DataUnchanged;

@@ -65,9 +65,12 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
 
                     case ValueColor.IsPositiveOrNegative:
                     case ValueColor.SolidRise:
-                        // Value is unboxed without a type check, so a non-double throws
-                        // InvalidCastException here; zero gives the unchanged brush.
-                        var itemValue1 = (double)itemProp.Value;
+                        // A Value that isn't a boxed double keeps the C1 key; zero gives the
+                        // unchanged brush.
+                        if (itemProp.Value is not double itemValue1)
+                        {
+                            break;
+                        }
                         if (itemValue1 == 0)
                         {
                             key = BrushKeys.DataUnchanged;

@@ -449,6 +449,25 @@ namespace DrabeTia.Tests
             }
         }
 
+        // The interval statistics give their high, low and average prices against the start price.
+        [AvaloniaFact]
+        public void ValueForeground_APriceAgainstItsStartPriceRisesOrFalls()
+        {
+            var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
+            var resources = Avalonia.Application.Current.Resources;
+            DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
+            try
+            {
+                var colour = new ValueForegroundConverter();
+                object Convert(double price) => colour.Convert(new DrabeTia.Glue.BaseStyleItemData { Value = price, StandardValue = 10.0, ValueColor = DrabeTia.Glue.ValueColor.Rise }, typeof(Avalonia.Media.IBrush), null, null);
+                Assert.Equal(new[] { scheme["Brush.DataRise"], scheme["Brush.DataFall"], scheme["Brush.DataUnchanged"] }, new[] { 10.5, 9.5, 10.0 }.Select(Convert));
+            }
+            finally
+            {
+                resources.MergedDictionaries.Remove(scheme);
+            }
+        }
+
         [Fact]
         public void FieldValueText_AFallingPreciseValueKeepsItsMinus_AZeroAmountHasNone()
         {

@@ -1,9 +1,9 @@
 /*
  * Chooses a text brush for a styled item from its ValueColor. Fixed settings map straight to theme
- * keys. IsOverStandard compares the item's Value with its StandardValue, and IsPositiveOrNegative
- * compares Value with zero; each gives the rise, fall or unchanged brush. A value that isn't a
- * BaseStyleItemData, or a ValueColor not listed, keeps the C1 key, and the chosen key is looked up
- * in PrivotecTheme.Brushes.
+ * keys. Rise and IsOverStandard compare the item's Value with its StandardValue, and
+ * IsPositiveOrNegative compares Value with zero; each gives the rise, fall or unchanged brush. A
+ * value that isn't a BaseStyleItemData, or a ValueColor not listed, keeps the C1 key, and the chosen
+ * key is looked up in PrivotecTheme.Brushes.
  */
 using Avalonia;
 using Avalonia.Data.Converters;
@@ -22,7 +22,6 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
             {
                 switch (itemProp.ValueColor)
                 {
-                    case ValueColor.Rise:
                     case ValueColor.Red:
                         key = BrushKeys.DataRise;
                         break;
@@ -38,6 +37,7 @@ namespace DrabeTia.UI.Avalonia.PrivotecConvers
                     case ValueColor.CurSecurity:
                         key = BrushKeys.SelfSecurityName;
                         break;
+                    case ValueColor.Rise:
                     case ValueColor.IsOverStandard:
                         // Both Value and StandardValue must be boxed doubles, otherwise the key
                         // stays C1. Example: a Value of 12.0 against a StandardValue of 10.0 gives

@@ -73,6 +73,15 @@ namespace DrabeTia.UI.Avalonia.Controls
             set { SetValue(IconProperty, value); }
         }
 
+        public PrivotecMenu()
+        {
+            InitializeComponent();
+            _popup = this.FindControl<Popup>("popup");
+            _listBox = this.FindControl<ListBox>("lstItems");
+            _popup.Opened += Popup_Opened;
+            _popup.Closed += Popup_Closed;
+        }
+
         private void InitializeComponent()
         {
             AvaloniaXamlLoader.Load(this);

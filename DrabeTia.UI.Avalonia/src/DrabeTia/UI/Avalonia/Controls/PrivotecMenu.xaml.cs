@@ -63,6 +63,15 @@ public class PrivotecMenu : UserControl
     }
 
 
+    public PrivotecMenu()
+    {
+        InitializeComponent();
+        _popup = this.FindControl<Popup>("popup");
+        _listBox = this.FindControl<ListBox>("lstItems");
+        _popup.Opened += Popup_Opened;
+        _popup.Closed += Popup_Closed;
+    }
+
     private void InitializeComponent()
     {
         AvaloniaXamlLoader.Load(this);

@@ -172,16 +172,18 @@ namespace DrabeTia.Widgets
                     Plot();
                 }
             });
-            this.GetPropertyChangedObservable(CursorYProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CursorYProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<double>)a;
                 if (arg.Sender == this && this.IsVisibleCursor)
                 {
                     _chipsPanel.UpdateCursor(this.Bounds, arg.NewValue.Value);
                     return;
                 }
             });
-            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<bool>)a;
                 if (arg.Sender == this && arg.NewValue.Value)
                 {
                     _chipsPanel.IsVisibleCursor = true;
@@ -200,8 +202,9 @@ namespace DrabeTia.Widgets
                     Plot();
                 }
             });
-            this.GetPropertyChangedObservable(DistributionInfoProperty).Select(a => (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(DistributionInfoProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a;
                 if (arg.Sender == this)
                 {
                     ResetDsitributionLocation(arg.NewValue.Value.Item2);
@@ -209,8 +212,9 @@ namespace DrabeTia.Widgets
                     UpdateDistributionData();
                 }
             });
-            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<double>)a;
                 if (arg.Sender == this && this.IsVisibleCursor)
                 {
                     _chipsPanel.CrossLineRightValue = arg.NewValue.Value;

@@ -290,15 +290,17 @@ namespace DrabeTia.Widgets
             {
                 if (arg.Sender == this) Plot();
             });
-            this.GetPropertyChangedObservable(CursorYProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(CursorYProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<double>)a;
                 // Cursor moves are applied only while the cursor is shown; showing it again
                 // redraws it at the latest CursorY.
                 if (arg.Sender == this && IsVisibleCursor)
                     _chipsPanel.UpdateCursor(Bounds, arg.NewValue.Value);
             });
-            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(IsVisibleCursorProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<bool>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value)
                 {
@@ -321,8 +323,9 @@ namespace DrabeTia.Widgets
             // Moves the box, sets its visibility and refreshes its figures;
             // ResetDsitributionLocation may write DistributionInfo back, which re-enters here once
             // with a height ratio of 1 and an unchanged offset, and so stops.
-            this.GetPropertyChangedObservable(DistributionInfoProperty).Select(a => (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(DistributionInfoProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<(bool, double, double)>)a;
                 if (arg.Sender == this)
                 {
                     ResetDsitributionLocation(arg.NewValue.Value.Item2);
@@ -332,8 +335,9 @@ namespace DrabeTia.Widgets
             });
             // The value is stored on the panel and the cursor is redrawn to show it; the value is
             // ignored while the cursor is hidden.
-            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Select(a => (AvaloniaPropertyChangedEventArgs<double>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(CrossLineRightValueProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<double>)a;
                 if (arg.Sender == this && IsVisibleCursor)
                 {
                     _chipsPanel.CrossLineRightValue = arg.NewValue.Value;

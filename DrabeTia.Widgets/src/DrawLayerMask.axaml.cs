@@ -21,7 +21,6 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml;
 using System.Linq;
-using System.Reactive.Linq;
 using Privotec.Core;
 using DrabeTia.Util;
 using System.Collections.Generic;
@@ -425,8 +424,9 @@ namespace DrabeTia.Widgets
                 ShowPopWindow();
             });
 
-            this.GetPropertyChangedObservable(IsVisbleMenuProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool?>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsVisbleMenuProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<bool?>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value == true && isWaitingMenu)
                 {
@@ -446,8 +446,9 @@ namespace DrabeTia.Widgets
             // Only a non-empty rect moves the span, which makes the empty Rect usable as a reset.
             // The span takes rect X, Y and width, but its height is always the control's full
             // height, not rect.Height.
-            this.GetPropertyChangedObservable(RealIntervalRectProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Rect>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(RealIntervalRectProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<Rect>)a;
                 if (arg.Sender != this) return;
                 var rect = arg.NewValue.Value;
 
@@ -463,8 +464,9 @@ namespace DrabeTia.Widgets
 
             // Position comes from the margin, which relies on the top-left alignment the markup
             // gives the overlay; any move or resize also clears the drawn spans, popup and menu.
-            this.GetPropertyChangedObservable(CanvasBoundsProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Rect>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(CanvasBoundsProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<Rect>)a;
                 if (arg.Sender != this) return;
                 Margin = new Avalonia.Thickness(arg.NewValue.Value.X, arg.NewValue.Value.Y, 0, 0);
                 Height = arg.NewValue.Value.Height;
@@ -477,14 +479,16 @@ namespace DrabeTia.Widgets
                 ClearCanvas();
             });
 
-            this.GetPropertyChangedObservable(IsClearCanvasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<bool>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(IsClearCanvasProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<bool>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value) ClearCanvas();
             });
 
-            this.GetPropertyChangedObservable(SimpleF10DataProperty).Select(a => (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(SimpleF10DataProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value == null)
                 {
@@ -492,15 +496,17 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            this.GetPropertyChangedObservable(TradingTrendDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<DrabeTia.Glue.TradingTrendData?>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(TradingTrendDatasProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<DrabeTia.Glue.TradingTrendData?>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value != null) SetSimpleF10Position();
             });
 
             // A null period counts as not trend and closes the board.
-            this.GetPropertyChangedObservable(PeriodProperty).Select(a => (AvaloniaPropertyChangedEventArgs<Privotec.Core.Period?>)a).Subscribe((arg) =>
+            this.GetPropertyChangedObservable(PeriodProperty).Subscribe((a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<Privotec.Core.Period?>)a;
                 if (arg.Sender != this) return;
                 if (arg.NewValue.Value?.IsTrendPeriod() ?? false)
                 {
@@ -514,8 +520,9 @@ namespace DrabeTia.Widgets
 
             // Copies the four fields onto the board before positioning it, so the board opens with
             // current content.
-            this.GetPropertyChangedObservable(SimpleF10DataProperty).Select(a => (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a).Subscribe(arg =>
+            this.GetPropertyChangedObservable(SimpleF10DataProperty).Subscribe(a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<SimpleF10Data?>)a;
                 if (arg != null && arg.Sender != this) return;
                 if (arg == null)
                 {

@@ -132,6 +132,17 @@ namespace DrabeTia.Tests
             Assert.False(shown.IsAlive);
         }
 
+        // The drag mask takes its chart's area after an area it cannot take (the chart's first
+        // one, before its layout, has a negative size).
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public void ChartDragMaskFollowsItsChartAfterAnAreaItCannotTake()
+        {
+            var mask = new DrabeTia.Widgets.DrawLayerMask();
+            try { mask.CanvasBounds = new Avalonia.Rect(10, 8, -20, -31); } catch (ArgumentException) { }
+            mask.CanvasBounds = new Avalonia.Rect(10, 8, 300, 200);
+            Assert.Equal(200, mask.Height);
+        }
+
         // The simple F10 board closed by its close button opens again from the tools menu (which
         // closes the board, then opens it unless it is still closing) with its text shown.
         [Avalonia.Headless.XUnit.AvaloniaFact]

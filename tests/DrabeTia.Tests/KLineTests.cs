@@ -156,6 +156,10 @@ namespace DrabeTia.Tests
             var (_, context) = await ShowKLine(Periods.day);
             var vm = MainController.Instance.MainViewModel.QuoteViewModel.ChartAndCrossLineMaskViewModel;
             var bars = context.TradingKLineData.KLineDatas;
+            // the press that starts a drag turns the cross line on with the float window of its bar
+            vm.CrossLineAndFloatWindowVisible = false;
+            vm.CrossLineAndFloatWindowVisible = true;
+            Assert.NotEmpty(vm.FloatWindowData);
             IntervalStatisticsPopWindow pop = null;
             using var _ = Window.WindowOpenedEvent.AddClassHandler<IntervalStatisticsPopWindow>((w, _) => pop = w);
             // a reload of the candles (the chart settling its size) empties them for a moment, and a

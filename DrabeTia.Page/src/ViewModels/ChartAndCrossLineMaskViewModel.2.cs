@@ -220,6 +220,10 @@ namespace DrabeTia.Page.ViewModels
                 {
                     pageInfo = value;
                     CrossLineMaskStrategy = StrategyFactory.CreateCrossLineMask(value);
+                    if (CrossLineMaskStrategy != null)
+                    {
+                        CrossLineMaskStrategy.Security = security;
+                    }
                 }
             }
         }

@@ -310,8 +310,8 @@ namespace DrabeTia.Page.ViewModels
         private SecurityPageInfo pageInfo;
 
         /// <summary>
-        /// Only a non-null value that differs from the current one rebuilds CrossLineMaskStrategy;
-        /// no change notification is raised for this property.
+        /// Only a non-null value that differs from the current one rebuilds CrossLineMaskStrategy,
+        /// for the security shown; no change notification is raised for this property.
         /// </summary>
         public SecurityPageInfo PageInfo
         {
@@ -322,6 +322,10 @@ namespace DrabeTia.Page.ViewModels
                 {
                     pageInfo = value;
                     CrossLineMaskStrategy = StrategyFactory.CreateCrossLineMask(value);
+                    if (CrossLineMaskStrategy != null)
+                    {
+                        CrossLineMaskStrategy.Security = security;
+                    }
                 }
             }
         }

@@ -5,7 +5,6 @@ using Avalonia.Media;
 using DrabeTia.Glue;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reactive.Linq;
 using System;
 using DrabeTia.Util.Extensions;
 using DrabeTia.Resources;
@@ -138,8 +137,9 @@ namespace DrabeTia.Widgets
                 }
             });
 
-            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a).Subscribe((async arg) =>
+            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Subscribe((async a) =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a;
                 if (arg.Sender == this)
                 {
                     if (arg.NewValue.Value is not null && Period.IsKLinePeriod())

@@ -258,8 +258,9 @@ namespace DrabeTia.Widgets
             // Async handler: the share counts are awaited before Plot so each bar carries its
             // outstanding shares when the panel calculates; data is ignored when Period is not a
             // K-line period.
-            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Select(a => (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a).Subscribe(async arg =>
+            this.GetPropertyChangedObservable(DisplayKLineDatasProperty).Subscribe(async a =>
             {
+                var arg = (AvaloniaPropertyChangedEventArgs<TradingKLineData>)a;
                 if (arg.Sender == this && arg.NewValue.Value != null && Period.IsKLinePeriod())
                 {
                     // Cleared first so that an empty data set leaves no bars from the previous

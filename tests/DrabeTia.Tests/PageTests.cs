@@ -110,27 +110,7 @@ namespace DrabeTia.Tests
         // A drag mask taken off its window (its chart closed) is not kept alive by its own
         // property handlers.
         [Avalonia.Headless.XUnit.AvaloniaFact]
-        public void ChartDragMaskTakenOffItsWindowIsCollected()
-        {
-            var window = new Avalonia.Controls.Window { Width = 600, Height = 400 };
-            window.Show();
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            WeakReference Shown()
-            {
-                var mask = new DrabeTia.Widgets.DrawLayerMask();
-                window.Content = mask;
-                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
-                return new WeakReference(mask);
-            }
-            var shown = Shown();
-            window.Content = null;
-            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
-            window.Close();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-            Assert.False(shown.IsAlive);
-        }
+        public void ChartDragMaskTakenOffItsWindowIsCollected() => Assert.True(TestSupport.IsCollectedOnceTakenOff(() => new DrabeTia.Widgets.DrawLayerMask()));
 
         // The drag mask takes its chart's area after an area it cannot take (the chart's first
         // one, before its layout, has a negative size).

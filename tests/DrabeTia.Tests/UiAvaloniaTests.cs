@@ -431,8 +431,10 @@ namespace DrabeTia.Tests
             slider.Close();
         }
 
+        // A sign-coloured item whose value is no double keeps the default brush; the interval
+        // statistics give their high, low and average prices against the start price.
         [AvaloniaFact]
-        public void ValueForeground_ASignColouredItemWithoutADoubleTakesTheDefaultBrush()
+        public void ValueForeground_ANonDoubleTakesTheDefaultBrush_APriceRisesOrFallsAgainstItsStartPrice()
         {
             var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
             var resources = Avalonia.Application.Current.Resources;
@@ -440,27 +442,9 @@ namespace DrabeTia.Tests
             try
             {
                 var colour = new ValueForegroundConverter();
-                object Convert(object value) => colour.Convert(new DrabeTia.Glue.BaseStyleItemData { Value = value, ValueColor = DrabeTia.Glue.ValueColor.SolidRise }, typeof(Avalonia.Media.IBrush), null, null);
-                Assert.Equal(new[] { scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.DataFall"] }, new object[] { null, 5, "5", -0.5 }.Select(Convert));
-            }
-            finally
-            {
-                resources.MergedDictionaries.Remove(scheme);
-            }
-        }
-
-        // The interval statistics give their high, low and average prices against the start price.
-        [AvaloniaFact]
-        public void ValueForeground_APriceAgainstItsStartPriceRisesOrFalls()
-        {
-            var scheme = (ResourceDictionary)Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(new Uri(Ui + "Theme/ColorSchemes/NewColorsDark.xaml"));
-            var resources = Avalonia.Application.Current.Resources;
-            DrabeTia.UI.PrivotecTheme.ApplyColorScheme(resources, scheme);
-            try
-            {
-                var colour = new ValueForegroundConverter();
-                object Convert(double price) => colour.Convert(new DrabeTia.Glue.BaseStyleItemData { Value = price, StandardValue = 10.0, ValueColor = DrabeTia.Glue.ValueColor.Rise }, typeof(Avalonia.Media.IBrush), null, null);
-                Assert.Equal(new[] { scheme["Brush.DataRise"], scheme["Brush.DataFall"], scheme["Brush.DataUnchanged"] }, new[] { 10.5, 9.5, 10.0 }.Select(Convert));
+                object Convert(object value, DrabeTia.Glue.ValueColor rule) => colour.Convert(new DrabeTia.Glue.BaseStyleItemData { Value = value, StandardValue = 10.0, ValueColor = rule }, typeof(Avalonia.Media.IBrush), null, null);
+                Assert.Equal(new[] { scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.C1"], scheme["Brush.DataFall"] }, new object[] { null, 5, "5", -0.5 }.Select(v => Convert(v, DrabeTia.Glue.ValueColor.SolidRise)));
+                Assert.Equal(new[] { scheme["Brush.DataRise"], scheme["Brush.DataFall"], scheme["Brush.DataUnchanged"] }, new[] { 10.5, 9.5, 10.0 }.Select(v => Convert(v, DrabeTia.Glue.ValueColor.Rise)));
             }
             finally
             {

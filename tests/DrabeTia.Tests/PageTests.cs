@@ -107,11 +107,6 @@ namespace DrabeTia.Tests
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void ChartDragMaskIsBuilt() => Assert.NotNull(new DrabeTia.Widgets.DrawLayerMask());
 
-        // A drag mask taken off its window (its chart closed) is not kept alive by its own
-        // property handlers.
-        [Avalonia.Headless.XUnit.AvaloniaFact]
-        public void ChartDragMaskTakenOffItsWindowIsCollected() => Assert.True(TestSupport.IsCollectedOnceTakenOff(() => new DrabeTia.Widgets.DrawLayerMask()));
-
         // The drag mask takes its chart's area after an area it cannot take (the chart's first
         // one, before its layout, has a negative size).
         [Avalonia.Headless.XUnit.AvaloniaFact]

@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
@@ -54,29 +53,6 @@ namespace DrabeTia.Tests
             var frame = new DispatcherFrame();
             DispatcherTimer.RunOnce(() => frame.Continue = false, TimeSpan.FromMilliseconds(300));
             Dispatcher.UIThread.PushFrame(frame);
-        }
-
-        /// <summary>Shows a new control in a window, takes it off and closes the window; true when nothing keeps it alive then.</summary>
-        public static bool IsCollectedOnceTakenOff(Func<Avalonia.Controls.Control> create)
-        {
-            var window = new Avalonia.Controls.Window { Width = 600, Height = 400 };
-            window.Show();
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            WeakReference Shown()
-            {
-                var control = create();
-                window.Content = control;
-                Dispatcher.UIThread.RunJobs();
-                return new WeakReference(control);
-            }
-            var shown = Shown();
-            window.Content = null;
-            Dispatcher.UIThread.RunJobs();
-            window.Close();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-            return !shown.IsAlive;
         }
 
         /// <summary>Starts the web stand-in (with its watch-list server) and points the test run's system proxy at it, unless one is already.</summary>

@@ -275,6 +275,26 @@ namespace DrabeTia.Tests
 
         // A panel taken off its window is not kept alive by its own property handlers.
         [AvaloniaFact]
-        public void ChipsControl_TakenOffItsWindow_IsCollected() => Assert.True(TestSupport.IsCollectedOnceTakenOff(() => new ChipsControl()));
+        public void ChipsControl_TakenOffItsWindow_IsCollected()
+        {
+            var window = new Window { Width = 180, Height = 400 };
+            window.Show();
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            WeakReference Shown()
+            {
+                var chips = new ChipsControl();
+                window.Content = chips;
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+                return new WeakReference(chips);
+            }
+            var shown = Shown();
+            window.Content = null;
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            window.Close();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(shown.IsAlive);
+        }
     }
 }

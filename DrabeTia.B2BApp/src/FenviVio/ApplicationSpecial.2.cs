@@ -52,7 +52,15 @@ namespace DrabeTia.B2BApp.FenviVio
                 {
                     foreach (Process process in processes)
                     {
-                        string processpath = process.MainModule.FileName;
+                        string processpath;
+                        try
+                        {
+                            processpath = process.MainModule.FileName;
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
+                            continue;
+                        }
                         if (me.Id != process.Id && atPath.Equals(processpath))
                         {
                             return true;

@@ -47,7 +47,15 @@ namespace DrabeTia.B2BApp.NormeVik
 
             foreach (Process process in Process.GetProcessesByName(me.ProcessName))
             {
-                string processpath = process.MainModule.FileName;
+                string processpath;
+                try
+                {
+                    processpath = process.MainModule.FileName;
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    continue;
+                }
                 if (me.Id != process.Id && atPath.Equals(processpath))
                 {
                     return true;

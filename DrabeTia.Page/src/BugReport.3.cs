@@ -1,9 +1,9 @@
 /*
- * Builds a plain-text crash report for an exception and e-mails it. TrySend makes a report id from
- * the stack trace and the server time, asks MakeBody for the body and configures the shared SMTP
- * client. It then sends, waiting no longer than the client timeout. MakeBody recomputes the id
- * from its own read of the server time. Failures are swallowed: sending only logs, and hashing or
- * user-id errors fall back to fixed values.
+ * Builds a plain-text crash report for an exception and e-mails it. TrySend asks MakeBody for the
+ * body, takes the report id from it, and configures an SMTP client built for this send. It then
+ * sends, waiting no longer than the client timeout. MakeBody makes the id from the stack trace and
+ * the server time. Failures are swallowed: sending only logs, and hashing or user-id errors fall
+ * back to fixed values.
  */
 using System;
 using System.Linq;
@@ -62,28 +62,28 @@ namespace  DrabeTia.Page
                 }
                 rawString += exception.StackTrace;
                 string time_str = string.Format("Time:{0}", Hevo.Core.DataCenter.Current.ServerTimeV2);
-                // The id hashes the stack trace together with the time label, so the same crash
-                // reported at different server times gets different ids.
-                string key_str = "ReportId:" + CaculateMD5(exception.StackTrace + time_str);
+                string body_message = MakeBody(exception, "");
+                // The body's second line is its ReportId line, so the subject carries the same id.
+                string key_str = body_message.Split(new[] { "\r\n" }, StringSplitOptions.None)[1];
                 System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress("bugreport@mail.example", "bugreport");
                 System.Net.Mail.MailAddress to = new System.Net.Mail.MailAddress("bugreport@mail.example");
                 System.Net.Mail.MailMessage myMail = new System.Net.Mail.MailMessage(from, to);
                 myMail.Subject = "[" + key_str + "]"+ "[hevo]" + "[1.0.0]";
                 myMail.BodyEncoding = System.Text.Encoding.UTF8;
-                string body_message = MakeBody(exception, "");
                 myMail.Body = body_message;
                 // This timeout also serves below as the wait limit for the asynchronous send.
-                smtp_client.Timeout = 3000;
-                smtp_client.EnableSsl = true;
-                smtp_client.Port = 25;
-                smtp_client.UseDefaultCredentials = false;
-                smtp_client.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
-                smtp_client.Credentials = new System.Net.NetworkCredential("<SMTP_USER>", "<SMTP_PASSWORD>");
-                var sendTask = smtp_client.SendMailAsync(myMail);
+                var client = new SmtpClient(smtp_client.Host);
+                client.Timeout = 3000;
+                client.EnableSsl = true;
+                client.Port = 25;
+                client.UseDefaultCredentials = false;
+                client.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
+                client.Credentials = new System.Net.NetworkCredential("<SMTP_USER>", "<SMTP_PASSWORD>");
+                var sendTask = client.SendMailAsync(myMail);
                 // Waits for whichever finishes first, the send or a 3000 ms delay. If the delay
                 // wins, the method returns while the send is still running, so the caller is never
                 // held much longer than the timeout.
-                Task.WaitAny(sendTask, Task.Delay(smtp_client.Timeout));
+                Task.WaitAny(sendTask, Task.Delay(client.Timeout));
             }
             catch (System.Exception)
             {
@@ -136,8 +136,8 @@ namespace  DrabeTia.Page
         }
 
         /// <summary>
-        /// One SMTP client is shared by every call, and TrySend sets all of its options again
-        /// before each send.
+        /// Holds the server host. TrySend builds a separate client on this host for each send and
+        /// sets its options before sending.
         /// </summary>
         static SmtpClient smtp_client { get; } = new SmtpClient("mail.example");
     }

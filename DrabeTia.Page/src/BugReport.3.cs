@@ -61,7 +61,6 @@ namespace  DrabeTia.Page
                     rawString = exception.Message;
                 }
                 rawString += exception.StackTrace;
-                string time_str = string.Format("Time:{0}", Hevo.Core.DataCenter.Current.ServerTimeV2);
                 string body_message = MakeBody(exception, "");
                 // The body's second line is its ReportId line, so the subject carries the same id.
                 string key_str = body_message.Split(new[] { "\r\n" }, StringSplitOptions.None)[1];
